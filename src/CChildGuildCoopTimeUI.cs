@@ -1,0 +1,10 @@
+using UnityEngine;
+using GamePreConfig;
+using StageInfos;
+
+/// <summary>
+/// Declares no members, so all behaviour comes from CChildUI.
+/// </summary>
+public class CChildGuildCoopTimeUI : CChildUI
+{
+}

@@ -1,0 +1,10 @@
+using StageControlTable;
+using StageState;
+using UnityEngine;
+
+/// <summary>
+/// Empty popup child; it adds nothing to CChildUI.
+/// </summary>
+public class CChildGuildSkillTimeUI : CChildUI
+{
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+/// <summary>
+/// One-shot trigger that asks the missile manager to remove missiles within m_fRange of a point for
+/// unit iIndex.
+/// </summary>
+public class CTriggerDestroyMissileAtRange : CTrigger
+{
+	Vector3					m_v3Position;
+	float					m_fRange;
+	bool					m_bCheckStart;
+	bool					m_bCheckHeigh;
+	
+	public CTriggerDestroyMissileAtRange(float fStartTime, float fDurationTime, int iIndex, Vector3 v3Position, float fRange, bool bCheckStart = false, bool bCheckHeigh = false)
+		: base(fStartTime, fDurationTime, iIndex)
+	{
+		m_v3Position		= v3Position;
+		m_fRange			= fRange;
+		m_bCheckStart		= bCheckStart;
+		m_bCheckHeigh		= bCheckHeigh;
+	}
+
+	public override void Start()
+	{
+		CMissileManager pMissileMgr = (CMissileManager)Manager(CManager.EManagerID.MI_MISSILE_MANAGER);
+		pMissileMgr.DestroyMissileAtRange(iIndex, m_v3Position, m_fRange, m_bCheckStart, m_bCheckHeigh);
+	}
+	public override void OnDestroy()
+	{
+	}
+	public override void Update() 
+	{ 
+	}
+}
