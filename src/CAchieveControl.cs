@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine.SocialPlatforms;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 using System.Xml;
 using System.Xml.Linq;
@@ -82,7 +81,7 @@ public class CAchieveControl : CControl
         string strFile = System.IO.Path.GetFileNameWithoutExtension(Table);
         XElement Xmldoc = null;
 
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.XMLResourceMode.LOCAL) || (Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM))
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle) || (Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM))
         {
 
             using (WWW wwwUrl = new WWW(Table))
@@ -256,7 +255,7 @@ public class CAchieveControl : CControl
     // GetRankingID
     //   Ranking ID Get
     //---------------------------
-    public string GetRankingID(stRanking.e_Type eType, byte btCharacter, int iCount)
+    public string GetRankingID(stRanking.e_Type eType, byte btCharacter, int iCount = 0)
     {
         if (m_dicSortTypeRanking.ContainsKey(eType))
         {

@@ -1,8 +1,6 @@
 using UnityEngine;
-using CLIENT;
 using System.Collections.Generic;
 using System.Collections;
-using ARPG;
 
 [RequireComponent(typeof(Animator))]
 public class CAnimatorPet : CAnimatorController
@@ -55,9 +53,9 @@ public class CAnimatorPet : CAnimatorController
 
         // These characters have their "arrow" renderer hidden at start, but only during play with
         // the UI present.
-        if (m_pUnit.sCharacterInfo.eCharacter == CatChase.Stat.stCharacterInfo.e_Character.freyja ||
-            m_pUnit.sCharacterInfo.eCharacter == CatChase.Stat.stCharacterInfo.e_Character.megrez ||
-            m_pUnit.sCharacterInfo.eCharacter == CatChase.Stat.stCharacterInfo.e_Character.guild_archar)
+        if (m_pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.freyja ||
+            m_pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.megrez ||
+            m_pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.guild_archar)
         {
             CVisualControl cVisualControl = (CVisualControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_VISUAL_CONTROL);
 
@@ -126,8 +124,8 @@ public class CAnimatorPet : CAnimatorController
                         {
                             bool bAttackStart = false;
 
-                            if (m_pUnit.sCharacterInfo.eAttackType == CatChase.Stat.stCardInfo.e_AttackType.range ||
-                                m_pUnit.sCharacterInfo.eAttackType == CatChase.Stat.stCardInfo.e_AttackType.mage)
+                            if (m_pUnit.sCharacterInfo.eAttackType == stCardInfo.e_AttackType.range ||
+                                m_pUnit.sCharacterInfo.eAttackType == stCardInfo.e_AttackType.mage)
                             {
                                 if (eState == e_State.AttackShoot)
                                     bAttackStart = true;
@@ -141,7 +139,7 @@ public class CAnimatorPet : CAnimatorController
 
                                 // A ginger1 parent skill makes the combo count 2, whatever the
                                 // character's own value is.
-                                if (m_pUnit.eParentSkillType == CatChase.Stat.stSkillInfo.e_Type.ginger1)
+                                if (m_pUnit.eParentSkillType == stSkillInfo.e_Type.ginger1)
                                     btComboCount = 2;
 
                                 // Combo counts outside 1 to 5 never match any state, so no attack
@@ -303,7 +301,7 @@ public class CAnimatorPet : CAnimatorController
                                         // and the end point falls behind the start.
                                         float fMoveDistance = Vector3.Distance(m_pUnit.pMove.vPosition, cUnit.pMove.vPosition) - 1f;
 
-                                        if (m_pUnit.sCharacterInfo.eCharacter == CatChase.Stat.stCharacterInfo.e_Character.slimemong)
+                                        if (m_pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.slimemong)
                                             fMoveDistance += 0.5f;  // 콜라이더 크기에 따른 조정.
 
                                         // Dash time is distance over a fixed speed of 20 units per
@@ -311,8 +309,8 @@ public class CAnimatorPet : CAnimatorController
                                         // travel and 0.5 seconds of dash.
                                         float dashTime = fMoveDistance / 20f;
                                         
-                                        if( m_pUnit.sCharacterInfo.eCharacter == CatChase.Stat.stCharacterInfo.e_Character.kayla ||
-                                            m_pUnit.sCharacterInfo.eCharacter == CatChase.Stat.stCharacterInfo.e_Character.ginger )
+                                        if( m_pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.kayla ||
+                                            m_pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.ginger )
                                         {
                                             // For kayla and ginger the dash speed is halved to 10
                                             // units per second, which doubles the dash time; the
@@ -341,7 +339,7 @@ public class CAnimatorPet : CAnimatorController
 
                                         PlayRaise();
 
-                                        if (m_pUnit.sCharacterInfo.eCharacter == CatChase.Stat.stCharacterInfo.e_Character.jin)
+                                        if (m_pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.jin)
                                         {
                                             CVisualManager cVisualManager = (CVisualManager)Manager(CManager.EManagerID.MI_START_INIT);
                                             cVisualManager.RendererEnable(m_pUnit.sVisualIndex, "weapon01", true);
@@ -497,7 +495,7 @@ public class CAnimatorPet : CAnimatorController
         CMapManager cMapManager = (CMapManager)Manager(CManager.EManagerID.MI_MAP_MANAGER);
 
         // Guild raid maps never show the rise effect.
-        if (cMapManager.sMapInfo.eType == CatChase.Stat.stMapInfo.e_Type.guild_raid)
+        if (cMapManager.sMapInfo.eType == stMapInfo.e_Type.guild_raid)
             return;
 
         CUIManager cUIManager = (CUIManager)Manager(CManager.EManagerID.MI_UI_MANAGER);

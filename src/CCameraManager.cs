@@ -314,7 +314,7 @@ public class CCameraManager : CManager
             if (pUnit == null)
                 continue;
 
-            if (pUnit.eUnitType != CUnit.EUnitType.PLAYER)
+            if (pUnit.eUnitType != CUnit.e_UnitType.user)
                 continue;
 
             if (pUnit.sCharacterInfo.eCharacter != stCharacterInfo.e_Character.sparta)

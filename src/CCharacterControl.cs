@@ -61,7 +61,7 @@ public class CCharacterControl : CControl
 		// Android in streaming mode and the WSA players read the file through WWW; every other
 		// platform reads it straight from disk. The WWW branch has to yield until the download
 		// finishes before its bytes can be read.
-		if(((Application.platform == RuntimePlatform.Android) && ( ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eXML_RESOURCE_MODE.STREAMING )) //안드로이드 이면서... 스트리밍이면...
+		if(((Application.platform == RuntimePlatform.Android) && ( ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle )) //안드로이드 이면서... 스트리밍이면...
 		   || (Application.platform == RuntimePlatform.WSAPlayerX86) || (Application.platform == RuntimePlatform.WSAPlayerX64) || (Application.platform == RuntimePlatform.WSAPlayerARM))
 		{
 			using( WWW wwwUrl = new WWW( strFilePath ))
@@ -727,9 +727,9 @@ public class CCharacterControl : CControl
 			if( pItem == null) continue;
 
 			//모든 캐릭터에게 다 적용이면 그냥 패스
-			if( pItem.sRelicInfo.eTankDeal == CItem.e_TankDeal.none  ) continue;
+			if( pItem.sRelicInfo.eTankDeal == stCardInfo.e_TankDeal.none  ) continue;
 			//내 캐릭터 성향에 맞지 않으면 패스
-			if( pItem.sRelicInfo.eTankDeal != CItem.e_TankDeal.none && pItem.sRelicInfo.eTankDeal != sCharacterInfo.eTankDeal) continue;
+			if( pItem.sRelicInfo.eTankDeal != stCardInfo.e_TankDeal.none && pItem.sRelicInfo.eTankDeal != sCharacterInfo.eTankDeal) continue;
 
 			if( pItem.sRelicInfo.eOption == eOptionGrade) fAddStatsUpByRelic += pItem.RelricLevelStats() * pItem.sRelicInfo.fOptionValue1;
 		}
@@ -756,9 +756,9 @@ public class CCharacterControl : CControl
 			CItem pItem = lstItem[i];
 			if( pItem == null) continue;
 			//모든 캐릭터에게 다 적용이면 그냥 패스
-			if( pItem.sRelicInfo.eTankDeal == CItem.e_TankDeal.none  ) continue;
+			if( pItem.sRelicInfo.eTankDeal == stCardInfo.e_TankDeal.none  ) continue;
 			//내 캐릭터 성향에 맞지 않으면 패스
-			if( pItem.sRelicInfo.eTankDeal != CItem.e_TankDeal.none && pItem.sRelicInfo.eTankDeal != sCharacterInfo.eTankDeal) continue;
+			if( pItem.sRelicInfo.eTankDeal != stCardInfo.e_TankDeal.none && pItem.sRelicInfo.eTankDeal != sCharacterInfo.eTankDeal) continue;
 
 			// An equipped guild relic adds its full value. An unequipped one adds only the guild
 			// skill's iValue1 percent: at 30 it adds 0.3 of the value, and without the skill it
@@ -818,9 +818,9 @@ public class CCharacterControl : CControl
 						CItem pItem = lstItem[j];
 						if( pItem == null) continue;
 						//모든 캐릭터에게 다 적용이면 그냥 패스
-						if( pItem.sRelicInfo.eTankDeal == CItem.e_TankDeal.none  ) continue;
+						if( pItem.sRelicInfo.eTankDeal == stCardInfo.e_TankDeal.none  ) continue;
 						//내 캐릭터 성향에 맞지 않으면 패스
-						if( pItem.sRelicInfo.eTankDeal != CItem.e_TankDeal.none && pItem.sRelicInfo.eTankDeal != sCharacterInfo.eTankDeal) continue;
+						if( pItem.sRelicInfo.eTankDeal != stCardInfo.e_TankDeal.none && pItem.sRelicInfo.eTankDeal != sCharacterInfo.eTankDeal) continue;
 						
 						if( pItem.sRelicInfo.eOption == eEquipOption) fRelicExtra += pItem.RelricLevelStats() * pItem.sRelicInfo.fOptionValue1;
 					}
@@ -857,9 +857,9 @@ public class CCharacterControl : CControl
 						CItem pItem = lstItem[j];
 						if( pItem == null) continue;
 						//모든 캐릭터에게 다 적용이면 그냥 패스
-						if( pItem.sRelicInfo.eTankDeal == CItem.e_TankDeal.none  ) continue;
+						if( pItem.sRelicInfo.eTankDeal == stCardInfo.e_TankDeal.none  ) continue;
 						//내 캐릭터 성향에 맞지 않으면 패스
-						if( pItem.sRelicInfo.eTankDeal != CItem.e_TankDeal.none && pItem.sRelicInfo.eTankDeal != sCharacterInfo.eTankDeal) continue;
+						if( pItem.sRelicInfo.eTankDeal != stCardInfo.e_TankDeal.none && pItem.sRelicInfo.eTankDeal != sCharacterInfo.eTankDeal) continue;
 						
 						if( pItem.sRelicInfo.eOption == eEquipOption) fRelicExtra += pItem.RelricLevelStats() * pItem.sRelicInfo.fOptionValue1;
 					}
@@ -962,9 +962,9 @@ public class CCharacterControl : CControl
 			if( pItem == null) continue;
 
 			//모든 캐릭터에게 다 적용이면 그냥 패스
-			if( pItem.sRelicInfo.eTankDeal == CItem.e_TankDeal.none  ) continue;
+			if( pItem.sRelicInfo.eTankDeal == stCardInfo.e_TankDeal.none  ) continue;
 			//내 캐릭터 성향에 맞지 않으면 패스
-			if( pItem.sRelicInfo.eTankDeal != CItem.e_TankDeal.none && pItem.sRelicInfo.eTankDeal != sCharacterInfo.eTankDeal) continue;
+			if( pItem.sRelicInfo.eTankDeal != stCardInfo.e_TankDeal.none && pItem.sRelicInfo.eTankDeal != sCharacterInfo.eTankDeal) continue;
 
 			if( pItem.sRelicInfo.eOption == eOptionType) fAddStatsUpByRelic += pItem.RelricLevelStats() * pItem.sRelicInfo.fOptionValue1;
 			// Glove and shoes grade relics also feed these two stats, using their second option

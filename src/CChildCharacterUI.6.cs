@@ -285,7 +285,7 @@ public partial class CChildCharacterUI : CChildUI
     /////////////////////////////////////////////////////////////////////////////////////////////////    
     // 캐릭터 슬롯 상태서버에서 받아서 최신화 후
     //개수 만큼 슬롯을 그리기
-    public IEnumerator InitScrollPetSlot(float fDelay )
+    public IEnumerator InitScrollPetSlot(float fDelay = 0f)
     {
         yield return new WaitForSeconds(fDelay);
         // One SPET_SLOT variable is filled and added on every pass of the loop.

@@ -192,7 +192,7 @@ public partial class CChildCharacterUI : CChildUI
         // Runs after the list so the confirm button reflects the selection highlighted above.
         BuyButtonProcess(m_iCharacter);
 
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString(new object[] { "select_costume_panel", strScene })));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString(new object[] { "select_costume_panel", strScene }), 0f));
         // Bounds are restricted and the grid repositioned after all children exist so removed and
         // added clones are laid out together.
         m_CUI.SetUIGridRepositionNow(m_CUI.SbString(new object[] { "select_costume_grid", strScene }), true);
@@ -536,7 +536,7 @@ public partial class CChildCharacterUI : CChildUI
             // Reposition and bounds run once per pet so the grid stays laid out while items are
             // added.
             m_CUI.SetUIGridRepositionNow("select_cha_grid", true);
-            StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_cha_Panel"));
+            StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_cha_Panel", 0f));
         }
     }
 

@@ -40,7 +40,9 @@ public partial class CChildCharacterUI : CChildUI
         select_4,
         select_5,
         select_6,
-        max,
+        select_7,
+        max = select_7,
+        main = select_0,
     }
     #endregion
 
@@ -209,7 +211,7 @@ public partial class CChildCharacterUI : CChildUI
 
         // Runs after the position is set so an out-of-range offset is pulled back inside the
         // scroll bounds.
-        StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_cha_Panel"));
+        StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce("select_cha_Panel", 0f));
 
         RefreshNewMark(true);
     }

@@ -4,6 +4,8 @@ using UnityEngine;
 
 public partial class CChildCharacterUI : CChildUI
 {
+	/// <summary>The object the slot buttons send their clicks to: this screen.</summary>
+	private CChildCharacterUI m_pubj { get { return this; } }
 	private bool m_bStartUI;
 	private float m_fNewMarkUpdateTime;
 	private bool bIsHave;
@@ -187,10 +189,10 @@ public partial class CChildCharacterUI : CChildUI
 		// Both lists are sorted with SortByOrder before any models are built. The slot index k
 		// used for "new_mark_team_item" in RefreshNewMark relies on this same order.
 		this.m_lstCharacterInfo.AddRange(cCharacterControl.dicActiveCharacter.Values);
-		this.m_lstCharacterInfo.Sort(new Comparison<stCharacterInfo>(this.SortByOrder));
+		this.m_lstCharacterInfo.Sort(new Comparison<stCharacterInfo>(SortByOrder));
 		CPetControl cPetControl = (CPetControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_PET_CONTROL);
 		this.m_lstPetInfo.AddRange(cPetControl.dicActivePet.Values);
-		this.m_lstPetInfo.Sort(new Comparison<stPetInfo>(this.SortByOrder));
+		this.m_lstPetInfo.Sort(new Comparison<stPetInfo>(SortByOrder));
 		for (int i = 0; i < this.m_lstPetInfo.Count; i++)
 		{
 			stPetInfo stPetInfo = this.m_lstPetInfo[i];
@@ -408,7 +410,7 @@ public partial class CChildCharacterUI : CChildUI
 			}
 			// Re-sorted every refresh because sort keys can change while the screen is open. Slot
 			// k must show the hunter at list index k.
-			this.m_lstCharacterInfo.Sort(new Comparison<stCharacterInfo>(this.SortByOrder));
+			this.m_lstCharacterInfo.Sort(new Comparison<stCharacterInfo>(SortByOrder));
 			// Per-hunter marks appear only in the upgrade menu. A slot is marked if any of that
 			// hunter's parts can be upgraded or, failing that, smelted. In every other menu, all
 			// slot marks are hidden.

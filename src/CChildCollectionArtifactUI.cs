@@ -262,10 +262,10 @@ public class CChildCollectionArtifactUI : CChildUI
 					stRuneInfo sRuneInfo = pItemControl.GetRuneInfo( iIndex );
 					m_CUI.EditUISprite( m_CUI.SbString( new object[] { "sprite_rune_slot", strIndex } ), sRuneInfo.strIcon, null );         
 					m_CUI.EditUISprite( m_CUI.SbString( new object[] { "sprite_item_grade", strIndex } ), m_CUI.SbString( new object[] { "rarity_", (byte)sRuneInfo.eGrade } ), null );     
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sRuneInfo.iCodeName, 0 );        
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sRuneInfo.iCodeOption, 0 );      
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sRuneInfo.iCodeExplain, 0 );    
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_base_Status", strIndex } ), m_CUI.strRuneOption( null, sRuneInfo ), 0 );     
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sRuneInfo.iCodeName);        
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sRuneInfo.iCodeOption);      
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sRuneInfo.iCodeExplain);    
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_base_Status", strIndex } ), m_CUI.strRuneOption( null, sRuneInfo ));     
 					
 					m_CUI.SetColor( m_CUI.SbString( new object[] { "sprite_slot_rarity", strIndex } ), pAdvanceControl.GetMasteryColor( (byte)sRuneInfo.eGrade ) );
 				}
@@ -275,9 +275,9 @@ public class CChildCollectionArtifactUI : CChildUI
 					stMaterialInfo sMaterialInfo = pItemControl.GetMaterialInfo( iIndex );
 					m_CUI.EditUISprite( m_CUI.SbString( new object[] { "sprite_material_slot", strIndex } ), sMaterialInfo.strIcon, null );  
           
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sMaterialInfo.iCodeName, 0 );         
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sMaterialInfo.iCodeOption, 0 );       
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sMaterialInfo.iCodeExplain, 0 );    
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sMaterialInfo.iCodeName);         
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sMaterialInfo.iCodeOption);       
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sMaterialInfo.iCodeExplain);    
 					
 					m_CUI.SetColor( m_CUI.SbString( new object[] { "sprite_slot_rarity", strIndex } ), pAdvanceControl.GetMasteryColor( sMaterialInfo.btGrade ) );
 				}
@@ -287,9 +287,9 @@ public class CChildCollectionArtifactUI : CChildUI
 					stEtcInfo sEtcInfo = pItemControl.GetEtcInfo( iIndex );
 					m_CUI.EditUISprite( m_CUI.SbString( new object[] { "sprite_etc_slot", strIndex } ), sEtcInfo.strIcon, null );  
           
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sEtcInfo.iCodeName, 0 );         
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sEtcInfo.iCodeOption, 0 );       
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sEtcInfo.iCodeExplain, 0 );  
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sEtcInfo.iCodeName);         
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sEtcInfo.iCodeOption);       
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sEtcInfo.iCodeExplain);  
 					
 					m_CUI.SetColor( m_CUI.SbString( new object[] { "sprite_slot_rarity", strIndex } ), pAdvanceControl.GetMasteryColor( sEtcInfo.btGrade ) );
 				}
@@ -298,9 +298,9 @@ public class CChildCollectionArtifactUI : CChildUI
 				{
 					stPartInfo sPartInfo = pItemControl.GetPartInfo( iIndex );
 					m_CUI.EditUISprite( m_CUI.SbString( new object[] { "sprite_part_slot", strIndex } ), sPartInfo.strIcon, null );    
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sPartInfo.iCodeName, 0 );         
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sPartInfo.iCodeOption, 0 );       
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sPartInfo.iCodeExplain, 0 );   
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sPartInfo.iCodeName);         
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sPartInfo.iCodeOption);       
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sPartInfo.iCodeExplain);   
 					
 					m_CUI.SetColor( m_CUI.SbString( new object[] { "sprite_slot_rarity", strIndex } ), pAdvanceControl.GetMasteryColor( sPartInfo.btGrade ) );
 				}
@@ -310,10 +310,10 @@ public class CChildCollectionArtifactUI : CChildUI
 					stRelicInfo sRelicInfo = pItemControl.GetRelicInfo( iIndex );
 					m_CUI.EditUISprite( m_CUI.SbString( new object[] { "sprite_relic_slot", strIndex } ), sRelicInfo.strIcon, null );     
 					
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sRelicInfo.iCodeName, 0 );          
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sRelicInfo.iCodeOption, 0 );        
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sRelicInfo.iCodeExplain, 0 );    
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_base_Status", strIndex } ), m_CUI.strRelricOption( sRelicInfo ), 0 );     
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sRelicInfo.iCodeName);          
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sRelicInfo.iCodeOption);        
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sRelicInfo.iCodeExplain);    
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_base_Status", strIndex } ), m_CUI.strRelricOption( sRelicInfo ));     
 					
 					m_CUI.SetColor( m_CUI.SbString( new object[] { "sprite_slot_rarity", strIndex } ), pAdvanceControl.GetMasteryColor( sRelicInfo.btGrade ) );
 				}
@@ -323,9 +323,9 @@ public class CChildCollectionArtifactUI : CChildUI
 					stItemChaInfo sItemChaInfo = pItemControl.GetItemChaInfo( iIndex );
 					m_CUI.EditUISprite( m_CUI.SbString( new object[] { "sprite_char_slot", strIndex } ), sItemChaInfo.strIcon, null );        
 
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sItemChaInfo.iCodeName, 0 );          
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sItemChaInfo.iCodeOption, 0 );        
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sItemChaInfo.iCodeExplain, 0 );    
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sItemChaInfo.iCodeName);          
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_type", strIndex } ), sItemChaInfo.iCodeOption);        
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ), sItemChaInfo.iCodeExplain);    
 
 					m_CUI.SetColor( m_CUI.SbString( new object[] { "sprite_slot_rarity", strIndex } ), pAdvanceControl.GetMasteryColor( sItemChaInfo.btGrade ) );
 				}
@@ -366,9 +366,9 @@ public class CChildCollectionArtifactUI : CChildUI
 						m_CUI.EditUISprite( m_CUI.SbString( new object[] { "sprite_char_slot", strIndex } ), sGroupInfo.strIcon, null );     
 					}
 
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sGroupInfo.iCodeName, 0 );      
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ),  sGroupInfo.iCodeExplain, 0 ); 
-					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_base_Status", strIndex } ),  sGroupInfo.iCodeOption, 0 ); 
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_name", strIndex } ), sGroupInfo.iCodeName);      
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_ex", strIndex } ),  sGroupInfo.iCodeExplain); 
+					m_CUI.EditUILabelText( m_CUI.SbString( new object[] { "txt_item_base_Status", strIndex } ),  sGroupInfo.iCodeOption); 
 				}
 				break;
 		}

@@ -2,9 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System;
-using netDB_Asset;
-using netDB_Table;
-using netDB_VO;
 using ScottGarland;
 
 public class CChildEventComebackUI : CChildUI
@@ -232,7 +229,7 @@ public class CChildEventComebackUI : CChildUI
         }
         // The scroll view is clamped and the grid repositioned only after all rows and items
         // exist.
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("event_set_comeback_item_Panel", strIndex)));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("event_set_comeback_item_Panel", strIndex), 0f));
         m_CUI.SetUIGridRepositionNow(m_CUI.SbString("event_set_comeback_item_grid", strIndex), true);
     }
 

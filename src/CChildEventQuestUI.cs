@@ -300,7 +300,7 @@ public class CChildEventQuestUI : CChildUI
 						"popup_item_rune",
 						b,
 						text
-					}), runeInfo.strIcon, null, false);
+					}), runeInfo.strIcon, null);
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_core_grade",
@@ -310,7 +310,7 @@ public class CChildEventQuestUI : CChildUI
 					{
 						"rarity_",
 						(byte)runeInfo.eGrade
-					}), null, false);
+					}), null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
@@ -327,7 +327,7 @@ public class CChildEventQuestUI : CChildUI
 						"popup_item_material",
 						b,
 						text
-					}), materialInfo.strIcon, null, false);
+					}), materialInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
@@ -344,7 +344,7 @@ public class CChildEventQuestUI : CChildUI
 						"popup_item_etc",
 						b,
 						text
-					}), etcInfo.strIcon, null, false);
+					}), etcInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
@@ -361,7 +361,7 @@ public class CChildEventQuestUI : CChildUI
 						"popup_item_part",
 						b,
 						text
-					}), partInfo.strIcon, null, false);
+					}), partInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
@@ -378,7 +378,7 @@ public class CChildEventQuestUI : CChildUI
 						"popup_item_relic",
 						b,
 						text
-					}), relicInfo.strIcon, null, false);
+					}), relicInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
@@ -395,7 +395,7 @@ public class CChildEventQuestUI : CChildUI
 						"popup_item_cha",
 						b,
 						text
-					}), itemChaInfo.strIcon, null, false);
+					}), itemChaInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",

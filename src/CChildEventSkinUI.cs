@@ -293,7 +293,7 @@ public class CChildEventSkinUI : CChildUI
 						"popup_item_rune",
 						b,
 						text
-					}), runeInfo.strIcon, null, false);
+					}), runeInfo.strIcon, null);
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_core_grade",
@@ -303,7 +303,7 @@ public class CChildEventSkinUI : CChildUI
 					{
 						"rarity_",
 						(byte)runeInfo.eGrade
-					}), null, false);
+					}), null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
@@ -320,7 +320,7 @@ public class CChildEventSkinUI : CChildUI
 						"popup_item_material",
 						b,
 						text
-					}), materialInfo.strIcon, null, false);
+					}), materialInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
@@ -337,7 +337,7 @@ public class CChildEventSkinUI : CChildUI
 						"popup_item_etc",
 						b,
 						text
-					}), etcInfo.strIcon, null, false);
+					}), etcInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
@@ -362,7 +362,7 @@ public class CChildEventSkinUI : CChildUI
 						"popup_item_part",
 						b,
 						text
-					}), partInfo.strIcon, null, false);
+					}), partInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
@@ -379,7 +379,7 @@ public class CChildEventSkinUI : CChildUI
 						"popup_item_relic",
 						b,
 						text
-					}), relicInfo.strIcon, null, false);
+					}), relicInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
@@ -396,7 +396,7 @@ public class CChildEventSkinUI : CChildUI
 						"popup_item_cha",
 						b,
 						text
-					}), itemChaInfo.strIcon, null, false);
+					}), itemChaInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
@@ -421,7 +421,7 @@ public class CChildEventSkinUI : CChildUI
 						"popup_skin_element_etc",
 						b,
 						text
-					}), skinInfo.strIcon, null, false);
+					}), skinInfo.strIcon, null);
 					this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_coupon",

@@ -260,12 +260,12 @@ public class CChildEventValentineUI : CChildUI
         {
             for (uint num3 = 0u; num3 < goldenweekItem.iItemCount; num3 += 1u)
             {
-                pUserInfo.SendMail(0uL, string.Empty, goldenweekItem.iItemIndex, 1, now, 32101055, 0uL, true, 0u, 0u);
+                pUserInfo.SendMail(0, string.Empty, goldenweekItem.iItemIndex, 1, now, 32101055, 0, true, 0, 0);
             }
         }
         else
         {
-            pUserInfo.SendMail(0uL, string.Empty, goldenweekItem.iItemIndex, goldenweekItem.iItemCount, now, 32101055, 0uL, true, 0u, 0u);
+            pUserInfo.SendMail(0, string.Empty, goldenweekItem.iItemIndex, goldenweekItem.iItemCount, now, 32101055, 0, true, 0, 0);
         }
         CSystemMessageControl cSystemMessageControl = (CSystemMessageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
         cSystemMessageControl.Add(E_SYS_MESSAGE.centerItem, 2f, this.m_CUI.SbString(new object[]
@@ -283,6 +283,6 @@ public class CChildEventValentineUI : CChildUI
 		CSingleton<CFileControl>.Instance.SaveFile(false, false);
         this.InitScroll();
         this.m_CUI.ClearGachaInvoke();
-        base.StartCoroutine(this.m_CUI.DailyGachaInvoke(0f, goldenweekItem.iItemIndex, goldenweekItem.iItemCount, 1u, 5f));
+        base.StartCoroutine(this.m_CUI.DailyGachaInvoke(0f, goldenweekItem.iItemIndex, goldenweekItem.iItemCount, 1, 5f));
 	}
 }

@@ -498,7 +498,7 @@ public class CChildEventWeekUI : CChildUI
         {
             return;
         }
-        cShopTab.iItemIndex = 2u;
+        cShopTab.iItemIndex = 2;
         DateTime now = Dt_time.AddDays(10.0);
         // Item 410001 is sent as iItemCount single mails. Each one gets its own tag, iPrice*10
         // plus its index; for example, iPrice 7 with 3 items gives the tags 70, 71 and 72.
@@ -506,12 +506,12 @@ public class CChildEventWeekUI : CChildUI
         {
             for (uint num2 = 0u; num2 < goldenweekItem.iItemCount; num2 += 1u)
             {
-                pUserInfo.SendMail(0uL, string.Empty, goldenweekItem.iItemIndex, 1, now, 32100200, 0uL, true, (cShopTab.iPrice * 10u) + num2, 5u);
+                pUserInfo.SendMail(0, string.Empty, goldenweekItem.iItemIndex, 1, now, 32100200, 0, true, (cShopTab.iPrice * 10) + num2, 5);
             }
         }
         else
         {
-            pUserInfo.SendMail(0uL, string.Empty, goldenweekItem.iItemIndex, goldenweekItem.iItemCount, now, 32100200, 0uL, true, cShopTab.iPrice * 10u, 5u);
+            pUserInfo.SendMail(0, string.Empty, goldenweekItem.iItemIndex, goldenweekItem.iItemCount, now, 32100200, 0, true, cShopTab.iPrice * 10, 5);
         }        
         CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
         CSystemMessageControl cSystemMessageControl = (CSystemMessageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
@@ -527,7 +527,7 @@ public class CChildEventWeekUI : CChildUI
         // ResetDisplay then hides the claim button.
         CSingleton<CFileControl>.Instance.SaveFile(false, false);
         this.m_CUI.ClearGachaInvoke();
-        this.m_CUI.StartCoroutine(this.m_CUI.DailyGachaInvoke(0f, goldenweekItem.iItemIndex, goldenweekItem.iItemCount, 1u, 0f));
+        this.m_CUI.StartCoroutine(this.m_CUI.DailyGachaInvoke(0f, goldenweekItem.iItemIndex, goldenweekItem.iItemCount, 1, 0f));
         this.ResetDisplay();
     }
 
@@ -596,19 +596,19 @@ public class CChildEventWeekUI : CChildUI
         }
         // The state is set to 2 before the mail is sent, so a repeated click cannot claim the
         // reward twice.
-        cShopTab.iItemIndex = 2u;
+        cShopTab.iItemIndex = 2;
         // Item 410001 is sent as iItemCount single mails. Each one gets its own tag, iPrice*10
         // plus its index; for example, iPrice 7 with 3 items gives the tags 70, 71 and 72.
         if (goldenweekItem2.iItemIndex == 410001u)
         {
             for (uint num3 = 0u; num3 < goldenweekItem2.iItemCount; num3 += 1u)
             {
-                pUserInfo.SendMail(0uL, string.Empty, goldenweekItem2.iItemIndex, 1, Dt_time.AddDays(10.0), 32100200, 0uL, true, cShopTab.iPrice * 10u + num3, 4u);
+                pUserInfo.SendMail(0, string.Empty, goldenweekItem2.iItemIndex, 1, Dt_time.AddDays(10.0), 32100200, 0, true, cShopTab.iPrice * 10 + num3, 4);
             }
         }
         else
         {
-            pUserInfo.SendMail(0uL, string.Empty, goldenweekItem2.iItemIndex, goldenweekItem2.iItemCount, Dt_time.AddDays(10.0), 32100200, 0uL, true, cShopTab.iPrice * 10u, 4u);
+            pUserInfo.SendMail(0, string.Empty, goldenweekItem2.iItemIndex, goldenweekItem2.iItemCount, Dt_time.AddDays(10.0), 32100200, 0, true, cShopTab.iPrice * 10, 4);
         }        
         CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
         CSystemMessageControl cSystemMessageControl = (CSystemMessageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
@@ -622,7 +622,7 @@ public class CChildEventWeekUI : CChildUI
 		}), 0f);
         CSingleton<CFileControl>.Instance.SaveFile(false, false);
         this.m_CUI.ClearGachaInvoke();
-        this.m_CUI.StartCoroutine(this.m_CUI.DailyGachaInvoke(0f, goldenweekItem2.iItemIndex, goldenweekItem2.iItemCount, 1u, 0f));
+        this.m_CUI.StartCoroutine(this.m_CUI.DailyGachaInvoke(0f, goldenweekItem2.iItemIndex, goldenweekItem2.iItemCount, 1, 0f));
         this.ResetDisplay();
     }	
 }

@@ -488,7 +488,7 @@ public class CChildFormationUI : CChildUI
 
         // Keeps the scroll view inside its bounds after rows are added, and then repositions the
         // grid.
-        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("select_pvp_cha_Panel", m_strIndex)));
+        m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("select_pvp_cha_Panel", m_strIndex), 0f));
         m_CUI.SetUIGridRepositionNow(m_CUI.SbString("select_pvp_cha_grid", m_strIndex));
     }
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using GamePreConfig;
-using StageInfos;
 
 /// <summary>
 /// Declares no members, so all behaviour comes from CChildUI.

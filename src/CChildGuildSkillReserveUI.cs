@@ -1,5 +1,4 @@
 using ChatServer;
-using eUIBase;
 using SimpleJSON;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,3 @@
-using StageControlTable;
-using StageState;
 using UnityEngine;
 
 /// <summary>

@@ -7,6 +7,12 @@ using UnityEngine;
 /// </summary>
 public class CChildNewRaidTeamSaveUI : CChildUI
 {
+    /// <summary>Skill slot numbers as GetSkillPowerAtSlot takes them.</summary>
+    static class e_SlotCode
+    {
+        public const int code_21 = 21;
+    }
+
     #region Private Variable
 
     private Vector2 speed = new Vector2(1, 1);

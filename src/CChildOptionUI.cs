@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using ElmeBex;
 
 
 public class CChildOptionUI : CChildUI

@@ -204,16 +204,16 @@ public class CChildPackageAdsUI : CChildUI
 		CShopControl cShopControl = (CShopControl)CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_SHOP_CONTROL );
 		// GetShopCash returns a value, so the nullable always holds one here and .Value is read
 		// directly.
-		stShopPrice? sShopPrice = null;
+		stShopPrice sShopPrice = null;
 		
 		// 상품1
 		sShopPrice = cShopControl.GetShopCash( cEventData.iShopItem );
 		// An index of 0 or less means no such shop item, and that slot is left unbound.
-		if( sShopPrice.Value.iIndex > 0 )
+		if( sShopPrice.iIndex > 0 )
 		{
 			m_CUI.EditButtonLinkScript( m_CUI.SbString( "buy_double_set_0", strSuffix ), m_CUI, UIButtonMessage.Trigger.OnPress );
 			m_CUI.EditButtonLinkFunction( m_CUI.SbString( "buy_double_set_0", strSuffix ), "EH_btn_PressLimitDetail", UIButtonMessage.Trigger.OnPress );
-			m_CUI.SetUIData( m_CUI.SbString( "buy_double_set_0", strSuffix ), sShopPrice.Value.iIndex, UIButtonMessage.Trigger.OnPress );
+			m_CUI.SetUIData( m_CUI.SbString( "buy_double_set_0", strSuffix ), sShopPrice.iIndex, UIButtonMessage.Trigger.OnPress );
 			// Press and release are bound on the same widget to show and hide the item details
 			// while held.
 			m_CUI.EditButtonLinkScript( m_CUI.SbString( "buy_double_set_0", strSuffix ), m_CUI, UIButtonMessage.Trigger.OnRelease );
@@ -221,23 +221,23 @@ public class CChildPackageAdsUI : CChildUI
 			
 			m_CUI.EditButtonLinkScript( m_CUI.SbString("btn_item_buy_double_element_0",strSuffix), this, UIButtonMessage.Trigger.OnClick );
 	        m_CUI.EditButtonLinkFunction( m_CUI.SbString("btn_item_buy_double_element_0",strSuffix), "EH_btn_Buy", UIButtonMessage.Trigger.OnClick );
-	        m_CUI.SetUIData( m_CUI.SbString("btn_item_buy_double_element_0",strSuffix), sShopPrice.Value.iIndex, UIButtonMessage.Trigger.OnClick );
+	        m_CUI.SetUIData( m_CUI.SbString("btn_item_buy_double_element_0",strSuffix), sShopPrice.iIndex, UIButtonMessage.Trigger.OnClick );
 			
 			string strCountry = CSingleton<CGlobalUI>.Instance.m_strCountry;				
 			if( strCountry.Contains("ko")||strCountry.Contains("kr")||strCountry.Contains("KO")||strCountry.Contains("KR") )
 			{
-				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_USD_0", strSuffix ), sShopPrice.Value.strPriceCodeKor );
-				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_cash_0", strSuffix ), sShopPrice.Value.strPriceMoneyKor );
+				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_USD_0", strSuffix ), sShopPrice.strPriceCodeKor );
+				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_cash_0", strSuffix ), sShopPrice.strPriceMoneyKor );
 			}
 			else
 			{
-				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_USD_0", strSuffix ), sShopPrice.Value.strPriceCode );
-				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_cash_0", strSuffix ), sShopPrice.Value.strPriceMoney );
+				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_USD_0", strSuffix ), sShopPrice.strPriceCode );
+				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_cash_0", strSuffix ), sShopPrice.strPriceMoney );
 			}
 			
 			// A package already bought once disables its buy button and swaps the price labels for
 			// the completed mark.
-			bool bCheck = cUserInfo.dicBuyPackageOnlyOneItem.ContainsKey( sShopPrice.Value.iIndex ) && cUserInfo.dicBuyPackageOnlyOneItem[ sShopPrice.Value.iIndex ] > 0;
+			bool bCheck = cUserInfo.dicBuyPackageOnlyOneItem.ContainsKey( sShopPrice.iIndex ) && cUserInfo.dicBuyPackageOnlyOneItem[ sShopPrice.iIndex ] > 0;
 			
 			m_CUI.SetUIButtonEnabled( m_CUI.SbString("btn_item_buy_double_element_0",strSuffix), !bCheck );
 			m_CUI.ActiveUI( m_CUI.SbString( "item_buy_double_element_USD_0", strSuffix ), !bCheck );
@@ -247,31 +247,31 @@ public class CChildPackageAdsUI : CChildUI
 		
 		// 상품2
 		sShopPrice = cShopControl.GetShopCash( cEventData.iShopItem2 );
-		if( sShopPrice.Value.iIndex > 0 )
+		if( sShopPrice.iIndex > 0 )
 		{
 			m_CUI.EditButtonLinkScript( m_CUI.SbString( "buy_double_set_1", strSuffix ), m_CUI, UIButtonMessage.Trigger.OnPress );
 			m_CUI.EditButtonLinkFunction( m_CUI.SbString( "buy_double_set_1", strSuffix ), "EH_btn_PressLimitDetail", UIButtonMessage.Trigger.OnPress );
-			m_CUI.SetUIData( m_CUI.SbString( "buy_double_set_1", strSuffix ), sShopPrice.Value.iIndex, UIButtonMessage.Trigger.OnPress );
+			m_CUI.SetUIData( m_CUI.SbString( "buy_double_set_1", strSuffix ), sShopPrice.iIndex, UIButtonMessage.Trigger.OnPress );
 			m_CUI.EditButtonLinkScript( m_CUI.SbString( "buy_double_set_1", strSuffix ), m_CUI, UIButtonMessage.Trigger.OnRelease );
 			m_CUI.EditButtonLinkFunction( m_CUI.SbString( "buy_double_set_1", strSuffix ), "EH_btn_ReleaseLimitDetail", UIButtonMessage.Trigger.OnRelease );
 			
 			m_CUI.EditButtonLinkScript( m_CUI.SbString("btn_item_buy_double_element_1",strSuffix), this, UIButtonMessage.Trigger.OnClick );
 	        m_CUI.EditButtonLinkFunction( m_CUI.SbString("btn_item_buy_double_element_1",strSuffix), "EH_btn_Buy", UIButtonMessage.Trigger.OnClick );
-	        m_CUI.SetUIData( m_CUI.SbString("btn_item_buy_double_element_1",strSuffix), sShopPrice.Value.iIndex, UIButtonMessage.Trigger.OnClick );
+	        m_CUI.SetUIData( m_CUI.SbString("btn_item_buy_double_element_1",strSuffix), sShopPrice.iIndex, UIButtonMessage.Trigger.OnClick );
 			
 			string strCountry = CSingleton<CGlobalUI>.Instance.m_strCountry;
 			if( strCountry.Contains("ko")||strCountry.Contains("kr")||strCountry.Contains("KO")||strCountry.Contains("KR") )
 			{
-				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_USD_1", strSuffix ), sShopPrice.Value.strPriceCodeKor );
-				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_cash_1", strSuffix ), sShopPrice.Value.strPriceMoneyKor );
+				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_USD_1", strSuffix ), sShopPrice.strPriceCodeKor );
+				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_cash_1", strSuffix ), sShopPrice.strPriceMoneyKor );
 			}
 			else
 			{
-				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_USD_1", strSuffix ), sShopPrice.Value.strPriceCode );
-				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_cash_1", strSuffix ), sShopPrice.Value.strPriceMoney );
+				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_USD_1", strSuffix ), sShopPrice.strPriceCode );
+				m_CUI.EditUILabelText( m_CUI.SbString( "item_buy_double_element_cash_1", strSuffix ), sShopPrice.strPriceMoney );
 			}
 			
-			bool bCheck = cUserInfo.dicBuyPackageOnlyOneItem.ContainsKey( sShopPrice.Value.iIndex ) && cUserInfo.dicBuyPackageOnlyOneItem[ sShopPrice.Value.iIndex ] > 0;
+			bool bCheck = cUserInfo.dicBuyPackageOnlyOneItem.ContainsKey( sShopPrice.iIndex ) && cUserInfo.dicBuyPackageOnlyOneItem[ sShopPrice.iIndex ] > 0;
 			
 			m_CUI.SetUIButtonEnabled( m_CUI.SbString("btn_item_buy_double_element_1",strSuffix), !bCheck );
 			m_CUI.ActiveUI( m_CUI.SbString( "item_buy_double_element_USD_1", strSuffix ), !bCheck );

@@ -206,7 +206,7 @@ public class CChildSelectServerUI : CChildUI {
 			m_CUI.ActiveUI( m_CUI.SbString( "txt_select_server_recommend", iIndex, strIndex ), sServerInfo.iIndex == m_iRecommandIndex, false );
 		}
 		
-		m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("set_server_Panel", strIndex)));
+		m_CUI.StartCoroutine(m_CUI.UIScrollViewRestrictWithinBoundsForce(m_CUI.SbString("set_server_Panel", strIndex), 0f));
 		m_CUI.SetUIGridRepositionNow(m_CUI.SbString("set_server_grid", strIndex), true);
 
 		RefreshSelectServer();
@@ -253,7 +253,7 @@ public class CChildSelectServerUI : CChildUI {
 		SelectServerManager pSelectServerManager = SelectServerManager.newInstance;
 		pSelectServerManager.SelectServerOK(m_iServerIndex);
 
-		CFileControl.Instance.SaveAccount();
+		CSingleton<CFileControl>.Instance.SaveAccount();
 
 		if (CPatchUI.Instance != null)
 		{
@@ -268,7 +268,7 @@ public class CChildSelectServerUI : CChildUI {
 		if( pChildUI != null )
 		{
 			( ( CChildOptionUI )pChildUI ).ResetServerLabel();
-			CFileControl.Instance.ChangeServerProcess();
+			CSingleton<CFileControl>.Instance.ChangeServerProcess();
 			stServerInfo sServerInfo = pSelectServerManager.GetServerInfo(m_iServerIndex);
 			CLanguageControl pText = (CLanguageControl)CClient.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 			CGlobalUI.Instance.NGUIPopupSetOk(pText.GetText(32000003).Replace("[value]", pText.GetText(sServerInfo.iNameCode)), null, "EH_btn_GoTitle", pText.pUI);

@@ -5,9 +5,6 @@ using System.Collections;
 using UnityEngine;
 using ScottGarland;
 using NetworkLibrary;
-using NetworkLibrary.NetworkLibrary.Http;
-using NetworkLibrary.NetworkLibrary.P2P;
-using NetworkLibrary.NetworkLibrary.ProtocolBuffer;
 using TBool = System.Boolean;
 using TByte = System.Byte;
 using TChar = System.Char;
@@ -22,7 +19,6 @@ using TString = System.String;
 using TUint = System.UInt32;
 using TUlong = System.UInt64;
 using TUshort = System.UInt16;
-using TVoid = System.Void;
 
 /// <summary>
 /// 다이아몬드 버튼 나오게 구성

@@ -36,7 +36,7 @@ public class CChildSoundEditorUI : CChildUI
         // This is registered as the sound editor popup child only if the popup object is found.
         // The slider and input lookups below assume their UI exists.
         string strName = "popup_sound_editor_set(Clone)" + strIndex;
-        GameObject goTarget = m_CUI.GetUI(strName);
+        GameObject goTarget = m_CUI.GetUI(strName) != null ? m_CUI.GetUI(strName).gameObject : null;
         if (goTarget != null)
         {
             m_CUI.SetPopupChildID(strName, EChildID.soundEditor);

@@ -228,7 +228,7 @@ public class CMonsterSkillMetamorphosis : CMonsterSkill
                     {
                         // Players are frozen in the wait state with no speed or direction so they
                         // do not move during the entrance camera.
-                        if (pUnitManager.lstUnit[i].eUnitType == CUnit.e_UnitType.CT_PLAYER)
+                        if (pUnitManager.lstUnit[i].eUnitType == CUnit.e_UnitType.user)
                         {
                             pUnitManager.lstUnit[i].SetAnimState((int)CAnimatorController.e_State.wait, true);
                             pUnitManager.lstUnit[i].pMove.fSpeed = 0f;

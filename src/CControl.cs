@@ -46,6 +46,13 @@ public abstract class CControl : CPeriodUpdate
         CI_MAX,
     };
 
+    // 게임 화면 버튼 슬롯: 팀원 0..4 다음
+    public enum stUsablePlayerSlotKind
+    {
+        azit = 5,
+        rotTeam = 6,
+    }
+
     private CUI m_pUI;
     private EControlID m_eControlID;
     private Dictionary<EControlID, CControl> m_dicControl;

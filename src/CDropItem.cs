@@ -201,7 +201,7 @@ public class CDropItem : MonoBehaviour
         if (cpProcess == null)
             return;
 
-        if (cpProcess.COLLISION_PART != CCollisionProcess.ESPART.BODY)
+        if (cpProcess.COLLISION_PART != CCollisionProcess.e_CollisionPart.BODY)
             return;
 
         if (cpProcess.GetMissile() != null)
@@ -211,7 +211,7 @@ public class CDropItem : MonoBehaviour
         if (unit == null)
             return;
         
-        if (unit.eUnitType != CUnit.EUnitType.User)
+        if (unit.eUnitType != CUnit.e_UnitType.user)
             return;
 
         if(unit.lUserSeq != CSingleton<CClient>.Instance.pUser.lUserSeq)

@@ -11,7 +11,7 @@ public partial class CFileControl
 	public void LoadAccount()
 	{
 		XmlDocument xxx = new XmlDocument();	
-		string strFileName = "account.valtefen";
+		string strFileName = "account.lkt";
 		
 		string strFile = m_strAndroidFilePath + "/" + strFileName;
 		
@@ -28,7 +28,7 @@ public partial class CFileControl
 			// Only reading and decrypting the file are guarded. A bad value in any attribute below
 			// throws out of this method from byte.Parse, int.Parse, float.Parse or bool.Parse, and
 			// the file is not rewritten.
-			Stream stream = new MemoryStream( CEncryptor.DecryptFileToByte(strFile, "<encrypt-key>"+Path.GetFileName(strFileName)) );	
+			Stream stream = new MemoryStream( CEncryptor.DecryptFileToByte(strFile, "calmetro"+Path.GetFileName(strFileName)) );	
 			xxx.Load(stream);	//파일로 부터 읽어옴.
 		}catch( System.SystemException ){
 			// An unreadable or undecryptable file is overwritten with the values currently in

@@ -41,7 +41,7 @@ public partial class CFileControl : CComponent
         if (CSingleton<CClient>.Instance.pUser.pUserInfo == null)
             return;
 
-        CGamePlayUI gamePlayui = CGamePlayUI.Instance;
+        CGamePlayUI gamePlayui = CSingletonMono<CGamePlayUI>.Instance;
         if (gamePlayui != null)
         {
             // No save is written while the game screen reports an application pause.
@@ -64,7 +64,7 @@ public partial class CFileControl : CComponent
             if (m_bSaveToCloud)
             {
                 CLanguageControl pLangControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
-                GameObject cloudSettingPanel = pLangControl.pUI.GetUI("demong_cloud_set(Clone)");
+                Component cloudSettingPanel = pLangControl.pUI.GetUI("demong_cloud_set(Clone)");
                 if (cloudSettingPanel != null)
                 {
                     return;
@@ -87,9 +87,9 @@ public partial class CFileControl : CComponent
                     ResetProcessAutoCloudTime();
                                         
                     // An automatic upload is allowed only when the chosen platform has an account
-                    // to send to. For demon that is an email or game ID; for Facebook it is a
+                    // to send to. For google that is an email or game ID; for Facebook it is a
                     // login plus a provider UID. For any other platform the flag stays false.
-                    if (CSingleton<CFileControl>.Instance.eCloudPlatform == CFileControl.e_CloudPlatform.demon)
+                    if (CSingleton<CFileControl>.Instance.eCloudPlatform == CFileControl.e_CloudPlatform.google)
                         m_bAutoSaveToCloud = !string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudEmail) || !string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudGameID);
                     else if (CSingleton<CFileControl>.Instance.eCloudPlatform == CFileControl.e_CloudPlatform.facebook)
                         m_bAutoSaveToCloud = FacebookManager2.newInstance.IsLogin() && !string.IsNullOrEmpty(FacebookManager2.newInstance.m_strProviderUID);
@@ -1247,9 +1247,9 @@ public partial class CFileControl : CComponent
             child = xmlDoc.CreateElement("listLiveItem");
             for (int i = 0; i < listItem.Count; i++)
             {
-                // Live items whose type is FIRST_TIME_USING or later in the enum order are left
+                // Guild buffs (guild_skill_normal and later) come from the guild info, so they are left
                 // out of the file.
-                if(listItem[i].eLiveType >= eLiveType.FIRST_TIME_USING)
+                if(listItem[i].eLiveType >= stLiveItem.e_LiveType.guild_skill_normal)
                     continue;
 
                 XmlElement childLeaf = xmlDoc.CreateElement("liveitem");
@@ -1531,25 +1531,25 @@ public partial class CFileControl : CComponent
             // The encryption key ends with the file's own name, as returned by Path.GetFileName. A
             // file therefore has to be read back under the same name it was written with. Renaming
             // or copying it to another number would change the key.
-            CBitcryptor.EncryptByteToFile(bytesPack, strPath, "FILE_PASSWORD_PLACEHOLDER" + Path.GetFileName(strPath));
+            CBitcryptor.EncryptByteToFile(bytesPack, strPath, SAVE_CRYPT_PREFIX + Path.GetFileName(strPath));
         }
 
         // The account is checked again before uploading, even though the auto-save path checked it
-        // earlier. An explicit bSaveToCloud request skips that earlier check. With no demon email
+        // earlier. An explicit bSaveToCloud request skips that earlier check. With no google email
         // or game ID, or no Facebook login with a provider UID, nothing is sent and only the local
         // file is written.
         if (m_bSaveToCloud == true)
         {
             // 클라우드 저장!
-            if ((m_eCloudPlatform == e_CloudPlatform.demon &&(!string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudEmail) || !string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudGameID))) || (m_eCloudPlatform == e_CloudPlatform.facebook && FacebookManager2.newInstance.IsLogin() && !string.IsNullOrEmpty(FacebookManager2.newInstance.m_strProviderUID)))
+            if ((m_eCloudPlatform == e_CloudPlatform.google &&(!string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudEmail) || !string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudGameID))) || (m_eCloudPlatform == e_CloudPlatform.facebook && FacebookManager2.newInstance.IsLogin() && !string.IsNullOrEmpty(FacebookManager2.newInstance.m_strProviderUID)))
             {
                 WWWForm form = new WWWForm();
                 form.AddField("cmd", "datacloudsave");
                 form.AddField("userseq", CSingleton<CClient>.Instance.pUser.lUserSeq.ToString());
 
-                if (m_eCloudPlatform == e_CloudPlatform.demon)
+                if (m_eCloudPlatform == e_CloudPlatform.google)
                 {
-                    // For the demon platform the game ID wins over the email. Only one of them is
+                    // For the google platform the game ID wins over the email. Only one of them is
                     // sent, always in the "email" field.
                     string strCloudId = CSingleton<CFileControl>.Instance.strCloudGameID;
                     if (string.IsNullOrEmpty(strCloudId))

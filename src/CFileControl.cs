@@ -49,6 +49,49 @@ public partial class CFileControl
    private int m_iAutoCloudTime = 30;
 
 
+   // 저장 파일 속성 이름 (ToString 이 곧 XML 속성 이름)
+   public enum e_Attribute
+   {
+      bAfterNoon, bChangeGuildRaidFile, bCheck20191128, bClear, bCloudAutoSave, bDied, bEquip, bEquipRune,
+      bFirstShowPrivacyPanel, bFlagOpening, bFlagRename, bFlagReview, bFlagSelect, bGetGangDalf, bGetGoblin, biBotAttack,
+      biBotDefence, biBotMaxHP, biGold, biHighTeamPower, biHP, biItemCount, biMago, biMaxHP,
+      biReturn, biTotalGold, biTotalReturn, bMapClear, bRepeat0, bRepeat1, bRepeat2, bRepeat3,
+      bRepeat4, bRepeat5, bRepeat6, bReturnStageGo, bReward, bSelect, bServerTime2, bShowPrivacyPanel,
+      bSoloPlay, btCoreGoldCount, btCoreRubyCount, btDateType, btExchangeAutoClearCount, btExchangeHardResetCount, btExchangeRubyToGoldCount, btExchangeRubyToLifeCount,
+      btFreeCoreGold, btFreeCoreRuby, btFreeGachaGold, btFreeGachaRuby, btGachaGoldCount, btGachaRubyCount, btGrade, btGradePart,
+      btHour, btItemType, btLoginGroup, btLoginReward, btMapResult, btMasterRank, btMastery, btMaxTrainingHunter,
+      btMinute, bTodayAdsGameSpeed, btReportType, btRubyToGoldCount, btRubyToLifeCount, btRuneLevel, btSelectPveTeam, btSkill1,
+      btSkill11, btSkill2, btSkill21, btSkill25, btSkill5, btSlot, btUpgrade, check,
+      code, count, dAdTime2, dAdTime3, dAdTime4, dAdTime5, datekey, dateTime,
+      DeviceID, dGameTime, dPlayTime, dtClientEndDate, dtDate, dtEndDate, dtFreeCoreGold, dtFreeCoreRuby,
+      dtFreeGachaGold, dtFreeGachaRuby, dtReceiveDate, dtRewardTime, dtServerDate, dtTime, dtUseDate, eActive,
+      eArenaRank, eCoopCheck, eFriendShow, eFriendType, eLiveType, enddate, eReturnTeam, eSection,
+      eTeamFormation, eType, fItemValue, fLocalPlayTime, fTime, iAfterCash, iAfterOblivion, iArenaCount,
+      iAzitlvLimit, iBotAttackSpeed, iBotCriticalAttack, iBotCriticalPercent, iBotDefenceMastery, iBotDefencePenetrate, iBotMoveSpeed, iCash,
+      iChangeValueSave, iChaosCount, iCharacterIndex, iClearCount, iCodeExplain, iCodeName, iComicIndex, iCoreIndexKey,
+      iDateKey, iDayResetCount, iDayRewardPartCount, iDayTryCount, iDungeonCount, iEmblem, iEnemyPvpKey, iEntryCount,
+      iEventIndex, iExperience, iFreeCoreGoldKey, iFreeCoreRubyKey, iFreeGachaGoldKey, iFreeGachaRubyKey, iFuryStartStage, iGachaCharacterCount,
+      iGachaCharacterRewardCount, iHellGateCount, iHunterlvLimit, iIndex, iInfoIndex, iItemCount, iItemIndex, iKillBoxCount,
+      iKillMonsterCount, iLevel, iLife, iMapIndex, iMaxExpDungeonRound, iMaxGoldDungeonRound, iMaxHunterLevel, iMaxIllusionDungeonRound,
+      iMaxRound, index, iNewRaidStageIndex, iNowMaxStage, iNowStage, iOblivion, iOSPurchaseInfo, iPetIndex,
+      iPotential, iPotentialExp, iPrevCash, iPrevEmblem, iPriceOblivion, iProcess, iReceiveStageItem, iRelricSummonFree,
+      iReturnCount, iReturnStageGo, iReward, iRuneExp, iSaveID, iScore, iSecond, iShopIndex,
+      iSkillPower, iSkin, iSkinIndex, iSlot, iStageLoseCount, iTeam1Stage, iTeam2Stage, iTeam3Stage,
+      itemcount, itemindex, iTodayRound, iTodayRubyToGold, iTodayRubyToLife, iTotalMaxStage, iTotalPointBoss, iTotalPointChallenge,
+      iTotalPointIllusion, iTutorial, iVersion, iYesterRound, key, l3v3UserSeq, lADTimeDateKey_1, lClearTime,
+      lDate, lDateKey, lEnemySeq, lGachaCharacterDateKey, lGlobalDateKey, lLifeDateKey, lMailSeq, lReturnDateKey,
+      lSaveDateKey, lSeq, lStageLosePopupDateKey, lTodayDateKey, lTodayHourKey, lUserSeq, lYesterDateKey, m_eCloudPlatform,
+      no, orderId, packageName, posX, posY, posZ, price, receive,
+      runeindex, section, SelectMap, seq, shopindex, sHunterRank, slot, sSmelt,
+      strCloudEmail, strCloudGameID, strComment, strIcon, strMessage, strName, strNoneConsumePurchase, strProviderUID,
+      time, title, UserID, usZoneNo, VersionCode,
+   }
+
+   public static CFileControl Instance
+   {
+      get { return CSingleton<CFileControl>.Instance; }
+   }
+
    public CFileControl()
    {
       string filePath = Application.persistentDataPath;

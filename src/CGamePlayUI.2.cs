@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
 
-using SaveInfo;
 
 public partial class CGamePlayUI : CUI {
         /// <summary>

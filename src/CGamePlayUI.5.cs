@@ -527,7 +527,7 @@ public partial class CGamePlayUI : CUI
       {
         continue;
       }
-      if (pUnit.eUnitType != CUnit.EUnitType.PLAYER_NORMAL)
+      if (pUnit.eUnitType != CUnit.e_UnitType.user)
       {
         continue;
       }

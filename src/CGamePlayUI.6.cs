@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Cmd = SENDPACKETINFO;
 using ScottGarland;
 
 #pragma warning disable 0219

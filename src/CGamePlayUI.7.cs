@@ -3,10 +3,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class CGamePlayUI : CUI
+public partial class CGamePlayUI : CUI
 {
-    private bool m_bSendGameCompleteLoading;
-
     public void ResponseReserveReturn(bool bReserveReturn, CChildReturnUI.e_return eReturn)
     {
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;

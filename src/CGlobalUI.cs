@@ -10,7 +10,6 @@ using LitJson;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
 
-using SmartLocalization;
 
 
 #if UNITY_STANDALONE_WIN || UNITY_ANDROID || UNITY_IOS
@@ -69,7 +68,8 @@ public class CGlobalUI
     public enum e_EquipUpgradeTab : int
     {
         upgrade = 0,
-        smelt
+        smelt,
+        equipment_upgrade
     }
 
     public enum e_CollectionTab : int
@@ -89,7 +89,8 @@ public class CGlobalUI
     {
         help = 0,
         contribute,
-        spirit
+        spirit,
+        info
     }
     public enum e_GuildTab : int
     {
@@ -100,7 +101,8 @@ public class CGlobalUI
     {
         mago_marble = 0,
         honor_stone,
-        guild_medal
+        guild_medal,
+        valent
     }
     public enum e_BuyTab : int
     {
@@ -778,7 +780,7 @@ public class CGlobalUI
         }
     }
 
-    public void AdTimeUpdate(CUI pUI, bool bForce)
+    public void AdTimeUpdate(CUI pUI, bool bForce = false)
     {
         if (!bForce && Time.time < m_fAdUpdateTime)
             return;
@@ -1633,4 +1635,48 @@ public class CGlobalUI
     public int m_iSelectShopHero = 0;
 
     public bool bTimeItemArrow = true;
+
+    /// <summary>The one CGlobalUI (same object as CSingleton&lt;CGlobalUI&gt;.Instance).</summary>
+    public static CGlobalUI Instance
+    {
+        get { return CSingleton<CGlobalUI>.Instance; }
+    }
+
+    /// <summary>One slot of the character screen's pet/character slot list.</summary>
+    public struct SPET_SLOT
+    {
+        public GameObject goSlot;
+        public int iIndex;
+        public bool btSortByActive;
+        public bool btSortByDistance;
+    }
+
+    /// <summary>The slot lists of the character screen, per character shown.</summary>
+    public Dictionary<int, List<SPET_SLOT>> DicCharSlot = new Dictionary<int, List<SPET_SLOT>>();
+
+    /// <summary>
+    /// Lays the slots of the list that has iCount slots under strParent, one every fGap from position
+    /// iStart down, and shows the strButton mark of the slot whose index is iSelect.
+    /// </summary>
+    public void ResetReposition(CUI pUI, string strParent, int iStart, int iCount, float fGap, GameObject goParent, string strButton, int iSelect)
+    {
+        Component pParent = pUI.GetUI(strParent);
+        Transform pParentTransform = goParent != null ? goParent.transform : (pParent != null ? pParent.transform : null);
+        foreach (List<SPET_SLOT> lstSlot in DicCharSlot.Values)
+        {
+            if (lstSlot.Count != iCount)
+                continue;
+            for (int i = 0; i < lstSlot.Count; i++)
+            {
+                if (lstSlot[i].goSlot == null)
+                    continue;
+                if (pParentTransform != null)
+                    lstSlot[i].goSlot.transform.parent = pParentTransform;
+                lstSlot[i].goSlot.transform.localPosition = new Vector3(0f, -(iStart + i) * fGap, 0f);
+                Transform pMark = lstSlot[i].goSlot.transform.Find(strButton);
+                if (pMark != null)
+                    pMark.gameObject.SetActive(lstSlot[i].iIndex == iSelect);
+            }
+        }
+    }
 }

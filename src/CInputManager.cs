@@ -464,7 +464,7 @@ public class CInputManager : CManager
             return;
 
         // 캐릭터 타입이 아니면
-        if (pUnit.eUnitType != CUnit.e_UnitType.Character && pUnit.eUnitType != CUnit.e_UnitType.Pet)
+        if (pUnit.eUnitType != CUnit.e_UnitType.user && pUnit.eUnitType != CUnit.e_UnitType.Pet)
             return;
 
         if (pUnit.pUnitInfo == null)
@@ -539,7 +539,7 @@ public class CInputManager : CManager
         // not chase them.
         if(pTarget != null 
             && pTarget.pUnitInfo != null && pTarget.pVisual != null && pTarget.pMove != null
-            && pTarget.eUnitType != CUnit.e_UnitType.Character 
+            && pTarget.eUnitType != CUnit.e_UnitType.user 
             && pTarget.pMonsterInfo.bSelfDestructCount)
         {
             pTarget     = null;
@@ -618,7 +618,7 @@ public class CInputManager : CManager
                 pUnit.pTargetUnit                   = pTarget;
             }
             else
-            if(pMapManager.sMapInfo.eType == stMapInfo.e_Type.rotation && pTarget.eUnitType != CUnit.e_UnitType.Character
+            if(pMapManager.sMapInfo.eType == stMapInfo.e_Type.rotation && pTarget.eUnitType != CUnit.e_UnitType.user
                 && pUnit.pUnitInfo.fTargetUnitTime + 7.5f < Time.time && pUnit.pUnitInfo.biTargetHP == pTarget.pUnitInfo.biHP && !pTarget.pUnitInfo.bDied
                 )
             {   // 적으로 설정 되었던 마지막 시점으로부터 7.5초가 지났고, 체력이 변화하지 않았고, 죽은 놈이 아닐 때
@@ -883,7 +883,7 @@ public class CInputManager : CManager
             pTarget = null;
         }
         if(pTarget != null 
-            && pTarget.eUnitType != CUnit.e_UnitType.Character 
+            && pTarget.eUnitType != CUnit.e_UnitType.user 
             && pTarget.pMonsterInfo.bSelfDestructCount)
         {
             pTarget = null;

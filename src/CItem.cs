@@ -295,6 +295,7 @@ public class CItem {
         lastCriticalPercentIncrease,        //최종 크리 확률
         lastHPIncrease,                     //최종 HP
         rebirthPointPetIncrease,            //펫
+        Unit_hit,                           // 유닛 피격 (저장하지 않음)
     };
 
     public enum e_StatsType

@@ -123,7 +123,7 @@ public class CItemControl : CControl
         string strFile = Path.GetFileNameWithoutExtension(strFilePath);
 
         XElement Xmldoc = null ;
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.XMLResource.BINARY) ||
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle) ||
             Application.platform == RuntimePlatform.MetroPlayerX86 || Application.platform == RuntimePlatform.MetroPlayerX64 || Application.platform == RuntimePlatform.MetroPlayerARM)
 		{
             using (WWW wwwUrl = new WWW(strFilePath))
@@ -2447,7 +2447,7 @@ public class CItemControl : CControl
     /// sLevel counts from 1, so level 1 reads the first row of the column. For "value" columns the
     /// result is the running total up to that level. Unknown keys and levels past the table give 0.
     /// </summary>
-    public float GetMaterialCost(string strKey, short sLevel)
+    public float GetMaterialCost(string strKey, short sLevel = 1)
     {
         if (string.IsNullOrEmpty(strKey))
         {
@@ -3233,7 +3233,7 @@ public class CItemControl : CControl
     /// Grants every emblem of this type and subtype that CheckEmblem accepts. Each one is added to
     /// the user's items and the pUI reward display is started. Always returns 0.
     /// </summary>
-    public int CheckEmblemList(cEmblem.e_Type eType, cEmblem.e_SubType eSubType)
+    public int CheckEmblemList(cEmblem.e_Type eType, cEmblem.e_SubType eSubType = cEmblem.e_SubType.none)
     {
         if (m_dicSortTypeEmblem.ContainsKey(eType) == false)
         {

@@ -45,7 +45,7 @@ public class CMapActChangeStats : CMapAction {
 				continue;
 
 			// Hero 는 체인지 하지않는다.
-			if( pUnit.eUnitType == CUnit.e_UnitType.Hero )
+			if( pUnit.eUnitType == CUnit.e_UnitType.user )
 				continue;
 
 			if( pUnit.pMonsterInfo == null )

@@ -36,7 +36,7 @@ public class CMapActDestroyGroup : CMapAction {
 				continue;
 			}
 
-			if( pUnit.eUnitType == CUnit.e_UnitType.Hero )
+			if( pUnit.eUnitType == CUnit.e_UnitType.user )
 				continue;
 
 			if( pUnit.pUnitInfo == null )

@@ -48,7 +48,7 @@ public class CMapActDestroyMonster : CMapAction
 			{
 				continue;
 			}
-			if( pUnit.eUnitType == CUnit.e_UnitType.User )
+			if( pUnit.eUnitType == CUnit.e_UnitType.user )
 			{
 				continue;
 			}

@@ -93,7 +93,7 @@ public class CMapActSkillMonster : CMapAction
 				{
 					continue;
 				}
-				if( pUnit.eUnitType == CUnit.e_UnitType.User )
+				if( pUnit.eUnitType == CUnit.e_UnitType.user )
 				{
 					continue;
 				}

@@ -176,7 +176,7 @@ public class CMapActWaveInvoke : CMapAction
 								{
 									continue;
 								}
-								if( pUnit.eUnitType == CUnit.e_UnitType.User )
+								if( pUnit.eUnitType == CUnit.e_UnitType.user )
 								{
 									continue;
 								}

@@ -151,7 +151,7 @@ public class CMessageProcess
             this.m_btSystemProgresLine = 0;
 
             COptionControl pOptionControl = (COptionControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
-            if (pOptionControl.eLang == COptionControl.ELangCode.KOR)
+            if (pOptionControl.eLang == COptionControl.E_LANG.LANG_KOR)
             {
                 // For Korean text, a break that falls between two non-space characters inserts a
                 // hyphen at the break point. The checks afterward then drop a newline or space

@@ -427,7 +427,7 @@ public abstract class CMissile
             m_fPower = 0.001f;
         }
         
-        if( m_sMissileInfo.eType == stMissileInfo.MISSILE_TYPE.MISSILE_TYPE_NORMAL )
+        if( m_sMissileInfo.eType == stMissileInfo.e_Type.straight )
         {
             // Normal missiles fly level at the start height.
             m_v3EndPos.y = m_v3StartPos.y; 

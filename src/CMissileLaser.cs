@@ -34,7 +34,7 @@ public class CMissileLaser : CMissile {
             // it from the socket position.
             UnityEngine.Vector3 v3Target = m_pUnit.pVisual.dicBipSocket[m_sMissileInfo.strStartBipPosition].forward * fOffset;
 
-            if(m_sMissileInfo.eDirection == EDirection.TARGETING)
+            if(m_sMissileInfo.eDirection == stMissileInfo.e_Direction.target)
             {
                 CUnitManager pUnitManager = (CUnitManager)Manager(CManager.EManagerID.MI_UNIT_MANAGER);
                 CUnit pUnit = pUnitManager.SearchToNearestEnemy(m_pUnit, false, true);

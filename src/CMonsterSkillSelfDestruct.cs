@@ -164,7 +164,7 @@ public class CMonsterSkillSelfDestruct : CMonsterSkill
 						BigInteger biDamage = 100;
 						// An Object hitting a Player deals max HP divided by the card's attack,
 						// times 100; e.g. 5000 / 50 * 100 = 10000.
-						if (CUnit.e_UnitType.Object == m_pUnit.eUnitType && CUnit.e_UnitType.Player == pEnemy.eUnitType)
+						if (CUnit.e_UnitType.Object == m_pUnit.eUnitType && CUnit.e_UnitType.user == pEnemy.eUnitType)
 							biDamage = pEnemy.pPlayerInfo.biMaxHP / m_pUnit.sCardInfo.biAttack * 100;
 						else
 							biDamage = pUnitManager.CalcDamage(m_pUnit, pEnemy, 0, CUnitManager.e_CriticalType.none, 0f, 0, m_sMonsterSkill.iIndex, 1f, 0f);

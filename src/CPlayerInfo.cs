@@ -248,6 +248,18 @@ public class CPlayerInfo : CUnitInfo
 	public BigInteger biTotalAttackDamage = (BigInteger)0;
 	public BigInteger biTotalReceiveDamage = (BigInteger)0;
 
+	// 화면에 보이는 공격력
+	public BigInteger biDispAttack = (BigInteger)0;
+
+	// 옵션 종류별 스탯 (공격 / 방어 / 체력)
+	public BigInteger GetStats(CItem.e_OptionType eOptionType)
+	{
+		if (eOptionType == CItem.e_OptionType.attackIncrease) return biAttack;
+		if (eOptionType == CItem.e_OptionType.defenceIncrease) return biDeffence;
+		if (eOptionType == CItem.e_OptionType.hpIncrease) return biMaxHP;
+		return (BigInteger)0;
+	}
+
 	public BigInteger biBotAttack = (BigInteger)0;
 	public BigInteger biBotDefence = (BigInteger)0;
 	public BigInteger biBotMaxHP = (BigInteger)0;

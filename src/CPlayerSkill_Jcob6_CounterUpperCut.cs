@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using sDefine;
 
 // 버튼을 누르면 어퍼컷 모션을 하다가 판정이 됩니다.
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using sDefine;
 
 // 공격하면 범위내의 타겟 몬스터에게 속성 부여 및 일정 시간동안 속성 데미지
 

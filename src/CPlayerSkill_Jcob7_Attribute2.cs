@@ -1,5 +1,4 @@
 using UnityEngine;
-using sDefine;
 
 // 일정 시간 동안 캐릭터를 키우고 색상을 바꾸며 잔상 효과를 줍니다.
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using sDefine;
 
 // 지정된 시간 동안 잔상 효과를 유지합니다.
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Brivebex;
 
 /// <summary>
 /// Fills one row of the base's passive skill list; the row's widgets are found by name plus

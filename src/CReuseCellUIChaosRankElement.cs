@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Brivebex;
 
 /// <summary>
 /// Fills one arena ranking row: points, name, rank suffix, flag, emblem, grade image and up to ten

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Brivebex;
 
 /// <summary>
 /// Fills one returning-player quest row: title, progress bar, reward icon and count, and the claim

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Brivebex;
 
 /// <summary>
 /// Fills one comic episode tab.

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Brivebex;
 
 /// <summary>
 /// Fills one clip row of the sound editor; the CUI comes in with the cell data rather than from the

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Brivebex;
 
 /// <summary>
 /// Fills one dungeon row with entry and sweep buttons; data2 must be the current date.

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Brivebex;
 
 /// <summary>
 /// Fills one dungeon zone row; clicking passes the zone number to the detail list.

@@ -106,7 +106,7 @@ public class CReuseCellUIGuildMemberElement : UIReuseScrollViewCell
 
         // The info button is only coloured normally when the user accepts requests and the member
         // is a connected online friend; otherwise it is grayed, though still linked.
-        if (pUserInfo.eFriendShow == CUserInfo.e_FriendShow.NoRefuse && data.eType == cFriend.e_Type.FRIEND && data.bConnectFlag == true && data.eShow == cFriend.e_Show.online)
+        if (pUserInfo.eFriendShow == cFriend.e_Show.online && data.eType == cFriend.e_Type.friend && data.bConnectFlag == true && data.eShow == cFriend.e_Show.online)
         {
             csUI.RevertOriginalColor(csUI.SbString("Btt_guild_member_info", GetIndex()), true);
             return;

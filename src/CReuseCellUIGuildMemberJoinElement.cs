@@ -126,7 +126,7 @@ public class CReuseCellUIGuildMemberJoinElement : UIReuseScrollViewCell
 
         // Same gray rule as the member list: only connected online friends, with requests
         // accepted, keep the original colour.
-        if (pUserInfo.eFriendShow == CUserInfo.e_FriendShow.NoRefuse && data.eType == cFriend.e_Type.FRIEND && data.bConnectFlag == true && data.eShow == cFriend.e_Show.online)
+        if (pUserInfo.eFriendShow == cFriend.e_Show.online && data.eType == cFriend.e_Type.friend && data.bConnectFlag == true && data.eShow == cFriend.e_Show.online)
         {
             csUI.RevertOriginalColor(csUI.SbString("Btt_guild_member_join_info", GetIndex()), true);
             return;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ScottGarland;
 
-using cHub = cRedDotData.HubElementType;
 
 /// <summary>
 /// Scroll-list row for one guild member in the guild-war roster; rows are reused, so every widget

@@ -2,7 +2,6 @@ using UnityEngine;
 using ScottGarland;
 using System;
 
-using cHub = cRedDotData.HubElementType;
 
 /// <summary>
 /// Mailbox row: reward icon, title, expiry or received date, and the claim button.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using ScottGarland;
 
-using cHub = cRedDotData.HubElementType;
 
 /// <summary>
 /// Row of the mastery price help list; a title row shows fixed headers, other rows show one

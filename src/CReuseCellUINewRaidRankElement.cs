@@ -1,7 +1,6 @@
 using UnityEngine;
 using ScottGarland;
 
-using cHub = cRedDotData.HubElementType;
 
 /// <summary>
 /// Raid damage ranking row; data is a cRankStatInfo and data2 its zero-based position, shown plus

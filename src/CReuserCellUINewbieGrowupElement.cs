@@ -2,6 +2,37 @@ using System.Collections.Generic;
 
 public class CReuserCellUINewbieGrowupElement : UIReuseScrollViewCell
 {
+	/// <summary>Growth event kinds (the row's btDataType) and row kinds (btType).</summary>
+	public class cNewbieGrowupEvent
+	{
+		public enum E_TYPE
+		{
+			NORMAL = 0,
+			GROWTH,
+		}
+
+		public enum E_TYPE_EVENT
+		{
+			DOUGEON_CLEAR = 1,
+			ARENA_COUNT,
+			PC_CREATE,
+			PC_EQUIP,
+			PC_GET,
+			LEVELUP,
+			MARKET,
+			TOWER_CLEAR,
+			TOWER_PLUS,
+			TRAINING_CHECK,
+			TRAINING_IN,
+			TRAINING_OUT,
+			MAILBOX_CHECK,
+			RECOVERY_CHECK,
+			RECOVERY_STONE,
+			RECOVERY_TRAINING,
+			GUILD,
+		}
+	}
+
     // CTor
     public CReuserCellUINewbieGrowupElement() : base()
     {

@@ -4,8 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ScottGarland;
-using UnitySteer2D;
-using UnitySteer2D.Behaviors;
 public class CSimulationManager : CManager
 {
 	private bool m_bCreateGame;

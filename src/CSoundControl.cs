@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using UnityEngine;
-using AlraTra;
-using ResourceLib;
 
 public class CSoundControl : CControl
 {
@@ -160,7 +158,7 @@ public class CSoundControl : CControl
 
         XElement Xmldoc = null;
 
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.EXMLResourceMode.XRM_CRYPTOR)
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle)
             || 
             Application.platform == RuntimePlatform.WSAPlayerX86
             || Application.platform == RuntimePlatform.WSAPlayerX64

@@ -95,7 +95,7 @@ public class CTriggerDamageAreaAngle : CTrigger
         // monster skill's missile list; 0 means no missile.
         int iMissileIndex = 0;
 
-        if (pUnit.eUnitType == CUnit.EUnitType.USER)
+        if (pUnit.eUnitType == CUnit.e_UnitType.user)
         {
             CSkillControl pSkillControl = (CSkillControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SKILL_CONTROL);
             stSkillInfo sSkillInfo = pSkillControl.GetSkillInfo(m_iSkillindex);
@@ -213,7 +213,7 @@ public class CTriggerDamageAreaAngle : CTrigger
             if (m_fDamagePer == 0)
             {
                 //skill dot change damege 50% constant
-                if (pUnit.eUnitType == CUnit.EUnitType.USER && m_iSkillindex == 31 && pTarget.iIndex != m_iTargetIndex)
+                if (pUnit.eUnitType == CUnit.e_UnitType.user && m_iSkillindex == 31 && pTarget.iIndex != m_iTargetIndex)
                     fDamagePer = 0.5f;
             }
             else
@@ -221,7 +221,7 @@ public class CTriggerDamageAreaAngle : CTrigger
                 fDamagePer = m_fDamagePer;
             }
 
-            if (pUnit.eUnitType == CUnit.EUnitType.USER)
+            if (pUnit.eUnitType == CUnit.e_UnitType.user)
             {
                 if (m_iSkillindex == 103 || m_iSkillindex == 106)
                 {

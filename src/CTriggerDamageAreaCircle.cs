@@ -161,7 +161,7 @@ public class CTriggerDamageAreaCircle : CTrigger
                 int iMissileIndex = 0;
 
                 //유저인경우.
-                if (Unit.eUnitType == CUnit.e_UnitType.User)
+                if (Unit.eUnitType == CUnit.e_UnitType.user)
                 {
                     stSkillInfo sSkillInfo = SkillCtrl.GetSkillInfo(m_iSkillindex);
                     stSkillLevel sSkillLevel = Unit.pCharacter.GetSkillLevel(m_iSkillindex);

@@ -28,7 +28,7 @@ public class CTriggerDieKnockback : CTrigger
             return;
 
         // Monsters with a move speed of 0 never get knocked back.
-        if(pTarget.eUnitType != CUnit.EUnitType.USER && pTarget.pMonsterInfo.fSpeedMS == 0)
+        if(pTarget.eUnitType != CUnit.e_UnitType.user && pTarget.pMonsterInfo.fSpeedMS == 0)
             return;
 
         if (pUnitMgr.PossibleKnockBack(pTarget) == false)

@@ -34,7 +34,7 @@ public class CTriggerFever : CTrigger
             return;
         }
         // Fever only applies to users and pets; other unit types get no effect at all.
-        if(CUnit.e_UnitType.User!=Unit.eUnitType && CUnit.e_UnitType.Pet!=Unit.eUnitType)
+        if(CUnit.e_UnitType.user!=Unit.eUnitType && CUnit.e_UnitType.Pet!=Unit.eUnitType)
         {
             return;
         }
@@ -93,7 +93,7 @@ public class CTriggerFever : CTrigger
             UIMgr.AddItem2DUI("Prefabs/UI/txt_item_object", Unit, m_iItemIndex, LangCtrl.GetText(20001590));
         }
 
-        if (Unit != null && Unit.eUnitType == CUnit.e_UnitType.User && Unit.sCardInfo.iIndex == 0)
+        if (Unit != null && Unit.eUnitType == CUnit.e_UnitType.user && Unit.sCardInfo.iIndex == 0)
         {
             CLanguageControl LangCtrl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
             UIMgr.FinishAttack(Unit.iIndex, LangCtrl.GetText(20001590), true);

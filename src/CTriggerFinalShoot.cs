@@ -27,7 +27,7 @@ public class CTriggerFinalShoot : CTrigger
 
             // Only raises the unbeatable time, never lowers it, so a longer one set elsewhere is
             // kept.
-            if (pUnitMgr.lstUnit[i].eUnitType == CUnit.EUnitType.USER && pUnitMgr.lstUnit[i].pUnitInfo.fUnBeatableFinalShot < fEndTime + 1f)
+            if (pUnitMgr.lstUnit[i].eUnitType == CUnit.e_UnitType.user && pUnitMgr.lstUnit[i].pUnitInfo.fUnBeatableFinalShot < fEndTime + 1f)
                 pUnitMgr.lstUnit[i].pUnitInfo.fUnBeatableFinalShot = fEndTime + 1f;
         }
 

@@ -31,7 +31,7 @@ public class CTriggerFollowTarget : CTrigger
 		if (eAnimState == CAnimatorController.e_State.DashStart
 			|| eAnimState == CAnimatorController.e_State.DashMid)
 		{
-			pUnit.SetAnimState((int)stActionInfo.E_ACTION.ATK_DASH_END, true);
+			pUnit.SetAnimState((int)CAnimatorController.e_State.DashEnd, true);
 		}
 
 		CInputManager pInputManager = (CInputManager)Manager(CManager.EManagerID.MI_INPUT_MANAGER);

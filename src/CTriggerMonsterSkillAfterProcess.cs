@@ -23,7 +23,7 @@ public class CTriggerMonsterSkillAfterProcess : CTrigger
             return;
 
         // User units have no monster skill list, so they are skipped here.
-        if (pUnit.eUnitType == CUnit.EUnitType.USER)
+        if (pUnit.eUnitType == CUnit.e_UnitType.user)
             return;
 
         CCardControl pCardControl = (CCardControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CARD_CONTROL);

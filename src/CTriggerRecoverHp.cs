@@ -60,7 +60,7 @@ public class CTriggerRecoverHp : CTrigger
         //잔여 hp저장
         if (m_biRecoveryHP > m_biTempHP)
         {
-            if(CUnit.e_UnitType.User == m_eUnitType)
+            if(CUnit.e_UnitType.user == m_eUnitType)
             {
                 UpdateUserHp(m_biRecoveryHP - m_biTempHP);
             }
@@ -85,7 +85,7 @@ public class CTriggerRecoverHp : CTrigger
         }
         m_fWaitTime = 0f;
 
-        if (CUnit.e_UnitType.User == m_eUnitType)
+        if (CUnit.e_UnitType.user == m_eUnitType)
         {
             UpdateUserHp(m_biTimeHP);
         }
@@ -110,7 +110,7 @@ public class CTriggerRecoverHp : CTrigger
         {
             return;
         }
-        if (CUnit.e_UnitType.User != Unit.eUnitType &&
+        if (CUnit.e_UnitType.user != Unit.eUnitType &&
             CUnit.e_UnitType.Pet != Unit.eUnitType)
         {
             return;
@@ -154,7 +154,7 @@ public class CTriggerRecoverHp : CTrigger
         if (Unit.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq ||
             Unit.lParentUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq ||
             Unit.bFriendSummonChild ||
-            (CUnit.e_UnitType.User == Unit.eUnitType && 0 == Unit.pUser.pUserInfo.btPVPTeam))
+            (CUnit.e_UnitType.user == Unit.eUnitType && 0 == Unit.pUser.pUserInfo.btPVPTeam))
         {
             if (stMapInfo.e_Type.guild_raid == MapManager.sMapInfo.eType)
             {

@@ -24,7 +24,7 @@ public class CTriggerUserSlow : CTrigger
 		{
 			return;
 		}
-        if (CUnit.e_UnitType.User != Unit.eUnitType && CUnit.e_UnitType.Pet != Unit.eUnitType)
+        if (CUnit.e_UnitType.user != Unit.eUnitType && CUnit.e_UnitType.Pet != Unit.eUnitType)
         {
             return;
         }
@@ -45,7 +45,7 @@ public class CTriggerUserSlow : CTrigger
 		{
 			return;
 		}
-        if (CUnit.e_UnitType.User != Unit.eUnitType && CUnit.e_UnitType.Pet != Unit.eUnitType)
+        if (CUnit.e_UnitType.user != Unit.eUnitType && CUnit.e_UnitType.Pet != Unit.eUnitType)
         {
             return;
         }
@@ -66,7 +66,7 @@ public class CTriggerUserSlow : CTrigger
 		{
 			return;
 		}
-        if (CUnit.e_UnitType.User != Unit.eUnitType && CUnit.e_UnitType.Pet != Unit.eUnitType)
+        if (CUnit.e_UnitType.user != Unit.eUnitType && CUnit.e_UnitType.Pet != Unit.eUnitType)
         {
             return;
         }

@@ -12,6 +12,10 @@ using ScottGarland;
 /// playback and records finished tutorials in the user info.
 /// </summary>
 public class CTutorialControl : CControl {
+    // 엔진 오브젝트 생성/검색 (CControl 은 엔진 오브젝트가 아님)
+    static Object Instantiate(Object pOriginal) { return Object.Instantiate(pOriginal); }
+    static Object[] FindObjectsOfType(System.Type type) { return Object.FindObjectsOfType(type); }
+
     private int m_iSelectEvent;
     private stTutorial m_sTempTutorial;
     private stSimpleTutorial m_sTempSimpleTutorial;
@@ -64,7 +68,7 @@ public class CTutorialControl : CControl {
         XElement Xmldoc = null;
         // On these platforms the file is read through WWW, which yields until the download ends;
         // on the other platforms it is read straight from the file path.
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == CDefine.eXMLResourceMode.NonCompress) ||
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle) ||
              Application.platform == RuntimePlatform.WSAPlayerX86 ||
              Application.platform == RuntimePlatform.WSAPlayerX64 ||
              Application.platform == RuntimePlatform.WSAPlayerARM ) {

@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using PathologicalGames;
 using ScottGarland;
-using BT;
 #if UNITY_STANDALONE && !UNITY_EDITOR
 using Ionic.Zip;
 #endif //UNITY_EDITOR

@@ -32,7 +32,7 @@ public partial class CUI : MonoBehaviour
 				string text = "adpop";
 				// The popup is instantiated and wired only once; a later reward reuses the
 				// existing clone and just rewrites its labels.
-				if (this.GetUI(CUI.SbString(new object[]
+				if (this.GetUI(this.SbString(new object[]
 				{
 					"popup_Adpop(Clone)",
 					text
@@ -43,12 +43,12 @@ public partial class CUI : MonoBehaviour
 					this.AddPopupUI(gameObject.name, CChildUI.EChildID.none);
 					// The close button sends its click back to this CUI, and RemovePopupUI handles
 					// it.
-					this.EditButtonLinkScript(CUI.SbString(new object[]
+					this.EditButtonLinkScript(this.SbString(new object[]
 					{
 						"Btt_popup_Adpop",
 						text
 					}), this, UIButtonMessage.Trigger.OnClick);
-					this.EditButtonLinkFunction(CUI.SbString(new object[]
+					this.EditButtonLinkFunction(this.SbString(new object[]
 					{
 						"Btt_popup_Adpop",
 						text
@@ -66,34 +66,34 @@ public partial class CUI : MonoBehaviour
 				// Bonus added on top of the base amount. It stays at 0 here, so the label is
 				// always white and the amount is the base alone.
 				int num = 0;
-				this.EditUILabelText(CUI.SbString(new object[]
+				this.EditUILabelText(this.SbString(new object[]
 				{
 					"txt_popup_title_Adpop",
 					text
 				}), cLanguageControl.GetText(10006048));
-				this.EditUILabelText(CUI.SbString(new object[]
+				this.EditUILabelText(this.SbString(new object[]
 				{
 					"txt_popup_Adpop_contents",
 					text
 				}), cLanguageControl.GetText(10006049));
 				// The gold total is shown in abbreviated letter form through InsertAlphabet, since
 				// BigInteger amounts can exceed the range of int.
-				this.EditUILabelText(CUI.SbString(new object[]
+				this.EditUILabelText(this.SbString(new object[]
 				{
 					"ruby_num",
 					text
-				}), CUI.SbString(new object[]
+				}), this.SbString(new object[]
 				{
 					this.InsertAlphabet((bigInteger + (BigInteger)num).ToString(), 0, false),
 					" ",
 					cLanguageControl.GetText(10006050)
 				}));
-				this.ActiveUI(CUI.SbString(new object[]
+				this.ActiveUI(this.SbString(new object[]
 				{
 					"life_image",
 					text
 				}), false, false);
-				this.ActiveUI(CUI.SbString(new object[]
+				this.ActiveUI(this.SbString(new object[]
 				{
 					"ruby_image",
 					text
@@ -104,7 +104,7 @@ public partial class CUI : MonoBehaviour
 				CSingleton<CClient>.Instance.pUser.pUserInfo.biTotalGold += bigInteger + (BigInteger)num;
 				if (num > 0)
 				{
-					this.SetColor(CUI.SbString(new object[]
+					this.SetColor(this.SbString(new object[]
 					{
 						"ruby_num",
 						text
@@ -112,7 +112,7 @@ public partial class CUI : MonoBehaviour
 				}
 				else
 				{
-					this.SetColor(CUI.SbString(new object[]
+					this.SetColor(this.SbString(new object[]
 					{
 						"ruby_num",
 						text
@@ -126,7 +126,7 @@ public partial class CUI : MonoBehaviour
 			case CUserInfo.e_AdsType.cash:
 			{
 				string text2 = "adpop";
-				if (this.GetUI(CUI.SbString(new object[]
+				if (this.GetUI(this.SbString(new object[]
 				{
 					"popup_Adpop(Clone)",
 					text2
@@ -135,12 +135,12 @@ public partial class CUI : MonoBehaviour
 					GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_Adpop"));
 					this.AddDynamicUI(gameObject2.transform, "Anchor", text2);
 					this.AddPopupUI(gameObject2.name, CChildUI.EChildID.none);
-					this.EditButtonLinkScript(CUI.SbString(new object[]
+					this.EditButtonLinkScript(this.SbString(new object[]
 					{
 						"Btt_popup_Adpop",
 						text2
 					}), this, UIButtonMessage.Trigger.OnClick);
-					this.EditButtonLinkFunction(CUI.SbString(new object[]
+					this.EditButtonLinkFunction(this.SbString(new object[]
 					{
 						"Btt_popup_Adpop",
 						text2
@@ -150,34 +150,34 @@ public partial class CUI : MonoBehaviour
 				// Bonus on top of the fixed 10 premium currency. It stays at 0, so the grant is
 				// always 10.
 				int num2 = 0;
-				this.EditUILabelText(CUI.SbString(new object[]
+				this.EditUILabelText(this.SbString(new object[]
 				{
 					"txt_popup_title_Adpop",
 					text2
 				}), cLanguageControl2.GetText(10008564));
-				this.EditUILabelText(CUI.SbString(new object[]
+				this.EditUILabelText(this.SbString(new object[]
 				{
 					"txt_popup_Adpop_contents",
 					text2
 				}), cLanguageControl2.GetText(10008565));
 				// The label text and the AddCash amount are both built from 10 + num2; change them
 				// together.
-				this.EditUILabelText(CUI.SbString(new object[]
+				this.EditUILabelText(this.SbString(new object[]
 				{
 					"ruby_num",
 					text2
-				}), CUI.SbString(new object[]
+				}), this.SbString(new object[]
 				{
 					this.InsertComma((10 + num2).ToString()),
 					" ",
 					cLanguageControl2.GetText(10008566)
 				}));
-				this.ActiveUI(CUI.SbString(new object[]
+				this.ActiveUI(this.SbString(new object[]
 				{
 					"life_image",
 					text2
 				}), false, false);
-				this.ActiveUI(CUI.SbString(new object[]
+				this.ActiveUI(this.SbString(new object[]
 				{
 					"gold_image",
 					text2
@@ -186,7 +186,7 @@ public partial class CUI : MonoBehaviour
 				this.AddImpactUI("Icon_game_ruby", 0f, 0.5f, true, false, false);
 				if (num2 > 0)
 				{
-					this.SetColor(CUI.SbString(new object[]
+					this.SetColor(this.SbString(new object[]
 					{
 						"ruby_num",
 						text2
@@ -194,7 +194,7 @@ public partial class CUI : MonoBehaviour
 				}
 				else
 				{
-					this.SetColor(CUI.SbString(new object[]
+					this.SetColor(this.SbString(new object[]
 					{
 						"ruby_num",
 						text2
@@ -227,12 +227,12 @@ public partial class CUI : MonoBehaviour
 					string text3 = "_offline";
 					// Tags the X2 button with "ads" before invoking its handler, so the offline
 					// popup applies the ad-based doubling, not another path.
-					this.SetUIData(CUI.SbString(new object[]
+					this.SetUIData(this.SbString(new object[]
 					{
 						"Btt_get_X2",
 						text3
 					}), "ads", UIButtonMessage.Trigger.OnClick);
-					((CChildOffLineUI)childUI).EH_btn_OfflineGold(this.GetUI(CUI.SbString(new object[]
+					((CChildOffLineUI)childUI).EH_btn_OfflineGold(this.GetUI(this.SbString(new object[]
 					{
 						"Btt_get_X2",
 						text3
@@ -304,7 +304,7 @@ public partial class CUI : MonoBehaviour
 		string text = string.Empty;
 		if (ts.Hours < 10)
 		{
-			text = CUI.SbString(new object[]
+			text = this.SbString(new object[]
 			{
 				"0",
 				ts.Hours
@@ -316,7 +316,7 @@ public partial class CUI : MonoBehaviour
 		}
 		if (ts.Minutes < 10)
 		{
-			text = CUI.SbString(new object[]
+			text = this.SbString(new object[]
 			{
 				text,
 				":0",
@@ -325,7 +325,7 @@ public partial class CUI : MonoBehaviour
 		}
 		else
 		{
-			text = CUI.SbString(new object[]
+			text = this.SbString(new object[]
 			{
 				text,
 				":",
@@ -334,7 +334,7 @@ public partial class CUI : MonoBehaviour
 		}
 		if (ts.Seconds < 10)
 		{
-			text = CUI.SbString(new object[]
+			text = this.SbString(new object[]
 			{
 				text,
 				":0",
@@ -343,7 +343,7 @@ public partial class CUI : MonoBehaviour
 		}
 		else
 		{
-			text = CUI.SbString(new object[]
+			text = this.SbString(new object[]
 			{
 				text,
 				":",
@@ -374,7 +374,7 @@ public partial class CUI : MonoBehaviour
 		{
 			return;
 		}
-		CUI.e_EventSpecial e_EventSpecial = (CUI.e_EventSpecial)this.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnPress);
+		e_EventSpecial e_EventSpecial = (e_EventSpecial)this.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnPress);
 		byte b = 0;
 		if (this.GetUIData2(((GameObject)data).name, UIButtonMessage.Trigger.OnPress) != null)
 		{
@@ -398,7 +398,7 @@ public partial class CUI : MonoBehaviour
 		// Only the first group of the event is shown.
 		stSpecialEventGroup stSpecialEventGroup = cDailyControl.dicSpecialEvent[specialEventIndex][0];
 		string text = "_ev";
-		if (this.GetUI(CUI.SbString(new object[]
+		if (this.GetUI(this.SbString(new object[]
 		{
 			"popup_event_simple_info(Clone)",
 			text
@@ -409,7 +409,7 @@ public partial class CUI : MonoBehaviour
 			this.AddPopupUI(gameObject.name, CChildUI.EChildID.none);
 			Vector3 globalPosition = this.GetGlobalPosition(((GameObject)data).name);
 			this.SetGlobalPosition(gameObject.name, globalPosition);
-			Vector2 uIWidgetSize = this.GetUIWidgetSize(CUI.SbString(new object[]
+			Vector2 uIWidgetSize = this.GetUIWidgetSize(this.SbString(new object[]
 			{
 				"event_simple_info_back",
 				text
@@ -443,12 +443,12 @@ public partial class CUI : MonoBehaviour
 			this.SetLocalPosition(gameObject.name, globalPosition, null);
 		}
 		int groupEventEndDate = cDailyControl.GetEventEndDate(stSpecialEventGroup.iGroupIndex);
-		this.EditUILabelText(CUI.SbString(new object[]
+		this.EditUILabelText(this.SbString(new object[]
 		{
 			"txt_event_simple_name",
 			text
 		}), stSpecialEventGroup.iCodeName);
-		this.EditUILabelText(CUI.SbString(new object[]
+		this.EditUILabelText(this.SbString(new object[]
 		{
 			"txt_event_simple_content",
 			text
@@ -460,16 +460,16 @@ public partial class CUI : MonoBehaviour
 			// ParseExact throws if the int is not in that form.
 			string text2 = groupEventEndDate.ToString() + "235959";
 			DateTime dateTime = DateTime.ParseExact(text2, "yyyyMMddHHmmss", null);
-			this.ActiveUI(CUI.SbString(new object[]
+			this.ActiveUI(this.SbString(new object[]
 			{
 				"txt_event_simple_date",
 				text
 			}), true, false);
-			this.EditUILabelText(CUI.SbString(new object[]
+			this.EditUILabelText(this.SbString(new object[]
 			{
 				"txt_event_simple_date",
 				text
-			}), CUI.SbString(new object[]
+			}), this.SbString(new object[]
 			{
 				dateTime.ToString("yyyy-MM-dd"),
 				" ",
@@ -478,7 +478,7 @@ public partial class CUI : MonoBehaviour
 		}
 		else
 		{
-			this.ActiveUI(CUI.SbString(new object[]
+			this.ActiveUI(this.SbString(new object[]
 			{
 				"txt_event_simple_date",
 				text
@@ -510,7 +510,7 @@ public partial class CUI : MonoBehaviour
 			text = "popup_limited_event_item_info02";
 		}
 		string text2 = "ItemDetail";
-		if (this.GetUI(CUI.SbString(new object[]
+		if (this.GetUI(this.SbString(new object[]
 		{
 			text + "(Clone)",
 			text2
@@ -521,7 +521,7 @@ public partial class CUI : MonoBehaviour
 			this.AddPopupUI(gameObject.name, CChildUI.EChildID.none);
 			Vector3 globalPosition = this.GetGlobalPosition(((GameObject)data).name);
 			this.SetGlobalPosition(gameObject.name, globalPosition);
-			Vector2 uIWidgetSize = this.GetUIWidgetSize(CUI.SbString(new object[]
+			Vector2 uIWidgetSize = this.GetUIWidgetSize(this.SbString(new object[]
 			{
 				"event_item_info_num_back",
 				text2
@@ -557,11 +557,11 @@ public partial class CUI : MonoBehaviour
 		if (text == "popup_limited_event_item_info")
 		{
 			CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
-			this.EditUILabelText(CUI.SbString(new object[]
+			this.EditUILabelText(this.SbString(new object[]
 			{
 				"item_buy_double_name_0_1",
 				text2
-			}), CUI.SbString(new object[]
+			}), this.SbString(new object[]
 			{
 				cLanguageControl.GetText(30009007),
 				" +10%"

@@ -367,7 +367,7 @@ public partial class CUI : MonoBehaviour
     //--------------------------------------------------------------------------------------
     // 강화, 연마 이펙 UI를 보여준다.
     //--------------------------------------------------------------------------------------
-    public void SetDispUpgradeEffect(int iCharacter, CItem.e_ItemPart eItemPart, CGlobalUI.e_EquipUpgradeTab eEquipUpgradeTab, string strIndex)
+    public void SetDispUpgradeEffect(int iCharacter, CItem.e_ItemPart eItemPart, CGlobalUI.e_EquipUpgradeTab eEquipUpgradeTab, string strIndex = "")
     {
         CItemControl pCItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
         CLanguageControl pCLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);

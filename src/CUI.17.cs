@@ -233,7 +233,7 @@ public partial class CUI : MonoBehaviour
 					continue;
 				if (item.eItemType != CItem.e_Type.guildrelic)
 					continue;
-				if (item.sRelicInfo.eTankDeal != CItem.e_ItemTankDeal.None)
+				if (item.sRelicInfo.eTankDeal != stCardInfo.e_TankDeal.none)
 					continue;	
 				if (item.sRelicInfo.eOption == eOptionType_MultiEmblemIncrease)
 				{
@@ -676,10 +676,10 @@ public partial class CUI : MonoBehaviour
 
 							// Only relics with a tank/deal type are counted, and only when that
 							// type matches the character's own.
-							if (relicItem.sRelicInfo.eTankDeal == CItem.e_ItemTankDeal.None)
+							if (relicItem.sRelicInfo.eTankDeal == stCardInfo.e_TankDeal.none)
 								continue;
 							
-							if (relicItem.sRelicInfo.eTankDeal != CItem.e_ItemTankDeal.None && relicItem.sRelicInfo.eTankDeal != charInfo.eTankDeal)
+							if (relicItem.sRelicInfo.eTankDeal != stCardInfo.e_TankDeal.none && relicItem.sRelicInfo.eTankDeal != charInfo.eTankDeal)
 								continue;
 							
 							if (relicItem.sRelicInfo.eOption == eOptionType_ValueUp)
@@ -717,10 +717,10 @@ public partial class CUI : MonoBehaviour
 							if (relicItem == null)
 								continue;
 
-							if (relicItem.sRelicInfo.eTankDeal == CItem.e_ItemTankDeal.None)
+							if (relicItem.sRelicInfo.eTankDeal == stCardInfo.e_TankDeal.none)
 								continue;
 							
-							if (relicItem.sRelicInfo.eTankDeal != CItem.e_ItemTankDeal.None && relicItem.sRelicInfo.eTankDeal != charInfo.eTankDeal)
+							if (relicItem.sRelicInfo.eTankDeal != stCardInfo.e_TankDeal.none && relicItem.sRelicInfo.eTankDeal != charInfo.eTankDeal)
 								continue;
 							
 							if (relicItem.sRelicInfo.eOption == eOptionType_ValueUp)
@@ -776,10 +776,10 @@ public partial class CUI : MonoBehaviour
 					if (relicItem == null)
 						continue;
 
-					if (relicItem.sRelicInfo.eTankDeal == CItem.e_ItemTankDeal.None)
+					if (relicItem.sRelicInfo.eTankDeal == stCardInfo.e_TankDeal.none)
 						continue;
 					
-					if (relicItem.sRelicInfo.eTankDeal != CItem.e_ItemTankDeal.None && relicItem.sRelicInfo.eTankDeal != charInfo.eTankDeal)
+					if (relicItem.sRelicInfo.eTankDeal != stCardInfo.e_TankDeal.none && relicItem.sRelicInfo.eTankDeal != charInfo.eTankDeal)
 						continue;
 					
 					if (relicItem.sRelicInfo.eOption == eOptionType_MultiEmblemIncrease)
@@ -892,7 +892,7 @@ public partial class CUI : MonoBehaviour
 									
 				// Relics of another tank/deal type are skipped. Unrestricted relics count for
 				// every character.
-				if (item.sRelicInfo.eTankDeal != CItem.e_ItemTankDeal.None && item.sRelicInfo.eTankDeal != charInfo.eTankDeal)
+				if (item.sRelicInfo.eTankDeal != stCardInfo.e_TankDeal.none && item.sRelicInfo.eTankDeal != charInfo.eTankDeal)
 					continue;
 					
 				if (item.sRelicInfo.eOption == eOptionType)

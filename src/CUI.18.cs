@@ -187,7 +187,7 @@ public partial class CUI : MonoBehaviour
         // Later presses only rewrite its text, so the popup stays where it first appeared.
         if (GetUI("popup_mago_tears_info(Clone)" + strDepth) == null)
         {
-            GameObject prefab = ResourceSwitcher.Load("Prefabs/UI/popup_mago_tears_info");
+            GameObject prefab = (GameObject)ResourceSwitcher.Load("Prefabs/UI/popup_mago_tears_info");
             GameObject Temp = (GameObject)Instantiate(prefab);
             AddDynamicUI(Temp.transform, "Anchor", strDepth);
             AddPopupUI(Temp.name, CChildUI.EChildID.none);
@@ -318,7 +318,7 @@ public partial class CUI : MonoBehaviour
 
         if (GetUI("popup_mago_tears_info(Clone)" + strDepth) == null)
         {
-            GameObject prefab = ResourceSwitcher.Load("Prefabs/UI/popup_mago_tears_info");
+            GameObject prefab = (GameObject)ResourceSwitcher.Load("Prefabs/UI/popup_mago_tears_info");
             GameObject Temp = (GameObject)Instantiate(prefab);
             AddDynamicUI(Temp.transform, "Anchor", strDepth);
             AddPopupUI(Temp.name, CChildUI.EChildID.none);
@@ -420,7 +420,7 @@ public partial class CUI : MonoBehaviour
 
         if (GetUI("popup_damage_info(Clone)" + strDepth) == null)
         {
-            GameObject prefab = ResourceSwitcher.Load("Prefabs/UI/popup_damage_info");
+            GameObject prefab = (GameObject)ResourceSwitcher.Load("Prefabs/UI/popup_damage_info");
             GameObject Temp = (GameObject)Instantiate(prefab);
             AddDynamicUI(Temp.transform, "Anchor", strDepth);
             AddPopupUI(Temp.name, CChildUI.EChildID.none);
@@ -593,7 +593,7 @@ public partial class CUI : MonoBehaviour
 
 		if (GetUI("popup_mastery_info(Clone)" + strDepth) == null)
 		{
-			GameObject prefab = ResourceSwitcher.Load("Prefabs/UI/popup_mastery_info");
+			GameObject prefab = (GameObject)ResourceSwitcher.Load("Prefabs/UI/popup_mastery_info");
 			GameObject Temp = (GameObject)Instantiate(prefab);
 			AddDynamicUI(Temp.transform, "Anchor", strDepth);
 			AddPopupUI(Temp.name, CChildUI.EChildID.none);
@@ -642,7 +642,7 @@ public partial class CUI : MonoBehaviour
 
         if (GetUI("popup_mastery_list_info(Clone)" + strDepth) == null)
         {
-            GameObject prefab = ResourceSwitcher.Load("Prefabs/UI/popup_mastery_list_info");
+            GameObject prefab = (GameObject)ResourceSwitcher.Load("Prefabs/UI/popup_mastery_list_info");
             GameObject Temp = (GameObject)Instantiate(prefab);
             AddDynamicUI(Temp.transform, "Anchor", strDepth);
             AddPopupUI(Temp.name, CChildUI.EChildID.none);
@@ -752,7 +752,7 @@ public partial class CUI : MonoBehaviour
     /// added, but the delay only when it is positive, so m_lstGachaDelay can be shorter than the
     /// other lists.
     /// </summary>
-    public IEnumerator DailyGachaInvoke(float fDelay, int iItemIndex, BigInteger iItemCount, int iType, float fGachaDelay = 0)
+    public IEnumerator DailyGachaInvoke(float fDelay, int iItemIndex, BigInteger iItemCount, int iType = 0, float fGachaDelay = 0)
     {
         yield return new WaitForSeconds(fDelay);
 

@@ -1,21 +1,8 @@
-using telrarel.Card.CardSelectBattle;
-using telrarel.DataAccess;
-using telrarel.DataAccess.Freeboard;
-using telrarel.ObjectModel;
-using telrarel.Util;
 using ChatServer;
-using DataInfo;
-using ENUM;
-using IDEGame;
-using MUKIT_PACKAGE;
-using Braronia;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityExtensions;
-using GameServerClient;
-using Thrift.Collections;
 
 public partial class CUI : MonoBehaviour
 {

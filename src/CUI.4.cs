@@ -2,11 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game_Function.Option;
 using ChatServer;
-using ExitGames.Client.Photon.LoadBalancing;
-using NetworkLibrary.Photon;
-using NetworkLibrary.Packet;
 using Table;
 
 public partial class CUI : MonoBehaviour
@@ -276,7 +272,7 @@ public partial class CUI : MonoBehaviour
 	/// Each child name gets strIndex appended, so several copies of one prefab can be registered
 	/// side by side. All names are computed before the loop renames any component.
 	/// </summary>
-	public	bool	AddDynamicUI( Component pComponent, string strParent, string strIndex)
+	public	bool	AddDynamicUI( Component pComponent, string strParent, string strIndex = "")
 	{
 		if(m_dicUI == null)
 			return false;

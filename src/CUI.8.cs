@@ -14,7 +14,7 @@ public partial class CUI : MonoBehaviour
 		{
 			return;
 		}
-		CUI.stShopPrice stShopPrice = (CUI.stShopPrice)this.GetUIData(((UnityEngine.Object)data as GameObject).name, UIButtonMessage.Trigger.OnClick);
+		stShopPrice stShopPrice = (stShopPrice)this.GetUIData(((UnityEngine.Object)data as GameObject).name, UIButtonMessage.Trigger.OnClick);
 		this.RemovePopupUI();
 		CDailyControl cdailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
 		if (!cdailyControl.dicFirstBuyEvent.ContainsKey(stShopPrice.iIndex))
@@ -43,19 +43,19 @@ public partial class CUI : MonoBehaviour
 		}
 		CAdvanceControl cadvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 		CItemControl citemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
-		CDailyControl.stFirstBuyEvent stFirstBuyEvent = cdailyControl.dicFirstBuyEvent[stShopPrice.iIndex];
-		List<CUI.stNewCharacter> list = new List<CUI.stNewCharacter>();
+		stFirstBuyEvent stFirstBuyEvent = cdailyControl.dicFirstBuyEvent[stShopPrice.iIndex];
+		List<stNewCharacter> list = new List<stNewCharacter>();
 		for (int j = 0; j < stFirstBuyEvent.lstReward.Count; j++)
 		{
 			CItem citem = stFirstBuyEvent.lstReward[j];
 			CItem.e_Type itemType = citemControl.GetItemType(citem.iItemIndex);
 			if (itemType == CItem.e_Type.character)
 			{
-				CItemControl.stItemChaInfo itemChaInfo = citemControl.GetItemChaInfo(citem.iItemIndex);
+				stItemChaInfo itemChaInfo = citemControl.GetItemChaInfo(citem.iItemIndex);
 				// Ownership is checked before AddItem below runs, so isDup reflects whether the
 				// character was owned before this reward, not after.
 				bool isDup = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(itemChaInfo.iCharacterIndex, 0) != null;
-				list.Add(new CUI.stNewCharacter(itemChaInfo.iCharacterIndex, isDup, string.Empty));
+				list.Add(new stNewCharacter(itemChaInfo.iCharacterIndex, isDup, string.Empty));
 			}
 			// Every reward is granted here, including any past the sixth. The popup further down
 			// only has slots for the first six.
@@ -112,42 +112,42 @@ public partial class CUI : MonoBehaviour
 				{
 				case CItem.e_Type.rune:
 				{
-					CItemControl.stRuneInfo runeInfo = citemControl.GetRuneInfo(citem2.iItemIndex);
+					stRuneInfo runeInfo = citemControl.GetRuneInfo(citem2.iItemIndex);
 					this.EditUISprite(this.SbString("slot_sprite_rune", k, str), runeInfo.strIcon, null);
 					this.SetColor(this.SbString("first_event_reward_rarity", k, str), cadvanceControl.GetMasteryColor((byte)runeInfo.eGrade), false);
 					break;
 				}
 				case CItem.e_Type.material:
 				{
-					CItemControl.stMaterialInfo materialInfo = citemControl.GetMaterialInfo(citem2.iItemIndex);
+					stMaterialInfo materialInfo = citemControl.GetMaterialInfo(citem2.iItemIndex);
 					this.EditUISprite(this.SbString("slot_sprite_material", k, str), materialInfo.strIcon, null);
 					this.SetColor(this.SbString("first_event_reward_rarity", k, str), cadvanceControl.GetMasteryColor(materialInfo.btGrade), false);
 					break;
 				}
 				case CItem.e_Type.etc:
 				{
-					CItemControl.stEtcInfo etcInfo = citemControl.GetEtcInfo(citem2.iItemIndex);
+					stEtcInfo etcInfo = citemControl.GetEtcInfo(citem2.iItemIndex);
 					this.EditUISprite(this.SbString("slot_sprite_etc", k, str), etcInfo.strIcon, null);
 					this.SetColor(this.SbString("first_event_reward_rarity", k, str), cadvanceControl.GetMasteryColor(etcInfo.btGrade), false);
 					break;
 				}
 				case CItem.e_Type.part:
 				{
-					CItemControl.stPartInfo partInfo = citemControl.GetPartInfo(citem2.iItemIndex);
+					stPartInfo partInfo = citemControl.GetPartInfo(citem2.iItemIndex);
 					this.EditUISprite(this.SbString("slot_sprite_part", k, str), partInfo.strIcon, null);
 					this.SetColor(this.SbString("first_event_reward_rarity", k, str), cadvanceControl.GetMasteryColor(partInfo.btGrade), false);
 					break;
 				}
 				case CItem.e_Type.relic:
 				{
-					CItemControl.stRelicInfo relicInfo = citemControl.GetRelicInfo(citem2.iItemIndex);
+					stRelicInfo relicInfo = citemControl.GetRelicInfo(citem2.iItemIndex);
 					this.EditUISprite(this.SbString("slot_sprite_relic", k, str), relicInfo.strIcon, null);
 					this.SetColor(this.SbString("first_event_reward_rarity", k, str), cadvanceControl.GetMasteryColor(relicInfo.btGrade), false);
 					break;
 				}
 				case CItem.e_Type.character:
 				{
-					CItemControl.stItemChaInfo itemChaInfo2 = citemControl.GetItemChaInfo(citem2.iItemIndex);
+					stItemChaInfo itemChaInfo2 = citemControl.GetItemChaInfo(citem2.iItemIndex);
 					this.EditUISprite(this.SbString("slot_sprite_cha", k, str), itemChaInfo2.strIcon, null);
 					this.SetColor(this.SbString("first_event_reward_rarity", k, str), cadvanceControl.GetMasteryColor(itemChaInfo2.btGrade), false);
 					break;
@@ -210,7 +210,7 @@ public partial class CUI : MonoBehaviour
 		{
 			return;
 		}
-		CUI.stLiveItem stLiveItem = (CUI.stLiveItem)this.GetUIData(((UnityEngine.Object)data as GameObject).name, UIButtonMessage.Trigger.OnPress);
+		stLiveItem stLiveItem = (stLiveItem)this.GetUIData(((UnityEngine.Object)data as GameObject).name, UIButtonMessage.Trigger.OnPress);
 		if (this.GetUI("popup_liveitem_ex(Clone)") == null)
 		{
 			GameObject obj = UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_liveitem_ex")) as GameObject;
@@ -221,32 +221,32 @@ public partial class CUI : MonoBehaviour
 			string text = string.Empty;
 			switch (stLiveItem.eLiveType)
 			{
-			case CUI.stLiveItem.e_LiveType.goldup:
+			case stLiveItem.e_LiveType.goldup:
 				arg = "Gold_image";
 				text = clanguageControl.GetText(10010734);
 				break;
-			case CUI.stLiveItem.e_LiveType.dropup:
+			case stLiveItem.e_LiveType.dropup:
 				arg = "gacha_box_high";
 				text = clanguageControl.GetText(10010735);
 				break;
-			case CUI.stLiveItem.e_LiveType.arenaup:
+			case stLiveItem.e_LiveType.arenaup:
 				arg = "material_image300";
 				text = clanguageControl.GetText(10010736);
 				break;
-			case CUI.stLiveItem.e_LiveType.tearsup:
+			case stLiveItem.e_LiveType.tearsup:
 				arg = "material_image103";
 				text = clanguageControl.GetText(32100788);
 				break;
-			case CUI.stLiveItem.e_LiveType.chaosup:
+			case stLiveItem.e_LiveType.chaosup:
 				arg = "material_image00";
 				text = clanguageControl.GetText(10010740);
 				break;
-			case CUI.stLiveItem.e_LiveType.potion_damageup:
+			case stLiveItem.e_LiveType.potion_damageup:
 				arg = stLiveItem.strIcon;
 				text = clanguageControl.GetText(stLiveItem.iCodeExplain);
 				break;
-			case CUI.stLiveItem.e_LiveType.guild_skill_normal_user:
-			case CUI.stLiveItem.e_LiveType.guild_skill_normal:
+			case stLiveItem.e_LiveType.guild_skill_normal_user:
+			case stLiveItem.e_LiveType.guild_skill_normal:
 				arg = "buff_adventure";
 				text = this.SbString(new object[]
 				{
@@ -257,8 +257,8 @@ public partial class CUI : MonoBehaviour
 					clanguageControl.GetText(32100506).Replace("[value]", InsertComma(CDefine.ToHalfAdjust((double)stLiveItem.fItemValue, 2.0).ToString()))
 				});
 				break;
-			case CUI.stLiveItem.e_LiveType.guild_skill_dungeon_user:
-			case CUI.stLiveItem.e_LiveType.guild_skill_dungeon:
+			case stLiveItem.e_LiveType.guild_skill_dungeon_user:
+			case stLiveItem.e_LiveType.guild_skill_dungeon:
 				arg = "fight001";
 				text = this.SbString(new object[]
 				{
@@ -269,8 +269,8 @@ public partial class CUI : MonoBehaviour
 					clanguageControl.GetText(32100506).Replace("[value]", InsertComma(CDefine.ToHalfAdjust((double)stLiveItem.fItemValue, 2.0).ToString()))
 				});
 				break;
-			case CUI.stLiveItem.e_LiveType.guild_skill_hellgate_user:
-			case CUI.stLiveItem.e_LiveType.guild_skill_hellgate:
+			case stLiveItem.e_LiveType.guild_skill_hellgate_user:
+			case stLiveItem.e_LiveType.guild_skill_hellgate:
 				arg = "buff_hellgate";
 				text = this.SbString(new object[]
 				{
@@ -287,7 +287,7 @@ public partial class CUI : MonoBehaviour
 			// is shown as a whole percent, so 0.15 becomes 15.
 			if (text.Contains("[value]"))
 			{
-				if (stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.tearsup)
+				if (stLiveItem.eLiveType == stLiveItem.e_LiveType.tearsup)
 				{
 					text = text.Replace("[value]", CDefine.ToHalfAdjust((double)(stLiveItem.fItemValue * 100f), 0.0).ToString());
 				}
@@ -308,15 +308,15 @@ public partial class CUI : MonoBehaviour
 			}
 			// Pack types replace the name, description and icon set above with their own text
 			// codes and icon.
-			if (stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.ultra_pack || stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.super_pack)
+			if (stLiveItem.eLiveType == stLiveItem.e_LiveType.ultra_pack || stLiveItem.eLiveType == stLiveItem.e_LiveType.super_pack)
 			{
 				this.EditUILabelText("txt_item_name_ex", stLiveItem.iCodeName);
 				this.EditUILabelText("txt_liveitem_ex", stLiveItem.iCodeExplain);
 				this.EditUISprite("sprite_liveitem", stLiveItem.strIcon, null);
 			}
-			if (stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.guild_skill_normal || stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.guild_skill_dungeon || stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.guild_skill_hellgate || stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.guild_skill_normal_user || stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.guild_skill_dungeon_user || stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.guild_skill_hellgate_user)
+			if (stLiveItem.eLiveType == stLiveItem.e_LiveType.guild_skill_normal || stLiveItem.eLiveType == stLiveItem.e_LiveType.guild_skill_dungeon || stLiveItem.eLiveType == stLiveItem.e_LiveType.guild_skill_hellgate || stLiveItem.eLiveType == stLiveItem.e_LiveType.guild_skill_normal_user || stLiveItem.eLiveType == stLiveItem.e_LiveType.guild_skill_dungeon_user || stLiveItem.eLiveType == stLiveItem.e_LiveType.guild_skill_hellgate_user)
 			{
-				int guildSkillIndex = CUI.stLiveItem.GetGuildSkillIndex(stLiveItem.eLiveType);
+				int guildSkillIndex = stLiveItem.GetGuildSkillIndex(stLiveItem.eLiveType);
 				CSkillControl cskillControl = (CSkillControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SKILL_CONTROL);
 				cGuildSkillInfo guildSkillInfo = cskillControl.GetGuildSkillInfo(guildSkillIndex);
 				// The guild skill level is taken from the boost value rounded to 2 places and then
@@ -370,18 +370,18 @@ public partial class CUI : MonoBehaviour
 				// A guild-wide buff looks up the player's own matching buff, so a second row can
 				// show both at once.
 				CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
-				CUI.stLiveItem stLiveItem2 = null;
-				if (stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.guild_skill_normal)
+				stLiveItem stLiveItem2 = null;
+				if (stLiveItem.eLiveType == stLiveItem.e_LiveType.guild_skill_normal)
 				{
-					stLiveItem2 = pUserInfo.GetBoostLiveItem(CUI.stLiveItem.e_LiveType.guild_skill_normal_user, false);
+					stLiveItem2 = pUserInfo.GetBoostLiveItem(stLiveItem.e_LiveType.guild_skill_normal_user, false);
 				}
-				else if (stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.guild_skill_dungeon)
+				else if (stLiveItem.eLiveType == stLiveItem.e_LiveType.guild_skill_dungeon)
 				{
-					stLiveItem2 = pUserInfo.GetBoostLiveItem(CUI.stLiveItem.e_LiveType.guild_skill_dungeon_user, false);
+					stLiveItem2 = pUserInfo.GetBoostLiveItem(stLiveItem.e_LiveType.guild_skill_dungeon_user, false);
 				}
-				else if (stLiveItem.eLiveType == CUI.stLiveItem.e_LiveType.guild_skill_hellgate)
+				else if (stLiveItem.eLiveType == stLiveItem.e_LiveType.guild_skill_hellgate)
 				{
-					stLiveItem2 = pUserInfo.GetBoostLiveItem(CUI.stLiveItem.e_LiveType.guild_skill_hellgate_user, false);
+					stLiveItem2 = pUserInfo.GetBoostLiveItem(stLiveItem.e_LiveType.guild_skill_hellgate_user, false);
 				}
 				if (stLiveItem2 != null)
 				{
@@ -424,7 +424,7 @@ public partial class CUI : MonoBehaviour
 					}));
 					switch (stLiveItem2.eLiveType)
 					{
-					case CUI.stLiveItem.e_LiveType.guild_skill_normal_user:
+					case stLiveItem.e_LiveType.guild_skill_normal_user:
 						text = this.SbString(new object[]
 						{
 							clanguageControl.GetText(32100513),
@@ -434,7 +434,7 @@ public partial class CUI : MonoBehaviour
 							clanguageControl.GetText(32100506).Replace("[value]", InsertComma(CDefine.ToHalfAdjust((double)stLiveItem2.fItemValue, 2.0).ToString()))
 						});
 						break;
-					case CUI.stLiveItem.e_LiveType.guild_skill_dungeon_user:
+					case stLiveItem.e_LiveType.guild_skill_dungeon_user:
 						text = this.SbString(new object[]
 						{
 							clanguageControl.GetText(32100513),
@@ -444,7 +444,7 @@ public partial class CUI : MonoBehaviour
 							clanguageControl.GetText(32100506).Replace("[value]", InsertComma(CDefine.ToHalfAdjust((double)stLiveItem2.fItemValue, 2.0).ToString()))
 						});
 						break;
-					case CUI.stLiveItem.e_LiveType.guild_skill_hellgate_user:
+					case stLiveItem.e_LiveType.guild_skill_hellgate_user:
 						text = this.SbString(new object[]
 						{
 							clanguageControl.GetText(32100513),
@@ -523,7 +523,7 @@ public partial class CUI : MonoBehaviour
 	/// A zero width means the full screen width. bReset clears and discards every earlier message
 	/// process before this one is added.
 	/// </summary>
-	public CUI.CMessageProcess EditUILabelTextMessageProcess(string strUIName, string strValue, float fMaxWidth = 0f, byte btMaxLine = 1, bool bReset = false)
+	public CMessageProcess EditUILabelTextMessageProcess(string strUIName, string strValue, float fMaxWidth = 0f, byte btMaxLine = 1, bool bReset = false)
 	{
 		if (fMaxWidth == 0f)
 		{
@@ -537,7 +537,7 @@ public partial class CUI : MonoBehaviour
 			}
 			this.m_lstMessageProcess.Clear();
 		}
-		CUI.CMessageProcess cmessageProcess = new CUI.CMessageProcess();
+		CMessageProcess cmessageProcess = new CMessageProcess();
 		cmessageProcess.SetFontInterval(fMaxWidth, 20f, btMaxLine);
 		cmessageProcess.pUILabel = (UILabel)this.GetUI(strUIName);
 		cmessageProcess.pUILabel.text = string.Empty;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using DarkTonic.MasterAudio;
 using Facebook.Unity;
 using com.adjust.sdk;
 using SimpleJSON;
@@ -156,7 +155,7 @@ public partial class CUI : MonoBehaviour
 		((UIGrid)m_pComponent).Reposition();
 	}
 	
-	public void SetUIGridRepositionNow( string strUIName, bool bValue)
+	public void SetUIGridRepositionNow( string strUIName, bool bValue = true)
 	{
 		if( SetUI(strUIName) == false )
 			return;
@@ -312,7 +311,7 @@ public partial class CUI : MonoBehaviour
 		return ((UIReuseGrid)m_pComponent).m_cellHeight;
 	}
 
-	public void UIReuseGridAddItem(string strUIName, IReuseCellData ListData, bool Update)
+	public void UIReuseGridAddItem(string strUIName, IReuseCellData ListData, bool Update = true)
 	{
 		if( SetUI(strUIName) == false )
 			return;
@@ -334,7 +333,7 @@ public partial class CUI : MonoBehaviour
 		((UIReuseGrid)m_pComponent).RemoveItem(ListData, Update);
 	}
 	
-	public void UIReuseGridClearItem(string strUIName, bool Update)
+	public void UIReuseGridClearItem(string strUIName, bool Update = true)
 	{
 		if( SetUI(strUIName) == false )
 			return;

@@ -2,11 +2,8 @@ using System;
 using UnityEngine;
 public partial class CUI : MonoBehaviour
 {
-    /// <summary>
-    /// Holds the name of the button that opened the item popup; written on every press, whether or
-    /// not a new popup is created.
-    /// </summary>
-    private string m_strPressItemDetailButtonName;
+    // m_strPressItemDetailButtonName (declared in CUI.cs) holds the name of the button that opened the
+    // item popup; written on every press, whether or not a new popup is created.
 
     /// <summary>
     /// Press handler for an inventory slot. The first button datum is the item index, the second an

@@ -1,4 +1,3 @@
-using ClientCommon;
 using LitJson;
 using ScottGarland;
 using System.Collections;

@@ -371,7 +371,7 @@ public partial class CUI : MonoBehaviour
 
 		// This is an enum comparison, so it depends on the grades being declared in ascending
 		// order of authority.
-		if (eGrade < cFriend.e_GuildGrade.sub_leader)
+		if (eGrade < cFriend.e_GuildGrade.subMaster)
 		{
 			CSystemMessageControl pSysMsgCtrl = (CSystemMessageControl)CSingleton<CClient>.Instance.
 				Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);

@@ -13,6 +13,7 @@ public class CUnit
         Object,
         Npc,
         Pet,
+        missile,
     }
 
     public stSkillInfo.e_Type  eParentSkillType;

@@ -396,7 +396,7 @@ public partial class CUnitManager : CManager
         for (int i = 0; i < m_lstUnit.Count; i++)
         {
             // This assumes the list holds no null entries.
-            if (m_lstUnit[i].eUnitType == EUnitType.user)
+            if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.user)
             {
                 m_lstUnit[i].pMove.fSpeed = 0f;
                 m_lstUnit[i].pMove.v2Direction = Vector2.zero;

@@ -755,7 +755,7 @@ public partial class CUnitManager:CManager
         for (int i = 0; i < m_lstUnit.Count; ++i)
         {
             // Only player units are searched, and the first match is returned.
-            if (m_lstUnit[i].eUnitType != CUnit.e_UnitType.player)
+            if (m_lstUnit[i].eUnitType != CUnit.e_UnitType.user)
             {
                 continue;
             }
@@ -809,7 +809,7 @@ public partial class CUnitManager:CManager
         {
             // The first player whose seq differs from the given one is returned, which suits modes
             // with one opposing player.
-            if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.player && m_lstUnit[i].lUserSeq != lUserSeq)
+            if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.user && m_lstUnit[i].lUserSeq != lUserSeq)
             {
                 return m_lstUnit[i];
             }
@@ -882,7 +882,7 @@ public partial class CUnitManager:CManager
     {
         for (int i = 0; i < m_lstUnit.Count; ++i)
         {
-            if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.player)
+            if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.user)
             {
                 continue;
             }
@@ -915,7 +915,7 @@ public partial class CUnitManager:CManager
     {
         for (int i = 0; i < m_lstUnit.Count; ++i)
         {
-            if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.player)
+            if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.user)
             {
                 continue;
             }
@@ -943,7 +943,7 @@ public partial class CUnitManager:CManager
     {
         for (int i = 0; i < m_lstUnit.Count; ++i)
         {
-            if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.player)
+            if (m_lstUnit[i].eUnitType == CUnit.e_UnitType.user)
             {
                 continue;
             }

@@ -373,7 +373,7 @@ public partial class CUnitManager : CManager
 		}
 
 		stCardInfo.e_TankDeal getAttTankDeal = stCardInfo.e_TankDeal.none;
-		if(pAttack.eUnitType == CUnitBase.e_Type.char_unit)
+		if(pAttack.eUnitType == CUnit.e_UnitType.user)
 		{
 			getAttTankDeal = pAttack.sCharacterInfo.eTankDeal;
 		}
@@ -383,7 +383,7 @@ public partial class CUnitManager : CManager
 		}
 		
 		stCardInfo.e_TankDeal getDefTankDeal = stCardInfo.e_TankDeal.none;
-		if(pOther.eUnitType == CUnitBase.e_Type.char_unit)
+		if(pOther.eUnitType == CUnit.e_UnitType.user)
 		{
 			getDefTankDeal = pOther.sCharacterInfo.eTankDeal;
 		}
@@ -428,7 +428,7 @@ public partial class CUnitManager : CManager
 			break;
 		}
 
-		if(pAttack.eUnitType == CUnitBase.e_Type.char_unit && getAttTankDeal == stCardInfo.e_TankDeal.dealerPhysics)
+		if(pAttack.eUnitType == CUnit.e_UnitType.user && getAttTankDeal == stCardInfo.e_TankDeal.dealerPhysics)
 		{
 			// The damage potion boost applies only to physical dealer characters.
 			float fBoost = pAttack.pUser.pUserInfo.GetBoost (stLiveItem.e_LiveType.potion_damageup, false);
@@ -438,7 +438,7 @@ public partial class CUnitManager : CManager
 			}
 		}
 
-		if (pOther.eUnitType == CUnitBase.e_Type.char_unit) {
+		if (pOther.eUnitType == CUnit.e_UnitType.user) {
 			// 로테이션 맵에서 탱커 피격 시 데미지 1/2
 			if(getDefTankDeal == stCardInfo.e_TankDeal.tankMagic || getDefTankDeal == stCardInfo.e_TankDeal.tankPhysics)
 			{
@@ -450,7 +450,7 @@ public partial class CUnitManager : CManager
 			}
 		}
 
-		if(pAttack.eUnitType == CUnitBase.e_Type.char_unit)
+		if(pAttack.eUnitType == CUnit.e_UnitType.user)
 		{
 			// 타임 맵 : 추천 캐릭터가 공격 시 맵 번호 x 10% 추가 데미지 (최대 100%)
 			CMapManager pMapManager = (CMapManager)Manager(EManagerID.MI_MAP_MANAGER);
@@ -472,7 +472,7 @@ public partial class CUnitManager : CManager
 		}
 
 		// 스파르타가 여성 캐릭터를 공격 시 데미지 감소
-		if(pAttack.eUnitType == CUnitBase.e_Type.char_unit && pOther.eUnitType == CUnitBase.e_Type.char_unit)
+		if(pAttack.eUnitType == CUnit.e_UnitType.user && pOther.eUnitType == CUnit.e_UnitType.user)
 		{
 			if(pAttack.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.sparta)
 			{
@@ -525,7 +525,7 @@ public partial class CUnitManager : CManager
 	private void FillSkillGage(CUnit pAttack, CUnit pOther, bool bFirstAttack, CCollisionProcess.e_CollisionPart COLLISION_PART, int iSkillIndex)
 	{
 		// 캐릭터가 아니면 리턴
-		if(pAttack.eUnitType != CUnitBase.e_Type.char_unit) 
+		if(pAttack.eUnitType != CUnit.e_UnitType.user) 
 		{
 			return;
 		}

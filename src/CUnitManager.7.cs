@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using ScottGarland;
 
 using LitJson;
-using Network;
 
 public partial class CUnitManager : CManager
 {
@@ -25,7 +24,7 @@ public partial class CUnitManager : CManager
             v3Point = pOther.pMove.vPosition;
 
         // Hunt progress and hunt counts apply only when a character kills a non-character unit.
-        if (pAttack != null && pAttack.eUnitType == CUnit.e_UnitType.Character && pOther.eUnitType != CUnit.e_UnitType.Character)
+        if (pAttack != null && pAttack.eUnitType == CUnit.e_UnitType.user && pOther.eUnitType != CUnit.e_UnitType.user)
         {
 			// Preload passes run the damage path without granting quest progress.
 			if (!m_bPreLoadDamageProcess)
@@ -96,7 +95,7 @@ public partial class CUnitManager : CManager
             // This check is always true here, since the enclosing condition already excludes
             // characters. dicHuntMonster counts kills per card index, and the first kill adds the
             // key.
-            if (pOther.eUnitType != CUnit.e_UnitType.Character)
+            if (pOther.eUnitType != CUnit.e_UnitType.user)
             {
                 if (CSingleton<CGlobalUI>.Instance.dicHuntMonster.ContainsKey(pOther.sCardInfo.iIndex))
                 {
@@ -118,7 +117,7 @@ public partial class CUnitManager : CManager
 
         // Branch for player characters (card index 0): it decides whether this death ends the
         // match or hands control to a surviving teammate.
-        if (pOther.eUnitType == CUnit.e_UnitType.Character && pOther.sCardInfo.iIndex == 0)
+        if (pOther.eUnitType == CUnit.e_UnitType.user && pOther.sCardInfo.iIndex == 0)
         {
             CUserControl pUserControl = (CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
             CUser pUser = pUserControl.GetUser(pOther.lUserSeq);
@@ -151,7 +150,7 @@ public partial class CUnitManager : CManager
                 if (pOther.bFriendSummon)
                 {
                     CUnit pOwner = GetUnit(pOther.iParentIndex, false);
-                    if (pOwner != null && pOwner.eUnitType == CUnit.e_UnitType.Character)
+                    if (pOwner != null && pOwner.eUnitType == CUnit.e_UnitType.user)
                     {
                         pUser = pOwner.pUser;
                         pTeam = pUser.pUserInfo.GetTeam((byte)0);
@@ -196,7 +195,7 @@ public partial class CUnitManager : CManager
                 CUnit pUnit = GetUnit(iIndex, false);
                 // A living teammate only prevents a wipe if it lacks the dubhe7 resurrection
                 // skill. Teammates that hold it do not count as survivors.
-                if (pUnit != null && pUnit.eUnitType == CUnit.e_UnitType.Character && pUnit.iIndex != pOther.iIndex && !pUnit.pUnitInfo.bDied &&
+                if (pUnit != null && pUnit.eUnitType == CUnit.e_UnitType.user && pUnit.iIndex != pOther.iIndex && !pUnit.pUnitInfo.bDied &&
                     pUnit.pPlayerInfo.GetHavePlayerSkill(stSkillInfo.e_Type.dubhe7_Resurrection) == null)      // 부활 패시브를 가지고 있는지 확인해야한다.
                 {
                     bEnd = false;
@@ -454,7 +453,7 @@ public partial class CUnitManager : CManager
                 // A jumping monster that dies in mid-air is eased down to the nearest NavMesh
                 // point within 100 units. The drop speed is 5% of the height gap per step,
                 // starting after 0.5 seconds.
-                if (pOther.eUnitType != CUnit.e_UnitType.Character && pOther.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.jump) != null)
+                if (pOther.eUnitType != CUnit.e_UnitType.user && pOther.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.jump) != null)
                 {
                     if (NavMesh.SamplePosition(pOther.pMove.vPosition, out CDefine.pNavMeshHit, 100f, -1))
                     {
@@ -467,7 +466,7 @@ public partial class CUnitManager : CManager
                 }
             }
 
-            if (pOther.eUnitType == CUnit.e_UnitType.Character)
+            if (pOther.eUnitType == CUnit.e_UnitType.user)
             {
                 string strMotion = "사망";
                 if (stCharacterInfo.Gender2(pOther.sCharacterInfo.eCharacter, pOther.pCharacter.iSkin))
@@ -479,7 +478,7 @@ public partial class CUnitManager : CManager
                 pSoundManager.PlayMotionSound(pOther.sCardInfo.iAniNo, "사망");
             }
 
-            if (pOther.eUnitType != CUnit.e_UnitType.Character && pOther.sCardInfo.bClick)
+            if (pOther.eUnitType != CUnit.e_UnitType.user && pOther.sCardInfo.bClick)
             {
                 CUIManager pUIManager = (CUIManager)CManager.Manager(CManager.EManagerID.MI_UI_MANAGER);
                 pUIManager.pGamePlayUI.RemoveTouchUI(pOther.iIndex);
@@ -637,7 +636,7 @@ public partial class CUnitManager : CManager
 
         if (!m_bPreLoadDamageProcess)
         {
-			if (pOther.eUnitType != CUnit.e_UnitType.Character)
+			if (pOther.eUnitType != CUnit.e_UnitType.user)
 			{
 				CVisualManager pVisualManager = (CVisualManager)CManager.Manager(CManager.EManagerID.MI_START_INIT);
 				pVisualManager.RestoreShader(pOther.sVisualIndex);
@@ -649,7 +648,7 @@ public partial class CUnitManager : CManager
 					CSingleton<CClient>.Instance.pUser.pUserInfo.iKillMonsterCount++;
 			}
 
-			if (pOther.eUnitType == CUnit.e_UnitType.Character && pOther.sCardInfo.iIndex == 0)
+			if (pOther.eUnitType == CUnit.e_UnitType.user && pOther.sCardInfo.iIndex == 0)
 			{
 				// On-death core effects run only for the player's own team (friend type none or
 				// play).

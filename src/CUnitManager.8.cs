@@ -101,7 +101,7 @@ public partial class CUnitManager : CManager
             return;
         }
         // Characters have no monster skill set, so death skills apply only to monsters.
-        if (pUnit.eUnitType == CUnit.e_UnitType.character)
+        if (pUnit.eUnitType == CUnit.e_UnitType.user)
         {
             return;
         }
@@ -189,7 +189,7 @@ public partial class CUnitManager : CManager
                 bool bRemoveMissile = true;
                 // Mage characters keep their pending missiles when hit; all other reacting units
                 // lose missiles still waiting on their start delay.
-                if (pOther.eUnitType == CUnit.e_UnitType.character && pOther.sCharacterInfo.eAttackType == stCardInfo.e_AttackType.mage)
+                if (pOther.eUnitType == CUnit.e_UnitType.user && pOther.sCharacterInfo.eAttackType == stCardInfo.e_AttackType.mage)
                 {
                     bRemoveMissile = false;
                 }
@@ -201,7 +201,7 @@ public partial class CUnitManager : CManager
             }
 
             //스킬슬롯 초기화
-            if (pOther.eUnitType == CUnit.e_UnitType.character && pOther.pPlayerInfo.btUseSkillSlot != 255)
+            if (pOther.eUnitType == CUnit.e_UnitType.user && pOther.pPlayerInfo.btUseSkillSlot != 255)
             {
                 CPlayerSkill pSkill = pOther.pPlayerInfo.GetHavePlayerSkill(pOther.pPlayerInfo.btUseSkillSlot);
                 if (pSkill != null)
@@ -223,7 +223,7 @@ public partial class CUnitManager : CManager
         {
             return;
         }
-        if (pAttackedUnit.eUnitType == CUnit.e_UnitType.character)
+        if (pAttackedUnit.eUnitType == CUnit.e_UnitType.user)
         {
             CSkillControl pSkill = (CSkillControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SKILL_CONTROL);
             stSkillInfo sSkillInfo = pSkill.GetSkillInfo(pUnit.pUnitInfo.iAttackedSkillIndex);
@@ -296,7 +296,7 @@ public partial class CUnitManager : CManager
         {
             return false;
         }
-        if (pOther.eUnitType == CUnit.e_UnitType.character)
+        if (pOther.eUnitType == CUnit.e_UnitType.user)
         {
             if (pOther.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.mizar &&
                 pOther.pPlayerInfo.GetHavePlayerSkill(stSkillInfo.e_Type.mizar1) != null)
@@ -346,7 +346,7 @@ public partial class CUnitManager : CManager
         {
             return false;
         }
-        if (pOther.eUnitType == CUnit.e_UnitType.character)
+        if (pOther.eUnitType == CUnit.e_UnitType.user)
         {            
             if (pOther.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.mizar &&
                 pOther.pPlayerInfo.GetHavePlayerSkill(stSkillInfo.e_Type.mizar1) != null)
@@ -390,7 +390,7 @@ public partial class CUnitManager : CManager
         {
             return false;
         }
-        if(pOther.eUnitType == CUnit.e_UnitType.character)
+        if(pOther.eUnitType == CUnit.e_UnitType.user)
         {
             if(pOther.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.mizar &&
                pOther.pPlayerInfo.GetHavePlayerSkill(stSkillInfo.e_Type.mizar1) != null)

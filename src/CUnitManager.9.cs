@@ -62,7 +62,7 @@ public partial class CUnitManager : CManager
 		// Time reduction for player characters happens before the option switch, so every branch
 		// below uses the shortened fTime. Melee characters first take halved dot damage and
 		// duration, 70% stun or restraint time, and half slow time.
-		if (pOtherUnit.eUnitType == CUnit.e_UnitType.character)
+		if (pOtherUnit.eUnitType == CUnit.e_UnitType.user)
 		{
 			if (pOtherUnit.sCharacterInfo.eAttackType == stCardInfo.e_AttackType.melee)
 			{
@@ -95,7 +95,7 @@ public partial class CUnitManager : CManager
 		bool flag = false;
 		// In a guild raid, floating status text is suppressed for characters with card index 0.
 		// The effect itself still applies.
-		if (cMapManager.sMapInfo.eType == stMapInfo.e_Type.guild_raid && pOtherUnit.eUnitType == CUnit.e_UnitType.character && pOtherUnit.sCardInfo.iIndex == 0)
+		if (cMapManager.sMapInfo.eType == stMapInfo.e_Type.guild_raid && pOtherUnit.eUnitType == CUnit.e_UnitType.user && pOtherUnit.sCardInfo.iIndex == 0)
 		{
 			flag = true;
 		}
@@ -112,7 +112,7 @@ public partial class CUnitManager : CManager
 				fTime /= 3f;
 			}
 			// Monsters with stunOptionImmune only show the immune text and take no stun.
-			if (pOtherUnit.eUnitType != CUnit.e_UnitType.character)
+			if (pOtherUnit.eUnitType != CUnit.e_UnitType.user)
 			{
 				CMonsterSkill haveMonsterSkill = pOtherUnit.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.stunOptionImmune);
 				if (haveMonsterSkill != null)
@@ -128,7 +128,7 @@ public partial class CUnitManager : CManager
 			}
 			// Characters play anim state 33. Weak-mode monsters register a hit instead of changing
 			// animation. Monsters with a groggy animation play 107, and all others go idle.
-			if (pOtherUnit.eUnitType == CUnit.e_UnitType.character)
+			if (pOtherUnit.eUnitType == CUnit.e_UnitType.user)
 			{
 				pOtherUnit.SetAnimState(33, false);
 			}
@@ -189,7 +189,7 @@ public partial class CUnitManager : CManager
 		// reduction here.
 		case stMonsterSkill.e_Option.electricShock:
 		{
-			if (pOtherUnit.eUnitType != CUnit.e_UnitType.character)
+			if (pOtherUnit.eUnitType != CUnit.e_UnitType.user)
 			{
 				CMonsterSkill haveMonsterSkill2 = pOtherUnit.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.stunOptionImmune);
 				if (haveMonsterSkill2 != null)
@@ -203,7 +203,7 @@ public partial class CUnitManager : CManager
 					return;
 				}
 			}
-			if (pOtherUnit.eUnitType == CUnit.e_UnitType.character)
+			if (pOtherUnit.eUnitType == CUnit.e_UnitType.user)
 			{
 				pOtherUnit.SetAnimState(33, false);
 			}
@@ -285,7 +285,7 @@ public partial class CUnitManager : CManager
 			// In both cases CalPercent(100, fTypeValue) is the amount. Monsters always use
 			// CTriggerMonsterAddSpeed whatever the colour. Any existing trigger of that type is
 			// replaced, so durations do not stack.
-			if (pOtherUnit.eUnitType == CUnit.e_UnitType.character)
+			if (pOtherUnit.eUnitType == CUnit.e_UnitType.user)
 			{
 				if (eOption == stMonsterSkill.e_Option.slow_blue || eOption == stMonsterSkill.e_Option.slow_red || eOption == stMonsterSkill.e_Option.slow_none)
 				{
@@ -384,7 +384,7 @@ public partial class CUnitManager : CManager
 			CUnit unit2 = this.GetUnit(iAttackUnitIndex, false);
 			// Hits from keres always create a new dot even if one is running, so these can stack.
 			// For other attackers the existing dot is refreshed.
-			bool flag2 = unit2 != null && unit2.eUnitType == CUnit.e_UnitType.character && unit2.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.keres;
+			bool flag2 = unit2 != null && unit2.eUnitType == CUnit.e_UnitType.user && unit2.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.keres;
 			if (!flag2 && cTriggerManager.IsExistTrigger(pOtherUnit.iIndex, typeof(CTriggerDotDamage)))
 			{
 				cTriggerManager.ResetTimeTrigger(pOtherUnit.iIndex, typeof(CTriggerDotDamage));
@@ -392,7 +392,7 @@ public partial class CUnitManager : CManager
 			else
 			{
 				int num = 0;
-				if (unit2 != null && unit2.eUnitType == CUnit.e_UnitType.character)
+				if (unit2 != null && unit2.eUnitType == CUnit.e_UnitType.user)
 				{
 					stSkillLevel skillLevel = unit2.pCharacter.GetSkillLevel(iSkillindex);
 					num = skillLevel.iMissileIndex;
@@ -416,7 +416,7 @@ public partial class CUnitManager : CManager
 					float force = 1f;
 					// For keres skill 367, force scales with duration, so 5 seconds gives 1 and
 					// 2.5 seconds gives 0.5.
-					if (unit2 != null && unit2.eUnitType == CUnit.e_UnitType.character && unit2.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.keres && iSkillindex == 367)
+					if (unit2 != null && unit2.eUnitType == CUnit.e_UnitType.user && unit2.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.keres && iSkillindex == 367)
 					{
 						force = fTime / 5f;
 					}
@@ -455,7 +455,7 @@ public partial class CUnitManager : CManager
 			{
 				int num2 = 0;
 				CUnit unit4 = this.GetUnit(iAttackUnitIndex, false);
-				if (unit4 != null && unit4.eUnitType == CUnit.e_UnitType.character)
+				if (unit4 != null && unit4.eUnitType == CUnit.e_UnitType.user)
 				{
 					stSkillLevel skillLevel2 = unit4.pCharacter.GetSkillLevel(iSkillindex);
 					num2 = skillLevel2.iMissileIndex;
@@ -484,7 +484,7 @@ public partial class CUnitManager : CManager
 		}
 		case stMonsterSkill.e_Option.chaos:
 		{
-			if (pOtherUnit.eUnitType != CUnit.e_UnitType.character)
+			if (pOtherUnit.eUnitType != CUnit.e_UnitType.user)
 			{
 				CMonsterSkill haveMonsterSkill3 = pOtherUnit.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.stunOptionImmune);
 				if (haveMonsterSkill3 != null)
@@ -508,7 +508,7 @@ public partial class CUnitManager : CManager
 		case stMonsterSkill.e_Option.castNet:
 		{
 			// This is the same immunity check, but with text 30100004.
-			if (pOtherUnit.eUnitType != CUnit.e_UnitType.character)
+			if (pOtherUnit.eUnitType != CUnit.e_UnitType.user)
 			{
 				CMonsterSkill haveMonsterSkill4 = pOtherUnit.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.stunOptionImmune);
 				if (haveMonsterSkill4 != null)
@@ -523,7 +523,7 @@ public partial class CUnitManager : CManager
 				}
 			}
 			// Only monsters are forced idle. Characters keep their animation while held.
-			if (pOtherUnit.eUnitType != CUnit.e_UnitType.character)
+			if (pOtherUnit.eUnitType != CUnit.e_UnitType.user)
 			{
 				pOtherUnit.Idle(true);
 			}
@@ -602,7 +602,7 @@ public partial class CUnitManager : CManager
 		}
 		case stMonsterSkill.e_Option.removePassive:
 		{
-			if (pOtherUnit.eUnitType == CUnit.e_UnitType.character)
+			if (pOtherUnit.eUnitType == CUnit.e_UnitType.user)
 			{
 				return;
 			}
@@ -621,7 +621,7 @@ public partial class CUnitManager : CManager
 		}
 		case stMonsterSkill.e_Option.addPassive:
 		{
-			if (pOtherUnit.eUnitType == CUnit.e_UnitType.character)
+			if (pOtherUnit.eUnitType == CUnit.e_UnitType.user)
 			{
 				return;
 			}
@@ -637,7 +637,7 @@ public partial class CUnitManager : CManager
 		}
 		case stMonsterSkill.e_Option.fall:
 		{
-			if (pOtherUnit.eUnitType != CUnit.e_UnitType.character)
+			if (pOtherUnit.eUnitType != CUnit.e_UnitType.user)
 			{
 				CMonsterSkill haveMonsterSkill5 = pOtherUnit.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.stunOptionImmune);
 				if (haveMonsterSkill5 != null)
@@ -663,7 +663,7 @@ public partial class CUnitManager : CManager
 		// This runs only for effects that reach the end; early returns for immunity, cancellation
 		// or dot exceptions skip charging. fighter charges on any state hit, while hammer charges
 		// by the reduced duration only for stun or shock.
-		if (pOtherUnit.eUnitType == CUnit.e_UnitType.character)
+		if (pOtherUnit.eUnitType == CUnit.e_UnitType.user)
 		{
 			if (pOtherUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.fighter)
 			{

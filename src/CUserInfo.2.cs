@@ -42,7 +42,7 @@ public partial class CUserInfo
 			for (int i = 0; i < itemList.Count; i++)
 			{
 				CItem cItem = itemList[i];
-				if (cItem != null && cItem.eItemType == CItem.e_Type.guildrelic && cItem.sRelicInfo.eTankDeal == CItem.e_RelicTankDeal.attack)
+				if (cItem != null && cItem.eItemType == CItem.e_Type.guildrelic && cItem.sRelicInfo.eTankDeal == stCardInfo.e_TankDeal.none)
 				{
 					// An equipped relic gives its full value. An unequipped one gives iValue1
 					// percent of it from the relic guild skill; for example, 10 at 30% gives 3.
@@ -62,7 +62,7 @@ public partial class CUserInfo
 		for (int j = 0; j < itemList.Count; j++)
 		{
 			CItem cItem2 = itemList[j];
-			if (cItem2 != null && cItem2.eItemType == CItem.e_Type.relic && cItem2.sRelicInfo.eTankDeal == CItem.e_RelicTankDeal.attack)
+			if (cItem2 != null && cItem2.eItemType == CItem.e_Type.relic && cItem2.sRelicInfo.eTankDeal == stCardInfo.e_TankDeal.none)
 			{
 				AddOptionStats(cItem2.sRelicInfo.eOption, cItem2.RelricLevelStats() * cItem2.sRelicInfo.fOptionValue1);
 			}

@@ -286,7 +286,7 @@ public partial class CUserInfo
 
 	}
 
-	public void QuestProcess( CQuestControl.e_Action eAction, int iConditionCount, int iConditionArea, int iCondition1 = 0, int iCondition2 = 0, int iCondition3 = 0, int iCondition4 = 0,
+	public void QuestProcess( CQuestControl.e_Action eAction, int iConditionCount, int iConditionArea = 0, int iCondition1 = 0, int iCondition2 = 0, int iCondition3 = 0, int iCondition4 = 0,
 		int iCondition5 = 0, int iCondition6 = 0, int iCondition7 = 0, bool bNoReserveItem = false ) // UI 진행&보상
 	{
 		CQuestControl pQuestControl = (CQuestControl)CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_QUEST_CONTROL );

@@ -207,20 +207,10 @@ public partial class CUserInfo
     public CInput.e_JoypadType eJoypadType = CInput.e_JoypadType.F;
     short m_sHunterRank = CDefine.ANTI_CHEAT_S;
 
-    List<int> m_lstBuyItem = new List<int>();
-    List<stLoginEvent> m_lstLoginEvent = new List<stLoginEvent>();
-    List<stEventEntry> m_lstEventEntry = new List<stEventEntry>();
-    Dictionary<int, stEventReward> m_dicEventReward = new Dictionary<int, stEventReward>();
-    List<stEventInfo> m_lstEventInfo = new List<stEventInfo>();
-    List<stDailyReward> m_lstDailyReward = new List<stDailyReward>();
 
     // 이벤트 말고 일정시간에 따른 리워드
-    List<stLiveItem> m_lstLiveItem = new List<stLiveItem>();
 
-    Dictionary<CQuestControl.e_Action, Dictionary<int, stQuestProcess>> m_dicQuestComplete = new Dictionary<CQuestControl.e_Action, Dictionary<int, stQuestProcess>>();
     stQuestProcess m_sTempQuestProcess = new stQuestProcess();
-    Dictionary<CQuestControl.e_Action, Dictionary<int, stQuestProcess>> m_dicQuestProcess = new Dictionary<CQuestControl.e_Action, Dictionary<int, stQuestProcess>>();
-    List<stQuestProcess> m_lstBackUpQuestProcess = new List<stQuestProcess>();
 
     public e_returnTeam eReturnTeam = e_returnTeam.none;     // 부활 팀
 
@@ -233,22 +223,13 @@ public partial class CUserInfo
 
     public List<string> lstNoticeChat = new List<string>();
 
-    List<cFriend> m_lstFriend = new List<cFriend>();
-    List<cFriend> m_lstRecommend = new List<cFriend>();
 
-    List<stMailInfo> m_lstMailTemp = new List<stMailInfo>();
 
-	Dictionary<long, long> m_dicFriendSummonUse = new Dictionary<long, long>();
-	Dictionary<long, cPVPChar> m_dicFriendSummonInfo = new Dictionary<long, cPVPChar>();
 
     public List<stTeamBuff> lstTeamBuff = new List<stTeamBuff>();
 
-    List<cTrainingHunter> m_lstTrainingHunter = new List<cTrainingHunter>();
-    List<cTrainingItem> m_lstTrainingItem = new List<cTrainingItem>();
 
-    List<cMagoResetRecord> m_lstMagoResetRecord = new List<cMagoResetRecord>();
 
-    List<cGuild> m_lstGuildRecommend = new List<cGuild>();
 
     public List<long> lstGuildRaidUserSeq = new List<long>();
 
@@ -257,8 +238,6 @@ public partial class CUserInfo
     List<cGuild.cReservePair> m_lstUserReservePair = new List<cGuild.cReservePair>();
     List<cGuild.stGuildChat> m_lstUserGuildChat = new List<cGuild.stGuildChat>();
 
-    CUnit m_Pet;
-    cGuild m_pGuild;
     public BigInteger biDPH = 0;
 
     public int iTimeCounter = 1;

@@ -8,6 +8,8 @@ using System.Xml.Linq;
 
 public class CWebManager : MonoBehaviour
 {
+    public static CWebManager newInstance { get { return CSingletonMono<CWebManager>.newInstance; } }
+
     class cSendFailInfo
     {
         public string url;

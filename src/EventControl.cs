@@ -1,5 +1,4 @@
 using LitJson;
-using NetworkLibrary.NetworkLibrary.Http;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -167,7 +166,7 @@ public class CEventControl : CControl
         // Android in WWW mode and the Windows Store players read the file through WWW, because the
         // streaming assets path there is not a plain file path. All other platforms decrypt
         // straight from the file.
-        if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == CResourceSwitcher.e_XMLResource_Reading_Mode.ANDROID_WWW
+        if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle
             || Application.platform == RuntimePlatform.MetroPlayerX86 || Application.platform == RuntimePlatform.MetroPlayerX64 || Application.platform == RuntimePlatform.MetroPlayerARM)
         {
             WWW wwwUrl = new WWW(strFilePath);

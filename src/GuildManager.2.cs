@@ -53,23 +53,23 @@ public partial class GuildManager : MonoBehaviour
                                     // AddCharacter above still receives 99.
                                     if (iCharIndex1 != 99)
                                     {
-                                        pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(0, iCharIndex1));
+                                        pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(0, iCharIndex1, 0));
                                     }
                                     if (iCharIndex2 != 99)
                                     {
-                                        pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(1, iCharIndex2));
+                                        pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(1, iCharIndex2, 0));
                                     }
                                     if (iCharIndex3 != 99)
                                     {
-                                        pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(2, iCharIndex3));
+                                        pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(2, iCharIndex3, 0));
                                     }
                                     if (iCharIndex4 != 99)
                                     {
-                                        pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(3, iCharIndex4));
+                                        pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(3, iCharIndex4, 0));
                                     }
                                     if (iCharIndex5 != 99)
                                     {
-                                        pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(4, iCharIndex5));
+                                        pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(4, iCharIndex5, 0));
                                     }
 
                                     // 이벤트에 대한 파워를 월드 파퓰레이션에서 업데이트 해준다.
@@ -268,10 +268,10 @@ public partial class GuildManager : MonoBehaviour
                 {
                     cTeamInfo pMyTeamInfo = pUserInfo.GetTeam(e_TeamType.guild_raid);
                     pMyTeamInfo.Reset();
-                    pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(0, 0));
-                    pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(1, 3));
-                    pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(2, 1));
-                    pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(3, 5));
+                    pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(0, 0, 0));
+                    pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(1, 3, 0));
+                    pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(2, 1, 0));
+                    pMyTeamInfo.AddTeamCharacter(new cTeamCharacter(3, 5, 0));
 
                     CChildUI pChildUI = m_CUI.GetChildUI(CChildUI.EChildID.guildRaid);
                     if (pChildUI != null)

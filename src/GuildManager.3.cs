@@ -1,13 +1,7 @@
 using UnityEngine;
 using ScottGarland;
 using System;
-using initious.PushNotification;
-using M2MqttUnity;
-using Velocity_Utilities;
 using Ionic.Zlib;
-using SendBird;
-using SendBird.Adapters.UnitySDK;
-using SendBird.Exceptions;
 using ChatServer;
 
 public partial class GuildManager : MonoBehaviour

@@ -2,19 +2,11 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using NetSerPeerType 	= NetworkLibrary.NetworkLibrary.CPeer.PeerType;
-using NetSerPeerTag 	= NetworkLibrary.NetworkLibrary.CPeer.CTag;
-using Utility			= NetworkLibrary.NetworkLibrary.Utility;
 
-using UserServer		= NetworkLibrary.NetworkLibrary.CPeerManager;
-using UserPacketStage	= NetworkLibrary.NetworkLibrary.CPeer.PacketStage;
 
-using NetSerClientPeer	= NetworkLibrary.NetworkLibrary.CClientPeer;
-using NetSerServerPeer	= NetworkLibrary.NetworkLibrary.CServerPeer;
 
-using NetSerPeerEvent	= NetworkLibrary.NetworkLibrary.CPeerEvent;
-using NetworkLibrary.Packet;
 using ChatServer;
+using ScottGarland;
 
 public partial class GuildManager : MonoBehaviour
 {
@@ -31,7 +23,7 @@ public partial class GuildManager : MonoBehaviour
 	float m_fUpdateCoopTime;
 	float m_fUpdateGuildSkillReserveTime;
 
-	enum e_InfoType
+	public enum e_InfoType
 	{
 		detail,
 		createok,
@@ -43,6 +35,8 @@ public partial class GuildManager : MonoBehaviour
 		search,
 		joinsearch,
 		joinok_click,
+		login,
+		checkmark,
 	}
 	e_InfoType m_eInfoType;
 
@@ -558,5 +552,733 @@ public partial class GuildManager : MonoBehaviour
 			if (Guild.ShowGuildChat() == false)
 				Guild.iNewChat++;
 		}
+	}
+
+	public static GuildManager newInstance
+	{
+		get { return CSingletonMono<GuildManager>.newInstance; }
+	}
+
+	void Awake()
+	{
+		DontDestroyOnLoad(this);
+	}
+
+	public void SetUI(CUI pUI)
+	{
+		m_CUI = pUI;
+	}
+
+	/// <summary>
+	/// Once a second: while the player has a guild, the war and co-op states are refreshed in
+	/// their simple form every 60 seconds.
+	/// </summary>
+	void Update()
+	{
+		if (m_fUpdatePlayTime > Time.unscaledTime)
+			return;
+		m_fUpdatePlayTime = Time.unscaledTime + 1f;
+		if (CSingleton<CClient>.Instance.pUser == null || CSingleton<CClient>.Instance.pUser.pUserInfo == null || CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild == null)
+			return;
+		if (m_fUpdateGuildWarResetTime < Time.unscaledTime)
+		{
+			m_fUpdateGuildWarResetTime = Time.unscaledTime + m_fUpdateGuildWarSimpleTime;
+			RequestGuildWarInfo(CSingleton<CGlobalUI>.Instance.btSelectGuildTeamSlot, true, true);
+		}
+		if (m_fUpdateGuildCoopResetTime < Time.unscaledTime)
+		{
+			m_fUpdateGuildCoopResetTime = Time.unscaledTime + m_fUpdateGuildCoopSimpleTime;
+			RequestGuildCoopInfo(true, true);
+		}
+	}
+
+	WWWForm NewGuildForm(string strCmd)
+	{
+		WWWForm form = new WWWForm();
+		form.AddField("cmd", strCmd);
+		form.AddField("userseq", CSingleton<CClient>.Instance.pUser.lUserSeq.ToString());
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		form.AddField("guildseq", pGuild == null ? "0" : pGuild.lGuildSeq.ToString());
+		return form;
+	}
+
+	void PostGuild(WWWForm form, Action<string> callback, int iProcessNum)
+	{
+		CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, form.data, callback, false, iProcessNum));
+	}
+
+	CChatClient GetChatClient()
+	{
+		return (CChatClient)CSingleton<CNetClient>.Instance.GetClient(CNetClient.E_CLIENT.CLIENT_CHAT);
+	}
+
+	/// <summary>The player's guild, its members and applicants and the guilds the player applied to (cmd=guildmyinfo).</summary>
+	public void RequestGuildMyInfo(e_InfoType eInfoType)
+	{
+		m_eInfoType = eInfoType;
+		PostGuild(NewGuildForm("guildmyinfo"), ResponseGuildMyInfo, 80001);
+	}
+
+	void ResponseGuildMyInfo(string data)
+	{
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		cGuild pGuild = null;
+		List<cFriend> lstFriend = new List<cFriend>();
+		SimpleJSON.JSONNode node = SimpleJSON.JSON.Parse(data);
+		for (int i = 0; i < node.Count; i++)
+		{
+			for (int j = 0; j < node[i].Count; j++)
+			{
+				SimpleJSON.JSONNode row = node[i][j];
+				switch ((string)row["strSection"])
+				{
+					case "GUILD":
+						{
+							long lGuildSeq = long.Parse((string)row["lGuildSeq"]);
+							pGuild = pUserInfo.pGuild != null && pUserInfo.pGuild.lGuildSeq == lGuildSeq ? pUserInfo.pGuild : new cGuild();
+							pGuild.lGuildSeq = lGuildSeq;
+							pGuild.strName = (string)row["strName"];
+							pGuild.strMarkFront = (string)row["strMark"];
+							pGuild.strMessage = (string)row["strMessage"];
+							pGuild.iLevel = int.Parse((string)row["iLevel"]);
+							pGuild.iPoint = int.Parse((string)row["iPoint"]);
+							pGuild.btMaxCount = byte.Parse((string)row["btMaxCount"]);
+							pGuild.btType = byte.Parse((string)row["btType"]);
+							pGuild.dtCreateDate = DateTime.Parse((string)row["dtCreateDate"]);
+						}
+						break;
+					case "MEMBER":
+						{
+							cFriend pFriend = new cFriend(true);
+							pFriend.lUserSeq = long.Parse((string)row["lUserSeq"]);
+							pFriend.strNick = (string)row["strNick"];
+							pFriend.strCountry = (string)row["strCountry"];
+							pFriend.iEmblem = int.Parse((string)row["iEmblem"]);
+							pFriend.sHunterRank = short.Parse((string)row["sHunterRank"]);
+							pFriend.eGuildGrade = (cFriend.e_GuildGrade)byte.Parse((string)row["btGrade"]);
+							pFriend.bGuildJoin = row["bGuildJoin"] == "1";
+							pFriend.dtDate = DateTime.Parse((string)row["dtDate"]);
+							if (pFriend.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq)
+							{
+								pFriend.bConnectFlag = true;
+								pFriend.eShow = pUserInfo.eFriendShow;
+							}
+							lstFriend.Add(pFriend);
+						}
+						break;
+					case "JOIN":
+						{
+							cGuild pJoin = new cGuild();
+							pJoin.lGuildSeq = long.Parse((string)row["lGuildSeq"]);
+							pJoin.strName = (string)row["strName"];
+							pJoin.strMarkFront = (string)row["strMark"];
+							pJoin.iLevel = int.Parse((string)row["iLevel"]);
+							pJoin.btCount = byte.Parse((string)row["btCount"]);
+							pJoin.btMaxCount = byte.Parse((string)row["btMaxCount"]);
+							pJoin.btType = byte.Parse((string)row["btType"]);
+							pJoin.eRecommendType = cGuild.e_RecommendType.join;
+							pUserInfo.AddGuildRecommend(pJoin);
+						}
+						break;
+				}
+			}
+		}
+
+		if (pGuild != null)
+		{
+			// Members keep their war and raid data when they were already known.
+			for (int i = 0; i < lstFriend.Count; i++)
+			{
+				cFriend pOld = pGuild.GetFriend(lstFriend[i].lUserSeq);
+				if (pOld != null)
+				{
+					lstFriend[i].pWar = pOld.pWar;
+					lstFriend[i].pRaid = pOld.pRaid;
+					lstFriend[i].bConnectFlag |= pOld.bConnectFlag;
+				}
+			}
+			pGuild.lstFriend = lstFriend;
+			pGuild.Recount();
+			pUserInfo.pGuild = pGuild;
+			pUserInfo.ClearGuildRecommend(cGuild.e_RecommendType.join);
+			if (m_CUI != null)
+				m_CUI.EditUISprite("Background_guild_set", m_CUI.SbString("guild_mark_", pGuild.strMarkFront), null);
+			GetChatClient().SendC_CS_GUILD_INFO(m_eInfoType);
+			RequestGuildSkillGet();
+			RequestGuildSkillReserveGet();
+		}
+		else if (pUserInfo.pGuild != null)
+		{
+			pUserInfo.pGuild.Clear();
+			pUserInfo.pGuild = null;
+		}
+
+		if (m_CUI == null)
+			return;
+		CChildUI pChild = m_CUI.GetChildUI(CChildUI.EChildID.guild);
+		if (pChild != null)
+			((CChildGuildUI)pChild).ResetDisplay();
+		pChild = m_CUI.GetChildUI(CChildUI.EChildID.guildMark);
+		if (pChild != null && m_eInfoType == e_InfoType.checkmark)
+			((CChildGuildMarkUI)pChild).Init();
+		pChild = m_CUI.GetChildUI(CChildUI.EChildID.guildInfo);
+		if (pChild != null && pGuild != null && ((CChildGuildInfoUI)pChild).GetPopupGuildSeq() == pGuild.lGuildSeq)
+			((CChildGuildInfoUI)pChild).PopupGuild(pGuild);
+	}
+
+	public void ResetRaidCharacterRefreshTime()
+	{
+		m_fRaidCharacterRefreshTime = 0f;
+	}
+
+	/// <summary>
+	/// Asks for the raid teams of up to five members whose raid power is not known yet; every
+	/// 600 seconds (or after a roster change) all powers are cleared so the teams are fetched again.
+	/// </summary>
+	public void RequestRaidCharacter()
+	{
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null)
+			return;
+		if (m_fRaidCharacterRefreshTime <= Time.unscaledTime)
+		{
+			m_fRaidCharacterRefreshTime = Time.unscaledTime + 600f;
+			for (int i = 0; i < pGuild.lstFriend.Count; i++)
+				pGuild.lstFriend[i].pRaid.biTeamPower = 0;
+		}
+		m_lstUserSeq.Clear();
+		for (int i = 0; i < pGuild.lstFriend.Count && m_lstUserSeq.Count < 5; i++)
+		{
+			if (!pGuild.lstFriend[i].bGuildJoin && pGuild.lstFriend[i].pRaid.biTeamPower == 0)
+				m_lstUserSeq.Add(pGuild.lstFriend[i].lUserSeq);
+		}
+		if (m_lstUserSeq.Count == 0)
+			return;
+		WWWForm form = new WWWForm();
+		form.AddField("cmd", "guildraidcharacterget");
+		form.AddField("guildseq", pGuild.lGuildSeq.ToString());
+		for (int i = 0; i < m_lstUserSeq.Count; i++)
+			form.AddField("userseq" + (i + 1), m_lstUserSeq[i].ToString());
+		PostGuild(form, ResponseRaidCharacter, 70008);
+		if (m_CUI != null)
+			CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, m_CUI);
+	}
+
+	bool ExistSendGuildSkillReserve(int iIndex, DateTime dtTime)
+	{
+		return m_lstSendGuildSkillReserve.Exists(r => r.iIndex == iIndex && r.dtTime == dtTime);
+	}
+
+	/// <summary>Activation of a reserved guild skill: the guild's live buff item is refreshed from the reply.</summary>
+	void ResponseGuildSkillActive(string data)
+	{
+		RequestGuildSkillGet();
+	}
+
+	public bool ExistSaveGWarMastery()
+	{
+		return m_dicSaveGWarMastery.Count > 0;
+	}
+
+	/// <summary>Puts back the masteries kept when the guild war fight started.</summary>
+	public void RecoverSaveGWarMastery()
+	{
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		foreach (cSaveGWarMastery pSave in m_dicSaveGWarMastery.Values)
+		{
+			CCharacter pCharacter = pUserInfo.GetCharacter(pSave.iCharacterIndex, 0);
+			if (pCharacter == null)
+				continue;
+			pCharacter.btMastery = pSave.btMastery;
+			pCharacter.btMasterRank = pSave.btMasterRank;
+		}
+		m_dicSaveGWarMastery.Clear();
+	}
+
+	/// <summary>Guild war fight registered: the team's masteries are kept and the war scene is loaded.</summary>
+	public void ResponseGuildWarStart(string data)
+	{
+		m_CUI.EH_btn_popup_empty();
+		int iResultCode = 0;
+		SimpleJSON.JSONNode node = SimpleJSON.JSON.Parse(data);
+		for (int i = 0; i < node.Count; i++)
+			for (int j = 0; j < node[i].Count; j++)
+				if (node[i][j]["iResultCode"] != null)
+					iResultCode = int.Parse((string)node[i][j]["iResultCode"]);
+		if (iResultCode != 1 || m_pEnemyFriend == null)
+			return;
+
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		cTeamInfo pTeam = pUserInfo.GetTeam(e_TeamType.guild_war);
+		m_dicSaveGWarMastery.Clear();
+		for (byte i = 0; i < 5; i++)
+		{
+			CCharacter pCharacter = pUserInfo.GetCharacter(pTeam.GetCharacterIndex(i), 0);
+			if (pCharacter == null || m_dicSaveGWarMastery.ContainsKey(pTeam.GetCharacterIndex(i)))
+				continue;
+			cSaveGWarMastery pSave = new cSaveGWarMastery();
+			pSave.iCharacterIndex = pTeam.GetCharacterIndex(i);
+			pSave.btMastery = pCharacter.btMastery;
+			pSave.btMasterRank = pCharacter.btMasterRank;
+			m_dicSaveGWarMastery.Add(pSave.iCharacterIndex, pSave);
+		}
+		CSingleton<CClient>.Instance.pGameMode.fStartTime = Time.time;
+		m_CUI.requestNetworkStateLoadScene();
+	}
+
+	public void ResetGuildCoopRefreshTime()
+	{
+		m_fGuildCoopRefreshTime = 0f;
+	}
+
+	/// <summary>Co-op raid state and tickets (cmd=guildcoopinfo), at most once a minute unless bForce.</summary>
+	public void RequestGuildCoopInfo(bool bSimpleInfo, bool bForce)
+	{
+		if (CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild == null)
+			return;
+		if (!bForce && Time.unscaledTime < m_fGuildCoopRefreshTime)
+		{
+			RefreshCoopUI();
+			return;
+		}
+		m_fGuildCoopRefreshTime = Time.unscaledTime + 60f;
+		m_bGuildCoopResult = bSimpleInfo;
+		WWWForm form = NewGuildForm("guildcoopinfo");
+		form.AddField("simple", bSimpleInfo ? 1 : 0);
+		PostGuild(form, ResponseGuildCoopInfo, 81001);
+	}
+
+	void ResponseGuildCoopInfo(string data)
+	{
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null)
+			return;
+		if (pGuild.pGCoop == null)
+			pGuild.pGCoop = new cGuild.cGCoop();
+		cGuild.cGCoop pCoop = pGuild.pGCoop;
+		SimpleJSON.JSONNode node = SimpleJSON.JSON.Parse(data);
+		for (int i = 0; i < node.Count; i++)
+		{
+			for (int j = 0; j < node[i].Count; j++)
+			{
+				SimpleJSON.JSONNode row = node[i][j];
+				switch ((string)row["strSection"])
+				{
+					case "COOP":
+						pCoop.eProcess = (cGuild.cGCoop.e_Process)byte.Parse((string)row["btProcess"]);
+						pCoop.iPvpCount = int.Parse((string)row["iPvpCount"]);
+						pCoop.iPvpMaxCount = int.Parse((string)row["iPvpMaxCount"]);
+						pCoop.lPvpCountDateKey = long.Parse((string)row["lPvpCountDateKey"]);
+						pCoop.iChargeTime = int.Parse((string)row["iChargeTime"]);
+						pCoop.iChargeCount = int.Parse((string)row["iChargeCount"]);
+						pCoop.dtResetDate = DateTime.Parse((string)row["dtResetDate"]);
+						pCoop.iDateKey = int.Parse((string)row["iDateKey"]);
+						pCoop.iUserDateKey = int.Parse((string)row["iUserDateKey"]);
+						pCoop.biDamageAll = new BigInteger((string)row["biDamageAll"]);
+						pCoop.biMaxHP = new BigInteger((string)row["biMaxHP"]);
+						pCoop.dtTimeDayReady = DateTime.Parse((string)row["dtTimeDayReady"]);
+						pCoop.dtTimeDayWar = DateTime.Parse((string)row["dtTimeDayWar"]);
+						pCoop.dtTimeDayTotal = DateTime.Parse((string)row["dtTimeDayTotal"]);
+						pCoop.dtTimeMinuteResult = DateTime.Parse((string)row["dtTimeMinuteResult"]);
+						break;
+					case "USER":
+						{
+							COptionControl.e_CoopRank eType = (COptionControl.e_CoopRank)byte.Parse((string)row["btType"]);
+							cCoopRank pRank = GetCoopRankUser(eType);
+							pRank.lUserSeq = CSingleton<CClient>.Instance.pUser.lUserSeq;
+							pRank.lGuildSeq = pGuild.lGuildSeq;
+							pRank.iRank = int.Parse((string)row["iRank"]);
+							pRank.biDamage = new BigInteger((string)row["biDamage"]);
+						}
+						break;
+				}
+			}
+		}
+		RefreshCoopUI();
+	}
+
+	void RefreshCoopUI()
+	{
+		if (m_CUI == null)
+			return;
+		CChildUI pChild = m_CUI.GetChildUI(CChildUI.EChildID.guildCoop);
+		if (pChild != null)
+			((CChildGuildCoopUI)pChild).ResetDisplay();
+	}
+
+	/// <summary>The player's own line of a co-op ranking (solo or guild).</summary>
+	public cCoopRank GetCoopRankUser(COptionControl.e_CoopRank eType)
+	{
+		if (!m_dicCoopRankUser.ContainsKey(eType))
+			m_dicCoopRankUser[eType] = new cCoopRank();
+		return m_dicCoopRankUser[eType];
+	}
+
+	public cCoopRank GetCoopRankUser()
+	{
+		return GetCoopRankUser(m_eCoopRank);
+	}
+
+	public List<cCoopRank> GetCoopRankList()
+	{
+		if (!m_dicCoopRank.ContainsKey(m_eCoopRank))
+			m_dicCoopRank[m_eCoopRank] = new List<cCoopRank>();
+		return m_dicCoopRank[m_eCoopRank];
+	}
+
+	public bool ExistCoopRankList()
+	{
+		return GetCoopRankList().Count > 0;
+	}
+
+	/// <summary>Co-op ranking of the tab chosen in the options (cmd=guildcooprank), cached 60 seconds.</summary>
+	public void InitCoopRank()
+	{
+		COptionControl pOption = (COptionControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
+		m_eCoopRank = pOption.eCoopRank;
+		if (m_dicCoopRankTime.ContainsKey(m_eCoopRank) && Time.unscaledTime < m_dicCoopRankTime[m_eCoopRank])
+		{
+			RefreshCoopRankUI();
+			return;
+		}
+		m_dicCoopRankTime[m_eCoopRank] = Time.unscaledTime + 60f;
+		WWWForm form = NewGuildForm("guildcooprank");
+		form.AddField("type", (int)m_eCoopRank);
+		PostGuild(form, ResponseCoopRank, 81002);
+		if (m_CUI != null)
+			CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, m_CUI);
+	}
+
+	cCoopRank ReadCoopRank(SimpleJSON.JSONNode row, cCoopRank pRank)
+	{
+		pRank.iRank = int.Parse((string)row["iRank"]);
+		pRank.lUserSeq = long.Parse((string)row["lUserSeq"]);
+		pRank.lGuildSeq = long.Parse((string)row["lGuildSeq"]);
+		pRank.strNick = (string)row["strNick"];
+		pRank.strMark = (string)row["strMark"];
+		pRank.strCountry = (string)row["strCountry"];
+		pRank.iEmblem = int.Parse((string)row["iEmblem"]);
+		pRank.biDamage = new BigInteger((string)row["biDamage"]);
+		return pRank;
+	}
+
+	void ResponseCoopRank(string data)
+	{
+		if (m_CUI != null)
+			m_CUI.EH_btn_popup_empty();
+		List<cCoopRank> lstRank = new List<cCoopRank>();
+		SimpleJSON.JSONNode node = SimpleJSON.JSON.Parse(data);
+		for (int i = 0; i < node.Count; i++)
+		{
+			for (int j = 0; j < node[i].Count; j++)
+			{
+				switch ((string)node[i][j]["strSection"])
+				{
+					case "RANK":
+						lstRank.Add(ReadCoopRank(node[i][j], new cCoopRank()));
+						break;
+					case "USER":
+						ReadCoopRank(node[i][j], GetCoopRankUser(m_eCoopRank));
+						break;
+				}
+			}
+		}
+		m_dicCoopRank[m_eCoopRank] = lstRank;
+		RefreshCoopRankUI();
+	}
+
+	void RefreshCoopRankUI()
+	{
+		if (m_CUI == null)
+			return;
+		CChildUI pChild = m_CUI.GetChildUI(CChildUI.EChildID.guildCoopRank);
+		if (pChild != null)
+			pChild.StartCoroutine(((CChildGuildCoopRankUI)pChild).InitScroll(0f));
+	}
+
+	/// <summary>Guild spirit points earned by playing (cmd=guildspirit); members are told through the chat server.</summary>
+	public void RequestGuildSpirit(string strSpirit, bool bRequestMail, int iCount)
+	{
+		if (CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild == null || m_bGuildSpiritLoading)
+			return;
+		m_bGuildSpiritLoading = true;
+		WWWForm form = NewGuildForm("guildspirit");
+		form.AddField("type", strSpirit);
+		form.AddField("count", iCount);
+		form.AddField("mail", bRequestMail ? 1 : 0);
+		PostGuild(form, ResponseGuildSpirit, 80009);
+	}
+
+	void ResponseGuildSpirit(string data)
+	{
+		m_bGuildSpiritLoading = false;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null)
+			return;
+		bool bRequestMail = false;
+		SimpleJSON.JSONNode node = SimpleJSON.JSON.Parse(data);
+		for (int i = 0; i < node.Count; i++)
+		{
+			for (int j = 0; j < node[i].Count; j++)
+			{
+				if (int.Parse((string)node[i][j]["iResultCode"]) != 1)
+					return;
+				pGuild.iPoint = int.Parse((string)node[i][j]["iPoint"]);
+				bRequestMail = node[i][j]["bRequestMail"] == "1";
+			}
+		}
+		GetChatClient().SendC_CS_GUILD_SKILL_SPIRIT(bRequestMail);
+	}
+
+	/// <summary>Unlocks a guild relic item for the player (cmd=guildrelicunlock).</summary>
+	public void RequestGuildRelicUnlock(int iItemIndex, int iItemCount)
+	{
+		WWWForm form = NewGuildForm("guildrelicunlock");
+		form.AddField("itemindex", iItemIndex);
+		form.AddField("count", iItemCount);
+		PostGuild(form, ResponseGuildRelicUnlock, 80010);
+	}
+
+	void ResponseGuildRelicUnlock(string data)
+	{
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		SimpleJSON.JSONNode node = SimpleJSON.JSON.Parse(data);
+		for (int i = 0; i < node.Count; i++)
+		{
+			for (int j = 0; j < node[i].Count; j++)
+			{
+				if (int.Parse((string)node[i][j]["iResultCode"]) == 1)
+					pUserInfo.SetItemCount(int.Parse((string)node[i][j]["iItemIndex"]), int.Parse((string)node[i][j]["iItemCount"]));
+			}
+		}
+		CSingleton<CFileControl>.Instance.SaveFile(false);
+	}
+
+	void RefreshGuildInfo(cGuild pGuild)
+	{
+		CChildUI pChild = m_CUI.GetChildUI(CChildUI.EChildID.guildInfo);
+		if (pChild != null && ((CChildGuildInfoUI)pChild).GetPopupGuildSeq() == pGuild.lGuildSeq)
+			((CChildGuildInfoUI)pChild).PopupGuild(pGuild);
+	}
+
+	void RefreshGuildWar()
+	{
+		CChildUI pChild = m_CUI.GetChildUI(CChildUI.EChildID.guildWar);
+		if (pChild != null)
+			((CChildGuildWarUI)pChild).ResetDisplay(true);
+	}
+
+	/// <summary>Connection states of another guild's members, for the guild being looked at.</summary>
+	void ProcessCS_C_GUILD_SELECT_INFO(CChatPacket.CS_C_GUILD_SELECT_INFO packet)
+	{
+		if (packet.sError != 0)
+			return;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.GetGuildRecommend(packet.lGuildSeq.n);
+		if (pGuild == null)
+			return;
+		for (int i = 0; packet.lstPackResFriend.array != null && i < packet.lstPackResFriend.array.Length; i++)
+		{
+			CChatPacket.PackResFriend pack = packet.lstPackResFriend.array[i];
+			cFriend pFriend = pGuild.GetFriend(pack.lUserSeq.n);
+			if (pFriend == null)
+				continue;
+			pFriend.bConnectFlag = pack.bConnectFlag.b;
+			pFriend.eShow = (cFriend.e_Show)pack.btShow.n;
+			pFriend.dtDate = pack.dtDate.time;
+		}
+		RefreshGuildInfo(pGuild);
+	}
+
+	void ProcessCS_C_GUILD_WAR_PROCESS(CChatPacket.CS_C_GUILD_WAR_PROCESS packet)
+	{
+		if (packet.sError != 0)
+			return;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null || pGuild.pGWar == null)
+			return;
+		pGuild.pGWar.eProcess = (cGuild.cGWar.e_Process)packet.btProcess.n;
+		ResetWarCharacterRefreshTime();
+		RequestGuildWarInfo(CSingleton<CGlobalUI>.Instance.btSelectGuildTeamSlot, true, true);
+	}
+
+	void ProcessCS_C_GUILD_WAR_FORMATION(CChatPacket.CS_C_GUILD_WAR_FORMATION packet)
+	{
+		if (packet.sError != 0)
+			return;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null)
+			return;
+		cFriend pFriend = pGuild.GetFriend(packet.lUserSeq.n);
+		if (pFriend == null || pFriend.pWar == null)
+			return;
+		pFriend.pWar.eArenaRank = (e_ArenaRank)packet.eArenaRank.n;
+		pFriend.pWar.eTeamFormation = (e_TeamFormation)packet.eTeamFormation.n;
+		pFriend.pWar.AddCharacter(0, packet.packPVPChar1);
+		pFriend.pWar.AddCharacter(1, packet.packPVPChar2);
+		pFriend.pWar.AddCharacter(2, packet.packPVPChar3);
+		pFriend.pWar.AddCharacter(3, packet.packPVPChar4);
+		pFriend.pWar.AddCharacter(4, packet.packPVPChar5);
+		pFriend.pWar.biTeamPower = new BigInteger(packet.biTeamPower.str);
+		RefreshGuildWar();
+	}
+
+	void ProcessCS_C_GUILD_WAR_MEMBER(CChatPacket.CS_C_GUILD_WAR_MEMBER packet)
+	{
+		if (packet.sError != 0)
+			return;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null || pGuild.pGWar == null)
+			return;
+		cGuild.cTeamGWar pTeam = pGuild.pGWar.GetTeamGWar(pGuild.lGuildSeq, packet.btTeamSlot.n);
+		pTeam.lstGuildWarUserSeq.Clear();
+		long[] lstSeq = { packet.lUserSeq1.n, packet.lUserSeq2.n, packet.lUserSeq3.n, packet.lUserSeq4.n, packet.lUserSeq5.n };
+		for (int i = 0; i < lstSeq.Length; i++)
+		{
+			if (lstSeq[i] > 0)
+				pTeam.GuildWarUserSeqAdd(lstSeq[i]);
+		}
+		RefreshGuildWar();
+	}
+
+	void ProcessCS_C_GUILD_WAR_RESULT(CChatPacket.CS_C_GUILD_WAR_RESULT packet)
+	{
+		if (packet.sError != 0)
+			return;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null || pGuild.pGWar == null)
+			return;
+		cGuild.cTeamGWar pTeam = pGuild.pGWar.GetTeamGWar(packet.lGuildSeq.n, packet.lUserSeq.n);
+		if (pTeam == null)
+			return;
+		cGuild.cRankGWar pRank = pTeam.GetRankGWar(packet.lUserSeq.n, packet.lEnemySeq.n, packet.iPvpKey.n, packet.btSlot.n);
+		if (pRank == null)
+		{
+			pRank = new cGuild.cRankGWar();
+			pTeam.lstRankGWar.Add(pRank);
+		}
+		pRank.lUserSeq = packet.lUserSeq.n;
+		pRank.lEnemySeq = packet.lEnemySeq.n;
+		pRank.iPvpKey = packet.iPvpKey.n;
+		pRank.btSlot = packet.btSlot.n;
+		pRank.bPvpResult = packet.bPvpResult.b;
+		pRank.bPvpWin = packet.bPvpWin.b;
+		pRank.iPoint = packet.iPoint.n;
+		pRank.dtPvpDate = packet.dtPvpDate.time;
+		if (pRank.bPvpWin)
+			pTeam.iPoint += pRank.iPoint;
+		RefreshGuildWar();
+	}
+
+	void ProcessCS_C_GUILD_SKILL_CONTRIBUTE(CChatPacket.CS_C_GUILD_SKILL_CONTRIBUTE packet)
+	{
+		if (packet.sError != 0)
+			return;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null)
+			return;
+		if (pGuild.pGSkill == null)
+			pGuild.pGSkill = new cGuild.cGSkill();
+		cGuild.cSkill pSkill = pGuild.pGSkill.GetGuildSkill(packet.iIndex.n);
+		if (pSkill == null)
+		{
+			pSkill = new cGuild.cSkill();
+			pSkill.iIndex = packet.iIndex.n;
+			pGuild.pGSkill.lstSkill.Add(pSkill);
+		}
+		pSkill.iLevel = packet.iLevel.n;
+		pSkill.iExperience = packet.iExperience.n;
+		pGuild.iLevel = packet.iGuildLevel.n;
+		CChildUI pChild = m_CUI.GetChildUI(CChildUI.EChildID.guildSkill);
+		if (pChild != null)
+			((CChildGuildSkillUI)pChild).ResetDisplay();
+	}
+
+	void ProcessCS_C_GUILD_SKILL_SPIRIT(CChatPacket.CS_C_GUILD_SKILL_SPIRIT packet)
+	{
+		if (packet.sError != 0)
+			return;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null)
+			return;
+		pGuild.iPoint = packet.iPoint.n;
+		RefreshGuildInfo(pGuild);
+	}
+
+	void ProcessCS_C_GUILD_COOP_PROCESS(CChatPacket.CS_C_GUILD_COOP_PROCESS packet)
+	{
+		if (packet.sError != 0)
+			return;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null || pGuild.pGCoop == null)
+			return;
+		pGuild.pGCoop.eProcess = (cGuild.cGCoop.e_Process)packet.btProcess.n;
+		RequestGuildCoopInfo(false, true);
+	}
+
+	/// <summary>btType 0: the guild's total damage, 1: the damage of all guilds.</summary>
+	void ProcessCS_C_GUILD_COOP_DAMAGE(CChatPacket.CS_C_GUILD_COOP_DAMAGE packet)
+	{
+		if (packet.sError != 0)
+			return;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null || pGuild.pGCoop == null)
+			return;
+		if (packet.btType.n == 0)
+			GetCoopRankUser(COptionControl.e_CoopRank.guild).biDamage = new BigInteger(packet.strDamage.str);
+		else
+			pGuild.pGCoop.biDamageAll = new BigInteger(packet.strDamage.str);
+		RefreshCoopUI();
+	}
+
+	void ProcessCS_C_GUILD_SKILL_RESERVE_SET(CChatPacket.CS_C_GUILD_SKILL_RESERVE_SET packet)
+	{
+		if (packet.sError != 0)
+			return;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null)
+			return;
+		if (pGuild.pGSkill == null)
+			pGuild.pGSkill = new cGuild.cGSkill();
+		CChatPacket.PackGuildSkillReserve pack = packet.packGuildSkillReserve;
+		cGuild.cReservePair pPair = pGuild.pGSkill.GetReservePair(pack.lSeq.n);
+		if (pPair == null)
+		{
+			pPair = new cGuild.cReservePair();
+			pGuild.pGSkill.lstReservePair.Add(pPair);
+		}
+		pPair.server.lSeq = pack.lSeq.n;
+		pPair.server.iIndex = pack.iIndex.n;
+		pPair.server.dtTime = pack.dtTime.time;
+		pPair.server.bAfterNoon = pack.bAfterNoon.b;
+		pPair.server.btHour = pack.btHour.n;
+		pPair.server.btMinute = pack.btMinute.n;
+		pPair.server.SetRepeat(new bool[] { pack.bRepeat0.b, pack.bRepeat1.b, pack.bRepeat2.b, pack.bRepeat3.b, pack.bRepeat4.b, pack.bRepeat5.b, pack.bRepeat6.b });
+		pPair.ServerToClient();
+		RefreshReserveUI();
+	}
+
+	void ProcessCS_C_GUILD_SKILL_RESERVE_REMOVE(CChatPacket.CS_C_GUILD_SKILL_RESERVE_REMOVE packet)
+	{
+		if (packet.sError != 0)
+			return;
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null || pGuild.pGSkill == null)
+			return;
+		pGuild.pGSkill.RemoveReservePair(packet.lSeq.n);
+		RefreshReserveUI();
+	}
+
+	void RefreshReserveUI()
+	{
+		CChildUI pChild = m_CUI.GetChildUI(CChildUI.EChildID.guildSkillReserve);
+		if (pChild != null)
+			((CChildGuildSkillReserveUI)pChild).ResetDisplay();
+	}
+
+	void ProcessCS_C_GUILD_NEWRAID_ALARM(CChatPacket.CS_C_GUILD_NEWRAID_ALARM packet)
+	{
+		if (packet.sError != 0)
+			return;
+		CSingleton<CGlobalUI>.Instance.bNewRaidClosed = packet.bNewRaidClosed.b;
 	}
 }

@@ -79,7 +79,7 @@ public class IgaworksManager : MonoBehaviour
 		string strCV = cv [1];
 		string[] quantity = strArray[2].Split('=');
 		string strQuantity = quantity [1];
-		mOnGetRewardInfo(strCampaignName, strCampaignKey, strCV, strQuantity, strRewardKey);
+		mOnGetRewardInfo(strCampaignKey, strCampaignName, strQuantity, strCV, strRewardKey);
 	}
 	public void HandleOnRewardCompleteResult(string rewardCompleteResult)
 	{

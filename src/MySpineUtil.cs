@@ -1,6 +1,4 @@
 using UnityEngine;
-using Spine.Unity;
-using Spine;
 
 public struct stSimpleTutorialProcess
 {

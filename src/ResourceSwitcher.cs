@@ -471,7 +471,7 @@ public static class ResourceSwitcher
 		{
 			DefaultSetting info = new DefaultSetting();
 			
-			info.url		= "http://cdn.example/dbh_global";
+			info.url		= CDefine.PATCH_SERVER_URL;
 			info.port		= 0;
 			info.addInfo_1	= "0_patch_android";
 
@@ -482,8 +482,8 @@ public static class ResourceSwitcher
 		{
 			DefaultSetting info = new DefaultSetting();
 			
-			info.url		= "203.0.113.10";
-			info.port		= 8003;
+			info.url		= CDefine.VERSION_SERVER_ADDRESS;
+			info.port		= CDefine.VERSION_SERVER_PORT;
 			info.addInfo_1	= "";
 
 			m_dicDefaultAccessServer.Add("version", info);
@@ -493,8 +493,8 @@ public static class ResourceSwitcher
 		{
 			DefaultSetting info = new DefaultSetting();
 			
-			info.url		= "192.168.10.5";
-			info.port		= 8801;
+			info.url		= CDefine.CHAT_SERVER_ADDRESS;
+			info.port		= CDefine.CHAT_SERVER_PORT;
 			info.addInfo_1	= string.Empty;
 
 			m_dicDefaultAccessServer.Add("chat", info);

@@ -8,6 +8,7 @@ using UnityEngine.UI;
 
 
 public class SelectServerManager : MonoBehaviour {
+	public static SelectServerManager newInstance { get { return CSingletonMono<SelectServerManager>.newInstance; } }
 
 	CUI m_CUI;
 	stServerInfo m_sTempServerInfo;

@@ -122,7 +122,8 @@ public class cEvent {
 		alarm,
 		cashdouble,
 		halloween,
-		loginseven
+		loginseven,
+		none,
 	}
 
 	/// <summary>

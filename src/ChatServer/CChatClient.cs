@@ -3,8 +3,6 @@ namespace ChatServer
 	using System;
 	using System.Collections.Generic;
 	using NetworkLibrary;
-	using NetworkLibrary.Packet;
-	using NetworkLibrary.PacketType;
 	using ChatServer;
 	using ScottGarland;
 

@@ -1,5 +1,4 @@
 using NetworkLibrary;
-using NetworkLibrary.PacketType;
 
 namespace ChatServer
 {

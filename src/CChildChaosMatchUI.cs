@@ -1,0 +1,89 @@
+using UnityEngine;
+using SimpleJSON;
+
+/// <summary>Chaos (cave of desire) match popup: the player's chaos state, tickets, opponent and ranking.</summary>
+public class CChildChaosMatchUI : CChildUI
+{
+	const string strIndex = "_chaos";
+
+	public void Start()
+	{
+		if (m_CUI.GetUI("popup_chaos_match_Panel(Clone)" + strIndex) == null)
+		{
+			GameObject go = (GameObject)Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_chaos_match_Panel"));
+			m_CUI.AddDynamicUI(go.transform, "Anchor", strIndex);
+			m_CUI.AddPopupUI(go.name, EChildID.chaosmatch);
+		}
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_close", strIndex), m_CUI);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_close", strIndex), "RemovePopupUI");
+		CSingletonMono<ChaosRankManager>.newInstance.RequestChaosInfo();
+		ResetDisplay();
+	}
+
+	public override bool Escape()
+	{
+		return false;
+	}
+
+	public void ResetDisplay()
+	{
+		cPVPInfo pInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pChaosInfo;
+		m_CUI.EditUILabelText(m_CUI.SbString("txt_chaos_point", strIndex), pInfo.iPoint.ToString());
+		m_CUI.EditUILabelText(m_CUI.SbString("txt_chaos_rank", strIndex), m_CUI.SbString(pInfo.iRank, "/", pInfo.iUserCount));
+		m_CUI.EditUILabelText(m_CUI.SbString("txt_chaos_win", strIndex), m_CUI.SbString(pInfo.iPvpWin, "/", pInfo.iPvpLose));
+		ResetDisplayTicket();
+	}
+
+	public void ResetDisplayTicket()
+	{
+		cPVPInfo pInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pChaosInfo;
+		m_CUI.EditUILabelText(m_CUI.SbString("txt_chaos_ticket", strIndex), m_CUI.SbString(pInfo.iPvpCount, "/", pInfo.iPvpMaxCount));
+	}
+
+	public void ResetPvpRank()
+	{
+		ResetDisplay();
+	}
+
+	public void ResetRewardUI()
+	{
+		ResetDisplayTicket();
+	}
+
+	/// <summary>After the clock refresh: spends a ticket on the matched opponent (cmd=chaosstart) and loads the fight.</summary>
+	public void ResponseGoChaos()
+	{
+		cPVPInfo pInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pChaosInfo;
+		WWWForm form = new WWWForm();
+		form.AddField("cmd", "chaosstart");
+		form.AddField("userseq", CSingleton<CClient>.Instance.pUser.lUserSeq.ToString());
+		form.AddField("enemyseq", pInfo.lEnemySeq.ToString());
+		form.AddField("pvpkey", pInfo.iPvpKey);
+		CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, form.data, ResponseChaosStart, false, 30010));
+		CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, m_CUI);
+	}
+
+	void ResponseChaosStart(string data)
+	{
+		m_CUI.EH_btn_popup_empty();
+		cPVPInfo pInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pChaosInfo;
+		JSONNode node = JSON.Parse(data);
+		int iResultCode = 0;
+		for (int i = 0; i < node.Count; i++)
+		{
+			for (int j = 0; j < node[i].Count; j++)
+			{
+				iResultCode = int.Parse((string)node[i][j]["iResultCode"]);
+				if (iResultCode != 1)
+					continue;
+				pInfo.iPvpCount = int.Parse((string)node[i][j]["iPvpCount"]);
+				pInfo.lPvpCountDateKey = long.Parse((string)node[i][j]["lPvpCountDateKey"]);
+			}
+		}
+		if (iResultCode != 1)
+			return;
+		CSingleton<CClient>.Instance.pGameMode.fStartTime = Time.time;
+		CSingleton<CFileControl>.Instance.SaveFile(false);
+		m_CUI.requestNetworkStateLoadScene();
+	}
+}

@@ -1,0 +1,5 @@
+
+/// <summary>Event link panel.</summary>
+public class CChildEventLinkUI : CChildUI
+{
+}

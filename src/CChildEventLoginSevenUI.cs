@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>Seven-day login event panel.</summary>
+public class CChildEventLoginSevenUI : CChildUI
+{
+	/// <summary>Redraws the lists of this panel from their data.</summary>
+	public void ResetDisplay()
+	{
+		UIReuseGrid[] pGrids = GetComponentsInChildren<UIReuseGrid>(true);
+		for (int i = 0; i < pGrids.Length; i++)
+			pGrids[i].UpdateAllCellData();
+	}
+}

@@ -1,0 +1,5 @@
+
+/// <summary>Guild artifact help panel.</summary>
+public class CChildGuildRelicHelpUI : CChildUI
+{
+}

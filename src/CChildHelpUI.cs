@@ -1,0 +1,5 @@
+
+/// <summary>Help panel.</summary>
+public class CChildHelpUI : CChildUI
+{
+}

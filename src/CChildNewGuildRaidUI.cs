@@ -1,0 +1,5 @@
+
+/// <summary>New guild raid panel.</summary>
+public class CChildNewGuildRaidUI : CChildUI
+{
+}

@@ -1,0 +1,5 @@
+
+/// <summary>Team buff panel.</summary>
+public class CChildTeamBuffUI : CChildUI
+{
+}

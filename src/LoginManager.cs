@@ -1,0 +1,140 @@
+using UnityEngine;
+
+/// <summary>
+/// Sign-in to the platform's game service and the cloud save menu. The service answers through
+/// AndroidManager (onInitGooglePlayComplete); a request made before sign-in is carried out once
+/// it succeeds.
+/// </summary>
+public class LoginManager : CSingletonMono<LoginManager>
+{
+	public enum e_CloudType
+	{
+		save,
+		load,
+	}
+
+	public enum e_GoogleLogin
+	{
+		option,
+		showGoogleMenu,
+		showAchievement,
+		showLeaderboard,
+	}
+
+	/// <summary>A cloud load has replaced the local data this session; local saving stops.</summary>
+	public bool m_bCloudLoadOK;
+
+	CUI m_pUI;
+	bool m_bGoogleLogin;
+	bool m_bCloudAfterLogin;
+	e_GoogleLogin m_eGoogleLogin = e_GoogleLogin.option;
+	e_CloudType m_eCloudType = e_CloudType.load;
+
+	const string CLOUD_SAVE_PANEL = "demong_cloud_set";
+	const string CLOUD_LOAD_PANEL = "demong_cloud_load_set";
+
+	public bool bGoogleLogin
+	{
+		get { return m_bGoogleLogin; }
+	}
+
+	public void SetUI(CUI pUI)
+	{
+		m_pUI = pUI;
+	}
+
+	/// <summary>
+	/// True when signed in. Otherwise asks the service to sign in (eLogin says what for) and
+	/// returns false; the caller stops there.
+	/// </summary>
+	public bool EH_btn_Login_GooglePlay(e_GoogleLogin eLogin)
+	{
+		m_eGoogleLogin = eLogin;
+		if (m_bGoogleLogin)
+			return true;
+
+		AndroidManager.Instance.SetGoogleApiClientLogin();
+		return false;
+	}
+
+	/// <summary>The service's answer to a sign-in request.</summary>
+	public void onInitGooglePlayComplete(bool bSuccess)
+	{
+		m_bGoogleLogin = bSuccess;
+		if (bSuccess && m_bCloudAfterLogin)
+		{
+			m_bCloudAfterLogin = false;
+			StartCloud();
+		}
+		m_bCloudAfterLogin = false;
+	}
+
+	/// <summary>
+	/// Cloud save / load button: the button's data says which. Signs in first when needed, then
+	/// syncs the server time and goes on in CloudAfterProcess.
+	/// </summary>
+	public void EH_btn_Cloud(object data)
+	{
+		GameObject go = data as GameObject;
+		if (m_pUI != null && go != null)
+		{
+			object pType = m_pUI.GetUIData(go.name, UIButtonMessage.Trigger.OnClick);
+			if (pType is e_CloudType)
+				m_eCloudType = (e_CloudType)pType;
+		}
+
+		if (EH_btn_Login_GooglePlay(e_GoogleLogin.option) == false)
+		{
+			m_bCloudAfterLogin = true;
+			return;
+		}
+		StartCloud();
+	}
+
+	void StartCloud()
+	{
+		if (m_pUI != null)
+			CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, m_pUI);
+		CSingletonMono<CWebManager>.newInstance.ReTimeServerForCloud();
+	}
+
+	/// <summary>After the time sync: uploads the save, or fetches the cloud saves to load one.</summary>
+	public void CloudAfterProcess()
+	{
+		if (m_eCloudType == e_CloudType.save)
+			CSingleton<CFileControl>.Instance.SaveFile(true, false);
+		else
+			CSingleton<CFileControl>.Instance.StartPreShowCloudData(CFileControl.e_PreShowDataUI.load);
+	}
+
+	/// <summary>
+	/// Shows the cloud panel of the current kind with the newest cloud save's time (bShow), or
+	/// closes it.
+	/// </summary>
+	public void PopupCloudMenu(bool bShow)
+	{
+		if (m_pUI == null)
+			return;
+
+		string strPanel = m_eCloudType == e_CloudType.save ? CLOUD_SAVE_PANEL : CLOUD_LOAD_PANEL;
+		string strClone = strPanel + "(Clone)";
+		if (bShow == false)
+		{
+			if (m_pUI.GetUI(strClone) != null)
+				m_pUI.RemovePopupUI(strClone, true);
+			return;
+		}
+
+		if (m_pUI.GetUI(strClone) == null)
+		{
+			GameObject goPanel = (GameObject)Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/" + strPanel));
+			m_pUI.AddDynamicUI(goPanel.transform, "Anchor");
+			m_pUI.AddPopupUI(goPanel.name, CChildUI.EChildID.none);
+		}
+		m_pUI.EditButtonLinkScript("Btt_cloud_close", m_pUI, UIButtonMessage.Trigger.OnClick);
+		m_pUI.EditButtonLinkFunction("Btt_cloud_close", "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
+
+		var lstCloudData = CSingleton<CFileControl>.Instance.GetCloudData();
+		m_pUI.EditUILabelText("txt_cloud_date", lstCloudData.Count > 0 ? lstCloudData[0].dateTime.ToString() : string.Empty);
+	}
+}

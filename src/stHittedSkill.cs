@@ -1,0 +1,14 @@
+// 몬스터가 맞았을 때 확률로 쓰는 스킬
+public class stHittedSkill
+{
+    public enum e_Type
+    {
+        normal_att,
+        skill_att,
+        weak_att,
+    }
+
+    public float fAttackPercent;
+    public int iAttackCount;
+    public int iAttackUseSkill;
+}

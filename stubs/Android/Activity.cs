@@ -1,0 +1,55 @@
+// Stand-in for the game's Android activity (com.unity3d.player.UnityPlayer.currentActivity), the
+// Java side that AndroidManager and BillingManager call through AndroidJavaObject. It answers as
+// the Java side does, by return value or by a UnitySendMessage-style callback to the
+// "AndroidManager" / "BillingManager" objects, for this machine: the network is up (the game's
+// servers are on loopback), every permission is granted, nobody is signed in to Google Play, no
+// blocked app runs, and the store answers every purchase unpaid ("failed"; a restore finds
+// nothing: "empty"). Calls with no answer on this machine (alarms, vibration, sharing, FX) do nothing.
+using UnityEngine;
+
+namespace AndroidPlatform
+{
+	public static class Activity
+	{
+		public const string CLASS_NAME = "com.unity3d.player.UnityPlayer.currentActivity";
+
+		// Test hook, set by tests only: the purchase text ("purchaseJson|signature") that doPurchase
+		// answers instead of "failed".
+		public static string TestPurchaseResult;
+
+		public static object Call(string className, string methodName, object[] args)
+		{
+			if (className != CLASS_NAME)
+				return null;
+
+			switch (methodName)
+			{
+				case "requestDirectCheckNetworkState":	return true;
+				case "IsPermissionStorage":				return "YES";
+				case "IsConnectedGoogleApiClient":		return false;
+				case "getLinkEventParentUID":			return string.Empty;
+				case "requestRunningApp":				return string.Empty;
+
+				case "requestCheckNetworkState":	Send("AndroidManager", "onCheckNetworkState" + args[0], "TYPE_ETHERNET"); break;
+				case "checkPermission":				Send("AndroidManager", "onCheckPermissionAll", "YES"); break;
+				case "checkPermissionMovie":		Send("AndroidManager", "onCheckPermissionMovie", "YES"); break;
+				case "checkPermissionAccount":		Send("AndroidManager", "onCheckPermissionAccount", "YES"); break;
+				case "checkPermissionCloud":		Send("AndroidManager", "onCheckPermissionCloud", "YES"); break;
+				case "checkPermissionStorage":		Send("AndroidManager", "onCheckPermissionStorage", "YES"); break;
+				case "SetGoogleApiClientLogin":		Send("AndroidManager", "ResultSetGoogleApiClientLogin", "failed"); break;
+				case "savedGamesLoad":				Send("AndroidManager", "ResultSetGoogleApiClientLoadFailed", "failed"); break;
+				case "savedGamesUpdate":			Send("AndroidManager", "ResultSetGoogleApiClientSave", "failed"); break;
+				case "doPurchase":					Send("BillingManager", "PurchaseCallback_Google", TestPurchaseResult ?? "failed"); break;
+				case "doCheckPurchase":				Send("BillingManager", "PurchaseCallback_Google", "empty"); break;
+			}
+			return null;
+		}
+
+		private static void Send(string strObject, string strMethod, string strValue)
+		{
+			GameObject go = GameObject.Find(strObject);
+			if (go != null)
+				go.SendMessage(strMethod, strValue, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+}

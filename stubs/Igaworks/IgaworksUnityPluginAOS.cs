@@ -1,0 +1,72 @@
+// Stand-in for the IGAWorks plugin (IgaworksUnityAOS: Adpopcorn offerwall, coupons, user id) as
+// IgaworksManager and the screens call it. The offerwall opens but no campaign is completed here,
+// so nothing is rewarded; the coupon dialog takes no coupon. Reward results go, as the plugin sends
+// them, to the IgaworksManager object's HandleOnRewardRequestResult / HandleOnRewardCompleteResult
+// ("key=value" pairs joined by '&').
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace IgaworksUnityAOS
+{
+	public static class IgaworksUnityPluginAOS
+	{
+		public delegate void SendCouponSucceedDelegate(string msg, int itemKey, string itemName, long quantity);
+
+		public static SendCouponSucceedDelegate OnSendCouponSucceed;
+		public static bool bInit;
+
+		public static void InitPlugin() { bInit = true; }
+
+		public static class Common
+		{
+			public static string userId;
+			public static void setUserId(string strUserId) { userId = strUserId; }
+		}
+
+		public static class Coupon
+		{
+			public static void showCouponDialog(bool bShow) { }
+		}
+
+		public static class Adpopcorn
+		{
+			public const string CALLBACK_OBJECT = "IgaworksManager";
+
+			// Completed campaigns whose reward was not given yet: reward key -> request result text.
+			private static readonly Dictionary<string, string> s_dicPending = new Dictionary<string, string>();
+
+			public static void openOfferwall() { }
+
+			public static void getClientPendingRewardItems()
+			{
+				foreach (string strResult in new List<string>(s_dicPending.Values))
+					Send("HandleOnRewardRequestResult", strResult);
+			}
+
+			/// <summary>Confirms (success=1) a pending reward once; an unknown key answers success=0.</summary>
+			public static void didGiveRewardItem(string cv, string rewardKey)
+			{
+				bool bSuccess = rewardKey != null && s_dicPending.Remove(rewardKey);
+				Send("HandleOnRewardCompleteResult", "success=" + (bSuccess ? 1 : 0) + "&code=&message=&reward_key=" + rewardKey);
+			}
+
+			// Test hook, called by tests only: the player completes a campaign in the offerwall.
+			public static void TestCompleteCampaign(string campaignKey, string campaignName, int quantity)
+			{
+				string strRewardKey = Guid.NewGuid().ToString("N");
+				string strResult = "result=1&message=&quantity=" + quantity + "&item_key=&campaign_key=" + campaignKey +
+					"&campaign_name=" + campaignName + "&reward_key=" + strRewardKey + "&cv=0";
+				s_dicPending[strRewardKey] = strResult;
+				Send("HandleOnRewardRequestResult", strResult);
+			}
+
+			private static void Send(string strMethod, string strValue)
+			{
+				GameObject go = GameObject.Find(CALLBACK_OBJECT);
+				if (go != null)
+					go.SendMessage(strMethod, strValue, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+	}
+}

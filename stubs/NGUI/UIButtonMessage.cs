@@ -1,0 +1,52 @@
+// Stand-in for NGUI's UIButtonMessage: on its trigger it sends functionName to target (or to its own
+// GameObject) with the clicked GameObject, as NGUI does. The host delivers OnClick/OnPress/... through SendMessage.
+using UnityEngine;
+
+public class UIButtonMessage : MonoBehaviour
+{
+	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick, OnActivate, OnDeactivate }
+
+	public GameObject target;
+	public string functionName;
+	public Trigger trigger = Trigger.OnClick;
+	public bool includeChildren = false;
+
+	void OnHover(bool isOver)
+	{
+		if (enabled && ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut))) Send();
+	}
+
+	void OnPress(bool isPressed)
+	{
+		if (enabled && ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease))) Send();
+	}
+
+	void OnActivate(bool isActive)
+	{
+		if (enabled && ((isActive && trigger == Trigger.OnActivate) || (!isActive && trigger == Trigger.OnDeactivate))) Send();
+	}
+
+	void OnClick() { if (enabled && trigger == Trigger.OnClick) Send(); }
+
+	void OnDoubleClick() { if (enabled && trigger == Trigger.OnDoubleClick) Send(); }
+
+	void Send()
+	{
+		if (string.IsNullOrEmpty(functionName)) return;
+		// A disabled button takes no input, so its messages are not sent (NGUI turns its collider off).
+		UIButton button = GetComponent<UIButton>();
+		if (button != null && !button.isEnabled) return;
+		if (target == null) target = gameObject;
+
+		if (includeChildren)
+		{
+			Transform[] transforms = target.GetComponentsInChildren<Transform>();
+			for (int i = 0; i < transforms.Length; ++i)
+				transforms[i].gameObject.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+		}
+		else
+		{
+			target.SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+}
