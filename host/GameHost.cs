@@ -15,7 +15,7 @@ using UnityEngine.SceneManagement;
 /// game's addresses at them, sets the folders, packs the tables, builds each scene the game loads
 /// (its view and its driver components), steps frames and plays typed touches.
 /// </summary>
-public class GameHost
+public static class GameHost
 {
 	/// <summary>Scene name -> its driver components (type names in Assembly-CSharp).</summary>
 	public static readonly Dictionary<string, string[]> SceneTable = new Dictionary<string, string[]>
@@ -31,25 +31,33 @@ public class GameHost
 	};
 
 	public const string ServerHost = "127.0.0.1";
-	public string DataRoot { get; private set; }
-	public string RunDir { get; private set; }
-	public int HttpPort { get; private set; }
-	public int ChatPort { get; private set; }
+	public static string DataRoot { get; private set; }
+	public static string RunDir { get; private set; }
+	public static int HttpPort { get; private set; }
+	public static int ChatPort { get; private set; }
 	/// <summary>Real milliseconds each frame waits, so that replies from the servers can arrive.</summary>
-	public int FrameDelayMs = 2;
+	public static int FrameDelayMs = 2;
 	/// <summary>Frames run after each typed command, so that coroutines go on.</summary>
-	public int IdleFrames = 5;
-	public readonly List<string> Messages = new List<string>();
+	public static int IdleFrames = 5;
+	public static readonly List<string> Messages = new List<string>();
 
 	static readonly Assembly s_game = typeof(CDefine).Assembly;
-	MethodInfo m_stopServers;
+	static MethodInfo s_stopServers;
 
-	public string Scene => SceneManager.GetActiveScene().name;
+	public static string Scene => SceneManager.GetActiveScene().name;
 
-	/// <summary>Starts everything and loads the first scene.</summary>
-	public void Start(string strFirstScene = "Title", string strRunDir = null)
+	/// <summary>
+	/// Starts a fresh game in strRunDir (default: setting GAME_DATA_DIR, else ./run): the servers
+	/// (once per process), a reset engine and game singletons, the packed tables, the first scene.
+	/// </summary>
+	public static void Start(string strRunDir = null, string strFirstScene = "Title")
 	{
-		StartServers();
+		if (s_stopServers == null && HttpPort == 0)
+			StartServers();
+		typeof(EngineLoop).GetMethod("Reset")?.Invoke(null, null);
+		EngineLoop.QuitRequested = false;
+		ClearSingletons();
+		Messages.Clear();
 		DataRoot = Path.Combine(AppContext.BaseDirectory, "data");
 		RunDir = Path.GetFullPath(strRunDir ?? Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.Combine(Directory.GetCurrentDirectory(), "run"));
 		string strStreaming = Path.Combine(RunDir, "StreamingAssets");
@@ -60,12 +68,14 @@ public class GameHost
 		Frames(1);
 	}
 
-	public void Stop()
+	public static void Stop()
 	{
-		m_stopServers?.Invoke(null, null);
+		s_stopServers?.Invoke(null, null);
+		s_stopServers = null;
+		HttpPort = 0;
 	}
 
-	void StartServers()
+	static void StartServers()
 	{
 		HttpPort = Port("GAME_HTTP_PORT");
 		ChatPort = Port("GAME_CHAT_PORT");
@@ -76,9 +86,22 @@ public class GameHost
 		else
 		{
 			tServers.GetMethod("Start").Invoke(null, new object[] { ServerHost, HttpPort, ChatPort });
-			m_stopServers = tServers.GetMethod("Stop");
+			s_stopServers = tServers.GetMethod("Stop");
 		}
 		CDefine.SetServers(ServerHost, (ushort)HttpPort, (ushort)ChatPort);
+	}
+
+	/// <summary>Forgets every CSingleton / CSingletonMono instance, so the next use makes a new one.</summary>
+	static void ClearSingletons()
+	{
+		foreach (Type t in s_game.GetTypes().Concat(typeof(MonoBehaviour).Assembly.GetTypes()))
+			foreach (Type tGeneric in new[] { typeof(CSingleton<>), typeof(CSingletonMono<>) })
+			{
+				if (t.IsGenericTypeDefinition || t.IsAbstract && t.IsSealed)
+					continue;
+				try { tGeneric.MakeGenericType(t).GetField("s_pInstance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null); }
+				catch (Exception) { }
+			}
 	}
 
 	static int Port(string strSetting)
@@ -94,40 +117,48 @@ public class GameHost
 	}
 
 	/// <summary>
-	/// Unity's build step for StreamingAssets: copies data/StreamingAssets to the run folder,
-	/// writing the files named in keys.txt ("plain-file packed-file key") CBitcryptor-encrypted.
+	/// Unity's build step for StreamingAssets: each line of data/StreamingAssets/keys.txt
+	/// ("relative-path key-prefix [CEncryptor]") turns the plain relative-path.xml into the run
+	/// folder's relative-path, encrypted with key prefix + file name without extension (CBitcryptor
+	/// unless marked). Other files are copied as they are.
 	/// </summary>
 	static void PackTables(string strFrom, string strTo)
 	{
 		Directory.CreateDirectory(strTo);
 		if (!Directory.Exists(strFrom))
 			return;
-		var dicKeys = new Dictionary<string, string[]>();
+		var setPacked = new HashSet<string> { "keys.txt" };
 		string strKeys = Path.Combine(strFrom, "keys.txt");
-		if (File.Exists(strKeys))
-			foreach (string strLine in File.ReadAllLines(strKeys))
-			{
-				string[] tok = strLine.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-				if (tok.Length == 3 && !tok[0].StartsWith("#"))
-					dicKeys[tok[0]] = tok;
-			}
+		foreach (string strLine in File.Exists(strKeys) ? File.ReadAllLines(strKeys) : new string[0])
+		{
+			string[] tok = strLine.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if (tok.Length < 2 || tok[0].StartsWith("#"))
+				continue;
+			string strPlain = Path.Combine(strFrom, tok[0] + ".xml");
+			if (!File.Exists(strPlain))
+				continue;
+			setPacked.Add(tok[0] + ".xml");
+			string strOut = Path.Combine(strTo, tok[0]);
+			Directory.CreateDirectory(Path.GetDirectoryName(strOut));
+			string strKey = tok[1] + Path.GetFileNameWithoutExtension(tok[0]);
+			if (tok.Length > 2 && tok[2] == "CEncryptor")
+				CEncryptor.EncryptByteToFile(File.ReadAllBytes(strPlain), strOut, strKey);
+			else
+				CBitcryptor.EncryptByteToFile(File.ReadAllBytes(strPlain), strOut, strKey);
+		}
 		foreach (string strFile in Directory.GetFiles(strFrom, "*", SearchOption.AllDirectories))
 		{
 			string strRel = Path.GetRelativePath(strFrom, strFile).Replace('\\', '/');
-			if (strRel == "keys.txt")
+			if (setPacked.Contains(strRel))
 				continue;
-			string[] tok;
-			string strOut = Path.Combine(strTo, dicKeys.TryGetValue(strRel, out tok) ? tok[1] : strRel);
+			string strOut = Path.Combine(strTo, strRel);
 			Directory.CreateDirectory(Path.GetDirectoryName(strOut));
-			if (tok != null)
-				CBitcryptor.EncryptByteToFile(File.ReadAllBytes(strFile), strOut, tok[2]);
-			else
-				File.Copy(strFile, strOut, true);
+			File.Copy(strFile, strOut, true);
 		}
 	}
 
 	/// <summary>Builds a scene: its view data/Views/Scenes/NAME.txt (the UI root) and its drivers.</summary>
-	void BuildScene(string strScene)
+	static void BuildScene(string strScene)
 	{
 		string strName = strScene.StartsWith("5_") ? strScene.Substring(2) : strScene;
 		GameObject goView = EngineLoop.BuildView("Scenes/" + strName);
@@ -153,16 +184,21 @@ public class GameHost
 			if (f != null && goView != null)
 				f.SetValue(c, goView);
 		}
+		// The scene's buttons that name a function without a target send it to the scene's script.
+		if (goView != null)
+			foreach (UIButtonMessage msg in goView.GetComponentsInChildren<UIButtonMessage>(true))
+				if (msg.target == null && !string.IsNullOrEmpty(msg.functionName))
+					msg.target = go;
 		go.SetActive(true);
 	}
 
-	void Say(string strMessage)
+	static void Say(string strMessage)
 	{
 		Messages.Add(strMessage);
 		Console.Error.WriteLine("host: " + strMessage);
 	}
 
-	public void Frames(int iCount)
+	public static void Frames(int iCount)
 	{
 		for (int i = 0; i < iCount && !EngineLoop.QuitRequested; ++i)
 		{
@@ -173,7 +209,7 @@ public class GameHost
 	}
 
 	/// <summary>Runs one typed command and returns what it prints.</summary>
-	public string Command(string strLine)
+	public static string Run(string strLine)
 	{
 		string[] tok = strLine.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 		if (tok.Length == 0)
@@ -201,6 +237,14 @@ public class GameHost
 					return "no active input " + (tok.Length > 1 ? tok[1] : string.Empty) + "\n";
 				input.value = tok.Length > 2 ? tok[2] : string.Empty;
 				break;
+			case "tap":
+				// A touch on the screen itself: began for a frame, ended for a frame.
+				Input.touches = new[] { new Touch { fingerId = 0, phase = TouchPhase.Began, tapCount = 1 } };
+				Frames(1);
+				Input.touches = new[] { new Touch { fingerId = 0, phase = TouchPhase.Ended, tapCount = 1 } };
+				Frames(1);
+				Input.touches = new Touch[0];
+				break;
 			case "ui":
 				strResult = Screen();
 				break;
@@ -208,7 +252,7 @@ public class GameHost
 				EngineLoop.QuitRequested = true;
 				return string.Empty;
 			default:
-				return "commands: frames N, click NAME, press NAME, release NAME, type NAME TEXT, ui, quit\n";
+				return "commands: frames N, click NAME, press NAME, release NAME, type NAME TEXT, tap, ui, quit\n";
 		}
 		Frames(IdleFrames);
 		return strResult;
@@ -229,7 +273,7 @@ public class GameHost
 	public static GameObject FindActive(string strName) => AllActive().FirstOrDefault(g => g.name == strName);
 
 	/// <summary>The scene and every active widget: labels with their text, sprites with their sprite, buttons.</summary>
-	public string Screen()
+	public static string Screen()
 	{
 		var sb = new StringBuilder("scene " + Scene + "\n");
 		foreach (GameObject go in AllActive())

@@ -2,24 +2,23 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// `dotnet run --project host`: starts the game at the title and reads one command a line from
-/// standard input (frames N, click NAME, press NAME, release NAME, type NAME TEXT, ui, quit).
+/// `dotnet run --project host`: starts the game at the title and runs one command a line from
+/// standard input (frames N, click NAME, press NAME, release NAME, type NAME TEXT, tap, ui, quit).
 /// </summary>
 public static class Program
 {
 	public static int Main(string[] args)
 	{
-		var host = new GameHost();
-		host.Start(args.Length > 0 ? args[0] : "Title");
-		host.Frames(30);
-		Console.WriteLine("scene " + host.Scene);
+		GameHost.Start(null, args.Length > 0 ? args[0] : "Title");
+		GameHost.Frames(30);
+		Console.WriteLine("scene " + GameHost.Scene);
 		string strLine;
 		while (!EngineLoop.QuitRequested && (strLine = Console.ReadLine()) != null)
 		{
-			Console.Write(host.Command(strLine));
+			Console.Write(GameHost.Run(strLine));
 			Console.Out.Flush();
 		}
-		host.Stop();
+		GameHost.Stop();
 		return 0;
 	}
 }

@@ -366,6 +366,11 @@ public class CAnimatorController : MonoBehaviour
 		return 0.0f;
 	}
 
+	public void SetAnimState(e_State eState, bool bSkillMotion = false)
+	{
+		SetAnimState((int)eState, bSkillMotion);
+	}
+
 	public void SetAnimState(int iState, bool bSkillMotion = false)
 	{
 		if( !gameObject.activeInHierarchy || !enabled )

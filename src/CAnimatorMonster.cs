@@ -725,7 +725,7 @@ public class CAnimatorMonster : CAnimatorController
 		// Goes back to walking when the earlier state was Idle with move speed 1, or Move with
 		// move speed 0. Otherwise it falls back to the directional state.
 		if(m_iPrevState == (int)e_State.Idle && pAnimator.GetFloat("fMoveSpeed") == 1f ||
-		   m_iPrevState == (int)e_State.Move && pAnimator.GetFloat("fMoveSpeed") == 0f)
+		   m_iPrevState == (int)e_State.Walk && pAnimator.GetFloat("fMoveSpeed") == 0f)
 		{
 			Walk();
 			return true;

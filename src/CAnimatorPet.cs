@@ -198,7 +198,7 @@ public class CAnimatorPet : CAnimatorController
 
                         switch (eState)
                         {
-                            case e_State.Anger:
+                            case e_State.Casting:
                                 break;
                             case e_State.DashMid:
                                 break;

@@ -753,7 +753,7 @@ public class CAnimatorUser : CAnimatorController
                 if (m_pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.pica ||
                     m_pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.mari)
                 {
-                    if (m_iPrevCurrentState == (int)e_State.AutoIdle && (state != e_State.AttackShoot))
+                    if (m_iPrevCurrentState == (int)e_State.AttackIdle && (state != e_State.AttackShoot))
                     {
                         m_pUnit.SetAnimSubState(0f);
                     }

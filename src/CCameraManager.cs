@@ -75,7 +75,7 @@ public class CCameraManager : CManager
         // On Android in this resource mode, and on all WSA players, the streaming assets path is
         // read through WWW rather than as a plain file. Every other platform decrypts directly
         // from the file path.
-        if ((Application.platform == RuntimePlatform.Android && (int)ResourceSwitcher.eXMLResourceMode == (int)ResourceSwitcher.STREAMING_ASSETS_MODE.INESCAPE)
+        if ((Application.platform == RuntimePlatform.Android && (int)ResourceSwitcher.eXMLResourceMode == (int)ResourceSwitcher.eMode.eAssetbundle)
            || (Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM))
         {
             using (WWW wwwUrl = new WWW(strFilePath))
@@ -597,7 +597,7 @@ public class CCameraManager : CManager
                                                 pTriggerManager.CreateTrigger(new CTriggerRendererEnable(Time.time + stApear.fDuration, 0.0f, pUnit.sVisualIndex, false, "sword"));
                                                 pTriggerManager.CreateTrigger(new CTriggerRendererEnable(Time.time + stApear.fDuration, 0.0f, pUnit.sVisualIndex, false, "weapon"));
                                             }
-                                            if (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.slime)
+                                            if (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.slimemong)
                                             {
                                                 pTriggerManager.CreateTrigger(new CTriggerRendererEnable(Time.time + stApear.fDuration, 0.0f, pUnit.sVisualIndex, false, "sword02"));
                                             }
@@ -664,7 +664,7 @@ public class CCameraManager : CManager
                                         pTriggerManager.CreateTrigger(new CTriggerRendererEnable(Time.time, 0.0f, pUnit.sVisualIndex, false, "sword"));
                                         pTriggerManager.CreateTrigger(new CTriggerRendererEnable(Time.time, 0.0f, pUnit.sVisualIndex, false, "weapon"));
                                     }
-                                    if (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.slime)
+                                    if (pUnit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.slimemong)
                                     {
                                         pTriggerManager.CreateTrigger(new CTriggerRendererEnable(Time.time, 0.0f, pUnit.sVisualIndex, false, "sword02"));
                                     }

@@ -158,6 +158,11 @@ public class CCharacter
 	Dictionary<CItem.e_OptionType, float> m_dicOption = new Dictionary<CItem.e_OptionType, float>();
 	Dictionary<CItem.e_OptionType, float> m_dicSkillOption = new Dictionary<CItem.e_OptionType, float>();
 
+	public CCharacter()
+	{
+		SetLevel(1);
+	}
+
 	public stCharacterInfo sCharacterInfo
 	{
 		get { return CharacterControl().GetCharacterInfo(iCharacterIndex); }
@@ -385,7 +390,7 @@ public class CCharacter
 
 	public cItemUpgrade GetItemUpgrade(CItem.e_ItemPart ePart)
 	{
-		return lstItemUpgrade.Find(u => u.sEquipInfo != null && u.sEquipInfo.eItemPart == ePart);
+		return lstItemUpgrade.Find(u => u.sEquipInfo != null && u.sEquipInfo.iIndex != 0 && u.sEquipInfo.eItemPart == ePart);
 	}
 
 	public short GetEquipLevel(int iIndex)
@@ -452,21 +457,34 @@ public class CCharacter
 		return GetOptionStats(eOptionType, true) - (m_pUserInfo != null ? m_pUserInfo.GetOptionStats(eOptionType) : 0f);
 	}
 
-	// 장착 장비의 강화/제련 수치 (해당 옵션)
+	// 장착 장비의 강화/제련 수치 + 부위 등급 보너스 (해당 옵션, 스탯 상세 화면과 같은 계산)
 	float GetEquipStats(CItem.e_OptionType eOptionType)
 	{
 		CItemControl pItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 		float fValue = 0f;
 		for (int i = 0; i < lstItemUpgrade.Count; i++)
 		{
-			cItemUpgrade pUpgrade = lstItemUpgrade[i];
-			if (pUpgrade.sEquipInfo == null) continue;
-			if (pUpgrade.sEquipInfo.eOptionType1 == eOptionType)
-				fValue += Cost(pItemControl, pUpgrade.sEquipInfo.strValueUpgrade1, pUpgrade.sLevel) + Cost(pItemControl, pUpgrade.sEquipInfo.strValueSmelt1, pUpgrade.sSmeltLevel);
-			if (pUpgrade.sEquipInfo.eOptionType2 == eOptionType)
-				fValue += Cost(pItemControl, pUpgrade.sEquipInfo.strValueUpgrade2, pUpgrade.sLevel) + Cost(pItemControl, pUpgrade.sEquipInfo.strValueSmelt2, pUpgrade.sSmeltLevel);
+			stEquipInfo sEquip = lstItemUpgrade[i].sEquipInfo;
+			short sLevel = lstItemUpgrade[i].sLevel, sSmelt = lstItemUpgrade[i].sSmeltLevel;
+			if (sEquip == null) continue;
+			if (sEquip.eOptionType1 == eOptionType)
+				fValue += Cost(pItemControl, sEquip.strValueUpgrade1, sLevel) + Cost(pItemControl, sEquip.strValueSmelt1, sSmelt) + GradeValueUp(sEquip.eItemT_Part);
+			if (sEquip.eOptionType2 == eOptionType)
+				fValue += Cost(pItemControl, sEquip.strValueUpgrade2, sLevel) + Cost(pItemControl, sEquip.strValueSmelt2, sSmelt) + GradeValueUp(sEquip.eItemT_Part);
 		}
 		return fValue;
+	}
+
+	float GradeValueUp(CItem.e_ItemPart ePart)
+	{
+		switch (ePart)
+		{
+			case CItem.e_ItemPart.weapon: return GetOptionStats(CItem.e_OptionType.weaponGradeValueUp);
+			case CItem.e_ItemPart.armor: return GetOptionStats(CItem.e_OptionType.armorGradeValueUp);
+			case CItem.e_ItemPart.glove: return GetOptionStats(CItem.e_OptionType.gloveGradeValueUp);
+			case CItem.e_ItemPart.shoes: return GetOptionStats(CItem.e_OptionType.shoesGradeValueUp);
+		}
+		return 0f;
 	}
 
 	static float Cost(CItemControl pItemControl, string strKey, short sLevel)
@@ -479,7 +497,8 @@ public class CCharacter
 	{
 		if (m_pUserInfo == null) return;
 		CCharacterControl pCharacterControl = CharacterControl();
-		pCharacterControl.FillCard(0, sCharacterInfo, sSkin, pPlayerInfo);
+		pPlayerInfo.sCharacterInfo = sCharacterInfo;
+		pPlayerInfo.sSkin = sSkin;
 
 		int iStatLevel = bIncludeLevel ? (iLevel > 0 ? iLevel : 1) : 1;
 		BigInteger biPrevMaxHP = pPlayerInfo.biMaxHP;

@@ -16,6 +16,7 @@ public class CCharacterControl : CControl
 
 	stCharacterInfo m_sTempCharacterInfo = new stCharacterInfo();
 	Dictionary<int, stCharacterInfo> m_dicCharacterInfo = new Dictionary<int, stCharacterInfo>();//모든캐릭터
+	public Dictionary<int, stCharacterInfo> DicTable { get { return m_dicCharacterInfo; } }
 	Dictionary<int, stCharacterInfo> m_dicActiveCharacter = new Dictionary<int, stCharacterInfo>();//사용하는 캐릭터들
 	Dictionary<int, stCharacterInfo> m_dicTankCharacter = new Dictionary<int, stCharacterInfo>();//탱커인 캐릭터들
 	Dictionary<int, stCharacterInfo> m_dicDealerCharacter = new Dictionary<int, stCharacterInfo>();//딜러인 캐릭터들

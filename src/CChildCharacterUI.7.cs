@@ -190,7 +190,7 @@ public partial class CChildCharacterUI : CChildUI
         {
             // The pet always plays IDLE, whatever idle state was returned. Only the sub-state
             // varies.
-            m_DicPet[m_iPet].SetAnimState((int)CAnimatorController.e_State.IDLE, true);
+            m_DicPet[m_iPet].SetAnimState((int)CAnimatorController.e_State.Idle, true);
             m_DicPet[m_iPet].SetAnimSubState(subState);
         }
 
@@ -258,7 +258,7 @@ public partial class CChildCharacterUI : CChildUI
             }
             else
             {
-                m_DicUnit[m_iCharacter][iSkin].SetAnimState((int)CAnimatorController.e_State.HIDE, true);
+                m_DicUnit[m_iCharacter][iSkin].SetAnimState((int)CAnimatorController.e_State.HideIdle, true);
                 m_DicUnit[m_iCharacter][iSkin].SetAnimSubState(0);
             }
         }

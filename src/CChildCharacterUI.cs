@@ -549,7 +549,7 @@ public partial class CChildCharacterUI : CChildUI
 				}
 				else
 				{
-					this.m_DicPet[this.m_iPet].SetAnimState(CAnimatorController.e_State.BtlIdle, true);
+					this.m_DicPet[this.m_iPet].SetAnimState(CAnimatorController.e_State.AttackIdle, true);
 				}
 			}
 			if (flag)
@@ -614,7 +614,7 @@ public partial class CChildCharacterUI : CChildUI
 				{
 					// Until the selected skin reports Select, it is held in PreIdle with sub-state
 					// 0. Rotation is enabled only once Select is seen.
-					this.m_DicUnit[this.m_iCharacter][this.m_dicSelectSkin[this.m_iCharacter]].SetAnimState(CAnimatorController.e_State.PreIdle, true);
+					this.m_DicUnit[this.m_iCharacter][this.m_dicSelectSkin[this.m_iCharacter]].SetAnimState(CAnimatorController.e_State.Idle, true);
 					this.m_DicUnit[this.m_iCharacter][this.m_dicSelectSkin[this.m_iCharacter]].SetAnimSubState(0f);
 				}
 			}

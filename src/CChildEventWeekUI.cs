@@ -504,7 +504,7 @@ public class CChildEventWeekUI : CChildUI
         // plus its index; for example, iPrice 7 with 3 items gives the tags 70, 71 and 72.
         if (goldenweekItem.iItemIndex == 410001u)
         {
-            for (uint num2 = 0u; num2 < goldenweekItem.iItemCount; num2 += 1u)
+            for (int num2 = 0; num2 < goldenweekItem.iItemCount; num2 += 1)
             {
                 pUserInfo.SendMail(0, string.Empty, goldenweekItem.iItemIndex, 1, now, 32100200, 0, true, (cShopTab.iPrice * 10) + num2, 5);
             }
@@ -601,7 +601,7 @@ public class CChildEventWeekUI : CChildUI
         // plus its index; for example, iPrice 7 with 3 items gives the tags 70, 71 and 72.
         if (goldenweekItem2.iItemIndex == 410001u)
         {
-            for (uint num3 = 0u; num3 < goldenweekItem2.iItemCount; num3 += 1u)
+            for (int num3 = 0; num3 < goldenweekItem2.iItemCount; num3 += 1)
             {
                 pUserInfo.SendMail(0, string.Empty, goldenweekItem2.iItemIndex, 1, Dt_time.AddDays(10.0), 32100200, 0, true, cShopTab.iPrice * 10 + num3, 4);
             }

@@ -34,6 +34,8 @@ public class CChildGuildInfoUI : CChildUI
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_setting", strIndex), "EH_btn_guild_setting");
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_setting_join", strIndex), this);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_setting_join", strIndex), "EH_btn_guild_setting_join");
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_chat", strIndex), this);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_chat", strIndex), "EH_btn_guild_chat");
 		if (m_pGuild == null)
 			m_pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
 		if (m_pGuild != null)
@@ -211,6 +213,18 @@ public class CChildGuildInfoUI : CChildUI
 		}
 		pGuild.btType = (byte)(pGuild.btType == 0 ? 1 : 0);
 		GetChatClient().SendC_CS_GUILD_SETTING();
+	}
+
+	/// <summary>Sends the guild chat line typed in; it comes back to every member (the sender too).</summary>
+	void EH_btn_guild_chat(object data)
+	{
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		Component go = m_CUI.GetUI(m_CUI.SbString("input_guild_chat", strIndex));
+		UIInput pInput = go == null ? null : go.GetComponent<UIInput>();
+		if (pGuild == null || pInput == null || string.IsNullOrEmpty(pInput.value))
+			return;
+		GetChatClient().SendC_CS_GUILD_CHAT_MESSAGE(pGuild.lGuildSeq, 0, CSingleton<CClient>.Instance.pUser.pUserInfo.strName, pInput.value, CSingletonMono<CWebManager>.newInstance.GetRealServerTime());
+		pInput.value = string.Empty;
 	}
 
 	/// <summary>New mark for the own guild: free the first time, then 10000 cash (taken by the server).</summary>

@@ -405,7 +405,7 @@ public class CChildShopCostumeUI : CChildUI
 		if (stCharacterInfo.Gender2(sChraacterInfo.eCharacter, sSkin.iIndex))
 			eGender = sChraacterInfo.eGender2;
 
-		if (eGender == stCharacterInfo.e_Gender.ALL || eGender == stCharacterInfo.e_Gender.male)
+		if (eGender == stCharacterInfo.e_Gender.none || eGender == stCharacterInfo.e_Gender.male)
 		{
 			m_CUI.EditUISprite("image_costume", "skin_no_m");
 		}

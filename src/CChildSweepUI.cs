@@ -193,7 +193,7 @@ public class CChildSweepUI : CChildUI
 
         if (pMapInfo.eType == stMapInfo.e_Type.day_of_week)
         {
-            if (pMapInfo.eDifficult >= stMapInfo.e_Difficult.hard)
+            if (pMapInfo.eDifficult >= CGlobalUI.E_DIFFICULT.hard)
                 pInfo.setGrowupEventResult("dungeonclearhard", 1);
 
             // For day_of_week maps every point of current energy counts as one possible clear.
@@ -205,7 +205,7 @@ public class CChildSweepUI : CChildUI
         }
         else if (pMapInfo.eType == stMapInfo.e_Type.time)
         {
-            if (pMapInfo.eDifficult >= stMapInfo.e_Difficult.hard)
+            if (pMapInfo.eDifficult >= CGlobalUI.E_DIFFICULT.hard)
                 pInfo.setGrowupEventResult("hellgateclearhard", 1);
 
             int iPositionStone = pInfo.GetItemCount(410010);

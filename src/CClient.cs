@@ -122,12 +122,16 @@ public class CClient : CSingleton<CClient>
 		return null;
 	}
 
-	/// <summary>Steps the controls on their periods; loads the account and save once the tables are in.</summary>
+	/// <summary>
+	/// Drives the network clients, steps the controls on their periods, and loads the account and
+	/// save once the tables are in.
+	/// </summary>
 	public void Update()
 	{
 		if (m_dicControl == null)
 			return;
 
+		CSingleton<CNetClient>.Instance.Update();
 		foreach (CControl pControl in m_dicControl.Values)
 		{
 			if (pControl.IsNowUpdateTime())

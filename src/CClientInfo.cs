@@ -230,7 +230,7 @@ public class CMonsterSkillMetamorphosis : CMonsterSkill
                         // do not move during the entrance camera.
                         if (pUnitManager.lstUnit[i].eUnitType == CUnit.e_UnitType.user)
                         {
-                            pUnitManager.lstUnit[i].SetAnimState((int)CAnimatorController.e_State.wait, true);
+                            pUnitManager.lstUnit[i].SetAnimState((int)CAnimatorController.e_State.Idle, true);
                             pUnitManager.lstUnit[i].pMove.fSpeed = 0f;
                             pUnitManager.lstUnit[i].pMove.v2Direction = UnityEngine.Vector3.zero;
                         }

@@ -234,10 +234,13 @@ public class CDefine
 	public static cPvpRank.cPvpChar m_pEmptyPvpChar = new cPvpRank.cPvpChar();
 	public static CUnit.e_UnitType ekUnittype_Hero = CUnit.e_UnitType.user;
 
-	/// <summary>Angle in degrees (0..360) of the direction from (x1, z1) to (x2, z2).</summary>
+	/// <summary>
+	/// Angle in degrees (0..360) of the direction from (x2, z2) back to (x1, z1). Callers turn
+	/// 360 - angle into a step (-cos, sin) that points from (x1, z1) toward (x2, z2).
+	/// </summary>
 	public static float CalDegree(float fX1, float fZ1, float fX2, float fZ2)
 	{
-		float fDegree = Mathf.Atan2(fZ2 - fZ1, fX2 - fX1) * Mathf.Rad2Deg;
+		float fDegree = Mathf.Atan2(fZ1 - fZ2, fX1 - fX2) * Mathf.Rad2Deg;
 		return fDegree < 0f ? fDegree + 360f : fDegree;
 	}
 

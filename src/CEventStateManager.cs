@@ -12,6 +12,6 @@ public class CEventStateManager : CManager
 
     public override void Update()
     {
-        CState.E_EVENT_STATES eState = CSingleton<CState>.Instance.EventState;
+        _ = CSingleton<CState>.Instance.EventState;
     }
 }

@@ -51,6 +51,11 @@ public class CGamePlay : MonoBehaviour
     public float TEST_VALUE29;
     public float TEST_VALUE30;
 
+	public static CGamePlay Instance
+	{
+		get { return CSingletonMono<CGamePlay>.Instance; }
+	}
+
 	CGameMain m_pGameMain = null;
 	bool m_bOnDestroyManager = false;
 Color m_colorBack;

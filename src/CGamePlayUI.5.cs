@@ -394,14 +394,14 @@ public partial class CGamePlayUI : CUI
     }
     EditButtonLinkScript("btt_auto", this, UIButtonMessage.Trigger.OnClick);
     EditButtonLinkFunction("btt_auto", "EH_btn_ClickAutoFire0", UIButtonMessage.Trigger.OnClick);
-    UIJoystick uiJoystick = GetUIJoystick("Joystick_move");
+    UIJoystick uiJoystick = (UIJoystick)GetUIJoystick("Joystick_move");
     if (uiJoystick != null)
     {
       COptionControl control = (COptionControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
       // In free mode the stick recenters under the touch. Fixed mode instead fades the ring to 0.2
       // alpha after 1 s.
       uiJoystick.centerOnPress = (control.eControl == COptionControl.E_CONTROL.CONTROL_FREE);
-      if (control.eControl == COptionControl.E_CONTROL.CONTROL_FIXED)
+      if (control.eControl == COptionControl.E_CONTROL.CONTROL_FIX)
       {
         SetAlpha("joystickRing", 0.2f);
         uiJoystick.fadeOutAlpha = 0.2f;

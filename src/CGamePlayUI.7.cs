@@ -262,14 +262,14 @@ public partial class CGamePlayUI : CUI
         base.ActiveUI("Btt_arena", pUserInfo.iReturnCount > 2, false);
         base.ActiveUI("image_tear_touch_back", false, false);
         base.AddImpactUI("Icon_game_tears", 0.0f, 0.5f, true, false, false);
-        base.SetJoystick(false);
+        SetJoystick(false);
         CChildUI childUI = base.GetChildUI(CChildUI.EChildID.teamInfo);
         if (childUI != null)
         {
             ((CChildTeamInfoUI)childUI).ResetDisplay();
             ((CChildTeamInfoUI)childUI).UpdatePlayTime(true);
         }
-        base.PossibleUpgradeSkillUI();
+        PossibleUpgradeSkillUI();
         CSoundControl cSoundControl = (CSoundControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SOUND_CONTROL);
         cSoundControl.Play("fx_Get_item");
         cSoundControl.Play("fx_ui_button3");

@@ -3,6 +3,55 @@ using System.Collections.Generic;
 
 public partial class CGamePlayUI : CUI
 {
+    /// <summary>
+    /// The day-item packages (ids of dicBuyPackageDayItem) that speed the game up.
+    /// </summary>
+    public static class e_BuyPackageType
+    {
+        public const int SpeedX2 = 802;
+        public const int SpeedX3 = 803;
+        public const int SpeedX5 = 809;
+    }
+
+    public static CGamePlayUI Instance
+    {
+        get { return CSingletonMono<CGamePlayUI>.Instance; }
+    }
+
+    List<GameObject> m_lstHideAll = new List<GameObject>();
+
+    /// <summary>
+    /// Hides every shown panel under the UI anchor (a boss entrance shows the field alone);
+    /// ActiveAll shows them again.
+    /// </summary>
+    public void HideAll()
+    {
+        m_lstHideAll.Clear();
+        Component pAnchor = GetUI("Anchor");
+        if (pAnchor == null)
+            return;
+
+        Transform pTransform = pAnchor.transform;
+        for (int i = 0; i < pTransform.childCount; ++i)
+        {
+            GameObject goChild = pTransform.GetChild(i).gameObject;
+            if (goChild.activeSelf == false)
+                continue;
+            goChild.SetActive(false);
+            m_lstHideAll.Add(goChild);
+        }
+    }
+
+    public void ActiveAll()
+    {
+        for (int i = 0; i < m_lstHideAll.Count; ++i)
+        {
+            if (m_lstHideAll[i] != null)
+                m_lstHideAll[i].SetActive(true);
+        }
+        m_lstHideAll.Clear();
+    }
+
     bool m_bOnApplicationPause = false;
 
     float m_fEventTimer = 0;

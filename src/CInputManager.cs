@@ -622,7 +622,7 @@ public class CInputManager : CManager
                 && pUnit.pUnitInfo.fTargetUnitTime + 7.5f < Time.time && pUnit.pUnitInfo.biTargetHP == pTarget.pUnitInfo.biHP && !pTarget.pUnitInfo.bDied
                 )
             {   // 적으로 설정 되었던 마지막 시점으로부터 7.5초가 지났고, 체력이 변화하지 않았고, 죽은 놈이 아닐 때
-                if(pTarget.sCardInfo.eType == stCardInfo.e_Type.Monster || (pTarget.sCardInfo.eType == stCardInfo.e_Type.Object && pTarget.sCardInfo.bBodyHit))
+                if(pTarget.sCardInfo.eType == stCardInfo.e_Type.monster || (pTarget.sCardInfo.eType == stCardInfo.e_Type.Object && pTarget.sCardInfo.bBodyHit))
                 {
                     // These card indices are never force-killed.
                     if(pTarget.sCardInfo.iIndex != 1 && pTarget.sCardInfo.iIndex != 8 && pTarget.sCardInfo.iIndex != 200002)
@@ -1037,7 +1037,7 @@ public class CInputManager : CManager
     /// it stops. It always writes speed and direction to the unit, so the caller does not need to
     /// apply them.
     /// </summary>
-    public Vector2 FollowTarget(CUnit pUnit, Vector3 v3Target, float fWalkDistance, bool bRandomMove, bool bRoamingMove,bool bSimulation = false)
+    public Vector2 FollowTarget(CUnit pUnit, Vector3 v3Target, float fWalkDistance, bool bRandomMove = false, bool bRoamingMove = false,bool bSimulation = false)
     {
         if (pUnit == null)
             return Vector2.zero;

@@ -53,6 +53,11 @@ public class CItemManager : CManager
 
     }
 
+    public void SetDropItem(CUnit pOther, CUnit pAttack, stDropItem.e_DropCondition eCondition)
+    {
+        SetDropItem(pOther, pAttack, eCondition, 0);
+    }
+
     public void SetDropItem(CUnit pOther, CUnit pAttack, stDropItem.e_DropCondition eCondition, BigInteger  iGetGold, bool bRandCount=false)
     {
         CUserInfo pUser = CSingleton<CClient>.Instance.pUser.pUserInfo;

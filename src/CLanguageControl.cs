@@ -6,6 +6,12 @@ using System.Xml.Linq;
 using System;
 
 public class CLanguageControl : CControl {
+	// 코드로 찾는 시스템 문구 (언어 테이블 코드)
+	public enum eText {
+		lastUpgrade = 10000800,		// 최대 강화
+		lessMaterial = 10000801,	// 재료 부족
+	}
+
 	private stLinkAddress m_sTempLinkAddress;
 	private System.Text.StringBuilder sb;
 	private List<stLinkAddress> m_lstLinkAddress;

@@ -30,6 +30,13 @@ public abstract class CManager : CPeriodUpdate
 		MI_MAX,
 	}
 
+	/// <summary>Kinds of random sequence a manager draws from CRandomTable.</summary>
+	public enum e_Random
+	{
+		s100000 = 100000,
+		s100001 = 100001,
+	}
+
 	EManagerID m_eManagerID;
 	List<CManager> m_lstManager;
 

@@ -72,11 +72,18 @@ public class CMapManager : CManager
         if (sMapInfo == null)
             Init();
 
-        yield return CSingletonMono<CGamePlay>.Instance.StartCoroutine(
-            LoadMapInfo(sMapInfo.eType, sMapInfo.strMapFile, CSingleton<CClient>.Instance.pGameMode.iSelectRound));
+        yield return LoadMapInfo(sMapInfo.eType, sMapInfo.strMapFile, CSingleton<CClient>.Instance.pGameMode.iSelectRound);
 
         CGameMain pGameMain = (CGameMain)Manager(EManagerID.MI_GAME_MAIN);
         pGameMain.AddManagerLoadComplete();
+    }
+
+    /// <summary>
+    /// Orders team characters by their slot.
+    /// </summary>
+    public static int SortByOrder(cTeamCharacter a, cTeamCharacter b)
+    {
+        return a.btSlot.CompareTo(b.btSlot);
     }
 
     #region 맵 파일 읽기
@@ -92,15 +99,11 @@ public class CMapManager : CManager
         string strKey = "XML_KEY_PREFIX" + System.IO.Path.GetFileNameWithoutExtension(strFilePath);
 
         XElement pXml = null;
-        if (System.IO.File.Exists(strFilePath))
-        {
-            System.IO.Stream pStream = new System.IO.MemoryStream(CBitcryptor.DecryptFileToByte(strFilePath, strKey));
-            pXml = XElement.Load(System.Xml.XmlReader.Create(pStream));
-        }
+        byte[] arrData = System.IO.File.Exists(strFilePath) ? CBitcryptor.DecryptFileToByte(strFilePath, strKey) : null;
+        if (arrData != null && arrData.Length > 0)
+            pXml = XElement.Load(System.Xml.XmlReader.Create(new System.IO.MemoryStream(arrData)));
         else
-        {
             CDefine.DebugLogError("map file not found: " + strFilePath);
-        }
         yield return null;
 
         m_lstCondition.Clear();
@@ -312,6 +315,9 @@ public class CMapManager : CManager
         sWave.fFirstDelay = F(e, "firstDelay");
         sWave.fRegenDelay = F(e, "regenDelay");
         sWave.usWaveCount = (ushort)I(e, "waveCount");
+        sWave.fAttack = F(e, "attack");
+        sWave.fDeffence = F(e, "defence");
+        sWave.fHP = F(e, "hp");
         sWave.lstMonsterIndex = LS(e, "monster");
         sWave.lstRegenPoint = LS(e, "regen");
         dicWaveInfo[sWave.iIndex] = sWave;

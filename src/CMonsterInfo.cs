@@ -121,6 +121,21 @@ public class CMonsterInfo : CUnitInfo
         }
     }
 
+    /// <summary>
+    /// Ends and removes every running skill of the given kind.
+    /// </summary>
+    public void RemoveMonsterSkill(stMonsterSkill.e_Type eType)
+    {
+        for (int i = lstMonsterSkill.Count - 1; i >= 0; --i)
+        {
+            if (i >= lstMonsterSkill.Count) continue;
+            CMonsterSkill pSkill = lstMonsterSkill[i];
+            if (pSkill.sMonsterSkill.eType != eType) continue;
+            lstMonsterSkill.Remove(pSkill);
+            pSkill.OnDestroy();
+        }
+    }
+
     public void ClearMonsterSkill()
     {
         List<CMonsterSkill> lstSkill = new List<CMonsterSkill>(lstMonsterSkill);

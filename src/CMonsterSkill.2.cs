@@ -31,7 +31,7 @@ public class CMonsterSkillRush : CMonsterSkill
         CControl.EControlID.CI_VISUAL_CONTROL);
 
         m_eState = pControl.GetAnimAtString(m_sMonsterSkill.strAnimation);
-        if (m_eState == CAnimatorController.e_State.IDLE)
+        if (m_eState == CAnimatorController.e_State.Idle)
         {
             m_eState = CAnimatorController.e_State.mon_attackready;
         }
@@ -238,13 +238,13 @@ public class CMonsterSkillRush : CMonsterSkill
                     m_bBounce = true;
                     m_pUnit.EnableCollision(CCollisionProcess.e_CollisionPart.WEAPON, false);
 
-                    m_pUnit.SetAnimState((int)CAnimatorController.e_State.Start_Lie, true);
+                    m_pUnit.SetAnimState((int)CAnimatorController.e_State.mon_fall_start, true);
                     CTriggerManager pTriggerManager = (CTriggerManager)Manager(CManager.EManagerID.MI_TRIGGER_MANAGER);
 
                     // Stun effect: stars now, a SpeedPanish animation after 1 second, and a short
                     // side-to-side camera shake.
                     pTriggerManager.CreateTrigger(new CTriggerAddStunStar(Time.time, 0, m_pUnit.iIndex, "Prefabs/FX/FX_Star", 1.0f, string.Empty, 1.0f));
-                    pTriggerManager.CreateTrigger(new CTriggerAnimStateChange(Time.time + 1.0f, 0, m_pUnit.iIndex, (int)CAnimatorController.e_State.SpeedPanish, true));
+                    pTriggerManager.CreateTrigger(new CTriggerAnimStateChange(Time.time + 1.0f, 0, m_pUnit.iIndex, (int)CAnimatorController.e_State.mon_standing_108, true));
                     pTriggerManager.CreateTrigger(new CTriggerShakeCamera(Time.time, 0, 0.3f, 20.0f, 0.3f, CTriggerShakeCamera.e_ShakeDirection.leftRight));
 
                     m_bLie = true;
@@ -271,7 +271,7 @@ public class CMonsterSkillRush : CMonsterSkill
             CAnimatorController.e_State eState2 = m_pUnit.GetAnimState();
             // Recovery waits until the animator is back in a locomotion state, so the stun
             // animation plays out fully first.
-            if (eState2 == CAnimatorController.e_State.IDLE || eState2 == CAnimatorController.e_State.Walk || eState2 == CAnimatorController.e_State.Run)
+            if (eState2 == CAnimatorController.e_State.Idle || eState2 == CAnimatorController.e_State.Walk || eState2 == CAnimatorController.e_State.Run)
             {
                 m_pUnit.NavMeshAgentEnable(true);
                 m_pUnit.pMonsterInfo.eWalkState = CMonsterInfo.e_WalkState.walk;
@@ -368,7 +368,7 @@ public class CMonsterSkillRushEndDisappear : CMonsterSkill
         CControl.EControlID.CI_VISUAL_CONTROL);
 
         m_eState = pControl.GetAnimAtString(m_sMonsterSkill.strAnimation);
-        if (m_eState == CAnimatorController.e_State.IDLE)
+        if (m_eState == CAnimatorController.e_State.Idle)
         {
             m_eState = CAnimatorController.e_State.mon_attackready;
         }

@@ -8,6 +8,16 @@ using System.Collections.Generic;
 public abstract class CMonsterSkill
 { 
 	/// <summary>
+	/// btJumpAttack of a jump skill: 0 shakes the camera sideways on landing.
+	/// </summary>
+	public enum e_JumpAttack
+	{
+		NotShake = 0,
+		Shake,
+	}
+
+
+	/// <summary>
 	/// Set on the skills that StartProcessSuperArmor creates, so they can be told apart from
 	/// table-driven ones.
 	/// </summary>

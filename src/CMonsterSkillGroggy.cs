@@ -11,7 +11,7 @@ public class CMonsterSkillGroggy : CMonsterSkill
 
 	public override void Start()
 	{
-		m_pUnit.SetAnimState(CAnimatorController.e_State.Start_Dizzy);
+		m_pUnit.SetAnimState(CAnimatorController.e_State.mon_groggy);
 
 		CTriggerManager pTriggerManager = (CTriggerManager)Manager(CManager.EManagerID.MI_TRIGGER_MANAGER);
 		// The star effect lasts fTime, the same span as the stun itself.

@@ -3,7 +3,7 @@ using ChatServer;
 
 /// <summary>
 /// The network clients of the game, one per kind, made on first use. The chat client connects
-/// to the address of ResourceSwitcher's "chat" setting.
+/// to the address of ResourceSwitcher's "chat" setting; Update drives them from the game's thread.
 /// </summary>
 public class CNetClient : CSingleton<CNetClient>
 {
@@ -12,11 +12,11 @@ public class CNetClient : CSingleton<CNetClient>
 		CLIENT_CHAT,
 	}
 
-	Dictionary<E_CLIENT, object> m_dicClient = new Dictionary<E_CLIENT, object>();
+	Dictionary<E_CLIENT, NetworkLibrary.Server.Client> m_dicClient = new Dictionary<E_CLIENT, NetworkLibrary.Server.Client>();
 
 	public object GetClient(E_CLIENT eClient)
 	{
-		object pClient;
+		NetworkLibrary.Server.Client pClient;
 		if (m_dicClient.TryGetValue(eClient, out pClient))
 			return pClient;
 
@@ -31,5 +31,12 @@ public class CNetClient : CSingleton<CNetClient>
 		}
 		m_dicClient[eClient] = pClient;
 		return pClient;
+	}
+
+	/// <summary>Once a frame: each client connects when due, takes in its packets and runs its own update.</summary>
+	public void Update()
+	{
+		foreach (NetworkLibrary.Server.Client pClient in m_dicClient.Values)
+			pClient.Process();
 	}
 }

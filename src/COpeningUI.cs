@@ -535,7 +535,7 @@ public class COpeningUI : CUI
         // camera.
         SetLayer(string.Empty, 8/*"3DUI"layer number*/, true, m_DicUnit[_iCharacter].pVisual.pGameObject);
 
-        if (pUnit.eUnitType == CUnit.eUNIT_TYPE.UNIT_TYPE_USER)
+        if (pUnit.eUnitType == CUnit.e_UnitType.user)
         {
             StartCoroutine(SetAnimState(0f, pUnit, CAnimatorController.e_State.Select));
         }

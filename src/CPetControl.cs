@@ -23,6 +23,7 @@ public class CPetControl : CControl
 
     private stPetInfo m_sTempPetInfo = new stPetInfo();
     private Dictionary<int, stPetInfo> m_dicPetInfo = new Dictionary<int, stPetInfo>();
+    public Dictionary<int, stPetInfo> DicTable { get { return m_dicPetInfo; } }
     private Dictionary<int, stPetInfo> m_dicActivePet = new Dictionary<int, stPetInfo>();
 
     public CPetControl(CControl.EControlID eControID, float fUpdateTime) : base(eControID, fUpdateTime)

@@ -25,7 +25,7 @@ public abstract class CPlayerSkill
 		public int					iIndex;
 		public bool					bUse;
 		
-		public cItemSkin(int _iIndex, bool _bUse)
+		public cItemSkin(int _iIndex, bool _bUse = false)
 		{
 			iIndex = _iIndex;
 			bUse = _bUse;

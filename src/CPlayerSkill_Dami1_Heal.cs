@@ -35,8 +35,8 @@ public class CPlayerSkill_Dami1_Heal : CPlayerSkill
 		// Stage 1 keeps requesting the skill animation until the animator reports it.
 		if(false == m_bMotion)
 		{
-			CAnimatorController.e_State	eState	= m_pUnit.GetAnimState();
-			if(m_eState == eState)
+			CAnimatorController.e_State	eNowState	= m_pUnit.GetAnimState();
+			if(m_eState == eNowState)
 			{
 				m_bMotion	= true;
 			}

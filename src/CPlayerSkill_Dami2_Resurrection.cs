@@ -41,8 +41,8 @@ public class CPlayerSkill_Dami2_Resurrection : CPlayerSkill
 
 		if(false == m_bMotion)
 		{
-			CAnimatorController.e_State	eState	= m_pUnit.GetAnimState();
-			if(m_eState == eState)
+			CAnimatorController.e_State	eNowState	= m_pUnit.GetAnimState();
+			if(m_eState == eNowState)
 			{
 				m_bMotion	= true;
 				m_bNoneBuffMotionEnd = false;

@@ -22,7 +22,7 @@ public class CPlayerSkill_Luci7_Attribute : CPlayerSkill
 			{
 				// Units that are missing or dead are skipped. OnDestroy walks the team again, so a
 				// unit that dies mid-buff is not cleaned up there.
-				CUnit pUnit = pUnitManager.GetUnit((long)pInfo.GetUnitIndex(key));
+				CUnit pUnit = pUnitManager.GetUnit(pInfo.GetUnitIndex(key));
 				if ( null != pUnit && !pUnit.pUnitInfo.bDied )
 				{
 					OnBuff(pUnit);
@@ -132,7 +132,7 @@ public class CPlayerSkill_Luci7_Attribute : CPlayerSkill
             cTeamInfo pInfo = m_pUnit.pUser.pUserInfo.GetTeam();
             foreach ( byte key in pInfo.dicTeamCharacter.Keys )
             {
-                CUnit pUnit = pUnitManager.GetUnit((long)pInfo.GetUnitIndex(key));
+                CUnit pUnit = pUnitManager.GetUnit(pInfo.GetUnitIndex(key));
                 if ( null != pUnit && !pUnit.pUnitInfo.bDied )
                 {
                     OffBuff(pUnit);

@@ -94,9 +94,9 @@ public class CPlayerSkill_Sparta1_Rush : CPlayerSkill
                 // Skill4_1 is chosen when the current state is Skill1, otherwise Skill11_1.
                 CAnimatorController.e_State eState2 = m_pUnit.GetAnimState();
                 if(eState2 == CAnimatorController.e_State.Skill1)
-                    m_pUnit.SetAnimState((int)CAnimatorController.e_State.Skill4_1);
+                    m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Second4);
                 else
-                    m_pUnit.SetAnimState((int)CAnimatorController.e_State.Skill11_1);
+                    m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Second1);
             }
         }
         else
@@ -162,9 +162,9 @@ public class CPlayerSkill_Sparta1_Rush : CPlayerSkill
 
                     CAnimatorController.e_State eState = m_pUnit.GetAnimState();
                     if (eState == CAnimatorController.e_State.Skill1)
-                        m_pUnit.SetAnimState((int)CAnimatorController.e_State.Skill4_1);
+                        m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Second4);
                     else
-                        m_pUnit.SetAnimState((int)CAnimatorController.e_State.Skill11_1);
+                        m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Second1);
 
                 }
             }
@@ -202,7 +202,7 @@ public class CPlayerSkill_Sparta1_Rush : CPlayerSkill
                     pUserSkillTemp.StartEffect();
                     pUserSkillTemp.Start();
                 }
-                m_pUnit.SetAnimState((int)CAnimatorController.e_State.Skill4_2);
+                m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Third4);
 
                 OnDestroy();
             }

@@ -70,7 +70,7 @@ public class CPlayerSkill_Sparta2_BodyPress : CPlayerSkill
 			{
 				m_bAttack = true;
 
-				m_pUnit.EnableCollision(CCollisionProcess.e_CollisionPart.WEAPON);
+				m_pUnit.EnableCollision(CCollisionProcess.e_CollisionPart.WEAPON, true);
 				m_pUnit.SetCollisionSkillIndex(CCollisionProcess.e_CollisionPart.WEAPON, m_sSkillInfo.iIndex);
 
 				CUnitManager pUnitManager = (CUnitManager)Manager(CManager.EManagerID.MI_UNIT_MANAGER);
@@ -114,7 +114,7 @@ public class CPlayerSkill_Sparta2_BodyPress : CPlayerSkill
 			// passed.
 			if (m_bAttack && m_fMotionTime <= Time.time )
 			{
-				m_pUnit.EnableCollision(CCollisionProcess.e_CollisionPart.WEAPON);
+				m_pUnit.EnableCollision(CCollisionProcess.e_CollisionPart.WEAPON, true);
 				m_pUnit.SetCollisionSkillIndex(CCollisionProcess.e_CollisionPart.WEAPON, m_sSkillInfo.iIndex);
 
 				// The drive skill is added only if the player lacks 423, so repeated presses never

@@ -153,7 +153,7 @@ public class CPlayerSkill_Sparta3_Drive : CPlayerSkill
 					fRepeatTime = Time.time + 1.3f;					
 				}
 				else
-					m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Attack4_Cycle, false);
+					m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Second4, false);
 			}
 
 			if ( (m_bMotion2) && (fRepeatTime < Time.time) && (m_fEndTime >= Time.time) )
@@ -162,9 +162,9 @@ public class CPlayerSkill_Sparta3_Drive : CPlayerSkill
 				fRepeatTime = Time.time + 1.3f;
 				// Switching between the two cycle states makes the animator play the loop again.
 				if (m_eState2 == CAnimatorController.e_State.S_Second4)
-					m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Attack4_Cycle2, false);
+					m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Third4, false);
 				else
-					m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Attack4_Cycle, false);
+					m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Second4, false);
 			}
 			
 			// Checking m_fEndMotionTime == 0 makes the end motion start only once.
@@ -173,7 +173,7 @@ public class CPlayerSkill_Sparta3_Drive : CPlayerSkill
 				m_bEndMotion = true;
 
 				m_fEndMotionTime = Time.time + m_sSkillLevel.fAttackInterval;
-				m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_End4, false);
+				m_pUnit.SetAnimState((int)CAnimatorController.e_State.S_Fourth4, false);
 			}
 
 			if ( (m_bEndMotion) && (m_fEndMotionTime < Time.time ) )

@@ -9,6 +9,14 @@ using UnityEngine;
 
 public class CShopControl : CControl
 {
+    // 빠른 구매 버튼의 상점 상품 번호
+    public enum E_SHOP_ITEM
+    {
+        GET_GOLD_1M = 601,
+        GET_GOLD_10M = 602,
+        WIND_WEAVING_SCROLL_NORMAL = 603,
+    }
+
     private COptionControl.E_LANG m_eLang;
     private float m_fShopBannerTime;
     private int m_iShopBannerIndex;

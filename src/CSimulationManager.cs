@@ -169,11 +169,11 @@ public class CSimulationManager : CManager
 							if( unit.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq
 							   || unit.lParentUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq )
 							{
-								unit.SetAnimState((int)CAnimatorController.STATE_HASH.RESULT_WIN);
+								unit.SetAnimState((int)CAnimatorController.e_State.Win);
 							}
 							else
 							{
-								unit.SetAnimState((int)CAnimatorController.STATE_HASH.RESULT_LOSE_DAILY);
+								unit.SetAnimState((int)CAnimatorController.e_State.Lose);
 							}
 						}
 						else if( CSingleton<CClient>.Instance.pGameMode.bLose == true )
@@ -181,12 +181,12 @@ public class CSimulationManager : CManager
 							if( unit.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq
 							   || unit.lParentUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq )
 							{
-								unit.SetAnimState((int)CAnimatorController.STATE_HASH.RESULT_LOSE_DAILY);
+								unit.SetAnimState((int)CAnimatorController.e_State.Lose);
 								
 							}
 							else
 							{
-								unit.SetAnimState((int)CAnimatorController.STATE_HASH.RESULT_WIN);
+								unit.SetAnimState((int)CAnimatorController.e_State.Win);
 							}
 						}
 						
@@ -1439,7 +1439,7 @@ public class CSimulationManager : CManager
 			// Each survivor runs 10 units to the right of where it stands, after fDelay.
 			vTemp.x += 10;
 			pTriggerManager.RemoveTrigger(pUnit.iIndex, typeof(CTriggerFollowTarget));
-			pTriggerManager.CreateTrigger( new CTriggerAnimStateChange( Time.time + fDelay, 0,pUnit.iIndex, (int)CAnimatorController.STATE_HASH.RUN, false) );
+			pTriggerManager.CreateTrigger( new CTriggerAnimStateChange( Time.time + fDelay, 0,pUnit.iIndex, (int)CAnimatorController.e_State.Run, false) );
 			pTriggerManager.CreateTrigger( new CTriggerFollowTarget( Time.time + fDelay, fTime, pUnit.iIndex, pUnit.pMove.vPosition + vTemp, 0, false ) );
 			
 		}

@@ -41,7 +41,7 @@ public class CTriggerAddText2DUI : CTrigger
         // second delay.
         if ( visual != null && visual.strPath == "Prefabs/Missile/Fx_gold_boom" && visual.bReCycle == false )
         {
-            pUIManager.pGamePlayUI.StartCoroutine(pUIManager.pGamePlayUI.SetParticleRenderQ(0.1f, "ui_btt_skill_icon0", visual.pGameObject));
+            pUIManager.pGamePlayUI.StartCoroutine(pUIManager.pGamePlayUI.SetParticleRenderQ(0.1f, "ui_btt_skill_icon0", visual.pGameObject, -1));
         }
     }
 

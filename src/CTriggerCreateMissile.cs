@@ -23,7 +23,7 @@ public class CTriggerCreateMissile : CTrigger
     Vector3 m_v3Interval = new Vector3();
     bool    m_bPVPSynk = false;
 
-    public CTriggerCreateMissile(float fStartTime, float fDurationTime, int iIndex, int iParentMissileIndex, Vector3 v3Target, int iMissileIndex, string strLaunchSound, int iSkillIndex, float _fStartTime, string strStartPosition = "", Vector3 v3RelativePosition = new Vector3(), Vector3 v3AbsolutePosition = new Vector3(), CUnit.e_UnitType eTargetUnitType = CUnit.e_UnitType.user, Vector3 v3Interval = new Vector3(), bool bPVPSynk = false)
+    public CTriggerCreateMissile(float fStartTime, float fDurationTime, int iIndex, int iParentMissileIndex, Vector3 v3Target, int iMissileIndex, string strLaunchSound, int iSkillIndex, float _fStartTime = 0f, string strStartPosition = "", Vector3 v3RelativePosition = new Vector3(), Vector3 v3AbsolutePosition = new Vector3(), CUnit.e_UnitType eTargetUnitType = CUnit.e_UnitType.user, Vector3 v3Interval = new Vector3(), bool bPVPSynk = false)
         : base(fStartTime, fDurationTime, iIndex)
     {
         m_iParentMissileIndex = iParentMissileIndex;

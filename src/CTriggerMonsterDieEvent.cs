@@ -49,7 +49,7 @@ public class CTriggerMonsterDieEvent : CTrigger
 		float fTime = 4f;
 		for (int i = 0; i < pUnitMgr.lstUnit.Count; ++i)
 		{
-			if (pUnitMgr.lstUnit[i].eUnitType == CUnit.E_UNIT_TYPE.UNIT_TYPE_PLAYER)
+			if (pUnitMgr.lstUnit[i].eUnitType == CUnit.e_UnitType.user)
 			{ 
 				pUnitMgr.lstUnit[i].pUnitInfo.fUnBeatableFinalShot = Time.time + fTime;
 			}

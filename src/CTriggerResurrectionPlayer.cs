@@ -40,8 +40,8 @@ public class CTriggerResurrectionPlayer : CTrigger
 
 		// Players holding a no-buff player skill keep their current animation instead of being
 		// forced to state 0.
-		if (pUnit.eUnitType != CUnit.E_UNIT_TYPE.UNIT_TYPE_PLAYER 
-			|| (pUnit.eUnitType == CUnit.E_UNIT_TYPE.UNIT_TYPE_PLAYER && pUnit.pPlayerInfo.GetHaveNoneBuffPlayerSkill() == null))
+		if (pUnit.eUnitType != CUnit.e_UnitType.user 
+			|| (pUnit.eUnitType == CUnit.e_UnitType.user && pUnit.pPlayerInfo.GetHaveNoneBuffPlayerSkill() == null))
 		{
 			pUnit.SetAnimState(0);
 		}
@@ -148,8 +148,8 @@ public class CTriggerResurrectionPlayer : CTrigger
 			return;
 		}
 
-		if (pUnit.eUnitType != CUnit.E_UNIT_TYPE.UNIT_TYPE_PLAYER
-			|| (pUnit.eUnitType == CUnit.E_UNIT_TYPE.UNIT_TYPE_PLAYER && pUnit.pPlayerInfo.GetHaveNoneBuffPlayerSkill() == null))
+		if (pUnit.eUnitType != CUnit.e_UnitType.user
+			|| (pUnit.eUnitType == CUnit.e_UnitType.user && pUnit.pPlayerInfo.GetHaveNoneBuffPlayerSkill() == null))
 		{
 			pUnit.SetAnimState(0);
 		}

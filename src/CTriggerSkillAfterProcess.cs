@@ -42,7 +42,7 @@ public class CTriggerSkillAfterProcess : CTrigger
         {
             for (int i = 0; i < m_sSkillLevel.lstOption.Count; ++i)
             {
-                if (m_sSkillLevel.lstOption[i] == stMonsterSkill.e_Option.NONE)
+                if (m_sSkillLevel.lstOption[i] == stMonsterSkill.e_Option.none)
                     continue;
 
                 float fTime = 0f;

@@ -7,7 +7,7 @@ public class CTriggerVibrate : CTrigger
 {
     long m_lTime;
 
-    public CTriggerVibrate(float fStartTime, float fDurationTime, long lTime) : base(fStartTime, fDurationTime)
+    public CTriggerVibrate(float fStartTime, float fDurationTime, long lTime = 100) : base(fStartTime, fDurationTime)
     {
         m_lTime = lTime;
     }

@@ -287,7 +287,7 @@ public void SetPetSkillInfomation(string strIndex, string strSkill,
             // skills the label keeps whatever it showed before.
             if (sSkill.eParty == stSkillPassive.e_Party.team
                     || sSkill.eParty == stSkillPassive.e_Party.innerTeam
-                    || sSkill.eParty == stSkillPassive.e_Party.NONE)
+                    || sSkill.eParty == stSkillPassive.e_Party.none)
             {
                 EditUILabelText("txt_skill_stat_now" + strIndex,
                         InsertComma(
@@ -305,7 +305,7 @@ public void SetPetSkillInfomation(string strIndex, string strSkill,
                 if (sSkill.eParty == stSkillPassive.e_Party.party ||
                         sSkill.eParty == stSkillPassive.e_Party.team ||
                         sSkill.eParty == stSkillPassive.e_Party.innerTeam ||
-                        sSkill.eParty == stSkillPassive.e_Party.NONE)
+                        sSkill.eParty == stSkillPassive.e_Party.none)
                     rInfo.ResetStatsPoint(true, true);
 
                 rPer = "%";
@@ -314,7 +314,7 @@ public void SetPetSkillInfomation(string strIndex, string strSkill,
 
                 if (sSkill.eParty == stSkillPassive.e_Party.team
                         || sSkill.eParty == stSkillPassive.e_Party.innerTeam
-                        || sSkill.eParty == stSkillPassive.e_Party.NONE)
+                        || sSkill.eParty == stSkillPassive.e_Party.none)
                 {
                     EditUILabelText("txt_skill_stat_next" + strIndex,
                             InsertComma(
@@ -327,7 +327,7 @@ public void SetPetSkillInfomation(string strIndex, string strSkill,
                 if (sSkill.eParty == stSkillPassive.e_Party.party ||
                         sSkill.eParty == stSkillPassive.e_Party.team ||
                         sSkill.eParty == stSkillPassive.e_Party.innerTeam ||
-                        sSkill.eParty == stSkillPassive.e_Party.NONE)
+                        sSkill.eParty == stSkillPassive.e_Party.none)
                     rInfo.ResetStatsPoint(true, true);
             }
         }

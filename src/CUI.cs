@@ -236,10 +236,12 @@ public partial class CUI : MonoBehaviour
 		return data as GameObject;
 	}
 
+	/// <summary>Attaches data to the button (for that trigger) in the object go; the handler reads it by the button's name.</summary>
 	public void EditButtonData(GameObject go, object data, UIButtonMessage.Trigger trigger = UIButtonMessage.Trigger.OnClick)
 	{
-		if (go != null)
-			SetUIData(go.name, data, trigger);
+		UIButtonMessage pMessage = FindButtonMessage(go, trigger);
+		if (pMessage != null)
+			SetUIData(pMessage.gameObject.name, data, trigger);
 	}
 
 	/// <summary>Points the widget's button message (for that trigger) at the object (script or GameObject) that holds the handler.</summary>
@@ -281,11 +283,11 @@ public partial class CUI : MonoBehaviour
 	{
 		if (go == null)
 			return null;
-		Component[] pMessages = go.GetComponents(typeof(UIButtonMessage));
+		UIButtonMessage[] pMessages = go.GetComponentsInChildren<UIButtonMessage>(true);
 		for (int i = 0; i < pMessages.Length; i++)
 		{
-			if (((UIButtonMessage)pMessages[i]).trigger == trigger)
-				return (UIButtonMessage)pMessages[i];
+			if (pMessages[i].trigger == trigger)
+				return pMessages[i];
 		}
 		return null;
 	}
@@ -506,6 +508,32 @@ public partial class CUI : MonoBehaviour
 			if (m_dicOriginalUIInfo.ContainsKey(pComponents[i].name))
 				pComponents[i].transform.localScale = m_dicOriginalUIInfo[pComponents[i].name].v3Scale;
 		}
+	}
+
+	public Color GetColor(string strUIName)
+	{
+		if (SetUI(strUIName) == false || IsNGUIWidget(m_pComponent) == false)
+			return Color.white;
+		return ((UIWidget)m_pComponent).color;
+	}
+
+	public Vector3 GetLocalScale(string strUIName)
+	{
+		Transform pTransform = UITransform(strUIName, null);
+		return pTransform != null ? pTransform.localScale : Vector3.one;
+	}
+
+	public void SetLocalRotation(string strUIName, Vector3 v3Rotation)
+	{
+		Transform pTransform = UITransform(strUIName, null);
+		if (pTransform != null)
+			pTransform.localRotation = Quaternion.Euler(v3Rotation);
+	}
+
+	public void RevertOriginalPosition(string strUIName)
+	{
+		if (m_dicOriginalUIInfo.ContainsKey(strUIName))
+			SetLocalPosition(strUIName, m_dicOriginalUIInfo[strUIName].v3Position);
 	}
 
 	public Vector3 GetOriginalUIPosition(string strUIName)
@@ -856,6 +884,51 @@ public partial class CUI : MonoBehaviour
 			m_dicUISpriteFillAmount.Remove(m_lstDeleteUISpriteFillAmount[i]);
 		m_lstDeleteUISpriteFillAmount.Clear();
 	}
+
+	/// <summary>Counts the label's number from dStartValue to dEndValue over fTime after fDelay (dPointDigits decimals).</summary>
+	public void AddEditUILabelTextNumber(string strUIName, float fDelay, float fTime, double dStartValue, double dEndValue, double dPointDigits = 0, string strAddHead = "", string strAddTail = "")
+	{
+		Component pComponent = GetUI(strUIName);
+		if (pComponent == null)
+			return;
+		CEditUILabelTextNumber pEdit = new CEditUILabelTextNumber();
+		pEdit.pComponent = pComponent;
+		pEdit.fStartTime = Time.time + fDelay;
+		pEdit.fEndTime = pEdit.fStartTime + fTime;
+		pEdit.dStartValue = dStartValue;
+		pEdit.dEndValue = dEndValue;
+		pEdit.dPointDigits = dPointDigits;
+		pEdit.strAddHead = strAddHead;
+		pEdit.strAddTail = strAddTail;
+		m_dicEditUILabelTextNumber[strUIName] = pEdit;
+	}
+
+	/// <summary>The same count for numbers beyond double's exact range.</summary>
+	public void AddEditUILabelTextNumberBigInteger(string strUIName, float fDelay, float fTime, BigInteger biStartValue, BigInteger biEndValue, double dPointDigits = 0, string strAddHead = "", string strAddTail = "")
+	{
+		AddEditUILabelTextNumber(strUIName, fDelay, fTime, 0, 0, dPointDigits, strAddHead, strAddTail);
+		if (m_dicEditUILabelTextNumber.ContainsKey(strUIName) == false)
+			return;
+		m_dicEditUILabelTextNumber[strUIName].biStartValue = biStartValue;
+		m_dicEditUILabelTextNumber[strUIName].biEndValue = biEndValue;
+	}
+
+	/// <summary>Moves the sprite's fill amount from fStartValue to fEndValue over fTime after fDelay.</summary>
+	public void AddUISpriteFillAmount(string strUIName, float fDelay, float fTime, float fStartValue, float fEndValue)
+	{
+		Component pComponent = GetUI(strUIName);
+		if (pComponent == null)
+			return;
+		CUISpriteFillAmount pFill = new CUISpriteFillAmount();
+		pFill.pComponent = pComponent;
+		pFill.fStartTime = Time.time + fDelay;
+		pFill.fEndTime = pFill.fStartTime + fTime;
+		pFill.fStartValue = fStartValue;
+		pFill.fEndValue = fEndValue;
+		m_dicUISpriteFillAmount[strUIName] = pFill;
+	}
+
+	public void DeleteUISpriteFillAmount(string strUIName) { m_dicUISpriteFillAmount.Remove(strUIName); }
 
 	public void DeleteEditUILabelTextNumber(string strUIName) { m_dicEditUILabelTextNumber.Remove(strUIName); }
 	public void ClearEditUILabelTextNumber() { m_dicEditUILabelTextNumber.Clear(); }

@@ -117,7 +117,7 @@ public partial class CUI : MonoBehaviour
         ActiveUI("Inven_item_info_upgrade" + strGroupName, false);
         // This compares against ETC, which is a different member from the etc used elsewhere in
         // the method.
-        ActiveUI("txt_Inven_item_stat" + strGroupName, (eType == CItem.e_Type.ETC) || (eType == CItem.e_Type.relic));
+        ActiveUI("txt_Inven_item_stat" + strGroupName, (eType == CItem.e_Type.etc) || (eType == CItem.e_Type.relic));
         ActiveUI("smelt_image_set" + strGroupName, false);
 
         switch (eType)
@@ -460,7 +460,7 @@ public partial class CUI : MonoBehaviour
         // The stack count is hidden for ETC, for a zero count, for the listed indices and for day
         // packs. In every other case it is shown as "x" plus the count with commas, for example
         // "x1,200".
-        if ((eType == CItem.e_Type.ETC) || (iItemCount == 0))
+        if ((eType == CItem.e_Type.etc) || (iItemCount == 0))
         {
             ActiveUI("Inven_item_info_count" + strGroupName, false);
         }

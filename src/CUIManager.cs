@@ -658,7 +658,7 @@ public class CUIManager : CManager
         }
 
         CCameraManager pCameraManager = (CCameraManager)Manager(EManagerID.MI_CAMERA_MANAGER);
-        pCameraManager.Convert3Dto2D(v3TargetPosition, out CDefine.v3Temp);
+        pCameraManager.Convert3Dto2D(v3TargetPosition, ref CDefine.v3Temp);
 
         // The fixed offset places the counter up and to the left of the anchor point.
         CDefine.v3Temp.x -= 45f;
@@ -778,7 +778,7 @@ public class CUIManager : CManager
     /// <summary>
     /// 위험 표시
     /// </summary>
-    public CVisual CreateAttachDangerMark(CUnit pUnit, CMissile pMissile)
+    public CVisual CreateAttachDangerMark(CUnit pUnit, CMissile pMissile = null)
     {
         return null;
     }
@@ -925,7 +925,7 @@ public class CUIManager : CManager
             pDamageUI.v3Position.y += 1.5f;
 
             CCameraManager pCameraManager = (CCameraManager)Manager(EManagerID.MI_CAMERA_MANAGER);
-            pCameraManager.Convert3Dto2D(pDamageUI.v3Position, out CDefine.v3Temp);
+            pCameraManager.Convert3Dto2D(pDamageUI.v3Position, ref CDefine.v3Temp);
             CDefine.v3Temp.y -= 70f;
             m_pGamePlayUI.SetLocalPosition(pDamageUI.pVisual.pGameObject.name, CDefine.v3Temp);
 
@@ -1039,7 +1039,7 @@ public class CUIManager : CManager
                 pDamageUI.v3Position = pUnit.pVisual.dicBipSocket["Bip01"].position;
 
                 CCameraManager pCameraManager = (CCameraManager)Manager(EManagerID.MI_CAMERA_MANAGER);
-                pCameraManager.Convert3Dto2D(pDamageUI.v3Position, out CDefine.v3Temp);
+                pCameraManager.Convert3Dto2D(pDamageUI.v3Position, ref CDefine.v3Temp);
                 CDefine.v3Temp.y -= 70f;
                 m_pGamePlayUI.SetLocalPosition(pDamageUI.pVisual.pGameObject.name, CDefine.v3Temp);
 
@@ -1050,7 +1050,7 @@ public class CUIManager : CManager
             pDamageUI.v3Position = v3Position;
 
             CCameraManager pCameraManager = (CCameraManager)Manager(EManagerID.MI_CAMERA_MANAGER);
-            pCameraManager.Convert3Dto2D(pDamageUI.v3Position, out CDefine.v3Temp);
+            pCameraManager.Convert3Dto2D(pDamageUI.v3Position, ref CDefine.v3Temp);
             m_pGamePlayUI.SetLocalPosition(pDamageUI.pVisual.pGameObject.name, CDefine.v3Temp);
         }
 
@@ -1504,7 +1504,7 @@ public class CUIManager : CManager
         Add2DInGameUI(strParent, strUI, uiStyle, fActiveTime, bPostProcess);
     }
 
-    public void Add2DInGameUI(string strParent, string strUI, UITweener.Style uiStyle, float fActiveTime = 0f, bool bPostProcess = false)
+    public void Add2DInGameUI(string strParent, string strUI, UITweener.Style uiStyle = UITweener.Style.Once, float fActiveTime = 0f, bool bPostProcess = false)
     {
         string[] strUITemp = strUI.Split('/');
         string strUIName = strUITemp[strUITemp.Length - 1];
@@ -1699,7 +1699,7 @@ public class CUIManager : CManager
                     }
 
                     CCameraManager pCameraManager = (CCameraManager)Manager(EManagerID.MI_CAMERA_MANAGER);
-                    pCameraManager.Convert3Dto2D(pDamage.v3Position, out CDefine.v3Temp);
+                    pCameraManager.Convert3Dto2D(pDamage.v3Position, ref CDefine.v3Temp);
                     CDefine.v3Temp.x += 63f;
                     CDefine.v3Temp.y += 70f;
                     m_pGamePlayUI.SetLocalPosition(pDamage.pVisual.pGameObject.name, CDefine.v3Temp);
@@ -1707,7 +1707,7 @@ public class CUIManager : CManager
                 else if (pDamage.eType == cGameText.e_Type.damage)
                 {
                     CCameraManager pCameraManager = (CCameraManager)Manager(EManagerID.MI_CAMERA_MANAGER);
-                    pCameraManager.Convert3Dto2D(pDamage.v3Position, out CDefine.v3Temp);
+                    pCameraManager.Convert3Dto2D(pDamage.v3Position, ref CDefine.v3Temp);
                     m_pGamePlayUI.SetLocalPosition(pDamage.pVisual.pGameObject.name, CDefine.v3Temp);
                 }
                 else if (pDamage.eType == cGameText.e_Type.text)
@@ -1728,7 +1728,7 @@ public class CUIManager : CManager
                     }
 
                     CCameraManager pCameraManager = (CCameraManager)Manager(EManagerID.MI_CAMERA_MANAGER);
-                    pCameraManager.Convert3Dto2D(pDamage.v3Position, out CDefine.v3Temp);
+                    pCameraManager.Convert3Dto2D(pDamage.v3Position, ref CDefine.v3Temp);
                     CDefine.v3Temp.y -= 56f;
                     CDefine.v3Temp.z = 0f;
 
@@ -1961,6 +1961,11 @@ public class CUIManager : CManager
                 iCount++;
             }
         }
+    }
+
+    public void UpdateHPBarLabel(CUnit pUnit)
+    {
+        UpdateHPBarLabel(pUnit, pUnit.pUnitInfo.biHP);
     }
 
     public void UpdateHPBarLabel(CUnit pUnit, ScottGarland.BigInteger biOriginHP)
@@ -2814,7 +2819,7 @@ public class CUIManager : CManager
 
                 m_lstBuffUI[i].UpdatePosition();
                 CCameraManager pCameraManager = (CCameraManager)Manager(EManagerID.MI_CAMERA_MANAGER);
-                pCameraManager.Convert3Dto2D(m_lstBuffUI[i].v3Position, out CDefine.v3Temp);
+                pCameraManager.Convert3Dto2D(m_lstBuffUI[i].v3Position, ref CDefine.v3Temp);
                 CDefine.v3Temp.y += 60f;
 
                 m_pGamePlayUI.SetLocalPosition(m_lstBuffUI[i].pVisual.pGameObject.name, CDefine.v3Temp);
@@ -2914,7 +2919,7 @@ public class CUIManager : CManager
                 // The target is re-read every frame, so the icon follows a UI element that moves.
                 pIcon.v3Position = m_pGamePlayUI.GetLocalPosition(pIcon.strTargetUI, true);
                 CCameraManager pCameraManager = (CCameraManager)Manager(EManagerID.MI_CAMERA_MANAGER);
-                pCameraManager.Convert3Dto2D(pIcon.v3Position, out CDefine.v3Temp);
+                pCameraManager.Convert3Dto2D(pIcon.v3Position, ref CDefine.v3Temp);
 
                 Vector3 v3Lerp = Vector3.Slerp(pIcon.pVisual.pTransform.localPosition, CDefine.v3Temp, Time.deltaTime * 3f);
                 m_pGamePlayUI.SetLocalPosition(pIcon.pVisual.pGameObject.name, v3Lerp);

@@ -75,6 +75,16 @@ public class CUnit
 
     // ================================================================================================
 
+    public const float DEG2RAD = Mathf.Deg2Rad;
+
+    /// <summary>
+    /// The GameObject that carries the unit's body and nav agent.
+    /// </summary>
+    public GameObject pObject
+    {
+        get { return m_pVisual != null ? m_pVisual.pGameObject : null; }
+    }
+
     public CUnit()
     {
     }
@@ -734,6 +744,11 @@ public class CUnit
                 }
             }
         }
+    }
+
+    public void SetAnimState(CAnimatorController.e_State eState, bool bSkillMotion = false)
+    {
+        SetAnimState((int)eState, bSkillMotion);
     }
 
     public void SetAnimState(int iState, bool bSkillMotion = false)

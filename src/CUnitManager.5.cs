@@ -210,7 +210,7 @@ public partial class CUnitManager : CManager
 			int relicOptionToIndex5 = cItemControl.GetRelicOptionToIndex(CItem.e_OptionType.attackPerDotDamage);
 			// The damage value is cast to int, so any fraction is dropped before it becomes a
 			// BigInteger.
-			cTriggerManager.CreateTrigger(new CTriggerDotDamage(Time.time, pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDotDamageTime), pAttack.iIndex, pOther.iIndex, (ScottGarland.BigInteger)(int)pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDotDamageValue), pAttack.pMove.vPosition, Color.red, 1f, bMonsider: true, stMissileInfo.e_damageType.DOT, relicOptionToIndex5));
+			cTriggerManager.CreateTrigger(new CTriggerDotDamage(Time.time, pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDotDamageTime), pAttack.iIndex, pOther.iIndex, (ScottGarland.BigInteger)(int)pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDotDamageValue), pAttack.pMove.vPosition, Color.red, 1f, bDisplayDamage: true, stMissileInfo.e_damageType.DOT, relicOptionToIndex5));
 			pAttack.pPlayerInfo.fAttPerDotProc = Time.time + pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDotDamageTime) + pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDotDamageCoolTime);
 		}
 	}

@@ -21,7 +21,7 @@ public partial class CUnitManager : CManager
 		biAttack = pAttack.pUnitInfo.biAttack;
 
 		// 공격자
-		if(pAttack.eUnitType == CUnit.e_Type.char_unit)
+		if(pAttack.eUnitType == CUnit.e_UnitType.user)
 		{
 			// 방어 관통율
 			fDeffencePenetrate += pAttack.pCharacter.GetOptionStats (CItem.e_OptionType.defencePenetrateIncrease, true)*0.01f;
@@ -46,7 +46,7 @@ public partial class CUnitManager : CManager
 		}
 
 		// 피격자
-		if(pOther.eUnitType == CUnit.e_Type.char_unit)
+		if(pOther.eUnitType == CUnit.e_UnitType.user)
 		{
 			// 방어 무시율
 			fDeffencePenetrate -= pOther.pCharacter.GetOptionStats (CItem.e_OptionType.defenceMasteryIncrease, true)*0.01f;
@@ -73,12 +73,12 @@ public partial class CUnitManager : CManager
 		BigInteger biOtherHp = pOther.pUnitInfo.biDeffence;
 
 		// 공격자가 캐릭터
-		if (pAttack != null && pAttack.eUnitType == CUnit.e_Type.char_unit)
+		if (pAttack != null && pAttack.eUnitType == CUnit.e_UnitType.user)
 		{
 			// 캐릭터 코어 스킬 영안 시 방어력 감소 소스
 			float fCharCoreSpiritualEyes = pAttack.pCharacter.GetOptionStats (CItem.e_OptionType.charCoreSpiritualEyes, true);
 			if (fCharCoreSpiritualEyes > 0) {
-				long lMiss = CDefine.ToHalfAdjust(fCharCoreSpiritualEyes * 100, 0);
+				long lMiss = (long)CDefine.ToHalfAdjust(fCharCoreSpiritualEyes * 100, 0);
 				// Option values in this method are percents; multiplying by 100 and dividing by
 				// 10000 keeps two decimal places in integer math, e.g. 12.5 gives 1250, so a
 				// defence of 1000 becomes 875.
@@ -87,12 +87,12 @@ public partial class CUnitManager : CManager
 		}
 
 		// 피격자가 캐릭터
-		if (pOther != null && pOther.eUnitType == CUnit.e_Type.char_unit)
+		if (pOther != null && pOther.eUnitType == CUnit.e_UnitType.user)
 		{
 			// 캐릭터 코어 스킬 웨폰 브레이크 시 데미지 감소 소스
 			float fCharCoreWeaponBreak = pOther.pCharacter.GetOptionStats (CItem.e_OptionType.charCoreWeaponBreak, true);
 			if (fCharCoreWeaponBreak > 0) {
-				long lMiss = CDefine.ToHalfAdjust(fCharCoreWeaponBreak * 100, 0);
+				long lMiss = (long)CDefine.ToHalfAdjust(fCharCoreWeaponBreak * 100, 0);
 				biTempAttack = biTempAttack - (biTempAttack * (int)lMiss) / 10000;
 			}
 		}
@@ -100,7 +100,7 @@ public partial class CUnitManager : CManager
 		if (pOther != null) {
 			// 버프 받을 시 방어력 감소
 			CUIManager pManager = (CUIManager)Manager(EManagerID.MI_UI_MANAGER);
-			long lBuffVal = CDefine.ToHalfAdjust (pManager.HaveBuffUnit (pOther, 171) * 100, 0);
+			long lBuffVal = (long)CDefine.ToHalfAdjust(pManager.HaveBuffUnit (pOther, 171) * 100, 0);
 			biOtherHp = biOtherHp - (biOtherHp * (int)lBuffVal) / 10000;
 		}
 
@@ -119,7 +119,7 @@ public partial class CUnitManager : CManager
 		// 방어 관통 적용
 		biOtherHp = biOtherHp - (biOtherHp * (int)(fDeffencePenetrate * 100) / 100);
 
-		if(pAttack.eUnitType != CUnit.e_Type.char_unit && iSkillIndex != 0)
+		if(pAttack.eUnitType != CUnit.e_UnitType.user && iSkillIndex != 0)
 		{
 			CCardControl pControl = (CCardControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CARD_CONTROL);
 
@@ -130,7 +130,7 @@ public partial class CUnitManager : CManager
 				biTempAttack = (biTempAttack * (int)CDefine.ToHalfAdjust((MonsterSkill.fDamagePercent * 100.0f), 0)) / 100;
 			}
 		}
-		else if(pAttack.eUnitType == CUnit.e_Type.char_unit && iSkillIndex == 0)
+		else if(pAttack.eUnitType == CUnit.e_UnitType.user && iSkillIndex == 0)
 		{
 			// A normal (non-skill) character attack is scaled by 203 divided by the character's
 			// base attack percent; e.g. a base of 203 leaves the value unchanged and a base of
@@ -150,18 +150,18 @@ public partial class CUnitManager : CManager
 		}
 
 		// 치명타 이면
-		if(pAttack.eUnitType == CUnit.e_Type.char_unit)
+		if(pAttack.eUnitType == CUnit.e_UnitType.user)
 		{
 			if(eCriticalType == e_CriticalType.critical)
 			{
 				// 치명타 계산
 				BigInteger biCriticalAttack = (biDamage * (int)CDefine.ToHalfAdjust(((pAttack.pCharacter.GetOptionStats (CItem.e_OptionType.criticalAttackIncrease, true) - 100.0f) * 0.01f)*100f, 0)) / 100;
 
-				if(pOther.eUnitType == CUnit.e_Type.char_unit)
+				if(pOther.eUnitType == CUnit.e_UnitType.user)
 				{
 					// 캐릭터 코어 스킬 아프터 이미지 시 데미지 감소(치명타에만 적용)
 					float fCharCoreAfterImage = pOther.pCharacter.GetOptionStats (CItem.e_OptionType.charCoreAfterImage, true);
-					long lMiss = CDefine.ToHalfAdjust(fCharCoreAfterImage * 100, 0);
+					long lMiss = (long)CDefine.ToHalfAdjust(fCharCoreAfterImage * 100, 0);
 					biCriticalAttack -= (biCriticalAttack * (int)lMiss) / 10000;
 				}
 					
@@ -183,7 +183,7 @@ public partial class CUnitManager : CManager
 		}
 
 		// 데미지 감소
-		if(pOther.eUnitType == CUnit.e_Type.char_unit)
+		if(pOther.eUnitType == CUnit.e_UnitType.user)
 		{
 			if(pOther.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.xiao)
 			{
@@ -228,7 +228,7 @@ public partial class CUnitManager : CManager
 			else if (pOther.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.freyja) {
 				float fCharCoreSurvivalMaster = pOther.pCharacter.GetOptionStats (CItem.e_OptionType.charCoreSurvivalMaster, true);
 				if (fCharCoreSurvivalMaster > 0) {
-					long lMiss = CDefine.ToHalfAdjust(fCharCoreSurvivalMaster * 100, 0);
+					long lMiss = (long)CDefine.ToHalfAdjust(fCharCoreSurvivalMaster * 100, 0);
 					biDamage -= (biDamage * (int)lMiss) / 10000;
 				}
 			}
@@ -236,7 +236,7 @@ public partial class CUnitManager : CManager
 			else if (pOther.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.sparta) {
 				stCharacterInfo.e_Gender getGender = pAttack.sCharacterInfo.eGender;
 				
-				if (pAttack.eUnitType == CUnit.e_Type.char_unit) {
+				if (pAttack.eUnitType == CUnit.e_UnitType.user) {
 					if(stCharacterInfo.Gender2(pAttack.sCharacterInfo.eCharacter, pAttack.pCharacter.iSkin))
 					{
 						getGender = pAttack.sCharacterInfo.eGender2;
@@ -245,10 +245,10 @@ public partial class CUnitManager : CManager
 
 				// Reduction applies to male attackers, with the skin-based second gender taking
 				// priority, and to every non-character attacker.
-				if (getGender == stCharacterInfo.e_Gender.male || pAttack.eUnitType != CUnit.e_Type.char_unit) {
+				if (getGender == stCharacterInfo.e_Gender.male || pAttack.eUnitType != CUnit.e_UnitType.user) {
 					float fCharCoreSparta = pOther.pCharacter.GetOptionStats (CItem.e_OptionType.charCoreSparta, true);
 					if (fCharCoreSparta > 0) {
-						long lMiss = CDefine.ToHalfAdjust(fCharCoreSparta * 100, 0);
+						long lMiss = (long)CDefine.ToHalfAdjust(fCharCoreSparta * 100, 0);
 						biDamage -= (biDamage * (int)lMiss) / 10000;
 					}
 				}
@@ -336,7 +336,7 @@ public partial class CUnitManager : CManager
 				// 캐릭터 코어 스킬 대미지 할당 시 데미지 감소 소스
 				float fCharCoreHitMe = pOther.pCharacter.GetOptionStats (CItem.e_OptionType.charCoreHitMe, true);
 				if (fCharCoreHitMe > 0) {
-					long lMiss = CDefine.ToHalfAdjust(fCharCoreHitMe * 100, 0);
+					long lMiss = (long)CDefine.ToHalfAdjust(fCharCoreHitMe * 100, 0);
 					biDamage -= (biDamage * (int)lMiss) / 10000;
 				}
 
@@ -352,7 +352,7 @@ public partial class CUnitManager : CManager
 				// 캐릭터 코어 스킬 나르시스트 시 데미지 감소 소스
 				float fCharCoreNarcist = pOther.pCharacter.GetOptionStats (CItem.e_OptionType.charCoreNarcist, true);
 				if (fCharCoreNarcist > 0) {
-					long lMiss = CDefine.ToHalfAdjust(fCharCoreNarcist * 100, 0);
+					long lMiss = (long)CDefine.ToHalfAdjust(fCharCoreNarcist * 100, 0);
 					biDamage -= (biDamage * (int)lMiss) / 10000;
 				}
 			}
@@ -433,7 +433,7 @@ public partial class CUnitManager : CManager
 			// The damage potion boost applies only to physical dealer characters.
 			float fBoost = pAttack.pUser.pUserInfo.GetBoost (stLiveItem.e_LiveType.potion_damageup, false);
 			if (fBoost > 0) {
-				long lMiss = CDefine.ToHalfAdjust(fBoost * 100, 0);
+				long lMiss = (long)CDefine.ToHalfAdjust(fBoost * 100, 0);
 				biDamage += (biDamage * (int)lMiss) / 10000;
 			}
 		}
@@ -490,7 +490,7 @@ public partial class CUnitManager : CManager
 					float fCharCoreSparta = pAttack.pCharacter.GetOptionStats (CItem.e_OptionType.charCoreSparta, true);
 					if (fCharCoreSparta > 0) {
 
-						long lMiss = CDefine.ToHalfAdjust(fCharCoreSparta * 100, 0);
+						long lMiss = (long)CDefine.ToHalfAdjust(fCharCoreSparta * 100, 0);
 						biDamage -= (biDamage * (int)lMiss) / 10000;
 					}
 				}

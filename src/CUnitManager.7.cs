@@ -58,7 +58,7 @@ public partial class CUnitManager : CManager
 
 			// HP skills are matched by position: entry i of lstDoHPSkill goes with entry i of
 			// lstHPSkill, so the two lists must line up and lstHPSkill must be at least as long.
-			stMonsterSkillSet pSkillSet = pCardControl.GetMonsterSkillSet(pOther.sCardInfo.iSkillSet);
+			stMonsterSkillSet pSkillSet = pCardControl.GetMonsterSkillSet(pOther.sCardInfo.iSkillSet, pOther.pMonsterInfo.iDoSkillPage);
 			if (pSkillSet.lstHPSkill != null)
 			{
 				for (int i = 0; i < pOther.pMonsterInfo.lstDoHPSkill.Count; i++)
@@ -264,8 +264,8 @@ public partial class CUnitManager : CManager
 				{
 					CSkillControl pSkillControl = (CSkillControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SKILL_CONTROL);
 					stSkillInfo sSkillInfo = pSkillControl.GetSkillInfo(341);
-					int iSkillLevel = pSkillControl.GetSkillLevel(349);
-					int iIndex = pSkillControl.GetEmptyEquipSkill();
+					stSkillLevel iSkillLevel = pSkillControl.GetSkillLevel(349);
+					CPlayerInfo.cEquipSkill iIndex = pSkillControl.GetEmptyEquipSkill();
 
 					m_pGingerManHeal.SetData(pMaster, sSkillInfo, iSkillLevel, iIndex);
 					m_pGingerManHeal.lstManager = lstManager;
@@ -284,7 +284,7 @@ public partial class CUnitManager : CManager
 
             if (pOther.pAnimatorController != null)
             {
-                pOther.pAnimatorController.SetAnimState(CAnimatorController.eMotion.dead, false);
+                pOther.pAnimatorController.SetAnimState(CAnimatorController.e_State.Die, false);
             }
 
             string strMotion = "사망";
@@ -442,12 +442,12 @@ public partial class CUnitManager : CManager
 			{
 				if(pOther.pUnitInfo.bRevivalIng)
 				{
-					pOther.SetAnimState(CAnimatorController.eMotion.stun, true);
+					pOther.SetAnimState(CAnimatorController.e_State.mon_groggy, true);
 					pOther.pAnimatorController.SetDoDieMotion(true);
 				}
 				else
 				{
-					pOther.pAnimatorController.SetAnimState(CAnimatorController.eMotion.dead, false);
+					pOther.pAnimatorController.SetAnimState(CAnimatorController.e_State.Die, false);
 				}
 
                 // A jumping monster that dies in mid-air is eased down to the nearest NavMesh
@@ -558,7 +558,7 @@ public partial class CUnitManager : CManager
             {
                 // Kill count covers characters, monsters and body-hit objects, except card indices
                 // 1, 8 and 200002.
-                if (pOther.sCardInfo.bCharacter || pOther.sCardInfo.eType == stCardInfo.e_Type.Monster ||
+                if (pOther.sCardInfo.bCharacter || pOther.sCardInfo.eType == stCardInfo.e_Type.monster ||
                     (pOther.sCardInfo.eType == stCardInfo.e_Type.Object && pOther.sCardInfo.bBodyHit))
                 {
 					//해골 카운트 제외
@@ -948,7 +948,7 @@ public partial class CUnitManager : CManager
                                     pUIManager.AddBuffUnit(pChar, pSkillPassive.iIndex, pSkillPassive.strIcon, (float)Time.time + fDuration);
 
                                     CEventControl pEventControl = (CEventControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_EVENT_CONTROL);
-                                    pEventControl.AddSkillCommend(pSkillPassive.iIndex, pSkillPassive.iCodeName, pChar, "#y");
+                                    pEventControl.AddSkillCommend(pSkillPassive.iIndex, pSkillPassive.iCodeName, pChar, "#y", 2f);
 
 
                                     int iTargetIndex = pChar.iIndex;

@@ -41,7 +41,7 @@ public partial class CUnitManager : CManager
         }
         // Any critical type other than normal triggers the critical skill; iCriticalUseSkill is
         // passed even when it is zero.
-        if (e_CriticalType.iNormal != eCriticalType)
+        if (e_CriticalType.none != eCriticalType)
         {
             pAIManager.CreateMonsterSkill(pUnit, sSKillSet.iCriticalUseSkill, true, true, true, false);
         }
@@ -156,7 +156,7 @@ public partial class CUnitManager : CManager
                 {
                     case CAnimatorController.e_State.mon_bounce_108:
                         {
-                            pOther.pAnimatorController.SetAnimState(CAnimatorController.e_State.mon_bounce_105);
+                            pOther.pAnimatorController.SetAnimState(CAnimatorController.e_State.mon_bounce_108);
                         }
                         break;
                     case CAnimatorController.e_State.mon_fall_mid:
@@ -178,7 +178,7 @@ public partial class CUnitManager : CManager
                         break;
                     default:
                         {
-                            pOther.pAnimatorController.SetAnimState(CAnimatorController.e_State.hit);
+                            pOther.pAnimatorController.SetAnimState(CAnimatorController.e_State.Hit);
                         }
                         break;
                 }
@@ -240,7 +240,7 @@ public partial class CUnitManager : CManager
                 stSkillLevel sSkillLevel = pAttackedUnit.pCharacter.GetSkillLevel(sSkillInfo.iIndex);
                 // Immediate-invoke options are deferred through a trigger created at the current
                 // time with zero delay instead of being applied inline.
-                if (sSkillLevel.eOptionInvoke == stSkillInvokeInfo.e_OptionInvokeType.iImmediate)
+                if (sSkillLevel.eOptionInvoke == stSkillLevel.e_OptionInvoke.always)
                 {
                     CTriggerManager pTriggerManager = (CTriggerManager)Manager(CManager.EManagerID.MI_TRIGGER_MANAGER);
                     pTriggerManager.CreateTrigger(new CTriggerSkillAfterProcess(Time.time, 0.0f,

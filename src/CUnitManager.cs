@@ -646,10 +646,10 @@ public partial class CUnitManager : CManager
                     {
                         if (pTech.biHP == 0)
                         {
-                            Debug.LogError("pUnit.pUnitInfo.biHP : " + pUnit.pUnitInfo.biHP + "//" + pTech.biHP + " :: " + pTech.iCharacterIndex);
+                            Debug.LogError("pUnit.pUnitInfo.biHP : " + pUnit.pUnitInfo.biHP + "//" + pTech.biHP + " :: " + pTech.iIndex);
                         }
                         pUnit.pUnitInfo.biHP = pTech.biHP;
-                        pUnit.pUserInfo.SetHPMax(pTech.biHP);
+                        pUnit.pUnitInfo.biMaxHP = pTech.biHP;
                     }
                 }
             }

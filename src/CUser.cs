@@ -18,10 +18,25 @@ public class CUser
     public string strID;
     public e_FriendType eFriendType;
     public CUserInfo pUserInfo;
+    public bool bUserBlock;
+    public bool bNewAccount;
+    public bool bAdmin;
 
     public CUser()
     {
         pUserInfo = new CUserInfo();
+    }
+
+    /// <summary>
+    /// Drops the user's game data, so the next load of the account starts from a fresh record.
+    /// </summary>
+    public void AdminReset()
+    {
+        if (pUserInfo != null)
+            pUserInfo.OnDestroy();
+        pUserInfo = new CUserInfo();
+        bNewAccount = false;
+        bUserBlock = false;
     }
 
     public void OnDestroy()

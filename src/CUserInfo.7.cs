@@ -574,7 +574,7 @@ public partial class CUserInfo
     /// the same btDateType, is already held; returns false for such a duplicate. A zero seq or date
     /// key skips that check.
     /// </summary>
-    public bool SendMail(long lMailSeq, string strTitle, int iItemIndex, BigInteger iItemCount, DateTime dtEndDate, int iCodeMessage, byte btItemType = 0, bool bServerTime2 = false, int iDateKey = 0, byte btDateType = 0)
+    public bool SendMail(long lMailSeq, string strTitle, int iItemIndex, BigInteger iItemCount, DateTime dtEndDate, int iCodeMessage = 0, byte btItemType = 0, bool bServerTime2 = false, int iDateKey = 0, byte btDateType = 0)
     {
         if(lMailSeq > 0)
         {

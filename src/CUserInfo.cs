@@ -85,6 +85,7 @@ public partial class CUserInfo
     private List<string> m_lstInstallAppReward = new List<string>();
     public cDungeonSaveInfo pDungeonChallengeInfo = new cDungeonSaveInfo();
     public cDungeonSaveInfo pDungeonBossInfo = new cDungeonSaveInfo();
+    public cDungeonSaveInfo pTimeTechInfo = new cDungeonSaveInfo();     // 일반 맵 캐릭터 HP 기록
     public List<cDungeonSaveInfo> lstDungeonTimeInfo = new List<cDungeonSaveInfo>();
     public cShopSaveInfo pShopSaveInfo = new cShopSaveInfo();
     public List<int> lstDiceRecord = new List<int>();
@@ -208,7 +209,6 @@ public partial class CUserInfo
     short m_sHunterRank = CDefine.ANTI_CHEAT_S;
 
 
-    // 이벤트 말고 일정시간에 따른 리워드
 
     stQuestProcess m_sTempQuestProcess = new stQuestProcess();
 

@@ -12,6 +12,9 @@ public class ChatManager : MonoBehaviour
 {
 	CUI m_CUI;
 	List<cComic> m_lstComic = new List<cComic>();
+	bool m_bConnected;		// CS_C_RES_CONNECT came
+	bool m_bLogin;			// CS_C_RES_LOGIN came without error
+	float m_fLoginTime;
 
 	void Awake()
 	{
@@ -21,6 +24,18 @@ public class ChatManager : MonoBehaviour
 	public void SetUI(CUI pUI)
 	{
 		m_CUI = pUI;
+	}
+
+	/// <summary>Logs in to the chat server once connected and the web login has given the user a sequence (retried every 5 s).</summary>
+	void Update()
+	{
+		if (!m_bConnected || m_bLogin || m_fLoginTime > Time.unscaledTime)
+			return;
+		CUser pUser = CSingleton<CClient>.Instance.pUser;
+		if (pUser == null || pUser.lUserSeq <= 0 || pUser.pUserInfo == null)
+			return;
+		m_fLoginTime = Time.unscaledTime + 5f;
+		GetChatClient().SendC_CS_REQ_LOGIN();
 	}
 
 	public List<cComic> GetComicList()
@@ -169,16 +184,21 @@ public class ChatManager : MonoBehaviour
 	/// <summary>Friend and connection packets; guild packets go to GuildManager.</summary>
 	public void NetworkMessageParser(CChatPacket.SUB sub, PKS_PACKET packet)
 	{
+		if (sub == CChatPacket.SUB.CS_C_LOGOUT)
+			m_bConnected = m_bLogin = false;
 		if (packet.sError != 0)
 			return;
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 		switch (sub)
 		{
 			case CChatPacket.SUB.CS_C_RES_CONNECT:
-				GetChatClient().SendC_CS_REQ_LOGIN();
+				m_bConnected = true;
+				m_bLogin = false;
+				m_fLoginTime = 0f;
 				break;
 			case CChatPacket.SUB.CS_C_RES_LOGIN:
 				{
+					m_bLogin = true;
 					CChatPacket.CS_C_RES_LOGIN p = (CChatPacket.CS_C_RES_LOGIN)packet;
 					for (int i = 0; p.lstPackResFriend.array != null && i < p.lstPackResFriend.array.Length; i++)
 					{

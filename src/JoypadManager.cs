@@ -189,7 +189,7 @@ public class JoypadManager : MonoBehaviour {
 		m_strCurrentInputJoyPad = string.Empty;
 		m_lstInputJoyPad.Clear();
 		// This entry may be null if the lookup fails. Later loops skip null entries.
-		m_lstInputJoyPad.Add(m_CUI.GetUIButtonMessage(strUI, UIButtonMessage.Trigger.OnClick));
+		m_lstInputJoyPad.Add((UIButtonMessage)m_CUI.GetUIButtonMessage(strUI, UIButtonMessage.Trigger.OnClick));
 
 		if(InputJoyPadSearchPrev(m_CUI.strThisScene) == false) {
 			InputJoyPadSearch(UIWidget.Pivot.Center, strUI);

@@ -225,6 +225,13 @@ public class stShopPrice
     }
 
     public int iIndex;
+    // 재화 아이템 번호
+    public enum e_Item
+    {
+        guildmedal = 899988,
+        honorstone = 899992,
+        magomarble = 899993,
+    }
     public enum e_EtcType
     {
         none,

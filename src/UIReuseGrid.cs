@@ -64,16 +64,30 @@ public class UIReuseGrid : MonoBehaviour
 		return null;
 	}
 
-	/// <summary>The k-th cell object, made from the cell prefab the first time it is asked for.</summary>
+	/// <summary>
+	/// The k-th cell object, made from the cell prefab the first time it is asked for. Without a prefab the
+	/// grid's first child that is a cell serves as the template (it is hidden and never shows data itself).
+	/// </summary>
 	public UIReuseScrollViewCell GetScrollViewCell(int iIndex)
 	{
 		if (iIndex < 0 || iIndex >= m_iCellCount)
 			return null;
+		if (m_goCellPrefab == null)
+		{
+			for (int i = 0; i < transform.childCount && m_goCellPrefab == null; i++)
+			{
+				if (transform.GetChild(i).GetComponent(typeof(UIReuseScrollViewCell)) != null)
+					m_goCellPrefab = transform.GetChild(i).gameObject;
+			}
+			if (m_goCellPrefab != null)
+				m_goCellPrefab.SetActive(false);
+		}
 		while (m_lstCell.Count <= iIndex)
 			m_lstCell.Add(null);
 		if (m_lstCell[iIndex] == null && m_goCellPrefab != null)
 		{
 			GameObject go = (GameObject)Instantiate(m_goCellPrefab);
+			go.SetActive(true);
 			go.transform.parent = transform;
 			go.transform.localPosition = new Vector3((iIndex % Mathf.Max(1, m_Column)) * m_cellWidth, -(iIndex / Mathf.Max(1, m_Column)) * m_cellHeight, 0f);
 			go.transform.localScale = Vector3.one;

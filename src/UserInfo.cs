@@ -157,6 +157,7 @@ public partial class CUserInfo
         gamespeed,
         offline_gold,
         coop_charge,
+        INTERSTITIAL,
     }
 
     public enum e_MapResult

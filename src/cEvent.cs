@@ -7,6 +7,20 @@ using System.Collections.Generic;
 /// a property that subtracts it, so the raw fields never hold the real value.
 /// </summary>
 public class cEvent {
+	// 주사위 이벤트 상품 종류 (btType)
+	public enum E_EVENT_ITEM_TYPE
+	{
+		DICE_DAILY = 1,
+		DICE_RESET = 2,
+		DICE_COMPLETE = 3,
+	}
+
+	// 완주 보상이 반복되기 시작하는 바퀴 수
+	public enum E_EVENT_MAX_COUNT
+	{
+		DICE_COMPLETE = 5,
+	}
+
 
 	public cEvent.e_Type eType;
 	/// <summary>

@@ -115,6 +115,7 @@ public struct stMonsterSkill
 		motionStopOff,//960478 몬스터 애니메이션 중지
 		rollingAttack,//960507 몬스터 공 굴림 어택
 		weakMode,
+		statusImmune,	// 상태이상 면역
 		/// <summary>
 		/// Kept at 999, well away from the ordinary kinds, so iChild can be read as a wait before
 		/// the next skill.

@@ -30,6 +30,12 @@ public struct stWaveInfo
     /// 0 means the wave repeats without end.
     /// </summary>
     public ushort usWaveCount;
+    /// <summary>
+    /// Stats the wave's monsters get instead of their card's (0 keeps the card's).
+    /// </summary>
+    public float fAttack;
+    public float fDeffence;
+    public float fHP;
     public List<string> lstMonsterIndex;
     public List<string> lstRegenPoint;
 }

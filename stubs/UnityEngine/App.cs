@@ -14,7 +14,7 @@ namespace UnityEngine
     public static class Application
     {
         internal static string s_persistent = Path.Combine(Path.GetTempPath(), "unity-persistent"), s_streaming = "StreamingAssets";
-        public static string persistentDataPath => s_persistent;
+        public static string persistentDataPath { get { Directory.CreateDirectory(s_persistent); return s_persistent; } }
         public static string streamingAssetsPath => s_streaming;
         public static string dataPath => Path.GetFullPath(Core.s_dataRoot);
         public static string temporaryCachePath { get { string p = Path.Combine(s_persistent, "Cache"); Directory.CreateDirectory(p); return p; } }

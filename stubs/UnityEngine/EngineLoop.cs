@@ -465,9 +465,17 @@ namespace UnityEngine
                     }
                     for (int i = 1; i < tok.Length; i++)
                     {
-                        Type ct = FindType(tok[i]);
-                        if (ct == null) Debug.LogWarning("View " + viewPath + ": no component type " + tok[i]);
-                        else if (t.gameObject.GetComponent(ct) == null) t.gameObject.AddComponent(ct);
+                        // "Type" adds the component; "Type.field=value" also sets one of its plain fields.
+                        int eq = tok[i].IndexOf('='), dot = eq < 0 ? -1 : tok[i].LastIndexOf('.', eq);
+                        string typeName = dot < 0 ? tok[i] : tok[i].Substring(0, dot);
+                        Type ct = FindType(typeName);
+                        if (ct == null) { Debug.LogWarning("View " + viewPath + ": no component type " + typeName); continue; }
+                        Component c = t.gameObject.GetComponent(ct) ?? t.gameObject.AddComponent(ct);
+                        if (dot < 0) continue;
+                        FieldInfo f = ct.GetField(tok[i].Substring(dot + 1, eq - dot - 1));
+                        string v = tok[i].Substring(eq + 1);
+                        if (f == null) Debug.LogWarning("View " + viewPath + ": no field " + tok[i]);
+                        else f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, v) : Convert.ChangeType(v, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
             }

@@ -1,0 +1,32 @@
+// Stand-in for the game's two servers (the HTTP account server behind ACCOUNT_URL and the time
+// URLs, and the chat server): both on loopback, sharing the little state of ServerState.
+using System;
+
+public static class StandInServers
+{
+	static HttpStandIn s_http;
+	static ChatStandIn s_chat;
+
+	/// <summary>The shared state (users, guilds, rankings) the servers answer from.</summary>
+	public static ServerState State { get; private set; }
+
+	public static void Start(string strHost, int iHttpPort, int iChatPort)
+	{
+		Stop();
+		State = new ServerState();
+		s_http = new HttpStandIn(State, strHost, iHttpPort);
+		s_chat = new ChatStandIn(State, strHost, iChatPort);
+		s_http.Start();
+		s_chat.Start();
+	}
+
+	public static void Stop()
+	{
+		if (s_http != null)
+			s_http.Stop();
+		if (s_chat != null)
+			s_chat.Stop();
+		s_http = null;
+		s_chat = null;
+	}
+}
