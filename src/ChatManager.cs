@@ -110,6 +110,7 @@ public class ChatManager : MonoBehaviour
 			}
 		}
 		m_lstComic.Sort((a, b) => a.iIndex.CompareTo(b.iIndex));
+		CSingleton<CGlobalUI>.Instance.bFriendInfo = true;
 	}
 
 	/// <summary>Team snapshots of every friend, for friend summons (cmd=friendsummonall).</summary>

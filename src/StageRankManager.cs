@@ -175,12 +175,21 @@ public class StageRankManager : MonoBehaviour
 		CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, form.data, ResponseLogger, false, 30000));
 	}
 
+	/// <summary>Result 2 means the account was opened elsewhere (the title then closes the session).</summary>
 	void ResponseLogger(string data)
 	{
+		CGlobalUI pGlobal = CSingleton<CGlobalUI>.Instance;
 		JSONNode node = JSON.Parse(data);
 		for (int i = 0; i < node.Count; i++)
+		{
 			for (int j = 0; j < node[i].Count; j++)
+			{
+				if (node[i][j]["iResultCode"] != null)
+					pGlobal.m_iLoggerResultCode = int.Parse((string)node[i][j]["iResultCode"]);
 				if (node[i][j]["lLogger"] != null)
-					CSingleton<CGlobalUI>.Instance.lLogger = long.Parse((string)node[i][j]["lLogger"]);
+					pGlobal.lLogger = long.Parse((string)node[i][j]["lLogger"]);
+			}
+		}
+		pGlobal.m_bLoggerInfo = true;
 	}
 }

@@ -1,5 +1,5 @@
-/// <summary>Table row of a talk line (tutorial table, talk).</summary>
-public class stTalk
+/// <summary>Table row of a talk line (tutorial table, talk); a value, so an unset step reads as empty (COpeningUI).</summary>
+public struct stTalk
 {
 	public int iIndex;
 	public e_Action eAction;

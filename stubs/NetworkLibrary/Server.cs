@@ -8,6 +8,7 @@
 // OnDisconnected (once per connection), and then runs Update.
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Net.Sockets;
 using System.Threading;
 
@@ -180,7 +181,8 @@ namespace NetworkLibrary
 				}
 				catch (Exception e)
 				{
-					if (!(e is ObjectDisposedException))
+					// A closed or reset link just ends the loop; anything else is a bad frame.
+					if (!(e is IOException || e is ObjectDisposedException))
 						Log.PrintError(m_strName + " receive: " + e.Message);
 				}
 				m_queueEvent.Enqueue(new LinkEvent { socket = socket });

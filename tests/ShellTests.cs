@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The shell's jobs (S1-S7, S11-S16), played from the start through the host as a player would.
+public class ShellTests : IDisposable
+{
+	static T Control<T>(CControl.EControlID e) where T : CControl => (T)CSingleton<CClient>.Instance.Control(e);
+	static COptionControl Option => Control<COptionControl>(CControl.EControlID.CI_OPTION_CONTROL);
+	static CUI UI => Option.pUI;
+	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
+	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
+	static string Label(string strName) => GameHost.FindActive(strName).GetComponent<UILabel>().text;
+	static string SaveDir => CSingleton<CFileControl>.Instance.GetAndroidFilePath();
+
+	static void Start(string strScene = "Title") =>
+		GameHost.Start(Path.Combine(Path.GetTempPath(), "shelltests", Guid.NewGuid().ToString("N")), strScene);
+
+	static bool Until(Func<bool> done, int iFrames = 900)
+	{
+		for (int i = 0; i < iFrames && !done(); ++i)
+			GameHost.Frames(1);
+		return done();
+	}
+
+	static void Boot()
+	{
+		Start();
+		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+	}
+
+	public void Dispose() { Time.timeScale = 1f; }
+
+	[Fact] // S1
+	public void Boot_ShowsPlayOnTheTitle()
+	{
+		Boot();
+		Assert.Equal("Title", GameHost.Scene);
+		Assert.True(Shows("Btt_langage") && Shows("Btt_cloud"));
+		Assert.NotEqual(0L, CSingleton<CClient>.Instance.pUser.lUserSeq);
+	}
+
+	[Fact] // S2
+	public void Play_FirstAccountGetsHeroesAndSeesTheOpening()
+	{
+		Boot();
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "Opening"), GameHost.Screen());
+		Assert.True(User.CheckCharacter(0) && User.CheckCharacter(1));
+		Assert.Equal(10, User.iLife);
+		Assert.True(User.bFlagOpening);
+		Assert.NotEmpty(Directory.GetFiles(SaveDir, "link*.lkt"));
+	}
+
+	[Fact] // S3, S4
+	public void Opening_TapFlushesThenAdvances_SkipLoadsTheGame()
+	{
+		Start("Opening");
+		GameHost.Frames(3);
+		Assert.Equal("Lucy", Label("txt_opening_name_ex"));
+		GameHost.Run("tap");
+		Assert.Contains("Hunters, the monsters are coming!", GameHost.Screen());
+		Assert.Equal("Lucy", Label("txt_opening_name_ex"));
+		GameHost.Run("tap");
+		Assert.Equal("Crow", Label("txt_opening_name_ex"));
+		GameHost.Run("click Btt_opening_skip");
+		Assert.True(Until(() => GameHost.Scene == "Loading"), GameHost.Screen());
+		Assert.True(Until(() => GameHost.Scene == "GamePlay"), GameHost.Screen());
+		Assert.StartsWith("Loading...", Label("Loading_set_txt_loading"));
+	}
+
+	[Fact] // S5
+	public void Ending_TapTogglesFourTimesSpeed_SkipOnlyAfterTwoClears()
+	{
+		Start("Ending");
+		GameHost.Frames(3);
+		Assert.False(Shows("Btt_skip"));
+		GameHost.Run("tap");
+		Assert.Equal(4f, Time.timeScale);
+		GameHost.Run("tap");
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact] // S6
+	public void Language_PickEnglish_RelabelsAndSaves()
+	{
+		Boot();
+		GameHost.Run("click Btt_langage");
+		GameHost.Run("click Btt_langage_eng_lang");
+		Assert.Equal(COptionControl.E_LANG.LANG_ENG, Option.eLang);
+		Assert.False(Shows("Btt_langage_eng_lang"));
+		Assert.True(Shows("title_bg_eng") && !Shows("title_bg"));
+		Assert.Equal("English", Label("Label_flag"));
+		Assert.True(File.Exists(Path.Combine(SaveDir, "account.lkt")));
+	}
+
+	[Fact] // S7
+	public void Options_SoundOffAlsoMutesEffects_AndSaves()
+	{
+		Boot();
+		UI.AddChildUI(CChildUI.EChildID.option);
+		GameHost.Frames(3);
+		GameHost.Run("click BGM_Checkbox02");
+		Assert.Equal(COptionControl.E_SOUND.SOUND_OFF, Option.eSound);
+		Assert.Equal(COptionControl.E_FX.FX_OFF, Option.eFx);
+		GameHost.Run("click graphic_Checkbox03");
+		Assert.Equal(COptionControl.E_GRAPHIC.GRAPHIC_LOW, Option.eGraphic);
+		GameHost.Run("click Btt_close");
+		Assert.False(Shows("BGM_Checkbox01"));
+		Assert.True(File.Exists(Path.Combine(SaveDir, "account.lkt")));
+	}
+
+	[Fact] // S12
+	public void Notice_OpensAndCloses()
+	{
+		Boot();
+		UI.EH_btn_Notice_Open();
+		GameHost.Frames(1);
+		Assert.True(Shows("Btt_notice_close"));
+		GameHost.Run("click Btt_notice_close");
+		Assert.False(Shows("Btt_notice_close"));
+		Assert.Equal(0, UI.PopupUICount());
+	}
+
+	[Fact] // S13
+	public void SystemMessages_ShowThenGo_MaintenanceCountdownStopsTheGame()
+	{
+		Boot();
+		var pMessage = Control<CSystemMessageControl>(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
+		pMessage.Add(E_SYS_MESSAGE.centerItem, 0.5f, "Hello hunters");
+		Assert.True(Until(() => GameHost.Screen().Contains("Hello hunters")));
+		Assert.True(Until(() => !GameHost.Screen().Contains("Hello hunters")));
+		pMessage.SetServerCheckTime(true, DateTime.Now, 2, "Maintenance now", (byte)E_SERVERCHECK_STATE.kServerCheck);
+		Assert.True(Until(() => Time.timeScale == 0f, 3000), GameHost.Screen());
+		Assert.Equal("Maintenance now", Label("txt_popup_set_ok_contents9999"));
+	}
+
+	[Fact] // S14
+	public void Sound_EachSceneGetsItsMusic()
+	{
+		Boot();
+		var pSound = Control<CSoundControl>(CControl.EControlID.CI_SOUND_CONTROL);
+		Assert.True(pSound.IsPlaying("bgm_title_01") || pSound.IsPlaying("bgm_title_02"));
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "Opening"));
+		Assert.True(Until(() => pSound.IsPlaying("bgm_opening_mago")));
+	}
+
+	[Fact] // S16
+	public void Popups_StackAndClose()
+	{
+		Boot();
+		CGlobalUI pGlobal = CSingleton<CGlobalUI>.Instance;
+		string strOk = pGlobal.NGUIPopupSetOk("First", null, "EH_btn_popup_set_ok_OK", UI);
+		string strOkNo = pGlobal.NGUIPopupSetOkNo("Sure?", null, "EH_btn_popup_set_ok_no_OK", "EH_btn_popup_set_ok_no_NO", UI, UI, UI);
+		Assert.Equal(-300f, UI.GetUI(strOk).transform.localPosition.z);
+		Assert.Equal(-600f, UI.GetUI(strOkNo).transform.localPosition.z);
+		Assert.Equal(20, UI.GetUI(strOkNo).GetComponent<UIPanel>().depth);
+		Assert.Equal("Sure?", Label("txt_popup_set_ok_no_contents9999"));
+		GameHost.Run("click Btt_popup_set_ok_no_no9999");
+		Assert.Equal(1, UI.PopupUICount());
+		// The OK popup is one instance: asking again relabels it and stays one popup.
+		Assert.Equal(strOk, pGlobal.NGUIPopupSetOk("Second", null, "EH_btn_popup_set_ok_OK", UI));
+		Assert.Equal("Second", Label("txt_popup_set_ok_contents9999"));
+		Assert.Equal(1, UI.PopupUICount());
+		GameHost.Run("click Btt_popup_set_ok9999");
+		Assert.Equal(0, UI.PopupUICount());
+		Assert.False(Shows("txt_popup_set_ok_contents9999"));
+	}
+}
