@@ -123,14 +123,15 @@ public class CClient : CSingleton<CClient>
 	}
 
 	/// <summary>
-	/// Drives the network clients, steps the controls on their periods, and loads the account and
-	/// save once the tables are in.
+	/// Reads the frame's touches, drives the network clients, steps the controls on their periods,
+	/// and loads the account and save once the tables are in.
 	/// </summary>
 	public void Update()
 	{
 		if (m_dicControl == null)
 			return;
 
+		CSingleton<CInput>.Instance.Update();
 		CSingleton<CNetClient>.Instance.Update();
 		foreach (CControl pControl in m_dicControl.Values)
 		{

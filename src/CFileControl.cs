@@ -123,6 +123,7 @@ public partial class CFileControl
          XmlDocument XD = new XmlDocument();
          XmlDeclaration decl = XD.CreateXmlDeclaration("1.0", "UTF-8", "yes");
          XD.AppendChild(decl);
+         XD.AppendChild(XD.CreateElement("root"));   // .NET will not save a document without a root element
 
          // Writing a small marker file here is a probe for write access. If the save throws, the
          // catch branch switches to the internal /data/user folder.
@@ -166,6 +167,7 @@ public partial class CFileControl
          XmlDocument XD = new XmlDocument();
          XmlDeclaration decl = XD.CreateXmlDeclaration("1.0", "UTF-8", "yes");
          XD.AppendChild(decl);
+         XD.AppendChild(XD.CreateElement("root"));   // .NET will not save a document without a root element
 
          XD.Save(m_strAndroidFilePath + "/linktown.exc");
       }
@@ -179,6 +181,7 @@ public partial class CFileControl
             XmlDocument XD = new XmlDocument();
             XmlDeclaration decl = XD.CreateXmlDeclaration("1.0", "UTF-8", "yes");
             XD.AppendChild(decl);
+            XD.AppendChild(XD.CreateElement("root"));   // .NET will not save a document without a root element
 
             XD.Save(m_strAndroidFilePath + "/linktown.exc");
          }

@@ -167,11 +167,6 @@ public partial class CUserInfo
     }
     public void AddCash(BigInteger _biValue)
     {
-        if(_biValue < 0)
-            _biValue = -_biValue;
-        // biPrevCash records the balance before the add, and CheckPrevCash compares against it.
-        // Because the amount was made non-negative above, biPrevCash is never greater than biCash
-        // here unless the BigInteger arithmetic wraps.
         biPrevCash = biCash;
         biCash = biCash + _biValue;
         biCheckCash = biCash * iCheckValue;
@@ -191,8 +186,6 @@ public partial class CUserInfo
     }
     public void AddReturn(BigInteger _biValue)
     {
-        // This is the only Add without sign flipping, so a negative amount lowers the return
-        // value.
         biReturn = biReturn + _biValue;
         biCheckReturn = biReturn * iCheckValue2;
     }
@@ -209,8 +202,6 @@ public partial class CUserInfo
     }
     public void AddGold(BigInteger _biValue)
     {
-        if(_biValue < 0)
-            _biValue = -_biValue;
         biPrevGold = biGold;
         biGold = biGold + _biValue;
         biCheckGold = biGold * iCheckValue3;
@@ -231,8 +222,6 @@ public partial class CUserInfo
     }
     public void AddLife(int _iValue)
     {
-        if(_iValue < 0)
-            _iValue = -_iValue;
         iLife = iLife + _iValue;
         iCheckLife = iLife * iCheckValue4;
     }

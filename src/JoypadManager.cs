@@ -62,6 +62,16 @@ public class JoypadManager : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
+		// Each scene has its own screen; once the last one is gone, the new scene's screen is taken.
+		if(m_CUI == null) {
+			SetUI((CUI)FindObjectOfType(typeof(CUI)));
+			if(m_CUI == null) {
+				return;
+			}
+			if(m_bUseInputJoypadMode == true) {
+				StartCoroutine(InputJoyPadUpdateTry(0.1f, e_TryType.init));
+			}
+		}
 		// 조이패드가 하나라도 존재하면 🎮 표시
 		for(int i = 0; i < Input.GetJoystickNames().Length; i++) {
 			// Every listed pad is checked, so the last entry decides the mode. An empty name (a

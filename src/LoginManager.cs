@@ -57,16 +57,25 @@ public class LoginManager : CSingletonMono<LoginManager>
 		return false;
 	}
 
-	/// <summary>The service's answer to a sign-in request.</summary>
+	/// <summary>
+	/// The service's answer to a sign-in request: a waiting cloud request goes on, or is refused
+	/// with the error popup when sign-in failed.
+	/// </summary>
 	public void onInitGooglePlayComplete(bool bSuccess)
 	{
-		m_bGoogleLogin = bSuccess;
-		if (bSuccess && m_bCloudAfterLogin)
-		{
-			m_bCloudAfterLogin = false;
-			StartCloud();
-		}
+		m_bGoogleLogin = bSuccess; Debug.LogError("DBG login " + bSuccess + " " + m_bCloudAfterLogin);
+		bool bCloud = m_bCloudAfterLogin;
 		m_bCloudAfterLogin = false;
+		if (bCloud == false)
+			return;
+
+		if (bSuccess)
+			StartCloud();
+		else if (m_pUI != null)
+		{
+			CLanguageControl pLanguage = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+			CSingleton<CGlobalUI>.Instance.NGUIPopupSetOk(m_pUI.SbString(pLanguage.GetText(10006028), "[login]"), null, "RemovePopupUI", m_pUI);
+		}
 	}
 
 	/// <summary>
@@ -75,7 +84,7 @@ public class LoginManager : CSingletonMono<LoginManager>
 	/// </summary>
 	public void EH_btn_Cloud(object data)
 	{
-		GameObject go = data as GameObject;
+		GameObject go = data as GameObject; Debug.LogError("DBG cloud " + data);
 		if (m_pUI != null && go != null)
 		{
 			object pType = m_pUI.GetUIData(go.name, UIButtonMessage.Trigger.OnClick);

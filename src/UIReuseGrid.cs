@@ -72,16 +72,7 @@ public class UIReuseGrid : MonoBehaviour
 	{
 		if (iIndex < 0 || iIndex >= m_iCellCount)
 			return null;
-		if (m_goCellPrefab == null)
-		{
-			for (int i = 0; i < transform.childCount && m_goCellPrefab == null; i++)
-			{
-				if (transform.GetChild(i).GetComponent(typeof(UIReuseScrollViewCell)) != null)
-					m_goCellPrefab = transform.GetChild(i).gameObject;
-			}
-			if (m_goCellPrefab != null)
-				m_goCellPrefab.SetActive(false);
-		}
+		FindTemplate();
 		while (m_lstCell.Count <= iIndex)
 			m_lstCell.Add(null);
 		if (m_lstCell[iIndex] == null && m_goCellPrefab != null)
@@ -94,6 +85,24 @@ public class UIReuseGrid : MonoBehaviour
 			m_lstCell[iIndex] = (UIReuseScrollViewCell)go.GetComponent(typeof(UIReuseScrollViewCell));
 		}
 		return m_lstCell[iIndex];
+	}
+
+	void Awake()
+	{
+		FindTemplate();
+	}
+
+	void FindTemplate()
+	{
+		if (m_goCellPrefab != null)
+			return;
+		for (int i = 0; i < transform.childCount && m_goCellPrefab == null; i++)
+		{
+			if (transform.GetChild(i).GetComponent(typeof(UIReuseScrollViewCell)) != null)
+				m_goCellPrefab = transform.GetChild(i).gameObject;
+		}
+		if (m_goCellPrefab != null)
+			m_goCellPrefab.SetActive(false);
 	}
 
 	public UIReuseScrollViewCell GetScrollViewCell(string strName)

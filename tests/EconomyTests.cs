@@ -24,6 +24,7 @@ public class EconomyTests
 	{
 		if (bNew)
 			s_strDir = Path.Combine(Path.GetTempPath(), "econtests", Guid.NewGuid().ToString("N"));
+		Console.SetError(new StreamWriter("/tmp/econ/err.txt", true) { AutoFlush = true }); // DEBUG
 		GameHost.Start(s_strDir);
 		Assert.True(Until(() => Client.IsFileLoadComplete()));
 	}

@@ -168,4 +168,61 @@ public class ShellTests : IDisposable
 		Assert.Equal(0, UI.PopupUICount());
 		Assert.False(Shows("txt_popup_set_ok_contents9999"));
 	}
+
+	// Rules the jobs rest on.
+
+	[Fact] // CEndingUI.Start: the skip button only for a player who cleared the last map (10490) twice; it goes to the game.
+	public void Ending_SkipShownAfterTheSecondClear_AndLeaves()
+	{
+		Boot();
+		Control<CMapControl>(CControl.EControlID.CI_START_INIT).SetClearMap(new stClearMapInfo { iMapIndex = 10490, iClearCount = 2 });
+		UI.StartCoroutine(UI.LoadScene(CDefine.strSceneEnding));
+		Assert.True(Until(() => GameHost.Scene == "Ending"));
+		GameHost.Frames(2);
+		Assert.True(Shows("Btt_skip"));
+		GameHost.Run("click Btt_skip");
+		Assert.True(Until(() => GameHost.Scene == "Loading"), GameHost.Screen());
+	}
+
+	[Fact] // CSystemMessageControl.Add: the same centre text again extends the shown message instead of stacking a second.
+	public void SystemMessage_RepeatedTextDoesNotStack()
+	{
+		Boot();
+		var pMessage = Control<CSystemMessageControl>(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
+		pMessage.Add(E_SYS_MESSAGE.centerItem, 1f, "Gold +100");
+		Assert.True(Until(() => GameHost.Screen().Contains("Gold +100")));
+		pMessage.Add(E_SYS_MESSAGE.centerItem, 1f, "Gold +100");
+		GameHost.Frames(10);
+		string strScreen = GameHost.Screen();
+		Assert.Equal(strScreen.IndexOf("Gold +100"), strScreen.LastIndexOf("Gold +100"));
+	}
+
+	[Fact] // CUI.AddChildUI: one panel per ID, and a second request within 0.1 s is dropped.
+	public void ChildPanel_OpensOnce()
+	{
+		Boot();
+		UI.AddChildUI(CChildUI.EChildID.selectLanguage);
+		UI.AddChildUI(CChildUI.EChildID.selectLanguage);
+		GameHost.Frames(10);
+		UI.AddChildUI(CChildUI.EChildID.selectLanguage);
+		GameHost.Frames(2);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(CChildSelectLanguageUI)));
+		Assert.Equal(1, UI.PopupUICount());
+		GameHost.Run("click Btt_close_lang");
+		Assert.Equal(0, UI.PopupUICount());
+		Assert.Null(UI.GetChildUI(CChildUI.EChildID.selectLanguage));
+	}
+
+	[Fact] // CChildSelectLanguageUI: picking the language already in use keeps it and still saves the account.
+	public void Language_SamePickStillSaves()
+	{
+		Boot();
+		COptionControl.E_LANG eLang = Option.eLang;
+		string strAccount = Path.Combine(SaveDir, "account.lkt");
+		File.Delete(strAccount);
+		GameHost.Run("click Btt_langage");
+		GameHost.Run("click Btt_langage_" + (eLang == COptionControl.E_LANG.LANG_KOR ? "kor" : "eng") + "_lang");
+		Assert.Equal(eLang, Option.eLang);
+		Assert.True(File.Exists(strAccount));
+	}
 }

@@ -58,7 +58,18 @@ public partial class ChatStandIn
 		thread.Name = "chat stand-in";
 		thread.Start();
 		// The client drops a link that sends no keep-alive for 60 s.
-		m_keepAlive = new Timer(_ => { foreach (Session s in Sessions()) Send(s, New(Sub.CS_C_KEEP_ALIVE)); }, null, 20000, 20000);
+		m_keepAlive = new Timer(_ => KeepAlive(), null, 20000, 20000);
+	}
+
+	public void KeepAlive()
+	{
+		foreach (Session s in Sessions())
+			Send(s, New(Sub.CS_C_KEEP_ALIVE));
+	}
+
+	public bool IsOnline(long lUserSeq)
+	{
+		return Online(lUserSeq) != null;
 	}
 
 	public void Stop()
@@ -183,7 +194,10 @@ public partial class ChatStandIn
 					if (packet == null || packet.GetSUP() != 0)
 						continue;
 					lock (m_state.Lock)
+					{
+						m_state.lstLog.Add("chat " + (Sub)packet.GetSUB() + " " + session.lUserSeq);
 						Handle(session, packet);
+					}
 				}
 			}
 		}

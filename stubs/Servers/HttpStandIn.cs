@@ -93,6 +93,8 @@ public partial class HttpStandIn
 			HttpListenerResponse res = context.Response;
 			string strPath = context.Request.Url.AbsolutePath.Trim('/');
 			res.Headers["Date"] = DateTime.UtcNow.ToString("r");
+			lock (m_state.Lock)
+				m_state.lstLog.Add("GET " + strPath);
 			if (strPath.StartsWith("cdn"))
 			{
 				ServeFile(res, strPath.Substring(3).TrimStart('/'));
@@ -120,7 +122,10 @@ public partial class HttpStandIn
 			if (strCmd != null && m_dicCommand.TryGetValue(strCmd, out handler))
 			{
 				lock (m_state.Lock)
+				{
+					m_state.lstLog.Add(strCmd);
 					reply = handler(form);
+				}
 			}
 			else if (strCmd != null && strCmd.StartsWith("billing_"))
 			{

@@ -119,6 +119,8 @@ public class ServerState
 	/// <summary>Stage rankings: rank type -> user -> (value, difficulty).</summary>
 	public readonly Dictionary<int, Dictionary<long, long[]>> dicStageRank = new Dictionary<int, Dictionary<long, long[]>>();
 	public readonly List<string[]> lstReport = new List<string[]>();
+	/// <summary>What each server was asked, in order: "GET path", a `cmd`, or "chat SUB from-user".</summary>
+	public readonly List<string> lstLog = new List<string>();
 	long m_lNextUser = 1000;
 	long m_lNextGuild = 1;
 	long m_lNextMail = 1;

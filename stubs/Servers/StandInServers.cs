@@ -1,6 +1,7 @@
 // Stand-in for the game's two servers (the HTTP account server behind ACCOUNT_URL and the time
 // URLs, and the chat server): both on loopback, sharing the little state of ServerState.
 using System;
+using System.Linq;
 
 public static class StandInServers
 {
@@ -18,6 +19,18 @@ public static class StandInServers
 		s_chat = new ChatStandIn(State, strHost, iChatPort);
 		s_http.Start();
 		s_chat.Start();
+	}
+
+	/// <summary>A server keep-alive to every chat session now (the server's own timer sends one every 20 s).</summary>
+	public static void SendKeepAlive() { s_chat.KeepAlive(); }
+
+	public static bool IsOnline(long lUserSeq) { return s_chat.IsOnline(lUserSeq); }
+
+	/// <summary>How many of the server log's lines (see ServerState.lstLog) start with the text.</summary>
+	public static int Count(string strStart)
+	{
+		lock (State.Lock)
+			return State.lstLog.Count(s => s.StartsWith(strStart));
 	}
 
 	public static void Stop()
