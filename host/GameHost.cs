@@ -30,6 +30,12 @@ public static class GameHost
 		{ "Editor", new[] { "CSoundEditorUI" } },
 	};
 
+	/// <summary>Scene name -> the scene's other objects: each type on its own root named after it.</summary>
+	public static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
+	{
+		{ "Title", new[] { "JoypadManager" } },
+	};
+
 	public const string ServerHost = "127.0.0.1";
 	public static string DataRoot { get; private set; }
 	public static string RunDir { get; private set; }
@@ -52,9 +58,10 @@ public static class GameHost
 	/// </summary>
 	public static void Start(string strRunDir = null, string strFirstScene = "Title")
 	{
-		if (s_stopServers == null && HttpPort == 0)
+		if (HttpPort == 0)
 			StartServers();
-		typeof(EngineLoop).GetMethod("Reset")?.Invoke(null, null);
+		CSingleton<CNetClient>.Instance.Close();
+		EngineLoop.Reset();
 		EngineLoop.QuitRequested = false;
 		ClearSingletons();
 		Messages.Clear();
@@ -190,6 +197,16 @@ public static class GameHost
 				if (msg.target == null && !string.IsNullOrEmpty(msg.functionName))
 					msg.target = go;
 		go.SetActive(true);
+
+		// A scene object that keeps itself across loads is there once, as the scene's own copy.
+		string[] arrObject;
+		if (SceneObjects.TryGetValue(strName, out arrObject))
+			foreach (string strType in arrObject)
+			{
+				Type t = s_game.GetType(strType);
+				if (t != null && UnityEngine.Object.FindObjectOfType(t) == null)
+					new GameObject(strType).AddComponent(t);
+			}
 	}
 
 	static void Say(string strMessage)

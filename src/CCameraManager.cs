@@ -1394,7 +1394,13 @@ public Camera camMain
         }
     }
 
+    /// <summary>
+    /// Queues a new monster for its entrance; CreateBossAppear takes it while the battle plays.
+    /// </summary>
     public void AddReserveBossAppear(CUnit pUnit)
     {
+        if (pUnit == null)
+            return;
+        m_queueReserveBossApear.Enqueue(pUnit.iIndex);
     }
 }

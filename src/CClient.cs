@@ -147,12 +147,13 @@ public class CClient : CSingleton<CClient>
 		}
 	}
 
-	/// <summary>Tears every control down; the next Init builds them again.</summary>
+	/// <summary>Tears every control down and closes the network; the next Init builds them again.</summary>
 	public void OnDestroy()
 	{
 		if (m_dicControl == null)
 			return;
 
+		CSingleton<CNetClient>.Instance.Close();
 		foreach (CControl pControl in m_dicControl.Values)
 			pControl.OnDestroy();
 		m_dicControl = null;

@@ -33,6 +33,14 @@ public class CNetClient : CSingleton<CNetClient>
 		return pClient;
 	}
 
+	/// <summary>Disconnects every client and forgets them; the next GetClient makes new ones.</summary>
+	public void Close()
+	{
+		foreach (NetworkLibrary.Server.Client pClient in m_dicClient.Values)
+			pClient.m_connection.Disconnect();
+		m_dicClient.Clear();
+	}
+
 	/// <summary>Once a frame: each client connects when due, takes in its packets and runs its own update.</summary>
 	public void Update()
 	{

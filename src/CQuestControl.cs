@@ -171,7 +171,7 @@ public class CQuestControl : CControl
         return m_lstDisplay;
     }
 
-    // 같은 행동의 다음 단계 퀘스트 (번호가 다음으로 큰 것), 없으면 빈 퀘스트
+    // 같은 행동, 같은 조건(clear1, 예: 헌터)의 다음 단계 퀘스트 (번호가 다음으로 큰 것), 없으면 빈 퀘스트
     public stQuest GetQuestNext(int iIndex, e_Action eAction)
     {
         stQuest sNext = m_sEmptyQuest;
@@ -179,7 +179,7 @@ public class CQuestControl : CControl
         for (int i = 0; i < m_lstQuest.Count; i++)
         {
             stQuest sTemp = m_lstQuest[i];
-            if (sTemp.eAction != eAction || sTemp.eQuestType != sQuest.eQuestType || sTemp.iIndex <= iIndex)
+            if (sTemp.eAction != eAction || sTemp.eQuestType != sQuest.eQuestType || sTemp.iIndex <= iIndex || sTemp.iConditionClear1 != sQuest.iConditionClear1)
                 continue;
             if (sNext.iIndex == 0 || sTemp.iIndex < sNext.iIndex)
                 sNext = sTemp;

@@ -59,7 +59,8 @@ public class CSoldierCamera
     }
 
     /// <summary>
-    /// True while the pivot is still on its way to the unit it follows.
+    /// True once the camera follows its unit (from its first update after a reset): the play
+    /// scene's fade-in waits for it.
     /// </summary>
     public bool GetCameraMovement()
     {
@@ -76,15 +77,10 @@ public class CSoldierCamera
         {
             Vector3 v3Goal = pFollow.position;
             if (Vector3.Distance(target.position, v3Goal) > 0.01f)
-            {
                 target.position = Vector3.Lerp(target.position, v3Goal, FOLLOW_RATE);
-                m_bMovement = true;
-            }
             else
-            {
                 target.position = v3Goal;
-                m_bMovement = false;
-            }
+            m_bMovement = true;
         }
 
         PlaceCamera();

@@ -63,7 +63,7 @@ public class LoginManager : CSingletonMono<LoginManager>
 	/// </summary>
 	public void onInitGooglePlayComplete(bool bSuccess)
 	{
-		m_bGoogleLogin = bSuccess; Debug.LogError("DBG login " + bSuccess + " " + m_bCloudAfterLogin);
+		m_bGoogleLogin = bSuccess;
 		bool bCloud = m_bCloudAfterLogin;
 		m_bCloudAfterLogin = false;
 		if (bCloud == false)
@@ -84,7 +84,7 @@ public class LoginManager : CSingletonMono<LoginManager>
 	/// </summary>
 	public void EH_btn_Cloud(object data)
 	{
-		GameObject go = data as GameObject; Debug.LogError("DBG cloud " + data);
+		GameObject go = data as GameObject;
 		if (m_pUI != null && go != null)
 		{
 			object pType = m_pUI.GetUIData(go.name, UIButtonMessage.Trigger.OnClick);
@@ -92,12 +92,13 @@ public class LoginManager : CSingletonMono<LoginManager>
 				m_eCloudType = (e_CloudType)pType;
 		}
 
-		if (EH_btn_Login_GooglePlay(e_GoogleLogin.option) == false)
+		// The sign-in answer may come at once, so the request waits before sign-in is asked for.
+		m_bCloudAfterLogin = true;
+		if (EH_btn_Login_GooglePlay(e_GoogleLogin.option))
 		{
-			m_bCloudAfterLogin = true;
-			return;
+			m_bCloudAfterLogin = false;
+			StartCloud();
 		}
-		StartCloud();
 	}
 
 	void StartCloud()

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ScottGarland;
 using UnityEngine;
 using Xunit;
 
@@ -19,28 +20,43 @@ public class EconomyTests
 		return done();
 	}
 
-	// A loaded game (tables and save in); bNew starts a new player folder, else the same one again.
-	static void Lobby(bool bNew = true)
+	// The game from the start: the title loads (tables, save, the title's checks), Play logs in
+	// and leads through the opening to the lobby (the GamePlay scene), whose CUI opens the panels.
+	static void Lobby()
 	{
-		if (bNew)
-			s_strDir = Path.Combine(Path.GetTempPath(), "econtests", Guid.NewGuid().ToString("N"));
-		Console.SetError(new StreamWriter("/tmp/econ/err.txt", true) { AutoFlush = true }); // DEBUG
+		s_strDir = Path.Combine(Path.GetTempPath(), "econtests", Guid.NewGuid().ToString("N"));
+		if (Environment.GetEnvironmentVariable("ECON_DEBUG") != null) Console.SetError(new StreamWriter("/tmp/econ/err.txt", true) { AutoFlush = true }); // DEBUG
+		Title();
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && UI is CGamePlayUI, 3000), GameHost.Screen());
+	}
+
+	static void Title()
+	{
 		GameHost.Start(s_strDir);
-		Assert.True(Until(() => Client.IsFileLoadComplete()));
+		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null), GameHost.Screen());
 	}
 
 	// What the next run of the game reads back from the save.
 	static T Saved<T>(Func<T> read)
 	{
-		Lobby(false);
+		Title();
 		return read();
 	}
 
 	static T Open<T>(CChildUI.EChildID e) where T : CChildUI
 	{
 		UI.AddChildUI(e);
-		GameHost.Frames(3);
+		GameHost.Frames(5);
 		return (T)UI.GetChildUI(e);
+	}
+
+	// The dungeon list of zone 0 (open every day), as the dungeon panel opens it.
+	static void OpenDungeons()
+	{
+		UI.AddChildUI(CChildUI.EChildID.goDungeonDetail);
+		((CChildGoDungeonDetailUI)UI.GetChildUI(CChildUI.EChildID.goDungeonDetail)).SetUsZoneNo(0);
+		GameHost.Frames(5);
 	}
 
 	static void Click(string strName)
@@ -89,5 +105,237 @@ public class EconomyTests
 		Assert.Equal(iItems + 2, User.GetItemCount(510001) + User.GetItemCount(510002));
 		Assert.Equal(1, User.GetItemCount(431007));
 		Assert.Equal((400, 1), Saved(() => (User.GetCash(), User.GetItemCount(431007))));
+	}
+
+	[Fact] // M5: the free relic pull, then ten for ruby
+	public void RelicGacha_FreePullThenTenForRuby()
+	{
+		Lobby();
+		User.AddCash(1000 - User.GetCash());
+		Open<CChildCollectionArtifactUI>(CChildUI.EChildID.collectionArtifact);
+		Func<int> relics = () => User.GetItemCount(110001) + User.GetItemCount(110002);
+		Click("Btt_shop_cash_free_collection");
+		Assert.Equal((1000, 1), (User.GetCash(), relics()));
+
+		Click("Btt_shop_cash02_collection");
+		Click("Btt_shop_buy_item_item");
+		Assert.Equal((100, 11), (User.GetCash(), relics()));
+		Assert.Equal((100, 11), Saved(() => (User.GetCash(), relics())));
+	}
+
+	[Fact] // M6: boxes opened with tickets; a medal purchase the server refuses is rolled back
+	public void EquipBox_OpensTicketsAndRollsBackARefusedBuy()
+	{
+		Lobby();
+		User.SummonFree("equip");
+		User.AddItem(431006, 3);
+		var biGold = User.biGold;
+		Open<CChildShopEquipUI>(CChildUI.EChildID.shopEquip);
+		Click("Btt_equip_cash_ticket");
+		GameHost.Run("press Btt_max_sell");
+		Click("Btt_shop_sell_item_sell");
+		Assert.Equal(0, User.GetItemCount(431006));
+		Assert.Equal(3, User.GetItemCount(510001) + User.GetItemCount(510002));
+		// Three mileage against a bar of one (the table's): two bars pay out the 431005 set (100 gold each).
+		Assert.Equal(1, User.GetItemCount(431007));
+		Assert.Equal(biGold + 200, User.biGold);
+		Assert.Null(UI.GetChildUI(CChildUI.EChildID.equipBox));
+
+		// The server holds no medals for this player, so itemremove fails.
+		User.AddItem(899993, 30);
+		UI.AddChildUI(CChildUI.EChildID.equipBox);
+		((CChildEquipBoxUI)UI.GetChildUI(CChildUI.EChildID.equipBox)).SetData(1001, "equip");
+		GameHost.Frames(3);
+		GameHost.Run("press Btt_max_sell");
+		Click("Btt_shop_sell_item_sell");
+		Assert.True(Until(() => UI.GetUI("popup_set_ok(Clone)") != null || User.GetItemCount(899993) == 30, 200));
+		Assert.Equal(30, User.GetItemCount(899993));
+		Assert.Equal((0, 30), Saved(() => (User.GetItemCount(431006), User.GetItemCount(899993))));
+	}
+
+	[Fact] // M7: one mail claimed from its row, the rest with "receive all"
+	public void Mail_ReceiveOneThenAll()
+	{
+		Lobby();
+		DateTime dtEnd = DateTime.Now.AddDays(7);
+		var biGold = User.biGold;
+		int iStones = User.GetItemCount(410003);
+		User.SendMail(0, "gold", 899998, 500, dtEnd);
+		User.SendMail(0, "stones", 410003, 2, dtEnd);
+		User.SendMail(0, "ruby", 899999, 30, dtEnd);
+		int iCash = User.GetCash();
+		Open<CChildMailUI>(CChildUI.EChildID.mail);
+		Click("Btt_get_ok0");
+		Assert.Equal(2, User.GetMail(true).FindAll(m => !m.bReceive).Count);
+
+		Click("Btt_mail_receive_mail");
+		Assert.Empty(User.GetMail(true).FindAll(m => !m.bReceive));
+		Assert.Equal((biGold + 500, iStones + 2, iCash + 30), (User.biGold, User.GetItemCount(410003), User.GetCash()));
+		Assert.Equal((iStones + 2, iCash + 30), Saved(() => (User.GetItemCount(410003), User.GetCash())));
+	}
+
+	[Fact] // M8: the first check-in of a server day mails that day's reward once
+	public void DailyCheck_MailsTheDaysRewardOnce()
+	{
+		Lobby();
+		int iToday = int.Parse(CSingletonMono<CWebManager>.newInstance.GetServerTime2().ToString("yyyyMMdd"));
+		Func<int> dailyMails = () => User.GetMail(true).FindAll(m => m.iDateKey == iToday && m.btDateType == 100).Count;
+		if (UI.GetChildUI(CChildUI.EChildID.dailyCheck) == null)
+			Open<CChildDailyCheckUI>(CChildUI.EChildID.dailyCheck);
+		Assert.Equal((1, 1, iToday), (dailyMails(), (int)User.btLoginReward, User.iDateKey));
+		Assert.Equal("100", User.GetMail(true).Find(m => m.btDateType == 100).iItemCount.ToString());
+
+		UI.DestroyChildUI(CChildUI.EChildID.dailyCheck);
+		GameHost.Frames(5);
+		Open<CChildDailyCheckUI>(CChildUI.EChildID.dailyCheck);
+		Assert.Equal((1, 1), (dailyMails(), (int)User.btLoginReward));
+		Assert.Equal((1, 1, iToday), Saved(() => (dailyMails(), (int)User.btLoginReward, User.iDateKey)));
+	}
+
+	[Fact] // M9: the reward popup grants the cleared quest's reward
+	public void QuestReward_GrantsTheClearedQuestsReward()
+	{
+		Lobby();
+		var quests = (CQuestControl)Client.Control(CControl.EControlID.CI_QUEST_CONTROL);
+		Open<CChildCollectionArtifactUI>(CChildUI.EChildID.collectionArtifact);
+		Click("Btt_shop_cash_free_collection");   // a ruby pull clears quest 5 (gachaCash x1: 20 ruby)
+		while (quests.GetReservReward() != null && quests.GetReservReward().iIndex != 5)
+			quests.RemoveReservReward();
+		Assert.NotNull(quests.GetReservReward());
+		int iCash = User.GetCash();
+		Open<CChildQuestRewrd>(CChildUI.EChildID.questReward);
+		Click("Btt_quest_reward_getreservReward");
+		Assert.Equal(iCash + 20, User.GetCash());
+		Assert.True(User.QuestProcessInfo(5).bReward);
+		Assert.Equal(iCash + 20, Saved(() => User.GetCash()));
+	}
+
+	[Fact] // M11: today's newbie reward is mailed once and its slot marked claimed
+	public void EventClaim_NewbieRewardMailedOnce()
+	{
+		Lobby();
+		cShopTab slot = User.pShopSaveInfo.dicShopTab[3].Find(t => t.btSlot == 1);
+		Assert.Equal(1, slot.iItemIndex);
+		int iMails = User.GetMail(true).Count;
+		Open<CChildEventNewbieUI>(CChildUI.EChildID.eventNewbie);
+		Click("Btt_item_ok1_total");
+		Assert.Equal(2, slot.iItemIndex);
+		Assert.Equal(iMails + 1, User.GetMail(true).Count);
+		Assert.Equal("100", User.GetMail(true).FindLast(m => m.iItemIndex == 899999).iItemCount.ToString());
+		Assert.Null(GameHost.FindActive("Btt_item_ok1_total"));
+		Assert.Equal(2, Saved(() => User.pShopSaveInfo.dicShopTab[3].Find(t => t.btSlot == 1).iItemIndex));
+	}
+
+	[Fact] // M12: 3000 Xiao pieces are traded for the hero mail (the event opens past hunter rank 10)
+	public void EventTrade_XiaoPiecesForTheHero()
+	{
+		Lobby();
+		User.sHunterRank = 11;
+		CSingletonMono<CWebManager>.newInstance.RefreshResetDayTime();
+		User.AddItem(450006, 3100);
+		Open<CChildEventXiaoPieceUI>(CChildUI.EChildID.eventXiaoPiece);
+		Click("Btt_event_ticket_xiaopiece_total");
+		Assert.Equal(100, User.GetItemCount(450006));
+		Assert.Equal(2, User.pShopSaveInfo.dicShopTab[7][0].iItemIndex);
+		Assert.Single(User.GetMail(true).FindAll(m => m.iItemIndex == 301082));
+		Click("Btt_event_ticket_xiaopiece_total");   // 100 left: nothing more
+		Assert.Equal(100, User.GetItemCount(450006));
+		Assert.Equal((100, 1), Saved(() => (User.GetItemCount(450006), User.GetMail(true).FindAll(m => m.iItemIndex == 301082).Count)));
+	}
+
+	[Fact] // M23: the offline reward: gold x3 for ruby, items x1; closing pays gold x1
+	public void OfflineReward_RubyTriplesTheGoldNotTheItems()
+	{
+		Lobby();
+		User.AddCash(1000 - User.GetCash());
+		var biGold = User.biGold;
+		int iStones = User.GetItemCount(410003);
+		int iPrice = ((CUnitControl)Client.Control(CControl.EControlID.CI_UNIT_CONTROL)).GetOffLineRuby(60);
+		UI.EH_btn_GoOffLineUI(1000, 5, TimeSpan.FromMinutes(60), new System.Collections.Generic.Dictionary<int, int> { { 410003, 2 } });
+		GameHost.Frames(5);
+		Click("Btt_get_X3_offline");
+		Assert.Equal((biGold + 3000, iStones + 2, 1000 - iPrice), (User.biGold, User.GetItemCount(410003), User.GetCash()));
+		Assert.Null(UI.GetChildUI(CChildUI.EChildID.offline));
+
+		UI.EH_btn_GoOffLineUI(500, 5, TimeSpan.FromMinutes(60), new System.Collections.Generic.Dictionary<int, int>());
+		GameHost.Frames(5);
+		Click("Btt_close_offline");
+		Assert.Equal(biGold + 3500, User.biGold);
+		Assert.Equal((iStones + 2, 1000 - iPrice), Saved(() => (User.GetItemCount(410003), User.GetCash())));
+	}
+
+	[Fact] // M24: a return from stage 30+ resets the stage and gold and pays tears and boxes
+	public void Return_ResetsTheRunAndPaysTears()
+	{
+		Lobby();
+		User.iNowMaxStage = 60;
+		User.iNowStage = 60;
+		User.AddGold(5000);
+		var biTears = User.biReturn;
+		int iBoxes = User.GetItemCount(420001);
+		Open<CChildReturnUI>(CChildUI.EChildID.goReturn);
+		Click("Btt_return_return");
+		Assert.True(Until(() => User.iReturnCount == 1, 200));
+		Assert.Equal(1, User.iNowStage);
+		Assert.True(User.iNowMaxStage <= 1);
+		Assert.True(User.biGold < 5000);   // reset to 0 (the new run may have earned a little since)
+		Assert.True(User.biReturn > biTears);
+		Assert.Equal(iBoxes + 2, User.GetItemCount(420001));
+		Assert.Equal((1, iBoxes + 2), Saved(() => (User.iReturnCount, User.GetItemCount(420001))));
+	}
+
+	[Fact] // M20: a hero taken out of the team is saved out of it
+	public void Formation_SavedTeamHasTheHeroOut()
+	{
+		Lobby();
+		Assert.True(User.GetTeam(e_TeamType.pve, true).CheckTeam(1));
+		Open<CChildFormationUI>(CChildUI.EChildID.formation);
+		Click("Btt_Character1formationUI");
+		Click("Btt_save_formationformationUI");
+		// The team in play takes the change at its next round: the save goes to its buffer.
+		Assert.False(User.GetTeam(e_TeamType.pveBuffer, true).CheckTeam(1));
+		Assert.True(User.GetTeam(e_TeamType.pveBuffer, true).CheckTeam(0));
+		Assert.False(Saved(() => User.GetTeam(e_TeamType.pveBuffer, true).CheckTeam(1)));
+	}
+
+	[Fact] // M21: a sweep needs the bought repeat ticket (810) and a solo clear; each clear costs energy and pays drops
+	public void Sweep_NeedsTheTicketThenClearsForDrops()
+	{
+		Lobby();
+		var maps = (CMapControl)Client.Control(CControl.EControlID.CI_START_INIT);
+		stMapInfo map = maps.GetMapInfo(2010);
+		maps.SetClearMap(new stClearMapInfo { iMapIndex = 2010, bMapClear = true, bSoloPlay = true, iClearCount = 1 });
+		int iLife = User.iLife;
+		var biGold = User.biGold;
+		OpenDungeons();
+		Assert.Null(GameHost.FindActive("Btt_dungeon_detail_sweep0"));   // no ticket, no sweep
+
+		User.dicBuyPackageDayItem[810] = 1;   // the repeat ticket, as its purchase records it
+		((CChildGoDungeonDetailUI)UI.GetChildUI(CChildUI.EChildID.goDungeonDetail)).ResetDisplay();
+		GameHost.Frames(3);
+		Click("Btt_dungeon_detail_sweep0");   // the sweep panel opens and clears once
+		Assert.NotNull(UI.GetChildUI(CChildUI.EChildID.sweep));
+		Click("Btt_ok_sweep");                // and once more
+		Assert.Equal(3, maps.dicClearMapInfo[2010].iClearCount);
+		Assert.Equal(iLife - 2 * (map.btWinEnergy - map.btLoseEnergy), User.iLife);
+		Assert.InRange(BigInteger.ToInt32(User.biGold - biGold), 20, 40);   // 10-20 gold a clear
+	}
+
+	[Fact] // M22: entering a dungeon needs its energy; with it the map is chosen and the scene loads
+	public void Dungeon_EntersWithEnergyOnly()
+	{
+		Lobby();
+		int iLife = User.iLife;
+		User.AddLife(-iLife);
+		OpenDungeons();
+		Click("Btt_dungeon_detail_entrance0");
+		Assert.NotNull(UI.GetChildUI(CChildUI.EChildID.chargeTicket));
+		Assert.NotEqual(2010, Client.pGameMode.iSelectMap);
+
+		User.AddLife(iLife);
+		UI.DestroyChildUI(CChildUI.EChildID.chargeTicket);
+		Click("Btt_dungeon_detail_entrance0");
+		Assert.True(Until(() => Client.pGameMode.iSelectMap == 2010, 300));
+		Assert.Equal(2010, CSingleton<CGlobalUI>.Instance.iSelectMap);
 	}
 }

@@ -27,18 +27,18 @@ public class NetworkTests : IDisposable
 	}
 
 	// A fresh player at the title, logged in to the web server and to chat.
-	static void Start()
+	static void Start(string strDevice = null)
 	{
 		GameHost.Start(Path.Combine(Path.GetTempPath(), "nettests", Guid.NewGuid().ToString("N")));
 		// A device of its own, so that each test is its own account on the shared servers.
-		CSingleton<CGlobalUI>.Instance.m_strDeviceID = Guid.NewGuid().ToString("N");
+		CSingleton<CGlobalUI>.Instance.m_strDeviceID = strDevice ?? Guid.NewGuid().ToString("N");
 		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null && StandInServers.IsOnline(Seq)), GameHost.Screen());
 	}
 
 	static T Open<T>(CChildUI.EChildID e) where T : CChildUI
 	{
 		UI.AddChildUI(e);
-		GameHost.Frames(3);
+		GameHost.Frames(6);	// past CUI's 0.1 s guard between two panels
 		return (T)UI.GetChildUI(e);
 	}
 
@@ -65,7 +65,7 @@ public class NetworkTests : IDisposable
 		StandInServers.SendKeepAlive();
 		Assert.True(Until(() => StandInServers.Count("chat C_CS_KEEP_ALIVE " + Seq) > iAlive));
 		Chat("SendC_CS_LOGOUT");
-		Assert.True(Until(() => !StandInServers.IsOnline(Seq)), string.Join("\n", Server.lstLog.Where(l => l.StartsWith("chat"))));
+		Assert.True(Until(() => !StandInServers.IsOnline(Seq)));
 	}
 
 	[Fact] // N3: the time sources; the second one fails over from URL11 to URL12
@@ -76,9 +76,9 @@ public class NetworkTests : IDisposable
 		Assert.True(Math.Abs((Web.GetRealServerTime() - DateTime.Now).TotalSeconds) < 5);
 		Assert.Equal(4.0, Math.Round((Web.GetServerTime() - Web.GetRealServerTime()).TotalHours));
 		CDefine.TIME_URL11 = "http://127.0.0.1:1/time1";
-		int iTime2 = StandInServers.Count("GET time2");
+		int iTime2 = StandInServers.Count("/time2");
 		Web.TimeServer2();
-		Assert.True(Until(() => StandInServers.Count("GET time2") > iTime2));
+		Assert.True(Until(() => StandInServers.Count("/time2") > iTime2));
 		GameHost.Frames(5);
 		Assert.True(Math.Abs((Web.GetServerTime2() - DateTime.Now).TotalSeconds) < 5);
 	}
@@ -135,9 +135,9 @@ public class NetworkTests : IDisposable
 		pInfo.DisplayGuildMemberInfo(pOther, pGuild);
 		GameHost.Frames(2);
 		pInfo.SendMessage("EH_btn_guild_member_invite_ok", GameHost.FindActive("Btt_member_grade_guildmember"));
-		Assert.True(Until(() => !Server.GetGuild(pGuild.lGuildSeq).Get(other.lUserSeq).bJoin && !pOther.bGuildJoin));
+		Assert.True(Until(() => !Server.GetGuild(pGuild.lGuildSeq).Get(other.lUserSeq).bJoin && !User.pGuild.GetFriend(other.lUserSeq).bGuildJoin));
 		Click("Btt_member_grade_guildmember");
-		Assert.True(Until(() => pOther.eGuildGrade == cFriend.e_GuildGrade.elite));
+		Assert.True(Until(() => User.pGuild.GetFriend(other.lUserSeq).eGuildGrade == cFriend.e_GuildGrade.elite));
 		Click("Btt_member_out_guildmember");
 		Assert.True(Until(() => User.pGuild.GetFriend(other.lUserSeq) == null && Server.GetGuild(pGuild.lGuildSeq).Get(other.lUserSeq) == null));
 		pInfo.PopupGuild(User.pGuild);
@@ -173,7 +173,7 @@ public class NetworkTests : IDisposable
 		Open<CChildGuildInfoUI>(CChildUI.EChildID.guildInfo);
 		GameHost.Run("type input_guild_chat_guildinfo hello guild");
 		Click("Btt_guild_chat_guildinfo");
-		Assert.True(Until(() => User.pGuild.lstChat.Any(c => c.strChat == "hello guild")));
+		Assert.True(Until(() => User.pGuild.lstChat.Any(c => c.strMessage.Contains("hello guild"))));
 	}
 
 	// A second player's chat client (another device), logged in as that user.
@@ -185,7 +185,7 @@ public class NetworkTests : IDisposable
 			s_peer = this;
 			var login = new ChatServer.CChatPacket.C_CS_REQ_LOGIN();
 			login.lUserSeq.n = lUserSeq;
-			login.lstFriend.array = new PLong[0];
+			login.lstFriend.array = new NetworkLibrary.PLong[0];
 			Assert.True(Until(() => m_connection != null && Got(ChatServer.CChatPacket.SUB.CS_C_RES_CONNECT)));
 			Send(login);
 			Assert.True(Until(() => StandInServers.IsOnline(lUserSeq)));
@@ -219,5 +219,208 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => pFriend.iNewChat == 1));
 		Chat("SendC_CS_FRIEND_REMOVE", pFriend);
 		Assert.True(Until(() => User.GetFriend(other.lUserSeq) == null && peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_REMOVE)));
+	}
+
+	[Fact] // N1: from the options, another server of the list picked and confirmed
+	public void SelectServer_OkSwitchesAddressesAndLogsOutOfChat()
+	{
+		Start();
+		// The list the start hands SetServerInfo (nothing in src fetches it): the stand-in twice.
+		string strAddress = CDefine.SERVER_URL + "index.php";
+		string Row(int i) => "{\"strSection\":\"SERVER_INFO\",\"iIndex\":\"" + i + "\",\"btDefault\":\"" + i + "\",\"bActive\":\"1\",\"strName\":\"S" + i +
+			"\",\"iNameCode\":\"32000001\",\"btOrder\":\"" + i + "\",\"strAddress\":\"" + strAddress + "\",\"strSaveFile\":\"s\",\"strSaveFileRetail\":\"save" + i + "\",\"strCountry\":\"\"}";
+		SelectServerManager.newInstance.SetServerInfo("[[" + Row(1) + "," + Row(2) + "]]");
+		SelectServerManager.newInstance.iServerIndex = 1;
+		CDefine.ACCOUNT_URL = CDefine.TIME_URL1 = null;
+		Open<CChildOptionUI>(CChildUI.EChildID.option);
+		Click("Btt_server");
+		Assert.True(GameHost.Screen().Contains("checkmark_select_server1_server"), GameHost.Screen());
+		Click("element_select_server(Clone)2_server");
+		Click("Btt_set_server_server");
+		Assert.Equal(2, SelectServerManager.newInstance.iServerIndex);
+		Assert.Equal(strAddress, CDefine.ACCOUNT_URL);
+		Assert.Equal(CDefine.SERVER_URL + "servertime.php", CDefine.TIME_URL1);
+		Assert.True(Until(() => !StandInServers.IsOnline(Seq)));
+		Assert.NotNull(GameHost.FindActive("Btt_popup_set_ok9999"));
+	}
+
+	[Fact] // N2: a flag picked and confirmed: setnation, free the first time
+	public void SelectNation_FirstChangeIsFree()
+	{
+		Start();
+		Open<CChildSelectNationUI>(CChildUI.EChildID.selectNation);
+		string strFlag = ((CLanguageControl)Client.Control(CControl.EControlID.CI_LANG_CONTROL)).GetFlag().First(f => f != CSingleton<CGlobalUI>.Instance.m_strCountry);
+		Click("demong_nation_element(Clone)" + strFlag);
+		Click("Btt_nation_oknationok");
+		Assert.True(Until(() => CSingleton<CGlobalUI>.Instance.m_strCountry == strFlag), GameHost.Screen());
+		Assert.Equal(strFlag, Server.GetUser(Seq).strCountry);
+		Assert.Equal(1, User.iCountryCount);
+		Assert.False(GameHost.FindActive("Btt_nation_oknationok") != null);
+	}
+
+	[Fact] // N12: the arena panel: a free refresh for a new opponent, then start (time synced, a ticket spent)
+	public void PvpArena_RefreshThenStartSpendsATicket()
+	{
+		Start();
+		Other("Rival");
+		Other("Rival2");
+		var pPvp = CSingletonMono<PvpRankManager>.newInstance;
+		cPVPInfo pInfo = User.pPVPInfo;
+		pPvp.RequestPvpInfo(31001);
+		Assert.True(Until(() => pInfo.lEnemySeq > 0));
+		long lFirst = pInfo.lEnemySeq;
+		int iCount = pInfo.iPvpCount;
+		Open<CChildPvpReadyUI>(CChildUI.EChildID.pvpReady);
+		Assert.True(GameHost.Screen().Contains("label_refresh_pvp_freepvp_ready"), GameHost.Screen());
+		Click("Btt_refresh_pvppvp_ready");
+		Assert.True(Until(() => pInfo.btRefresh == 1 && pInfo.lEnemySeq != lFirst), GameHost.Screen());
+		Assert.Contains(lFirst, Server.GetUser(Seq).pvp.lstFought);
+		long lEnemy = pInfo.lEnemySeq;
+		Click("Btt_PvP_startpvp_ready");
+		Assert.True(Until(() => pInfo.iPvpCount == iCount - 1), GameHost.Screen());
+		Assert.Contains(lEnemy, Server.GetUser(Seq).pvp.lstFought);
+	}
+
+	[Fact] // N13: the chaos ranking lists the players with their points, in order
+	public void ChaosRank_ListsPlayersByPoints()
+	{
+		Start();
+		ServerState.User top = Other("Top");
+		top.chaos.iPoint = 5000;
+		var pChaos = CSingletonMono<ChaosRankManager>.newInstance;
+		pChaos.Init();
+		Assert.True(Until(() => pChaos.GetPvpRank().Count >= 2));
+		Assert.Equal(top.lUserSeq, pChaos.GetPvpRank()[1].lUserSeq);
+		Assert.Equal(5000, pChaos.GetPvpRank()[1].iPoint);
+	}
+
+	[Fact] // N16: a stage record sent, then the stage ranking shows it
+	public void StageRank_RecordThenRanking()
+	{
+		Start();
+		User.iTotalMaxStage = 321;
+		var pRank = CSingletonMono<StageRankManager>.newInstance;
+		pRank.SendStageResult(COptionControl.e_RankType.stage, 0, 0);
+		Assert.True(Until(() => StandInServers.Count("stagerankset") > 0 && Server.dicStageRank.Count > 0));
+		Open<CChildStageRankUI>(CChildUI.EChildID.stageRank);
+		Assert.True(Until(() => pRank.GetList().Any(r => r.lUserSeq == Seq && r.lValue == 321)));
+		Assert.Equal(321, pRank.GetUser().lValue);
+	}
+
+	[Fact] // N6: a new mark for the own guild (the first is free), told to every member
+	public void GuildMark_ChangesOnServerAndGuild()
+	{
+		Start();
+		cGuild pGuild = CreateGuild("Larks");
+		var pInfo = Open<CChildGuildInfoUI>(CChildUI.EChildID.guildInfo);
+		UI.SetUIData("guild_mark_guildinfo", 7);
+		UI.SetUIData2("guild_mark_guildinfo", true);
+		pInfo.SendMessage("EH_btn_guildMark", GameHost.FindActive("guild_mark_guildinfo"));
+		Assert.True(Until(() => User.pGuild.strMarkFront == "07"), GameHost.Screen());
+		Assert.Equal("07", Server.GetGuild(pGuild.lGuildSeq).strMark);
+	}
+
+	[Fact] // N8: the guild's skills and its day's reservations from the server
+	public void GuildSkills_GetAndReservations()
+	{
+		Start();
+		CreateGuild("Crows");
+		Guild.RequestGuildSkillGet();
+		Assert.True(Until(() => User.pGuild.pGSkill != null));
+		Guild.RequestGuildSkillReserveGet();
+		Assert.True(Until(() => StandInServers.Count("guildskillreserveget") > 0));
+	}
+
+	[Fact] // N9: the guild war's match and ranking
+	public void GuildWar_InfoArrives()
+	{
+		Start();
+		CreateGuild("Hawks");
+		Guild.RequestGuildWarInfo(0, true);
+		Assert.True(Until(() => User.pGuild.pGWar != null), GameHost.Screen());
+	}
+
+	[Fact] // N10: the co-op raid's state and ranking
+	public void GuildCoop_InfoArrives()
+	{
+		Start();
+		CreateGuild("Doves");
+		Guild.RequestGuildCoopInfo(false, true);
+		Assert.True(Until(() => User.pGuild.pGCoop != null), GameHost.Screen());
+	}
+
+	[Fact] // N11: the members' raid teams
+	public void GuildRaid_MembersTeams()
+	{
+		Start();
+		CreateGuild("Swans");
+		// Nothing in the game saves a raid team to the server yet: the team as a save would leave it.
+		lock (Server.Lock)
+			Server.GetUser(Seq).dicTeam[4] = new[] { "0", "0", "1", "99", "99", "99", "12345" };
+		Guild.RequestRaidCharacter();
+		Assert.True(Until(() => StandInServers.Count("guildraidcharacterget") > 0));
+		Assert.True(Until(() => User.pGuild.GetFriend(Seq).pRaid.biTeamPower != 0), GameHost.Screen());
+	}
+
+	[Fact] // The game's packets survive the wire: fields in table order, version and error kept, a reply code maps to its class
+	public void ChatPackets_RoundTripThroughTheGamesTable()
+	{
+		var table = new ChatServer.CChatPacket();
+		var chat = new ChatServer.CChatPacket.C_CS_GUILD_CHAT_MESSAGE();
+		chat.lGuildSeq.n = 77;
+		chat.btType.n = 2;
+		chat.strNick.str = "헌터";
+		chat.strChat.str = "à bientôt";
+		chat.dtDate.time = new DateTime(2026, 12, 14, 3, 4, 5);
+		chat.SetPacketVersion(2);
+		var back = (ChatServer.CChatPacket.C_CS_GUILD_CHAT_MESSAGE)NetworkLibrary.PacketCodec.Decode(table, NetworkLibrary.PacketCodec.Encode(chat));
+		Assert.Equal(77L, back.lGuildSeq.n);
+		Assert.Equal("헌터", back.strNick.str);
+		Assert.Equal("à bientôt", back.strChat.str);
+		Assert.Equal(chat.dtDate.time, back.dtDate.time);
+		Assert.Equal(2, back.GetPacketVersion());
+		var logout = new ChatServer.CChatPacket.CS_C_LOGOUT { sError = 1507 };
+		var got = NetworkLibrary.PacketCodec.Decode(table, NetworkLibrary.PacketCodec.Encode(logout));
+		Assert.IsType<ChatServer.CChatPacket.CS_C_LOGOUT>(got);
+		Assert.Equal(1507, got.sError);
+	}
+
+	[Fact] // S10: a cloud save from the options after sign-in; a new install of the account gets it back
+	public void CloudSave_ThenNewInstallLoadsIt()
+	{
+		Start();
+		string strDevice = CSingleton<CGlobalUI>.Instance.m_strDeviceID;
+		long lSeq = Seq;
+		Click("Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "Opening"));
+		User.iTotalMaxStage = 40;
+		AndroidManager.Instance.ResultSetGoogleApiClientLogin("hunter@example.com|g1");	// the sign-in service: signed in
+		Open<CChildOptionUI>(CChildUI.EChildID.option);
+		Click("Btt_cloud_save_menu");
+		Assert.True(Until(() => Server.GetUser(lSeq).strSave != null), GameHost.Screen());
+		Assert.Equal(40, Server.GetUser(lSeq).lSaveStage);
+		Start(strDevice);
+		Assert.Equal(lSeq, Seq);
+		Assert.True(Until(() => User.iTotalMaxStage == 40), GameHost.Screen());
+	}
+
+	[Fact] // CWebManager.Send: no rows is a silent stop; a lost link asks the player, and OK sends the request again
+	public void WebSend_NoRowsStopsSilently_FailureOffersARetry()
+	{
+		Start();
+		bool bCalled = false;
+		var form = new WWWForm();
+		form.AddField("cmd", "nosuchcmd");
+		Web.StartCoroutine(Web.Send(CDefine.ACCOUNT_URL, form.data, s => bCalled = true, false, 12345));
+		int iAsked = StandInServers.Count("/index.php");
+		Assert.True(Until(() => StandInServers.Count("/index.php") > iAsked));
+		GameHost.Frames(30);
+		Assert.False(bCalled);
+		Web.StartCoroutine(Web.Send("http://127.0.0.1:1/index.php", form.data, s => bCalled = true, false, 12345));
+		Assert.True(Until(() => GameHost.Screen().Contains("[12345]")), GameHost.Screen());
+		Assert.False(bCalled);
+		Click("Btt_popup_set_ok99995555");
+		Assert.False(GameHost.Screen().Contains("[12345]"));
+		Assert.True(Until(() => GameHost.Screen().Contains("[12345]")), GameHost.Screen());
 	}
 }

@@ -30,7 +30,11 @@ public class ShellTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
 	}
 
-	public void Dispose() { Time.timeScale = 1f; }
+	public void Dispose()
+	{
+		Time.timeScale = 1f;
+		try { Directory.Delete(GameHost.RunDir, true); } catch (IOException) { }
+	}
 
 	[Fact] // S1
 	public void Boot_ShowsPlayOnTheTitle()
@@ -66,12 +70,12 @@ public class ShellTests : IDisposable
 		Assert.Equal("Crow", Label("txt_opening_name_ex"));
 		GameHost.Run("click Btt_opening_skip");
 		Assert.True(Until(() => GameHost.Scene == "Loading"), GameHost.Screen());
+		Assert.True(Until(() => Shows("Loading_set_txt_loading") && Label("Loading_set_txt_loading").StartsWith("Loading...")));
 		Assert.True(Until(() => GameHost.Scene == "GamePlay"), GameHost.Screen());
-		Assert.StartsWith("Loading...", Label("Loading_set_txt_loading"));
 	}
 
 	[Fact] // S5
-	public void Ending_TapTogglesFourTimesSpeed_SkipOnlyAfterTwoClears()
+	public void Ending_TapTogglesFourTimesSpeed_NoSkipBeforeClears()
 	{
 		Start("Ending");
 		GameHost.Frames(3);
@@ -82,17 +86,23 @@ public class ShellTests : IDisposable
 		Assert.Equal(1f, Time.timeScale);
 	}
 
-	[Fact] // S6
-	public void Language_PickEnglish_RelabelsAndSaves()
+	[Fact] // S6: a pick of the language in use keeps it but still saves; another pick relabels.
+	public void Language_PickRelabelsAndSaves()
 	{
 		Boot();
+		Assert.Equal(COptionControl.E_LANG.LANG_KOR, Option.eLang);
+		string strAccount = Path.Combine(SaveDir, "account.lkt");
+		File.Delete(strAccount);
+		GameHost.Run("click Btt_langage");
+		GameHost.Run("click Btt_langage_kor_lang");
+		Assert.Equal(COptionControl.E_LANG.LANG_KOR, Option.eLang);
+		Assert.True(File.Exists(strAccount));
 		GameHost.Run("click Btt_langage");
 		GameHost.Run("click Btt_langage_eng_lang");
 		Assert.Equal(COptionControl.E_LANG.LANG_ENG, Option.eLang);
 		Assert.False(Shows("Btt_langage_eng_lang"));
 		Assert.True(Shows("title_bg_eng") && !Shows("title_bg"));
 		Assert.Equal("English", Label("Label_flag"));
-		Assert.True(File.Exists(Path.Combine(SaveDir, "account.lkt")));
 	}
 
 	[Fact] // S7
@@ -101,6 +111,7 @@ public class ShellTests : IDisposable
 		Boot();
 		UI.AddChildUI(CChildUI.EChildID.option);
 		GameHost.Frames(3);
+		Assert.NotEqual("", Label("Label_current_server"));
 		GameHost.Run("click BGM_Checkbox02");
 		Assert.Equal(COptionControl.E_SOUND.SOUND_OFF, Option.eSound);
 		Assert.Equal(COptionControl.E_FX.FX_OFF, Option.eFx);
@@ -109,6 +120,21 @@ public class ShellTests : IDisposable
 		GameHost.Run("click Btt_close");
 		Assert.False(Shows("BGM_Checkbox01"));
 		Assert.True(File.Exists(Path.Combine(SaveDir, "account.lkt")));
+	}
+
+	[Fact] // S11
+	public void Tutorial_HintShowsOnceSavedWithTheUserThenExpires()
+	{
+		Boot();
+		var pTutorial = Control<CTutorialControl>(CControl.EControlID.CI_TUTORIAL_CONTROL);
+		var eHint = stSimpleTutorial.e_Type.ui_exp_quest;
+		pTutorial.ProcessSimpleTutorial(eHint);
+		Assert.True(pTutorial.CheckSimpleTutorialProcess(eHint));
+		Assert.True(User.CheckSimpleTutorial((int)eHint));
+		Assert.NotEmpty(Directory.GetFiles(SaveDir, "link*.lkt"));
+		Assert.True(Until(() => !pTutorial.CheckSimpleTutorialProcess(eHint)));
+		pTutorial.ProcessSimpleTutorial(eHint);
+		Assert.False(pTutorial.CheckSimpleTutorialProcess(eHint));
 	}
 
 	[Fact] // S12
@@ -145,6 +171,24 @@ public class ShellTests : IDisposable
 		GameHost.Run("click Btt_play");
 		Assert.True(Until(() => GameHost.Scene == "Opening"));
 		Assert.True(Until(() => pSound.IsPlaying("bgm_opening_mago")));
+	}
+
+	[Fact] // S15
+	public void SoundEditor_LoadPlayStopDelete()
+	{
+		Boot();
+		UI.StartCoroutine(UI.LoadScene("Editor"));
+		Assert.True(Until(() => Shows("txt_select_sound_file0")), GameHost.Screen());
+		string strName = Label("txt_select_sound_file0");
+		GameHost.Run("click btt_select_sound_file0");
+		GameHost.Run("click btt_load_sound_soundeditor");
+		Assert.Equal(strName, Label("txt_control_sound_file0"));
+		GameHost.Run("click btt_play_sound_soundeditor");
+		Assert.True(Until(() => Shows("control_sound_play_image0")));
+		GameHost.Run("click btt_stop_sound_soundeditor");
+		Assert.True(Until(() => !Shows("control_sound_play_image0")));
+		GameHost.Run("click btt_delete_sound_soundeditor");
+		Assert.True(Until(() => !Shows("txt_control_sound_file0")));
 	}
 
 	[Fact] // S16
@@ -184,6 +228,20 @@ public class ShellTests : IDisposable
 		Assert.True(Until(() => GameHost.Scene == "Loading"), GameHost.Screen());
 	}
 
+	[Fact] // CTitleUI.NextScene: the first account is set up once and sees the opening once; later plays go to the game.
+	public void Play_SecondTimeSkipsTheOpening()
+	{
+		Boot();
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "Opening"));
+		User.SetLife(3);
+		UI.StartCoroutine(UI.LoadScene(CDefine.strSceneTitle));
+		Assert.True(Until(() => GameHost.Scene == "Title" && Shows("Btt_play")), GameHost.Screen());
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "Loading"), GameHost.Screen());
+		Assert.Equal(3, User.iLife);
+	}
+
 	[Fact] // CSystemMessageControl.Add: the same centre text again extends the shown message instead of stacking a second.
 	public void SystemMessage_RepeatedTextDoesNotStack()
 	{
@@ -211,18 +269,5 @@ public class ShellTests : IDisposable
 		GameHost.Run("click Btt_close_lang");
 		Assert.Equal(0, UI.PopupUICount());
 		Assert.Null(UI.GetChildUI(CChildUI.EChildID.selectLanguage));
-	}
-
-	[Fact] // CChildSelectLanguageUI: picking the language already in use keeps it and still saves the account.
-	public void Language_SamePickStillSaves()
-	{
-		Boot();
-		COptionControl.E_LANG eLang = Option.eLang;
-		string strAccount = Path.Combine(SaveDir, "account.lkt");
-		File.Delete(strAccount);
-		GameHost.Run("click Btt_langage");
-		GameHost.Run("click Btt_langage_" + (eLang == COptionControl.E_LANG.LANG_KOR ? "kor" : "eng") + "_lang");
-		Assert.Equal(eLang, Option.eLang);
-		Assert.True(File.Exists(strAccount));
 	}
 }

@@ -26,7 +26,19 @@ namespace IgaworksUnityAOS
 
 		public static class Coupon
 		{
-			public static void showCouponDialog(bool bShow) { }
+			public static bool bDialogShown;
+
+			public static void showCouponDialog(bool bShow) { bDialogShown = bShow; }
+
+			// Test hook, called by tests only: the player enters a valid coupon in the open dialog;
+			// the plugin then reports it to OnSendCouponSucceed. With no dialog open nothing happens.
+			public static void TestEnterCoupon(int itemKey, string itemName, long quantity)
+			{
+				if (!bDialogShown || OnSendCouponSucceed == null)
+					return;
+				bDialogShown = false;
+				OnSendCouponSucceed(string.Empty, itemKey, itemName, quantity);
+			}
 		}
 
 		public static class Adpopcorn

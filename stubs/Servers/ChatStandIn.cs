@@ -195,7 +195,7 @@ public partial class ChatStandIn
 						continue;
 					lock (m_state.Lock)
 					{
-						m_state.lstLog.Add("chat " + (Sub)packet.GetSUB() + " " + session.lUserSeq);
+						m_state.Asked("chat " + (Sub)packet.GetSUB() + " " + session.lUserSeq);
 						Handle(session, packet);
 					}
 				}

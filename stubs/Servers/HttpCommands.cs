@@ -91,7 +91,9 @@ public partial class HttpStandIn
 			ServerState.User user = U(f);
 			user.strSave = S(f, "data");
 			user.dtSave = DateTime.Now;
-			user.lSaveStage = user.lReportStage;
+			// The save's own progress counts when it is ahead of what the device last reported.
+			System.Text.RegularExpressions.Match stage = System.Text.RegularExpressions.Regex.Match(user.strSave ?? string.Empty, "iTotalMaxStage=\"(\\d+)\"");
+			user.lSaveStage = Math.Max(user.lReportStage, stage.Success ? long.Parse(stage.Groups[1].Value) : 0);
 			return new Reply().Row("iResultCode", 1, "btAuto", S(f, "auto") == "1").Row("strSection", "DATA_INFO", "strSaveTime", S(f, "time"));
 		};
 		// The return save (kept apart from the cloud save).

@@ -94,7 +94,7 @@ public partial class HttpStandIn
 			string strPath = context.Request.Url.AbsolutePath.Trim('/');
 			res.Headers["Date"] = DateTime.UtcNow.ToString("r");
 			lock (m_state.Lock)
-				m_state.lstLog.Add("GET " + strPath);
+				m_state.Asked("/" + strPath);
 			if (strPath.StartsWith("cdn"))
 			{
 				ServeFile(res, strPath.Substring(3).TrimStart('/'));
@@ -123,7 +123,7 @@ public partial class HttpStandIn
 			{
 				lock (m_state.Lock)
 				{
-					m_state.lstLog.Add(strCmd);
+					m_state.Asked(strCmd);
 					reply = handler(form);
 				}
 			}
@@ -259,7 +259,9 @@ public partial class HttpStandIn
 	/// <summary>Store purchases: never paid here.</summary>
 	Reply Billing(Dictionary<string, string> form)
 	{
-		return new Reply().Row("strSection", "RESULT", "iResultCode", 0, "bReceipt", 0, "strOrderId", S(form, "orderid"), "strProductId", S(form, "productid"),
-			"iDiamond", 0, "iShopIndex", L(form, "shopindex"));
+		// Unpaid unless a test's own call has set StandInServers.TestBillingPaid.
+		bool bPaid = StandInServers.TestBillingPaid;
+		return new Reply().Row("strSection", "RESULT", "iResultCode", bPaid, "bReceipt", bPaid, "iIOSReturn", bPaid, "strOrderId", S(form, "orderId"),
+			"strProductId", S(form, "productId"), "iDiamond", bPaid ? StandInServers.TestDiamondAfter : 0, "iShopIndex", L(form, "shopindex"));
 	}
 }

@@ -119,8 +119,15 @@ public class ServerState
 	/// <summary>Stage rankings: rank type -> user -> (value, difficulty).</summary>
 	public readonly Dictionary<int, Dictionary<long, long[]>> dicStageRank = new Dictionary<int, Dictionary<long, long[]>>();
 	public readonly List<string[]> lstReport = new List<string[]>();
-	/// <summary>What each server was asked, in order: "GET path", a `cmd`, or "chat SUB from-user".</summary>
-	public readonly List<string> lstLog = new List<string>();
+	/// <summary>How often each server was asked each thing: "/path" of an HTTP request, its `cmd`, "chat SUB from-user" of a chat packet.</summary>
+	public readonly Dictionary<string, int> dicAsked = new Dictionary<string, int>();
+
+	public void Asked(string strWhat)
+	{
+		int iCount;
+		dicAsked.TryGetValue(strWhat, out iCount);
+		dicAsked[strWhat] = iCount + 1;
+	}
 	long m_lNextUser = 1000;
 	long m_lNextGuild = 1;
 	long m_lNextMail = 1;

@@ -1,11 +1,15 @@
 // Stand-in for the game's two servers (the HTTP account server behind ACCOUNT_URL and the time
 // URLs, and the chat server): both on loopback, sharing the little state of ServerState.
 using System;
-using System.Linq;
 
 public static class StandInServers
 {
 	static HttpStandIn s_http;
+
+	/// <summary>Test hook, set by tests only (and reset after): billing_* answer paid instead of unpaid.</summary>
+	public static bool TestBillingPaid;
+	/// <summary>Test hook: the diamond balance a paid billing_diamond answers.</summary>
+	public static int TestDiamondAfter;
 	static ChatStandIn s_chat;
 
 	/// <summary>The shared state (users, guilds, rankings) the servers answer from.</summary>
@@ -26,11 +30,13 @@ public static class StandInServers
 
 	public static bool IsOnline(long lUserSeq) { return s_chat.IsOnline(lUserSeq); }
 
-	/// <summary>How many of the server log's lines (see ServerState.lstLog) start with the text.</summary>
-	public static int Count(string strStart)
+	/// <summary>How often the servers were asked that (see ServerState.dicAsked).</summary>
+	public static int Count(string strWhat)
 	{
+		int iCount;
 		lock (State.Lock)
-			return State.lstLog.Count(s => s.StartsWith(strStart));
+			State.dicAsked.TryGetValue(strWhat, out iCount);
+		return iCount;
 	}
 
 	public static void Stop()

@@ -52,6 +52,15 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceName => Environment.MachineName;
+        // Same on every run on one machine: a SHA-1 of the machine id (else the machine name), in hex.
+        public static string deviceUniqueIdentifier
+        {
+            get
+            {
+                string id = File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
+                return Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(id))).ToLowerInvariant();
+            }
+        }
         public static DeviceType deviceType => DeviceType.Desktop;
         public static string operatingSystem => Environment.OSVersion.ToString();
         public static int processorCount => Environment.ProcessorCount;
@@ -107,6 +116,7 @@ namespace UnityEngine
             else if (!held && s_held.Remove(name)) s_up.Add(name);
         }
         internal static void EndFrame() { s_down.Clear(); s_up.Clear(); }
+        internal static void Reset() { EndFrame(); s_held.Clear(); s_axes.Clear(); touches = new Touch[0]; mousePosition = Vector3.zero; joystickNames = new string[0]; }
     }
 
     public static class Caching

@@ -21,6 +21,8 @@ namespace UnityEngine
             Core.s_dataRoot = dataRoot;
         }
         public static void Frame() => Core.Frame();
+        // A fresh engine for the next game: every object gone (no game code runs), no coroutines, invokes or loads; time, input, scene, assets anew.
+        public static void Reset() => Core.Reset();
         public static void ApplicationPause(bool paused) => Core.AppPause(paused);
         public static IEnumerable<GameObject> Roots => Core.s_objects.Where(g => !g.m_destroyed && g.transform.parent == null).ToList();
         public static GameObject BuildView(string viewPath) => Core.BuildView(viewPath, false);
@@ -43,13 +45,22 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
         static Dictionary<string, Type> s_types;
 
+        internal static void Reset()
+        {
+            foreach (GameObject g in s_objects) { g.m_destroyed = true; foreach (Component c in g.m_components) c.m_destroyed = true; }
+            foreach (MonoBehaviour b in s_live) b.m_live = false;
+            s_objects.Clear(); s_live.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_destroys.Clear(); s_loads.Clear();
+            s_sceneName = "";
+            Time.Reset(); Input.Reset(); Resources.Reset(); Physics.Reset();
+        }
+
         // ---- frame ----
         internal static void Frame()
         {
             Time.Step();
             foreach (MonoBehaviour b in s_live.ToArray())
                 if (b.m_live && !b.m_started) { b.m_started = true; Call(b, "Start"); }
-            if (Time.deltaTime > 0f) { Message("FixedUpdate"); Resume(Coroutine.Kind.Fixed); }
+            if (Time.deltaTime > 0f) { Message("FixedUpdate"); Physics.Triggers(); Resume(Coroutine.Kind.Fixed); }
             Message("Update");
             foreach (GameObject g in s_objects.ToArray())
                 if (!g.m_destroyed && g.activeInHierarchy) foreach (Component c in g.m_components.ToArray()) if (c is ITick t) t.Tick();
@@ -447,6 +458,7 @@ namespace UnityEngine
             string file = Path.Combine(s_dataRoot, "Views", viewPath + ".txt");
             if (!File.Exists(file)) return null;
             GameObject root;
+            var links = new List<(Component c, MemberInfo m, string path)>();
             s_building = true;
             try
             {
@@ -465,23 +477,43 @@ namespace UnityEngine
                     }
                     for (int i = 1; i < tok.Length; i++)
                     {
-                        // "Type" adds the component; "Type.field=value" also sets one of its plain fields.
+                        // "Type" adds the component; "Type.field=value" also sets one of its plain fields or properties;
+                        // "Type.field=@path" links it to the view's object at path (its GameObject, Transform or component of the field's type).
                         int eq = tok[i].IndexOf('='), dot = eq < 0 ? -1 : tok[i].LastIndexOf('.', eq);
                         string typeName = dot < 0 ? tok[i] : tok[i].Substring(0, dot);
                         Type ct = FindType(typeName);
                         if (ct == null) { Debug.LogWarning("View " + viewPath + ": no component type " + typeName); continue; }
                         Component c = t.gameObject.GetComponent(ct) ?? t.gameObject.AddComponent(ct);
                         if (dot < 0) continue;
-                        FieldInfo f = ct.GetField(tok[i].Substring(dot + 1, eq - dot - 1));
-                        string v = tok[i].Substring(eq + 1);
-                        if (f == null) Debug.LogWarning("View " + viewPath + ": no field " + tok[i]);
-                        else f.SetValue(c, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, v) : Convert.ChangeType(v, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                        string field = tok[i].Substring(dot + 1, eq - dot - 1), v = tok[i].Substring(eq + 1);
+                        MemberInfo m = (MemberInfo)ct.GetField(field) ?? ct.GetProperty(field);
+                        if (m == null) Debug.LogWarning("View " + viewPath + ": no field " + tok[i]);
+                        else if (v.StartsWith("@")) links.Add((c, m, v.Substring(1)));
+                        else
+                        {
+                            Type vt = MemberType(m);
+                            SetMember(c, m, vt.IsEnum ? Enum.Parse(vt, v) : Convert.ChangeType(v, vt, System.Globalization.CultureInfo.InvariantCulture));
+                        }
                     }
+                }
+                foreach (var l in links)
+                {
+                    Transform at = l.path.Trim('.', '/').Length == 0 ? root.transform : root.transform.Find(l.path);
+                    Type ft = MemberType(l.m);
+                    object value = at == null ? null : ft == typeof(GameObject) ? at.gameObject : ft == typeof(Transform) ? at : (object)at.GetComponent(ft);
+                    if (value == null) Debug.LogWarning("View " + viewPath + ": no " + ft.Name + " at " + l.path);
+                    else SetMember(l.c, l.m, value);
                 }
             }
             finally { s_building = false; }
             if (!asset) Enter(root);
             return root;
+        }
+
+        static Type MemberType(MemberInfo m) => m is FieldInfo f ? f.FieldType : ((PropertyInfo)m).PropertyType;
+        static void SetMember(object target, MemberInfo m, object value)
+        {
+            if (m is FieldInfo f) f.SetValue(target, value); else ((PropertyInfo)m).SetValue(target, value);
         }
 
         internal static void RequestLoad(string scene, AsyncOperation op)

@@ -62,7 +62,10 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(go)) list.Add(go);
                 foreach (Component c in go.m_components) if (type.IsInstanceOfType(c) && !c.m_destroyed) list.Add(c);
             }
-            return list.ToArray();
+            // As in Unity, the array is of the asked type, so callers may cast it to T[].
+            Array a = Array.CreateInstance(type, list.Count);
+            list.ToArray().CopyTo(a, 0);
+            return (Object[])a;
         }
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
     }

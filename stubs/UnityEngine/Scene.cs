@@ -33,6 +33,7 @@ namespace UnityEngine
             a.name = name;
             return a;
         }
+        internal static void Reset() => s_cache.Clear();
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
     }
 }

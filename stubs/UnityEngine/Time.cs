@@ -15,6 +15,7 @@ namespace UnityEngine
         public static float fixedTime { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
         public static int frameCount { get; private set; }
+        internal static void Reset() { timeScale = 1f; deltaTime = unscaledDeltaTime = time = unscaledTime = fixedTime = 0f; frameCount = 0; }
         internal static void Step()
         {
             frameCount++;

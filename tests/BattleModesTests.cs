@@ -1,0 +1,278 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The battle modes (B12-B18), played from the start through the host as a player would.
+public class BattleModesTests : IDisposable
+{
+	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
+	static CState State => CSingleton<CState>.Instance;
+	static T Manager<T>(CManager.EManagerID e) where T : CManager => (T)CManager.Manager(e);
+	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
+
+	static bool Until(Func<bool> done, int iFrames = 1800)
+	{
+		for (int i = 0; i < iFrames && !done(); ++i)
+			GameHost.Frames(1);
+		return done();
+	}
+
+	static void Boot()
+	{
+		GameHost.Start(Path.Combine(Path.GetTempPath(), "battlemodes", Guid.NewGuid().ToString("N")));
+		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+	}
+
+	// Title -> Play -> Opening -> skip -> Loading -> the main (rotation) map, until the round plays.
+	static void Play()
+	{
+		Boot();
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
+		GameHost.Run("click Btt_opening_skip");
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
+	}
+
+	// A player who had reached stage 50 comes back two hours after the last save: the pause and
+	// resume of the app run the offline progress (CalcOffLineStage) and report it to the server.
+	static void ComeBackAfterTwoHours()
+	{
+		int iSent = StandInServers.Count("recordoffline");
+		EngineLoop.ApplicationPause(true);
+		GameHost.Frames(2);
+		DateTime dtSave = DateTime.ParseExact(User.lSaveDateKey.ToString(), "yyyyMMddHHmmss", null);
+		User.lSaveDateKey = long.Parse(dtSave.AddHours(-2).ToString("yyyyMMddHHmmss"));
+		User.iTotalMaxStage = 50;
+		EngineLoop.ApplicationPause(false);
+		Assert.True(Until(() => StandInServers.Count("recordoffline") == iSent + 1, 300));
+		GameHost.Frames(30);
+	}
+
+	[Fact] // B15
+	public void OfflineProgress_SkipsStagesUpToTheMaxAndRecordsIt()
+	{
+		Play();
+		GameHost.Frames(10);
+		ComeBackAfterTwoHours();
+		// 7200 s at 60 s a battle is 120 stages, capped at the best stage reached.
+		Assert.Equal(50, User.iNowStage);
+		Assert.Equal(50, Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetStage());
+	}
+
+	[Fact] // B14
+	public void Return_ResetsTheRunForTearsAndRecordsIt()
+	{
+		Play();
+		GameHost.Frames(10);
+		ComeBackAfterTwoHours();
+		int iSent = StandInServers.Count("userrecord");
+		GameHost.Run("click Btt_tears");
+		Assert.True(Until(() => Shows("Btt_return_return"), 60), GameHost.Screen());
+		GameHost.Run("click Btt_return_return");
+		Assert.True(Until(() => StandInServers.Count("userrecord") == iSent + 1, 300), GameHost.Screen());
+		Assert.Equal(1, User.iReturnCount);
+		Assert.Equal(1, User.iNowStage);
+		Assert.True(User.biTotalReturn > 0);
+		Assert.True(User.CheckCharacter(99));
+	}
+
+	static string DateKey(DateTime dt) => dt.ToString("yyyyMMddHHmmss");
+	static DateTime Now => CSingletonMono<CWebManager>.newInstance.GetRealTime();
+
+	// Offline progress rules (CalcOffLineStage), on the running main map: one battle a minute,
+	// three with the offline package (812), never past the best stage, nothing under a minute or
+	// for the first-install key, and each grant reported once.
+	[Fact]
+	public void OfflineRules_BattlesPerMinute_PackageTriples_CappedAtBestStage()
+	{
+		Play();
+		CSimulationManager pSim = Manager<CSimulationManager>(CManager.EManagerID.MI_SIMULATION_MANAGER);
+		User.iTotalMaxStage = 1000;
+		int iSent = StandInServers.Count("recordoffline");
+
+		User.lSaveDateKey = 20160415123022;
+		Assert.Equal(7, pSim.CalcOffLineStage(7));
+		User.lSaveDateKey = long.Parse(DateKey(Now.AddSeconds(-50)));
+		Assert.Equal(7, pSim.CalcOffLineStage(7));
+
+		User.lSaveDateKey = long.Parse(DateKey(Now.AddHours(-2)));
+		Assert.Equal(User.iNowStage + 120, pSim.CalcOffLineStage(User.iNowStage));
+		User.dicBuyPackageDayItem[812] = long.Parse(DateKey(Now.AddDays(1)));
+		Assert.Equal(User.iNowStage + 360, pSim.CalcOffLineStage(User.iNowStage));
+		User.iTotalMaxStage = 300;
+		Assert.Equal(300, pSim.CalcOffLineStage(User.iNowStage));
+		Assert.True(Until(() => StandInServers.Count("recordoffline") == iSent + 3, 300));
+	}
+
+	// Game speed rules (the speed button and COptionControl.GetGameSpeed): without a speed
+	// package or ad time the button opens the shop and changes nothing; a running 1.5x package
+	// speeds the game while the toggle is on; an expired one does not.
+	[Fact]
+	public void SpeedRules_ShopWithoutAllowance_PackageOnlyWhileRunning()
+	{
+		Play();
+		GameHost.Frames(10);
+		COptionControl pOption = (COptionControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
+		// A player whose starter speed days (809) and ad times are over.
+		User.dicBuyPackageDayItem.Remove(809);
+		User.dAdTime2 = User.dAdTime3 = User.dAdTime4 = User.dAdTime5 = 0;
+		pOption.bGameSpeed = false;
+		GameHost.Run("click gamespeed_set");
+		Assert.False(pOption.bGameSpeed);
+		Assert.NotNull(CGamePlayUI.Instance.GetChildUI(CChildUI.EChildID.buyPoint));
+
+		User.dicBuyPackageDayItem[803] = long.Parse(DateKey(Now.AddDays(1)));
+		GameHost.Run("click gamespeed_set");
+		Assert.True(pOption.bGameSpeed);
+		Assert.Equal(1.5f, Time.timeScale);
+		User.dicBuyPackageDayItem[803] = long.Parse(DateKey(Now.AddDays(-1)));
+		Assert.Equal(1f, pOption.GetGameSpeed());
+	}
+
+	static CUnitManager Units => Manager<CUnitManager>(CManager.EManagerID.MI_UNIT_MANAGER);
+
+	// The arena's ready screen has matched an opponent (a user with a team, of friend type play)
+	// and starts the fight on the arena map (5010, type pvp), as PvpRankManager.ResponsePvpStart does.
+	static CUser StartArenaFight()
+	{
+		CUserControl pUserControl = (CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
+		CUser pEnemy = new CUser();
+		pEnemy.lUserSeq = 900001;
+		pEnemy.eFriendType = CUser.e_FriendType.play;
+		pEnemy.pUserInfo.strName = "Rival";
+		pUserControl.AddUser(pEnemy);
+		pEnemy.pUserInfo.NewCharacter(1);
+		pEnemy.pUserInfo.GetTeam(e_TeamType.pvp).AddTeamCharacter(new cTeamCharacter(0, 1, 0));
+		pEnemy.pUserInfo.GetTeam(e_TeamType.pvpBuffer).AddTeamCharacter(new cTeamCharacter(0, 1, 0));
+		User.GetTeam(e_TeamType.pvpBuffer).AddTeamCharacter(new cTeamCharacter(0, 0, 0));
+		CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq = pEnemy.lUserSeq;
+		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap = 5010;
+		CGamePlayUI.Instance.requestNetworkStateLoadScene();
+		PlayAgain();
+		return pEnemy;
+	}
+
+	[Fact] // B12
+	public void Arena_EnemyTeamSpawnsAndTheTimeLimitDecidesByHp()
+	{
+		Play();
+		GameHost.Frames(10);
+		CUser pEnemy = StartArenaFight();
+		CUnit pMine = Units.GetUserUnit();
+		CUnit pTheirs = Units.GetOtherUserUnit(CSingleton<CClient>.Instance.pUser.lUserSeq);
+		Assert.Equal(pEnemy.lUserSeq, pTheirs.lUserSeq);
+		Assert.Equal(1, pEnemy.pUserInfo.btPVPTeam);
+		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bEnd, 2400));
+		float fMine = CDefine.CalPercent(pMine.pUnitInfo.biMaxHP, pMine.pUnitInfo.biHP);
+		float fTheirs = CDefine.CalPercent(pTheirs.pUnitInfo.biMaxHP, pTheirs.pUnitInfo.biHP);
+		Assert.Equal(fMine > fTheirs, CSingleton<CClient>.Instance.pGameMode.bWin);
+		Assert.Equal(fMine < fTheirs, CSingleton<CClient>.Instance.pGameMode.bLose);
+		Assert.True(Until(() => State.EventState == CState.E_EVENT_STATES.ESTATE_RESULT || State.EventState == CState.E_EVENT_STATES.ESTATE_END_GAME, 120));
+	}
+
+	[Fact] // B13
+	public void TimeDungeon_TeamStandsOnItsRegenPointsAndSurvivingTheTimeWins()
+	{
+		Play();
+		GameHost.Frames(10);
+		// The hell gate's ready screen has put two hunters in the time team and starts map 6010.
+		cTeamInfo pTeam = User.GetTeam(e_TeamType.time);
+		pTeam.AddTeamCharacter(new cTeamCharacter(0, 0, 0));
+		pTeam.AddTeamCharacter(new cTeamCharacter(1, 1, 0));
+		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap = 6010;
+		CGamePlayUI.Instance.requestNetworkStateLoadScene();
+		PlayAgain();
+		CMapManager pMap = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER);
+		Assert.Equal(stMapInfo.e_Type.time, pMap.sMapInfo.eType);
+		for (byte i = 0; i < 2; ++i)
+		{
+			Vector3 v3Regen = pMap.GetMapRegen((10 + i).ToString()).v3Position;
+			Assert.Equal(v3Regen.x, Units.GetUnit(pTeam.GetUnitIndex(i)).pMove.v3StartPosition.x, 1);
+		}
+		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bWin, 900));
+		Assert.True(Until(() => Shows("Btt_result_ok_result"), 300), GameHost.Screen());
+	}
+
+	[Fact] // B16
+	public void Pause_Speed_GiveUp()
+	{
+		Play();
+		GameHost.Frames(10);
+		float fSpeed = Time.timeScale;
+		GameHost.Run("click Btt_stop");
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(Shows("Btt_stop_closestop"));
+		GameHost.Run("click Btt_stop_closestop");
+		Assert.Equal(fSpeed, Time.timeScale);
+		Assert.False(Shows("Btt_stop_closestop"));
+
+		COptionControl pOption = (COptionControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
+		bool bSpeed = pOption.bGameSpeed;
+		GameHost.Run("click gamespeed_set");
+		Assert.Equal(!bSpeed, pOption.bGameSpeed);
+		Assert.Equal(pOption.GetGameSpeed(), Time.timeScale);
+
+		GameHost.Run("click Btt_exit");
+		Assert.Equal(0f, Time.timeScale);
+		GameHost.Run("click Btt_giveup_okOpenGiveUp");
+		Assert.Equal(1f, Time.timeScale);
+		PlayAgain();
+	}
+
+	[Fact] // B17
+	public void Sound_IntroVoiceAndStageBgmPlay()
+	{
+		Play();
+		GameHost.Frames(30);
+		AudioSource pBgm = GameObject.Find("bgm_stage1").GetComponent<AudioSource>();
+		Assert.True(pBgm.isPlaying && pBgm.loop);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<AudioSource>(), a => a.name == "bgm_stage1");
+		// The leader's intro line (sound table column 시작대사) was loaded to be played.
+		Assert.Equal("AudioSource", GameObject.Find("lucy_start").transform.parent.name);
+	}
+
+	static void Pad(string strButton)
+	{
+		Input.SetKey(strButton, true);
+		GameHost.Frames(1);
+		Input.SetKey(strButton, false);
+		GameHost.Frames(5);
+	}
+
+	[Fact] // B18
+	public void Gamepad_PicksAndPressesTheTitleMenu_StartPausesAndBackOpensGiveUp()
+	{
+		Boot();
+		Input.joystickNames = new[] { "Controller" };
+		Assert.True(Until(() => Shows("demong_joypad_point(Clone)"), 60), GameHost.Screen());
+		Assert.Equal("Btt_play", GameHost.FindActive("demong_joypad_point(Clone)").transform.parent.name);
+		Pad("joystick button 0");
+		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
+		GameHost.Run("click Btt_opening_skip");
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
+		GameHost.Frames(10);
+		Pad("joystick button 6");
+		Assert.True(Shows("Btt_stop_closestop"));
+		Assert.Equal(0f, Time.timeScale);
+		GameHost.Run("click Btt_stop_closestop");
+		Pad("joystick button 4");
+		Assert.True(Shows("Btt_giveup_okOpenGiveUp"));
+		Assert.Equal(0f, Time.timeScale);
+	}
+
+	// Through Loading into a new play scene, until its round plays.
+	static void PlayAgain()
+	{
+		CGamePlay pOld = CSingletonMono<CGamePlay>.Instance;
+		Assert.True(Until(() => GameHost.Scene == "Loading"), GameHost.Screen());
+		Assert.True(Until(() => GameHost.Scene != "Loading" && CSingletonMono<CGamePlay>.Instance != pOld
+			&& CManager.Manager(CManager.EManagerID.MI_GAME_MAIN) != null && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
+	}
+
+	public void Dispose()
+	{
+		Time.timeScale = 1f;
+		Input.joystickNames = new string[0];
+	}
+}

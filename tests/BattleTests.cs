@@ -1,0 +1,217 @@
+using System;
+using System.IO;
+using System.Linq;
+using ScottGarland;
+using UnityEngine;
+using Xunit;
+
+// The battle (B1-B11), played from the start through the host, and the rules it rests on.
+public class BattleTests : IDisposable
+{
+	static CState State => CSingleton<CState>.Instance;
+	static CGameMode Mode => CSingleton<CClient>.Instance.pGameMode;
+	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
+	static T M<T>(CManager.EManagerID e) where T : CManager => (T)CManager.Manager(e);
+	static CUnitManager Units => M<CUnitManager>(CManager.EManagerID.MI_UNIT_MANAGER);
+	static CMapManager Map => M<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER);
+	static CUnit Leader => Units.GetUserUnit();
+	static CUnit[] Monsters => Units.lstUnit.Where(u => u != null && u.eUnitType == CUnit.e_UnitType.monster && !u.pUnitInfo.bDied).ToArray();
+	// The play scene's own game (CGameMain made) has reached PLAYING.
+	static bool Playing => GameHost.Scene == "GamePlay" && CManager.Manager(CManager.EManagerID.MI_UNIT_MANAGER) != null && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING;
+
+	static bool Until(Func<bool> done, int iFrames = 1800)
+	{
+		for (int i = 0; i < iFrames && !done(); ++i)
+			GameHost.Frames(1);
+		return done();
+	}
+
+	// Title -> Play -> skip the opening -> Loading -> the main field (map 1010), until it plays.
+	static void Play()
+	{
+		GameHost.Start(Path.Combine(Path.GetTempPath(), "battletests", Guid.NewGuid().ToString("N")));
+		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null), GameHost.Screen());
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.FindActive("Btt_opening_skip") != null), GameHost.Screen());
+		GameHost.Run("click Btt_opening_skip");
+		Assert.True(Until(() => Playing), GameHost.Screen());
+	}
+
+	// From the main field into a stage, as the dungeon screen does (CChildGoDungeonDetailUI.ResponseGoDungeon).
+	static void Enter(int iMap)
+	{
+		CMapControl pMapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
+		User.SetLastSelectMap(pMapControl.GetMapInfo(iMap));
+		CSingleton<CGlobalUI>.Instance.iSelectMap = Mode.iSelectMap = iMap;
+		CGamePlayUI.Instance.requestNetworkStateLoadScene();
+		Assert.True(Until(() => GameHost.Scene != "GamePlay", 300));
+		Assert.True(Until(() => Playing), GameHost.Screen());
+	}
+
+	static BigInteger Hit(CUnit pOther, BigInteger biDamage) =>
+		Units.DamageProcess(Leader, pOther, pOther.pMove.vPosition, biDamage) == CUnitManager.e_DamageResult.ok ? biDamage : 0;
+
+	public void Dispose()
+	{
+		Time.timeScale = 1f;
+		try { Directory.Delete(GameHost.RunDir, true); } catch (IOException) { }
+	}
+
+	[Fact] // B1: a stage is won, its result screen pays the clear gold and leads back to the main field.
+	public void Stage_IsWonAndTheResultLeadsBack()
+	{
+		Play();
+		Enter(2010);
+		BigInteger biGold = User.biGold;
+		Assert.True(Until(() => GameHost.FindActive("Btt_result_ok_result") != null, 3600), GameHost.Screen());
+		Assert.True(Mode.bWin && Mode.bEnd && !Mode.bLose);
+		Assert.Equal("Dungeon 1 Clear", GameHost.FindActive("txt_result_title_result").GetComponent<UILabel>().text);
+		Assert.True(User.biGold >= biGold + 100);
+		GameHost.Run("click Btt_result_ok_result");
+		Assert.True(Until(() => GameHost.Scene != "GamePlay", 300));
+		Assert.True(Until(() => Playing && Mode.iSelectMap == 1010), GameHost.Screen());
+	}
+
+	[Fact] // B2: the main field's wave spawns, and killing it moves on to the next stage.
+	public void MainField_WaveKilledMovesToTheNextStage()
+	{
+		Play();
+		Assert.True(Until(() => Monsters.Length > 0));
+		int iStage = Map.GetStage();
+		Assert.True(Until(() => Map.GetStage() > iStage, 3600), "stage " + Map.GetStage());
+	}
+
+	[Fact] // B3: the attack button swings the leader, the stick walks it.
+	public void Controls_AttackButtonAndStickDriveTheLeader()
+	{
+		Play();
+		Enter(2010);
+		Leader.bUseAuto = false;
+		GameHost.Run("press Joystick_attack0");
+		Assert.True(Until(() => Leader.GetAnimState() == CAnimatorController.e_State.Attack, 30), Leader.GetAnimState().ToString());
+		GameHost.Frames(60);
+		UIJoystick pStick = GameHost.FindActive("Joystick_move").GetComponent<UIJoystick>();
+		float fX = Leader.pMove.vPosition.x;
+		pStick.tapCount = 1;
+		pStick.position = new Vector2(-1f, 0f);
+		GameHost.Frames(30);
+		Assert.True(Leader.pMove.vPosition.x < fX - 0.5f, Leader.pMove.vPosition.ToString());
+	}
+
+	[Fact] // B4: with no input the heroes find the monsters, close in and hurt them.
+	public void AutoPlay_HeroesGoForTheMonsters()
+	{
+		Play();
+		Enter(2010);
+		Assert.True(Until(() => Monsters.Length > 0));
+		CUnit pMonster = Monsters[0];
+		BigInteger biHP = pMonster.pUnitInfo.biHP;
+		Assert.True(Until(() => pMonster.pUnitInfo.biHP < biHP, 600));
+		Assert.Contains(Units.lstUnit, u => u.eUnitType == CUnit.e_UnitType.user && u.pTargetUnit != null);
+	}
+
+	[Fact] // B5: the skill button casts the leader's skill when its gauge is full.
+	public void PlayerSkill_CastFromTheButton()
+	{
+		Play();
+		Enter(2010);
+		CPlayerInfo.cEquipSkill pSkill = Leader.pPlayerInfo.lstEquipSkill.First(s => s.sSkillInfo.eInvokeType == stSkillInfo.e_InvokeType.cooltime);
+		Leader.bUseAuto = false;
+		pSkill.fSkillGage = pSkill.fMaxSkillGage;
+		Assert.True(M<CAIManager>(CManager.EManagerID.MI_AI_MANAGER).CreatePlayerSkill(Leader, pSkill.btSlot));
+		Assert.NotNull(Leader.pPlayerInfo.GetHavePlayerSkill(pSkill.iIndex));
+		Assert.False(M<CAIManager>(CManager.EManagerID.MI_AI_MANAGER).CreatePlayerSkill(Leader, pSkill.btSlot));
+	}
+
+	[Fact] // B6: the boss of the main field casts its timed skill.
+	public void MonsterSkill_BossCastsItsTimedSkill()
+	{
+		Play();
+		Assert.True(Until(() => Monsters.Any(u => u.sCardInfo.iIndex == 1003), 9000), "stage " + Map.GetStage());
+		CUnit pBoss = Monsters.First(u => u.sCardInfo.iIndex == 1003);
+		Assert.True(Until(() => pBoss.pMonsterInfo.lstMonsterSkill.Any(s => s is CMonsterSkillWalkRunChange), 120));
+	}
+
+	[Fact] // B7: a hit takes HP off, the last hit kills and counts the kill.
+	public void Damage_HitThenKillCounts()
+	{
+		Play();
+		Enter(2010);
+		Assert.True(Until(() => Monsters.Length > 0));
+		CUnit pMonster = Monsters[0];
+		int iKills = Map.GetKillCount(pMonster.sCardInfo.iIndex);
+		BigInteger biHP = pMonster.pUnitInfo.biHP;
+		Assert.Equal(1, Hit(pMonster, 1));
+		Assert.Equal(biHP - 1, pMonster.pUnitInfo.biHP);
+		Hit(pMonster, pMonster.pUnitInfo.biHP);
+		Assert.True(pMonster.pUnitInfo.bDied);
+		Assert.Equal(iKills + 1, Map.GetKillCount(pMonster.sCardInfo.iIndex));
+	}
+
+	[Fact] // B8: the archer's arrows fly as missiles and hit.
+	public void Missiles_ArcherShootsAndHits()
+	{
+		Play();
+		Enter(2010);
+		CMissileManager pMissiles = M<CMissileManager>(CManager.EManagerID.MI_MISSILE_MANAGER);
+		Assert.True(Until(() => pMissiles.GetAllMissile().Count > 0, 600));
+		Assert.True(Until(() => Monsters.Any(u => u.pUnitInfo.iAttackedMissileIndex != 0) || Units.lstUnit.Any(u => u.eUnitType == CUnit.e_UnitType.monster && u.pUnitInfo.bDied), 600));
+	}
+
+	[Fact] // B9: a timed effect starts at its start time and ends at its end time.
+	public void Trigger_RunsBetweenItsTimes()
+	{
+		Play();
+		CTriggerManager pTriggers = M<CTriggerManager>(CManager.EManagerID.MI_TRIGGER_MANAGER);
+		pTriggers.CreateTrigger(new CTriggerUnitSlow(Time.time + 0.5f, 1f, Leader.iIndex, 0.25f));
+		GameHost.Frames(3);
+		Assert.NotEqual(0.25f, Leader.GetAnimSpeed());
+		GameHost.Frames(30);
+		Assert.Equal(0.25f, Leader.GetAnimSpeed());
+		GameHost.Frames(40);
+		Assert.False(pTriggers.IsExistTrigger(Leader.iIndex, typeof(CTriggerUnitSlow)));
+		Assert.NotEqual(0.25f, Leader.GetAnimSpeed());
+	}
+
+	[Fact] // B10: a slain boss drops its ruby (drop table: always), and the heroes pick it up.
+	public void Drops_BossRubyIsPickedUp()
+	{
+		Play();
+		Enter(2010);
+		CItemManager pItems = M<CItemManager>(CManager.EManagerID.MI_ITEM_MANAGER);
+		CUnit pBoss = Units.CreateMonster(0, 0, 1003, Map.GetFirstRegen(), Leader.pMove.vPosition + Vector3.right);
+		Hit(pBoss, pBoss.pUnitInfo.biHP);
+		Assert.True(Until(() => pItems.GetDropItem().Any(d => d.eItemType == stDropItem.e_ItemType.ruby), 300));
+		CDropItem pRuby = pItems.GetDropItem().First(d => d.eItemType == stDropItem.e_ItemType.ruby);
+		Assert.True(Until(() => !pItems.GetDropItem().Contains(pRuby), 600));
+	}
+
+	[Fact] // B11: the boss's entrance holds the battle, then play goes on.
+	public void Boss_EntranceThenPlay()
+	{
+		Play();
+		Assert.True(Until(() => State.EventState == CState.E_EVENT_STATES.ESTATE_BOSS_APPEAR, 9000), "stage " + Map.GetStage());
+		Assert.True(Until(() => Playing, 600));
+		Assert.Contains(Units.lstUnit, u => u.eUnitType == CUnit.e_UnitType.monster && u.sCardInfo.iIndex == 1003);
+	}
+
+	[Fact] // Rules: an invulnerable unit takes no damage; the stage is won exactly at the kill target.
+	public void Rules_UnbeatableAndDestroyCondition()
+	{
+		Play();
+		Enter(2010);
+		Assert.True(Until(() => Monsters.Length == 3));
+		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
+			u.bUseAuto = false;
+		CUnit[] arrMonster = Monsters;
+		arrMonster[0].pUnitInfo.fUnBeatableTime = Time.time + 10f;
+		Assert.Equal(0, Hit(arrMonster[0], 5));
+		arrMonster[0].pUnitInfo.fUnBeatableTime = 0f;
+		Hit(arrMonster[0], arrMonster[0].pUnitInfo.biHP);
+		Hit(arrMonster[1], arrMonster[1].pUnitInfo.biHP);
+		GameHost.Frames(90);
+		Assert.False(Mode.bWin);
+		Hit(arrMonster[2], arrMonster[2].pUnitInfo.biHP);
+		Assert.True(Until(() => Mode.bWin, 300));
+	}
+}

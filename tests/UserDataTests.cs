@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Xml;
+using Xunit;
+
+// Saves (S8) and account settings (S9) across runs of the game: a second GameHost.Start on the same folder is the next run.
+public class UserDataTests
+{
+	static CClient Client => CSingleton<CClient>.Instance;
+	static CUserInfo User => Client.pUser.pUserInfo;
+	static CFileControl Files => CSingleton<CFileControl>.Instance;
+	static COptionControl Option => (COptionControl)Client.Control(CControl.EControlID.CI_OPTION_CONTROL);
+	static string Dir => Files.GetAndroidFilePath();
+	static long[] Saves => Directory.GetFiles(Dir, "link*.lkt").Select(f => long.Parse(Path.GetFileName(f)[4..^4])).OrderBy(n => n).ToArray();
+
+	static string NewFolder() => Path.Combine(Path.GetTempPath(), "userdatatests", Guid.NewGuid().ToString("N"));
+
+	// One run of the game up to the title with account and save read.
+	static void Run(string strFolder)
+	{
+		GameHost.Start(strFolder);
+		for (int i = 0; i < 900 && !(Client.IsFileLoadComplete() && GameHost.FindActive("Btt_play") != null); ++i)
+			GameHost.Frames(1);
+		Assert.True(Client.IsFileLoadComplete(), GameHost.Screen());
+	}
+
+	// A first account (S2: made and saved by the play button) that then gains 777 gold and is saved again (on another device if given).
+	static void PlayAndSave(string strFolder, string strDeviceID = null)
+	{
+		Run(strFolder);
+		GameHost.Run("click Btt_play");
+		for (int i = 0; i < 300 && GameHost.Scene == "Title"; ++i)
+			GameHost.Frames(1);
+		User.AddGold(777);
+		if (strDeviceID != null)
+			CSingleton<CGlobalUI>.Instance.m_strDeviceID = strDeviceID; // as if this save were made on that device
+		Files.SaveFile();
+	}
+
+	[Fact] // S8
+	public void SaveFile_IsReadBackInTheNextRun()
+	{
+		string strFolder = NewFolder();
+		PlayAndSave(strFolder);
+		long lUserSeq = Client.pUser.lUserSeq;
+		Run(strFolder);
+		Assert.Equal((lUserSeq, "777", true, true), (Client.pUser.lUserSeq, User.biGold.ToString(), User.CheckCharacter(0), User.CheckCharacter(1)));
+	}
+
+	[Fact] // S9
+	public void AccountSettings_AreKeptInTheNextRun()
+	{
+		string strFolder = NewFolder();
+		Run(strFolder);
+		Option.eGraphic = COptionControl.E_GRAPHIC.GRAPHIC_LOW;
+		Option.eSound = COptionControl.E_SOUND.SOUND_OFF;
+		Option.eLang = COptionControl.E_LANG.LANG_JAP;
+		Files.SaveAccount();
+		Run(strFolder);
+		Assert.Equal((COptionControl.E_GRAPHIC.GRAPHIC_LOW, COptionControl.E_SOUND.SOUND_OFF, COptionControl.E_LANG.LANG_JAP), (Option.eGraphic, Option.eSound, Option.eLang));
+	}
+
+	[Fact] // CFileControl.SaveFile keeps the last 10 files; LoadFile passes over a newer save under 5000 bytes.
+	public void Saves_LastTenKept_SmallNewestSkipped()
+	{
+		string strFolder = NewFolder();
+		PlayAndSave(strFolder);
+		for (int i = 0; i < 12; ++i)
+			Files.SaveFile();
+		long lLast = Saves.Last();
+		Assert.Equal(Enumerable.Range(0, 10).Select(i => lLast - 9 + i), Saves);
+
+		// A valid save with less in it (no quests, 5 gold) under a newer number.
+		string strKey = (string)typeof(CFileControl).GetField("SAVE_CRYPT_PREFIX", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		string strSmall = "link" + (lLast + 1) + ".lkt";
+		var xml = new XmlDocument();
+		xml.Load(new MemoryStream(CBitcryptor.DecryptFileToByte(Path.Combine(Dir, "link" + lLast + ".lkt"), strKey + "link" + lLast + ".lkt")));
+		xml.SelectSingleNode("root/quests").RemoveAll();
+		((XmlElement)xml.SelectSingleNode("root/userinfo")).SetAttribute("biGold", "5");
+		CBitcryptor.EncryptByteToFile(Encoding.UTF8.GetBytes(xml.OuterXml), Path.Combine(Dir, strSmall), strKey + strSmall);
+		Assert.InRange(new FileInfo(Path.Combine(Dir, strSmall)).Length, 1, 4999);
+
+		Run(strFolder);
+		Assert.Equal("777", User.biGold.ToString());
+	}
+
+	[Fact] // CFileControl.LoadFile: another device's save is refused (popup 10000285) and the user stays as it was.
+	public void LoadFile_RefusesAnotherDevicesSave()
+	{
+		string strFolder = NewFolder();
+		PlayAndSave(strFolder, "another-phone");
+		Run(strFolder);
+		Assert.Contains("This save belongs to another device.", GameHost.Screen());
+		Assert.Equal(("0", false), (User.biGold.ToString(), User.CheckCharacter(0)));
+	}
+
+	[Fact] // CFileControl.LoadAccount with no account file writes one with the defaults.
+	public void LoadAccount_NoFile_WritesDefaults()
+	{
+		string strFolder = NewFolder();
+		Run(strFolder);
+		Option.eGraphic = COptionControl.E_GRAPHIC.GRAPHIC_LOW;
+		Files.SaveAccount();
+		File.Delete(Path.Combine(Dir, "account.lkt"));
+		Run(strFolder);
+		Assert.Equal(COptionControl.E_GRAPHIC.GRAPHIC_NORMAL, Option.eGraphic);
+		Assert.True(File.Exists(Path.Combine(Dir, "account.lkt")));
+	}
+}
