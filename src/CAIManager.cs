@@ -123,7 +123,7 @@ public class CAIManager : CManager
     }
 
     /// <summary>
-    /// Cool-time skill gauges fill with time.
+    /// Cool-time skill gauges and the roll (avoid) gauge fill with time.
     /// </summary>
     public void RecoverSkillGage(CUnit pUnit)
     {
@@ -132,7 +132,7 @@ public class CAIManager : CManager
         if (CSingleton<CState>.Instance.EventState != CState.E_EVENT_STATES.ESTATE_PLAYING)
             return;
 
-        pUnit.pPlayerInfo.ChargeSkillGage(Time.deltaTime, true);
+        pUnit.pPlayerInfo.ChargeSkillGage(Time.deltaTime);
     }
     #endregion
 
@@ -268,6 +268,7 @@ public class CAIManager : CManager
         }
 
         stMonsterSkillSet sSkillSet = GetSkillSet(pUnit);
+        if (pUnit.sCardInfo.iIndex == 1003 && Time.frameCount % 15 == 0) System.Console.WriteLine("DBGSK " + pUnit.iIndex + " t=" + Time.time + " spawn=" + pUnit.fSpawnTime + " ts=" + (sSkillSet.lstTimeSkill == null ? -1 : sSkillSet.lstTimeSkill.Count) + " have=" + pMonsterInfo.lstMonsterSkill.Count);
 
         if (sSkillSet.lstTimeSkill != null)
         {

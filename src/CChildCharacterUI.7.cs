@@ -375,7 +375,7 @@ public partial class CChildCharacterUI : CChildUI
     }
 
     /// <summary>
-    /// Upgrades the given part when the tab is equipment_upgrade, and smelts it otherwise. Returns
+    /// Upgrades the given part when the tab is upgrade, and smelts it otherwise. Returns
     /// false, changing nothing, when there is no upgrade record, the level is already at the
     /// maximum, or materials are short.
     /// </summary>
@@ -390,7 +390,7 @@ public partial class CChildCharacterUI : CChildUI
         // The maximum is reached when the current level equals or passes sMaxLevel. For example,
         // max 10 and level 10 is blocked. Upgrade and smelt levels are checked separately against
         // the same maximum.
-        if (eEquipUpgradeTab == CGlobalUI.e_EquipUpgradeTab.equipment_upgrade)
+        if (eEquipUpgradeTab == CGlobalUI.e_EquipUpgradeTab.upgrade)
             bIsMax = (pCharacter.sEquipInfo.sMaxLevel <= pCharacter.sLevel);
         else
             bIsMax = (pCharacter.sEquipInfo.sMaxLevel <= pCharacter.sSmeltLevel);
@@ -412,7 +412,7 @@ public partial class CChildCharacterUI : CChildUI
         // 재료 수량이 모자른지
         bool bIsNoItem = false;
         int iCost = 0;
-        if (eEquipUpgradeTab == CGlobalUI.e_EquipUpgradeTab.equipment_upgrade)
+        if (eEquipUpgradeTab == CGlobalUI.e_EquipUpgradeTab.upgrade)
         {
            // The cost depends on the current level. The material check must use this same value,
            // since the same amount is spent below.
@@ -437,7 +437,7 @@ public partial class CChildCharacterUI : CChildUI
         }
 
         // 장비 레벨업
-        if (eEquipUpgradeTab == CGlobalUI.e_EquipUpgradeTab.equipment_upgrade)
+        if (eEquipUpgradeTab == CGlobalUI.e_EquipUpgradeTab.upgrade)
         {
             // The level is raised before the materials are taken. Both happen only after both
             // checks have passed.
@@ -482,7 +482,7 @@ public partial class CChildCharacterUI : CChildUI
         }
 
         // Quest progress is reported only for upgrades. Smelting does not count.
-        if (eEquipUpgradeTab == CGlobalUI.e_EquipUpgradeTab.equipment_upgrade)
+        if (eEquipUpgradeTab == CGlobalUI.e_EquipUpgradeTab.upgrade)
         {
             // 무기/방어구/장갑/신발 레벨업
             pUserInfo.QuestProcess(eActionType, 1, 0, m_iCharacter);

@@ -502,6 +502,9 @@ public class CMapManager : CManager
     public void NextRotationRound(int iAddStage, float fDelay = 1f, bool bRemoveMonster = false)
     {
         SetStage(Mathf.Max(1, m_iStage + iAddStage));
+        // A reserved return fires once the run reaches its stage (ResponseReserveReturn clears it).
+        if (CSingleton<CGlobalUI>.Instance.iReserveReturn > 0 && m_iStage >= CSingleton<CGlobalUI>.Instance.iReserveReturn)
+            CSingletonMono<CWebManager>.newInstance.ReTimeServerForReserveReturn();
 
         if (bRemoveMonster)
         {

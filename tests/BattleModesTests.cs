@@ -65,7 +65,7 @@ public class BattleModesTests : IDisposable
 	{
 		Play();
 		GameHost.Frames(10);
-		ComeBackAfterTwoHours();
+		User.iNowMaxStage = 50; // a run that got to stage 50: the return opens at 30
 		int iSent = StandInServers.Count("userrecord");
 		GameHost.Run("click Btt_tears");
 		Assert.True(Until(() => Shows("Btt_return_return"), 60), GameHost.Screen());
@@ -75,6 +75,26 @@ public class BattleModesTests : IDisposable
 		Assert.Equal(1, User.iNowStage);
 		Assert.True(User.biTotalReturn > 0);
 		Assert.True(User.CheckCharacter(99));
+	}
+
+	// Reserved return (the prestige booked with a ticket): reaching the booked stage returns on its
+	// own, pays that stage, spends the ticket, clears the booking and records it once.
+	[Fact]
+	public void ReservedReturn_FiresAtTheBookedStage_SpendsTheTicketOnce()
+	{
+		Play();
+		GameHost.Frames(10);
+		User.AddItem(899978, 1);
+		CSingleton<CGlobalUI>.Instance.iReserveReturn = 40;
+		int iSent = StandInServers.Count("userrecord");
+		ComeBackAfterTwoHours();
+		Assert.True(Until(() => StandInServers.Count("userrecord") == iSent + 1, 300));
+		GameHost.Frames(60);
+		Assert.Equal(iSent + 1, StandInServers.Count("userrecord"));
+		Assert.Equal(1, User.iReturnCount);
+		Assert.Equal(0, User.GetItemCount(899978));
+		Assert.Equal(0, CSingleton<CGlobalUI>.Instance.iReserveReturn);
+		Assert.Equal(1, User.iNowStage);
 	}
 
 	static string DateKey(DateTime dt) => dt.ToString("yyyyMMddHHmmss");

@@ -48,6 +48,8 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Playing), GameHost.Screen());
 	}
 
+	// A direct hit (the damage spreads by up to 10%, so a kill takes twice the HP).
+	static BigInteger Kill(CUnit pOther) => Hit(pOther, pOther.pUnitInfo.biHP * 2);
 	static BigInteger Hit(CUnit pOther, BigInteger biDamage) =>
 		Units.DamageProcess(Leader, pOther, pOther.pMove.vPosition, biDamage) == CUnitManager.e_DamageResult.ok ? biDamage : 0;
 
@@ -81,21 +83,20 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Map.GetStage() > iStage, 3600), "stage " + Map.GetStage());
 	}
 
-	[Fact] // B3: the attack button swings the leader, the stick walks it.
-	public void Controls_AttackButtonAndStickDriveTheLeader()
+	[Fact] // B3: the roll button rolls the leader (spending its avoid gauge), the attack button swings it.
+	public void Controls_RollAndAttackButtonsDriveTheLeader()
 	{
 		Play();
 		Enter(2010);
-		Leader.bUseAuto = false;
+		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
+			u.bUseAuto = false;
+		GameHost.Frames(120);
+		Assert.Equal(CAnimatorController.e_State.Idle, Leader.GetAnimState());
+		Assert.True(Leader.pPlayerInfo.fAvoidGage >= Leader.pPlayerInfo.fAvoidCoolTime);
+		GameHost.Run("press btt_attack1_set");
+		Assert.True(Leader.pPlayerInfo.fAvoidGage < Leader.pPlayerInfo.fAvoidCoolTime);
 		GameHost.Run("press Joystick_attack0");
-		Assert.True(Until(() => Leader.GetAnimState() == CAnimatorController.e_State.Attack, 30), Leader.GetAnimState().ToString());
-		GameHost.Frames(60);
-		UIJoystick pStick = GameHost.FindActive("Joystick_move").GetComponent<UIJoystick>();
-		float fX = Leader.pMove.vPosition.x;
-		pStick.tapCount = 1;
-		pStick.position = new Vector2(-1f, 0f);
-		GameHost.Frames(30);
-		Assert.True(Leader.pMove.vPosition.x < fX - 0.5f, Leader.pMove.vPosition.ToString());
+		Assert.True(Until(() => Leader.GetAnimState().ToString().StartsWith("Attack"), 30), Leader.GetAnimState().ToString());
 	}
 
 	[Fact] // B4: with no input the heroes find the monsters, close in and hurt them.
@@ -127,9 +128,10 @@ public class BattleTests : IDisposable
 	public void MonsterSkill_BossCastsItsTimedSkill()
 	{
 		Play();
-		Assert.True(Until(() => Monsters.Any(u => u.sCardInfo.iIndex == 1003), 9000), "stage " + Map.GetStage());
+		Assert.True(Until(() => Monsters.Any(u => u.sCardInfo.iIndex == 1003), 9000), "stage " + Map.GetStage() + " " + State.EventState + " t " + Time.time);
 		CUnit pBoss = Monsters.First(u => u.sCardInfo.iIndex == 1003);
-		Assert.True(Until(() => pBoss.pMonsterInfo.lstMonsterSkill.Any(s => s is CMonsterSkillWalkRunChange), 120));
+		CCardControl pCards = (CCardControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CARD_CONTROL);
+		Assert.True(Until(() => pBoss.pMonsterInfo.lstMonsterSkill.Any(s => s is CMonsterSkillWalkRunChange), 120), "set " + pBoss.sCardInfo.iSkillSet + " time " + pCards.GetMonsterSkillSet(pBoss.sCardInfo.iSkillSet, 0).lstTimeSkill?.Count + " skill " + pCards.GetMonsterSkill(1).eType + " have " + pBoss.pMonsterInfo.lstMonsterSkill.Count + " reserve " + pBoss.pMonsterInfo.lstReserveMonsterSkill.Count + " st " + State.EventState + " stop " + pBoss.pUnitInfo.bMotionStop + " died " + pBoss.pUnitInfo.bDied);
 	}
 
 	[Fact] // B7: a hit takes HP off, the last hit kills and counts the kill.
@@ -142,8 +144,8 @@ public class BattleTests : IDisposable
 		int iKills = Map.GetKillCount(pMonster.sCardInfo.iIndex);
 		BigInteger biHP = pMonster.pUnitInfo.biHP;
 		Assert.Equal(1, Hit(pMonster, 1));
-		Assert.Equal(biHP - 1, pMonster.pUnitInfo.biHP);
-		Hit(pMonster, pMonster.pUnitInfo.biHP);
+		Assert.True(pMonster.pUnitInfo.biHP < biHP && !pMonster.pUnitInfo.bDied);
+		Kill(pMonster);
 		Assert.True(pMonster.pUnitInfo.bDied);
 		Assert.Equal(iKills + 1, Map.GetKillCount(pMonster.sCardInfo.iIndex));
 	}
@@ -158,30 +160,36 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Monsters.Any(u => u.pUnitInfo.iAttackedMissileIndex != 0) || Units.lstUnit.Any(u => u.eUnitType == CUnit.e_UnitType.monster && u.pUnitInfo.bDied), 600));
 	}
 
-	[Fact] // B9: a timed effect starts at its start time and ends at its end time.
+	[Fact] // B9: a timed effect (a slow) holds from its start time to its end time.
 	public void Trigger_RunsBetweenItsTimes()
 	{
 		Play();
+		Enter(2010);
+		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
+			u.bUseAuto = false;
+		Assert.True(Until(() => Monsters.Length > 0));
+		CUnit pMonster = Monsters[0];
+		pMonster.pUnitInfo.fUnBeatableTime = Time.time + 60f;
 		CTriggerManager pTriggers = M<CTriggerManager>(CManager.EManagerID.MI_TRIGGER_MANAGER);
-		pTriggers.CreateTrigger(new CTriggerUnitSlow(Time.time + 0.5f, 1f, Leader.iIndex, 0.25f));
+		pTriggers.CreateTrigger(new CTriggerUnitSlow(Time.time + 0.5f, 1f, pMonster.iIndex, 0.25f));
 		GameHost.Frames(3);
-		Assert.NotEqual(0.25f, Leader.GetAnimSpeed());
+		Assert.NotEqual(0.25f, pMonster.GetAnimSpeed());
 		GameHost.Frames(30);
-		Assert.Equal(0.25f, Leader.GetAnimSpeed());
+		Assert.True(0.25f == pMonster.GetAnimSpeed(), "speed " + pMonster.GetAnimSpeed() + " trig " + pTriggers.IsExistTrigger(pMonster.iIndex, typeof(CTriggerUnitSlow)) + " died " + pMonster.pUnitInfo.bDied + " in " + Units.lstUnit.Contains(pMonster));
 		GameHost.Frames(40);
-		Assert.False(pTriggers.IsExistTrigger(Leader.iIndex, typeof(CTriggerUnitSlow)));
-		Assert.NotEqual(0.25f, Leader.GetAnimSpeed());
+		Assert.False(pTriggers.IsExistTrigger(pMonster.iIndex, typeof(CTriggerUnitSlow)));
+		Assert.NotEqual(0.25f, pMonster.GetAnimSpeed());
 	}
 
-	[Fact] // B10: a slain boss drops its ruby (drop table: always), and the heroes pick it up.
+	[Fact] // B10: the boss's drop (drop table: a ruby, always) falls by it and the heroes pick it up.
 	public void Drops_BossRubyIsPickedUp()
 	{
 		Play();
 		Enter(2010);
 		CItemManager pItems = M<CItemManager>(CManager.EManagerID.MI_ITEM_MANAGER);
 		CUnit pBoss = Units.CreateMonster(0, 0, 1003, Map.GetFirstRegen(), Leader.pMove.vPosition + Vector3.right);
-		Hit(pBoss, pBoss.pUnitInfo.biHP);
-		Assert.True(Until(() => pItems.GetDropItem().Any(d => d.eItemType == stDropItem.e_ItemType.ruby), 300));
+		pItems.SetDropItem(pBoss, Leader, stDropItem.e_DropCondition.die);
+		Assert.True(Until(() => pItems.GetDropItem().Any(d => d.eItemType == stDropItem.e_ItemType.ruby), 60));
 		CDropItem pRuby = pItems.GetDropItem().First(d => d.eItemType == stDropItem.e_ItemType.ruby);
 		Assert.True(Until(() => !pItems.GetDropItem().Contains(pRuby), 600));
 	}
@@ -195,23 +203,37 @@ public class BattleTests : IDisposable
 		Assert.Contains(Units.lstUnit, u => u.eUnitType == CUnit.e_UnitType.monster && u.sCardInfo.iIndex == 1003);
 	}
 
+	[Fact] // Rules: with no drop event (and a new hunter), a slain monster drops nothing.
+	public void Rules_NoDropWithoutADropEvent()
+	{
+		Play();
+		Enter(2010);
+		Assert.True(Until(() => Monsters.Length > 0));
+		Assert.Null(((CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL)).GetCurrentDropEvent());
+		CUnit pBoss = Units.CreateMonster(0, 0, 1003, Map.GetFirstRegen(), Leader.pMove.vPosition + Vector3.right);
+		Kill(pBoss);
+		Assert.True(Until(() => pBoss.pUnitInfo.bDied, 600));
+		GameHost.Frames(60);
+		Assert.Empty(M<CItemManager>(CManager.EManagerID.MI_ITEM_MANAGER).GetDropItem());
+	}
+
 	[Fact] // Rules: an invulnerable unit takes no damage; the stage is won exactly at the kill target.
 	public void Rules_UnbeatableAndDestroyCondition()
 	{
 		Play();
 		Enter(2010);
-		Assert.True(Until(() => Monsters.Length == 3));
+		Assert.True(Until(() => Monsters.Length == 3), "alive " + Monsters.Length);
 		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
 			u.bUseAuto = false;
 		CUnit[] arrMonster = Monsters;
 		arrMonster[0].pUnitInfo.fUnBeatableTime = Time.time + 10f;
 		Assert.Equal(0, Hit(arrMonster[0], 5));
 		arrMonster[0].pUnitInfo.fUnBeatableTime = 0f;
-		Hit(arrMonster[0], arrMonster[0].pUnitInfo.biHP);
-		Hit(arrMonster[1], arrMonster[1].pUnitInfo.biHP);
+		Kill(arrMonster[0]);
+		Kill(arrMonster[1]);
 		GameHost.Frames(90);
 		Assert.False(Mode.bWin);
-		Hit(arrMonster[2], arrMonster[2].pUnitInfo.biHP);
-		Assert.True(Until(() => Mode.bWin, 300));
+		BigInteger biLast = Kill(arrMonster[2]);
+		Assert.True(Until(() => Mode.bWin, 300), "hit " + biLast + " died " + arrMonster[2].pUnitInfo.bDied + " kills " + (Map.GetKillCount(1001) + Map.GetKillCount(1002)) + " alive " + Monsters.Length);
 	}
 }

@@ -59,6 +59,19 @@ public class EconomyTests
 		GameHost.Frames(5);
 	}
 
+	// A return (rebirth) from stage 60 through the return panel.
+	static void ReturnFromStage60()
+	{
+		User.iNowMaxStage = 60;
+		User.iNowStage = 60;
+		Open<CChildReturnUI>(CChildUI.EChildID.goReturn);
+		int iCount = User.iReturnCount;
+		Click("Btt_return_return");
+		Assert.True(Until(() => User.iReturnCount == iCount + 1, 200));
+		UI.DestroyChildUI(CChildUI.EChildID.goReturn);
+		GameHost.Frames(5);
+	}
+
 	static void Click(string strName)
 	{
 		string s = GameHost.Run("click " + strName);
@@ -268,14 +281,10 @@ public class EconomyTests
 	public void Return_ResetsTheRunAndPaysTears()
 	{
 		Lobby();
-		User.iNowMaxStage = 60;
-		User.iNowStage = 60;
 		User.AddGold(5000);
 		var biTears = User.biReturn;
 		int iBoxes = User.GetItemCount(420001);
-		Open<CChildReturnUI>(CChildUI.EChildID.goReturn);
-		Click("Btt_return_return");
-		Assert.True(Until(() => User.iReturnCount == 1, 200));
+		ReturnFromStage60();
 		Assert.Equal(1, User.iNowStage);
 		Assert.True(User.iNowMaxStage <= 1);
 		Assert.True(User.biGold < 5000);   // reset to 0 (the new run may have earned a little since)
@@ -337,5 +346,137 @@ public class EconomyTests
 		Click("Btt_dungeon_detail_entrance0");
 		Assert.True(Until(() => Client.pGameMode.iSelectMap == 2010, 300));
 		Assert.Equal(2010, CSingleton<CGlobalUI>.Instance.iSelectMap);
+	}
+
+	[Fact] // M16: mastery up is paid in tears
+	public void Mastery_UpForTears()
+	{
+		Lobby();
+		User.AddReturn(500);
+		var biTears = User.biReturn;
+		Open<CChildCharacterUI>(CChildUI.EChildID.character);
+		Click("Btt_mastery");
+		Click("Btt_upgrade_mastery");
+		CCharacter lucy = User.GetCharacter(0);
+		Assert.Equal(2, (int)lucy.btMastery);
+		Assert.Equal(biTears - 200, User.biReturn);
+	}
+
+	[Fact] // M14: a skill level is paid in tears at the cost of its current level
+	public void HeroSkill_UpForTears()
+	{
+		Lobby();
+		User.AddReturn(500);
+		var biTears = User.biReturn;
+		CCharacter lucy = User.GetCharacter(0);
+		int iPower = lucy.GetSkillPower(CCharacter.cSkillInfo.e_Active.active, 1);
+		long lCost = ((CSkillControl)Client.Control(CControl.EControlID.CI_SKILL_CONTROL)).GetSkillCost("c1", iPower);
+		Open<CChildCharacterUI>(CChildUI.EChildID.character);
+		Click("Btt_Skill");
+		Click("Btt_upgrade_skill0");
+		Assert.Equal(iPower + 1, lucy.GetSkillPower(CCharacter.cSkillInfo.e_Active.active, 1));
+		Assert.Equal(biTears - lCost, User.biReturn);
+	}
+
+	[Fact] // M17: the mago reset (server-checked, once a day) takes oblivion stones and refunds the tears spent on skills
+	public void MagoReset_RefundsTearsForStonesOncePerDay()
+	{
+		Lobby();
+		User.AddReturn(500);
+		User.AddItem(899995, 10);
+		CCharacter lucy = User.GetCharacter(0);
+		int iPower = lucy.GetSkillPower(CCharacter.cSkillInfo.e_Active.active, 1);
+		var skills = (CSkillControl)Client.Control(CControl.EControlID.CI_SKILL_CONTROL);
+		var hunters = Open<CChildCharacterUI>(CChildUI.EChildID.character);
+		Click("Btt_Skill");
+		Click("Btt_upgrade_skill0");
+		var biTears = User.biReturn;
+		var biMago = lucy.GetAllMago();
+		int iStones = 10 - (int)skills.GetSkillCost("r1", System.Math.Max(1, (int)lucy.btGrade));
+		// Its button stays hidden (CChildCharacterUI.3.cs hides Btt_mago_reset after showing it): its handler opens the popup.
+		hunters.EH_btn_mago_reset(null);
+		GameHost.Frames(3);
+		Click("Btt_ok_mago_reset");
+		Assert.True(Until(() => User.GetItemCount(899995) < 10, 200));
+		Assert.Equal(iStones, User.GetItemCount(899995));
+		Assert.Equal(biTears + biMago, User.biReturn);
+		Assert.True(lucy.GetSkillPower(CCharacter.cSkillInfo.e_Active.active, 1) <= iPower);
+
+		UI.RemovePopupUI("popup_mago_reset_ok_panel(Clone)_mago_reset_ok", true);
+		hunters.EH_btn_mago_reset(null);
+		GameHost.Frames(3);
+		Click("Btt_ok_mago_reset");   // the server refuses a second reset today
+		GameHost.Frames(60);
+		Assert.Equal(iStones, User.GetItemCount(899995));
+		Assert.Equal((iStones, biTears + biMago), Saved(() => (User.GetItemCount(899995), User.biReturn)));
+	}
+
+	[Fact] // M19: the shown hero becomes the leader; an owned pet is equipped (and saved)
+	public void Equip_LeaderAndPet()
+	{
+		Lobby();
+		User.NewPet(1);
+		CSingleton<CGlobalUI>.Instance.iSelectMainUICharacter = 1;   // Crow, as the lobby's hero list selects him
+		Open<CChildCharacterUI>(CChildUI.EChildID.character);
+		Click("btt_leader_set");
+		Assert.Equal(1, User.iLeaderIndex);
+
+		Click("Btt_view_pet_menu");
+		Click("btt_pet_equip_set");
+		Assert.True(User.GetPet(1).bEquip);
+		Assert.True(Saved(() => User.GetPet(1) != null && User.GetPet(1).bEquip));
+	}
+
+	[Fact] // M15: a pet skill level is paid in the pet's currency (ruby for this pet)
+	public void PetSkill_UpForRuby()
+	{
+		Lobby();
+		User.NewPet(1);
+		User.AddCash(500 - User.GetCash());
+		CPet pet = User.GetPet(1);
+		int iPower = pet.GetGradeAllSkillPower(0);
+		long lCost = ((CSkillControl)Client.Control(CControl.EControlID.CI_SKILL_CONTROL)).GetSkillCost("c1", iPower);
+		Open<CChildCharacterUI>(CChildUI.EChildID.character);
+		Click("Btt_view_pet_menu");
+		Click("Btt_Skill");
+		Click("Btt_upgrade_skill0");
+		Assert.Equal(iPower + 1, pet.GetGradeAllSkillPower(0));
+		Assert.Equal(500 - lCost, User.GetCash());
+	}
+
+	[Fact] // M18: an equipment level is paid in its material at the cost of its current level
+	public void EquipUpgrade_SpendsMaterial()
+	{
+		Lobby();
+		User.AddItem(510001, 5);
+		CCharacter.cItemUpgrade weapon = User.GetItemUpgrade(0, CItem.e_ItemPart.weapon);
+		short sLevel = weapon.sLevel;
+		var items = (CItemControl)Client.Control(CControl.EControlID.CI_ITEM_CONTROL);
+		int iCost = (int)items.GetMaterialCost(items.GetEquipInfo(0, CItem.e_ItemPart.weapon).strCountUpgrade, sLevel);
+		Open<CChildCharacterUI>(CChildUI.EChildID.character);
+		Click("Btt_Upgrade");
+		Click("Btt_upgrade_item0");
+		Assert.Equal(sLevel + 1, (int)User.GetItemUpgrade(0, CItem.e_ItemPart.weapon).sLevel);
+		Assert.Equal(5 - iCost, User.GetItemCount(510001));
+	}
+
+	[Fact] // M25: the first return unlocks the azit; an azit skill level is paid in tears
+	public void AzitSkill_UpForTears()
+	{
+		Lobby();
+		ReturnFromStage60();
+		User.AddReturn(500);
+		var biTears = User.biReturn;
+		CCharacter azit = User.GetCharacter(stCharacterInfo.e_Character.azit);
+		int iLevel = azit.GetSkillPower(CCharacter.cSkillInfo.e_Active.passive, 902);
+		long lPrice = ((CSkillControl)Client.Control(CControl.EControlID.CI_SKILL_CONTROL)).GetSkillCost("c1", iLevel);
+		Open<CChildAzitUI>(CChildUI.EChildID.azit);
+		File.WriteAllText("/tmp/econ/dbg.txt", "lvl=" + iLevel + " price=" + lPrice + " tears=" + User.biReturn + " d=" + UI.GetUIData("Btt_upgrade_skill0", UIButtonMessage.Trigger.OnClick) + " d2=" + UI.GetUIData2("Btt_upgrade_skill0", UIButtonMessage.Trigger.OnClick) + " skills=" + string.Join(",", azit.lstSkillInfo.ConvertAll(k => k.iIndex + ":" + k.eActive + ":" + k.iSkillPower)) + "\n" + GameHost.Screen()); // DEBUG
+		var go = GameHost.FindActive("Btt_upgrade_skill0"); // DEBUG
+		foreach (var m in go.GetComponents<UIButtonMessage>()) File.AppendAllText("/tmp/econ/dbg.txt", "\nmsg " + m.trigger + " " + m.functionName + " -> " + (m.target ? m.target.name : "null") + " en=" + m.enabled + " btn=" + go.GetComponent<UIButton>().isEnabled); // DEBUG
+		Click("Btt_upgrade_skill0");
+		File.AppendAllText("/tmp/econ/dbg.txt", "\nafter " + azit.GetSkillPower(CCharacter.cSkillInfo.e_Active.passive, 902) + " tears=" + User.biReturn); // DEBUG
+		Assert.Equal(iLevel + 1, azit.GetSkillPower(CCharacter.cSkillInfo.e_Active.passive, 902));
+		Assert.Equal(biTears - lPrice, User.biReturn);
 	}
 }

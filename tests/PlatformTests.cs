@@ -174,6 +174,8 @@ public class PlatformTests : IDisposable
 	// longer than the 5 s MovieSuccess asks for), then shows it.
 	static void PlayAdMob(double fStartedSecondsAgo)
 	{
+		CSingletonMono<AdMobManager>.newInstance.Init();	// up since start-up (BillingManager.Initialize); its Start requests a video
+		GameHost.Frames(1);
 		CSingleton<CGlobalUI>.Instance.m_bStartMovieAd = true;
 		CSingleton<CGlobalUI>.Instance.m_dtStartMovieAd = DateTime.Now.AddSeconds(-fStartedSecondsAgo);
 		CSingletonMono<AdMobManager>.newInstance.UserOptToWatchAd();
