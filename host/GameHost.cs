@@ -48,6 +48,9 @@ public static class GameHost
 	public static readonly List<string> Messages = new List<string>();
 
 	static readonly Assembly s_game = typeof(CDefine).Assembly;
+	/// <summary>The game's classes whose static values the game changes as it plays (scene names, server settings, loaded resources).</summary>
+	static readonly Type[] s_arrStaticState = { typeof(CDefine), typeof(ResourceSwitcher) };
+	static Dictionary<FieldInfo, object> s_dicStaticStart;
 	static MethodInfo s_stopServers;
 
 	public static string Scene => SceneManager.GetActiveScene().name;
@@ -64,6 +67,8 @@ public static class GameHost
 		EngineLoop.Reset();
 		EngineLoop.QuitRequested = false;
 		ClearSingletons();
+		ResetStaticState();
+		CDefine.SetServers(ServerHost, (ushort)HttpPort, (ushort)ChatPort);
 		Messages.Clear();
 		DataRoot = Path.Combine(AppContext.BaseDirectory, "data");
 		RunDir = Path.GetFullPath(strRunDir ?? Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.Combine(Directory.GetCurrentDirectory(), "run"));
@@ -95,7 +100,21 @@ public static class GameHost
 			tServers.GetMethod("Start").Invoke(null, new object[] { ServerHost, HttpPort, ChatPort });
 			s_stopServers = tServers.GetMethod("Stop");
 		}
-		CDefine.SetServers(ServerHost, (ushort)HttpPort, (ushort)ChatPort);
+	}
+
+	/// <summary>
+	/// A fresh game starts the static values of s_arrStaticState as the first start found them, as a
+	/// new process would, and loads its resources anew.
+	/// </summary>
+	static void ResetStaticState()
+	{
+		if (s_dicStaticStart == null)
+			s_dicStaticStart = s_arrStaticState.SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+				.Where(f => !f.IsLiteral && !f.IsInitOnly && (f.FieldType.IsValueType || f.FieldType == typeof(string)))
+				.ToDictionary(f => f, f => f.GetValue(null));
+		foreach (KeyValuePair<FieldInfo, object> kv in s_dicStaticStart)
+			kv.Key.SetValue(null, kv.Value);
+		ResourceSwitcher.ClearResourceFactory();
 	}
 
 	/// <summary>Forgets every CSingleton / CSingletonMono instance, so the next use makes a new one.</summary>

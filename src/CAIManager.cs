@@ -268,7 +268,6 @@ public class CAIManager : CManager
         }
 
         stMonsterSkillSet sSkillSet = GetSkillSet(pUnit);
-        if (pUnit.sCardInfo.iIndex == 1003 && Time.frameCount % 15 == 0) System.Console.WriteLine("DBGSK " + pUnit.iIndex + " t=" + Time.time + " spawn=" + pUnit.fSpawnTime + " ts=" + (sSkillSet.lstTimeSkill == null ? -1 : sSkillSet.lstTimeSkill.Count) + " have=" + pMonsterInfo.lstMonsterSkill.Count);
 
         if (sSkillSet.lstTimeSkill != null)
         {

@@ -129,7 +129,7 @@ public class CDefine
 	// ---- shop ----
 	public const int ART_400010_ULTRAPACK = 400010;
 	public const int ART_400011_ULTRAPACK = 400011;
-	/// <summary>Day packs: shop index -> days (807 counts uses instead of days).</summary>
+	/// <summary>The day packs that shop entry 700 holds: shop index -> days (807 counts uses instead of days).</summary>
 	public static Dictionary<int, int> dicPackageItemDay = new Dictionary<int, int>
 	{
 		{ 801, 30 }, { 802, 30 }, { 803, 30 }, { 807, 7 },
@@ -142,9 +142,18 @@ public class CDefine
 	/// <summary>Core-mix experience multiplier by number of mixes (index 0 is the default).</summary>
 	public static float[] fPotentialExp = { 1.0f, 1.5f, 2.0f };
 
+	/// <summary>
+	/// An item that hands out day packs: the first item of a daily shop entry, or of entry 700 that
+	/// holds every day pack (the mail and the event lists show it as a pack and grant its days).
+	/// </summary>
 	public static bool IsDayPack(int iItemIndex)
 	{
-		return dicPackageItemDay.ContainsKey(iItemIndex);
+		CShopControl pShopControl = (CShopControl)CSingleton<CClient>.Instance.Control(EControlID.CI_SHOP_CONTROL);
+		if (pShopControl == null)
+			return false;
+		List<stShopPrice> lstPack = pShopControl.GetShopPriceList(stShopPrice.e_EtcType.daily);
+		lstPack.Add(pShopControl.GetShopInfo(700));
+		return lstPack.Exists(s => s != null && s.lstItem.Count > 0 && s.lstItem[0].iItemIndex == iItemIndex);
 	}
 
 	public static bool IsUltraPackage(int iShopIndex)

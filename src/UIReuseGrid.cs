@@ -102,7 +102,11 @@ public class UIReuseGrid : MonoBehaviour
 				m_goCellPrefab = transform.GetChild(i).gameObject;
 		}
 		if (m_goCellPrefab != null)
+		{
 			m_goCellPrefab.SetActive(false);
+			// A prefab asset sits outside the panel: the panel's registration must not rename the template.
+			m_goCellPrefab.transform.parent = null;
+		}
 	}
 
 	public UIReuseScrollViewCell GetScrollViewCell(string strName)

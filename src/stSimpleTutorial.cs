@@ -1,5 +1,5 @@
-/// <summary>Table row of a simple (hint) tutorial.</summary>
-public class stSimpleTutorial
+/// <summary>Table row of a simple (hint) tutorial; a value, so a missing row reads as iIndex 0 (CTutorialControl.GetSimpleTutorial).</summary>
+public struct stSimpleTutorial
 {
 	public int iIndex;
 	public int iCondition;

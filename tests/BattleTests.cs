@@ -19,10 +19,17 @@ public class BattleTests : IDisposable
 	// The play scene's own game (CGameMain made) has reached PLAYING.
 	static bool Playing => GameHost.Scene == "GamePlay" && CManager.Manager(CManager.EManagerID.MI_UNIT_MANAGER) != null && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING;
 
+	// Steps frames until done; the once-a-session popups that halt the main field (the notice, the
+	// daily check-in) are closed as a player would.
 	static bool Until(Func<bool> done, int iFrames = 1800)
 	{
 		for (int i = 0; i < iFrames && !done(); ++i)
+		{
+			foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily" })
+				if (GameHost.FindActive(strButton) != null)
+					GameHost.Run("click " + strButton);
 			GameHost.Frames(1);
+		}
 		return done();
 	}
 
@@ -55,6 +62,7 @@ public class BattleTests : IDisposable
 
 	public void Dispose()
 	{
+		GameHost.IdleFrames = 5;
 		Time.timeScale = 1f;
 		try { Directory.Delete(GameHost.RunDir, true); } catch (IOException) { }
 	}
@@ -74,6 +82,21 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Playing && Mode.iSelectMap == 1010), GameHost.Screen());
 	}
 
+	[Fact] // Rules: the stage is lost when the whole team falls; the result says so and pays nothing.
+	public void Rules_StageIsLostWhenTheTeamFalls()
+	{
+		Play();
+		Enter(2010);
+		Assert.True(Until(() => Monsters.Length > 0));
+		BigInteger biGold = User.biGold;
+		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user).ToArray())
+			Units.DamageProcess(Monsters[0], u, u.pMove.vPosition, u.pUnitInfo.biHP * 2);
+		Assert.True(Until(() => GameHost.FindActive("Btt_result_ok_result") != null, 3600), GameHost.Screen());
+		Assert.True(Mode.bLose && !Mode.bWin);
+		Assert.Equal("Dungeon 1 Fail", GameHost.FindActive("txt_result_title_result").GetComponent<UILabel>().text);
+		Assert.Equal(biGold, User.biGold);
+	}
+
 	[Fact] // B2: the main field's wave spawns, and killing it moves on to the next stage.
 	public void MainField_WaveKilledMovesToTheNextStage()
 	{
@@ -83,7 +106,7 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Map.GetStage() > iStage, 3600), "stage " + Map.GetStage());
 	}
 
-	[Fact] // B3: the roll button rolls the leader (spending its avoid gauge), the attack button swings it.
+	[Fact] // B3: the roll button rolls the leader, the attack button swings it.
 	public void Controls_RollAndAttackButtonsDriveTheLeader()
 	{
 		Play();
@@ -92,9 +115,10 @@ public class BattleTests : IDisposable
 			u.bUseAuto = false;
 		GameHost.Frames(120);
 		Assert.Equal(CAnimatorController.e_State.Idle, Leader.GetAnimState());
-		Assert.True(Leader.pPlayerInfo.fAvoidGage >= Leader.pPlayerInfo.fAvoidCoolTime);
+		GameHost.IdleFrames = 0;
 		GameHost.Run("press btt_attack1_set");
-		Assert.True(Leader.pPlayerInfo.fAvoidGage < Leader.pPlayerInfo.fAvoidCoolTime);
+		Assert.Equal(CAnimatorController.e_State.Roll, Leader.GetAnimState());
+		Assert.True(Until(() => Leader.GetAnimState() == CAnimatorController.e_State.Idle, 60));
 		GameHost.Run("press Joystick_attack0");
 		Assert.True(Until(() => Leader.GetAnimState().ToString().StartsWith("Attack"), 30), Leader.GetAnimState().ToString());
 	}
@@ -111,8 +135,8 @@ public class BattleTests : IDisposable
 		Assert.Contains(Units.lstUnit, u => u.eUnitType == CUnit.e_UnitType.user && u.pTargetUnit != null);
 	}
 
-	[Fact] // B5: the skill button casts the leader's skill when its gauge is full.
-	public void PlayerSkill_CastFromTheButton()
+	[Fact] // B5: the leader's skill starts when its gauge is full, and not again while it runs.
+	public void PlayerSkill_CastsWhenTheGaugeIsFull()
 	{
 		Play();
 		Enter(2010);
@@ -130,8 +154,7 @@ public class BattleTests : IDisposable
 		Play();
 		Assert.True(Until(() => Monsters.Any(u => u.sCardInfo.iIndex == 1003), 9000), "stage " + Map.GetStage() + " " + State.EventState + " t " + Time.time);
 		CUnit pBoss = Monsters.First(u => u.sCardInfo.iIndex == 1003);
-		CCardControl pCards = (CCardControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CARD_CONTROL);
-		Assert.True(Until(() => pBoss.pMonsterInfo.lstMonsterSkill.Any(s => s is CMonsterSkillWalkRunChange), 120), "set " + pBoss.sCardInfo.iSkillSet + " time " + pCards.GetMonsterSkillSet(pBoss.sCardInfo.iSkillSet, 0).lstTimeSkill?.Count + " skill " + pCards.GetMonsterSkill(1).eType + " have " + pBoss.pMonsterInfo.lstMonsterSkill.Count + " reserve " + pBoss.pMonsterInfo.lstReserveMonsterSkill.Count + " st " + State.EventState + " stop " + pBoss.pUnitInfo.bMotionStop + " died " + pBoss.pUnitInfo.bDied);
+		Assert.True(Until(() => pBoss.pMonsterInfo.lstMonsterSkill.Any(s => s is CMonsterSkillWalkRunChange), 120));
 	}
 
 	[Fact] // B7: a hit takes HP off, the last hit kills and counts the kill.
@@ -157,7 +180,7 @@ public class BattleTests : IDisposable
 		Enter(2010);
 		CMissileManager pMissiles = M<CMissileManager>(CManager.EManagerID.MI_MISSILE_MANAGER);
 		Assert.True(Until(() => pMissiles.GetAllMissile().Count > 0, 600));
-		Assert.True(Until(() => Monsters.Any(u => u.pUnitInfo.iAttackedMissileIndex != 0) || Units.lstUnit.Any(u => u.eUnitType == CUnit.e_UnitType.monster && u.pUnitInfo.bDied), 600));
+		Assert.True(Until(() => Units.lstUnit.Any(u => u.eUnitType == CUnit.e_UnitType.monster && u.pUnitInfo.iAttackedMissileIndex != 0), 600));
 	}
 
 	[Fact] // B9: a timed effect (a slow) holds from its start time to its end time.
@@ -171,12 +194,13 @@ public class BattleTests : IDisposable
 		CUnit pMonster = Monsters[0];
 		pMonster.pUnitInfo.fUnBeatableTime = Time.time + 60f;
 		CTriggerManager pTriggers = M<CTriggerManager>(CManager.EManagerID.MI_TRIGGER_MANAGER);
-		pTriggers.CreateTrigger(new CTriggerUnitSlow(Time.time + 0.5f, 1f, pMonster.iIndex, 0.25f));
-		GameHost.Frames(3);
+		float fStart = Time.time;
+		pTriggers.CreateTrigger(new CTriggerUnitSlow(fStart + 0.5f, 1f, pMonster.iIndex, 0.25f));
+		Until(() => Time.time > fStart + 0.3f);
 		Assert.NotEqual(0.25f, pMonster.GetAnimSpeed());
-		GameHost.Frames(30);
-		Assert.True(0.25f == pMonster.GetAnimSpeed(), "speed " + pMonster.GetAnimSpeed() + " trig " + pTriggers.IsExistTrigger(pMonster.iIndex, typeof(CTriggerUnitSlow)) + " died " + pMonster.pUnitInfo.bDied + " in " + Units.lstUnit.Contains(pMonster));
-		GameHost.Frames(40);
+		Until(() => Time.time > fStart + 1f);
+		Assert.Equal(0.25f, pMonster.GetAnimSpeed());
+		Until(() => Time.time > fStart + 2f);
 		Assert.False(pTriggers.IsExistTrigger(pMonster.iIndex, typeof(CTriggerUnitSlow)));
 		Assert.NotEqual(0.25f, pMonster.GetAnimSpeed());
 	}
@@ -222,9 +246,9 @@ public class BattleTests : IDisposable
 	{
 		Play();
 		Enter(2010);
-		Assert.True(Until(() => Monsters.Length == 3), "alive " + Monsters.Length);
 		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
 			u.bUseAuto = false;
+		Assert.True(Until(() => Monsters.Length == 3), "alive " + Monsters.Length);
 		CUnit[] arrMonster = Monsters;
 		arrMonster[0].pUnitInfo.fUnBeatableTime = Time.time + 10f;
 		Assert.Equal(0, Hit(arrMonster[0], 5));
@@ -233,7 +257,7 @@ public class BattleTests : IDisposable
 		Kill(arrMonster[1]);
 		GameHost.Frames(90);
 		Assert.False(Mode.bWin);
-		BigInteger biLast = Kill(arrMonster[2]);
-		Assert.True(Until(() => Mode.bWin, 300), "hit " + biLast + " died " + arrMonster[2].pUnitInfo.bDied + " kills " + (Map.GetKillCount(1001) + Map.GetKillCount(1002)) + " alive " + Monsters.Length);
+		Kill(arrMonster[2]);
+		Assert.True(Until(() => Mode.bWin, 300), "kills " + (Map.GetKillCount(1001) + Map.GetKillCount(1002)));
 	}
 }

@@ -25,7 +25,6 @@ public class EconomyTests
 	static void Lobby()
 	{
 		s_strDir = Path.Combine(Path.GetTempPath(), "econtests", Guid.NewGuid().ToString("N"));
-		if (Environment.GetEnvironmentVariable("ECON_DEBUG") != null) Console.SetError(new StreamWriter("/tmp/econ/err.txt", true) { AutoFlush = true }); // DEBUG
 		Title();
 		GameHost.Run("click Btt_play");
 		Assert.True(Until(() => GameHost.Scene == "GamePlay" && UI is CGamePlayUI, 3000), GameHost.Screen());
@@ -78,7 +77,7 @@ public class EconomyTests
 		Assert.True(s == string.Empty, s + GameHost.Screen());
 	}
 
-	[Fact] // M3: a hero, a PvP life and a return ticket bought with ruby
+	[Fact] // M3: a hero, a PvP life, a return ticket and a special item bought with ruby
 	public void BuyWithRuby_TakesThePriceAndGrants()
 	{
 		Lobby();
@@ -97,7 +96,15 @@ public class EconomyTests
 		Open<CChildReserveReturnTicketUI>(CChildUI.EChildID.returnreserveticket);
 		Click("Btt_charge_return_reserve_reserveTicket");
 		Assert.Equal((400, 1), (User.GetCash(), User.GetItemCount(899978)));
-		Assert.Equal((400, iLife + 1, 1, true), Saved(() => (User.GetCash(), User.iLife, User.GetItemCount(899978), User.CheckCharacter(2))));
+
+		Open<CChildShopSpecialUI>(CChildUI.EChildID.shopSpecial);   // a life stone: 100 ruby, +100 per stone held
+		Click("btt_buy_special0");
+		Click("Btt_shop_buy_item_item");
+		Assert.Equal((300, 1, iLife + 2), (User.GetCash(), User.GetItemCount(410003), User.iLife));
+		Click("btt_buy_special0");
+		Click("Btt_shop_buy_item_item");
+		Assert.Equal((100, 2), (User.GetCash(), User.GetItemCount(410003)));
+		Assert.Equal((100, 1, 2, true), Saved(() => (User.GetCash(), User.GetItemCount(899978), User.GetItemCount(410003), User.CheckCharacter(2))));
 	}
 
 	[Fact] // M4: the free pull first, then one for ruby with its mileage
@@ -166,25 +173,33 @@ public class EconomyTests
 		Assert.Equal((0, 30), Saved(() => (User.GetItemCount(431006), User.GetItemCount(899993))));
 	}
 
-	[Fact] // M7: one mail claimed from its row, the rest with "receive all"
+	[Fact] // M7: one mail claimed from its row, the rest with "receive all" but the hero chooser, which grants the hero picked
 	public void Mail_ReceiveOneThenAll()
 	{
 		Lobby();
 		DateTime dtEnd = DateTime.Now.AddDays(7);
 		var biGold = User.biGold;
 		int iStones = User.GetItemCount(410003);
+		User.SendMail(0, "hero", 470002, 1, dtEnd);   // a hero chooser
 		User.SendMail(0, "gold", 899998, 500, dtEnd);
 		User.SendMail(0, "stones", 410003, 2, dtEnd);
 		User.SendMail(0, "ruby", 899999, 30, dtEnd);
 		int iCash = User.GetCash();
+		Func<int> open = () => User.GetMail(true).FindAll(m => !m.bReceive && Array.IndexOf(new[] { "hero", "gold", "stones", "ruby" }, m.strTitle) >= 0).Count;
 		Open<CChildMailUI>(CChildUI.EChildID.mail);
 		Click("Btt_get_ok0");
-		Assert.Equal(2, User.GetMail(true).FindAll(m => !m.bReceive).Count);
+		Assert.Equal(3, open());
 
-		Click("Btt_mail_receive_mail");
-		Assert.Empty(User.GetMail(true).FindAll(m => !m.bReceive));
+		Click("Btt_mail_receive_mail");   // all but the chooser
+		Assert.False(User.GetMail(true).Find(m => m.strTitle == "hero").bReceive);
 		Assert.Equal((biGold + 500, iStones + 2, iCash + 30), (User.biGold, User.GetItemCount(410003), User.GetCash()));
-		Assert.Equal((iStones + 2, iCash + 30), Saved(() => (User.GetItemCount(410003), User.GetCash())));
+
+		Click("Btt_get_ok0");             // the chooser: pick Freyja
+		Click("btt_hunter_select1");     // row 0 is the ruby choice
+		Click("Btt_hunter_select_ok_hunter_select");
+		Assert.True(User.CheckCharacter(2));
+		Assert.Equal(0, open());
+		Assert.Equal((iStones + 2, iCash + 30, true), Saved(() => (User.GetItemCount(410003), User.GetCash(), User.CheckCharacter(2))));
 	}
 
 	[Fact] // M8: the first check-in of a server day mails that day's reward once
@@ -229,12 +244,12 @@ public class EconomyTests
 		Lobby();
 		cShopTab slot = User.pShopSaveInfo.dicShopTab[3].Find(t => t.btSlot == 1);
 		Assert.Equal(1, slot.iItemIndex);
-		int iMails = User.GetMail(true).Count;
+		Func<int> rewards = () => User.GetMail(true).FindAll(m => m.iItemIndex == 899999 && m.iItemCount.ToString() == "100").Count;
+		int iMails = rewards();
 		Open<CChildEventNewbieUI>(CChildUI.EChildID.eventNewbie);
 		Click("Btt_item_ok1_total");
 		Assert.Equal(2, slot.iItemIndex);
-		Assert.Equal(iMails + 1, User.GetMail(true).Count);
-		Assert.Equal("100", User.GetMail(true).FindLast(m => m.iItemIndex == 899999).iItemCount.ToString());
+		Assert.Equal(iMails + 1, rewards());
 		Assert.Null(GameHost.FindActive("Btt_item_ok1_total"));
 		Assert.Equal(2, Saved(() => User.pShopSaveInfo.dicShopTab[3].Find(t => t.btSlot == 1).iItemIndex));
 	}
@@ -460,23 +475,47 @@ public class EconomyTests
 		Assert.Equal(5 - iCost, User.GetItemCount(510001));
 	}
 
-	[Fact] // M25: the first return unlocks the azit; an azit skill level is paid in tears
-	public void AzitSkill_UpForTears()
+	[Fact] // M25: the first return unlocks the azit; an azit skill level is paid in tears; the azit pays gold each cool time
+	public void Azit_SkillForTearsAndAutoGold()
 	{
 		Lobby();
 		ReturnFromStage60();
+		User.sHunterRank = 3;   // azit skills open at hunter rank 3
 		User.AddReturn(500);
 		var biTears = User.biReturn;
 		CCharacter azit = User.GetCharacter(stCharacterInfo.e_Character.azit);
 		int iLevel = azit.GetSkillPower(CCharacter.cSkillInfo.e_Active.passive, 902);
 		long lPrice = ((CSkillControl)Client.Control(CControl.EControlID.CI_SKILL_CONTROL)).GetSkillCost("c1", iLevel);
 		Open<CChildAzitUI>(CChildUI.EChildID.azit);
-		File.WriteAllText("/tmp/econ/dbg.txt", "lvl=" + iLevel + " price=" + lPrice + " tears=" + User.biReturn + " d=" + UI.GetUIData("Btt_upgrade_skill0", UIButtonMessage.Trigger.OnClick) + " d2=" + UI.GetUIData2("Btt_upgrade_skill0", UIButtonMessage.Trigger.OnClick) + " skills=" + string.Join(",", azit.lstSkillInfo.ConvertAll(k => k.iIndex + ":" + k.eActive + ":" + k.iSkillPower)) + "\n" + GameHost.Screen()); // DEBUG
-		var go = GameHost.FindActive("Btt_upgrade_skill0"); // DEBUG
-		foreach (var m in go.GetComponents<UIButtonMessage>()) File.AppendAllText("/tmp/econ/dbg.txt", "\nmsg " + m.trigger + " " + m.functionName + " -> " + (m.target ? m.target.name : "null") + " en=" + m.enabled + " btn=" + go.GetComponent<UIButton>().isEnabled); // DEBUG
 		Click("Btt_upgrade_skill0");
-		File.AppendAllText("/tmp/econ/dbg.txt", "\nafter " + azit.GetSkillPower(CCharacter.cSkillInfo.e_Active.passive, 902) + " tears=" + User.biReturn); // DEBUG
 		Assert.Equal(iLevel + 1, azit.GetSkillPower(CCharacter.cSkillInfo.e_Active.passive, 902));
 		Assert.Equal(biTears - lPrice, User.biReturn);
+
+		// Auto gold: each time the azit's cool time runs out its skill pays gold.
+		UI.DestroyChildUI(CChildUI.EChildID.azit);
+		float fLast = azit.pPlayerInfo.fAzitGoldCoolTime;
+		BigInteger biBefore = User.biTotalGold;
+		bool bWrapped = false;
+		Assert.True(Until(() => { bWrapped |= azit.pPlayerInfo.fAzitGoldCoolTime < fLast; fLast = azit.pPlayerInfo.fAzitGoldCoolTime; return bWrapped; }, 1200));
+		Assert.True(User.biTotalGold > biBefore);
+	}
+
+	[Fact] // M24: a reserved return (one return ticket) fires when the run reaches the chosen stage
+	public void ReturnReserve_FiresAtTheStageForATicket()
+	{
+		Lobby();
+		User.AddItem(899978, 1);
+		User.iNowMaxStage = User.iTotalMaxStage = 40;
+		Open<CChildReturnUI>(CChildUI.EChildID.goReturn);
+		Click("Btt_return_reserve_return");
+		Click("Btt_return_reserve");      // the reserve popup's return button, target = the best stage (40)
+		Assert.Equal(40, CSingleton<CGlobalUI>.Instance.iReserveReturn);
+		Assert.Equal(0, User.iReturnCount);
+
+		var map = (CMapManager)CManager.Manager(CManager.EManagerID.MI_MAP_MANAGER);
+		map.NextRotationRound(40 - map.GetStage());
+		Assert.True(Until(() => User.iReturnCount == 1, 300));
+		Assert.Equal((0, 0), (User.GetItemCount(899978), CSingleton<CGlobalUI>.Instance.iReserveReturn));
+		Assert.Equal(1, User.iNowStage);
 	}
 }

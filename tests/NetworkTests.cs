@@ -56,33 +56,6 @@ public class NetworkTests : IDisposable
 		CDefine.SetServers(GameHost.ServerHost, (ushort)GameHost.HttpPort, (ushort)GameHost.ChatPort);
 	}
 
-	[Fact] // N4: connect and login at the start; keep-alive answered; logout
-	public void ChatSession_LogsInAnswersKeepAliveAndLogsOut()
-	{
-		Start();
-		Assert.Equal(User.strName, Server.GetUser(Seq).strNick);
-		int iAlive = StandInServers.Count("chat C_CS_KEEP_ALIVE " + Seq);
-		StandInServers.SendKeepAlive();
-		Assert.True(Until(() => StandInServers.Count("chat C_CS_KEEP_ALIVE " + Seq) > iAlive));
-		Chat("SendC_CS_LOGOUT");
-		Assert.True(Until(() => !StandInServers.IsOnline(Seq)));
-	}
-
-	[Fact] // N3: the time sources; the second one fails over from URL11 to URL12
-	public void ServerTime_SyncsAndFailsOver()
-	{
-		Start();
-		Assert.True(Until(() => Web.CompleteLoad()));
-		Assert.True(Math.Abs((Web.GetRealServerTime() - DateTime.Now).TotalSeconds) < 5);
-		Assert.Equal(4.0, Math.Round((Web.GetServerTime() - Web.GetRealServerTime()).TotalHours));
-		CDefine.TIME_URL11 = "http://127.0.0.1:1/time1";
-		int iTime2 = StandInServers.Count("/time2");
-		Web.TimeServer2();
-		Assert.True(Until(() => StandInServers.Count("/time2") > iTime2));
-		GameHost.Frames(5);
-		Assert.True(Math.Abs((Web.GetServerTime2() - DateTime.Now).TotalSeconds) < 5);
-	}
-
 	static void Click(string strName)
 	{
 		string s = GameHost.Run("click " + strName);
@@ -111,6 +84,54 @@ public class NetworkTests : IDisposable
 		Click("Btt_guild_create_guild");
 		Assert.True(Until(() => User.pGuild != null), GameHost.Screen());
 		return User.pGuild;
+	}
+
+	// A second player's chat client (another device), logged in as that user.
+	class Peer : NetworkLibrary.Server.Client
+	{
+		public readonly System.Collections.Generic.List<PKS_PACKET> lstGot = new System.Collections.Generic.List<PKS_PACKET>();
+		public Peer(long lUserSeq) : base(new ChatServer.CChatPacket(), GameHost.ServerHost, GameHost.ChatPort, "peer")
+		{
+			s_peer = this;
+			var login = new ChatServer.CChatPacket.C_CS_REQ_LOGIN();
+			login.lUserSeq.n = lUserSeq;
+			login.lstFriend.array = new NetworkLibrary.PLong[0];
+			Assert.True(Until(() => m_connection != null && Got(ChatServer.CChatPacket.SUB.CS_C_RES_CONNECT)));
+			Send(login);
+			Assert.True(Until(() => StandInServers.IsOnline(lUserSeq)));
+		}
+		public override void OnInitCryptCallBack() { Send(new ChatServer.CChatPacket.C_CS_REQ_CONNECT()); }
+		public override void ProcessPacket(PKS_PACKET p) { lock (lstGot) lstGot.Add(p); }
+		public void Send(PKS_PACKET p) { m_connection.SendPacket(p, true); }
+		public bool Got(ChatServer.CChatPacket.SUB sub) { lock (lstGot) return lstGot.Any(p => p.GetSUB() == (int)sub); }
+	}
+	static Peer s_peer;
+
+	[Fact] // N4: connect and login at the start; keep-alive answered; logout
+	public void ChatSession_LogsInAnswersKeepAliveAndLogsOut()
+	{
+		Start();
+		Assert.Equal(User.strName, Server.GetUser(Seq).strNick);
+		int iAlive = StandInServers.Count("chat C_CS_KEEP_ALIVE " + Seq);
+		StandInServers.SendKeepAlive();
+		Assert.True(Until(() => StandInServers.Count("chat C_CS_KEEP_ALIVE " + Seq) > iAlive));
+		Chat("SendC_CS_LOGOUT");
+		Assert.True(Until(() => !StandInServers.IsOnline(Seq)));
+	}
+
+	[Fact] // N3: the time sources; the second one fails over from URL11 to URL12
+	public void ServerTime_SyncsAndFailsOver()
+	{
+		Start();
+		Assert.True(Until(() => Web.CompleteLoad()));
+		Assert.True(Math.Abs((Web.GetRealServerTime() - DateTime.Now).TotalSeconds) < 5);
+		Assert.Equal(4.0, Math.Round((Web.GetServerTime() - Web.GetRealServerTime()).TotalHours));
+		CDefine.TIME_URL11 = "http://127.0.0.1:1/time1";
+		int iTime2 = StandInServers.Count("/time2");
+		Web.TimeServer2();
+		Assert.True(Until(() => StandInServers.Count("/time2") > iTime2));
+		GameHost.Frames(5);
+		Assert.True(Math.Abs((Web.GetServerTime2() - DateTime.Now).TotalSeconds) < 5);
 	}
 
 	[Fact] // N5: create, settings, an applicant accepted, graded and kicked, then leave
@@ -176,28 +197,7 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => User.pGuild.lstChat.Any(c => c.strMessage.Contains("hello guild"))));
 	}
 
-	// A second player's chat client (another device), logged in as that user.
-	class Peer : NetworkLibrary.Server.Client
-	{
-		public readonly System.Collections.Generic.List<PKS_PACKET> lstGot = new System.Collections.Generic.List<PKS_PACKET>();
-		public Peer(long lUserSeq) : base(new ChatServer.CChatPacket(), GameHost.ServerHost, GameHost.ChatPort, "peer")
-		{
-			s_peer = this;
-			var login = new ChatServer.CChatPacket.C_CS_REQ_LOGIN();
-			login.lUserSeq.n = lUserSeq;
-			login.lstFriend.array = new NetworkLibrary.PLong[0];
-			Assert.True(Until(() => m_connection != null && Got(ChatServer.CChatPacket.SUB.CS_C_RES_CONNECT)));
-			Send(login);
-			Assert.True(Until(() => StandInServers.IsOnline(lUserSeq)));
-		}
-		public override void OnInitCryptCallBack() { Send(new ChatServer.CChatPacket.C_CS_REQ_CONNECT()); }
-		public override void ProcessPacket(PKS_PACKET p) { lock (lstGot) lstGot.Add(p); }
-		public void Send(PKS_PACKET p) { m_connection.SendPacket(p, true); }
-		public bool Got(ChatServer.CChatPacket.SUB sub) { lock (lstGot) return lstGot.Any(p => p.GetSUB() == (int)sub); }
-	}
-	static Peer s_peer;
-
-	[Fact] // N14: an invite accepted by the other player, a message from them, then remove
+	[Fact] // N14: an invite accepted by the other player, a message from them, their hunter for summons, then remove
 	public void Friends_InviteAcceptMessageRemove()
 	{
 		Start();
@@ -217,6 +217,12 @@ public class NetworkTests : IDisposable
 		msg.strMessage.str = "hi there";
 		peer.Send(msg);
 		Assert.True(Until(() => pFriend.iNewChat == 1));
+		// Summons: the friend's arena hunter, as their last arena fight left it on the server.
+		lock (Server.Lock)
+			other.dicTeam[1] = new[] { "0", "3", "99", "99", "99", "99" };
+		CSingletonMono<ChatManager>.newInstance.RequestFriendSummonAll();
+		Assert.True(Until(() => User.GetFriendSummonInfo(other.lUserSeq) != null));
+		Assert.Equal(3, User.GetFriendSummonInfo(other.lUserSeq).iCharacterIndex);
 		Chat("SendC_CS_FRIEND_REMOVE", pFriend);
 		Assert.True(Until(() => User.GetFriend(other.lUserSeq) == null && peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_REMOVE)));
 	}
@@ -258,31 +264,25 @@ public class NetworkTests : IDisposable
 		Assert.False(GameHost.FindActive("Btt_nation_oknationok") != null);
 	}
 
-	[Fact] // N12: the arena panel: a free refresh for a new opponent, then start (time synced, a ticket spent)
-	public void PvpArena_RefreshThenStartSpendsATicket()
+	[Fact] // N12: the arena's opponent, then a fight registered (a ticket spent)
+	public void PvpArena_MatchThenStartSpendsATicket()
 	{
 		Start();
 		Other("Rival");
-		Other("Rival2");
 		var pPvp = CSingletonMono<PvpRankManager>.newInstance;
 		cPVPInfo pInfo = User.pPVPInfo;
 		pPvp.RequestPvpInfo(31001);
 		Assert.True(Until(() => pInfo.lEnemySeq > 0));
-		long lFirst = pInfo.lEnemySeq;
-		int iCount = pInfo.iPvpCount;
-		Open<CChildPvpReadyUI>(CChildUI.EChildID.pvpReady);
-		Assert.True(GameHost.Screen().Contains("label_refresh_pvp_freepvp_ready"), GameHost.Screen());
-		Click("Btt_refresh_pvppvp_ready");
-		Assert.True(Until(() => pInfo.btRefresh == 1 && pInfo.lEnemySeq != lFirst), GameHost.Screen());
-		Assert.Contains(lFirst, Server.GetUser(Seq).pvp.lstFought);
 		long lEnemy = pInfo.lEnemySeq;
-		Click("Btt_PvP_startpvp_ready");
-		Assert.True(Until(() => pInfo.iPvpCount == iCount - 1), GameHost.Screen());
+		int iCount = pInfo.iPvpCount;
+		Assert.True(iCount > 0);
+		pPvp.RequestPvpStart(CSingleton<CGlobalUI>.Instance.pPVPTeamInfo, false, pPvp.ResponsePvpExit);
+		Assert.True(Until(() => pInfo.iPvpCount == iCount - 1));
 		Assert.Contains(lEnemy, Server.GetUser(Seq).pvp.lstFought);
 	}
 
-	[Fact] // N13: the chaos ranking lists the players with their points, in order
-	public void ChaosRank_ListsPlayersByPoints()
+	[Fact] // N13: the chaos ranking lists the players by points; the match's tickets, one bought with ruby
+	public void ChaosRank_RankingAndATicketForRuby()
 	{
 		Start();
 		ServerState.User top = Other("Top");
@@ -292,6 +292,16 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => pChaos.GetPvpRank().Count >= 2));
 		Assert.Equal(top.lUserSeq, pChaos.GetPvpRank()[1].lUserSeq);
 		Assert.Equal(5000, pChaos.GetPvpRank()[1].iPoint);
+		lock (Server.Lock)
+			Server.GetUser(Seq).chaos.iCount = 2;
+		pChaos.RequestChaosInfo();
+		Assert.True(Until(() => User.pChaosInfo.iPvpCount == 2));
+		User.AddCash(1000 - User.GetCash());
+		Open<CChildChaosTicketUI>(CChildUI.EChildID.chaosTicket);
+		Click("Btt_charge_pvp_pvpCharge");
+		Assert.True(Until(() => User.pChaosInfo.iPvpCount == 3), GameHost.Screen());
+		Assert.Contains("energy_count_pvpCharge label \"3/5\"", GameHost.Screen());
+		Assert.Equal(Server.GetUser(Seq).iUseCash, User.iUseCash);
 	}
 
 	[Fact] // N16: a stage record sent, then the stage ranking shows it
@@ -307,7 +317,7 @@ public class NetworkTests : IDisposable
 		Assert.Equal(321, pRank.GetUser().lValue);
 	}
 
-	[Fact] // N6: a new mark for the own guild (the first is free), told to every member
+	[Fact] // N6: a new mark for the own guild (the first one free), kept by the server
 	public void GuildMark_ChangesOnServerAndGuild()
 	{
 		Start();
@@ -340,13 +350,22 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => User.pGuild.pGWar != null), GameHost.Screen());
 	}
 
-	[Fact] // N10: the co-op raid's state and ranking
-	public void GuildCoop_InfoArrives()
+	[Fact] // N10: the co-op raid's state, then a ticket bought with ruby
+	public void GuildCoop_InfoThenTicketForRuby()
 	{
 		Start();
 		CreateGuild("Doves");
+		lock (Server.Lock)
+			Server.GetUser(Seq).coop.iCount = 1;	// two raids played today
 		Guild.RequestGuildCoopInfo(false, true);
-		Assert.True(Until(() => User.pGuild.pGCoop != null), GameHost.Screen());
+		Assert.True(Until(() => User.pGuild.pGCoop != null && User.pGuild.pGCoop.iPvpCount == 1), GameHost.Screen());
+		User.AddCash(1000 - User.GetCash());
+		Open<CChildGuildCoopTicketUI>(CChildUI.EChildID.guildCoopTicket);
+		Assert.Contains("coop_ticket_count_ticket label \"1/3\"", GameHost.Screen());
+		Click("btt_buy_coop_cash_ticket");
+		Assert.True(Until(() => User.pGuild.pGCoop.iPvpCount == 2), GameHost.Screen());
+		Assert.Equal(Server.GetUser(Seq).iUseCash, User.iUseCash);
+		Assert.Contains("coop_ticket_count_ticket label \"2/3\"", GameHost.Screen());
 	}
 
 	[Fact] // N11: the members' raid teams

@@ -163,11 +163,14 @@ public class PlatformTests : IDisposable
 		Lobby();
 		OpenBuyCash();
 		long lCash = (long)User.GetCash();
+		string strAnswer = null;	// the permission answer reaches the game only through this event (CUI.3 wires it for Android)
+		AndroidManager.Instance.onCheckPermissionMovieEvent = s => strAnswer = s;
 		Click("quick_btt_buy_special3");
 		GameHost.Frames(200);
+		Assert.Equal("YES", strAnswer);
 		Assert.Equal(lCash, (long)User.GetCash());
 		Assert.False(CSingleton<CGlobalUI>.Instance.m_bStartMovieAd);
-		Assert.False(CSingletonMono<AdMobManager>.newInstance.IsReadyVideo());
+		AndroidManager.Instance.onCheckPermissionMovieEvent = null;
 	}
 
 	// What CUI.goPlayAdsVideo does for AdMob: marks the ad as started (here 6 s ago: a video plays

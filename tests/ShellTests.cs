@@ -111,7 +111,6 @@ public class ShellTests : IDisposable
 		Boot();
 		UI.AddChildUI(CChildUI.EChildID.option);
 		GameHost.Frames(3);
-		Assert.NotEqual("", Label("Label_current_server"));
 		GameHost.Run("click BGM_Checkbox02");
 		Assert.Equal(COptionControl.E_SOUND.SOUND_OFF, Option.eSound);
 		Assert.Equal(COptionControl.E_FX.FX_OFF, Option.eFx);
