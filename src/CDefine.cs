@@ -264,11 +264,18 @@ public class CDefine
 		return lMax == 0 ? 0f : (float)((double)lValue / lMax);
 	}
 
+	/// <summary>biValue as a share of biMax, held within a million times the whole either way (an overkill hit leaves HP far below 0).</summary>
 	public static float CalPercent(BigInteger biMax, BigInteger biValue)
 	{
 		if (biMax == 0)
 			return 0f;
-		return (float)(BigInteger.ToInt64(biValue * 1000000 / biMax) / 1000000.0);
+		BigInteger biShare = biValue * 1000000 / biMax;
+		BigInteger biLimit = 1000000000000L;
+		if (biShare > biLimit)
+			biShare = biLimit;
+		else if (biShare < -biLimit)
+			biShare = -biLimit;
+		return (float)(BigInteger.ToInt64(biShare) / 1000000.0);
 	}
 
 	/// <summary>Rounds half away from zero to iDigits decimals.</summary>

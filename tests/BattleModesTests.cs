@@ -61,10 +61,21 @@ public class BattleModesTests : IDisposable
 	}
 
 	[Fact] // B14
-	public void Return_ResetsTheRunForTearsAndRecordsIt()
+	public void TeamLevelUpForGold_ThenReturnResetsTheRunForTearsAndRecordsIt()
 	{
 		Play();
 		GameHost.Frames(10);
+		// Each monster killed on the main field pays its stage gold.
+		Assert.True(Until(() => User.biTotalGold > 0, 3600), GameHost.Screen());
+		// Gold buys levels for the whole team (a tap asks for one level each).
+		User.AddGold(1000000);
+		int iLevel = User.GetCharacter(0).iLevel;
+		GameHost.Run("press Btt_levelup_all_set");
+		GameHost.Run("release Btt_levelup_all_set");
+		Assert.Equal(iLevel + 1, User.GetCharacter(0).iLevel);
+		Assert.Equal(iLevel + 1, User.GetCharacter(1).iLevel);
+		Assert.True(User.biGold < 1000000);
+
 		User.iNowMaxStage = 50; // a run that got to stage 50: the return opens at 30
 		int iSent = StandInServers.Count("userrecord");
 		GameHost.Run("click Btt_tears");

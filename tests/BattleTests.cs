@@ -123,6 +123,27 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Leader.GetAnimState().ToString().StartsWith("Attack"), 30), Leader.GetAnimState().ToString());
 	}
 
+	[Fact] // B3: the move stick runs the leader the way it is pushed.
+	public void Controls_MoveStickRunsTheLeader()
+	{
+		Play();
+		Enter(2010);
+		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
+			u.bUseAuto = false;
+		GameHost.Frames(120);
+		Vector3 v3Start = Leader.pMove.vPosition;
+		GameHost.Run("press Joystick_move");
+		GameHost.FindActive("Joystick_move").GetComponent<UIJoystick>().position = new Vector2(1f, 0f);
+		GameHost.Frames(30);
+		Assert.True(Leader.pMove.vPosition.x > v3Start.x + 1f, v3Start + " -> " + Leader.pMove.vPosition);
+		Assert.True(Mathf.Abs(Leader.pMove.vPosition.z - v3Start.z) < 0.5f, v3Start + " -> " + Leader.pMove.vPosition);
+		GameHost.Run("release Joystick_move");
+		GameHost.Frames(30);
+		Vector3 v3Stop = Leader.pMove.vPosition;
+		GameHost.Frames(30);
+		Assert.True(Vector3.Distance(v3Stop, Leader.pMove.vPosition) < 0.01f, v3Stop + " -> " + Leader.pMove.vPosition);
+	}
+
 	[Fact] // B4: with no input the heroes find the monsters, close in and hurt them.
 	public void AutoPlay_HeroesGoForTheMonsters()
 	{

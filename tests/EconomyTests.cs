@@ -496,8 +496,10 @@ public class EconomyTests
 		float fLast = azit.pPlayerInfo.fAzitGoldCoolTime;
 		BigInteger biBefore = User.biTotalGold;
 		bool bWrapped = false;
+		var sbT = new System.Text.StringBuilder(); for (int k = 0; k < 20; k++) { GameHost.Frames(30); sbT.Append(azit.pPlayerInfo.fAzitGoldCoolTime + " " + User.biTotalGold + " | "); } File.WriteAllText("/tmp/econ/dbg.txt", sbT.ToString() + Time.timeScale + " skills=" + azit.pPlayerInfo.lstPlayerSkill.Count); // DEBUG
 		Assert.True(Until(() => { bWrapped |= azit.pPlayerInfo.fAzitGoldCoolTime < fLast; fLast = azit.pPlayerInfo.fAzitGoldCoolTime; return bWrapped; }, 1200));
-		Assert.True(User.biTotalGold > biBefore);
+		var autoGold = (CPlayerSkill_AzitGold)azit.pPlayerInfo.lstPlayerSkill.Find(k => k is CPlayerSkill_AzitGold);
+		Assert.True(User.biTotalGold - biBefore >= autoGold.GetGold(false));   // (kills may add more)
 	}
 
 	[Fact] // M24: a reserved return (one return ticket) fires when the run reaches the chosen stage

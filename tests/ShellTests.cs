@@ -125,12 +125,15 @@ public class ShellTests : IDisposable
 	public void Tutorial_HintShowsOnceSavedWithTheUserThenExpires()
 	{
 		Boot();
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "Opening"));
+		int iSaves = Directory.GetFiles(SaveDir, "link*.lkt").Length;
 		var pTutorial = Control<CTutorialControl>(CControl.EControlID.CI_TUTORIAL_CONTROL);
 		var eHint = stSimpleTutorial.e_Type.ui_exp_quest;
 		pTutorial.ProcessSimpleTutorial(eHint);
 		Assert.True(pTutorial.CheckSimpleTutorialProcess(eHint));
 		Assert.True(User.CheckSimpleTutorial((int)eHint));
-		Assert.NotEmpty(Directory.GetFiles(SaveDir, "link*.lkt"));
+		Assert.True(Directory.GetFiles(SaveDir, "link*.lkt").Length > iSaves);
 		Assert.True(Until(() => !pTutorial.CheckSimpleTutorialProcess(eHint)));
 		pTutorial.ProcessSimpleTutorial(eHint);
 		Assert.False(pTutorial.CheckSimpleTutorialProcess(eHint));

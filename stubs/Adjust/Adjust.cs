@@ -4,15 +4,10 @@ namespace com.adjust.sdk
 {
 	public class AdjustEvent
 	{
-		public string eventToken;
-		public double revenue;
-		public string currency;
-		public string transactionId;
+		public AdjustEvent(string strEventToken) { }
 
-		public AdjustEvent(string strEventToken) { eventToken = strEventToken; }
-
-		public void setRevenue(double dRevenue, string strCurrency) { revenue = dRevenue; currency = strCurrency; }
-		public void setTransactionId(string strTransactionId) { transactionId = strTransactionId; }
+		public void setRevenue(double dRevenue, string strCurrency) { }
+		public void setTransactionId(string strTransactionId) { }
 	}
 
 	public static class Adjust

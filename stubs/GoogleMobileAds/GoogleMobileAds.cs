@@ -2,7 +2,6 @@
 // ad network here: a load request stays unanswered (no ad loads, none fails), nothing is loaded,
 // so no banner or interstitial shows and no rewarded video plays or rewards.
 using System;
-using System.Collections.Generic;
 
 namespace GoogleMobileAds.Api
 {
@@ -12,37 +11,24 @@ namespace GoogleMobileAds.Api
 
 	public class AdSize
 	{
-		public static readonly AdSize Banner = new AdSize(320, 50);
-		public static readonly AdSize MediumRectangle = new AdSize(300, 250);
-
-		public int Width;
-		public int Height;
-
-		public AdSize(int width, int height) { Width = width; Height = height; }
+		public static readonly AdSize Banner = new AdSize();
+		public static readonly AdSize MediumRectangle = new AdSize();
 	}
 
 	public class AdRequest
 	{
-		public List<string> Keywords = new List<string>();
-		public Dictionary<string, string> Extras = new Dictionary<string, string>();
-		public Gender Gender;
-		public bool TagForChildDirectedTreatment;
-
 		public class Builder
 		{
-			private readonly AdRequest m_request = new AdRequest();
-
-			public Builder AddKeyword(string keyword) { m_request.Keywords.Add(keyword); return this; }
-			public Builder SetGender(Gender gender) { m_request.Gender = gender; return this; }
-			public Builder TagForChildDirectedTreatment(bool bTag) { m_request.TagForChildDirectedTreatment = bTag; return this; }
-			public Builder AddExtra(string key, string value) { m_request.Extras[key] = value; return this; }
-			public AdRequest Build() { return m_request; }
+			public Builder AddKeyword(string keyword) { return this; }
+			public Builder SetGender(Gender gender) { return this; }
+			public Builder TagForChildDirectedTreatment(bool bTag) { return this; }
+			public Builder AddExtra(string key, string value) { return this; }
+			public AdRequest Build() { return new AdRequest(); }
 		}
 	}
 
 	public class AdFailedToLoadEventArgs : EventArgs
 	{
-		public string Message;
 	}
 
 	public class Reward
@@ -53,11 +39,8 @@ namespace GoogleMobileAds.Api
 
 	public static class MobileAds
 	{
-		public static string AppId;
-		public static bool biOSAppPauseOnBackground;
-
-		public static void Initialize(string appId) { AppId = appId; }
-		public static void SetiOSAppPauseOnBackground(bool bPause) { biOSAppPauseOnBackground = bPause; }
+		public static void Initialize(string appId) { }
+		public static void SetiOSAppPauseOnBackground(bool bPause) { }
 	}
 
 	public class BannerView
@@ -68,24 +51,12 @@ namespace GoogleMobileAds.Api
 		public event EventHandler<EventArgs> OnAdClosed;
 		public event EventHandler<EventArgs> OnAdLeavingApplication;
 
-		public string AdUnitId;
-		public AdSize Size;
-		public AdPosition Position;
-		public AdRequest Request;
-		public bool bVisible;
-		public bool bDestroyed;
+		public BannerView(string adUnitId, AdSize size, AdPosition position) { }
 
-		public BannerView(string adUnitId, AdSize size, AdPosition position)
-		{
-			AdUnitId = adUnitId;
-			Size = size;
-			Position = position;
-		}
-
-		public void LoadAd(AdRequest request) { Request = request; }
-		public void Show() { bVisible = true; }
-		public void Hide() { bVisible = false; }
-		public void Destroy() { bVisible = false; bDestroyed = true; }
+		public void LoadAd(AdRequest request) { }
+		public void Show() { }
+		public void Hide() { }
+		public void Destroy() { }
 	}
 
 	public class InterstitialAd
@@ -96,16 +67,12 @@ namespace GoogleMobileAds.Api
 		public event EventHandler<EventArgs> OnAdClosed;
 		public event EventHandler<EventArgs> OnAdLeavingApplication;
 
-		public string AdUnitId;
-		public AdRequest Request;
-		public bool bDestroyed;
+		public InterstitialAd(string adUnitId) { }
 
-		public InterstitialAd(string adUnitId) { AdUnitId = adUnitId; }
-
-		public void LoadAd(AdRequest request) { Request = request; }
+		public void LoadAd(AdRequest request) { }
 		public bool IsLoaded() { return false; }
 		public void Show() { }
-		public void Destroy() { bDestroyed = true; }
+		public void Destroy() { }
 	}
 
 	public class RewardBasedVideoAd

@@ -18,8 +18,6 @@ namespace GoogleV3_Purchasing
 
 	public class GoogleSignatureVerify
 	{
-		public string strPublicKey;
-
-		public void Init(string publicKey) { strPublicKey = publicKey; }
+		public void Init(string publicKey) { }
 	}
 }

@@ -14,14 +14,12 @@ namespace IgaworksUnityAOS
 		public delegate void SendCouponSucceedDelegate(string msg, int itemKey, string itemName, long quantity);
 
 		public static SendCouponSucceedDelegate OnSendCouponSucceed;
-		public static bool bInit;
 
-		public static void InitPlugin() { bInit = true; }
+		public static void InitPlugin() { }
 
 		public static class Common
 		{
-			public static string userId;
-			public static void setUserId(string strUserId) { userId = strUserId; }
+			public static void setUserId(string strUserId) { }
 		}
 
 		public static class Coupon

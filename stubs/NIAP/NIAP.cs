@@ -67,16 +67,10 @@ public class NIAPPurchase
 
 public class NIAPNativeExtension
 {
-	// Test hook, set by tests only: the purchase that requestPayment answers instead of a cancel.
-	public static NIAPPurchase TestPurchase;
-
 	public static readonly NIAPNativeExtension Instance = new NIAPNativeExtension();
-
-	public string strPublicKey;
 
 	public void initialize(string publicKey)
 	{
-		strPublicKey = publicKey;
 		GameObject go = GameObject.Find("BillingManager");
 		if (go != null)
 			go.SendMessage("InitializeCallback_Naver", "onSuccess", SendMessageOptions.DontRequireReceiver);
@@ -89,10 +83,7 @@ public class NIAPNativeExtension
 
 	public void requestPayment(string productCode, int quantity, string payLoad, Action<NIAPPurchase> onSuccess, Action<NIAPResult> onCancel, Action<NIAPResultError> onError)
 	{
-		if (TestPurchase != null)
-			onSuccess(TestPurchase);
-		else
-			onCancel(new NIAPResult(string.Empty));
+		onCancel(new NIAPResult(string.Empty));
 	}
 
 	public void requestConsume(string strPurchaseJson, string strSignature, Action<NIAPResult> onSuccess, Action<NIAPResultError> onError)

@@ -15,8 +15,6 @@ namespace ScottGarland
 		public BigInteger(string digits) { m_Value = N.Parse(digits.Trim(), System.Globalization.CultureInfo.InvariantCulture); }
 		BigInteger(N value) { m_Value = value; }
 
-		public static BigInteger Parse(string digits) { return new BigInteger(digits); }
-
 		public static int ToInt32(BigInteger a) { return (int)a.m_Value; }
 		public static long ToInt64(BigInteger a) { return (long)a.m_Value; }
 
@@ -27,7 +25,6 @@ namespace ScottGarland
 		public static BigInteger operator -(BigInteger a, BigInteger b) { return new BigInteger(a.m_Value - b.m_Value); }
 		public static BigInteger operator *(BigInteger a, BigInteger b) { return new BigInteger(a.m_Value * b.m_Value); }
 		public static BigInteger operator /(BigInteger a, BigInteger b) { return new BigInteger(N.Divide(a.m_Value, b.m_Value)); }
-		public static BigInteger operator %(BigInteger a, BigInteger b) { return new BigInteger(N.Remainder(a.m_Value, b.m_Value)); }
 		public static BigInteger operator -(BigInteger a) { return new BigInteger(-a.m_Value); }
 
 		public static bool operator ==(BigInteger a, BigInteger b)

@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine.Advertisements
 {
-	public enum ShowResult { Failed, Skipped, Finished }
+	public enum ShowResult { Failed, Finished }
 
 	public class ShowOptions
 	{
@@ -13,30 +13,14 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
-		// Test hook, set by tests only: once initialized, every placement is ready and Show answers Finished.
-		public static bool TestCompletes;
+		public static void Initialize(string strGameId, bool bTestMode) { }
 
-		public static string gameId;
-		public static bool testMode;
-		public static bool isInitialized;
-
-		public static void Initialize(string strGameId, bool bTestMode)
-		{
-			gameId = strGameId;
-			testMode = bTestMode;
-			isInitialized = true;
-		}
-
-		public static bool IsReady(string placementId)
-		{
-			return isInitialized && TestCompletes;
-		}
+		public static bool IsReady(string placementId) { return false; }
 
 		public static void Show(string placementId, ShowOptions options)
 		{
-			ShowResult result = IsReady(placementId) ? ShowResult.Finished : ShowResult.Failed;
 			if (options != null && options.resultCallback != null)
-				options.resultCallback(result);
+				options.resultCallback(ShowResult.Failed);
 		}
 	}
 }
