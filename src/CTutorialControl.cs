@@ -391,10 +391,22 @@ public class CTutorialControl : CControl {
     }
 
     public IEnumerator CheckTutorialEvent(float fDelay, string strUI = "") {
-        yield break;
+        yield return new WaitForSeconds(fDelay);
+        CheckTutorialEvent();
     }
 
+    /// <summary>
+    /// For each order type, the tutorial after the user's highest finished order is checked (and
+    /// started unless bCheck); returns the first one due, or 0.
+    /// </summary>
     public int CheckTutorialEvent(bool bCheck = false) {
+        CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+        for (stTutorial.e_Type eType = stTutorial.e_Type.none; eType < stTutorial.e_Type.max; eType++) {
+            int iOrderKey = pUserInfo.lstTutorial[eType].Select(i => m_dicTutorial[i].iOrder).DefaultIfEmpty(0).Max();
+            int iFind = CheckTutorialEventDetail(bCheck, iOrderKey, m_dicOrderTutorial[eType], pUserInfo.lstTutorial[eType]);
+            if (iFind != 0)
+                return iFind;
+        }
         return 0;
     }
 
@@ -801,8 +813,16 @@ public class CTutorialControl : CControl {
     }
 
 
+    /// <summary>
+    /// Starts a talk tutorial the user has not finished, when no tutorial event is running.
+    /// </summary>
     public bool ActiveTutorialEvent(int _iKey) {
-        return false;
+        stTutorial sTutorial = GetTutorial(_iKey);
+        if (sTutorial.iIndex == 0 || sTutorial.eEvent != eTutorialEvent.talk || eEventProcess != eTutorialEvent.none || CheckDoneTutorial(_iKey))
+            return false;
+        m_iTutorialIndex = _iKey;
+        eEventProcess = eTutorialEvent.talk;
+        return SetSelectEvent(sTutorial);
     }
 
     private void LoadTutorialPrefab(int iIndex) {

@@ -1,5 +1,5 @@
-// 튜토리얼 테이블 한 줄
-public class stTutorial
+// 튜토리얼 테이블 한 줄 (값: 없는 번호는 기본값, iIndex 0)
+public struct stTutorial
 {
     // 순서 조건 종류. 유저 저장(lstTutorial)은 none..end, 테이블은 none..max 를 쓴다: 같은 범위
     public enum e_Type

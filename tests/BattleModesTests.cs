@@ -70,11 +70,13 @@ public class BattleModesTests : IDisposable
 		// Gold buys levels for the whole team (a tap asks for one level each).
 		User.AddGold(1000000);
 		int iLevel = User.GetCharacter(0).iLevel;
+		// Kills add to the gold and to the total earned alike; only spending opens a gap between them.
+		ScottGarland.BigInteger biSpent = User.biTotalGold - User.biGold;
 		GameHost.Run("press Btt_levelup_all_set");
 		GameHost.Run("release Btt_levelup_all_set");
 		Assert.Equal(iLevel + 1, User.GetCharacter(0).iLevel);
 		Assert.Equal(iLevel + 1, User.GetCharacter(1).iLevel);
-		Assert.True(User.biGold < 1000000);
+		Assert.True(User.biTotalGold - User.biGold > biSpent);
 
 		User.iNowMaxStage = 50; // a run that got to stage 50: the return opens at 30
 		int iSent = StandInServers.Count("userrecord");
@@ -225,6 +227,33 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_result_ok_result"), 300), GameHost.Screen());
 	}
 
+	[Fact] // B13
+	public void GuildRaid_MatesFightUnderThePlayerAndTheTimeLimitEndsIt()
+	{
+		Play();
+		GameHost.Frames(10);
+		// The raid screen has put the player and a guild mate (each with a raid team) in the fight.
+		CUserControl pUserControl = (CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
+		CSingleton<CClient>.Instance.pUser.eFriendType = CUser.e_FriendType.play;
+		User.GetTeam(e_TeamType.guild_raid).AddTeamCharacter(new cTeamCharacter(0, 0, 0));
+		CUser pMate = new CUser();
+		pMate.lUserSeq = 900002;
+		pMate.eFriendType = CUser.e_FriendType.play;
+		pUserControl.AddUser(pMate);
+		pMate.pUserInfo.NewCharacter(1);
+		pMate.pUserInfo.GetTeam(e_TeamType.guild_raid).AddTeamCharacter(new cTeamCharacter(0, 1, 0));
+		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap = 7010;
+		CGamePlayUI.Instance.requestNetworkStateLoadScene();
+		PlayAgain();
+		Assert.Equal("GuildRaid", GameHost.Scene);
+		CUnit pMateUnit = Assert.Single(Units.GetGuildRaidUnit());
+		Assert.Equal(pMate.lUserSeq, pMateUnit.lUserSeq);
+		Assert.Equal(CSingleton<CClient>.Instance.pUser.lUserSeq, pMateUnit.lParentUserSeq);
+		Vector3 v3Regen = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetMapRegen("10").v3Position;
+		Assert.Equal(v3Regen.x, pMateUnit.pMove.v3StartPosition.x, 1);
+		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bLose, 900));
+	}
+
 	[Fact] // B16
 	public void Pause_Speed_GiveUp()
 	{
@@ -305,5 +334,6 @@ public class BattleModesTests : IDisposable
 	{
 		Time.timeScale = 1f;
 		Input.joystickNames = new string[0];
+		GameHost.IdleFrames = 5;
 	}
 }

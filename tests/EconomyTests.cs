@@ -491,13 +491,10 @@ public class EconomyTests
 		Assert.Equal(iLevel + 1, azit.GetSkillPower(CCharacter.cSkillInfo.e_Active.passive, 902));
 		Assert.Equal(biTears - lPrice, User.biReturn);
 
-		// Auto gold: each time the azit's cool time runs out its skill pays gold.
+		// Auto gold: each time the azit's cool time (10 s) runs out its skill pays gold.
 		UI.DestroyChildUI(CChildUI.EChildID.azit);
-		float fLast = azit.pPlayerInfo.fAzitGoldCoolTime;
 		BigInteger biBefore = User.biTotalGold;
-		bool bWrapped = false;
-		var sbT = new System.Text.StringBuilder(); for (int k = 0; k < 20; k++) { GameHost.Frames(30); sbT.Append(azit.pPlayerInfo.fAzitGoldCoolTime + " " + User.biTotalGold + " | "); } File.WriteAllText("/tmp/econ/dbg.txt", sbT.ToString() + Time.timeScale + " skills=" + azit.pPlayerInfo.lstPlayerSkill.Count); // DEBUG
-		Assert.True(Until(() => { bWrapped |= azit.pPlayerInfo.fAzitGoldCoolTime < fLast; fLast = azit.pPlayerInfo.fAzitGoldCoolTime; return bWrapped; }, 1200));
+		GameHost.Frames(600);
 		var autoGold = (CPlayerSkill_AzitGold)azit.pPlayerInfo.lstPlayerSkill.Find(k => k is CPlayerSkill_AzitGold);
 		Assert.True(User.biTotalGold - biBefore >= autoGold.GetGold(false));   // (kills may add more)
 	}

@@ -139,6 +139,33 @@ public class ShellTests : IDisposable
 		Assert.False(pTutorial.CheckSimpleTutorialProcess(eHint));
 	}
 
+	[Fact] // S11: a talk tutorial starts on a screen once its condition holds (a hero at level 10), taps advance it, the end saves it with the user
+	public void Tutorial_TalkStartsWhenDue_TapsAdvance_EndSavesIt()
+	{
+		Boot();
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "Opening"));
+		GameHost.Run("click Btt_opening_skip");
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Shows("Btt_option")), GameHost.Screen());
+		var pTutorial = Control<CTutorialControl>(CControl.EControlID.CI_TUTORIAL_CONTROL);
+		Assert.Equal(0, pTutorial.CheckTutorialEvent(true));
+		User.GetCharacter(0).iLevel = 10;
+		GameHost.Run("click Btt_option");   // the screen changes: its tutorials are checked
+		Assert.True(Until(() => Shows("Btt_next_talktalkBox")), GameHost.Screen());
+		Assert.Equal(0f, Time.timeScale);
+		GameHost.Run("click Btt_next_talktalkBox");   // flushes the typing line
+		Assert.Contains("Level 10!", GameHost.Screen());
+		GameHost.Run("click Btt_next_talktalkBox");
+		GameHost.Run("click Btt_next_talktalkBox");
+		Assert.Contains("Then let us hunt", GameHost.Screen());
+		GameHost.Run("click Btt_next_talktalkBox");
+		Assert.False(Shows("Btt_next_talktalkBox"));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Contains(30001, User.lstTutorial[stTutorial.e_Type.char_level]);
+		Assert.True(pTutorial.CheckDoneTutorial(30001));
+		Assert.Equal(0, pTutorial.CheckTutorialEvent(true));
+	}
+
 	[Fact] // S12
 	public void Notice_OpensAndCloses()
 	{

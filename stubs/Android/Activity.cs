@@ -45,7 +45,8 @@ namespace AndroidPlatform
 			return null;
 		}
 
-		private static void Send(string strObject, string strMethod, string strValue)
+		// UnitySendMessage: the plugins' Java side calls strMethod on the object named strObject.
+		internal static void Send(string strObject, string strMethod, string strValue)
 		{
 			GameObject go = GameObject.Find(strObject);
 			if (go != null)

@@ -43,7 +43,8 @@ namespace GoogleMobileAds.Api
 		public static void SetiOSAppPauseOnBackground(bool bPause) { }
 	}
 
-	public class BannerView
+	// What BannerView and InterstitialAd share: their events (never raised, as nothing loads) and calls.
+	public class AdView
 	{
 		public event EventHandler<EventArgs> OnAdLoaded;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -51,28 +52,23 @@ namespace GoogleMobileAds.Api
 		public event EventHandler<EventArgs> OnAdClosed;
 		public event EventHandler<EventArgs> OnAdLeavingApplication;
 
-		public BannerView(string adUnitId, AdSize size, AdPosition position) { }
-
 		public void LoadAd(AdRequest request) { }
 		public void Show() { }
-		public void Hide() { }
 		public void Destroy() { }
 	}
 
-	public class InterstitialAd
+	public class BannerView : AdView
 	{
-		public event EventHandler<EventArgs> OnAdLoaded;
-		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-		public event EventHandler<EventArgs> OnAdOpening;
-		public event EventHandler<EventArgs> OnAdClosed;
-		public event EventHandler<EventArgs> OnAdLeavingApplication;
+		public BannerView(string adUnitId, AdSize size, AdPosition position) { }
 
+		public void Hide() { }
+	}
+
+	public class InterstitialAd : AdView
+	{
 		public InterstitialAd(string adUnitId) { }
 
-		public void LoadAd(AdRequest request) { }
 		public bool IsLoaded() { return false; }
-		public void Show() { }
-		public void Destroy() { }
 	}
 
 	public class RewardBasedVideoAd

@@ -5,7 +5,6 @@
 // ("key=value" pairs joined by '&').
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace IgaworksUnityAOS
 {
@@ -51,14 +50,14 @@ namespace IgaworksUnityAOS
 			public static void getClientPendingRewardItems()
 			{
 				foreach (string strResult in new List<string>(s_dicPending.Values))
-					Send("HandleOnRewardRequestResult", strResult);
+					AndroidPlatform.Activity.Send(CALLBACK_OBJECT, "HandleOnRewardRequestResult", strResult);
 			}
 
 			/// <summary>Confirms (success=1) a pending reward once; an unknown key answers success=0.</summary>
 			public static void didGiveRewardItem(string cv, string rewardKey)
 			{
 				bool bSuccess = rewardKey != null && s_dicPending.Remove(rewardKey);
-				Send("HandleOnRewardCompleteResult", "success=" + (bSuccess ? 1 : 0) + "&code=&message=&reward_key=" + rewardKey);
+				AndroidPlatform.Activity.Send(CALLBACK_OBJECT, "HandleOnRewardCompleteResult", "success=" + (bSuccess ? 1 : 0) + "&code=&message=&reward_key=" + rewardKey);
 			}
 
 			// Test hook, called by tests only: the player completes a campaign in the offerwall.
@@ -68,14 +67,7 @@ namespace IgaworksUnityAOS
 				string strResult = "result=1&message=&quantity=" + quantity + "&item_key=&campaign_key=" + campaignKey +
 					"&campaign_name=" + campaignName + "&reward_key=" + strRewardKey + "&cv=0";
 				s_dicPending[strRewardKey] = strResult;
-				Send("HandleOnRewardRequestResult", strResult);
-			}
-
-			private static void Send(string strMethod, string strValue)
-			{
-				GameObject go = GameObject.Find(CALLBACK_OBJECT);
-				if (go != null)
-					go.SendMessage(strMethod, strValue, SendMessageOptions.DontRequireReceiver);
+				AndroidPlatform.Activity.Send(CALLBACK_OBJECT, "HandleOnRewardRequestResult", strResult);
 			}
 		}
 	}

@@ -9,7 +9,6 @@ public class UISpriteData
 
 public class UIAtlas : MonoBehaviour
 {
-	public Texture texture;
 	public List<UISpriteData> spriteList = new List<UISpriteData>();
 
 	public UISpriteData GetSprite(string name)

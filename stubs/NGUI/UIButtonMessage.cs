@@ -4,31 +4,19 @@ using UnityEngine;
 
 public class UIButtonMessage : MonoBehaviour
 {
-	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick, OnActivate, OnDeactivate }
+	public enum Trigger { OnClick, OnPress, OnRelease, OnDoubleClick }
 
 	public GameObject target;
 	public string functionName;
 	public Trigger trigger = Trigger.OnClick;
 	public bool includeChildren = false;
 
-	void OnHover(bool isOver)
-	{
-		if (enabled && ((isOver && trigger == Trigger.OnMouseOver) || (!isOver && trigger == Trigger.OnMouseOut))) Send();
-	}
-
 	void OnPress(bool isPressed)
 	{
 		if (enabled && ((isPressed && trigger == Trigger.OnPress) || (!isPressed && trigger == Trigger.OnRelease))) Send();
 	}
 
-	void OnActivate(bool isActive)
-	{
-		if (enabled && ((isActive && trigger == Trigger.OnActivate) || (!isActive && trigger == Trigger.OnDeactivate))) Send();
-	}
-
 	void OnClick() { if (enabled && trigger == Trigger.OnClick) Send(); }
-
-	void OnDoubleClick() { if (enabled && trigger == Trigger.OnDoubleClick) Send(); }
 
 	void Send()
 	{

@@ -27,14 +27,6 @@ public class UIInput : MonoBehaviour
 			current = prev;
 		}
 	}
-
-	public void Submit()
-	{
-		UIInput prev = current;
-		current = this;
-		EventDelegate.Execute(onSubmit);
-		current = prev;
-	}
 }
 
 public class UIProgressBar : UIWidgetContainer

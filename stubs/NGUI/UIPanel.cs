@@ -32,7 +32,7 @@ public class UIDragObject : MonoBehaviour { }
 
 public class UIGrid : UIWidgetContainer
 {
-	public enum Arrangement { Horizontal, Vertical, CellSnap }
+	public enum Arrangement { Horizontal, Vertical }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
 	public float cellWidth = 200f;

@@ -85,10 +85,6 @@ public abstract class UITweener : MonoBehaviour
 		else OnUpdate(mFactor, false);
 	}
 
-	public void PlayForward() { Play(true); }
-
-	public void PlayReverse() { Play(false); }
-
 	public void Play(bool forward)
 	{
 		mAmountPerDelta = Mathf.Abs(amountPerDelta);

@@ -15,7 +15,7 @@ public class UIDrawCall : MonoBehaviour
 
 public class UIWidget : UIRect
 {
-	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum Pivot { TopLeft, Top, Left, Center, Right, Bottom }
 
 	public Color color = Color.white;
 	public Pivot pivot = Pivot.Center;
@@ -34,7 +34,7 @@ public class UIWidget : UIRect
 	// NGUI 3 keeps this only for old callers: always one.
 	public Vector2 relativeSize { get { return Vector2.one; } }
 
-	public virtual Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
+	public Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
 
 	public void SetDimensions(int w, int h)
 	{
@@ -45,8 +45,8 @@ public class UIWidget : UIRect
 
 public class UIBasicSprite : UIWidget
 {
-	public enum Type { Simple, Sliced, Tiled, Filled, Advanced }
-	public enum FillDirection { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+	public enum Type { Simple }
+	public enum FillDirection { Radial360 }
 
 	public Type type = Type.Simple;
 	public FillDirection fillDirection = FillDirection.Radial360;
@@ -60,19 +60,13 @@ public class UISprite : UIBasicSprite
 {
 	public UIAtlas atlas;
 	public string spriteName;
-
-	public override Texture mainTexture
-	{
-		get { return atlas != null ? atlas.texture : null; }
-		set { }
-	}
 }
 
 public class UITexture : UIBasicSprite { }
 
 public class UILabel : UIWidget
 {
-	public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
+	public enum Overflow { ShrinkContent, ResizeFreely }
 
 	public string text = "";
 	public UIFont bitmapFont;

@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
-using UnityEngine;
 
 public class NIAPResult
 {
@@ -71,9 +70,7 @@ public class NIAPNativeExtension
 
 	public void initialize(string publicKey)
 	{
-		GameObject go = GameObject.Find("BillingManager");
-		if (go != null)
-			go.SendMessage("InitializeCallback_Naver", "onSuccess", SendMessageOptions.DontRequireReceiver);
+		AndroidPlatform.Activity.Send("BillingManager", "InitializeCallback_Naver", "onSuccess");
 	}
 
 	public void getProductDetails(List<string> lstProductCode, Action<NIAPResult> onSuccess, Action<NIAPResultError> onError)

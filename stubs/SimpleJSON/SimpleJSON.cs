@@ -13,25 +13,19 @@ namespace SimpleJSON
 
 	public class JSONNode
 	{
-		public virtual JSONNode this[int aIndex] { get { return new JSONLazy(); } set { } }
-		public virtual JSONNode this[string aKey] { get { return new JSONLazy(); } set { } }
-		public virtual string Value { get { return ""; } set { } }
+		public virtual JSONNode this[int aIndex] { get { return new JSONLazy(); } }
+		public virtual JSONNode this[string aKey] { get { return new JSONLazy(); } }
+		public virtual string Value { get { return ""; } }
 		public virtual int Count { get { return 0; } }
-		public virtual IEnumerable<JSONNode> Children { get { yield break; } }
 		public virtual List<string> Keys() { return new List<string>(); }
 
 		public virtual void Add(string aKey, JSONNode aItem) { }
 		public virtual void Add(JSONNode aItem) { Add("", aItem); }
-		public virtual JSONNode Remove(string aKey) { return null; }
-
-		public JSONArray AsArray { get { return this as JSONArray; } }
-		public JSONClass AsObject { get { return this as JSONClass; } }
 
 		public override string ToString() { return Value; }
 
 		internal virtual void Write(StringBuilder sb) { sb.Append('"').Append(Escape(Value)).Append('"'); }
 
-		public static implicit operator JSONNode(string s) { return new JSONData(s); }
 		public static implicit operator string(JSONNode d) { return (d == null) ? null : d.Value; }
 
 		static bool IsNullish(object o) { return ReferenceEquals(o, null) || o is JSONLazy; }
@@ -167,13 +161,9 @@ namespace SimpleJSON
 		public override JSONNode this[int aIndex]
 		{
 			get { return (aIndex < 0 || aIndex >= m_List.Count) ? new JSONLazy() : m_List[aIndex]; }
-			set { if (aIndex < 0 || aIndex >= m_List.Count) m_List.Add(value); else m_List[aIndex] = value; }
 		}
-		public override JSONNode this[string aKey] { get { return new JSONLazy(); } set { m_List.Add(value); } }
 		public override int Count { get { return m_List.Count; } }
-		public override IEnumerable<JSONNode> Children { get { return m_List; } }
 		public override void Add(string aKey, JSONNode aItem) { m_List.Add(aItem); }
-		public IEnumerator<JSONNode> GetEnumerator() { return m_List.GetEnumerator(); }
 
 		public override string ToString() { StringBuilder sb = new StringBuilder(); Write(sb); return sb.ToString(); }
 
@@ -197,35 +187,19 @@ namespace SimpleJSON
 		public override JSONNode this[string aKey]
 		{
 			get { JSONNode n; return m_Dict.TryGetValue(aKey, out n) ? n : new JSONLazy(); }
-			set { Add(aKey, value); }
 		}
 		public override JSONNode this[int aIndex]
 		{
 			get { return (aIndex < 0 || aIndex >= m_Order.Count) ? new JSONLazy() : m_Dict[m_Order[aIndex]]; }
-			set { if (aIndex >= 0 && aIndex < m_Order.Count) m_Dict[m_Order[aIndex]] = value; }
 		}
 		public override int Count { get { return m_Order.Count; } }
 		public override List<string> Keys() { return new List<string>(m_Order); }
-
-		public override IEnumerable<JSONNode> Children
-		{
-			get { foreach (string k in m_Order) yield return m_Dict[k]; }
-		}
 
 		public override void Add(string aKey, JSONNode aItem)
 		{
 			if (aKey == null) aKey = "";
 			if (!m_Dict.ContainsKey(aKey)) m_Order.Add(aKey);
 			m_Dict[aKey] = aItem;
-		}
-
-		public override JSONNode Remove(string aKey)
-		{
-			JSONNode n;
-			if (!m_Dict.TryGetValue(aKey, out n)) return null;
-			m_Dict.Remove(aKey);
-			m_Order.Remove(aKey);
-			return n;
 		}
 
 		public override string ToString() { StringBuilder sb = new StringBuilder(); Write(sb); return sb.ToString(); }
@@ -252,7 +226,7 @@ namespace SimpleJSON
 		public JSONData(string aData) : this(aData, true) { }
 		internal JSONData(string aData, bool quoted) { m_Data = aData; m_Quoted = quoted; }
 
-		public override string Value { get { return m_Data; } set { m_Data = value; m_Quoted = true; } }
+		public override string Value { get { return m_Data; } }
 
 		internal override void Write(StringBuilder sb)
 		{
@@ -264,7 +238,7 @@ namespace SimpleJSON
 	// What a missing key or index reads as: compares equal to null.
 	internal class JSONLazy : JSONNode
 	{
-		public override string Value { get { return null; } set { } }
+		public override string Value { get { return null; } }
 		internal override void Write(StringBuilder sb) { sb.Append("null"); }
 	}
 }

@@ -477,6 +477,8 @@ namespace UnityEngine
                     }
                     for (int i = 1; i < tok.Length; i++)
                     {
+                        // "inactive": the object starts inactive, as saved in the scene or prefab;
+                        if (tok[i] == "inactive") { t.gameObject.m_activeSelf = false; continue; }
                         // "Type" adds the component; "Type.field=value" also sets one of its plain fields or properties;
                         // "Type.field=@path" links it to the view's object at path (its GameObject, Transform or component of the field's type).
                         int eq = tok[i].IndexOf('='), dot = eq < 0 ? -1 : tok[i].LastIndexOf('.', eq);
