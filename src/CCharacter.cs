@@ -499,6 +499,9 @@ public class CCharacter
 		CCharacterControl pCharacterControl = CharacterControl();
 		pPlayerInfo.sCharacterInfo = sCharacterInfo;
 		pPlayerInfo.sSkin = sSkin;
+		pPlayerInfo.fSearchRange = sCharacterInfo.sStatus.fSearchRange;
+		pPlayerInfo.fAutoRange = sCharacterInfo.sStatus.fAutoRange;
+		pPlayerInfo.fAvoidCoolTime = sCharacterInfo.sStatus.fAvoidCoolTime;
 
 		int iStatLevel = bIncludeLevel ? (iLevel > 0 ? iLevel : 1) : 1;
 		BigInteger biPrevMaxHP = pPlayerInfo.biMaxHP;

@@ -402,7 +402,7 @@ public class CTutorialControl : CControl {
     public int CheckTutorialEvent(bool bCheck = false) {
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
         for (stTutorial.e_Type eType = stTutorial.e_Type.none; eType < stTutorial.e_Type.max; eType++) {
-            int iOrderKey = pUserInfo.lstTutorial[eType].Select(i => m_dicTutorial[i].iOrder).DefaultIfEmpty(0).Max();
+            int iOrderKey = pUserInfo.lstTutorial[eType].Select(i => GetTutorial(i).iOrder).DefaultIfEmpty(0).Max();
             int iFind = CheckTutorialEventDetail(bCheck, iOrderKey, m_dicOrderTutorial[eType], pUserInfo.lstTutorial[eType]);
             if (iFind != 0)
                 return iFind;
