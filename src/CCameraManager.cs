@@ -1399,8 +1399,6 @@ public Camera camMain
     /// </summary>
     public void AddReserveBossAppear(CUnit pUnit)
     {
-        if (pUnit == null)
-            return;
         m_queueReserveBossApear.Enqueue(pUnit.iIndex);
     }
 }

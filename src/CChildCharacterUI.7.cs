@@ -375,7 +375,7 @@ public partial class CChildCharacterUI : CChildUI
     }
 
     /// <summary>
-    /// Upgrades the given part when the tab is upgrade, and smelts it otherwise. Returns
+    /// Upgrades the given part when the tab is equipment_upgrade, and smelts it otherwise. Returns
     /// false, changing nothing, when there is no upgrade record, the level is already at the
     /// maximum, or materials are short.
     /// </summary>

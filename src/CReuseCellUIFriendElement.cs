@@ -84,16 +84,16 @@ public class CReuseCellUIFriendElement : UIReuseScrollViewCell
     pUi.ActiveUI(pUi.SbString((object) "Btt_friend_invite_ok", (object) this.GetIndex()), !remove && data.eType == cFriend.e_Type.response);
     pUi.ActiveUI(pUi.SbString((object) "Btt_friend_invite_cancel", (object) this.GetIndex()), !remove && (data.eType == cFriend.e_Type.invite || data.eType == cFriend.e_Type.response));
     pUi.ActiveUI(pUi.SbString((object) "Btt_friend_remove_ok", (object) this.GetIndex()), remove && data.eType == cFriend.e_Type.friend);
-    pUi.EditButtonLinkScript(pUi.SbString((object) "Btt_friend_invite_ok", (object) this.GetIndex()), CSingletonMono<CChildFriendUI>.Instance, UIButtonMessage.Trigger.OnClick);
+    pUi.EditButtonLinkScript(pUi.SbString((object) "Btt_friend_invite_ok", (object) this.GetIndex()), (object) CSingletonMono<CChildFriendUI>.Instance, UIButtonMessage.Trigger.OnClick);
     pUi.EditButtonLinkFunction(pUi.SbString((object) "Btt_friend_invite_ok", (object) this.GetIndex()), "EH_btn_friend_invite_ok", UIButtonMessage.Trigger.OnClick);
     pUi.SetUIData(pUi.SbString((object) "Btt_friend_invite_ok", (object) this.GetIndex()), (object) data, UIButtonMessage.Trigger.OnClick);
-    pUi.EditButtonLinkScript(pUi.SbString((object) "Btt_friend_invite_cancel", (object) this.GetIndex()), CSingletonMono<CChildFriendUI>.Instance, UIButtonMessage.Trigger.OnClick);
+    pUi.EditButtonLinkScript(pUi.SbString((object) "Btt_friend_invite_cancel", (object) this.GetIndex()), (object) CSingletonMono<CChildFriendUI>.Instance, UIButtonMessage.Trigger.OnClick);
     pUi.EditButtonLinkFunction(pUi.SbString((object) "Btt_friend_invite_cancel", (object) this.GetIndex()), "EH_btn_friend_invite_cancel", UIButtonMessage.Trigger.OnClick);
     pUi.SetUIData(pUi.SbString((object) "Btt_friend_invite_cancel", (object) this.GetIndex()), (object) data, UIButtonMessage.Trigger.OnClick);
-    pUi.EditButtonLinkScript(pUi.SbString((object) "Btt_friend_remove_ok", (object) this.GetIndex()), CSingletonMono<CChildFriendUI>.Instance, UIButtonMessage.Trigger.OnClick);
+    pUi.EditButtonLinkScript(pUi.SbString((object) "Btt_friend_remove_ok", (object) this.GetIndex()), (object) CSingletonMono<CChildFriendUI>.Instance, UIButtonMessage.Trigger.OnClick);
     pUi.EditButtonLinkFunction(pUi.SbString((object) "Btt_friend_remove_ok", (object) this.GetIndex()), "EH_btn_friend_remove_ok", UIButtonMessage.Trigger.OnClick);
     pUi.SetUIData(pUi.SbString((object) "Btt_friend_remove_ok", (object) this.GetIndex()), (object) data, UIButtonMessage.Trigger.OnClick);
-    pUi.EditButtonLinkScript(pUi.SbString((object) "Btt_friend_message", (object) this.GetIndex()), CSingletonMono<CChildFriendUI>.Instance, UIButtonMessage.Trigger.OnClick);
+    pUi.EditButtonLinkScript(pUi.SbString((object) "Btt_friend_message", (object) this.GetIndex()), (object) CSingletonMono<CChildFriendUI>.Instance, UIButtonMessage.Trigger.OnClick);
     pUi.EditButtonLinkFunction(pUi.SbString((object) "Btt_friend_message", (object) this.GetIndex()), "EH_btn_friend_message", UIButtonMessage.Trigger.OnClick);
     pUi.SetUIData(pUi.SbString((object) "Btt_friend_message", (object) this.GetIndex()), (object) data, UIButtonMessage.Trigger.OnClick);
     // Messaging needs an online connected friend, but unread chat still enables it so the messages

@@ -60,7 +60,7 @@ public class CReuseCellUIFriendRecommendElement : UIReuseScrollViewCell
         pUi.EditUILabelText(pUi.SbString((object) "txt_friend_recommend_num", (object) this.GetIndex()), 32100087);
       pUi.SetColor(pUi.SbString((object) "txt_friend_recommend_num", (object) this.GetIndex()), Color.white);
     }
-    pUi.EditButtonLinkScript(pUi.SbString((object) "Btt_friend_recommend_search_ok", (object) this.GetIndex()), CSingletonMono<CChildFriendUI>.Instance, UIButtonMessage.Trigger.OnClick);
+    pUi.EditButtonLinkScript(pUi.SbString((object) "Btt_friend_recommend_search_ok", (object) this.GetIndex()), (object) CSingletonMono<CChildFriendUI>.Instance, UIButtonMessage.Trigger.OnClick);
     pUi.EditButtonLinkFunction(pUi.SbString((object) "Btt_friend_recommend_search_ok", (object) this.GetIndex()), "EH_btn_friend_recommend_search_ok", UIButtonMessage.Trigger.OnClick);
     pUi.SetUIData(pUi.SbString((object) "Btt_friend_recommend_search_ok", (object) this.GetIndex()), (object) data, UIButtonMessage.Trigger.OnClick);
     // Only the colour of the message button is set here; it gets no click handler or enabled state

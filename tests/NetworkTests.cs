@@ -310,8 +310,10 @@ public class NetworkTests : IDisposable
 		Start();
 		User.iTotalMaxStage = 321;
 		var pRank = CSingletonMono<StageRankManager>.newInstance;
+		// Other tests' records count too: wait for this one, or the ranking may be asked before it lands.
+		int iSet = StandInServers.Count("stagerankset");
 		pRank.SendStageResult(COptionControl.e_RankType.stage, 0, 0);
-		Assert.True(Until(() => StandInServers.Count("stagerankset") > 0 && Server.dicStageRank.Count > 0));
+		Assert.True(Until(() => StandInServers.Count("stagerankset") > iSet && Server.dicStageRank.Count > 0));
 		Open<CChildStageRankUI>(CChildUI.EChildID.stageRank);
 		Assert.True(Until(() => pRank.GetList().Any(r => r.lUserSeq == Seq && r.lValue == 321)));
 		Assert.Equal(321, pRank.GetUser().lValue);

@@ -6,7 +6,6 @@ public class EventDelegate
 	public delegate void Callback();
 
 	Callback mCallback;
-	public bool oneShot = false;
 
 	public EventDelegate(Callback call) { mCallback = call; }
 
@@ -30,12 +29,7 @@ public class EventDelegate
 	public static void Execute(List<EventDelegate> list)
 	{
 		if (list == null) return;
-		for (int i = 0; i < list.Count; )
-		{
-			EventDelegate del = list[i];
-			del.Execute();
-			if (i < list.Count && list[i] == del && del.oneShot) list.RemoveAt(i);
-			else ++i;
-		}
+		for (int i = 0; i < list.Count; ++i)
+			list[i].Execute();
 	}
 }

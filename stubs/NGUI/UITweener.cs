@@ -12,7 +12,6 @@ public abstract class UITweener : MonoBehaviour
 	public Style style = Style.Once;
 	public float delay = 0f;
 	public float duration = 1f;
-	public bool ignoreTimeScale = true;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	bool mStarted = false;
@@ -38,8 +37,9 @@ public abstract class UITweener : MonoBehaviour
 
 	protected void Update()
 	{
-		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		float time = ignoreTimeScale ? Time.unscaledTime : Time.time;
+		// NGUI's default: tweens ignore the time scale.
+		float delta = Time.unscaledDeltaTime;
+		float time = Time.unscaledTime;
 
 		if (!mStarted)
 		{

@@ -5,11 +5,9 @@ namespace NetworkLibrary
 	{
 		// Whether stage content is limited to what the player owns (CChildCharacterUI then lists
 		// only owned pets and characters as selectable slots). On in this build.
-		public static bool bForbiddenStage = true;
-
 		public static bool GetForbiddenStage()
 		{
-			return bForbiddenStage;
+			return true;
 		}
 	}
 }
