@@ -202,8 +202,6 @@ public class CChildPackageAdsUI : CChildUI
 
 		// @@ 상품 정보
 		CShopControl cShopControl = (CShopControl)CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_SHOP_CONTROL );
-		// GetShopCash returns a value, so the nullable always holds one here and .Value is read
-		// directly.
 		stShopPrice sShopPrice = null;
 		
 		// 상품1

@@ -253,7 +253,7 @@ public class CChildSelectServerUI : CChildUI {
 		SelectServerManager pSelectServerManager = SelectServerManager.newInstance;
 		pSelectServerManager.SelectServerOK(m_iServerIndex);
 
-		CSingleton<CFileControl>.Instance.SaveAccount();
+		CFileControl.Instance.SaveAccount();
 
 		if (CPatchUI.Instance != null)
 		{
@@ -268,7 +268,7 @@ public class CChildSelectServerUI : CChildUI {
 		if( pChildUI != null )
 		{
 			( ( CChildOptionUI )pChildUI ).ResetServerLabel();
-			CSingleton<CFileControl>.Instance.ChangeServerProcess();
+			CFileControl.Instance.ChangeServerProcess();
 			stServerInfo sServerInfo = pSelectServerManager.GetServerInfo(m_iServerIndex);
 			CLanguageControl pText = (CLanguageControl)CClient.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 			CGlobalUI.Instance.NGUIPopupSetOk(pText.GetText(32000003).Replace("[value]", pText.GetText(sServerInfo.iNameCode)), null, "EH_btn_GoTitle", pText.pUI);

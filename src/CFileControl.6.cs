@@ -41,7 +41,7 @@ public partial class CFileControl : CComponent
         if (CSingleton<CClient>.Instance.pUser.pUserInfo == null)
             return;
 
-        CGamePlayUI gamePlayui = CSingletonMono<CGamePlayUI>.Instance;
+        CGamePlayUI gamePlayui = CGamePlayUI.Instance;
         if (gamePlayui != null)
         {
             // No save is written while the game screen reports an application pause.

@@ -2457,7 +2457,7 @@ public class CItemControl : CControl
         if (m_dicEquipMaterial.ContainsKey(strKey))
         {
             sLevel -= 1;
-            if (sLevel < m_dicEquipMaterial[strKey].Count)
+            if (sLevel >= 0 && sLevel < m_dicEquipMaterial[strKey].Count)
             {
                 return m_dicEquipMaterial[strKey][sLevel].value;
             }

@@ -124,9 +124,6 @@ public class CTriggerMonsterDieEvent : CTrigger
 	}
 	public override void OnDestroy() 
 	{
-		// Removed with its unit before it started (a preloaded boss): there is no death to run.
-		if (m_pUnit == null)
-			return;
 		CUnitManager pUnitMgr = (CUnitManager)Manager(CManager.EManagerID.MI_UNIT_MANAGER);
 		CUIManager pUIMgr = (CUIManager) Manager(CManager.EManagerID.MI_UI_MANAGER);
 

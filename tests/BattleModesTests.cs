@@ -11,12 +11,7 @@ public class BattleModesTests : IDisposable
 	static T Manager<T>(CManager.EManagerID e) where T : CManager => (T)CManager.Manager(e);
 	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
 
-	static bool Until(Func<bool> done, int iFrames = 1800)
-	{
-		for (int i = 0; i < iFrames && !done(); ++i)
-			GameHost.Frames(1);
-		return done();
-	}
+	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
 
 	static void Boot()
 	{

@@ -21,17 +21,13 @@ public class BattleTests : IDisposable
 
 	// Steps frames until done; the once-a-session popups that halt the main field (the notice, the
 	// daily check-in) are closed as a player would.
-	static bool Until(Func<bool> done, int iFrames = 1800)
+	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () =>
 	{
-		for (int i = 0; i < iFrames && !done(); ++i)
-		{
-			foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily" })
-				if (GameHost.FindActive(strButton) != null)
-					GameHost.Run("click " + strButton);
-			GameHost.Frames(1);
-		}
-		return done();
-	}
+		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily" })
+			if (GameHost.FindActive(strButton) != null)
+				GameHost.Run("click " + strButton);
+		GameHost.Frames(1);
+	});
 
 	// Title -> Play -> skip the opening -> Loading -> the main field (map 1010), until it plays.
 	static void Play()

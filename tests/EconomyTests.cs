@@ -13,12 +13,7 @@ public class EconomyTests
 	static CUI UI => Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
 	static string s_strDir;
 
-	static bool Until(Func<bool> done, int iFrames = 600)
-	{
-		for (int i = 0; i < iFrames && !done(); ++i)
-			GameHost.Frames(1);
-		return done();
-	}
+	static bool Until(Func<bool> done, int iFrames = 600) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
 
 	// The game from the start: the title loads (tables, save, the title's checks), Play logs in
 	// and leads through the opening to the lobby (the GamePlay scene), whose CUI opens the panels.

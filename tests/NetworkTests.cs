@@ -16,15 +16,11 @@ public class NetworkTests : IDisposable
 	static GuildManager Guild => CSingletonMono<GuildManager>.newInstance;
 	static ServerState Server => StandInServers.State;
 
-	static bool Until(Func<bool> done, int iFrames = 900)
+	static bool Until(Func<bool> done, int iFrames = 900) => Wait.Until(done, iFrames, () =>
 	{
-		for (int i = 0; i < iFrames && !done(); ++i)
-		{
-			GameHost.Frames(1);
-			s_peer?.Process();
-		}
-		return done();
-	}
+		GameHost.Frames(1);
+		s_peer?.Process();
+	});
 
 	// A fresh player at the title, logged in to the web server and to chat.
 	static void Start(string strDevice = null)

@@ -26,12 +26,7 @@ public class PlatformTests : IDisposable
 		IgaworksUnityAOS.IgaworksUnityPluginAOS.Coupon.bDialogShown = false;
 	}
 
-	static bool Until(Func<bool> done, int iFrames = 600)
-	{
-		for (int i = 0; i < iFrames && !done(); ++i)
-			GameHost.Frames(1);
-		return done();
-	}
+	static bool Until(Func<bool> done, int iFrames = 600) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
 
 	// A loaded game whose login is through (the server's user info, diamonds included, is in).
 	static void Lobby()

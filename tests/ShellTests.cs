@@ -17,12 +17,7 @@ public class ShellTests : IDisposable
 	static void Start(string strScene = "Title") =>
 		GameHost.Start(Path.Combine(Path.GetTempPath(), "shelltests", Guid.NewGuid().ToString("N")), strScene);
 
-	static bool Until(Func<bool> done, int iFrames = 900)
-	{
-		for (int i = 0; i < iFrames && !done(); ++i)
-			GameHost.Frames(1);
-		return done();
-	}
+	static bool Until(Func<bool> done, int iFrames = 900) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
 
 	static void Boot()
 	{

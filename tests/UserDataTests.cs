@@ -31,6 +31,7 @@ public class UserDataTests
 	static void PlayAndSave(string strFolder, string strDeviceID = null)
 	{
 		Run(strFolder);
+		Wait.Until(() => GameHost.FindActive("Btt_play") != null, 0, () => GameHost.Frames(1));	// after the login's answer
 		GameHost.Run("click Btt_play");
 		for (int i = 0; i < 300 && GameHost.Scene == "Title"; ++i)
 			GameHost.Frames(1);
