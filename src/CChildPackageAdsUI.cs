@@ -202,7 +202,7 @@ public class CChildPackageAdsUI : CChildUI
 
 		// @@ 상품 정보
 		CShopControl cShopControl = (CShopControl)CSingleton<CClient>.Instance.Control( CControl.EControlID.CI_SHOP_CONTROL );
-		stShopPrice sShopPrice = null;
+		stShopPrice? sShopPrice = null;
 		
 		// 상품1
 		sShopPrice = cShopControl.GetShopCash( cEventData.iShopItem );
