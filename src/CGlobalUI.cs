@@ -1598,7 +1598,7 @@ public class CGlobalUI
 
     public bool bLowFPSLoading = false;
 
-    public string m_strDeviceID = string.Empty;
+    public string m_strDeviceID = SystemInfo.deviceUniqueIdentifier;
 	public int m_iNewRaidVersion = 1;
     public bool m_bLoggerInfo = false;
     public int m_iLoggerResultCode = 0;

@@ -96,6 +96,9 @@ public class BattleModesTests : IDisposable
 		CSingleton<CGlobalUI>.Instance.iReserveReturn = 40;
 		int iSent = StandInServers.Count("userrecord");
 		ComeBackAfterTwoHours();
+		// The field holds still from here on, so that the stage read below is the one the return set
+		// (left running, it may win stage 1 before the server's answers are in).
+		Time.timeScale = 0f;
 		Assert.True(Until(() => StandInServers.Count("userrecord") == iSent + 1, 300));
 		GameHost.Frames(60);
 		Assert.Equal(iSent + 1, StandInServers.Count("userrecord"));
