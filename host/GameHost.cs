@@ -76,6 +76,14 @@ public static class GameHost
 		PackTables(Path.Combine(DataRoot, "StreamingAssets"), strStreaming);
 		EngineLoop.SetFolders(RunDir, strStreaming, DataRoot);
 		EngineLoop.SceneBuilder = BuildScene;
+		// In place of the patch scene (not in src): the game servers' list from the HTTP server, and the first one picked.
+		try
+		{
+			SelectServerManager pServers = SelectServerManager.newInstance;
+			pServers.SetServerInfo(new System.Net.Http.HttpClient().GetStringAsync(CDefine.SERVER_URL + "serverlist").Result);
+			pServers.SelectServerOK(pServers.GetServerList()[0].iIndex);
+		}
+		catch (Exception e) { Say("no server list: " + e.Message); }
 		SceneManager.LoadScene(strFirstScene);
 		Frames(1);
 	}

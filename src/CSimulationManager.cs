@@ -249,6 +249,13 @@ public class CSimulationManager : CManager
 			}
         case CState.E_EVENT_STATES.ESTATE_CONTINUE:
             {
+                ((CUnitManager)Manager(CManager.EManagerID.MI_UNIT_MANAGER)).AllMonsterMotionStop();
+                CGamePlayUI pGamePlayUI = ((CUIManager)Manager(CManager.EManagerID.MI_UI_MANAGER)).pGamePlayUI;
+                if (CSingleton<CClient>.Instance.pGameMode.btContinue > 0)
+                    pGamePlayUI.PopupContinue();
+                else
+                    pGamePlayUI.PopupDontContinue();
+                CSingleton<CState>.Instance.ChangeEventState(CState.E_EVENT_STATES.ESTATE_NONE);
                 break;
             }
 		}

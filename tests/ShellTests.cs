@@ -106,6 +106,7 @@ public class ShellTests : IDisposable
 		Boot();
 		UI.AddChildUI(CChildUI.EChildID.option);
 		GameHost.Frames(3);
+		Assert.True(Shows("Btt_server") && Label("Label_current_server").Contains("\n("), GameHost.Screen());
 		GameHost.Run("click BGM_Checkbox02");
 		Assert.Equal(COptionControl.E_SOUND.SOUND_OFF, Option.eSound);
 		Assert.Equal(COptionControl.E_FX.FX_OFF, Option.eFx);

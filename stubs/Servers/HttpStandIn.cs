@@ -1,7 +1,8 @@
 // Stand-in for the game's HTTP server: answers each form `cmd` posted to ACCOUNT_URL (index.php)
 // the way CWebManager.Send reads it (gzip body of row sets of string values, each set one
 // strSection; PDO-ERRORCODE and PDO-DATAROWS headers), the time URLs from the clock (body of
-// servertime.php, DATE header of time1..3), and files under cdn/ from the folder GAME_CDN_DIR.
+// servertime.php, DATE header of time1..3), the list of game servers (serverlist), and files under
+// cdn/ from the folder GAME_CDN_DIR.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +16,7 @@ public partial class HttpStandIn
 {
 	readonly ServerState m_state;
 	readonly HttpListener m_listener = new HttpListener();
+	readonly string m_strUrl;
 	Thread m_thread;
 
 	/// <summary>One answer: its row sets, each a list of rows (field name to string value).</summary>
@@ -57,7 +59,7 @@ public partial class HttpStandIn
 	public HttpStandIn(ServerState state, string strHost, int iPort)
 	{
 		m_state = state;
-		m_listener.Prefixes.Add("http://" + strHost + ":" + iPort + "/");
+		m_listener.Prefixes.Add(m_strUrl = "http://" + strHost + ":" + iPort + "/");
 		InitCommands();
 	}
 
@@ -92,7 +94,7 @@ public partial class HttpStandIn
 		{
 			HttpListenerResponse res = context.Response;
 			string strPath = context.Request.Url.AbsolutePath.Trim('/');
-			res.Headers["Date"] = DateTime.UtcNow.ToString("r");
+			res.Headers["Date"] = (DateTime.UtcNow + StandInServers.TestClockShift).ToString("r");
 			lock (m_state.Lock)
 				m_state.Asked("/" + strPath);
 			if (strPath.StartsWith("cdn"))
@@ -100,14 +102,24 @@ public partial class HttpStandIn
 				ServeFile(res, strPath.Substring(3).TrimStart('/'));
 				return;
 			}
+			if (strPath == "serverlist")
+			{
+				// The list of game servers that the patch scene reads: both are served here, each with its own save file.
+				Reply list = new Reply();
+				for (int i = 1; i <= 2; ++i)
+					list.Row("strSection", "SERVER_INFO", "iIndex", i, "btDefault", i, "bActive", 1, "strName", "Server " + i, "iNameCode", 0, "btOrder", i,
+						"strAddress", m_strUrl + "index.php", "strSaveFile", i == 1 ? "link" : "link" + i, "strSaveFileRetail", i == 1 ? "link" : "link" + i, "strCountry", string.Empty);
+				Write(res, Encoding.UTF8.GetBytes(ToJson(list)), list.Rows());
+				return;
+			}
 			if (strPath.StartsWith("servertime"))
 			{
-				Write(res, Gzip(Encoding.ASCII.GetBytes(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"))), 1);
+				Write(res, Gzip(Encoding.ASCII.GetBytes((DateTime.Now + StandInServers.TestClockShift).ToString("yyyy-MM-dd HH:mm:ss"))), 1);
 				return;
 			}
 			if (strPath.StartsWith("time"))
 			{
-				Write(res, Gzip(Encoding.ASCII.GetBytes(DateTime.UtcNow.ToString("r"))), 1);
+				Write(res, Gzip(Encoding.ASCII.GetBytes((DateTime.UtcNow + StandInServers.TestClockShift).ToString("r"))), 1);
 				return;
 			}
 
