@@ -64,6 +64,9 @@ public class LoginManager : CSingletonMono<LoginManager>
 	public void onInitGooglePlayComplete(bool bSuccess)
 	{
 		m_bGoogleLogin = bSuccess;
+		// Signed in, the account is a Google one (the options' logout sets it back to none).
+		if (bSuccess)
+			CSingleton<CFileControl>.Instance.eLoginType = CFileControl.e_LoginType.google;
 		bool bCloud = m_bCloudAfterLogin;
 		m_bCloudAfterLogin = false;
 		if (bCloud == false)

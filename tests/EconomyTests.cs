@@ -6,8 +6,10 @@ using Xunit;
 
 // The economy jobs (M3-M25), played through the game's own panels from a loaded game:
 // each panel is opened as the lobby opens it (CUI.AddChildUI) and driven by typed clicks.
-public class EconomyTests
+public class EconomyTests : IDisposable
 {
+	public void Dispose() { StandInServers.TestClockShift = TimeSpan.Zero; }
+
 	static CClient Client => CSingleton<CClient>.Instance;
 	static CUserInfo User => Client.pUser.pUserInfo;
 	static CUI UI => Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
@@ -231,6 +233,15 @@ public class EconomyTests
 		Assert.Equal(iCash + 20, User.GetCash());
 		Assert.True(User.QuestProcessInfo(5).bReward);
 		Assert.Equal(iCash + 20, Saved(() => User.GetCash()));
+	}
+
+	[Fact] // M10: once signed in to Google Play, the refresh unlocks the hunter-rank achievement that is reached
+	public void Achievements_SignedInReportsTheReachedRank()
+	{
+		Lobby();
+		User.sHunterRank = 10;
+		AndroidManager.Instance.ResultSetGoogleApiClientLogin("hunter@example.com|g1");	// the sign-in service: signed in
+		Assert.True(Until(() => AndroidPlatform.Activity.Achievements.Contains("achieve_hunter_rank_10")));
 	}
 
 	[Fact] // M11: today's newbie reward is mailed once and its slot marked claimed
@@ -511,5 +522,93 @@ public class EconomyTests
 		Assert.True(Until(() => User.iReturnCount == 1, 300));
 		Assert.Equal((0, 0), (User.GetItemCount(899978), CSingleton<CGlobalUI>.Instance.iReserveReturn));
 		Assert.Equal(1, User.iNowStage);
+	}
+
+	// The lobby at an hour of today's server time (the chance games open in the hours 10-22).
+	static void LobbyAt(int iHour)
+	{
+		StandInServers.TestClockShift = DateTime.Now.Date.AddHours(iHour) - DateTime.Now;
+		Lobby();
+	}
+
+	// Today's chance game set to one game and its preset prize, then its panel opened from the lobby.
+	static cShopTab Accident(byte btGame, int iPrize)
+	{
+		cShopTab tab = User.GetCurrentAccidentEvent();
+		(tab.btSlot, tab.iItemCount, tab.iItemIndex) = (btGame, iPrize, 0);
+		if (UI.GetChildUI(CChildUI.EChildID.eventAccident) != null)
+			Click("Btt_close_total");
+		UI.EH_btn_GoEventAccidentUI();
+		GameHost.Frames(5);
+		return tab;
+	}
+
+	static int Mails(int iItem, string strCount) => User.GetMail(true).FindAll(m => m.iItemIndex == iItem && m.iItemCount.ToString() == strCount).Count;
+
+	[Fact] // M13: rock-paper-scissors (replayed on a draw), the roulette and the select box each mail their preset prize, once a day
+	public void ChanceEvents_PayThePresetPrizeOnceADay()
+	{
+		LobbyAt(5);   // before the games open
+		var daily = (CDailyControl)Client.Control(CControl.EControlID.CI_DAILY_CONTROL);
+		Assert.False(daily.GetTotalEventList().ContainsKey(CGlobalUI.e_EventTab.accident));
+		Assert.Null(User.GetCurrentAccidentEvent());
+
+		LobbyAt(12);
+		daily = (CDailyControl)Client.Control(CControl.EControlID.CI_DAILY_CONTROL);
+		Assert.True(daily.GetTotalEventList().ContainsKey(CGlobalUI.e_EventTab.accident));
+		cShopTab tab = Accident(0, 2);   // rock-paper-scissors, prize row 2: 30 ruby
+		for (int i = 0; i < 20 && tab.iItemIndex == 0; ++i)
+		{
+			Click("Btt_start_accident0_total");
+			Click("Btt_rock_accident0_total");
+			Until(() => tab.iItemIndex != 0 || GameHost.FindActive("Btt_start_accident0_total") != null, 30);   // a draw: the start button is back after 0.2 s
+		}
+		Assert.Equal((1, 1), (tab.iItemIndex, Mails(899999, "30")));
+		Assert.False(daily.GetTotalEventList().ContainsKey(CGlobalUI.e_EventTab.accident));   // its tab leaves the lobby
+		Accident(2, 1);   // even re-armed the same day, a second prize is not mailed (the mail's day key)
+		Click("Btt_start_accident2_total");
+		GameHost.Frames(60);
+		Click("Btt_accident2_item0_total");
+		Assert.Equal((1, 0), (tab.iItemIndex, Mails(899999, "10")));
+
+		LobbyAt(12);
+		tab = Accident(1, 3);   // the roulette, prize row 3: 1000 gold
+		Click("Btt_start_accident1_total");
+		Assert.True(Until(() => tab.iItemIndex != 0, 600));
+		Assert.Equal((1, 1), (tab.iItemIndex, Mails(899998, "1000")));
+
+		LobbyAt(12);
+		tab = Accident(2, 1);   // the select box, prize row 1: 10 ruby, whichever box is picked
+		Click("Btt_start_accident2_total");
+		GameHost.Frames(60);   // the boxes shuffle for 1.2 s
+		Click("Btt_accident2_item2_total");
+		Assert.Equal((1, 1), (tab.iItemIndex, Mails(899999, "10")));
+		Assert.Equal(1, Saved(() => Mails(899999, "10")));
+	}
+
+	[Fact] // M13: a return earns a dice roll; the roll moves the token and mails the reward of the square it lands on
+	public void Dice_ReturnEarnsARollThatPaysTheSquare()
+	{
+		Lobby();
+		UI.EH_btn_GoEventDiceUI();
+		GameHost.Frames(5);
+		cEvent dice = ((CItemControl)Client.Control(CControl.EControlID.CI_ITEM_CONTROL)).GetEvent(cEvent.e_Type.dice);
+		Func<cShopTab> board = () => User.GetDiceResultShopTab(dice);
+		Assert.False(GameHost.FindActive("btt_event_dice_mission_go_total").GetComponent<UIButton>().isEnabled);   // no roll yet
+		UI.DestroyChildUI(CChildUI.EChildID.eventDice);
+
+		ReturnFromStage60();
+		UI.EH_btn_GoEventDiceUI();
+		GameHost.Frames(5);
+		Click("btt_event_dice_mission_go_total");
+		Assert.True(Until(() => board().iItemIndex != 0, 300));
+		int iSquare = board().iItemIndex;
+		Assert.InRange(iSquare, 1, 6);
+		Assert.Equal(1, board().iItemCount);   // rolls used
+		cEvent.cEventItem square = dice.lstEventItem.Find(e => e.btType == 1 && e.iPrice == iSquare);
+		stMailInfo mail = User.GetMail(true).Find(m => m.iTitle == 32100801);   // the dice reward's mail
+		Assert.Equal((square.iItemIndex, square.iItemCount.ToString()), (mail.iItemIndex, mail.iItemCount.ToString()));
+		Assert.False(GameHost.FindActive("btt_event_dice_mission_go_total").GetComponent<UIButton>().isEnabled);   // the one roll is spent
+		Assert.Equal(iSquare, Saved(() => User.GetDiceResultShopTab(dice).iItemIndex));
 	}
 }

@@ -4,7 +4,7 @@
 // "AndroidManager" / "BillingManager" objects, for this machine: the network is up (the game's
 // servers are on loopback), every permission is granted, nobody is signed in to Google Play, no
 // blocked app runs, and the store answers every purchase unpaid ("failed"; a restore finds
-// nothing: "empty"). Calls with no answer on this machine (alarms, vibration, sharing, FX) do nothing.
+// nothing: "empty"); unlocked achievements are kept. Calls with no answer on this machine (alarms, vibration, sharing, FX) do nothing.
 using UnityEngine;
 
 namespace AndroidPlatform
@@ -16,6 +16,9 @@ namespace AndroidPlatform
 		// Test hook, set by tests only: the purchase text ("purchaseJson|signature") that doPurchase
 		// answers instead of "failed".
 		public static string TestPurchaseResult;
+
+		/// <summary>The achievement IDs unlocked on the device's game service (SetGoogleApiClientAchievements).</summary>
+		public static readonly System.Collections.Generic.List<string> Achievements = new System.Collections.Generic.List<string>();
 
 		public static object Call(string className, string methodName, object[] args)
 		{
@@ -40,6 +43,7 @@ namespace AndroidPlatform
 				case "savedGamesLoad":				Send("AndroidManager", "ResultSetGoogleApiClientLoadFailed", "failed"); break;
 				case "savedGamesUpdate":			Send("AndroidManager", "ResultSetGoogleApiClientSave", "failed"); break;
 				case "doPurchase":					Send("BillingManager", "PurchaseCallback_Google", TestPurchaseResult ?? "failed"); break;
+				case "SetGoogleApiClientAchievements":	if (!Achievements.Contains((string)args[0])) Achievements.Add((string)args[0]); break;
 				case "doCheckPurchase":				Send("BillingManager", "PurchaseCallback_Google", "empty"); break;
 			}
 			return null;

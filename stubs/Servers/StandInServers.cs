@@ -10,6 +10,8 @@ public static class StandInServers
 	public static bool TestBillingPaid;
 	/// <summary>Test hook: the diamond balance a paid billing_diamond answers.</summary>
 	public static int TestDiamondAfter;
+	/// <summary>Test hook: added to the clock that the time replies (the Date header, servertime, time) report.</summary>
+	public static TimeSpan TestClockShift;
 	static ChatStandIn s_chat;
 
 	/// <summary>The shared state (users, guilds, rankings) the servers answer from.</summary>
