@@ -34,10 +34,12 @@ public class CAIManager : CManager
 
     #region 플레이어 스킬
     /// <summary>
-    /// Starts the skill in the unit's slot; with bCheckGage its gauge must be full. False when the
-    /// slot is empty, the skill is already running, has no class or the gauge is not full.
+    /// Starts the skill in the unit's slot; its gauge must be full, whoever asks (a button press, the
+    /// auto play's press of the fury button for the whole team, a die skill). False when the slot
+    /// is empty, the skill is already running, has no class or the gauge is not full. bPress is
+    /// the callers' flag for a press; it changes nothing here.
     /// </summary>
-    public bool CreatePlayerSkill(CUnit pUnit, byte btSlot, float fValue = 0f, bool bCheckGage = true)
+    public bool CreatePlayerSkill(CUnit pUnit, byte btSlot, float fValue = 0f, bool bPress = true)
     {
         if (pUnit == null || pUnit.pPlayerInfo == null)
             return false;
@@ -45,7 +47,7 @@ public class CAIManager : CManager
         CPlayerInfo.cEquipSkill pEquipSkill = pUnit.pPlayerInfo.GetEquipSkillInfo(btSlot);
         if (pEquipSkill == null || pEquipSkill.sSkillInfo == null)
             return false;
-        if (bCheckGage && pEquipSkill.fSkillGage < pEquipSkill.fMaxSkillGage)
+        if (pEquipSkill.fSkillGage < pEquipSkill.fMaxSkillGage)
             return false;
         if (pUnit.pPlayerInfo.GetHavePlayerSkill(pEquipSkill.iIndex) != null)
             return false;

@@ -5,6 +5,7 @@ using SimpleJSON;
 public class CChildChaosMatchUI : CChildUI
 {
 	const string strIndex = "_chaos";
+	const int CHAOS_MAP = 1070002;	// beside the arena's 1070001 and the guild war's 1070000
 
 	public void Start()
 	{
@@ -16,6 +17,8 @@ public class CChildChaosMatchUI : CChildUI
 		}
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_close", strIndex), m_CUI);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_close", strIndex), "RemovePopupUI");
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_PvP_start", strIndex), this);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_PvP_start", strIndex), "EH_btn_GoPlay");
 		CSingletonMono<ChaosRankManager>.newInstance.RequestChaosInfo();
 		ResetDisplay();
 	}
@@ -50,6 +53,16 @@ public class CChildChaosMatchUI : CChildUI
 		ResetDisplayTicket();
 	}
 
+	/// <summary>Start: a ticket and a team are needed; the fight starts after the clock refresh (ResponseGoChaos).</summary>
+	void EH_btn_GoPlay()
+	{
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		if (pUserInfo.pChaosInfo.iPvpCount <= 0)
+			m_CUI.EH_btn_GoChaosTicketUI();
+		else if (pUserInfo.GetTeamCharacterCount(e_TeamType.chaos) > 0 && pUserInfo.pChaosInfo.lEnemySeq > 0)
+			CSingletonMono<CWebManager>.newInstance.ReTimeServerForChaos();
+	}
+
 	/// <summary>After the clock refresh: spends a ticket on the matched opponent (cmd=chaosstart) and loads the fight.</summary>
 	public void ResponseGoChaos()
 	{
@@ -82,6 +95,13 @@ public class CChildChaosMatchUI : CChildUI
 		}
 		if (iResultCode != 1)
 			return;
+		// The fight's sides: both chaos teams as the map's team (chaosBuffer), the opponent playing.
+		CUser pEnemy = ((CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL)).GetUser(pInfo.lEnemySeq);
+		pEnemy.eFriendType = CUser.e_FriendType.play;
+		pEnemy.pUserInfo.GetTeam(e_TeamType.chaosBuffer).Copy(pEnemy.pUserInfo.GetTeam(e_TeamType.chaos));
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		pUserInfo.GetTeam(e_TeamType.chaosBuffer).Copy(pUserInfo.GetTeam(e_TeamType.chaos));
+		CSingleton<CGlobalUI>.Instance.iSelectMap = CSingleton<CClient>.Instance.pGameMode.iSelectMap = CHAOS_MAP;
 		CSingleton<CClient>.Instance.pGameMode.fStartTime = Time.time;
 		CSingleton<CFileControl>.Instance.SaveFile(false);
 		m_CUI.requestNetworkStateLoadScene();

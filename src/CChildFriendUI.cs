@@ -54,6 +54,22 @@ public class CChildFriendUI : CChildUI
 		}
 		m_CUI.EditUILabelText(m_CUI.SbString("txt_friend_list", strIndex), strList);
 		m_CUI.EditUILabelText(m_CUI.SbString("txt_friend_count", strIndex), m_CUI.SbString(pUserInfo.GetFriendTypeCount(cFriend.e_Type.friend)));
+
+		// The recommended players, one cell each (CReuseCellUIFriendRecommendElement).
+		string strGrid = m_CUI.SbString("friend_recommend_grid", strIndex);
+		int iCellCount = m_CUI.GetUIReuseGridCellCount(strGrid);
+		m_CUI.UIReuseGridClearItem(strGrid, false);
+		for (int i = 0; i < pUserInfo.lstRecommend.Count; i++)
+		{
+			m_CUI.UIReuseGridAddItem(strGrid, new CReuseCellData(i, pUserInfo.lstRecommend[i]), false);
+			if (i < iCellCount && m_CUI.GetUI(m_CUI.SbString("friend_recommend_element(Clone)", i)) == null)
+			{
+				UIReuseScrollViewCell pCell = m_CUI.UIReuseGridGetScrollViewCell(strGrid, i);
+				m_CUI.AddDynamicUI(pCell, strGrid, i.ToString());
+				pCell.SetIndex(i.ToString());
+			}
+		}
+		m_CUI.UIReuseGridUpdateAllCellData(strGrid);
 	}
 
 	void EH_btn_remove_mode(object data)
@@ -100,10 +116,10 @@ public class CChildFriendUI : CChildUI
 		m_CUI.EH_btn_GoFriendChat(pFriend);
 	}
 
-	/// <summary>Asks the chat server for the online state of the recommended players.</summary>
+	/// <summary>New recommended players from the web server; the chat server then gives their online state.</summary>
 	void EH_btn_friend_recommend(object data)
 	{
-		GetChatClient().SendC_CS_FRIEND_RECOMMEND();
+		CSingletonMono<ChatManager>.newInstance.RequestFriendRecommend();
 	}
 
 	/// <summary>Sends a friend invite to a recommended player; it shows as sent until answered.</summary>

@@ -28,8 +28,69 @@ public class CChildResultUI : CChildUI
 			CSingleton<CFileControl>.Instance.SaveFile(false, false);
 		}
 
+		if (sMapInfo.eType == stMapInfo.e_Type.chaos)
+			SendChaosResult(bWin);
+		else if (sMapInfo.eType == stMapInfo.e_Type.guild_war)
+			SendGuildWarResult(bWin);
+		else if (sMapInfo.eType == stMapInfo.e_Type.guild_coop)
+			SendCoopDamage();
+
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_result_ok", RESULT), this, UIButtonMessage.Trigger.OnClick);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_result_ok", RESULT), "EH_btn_ResultOK", UIButtonMessage.Trigger.OnClick);
+	}
+
+	/// <summary>The chaos fight's result (cmd=chaosresult); the points then come back with the chaos info.</summary>
+	void SendChaosResult(bool bWin)
+	{
+		WWWForm form = new WWWForm();
+		form.AddField("cmd", "chaosresult");
+		form.AddField("userseq", CSingleton<CClient>.Instance.pUser.lUserSeq.ToString());
+		form.AddField("enemyseq", CSingleton<CClient>.Instance.pUser.pUserInfo.pChaosInfo.lEnemySeq.ToString());
+		form.AddField("pvpkey", CSingleton<CClient>.Instance.pUser.pUserInfo.pChaosInfo.iPvpKey);
+		form.AddField("win", bWin ? 1 : 0);
+		CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, form.data,
+			data => CSingletonMono<ChaosRankManager>.newInstance.RequestChaosInfo(30005), false, 30004));
+	}
+
+	/// <summary>The guild war fight's result, to the guild and its opponent through the chat server (a point for a win).</summary>
+	void SendGuildWarResult(bool bWin)
+	{
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		cFriend pEnemy = CSingletonMono<GuildManager>.newInstance.GetGuildWarEnemyFriend();
+		if (pGuild == null || pGuild.pGWar == null || pEnemy == null)
+			return;
+		byte btSlot = CSingleton<CGlobalUI>.Instance.btSelectGuildTeamSlot;
+		cGuild.cTeamGWar pEnemyTeam = pGuild.pGWar.GetTeamGWar(pGuild.lGuildSeq, btSlot).pEnemyTeamGWar;
+		cGuild.cRankGWar pRank = new cGuild.cRankGWar();
+		pRank.lUserSeq = CSingleton<CClient>.Instance.pUser.lUserSeq;
+		pRank.lEnemySeq = pEnemy.lUserSeq;
+		pRank.iPvpKey = pGuild.pGWar.iPvpKey;
+		pRank.btSlot = btSlot;
+		pRank.bPvpResult = true;
+		pRank.bPvpWin = bWin;
+		pRank.iPoint = bWin ? 1 : 0;
+		pRank.dtPvpDate = CSingletonMono<CWebManager>.newInstance.GetServerTime();
+		((ChatServer.CChatClient)CSingleton<CNetClient>.Instance.GetClient(CNetClient.E_CLIENT.CLIENT_CHAT)).SendC_CS_GUILD_WAR_RESULT(pRank, pEnemyTeam == null ? 0 : pEnemyTeam.lGuildSeq);
+	}
+
+	/// <summary>
+	/// The co-op fight's damage (all the player's heroes' hits) joins the player's, the guild's and
+	/// all guilds' totals; the guild hears of it through the chat server.
+	/// </summary>
+	void SendCoopDamage()
+	{
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null || pGuild.pGCoop == null)
+			return;
+		ScottGarland.BigInteger biDamage = 0;
+		foreach (CUnit pUnit in ((CUnitManager)CManager.Manager(CManager.EManagerID.MI_UNIT_MANAGER)).lstUnit)
+			if (pUnit != null && pUnit.eUnitType == CUnit.e_UnitType.user && pUnit.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq)
+				biDamage += pUnit.pPlayerInfo.biTotalAttackDamage;
+		GuildManager pGuildManager = CSingletonMono<GuildManager>.newInstance;
+		pGuildManager.GetCoopRankUser(COptionControl.e_CoopRank.solo).biDamage += biDamage;
+		pGuildManager.GetCoopRankUser(COptionControl.e_CoopRank.guild).biDamage += biDamage;
+		pGuild.pGCoop.biDamageAll += biDamage;
+		((ChatServer.CChatClient)CSingleton<CNetClient>.Instance.GetClient(CNetClient.E_CLIENT.CLIENT_CHAT)).SendC_CS_GUILD_COOP_DAMAGE();
 	}
 
 	void EH_btn_ResultOK()
@@ -40,6 +101,9 @@ public class CChildResultUI : CChildUI
 	/// <summary>Back to the main field (as the OK button).</summary>
 	public override bool Escape()
 	{
+		// A guild war opponent leaves with its fight, as a give-up removes it.
+		((CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL)).RemoveUser(CSingleton<CClient>.Instance.pGameMode.lGuildWar3v3UserSeq);
+		CSingleton<CClient>.Instance.pGameMode.lGuildWar3v3UserSeq = 0;
 		m_CUI.EH_btn_PlayGoMain();
 		return true;
 	}

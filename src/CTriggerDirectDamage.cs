@@ -2,7 +2,8 @@ using UnityEngine;
 using ScottGarland;
 
 /// <summary>
-/// Deals a fixed amount of damage from one unit to another at its start time.
+/// Deals a fixed amount of damage from one unit to another at its start time. Direct damage skips
+/// the attackable check: it is how a tap reaches a clickable monster, which no hero may target.
 /// </summary>
 public class CTriggerDirectDamage : CTrigger
 {
@@ -26,6 +27,7 @@ public class CTriggerDirectDamage : CTrigger
         if (pAttack == null || pTarget == null)
             return;
 
-        pUnitManager.DamageProcess(pAttack, pTarget, m_v3Point, m_biDamage, false);
+        pUnitManager.DamageProcess(pAttack, pTarget, m_v3Point, m_biDamage, false, CCollisionProcess.e_CollisionPart.BODY, 0f, 0f, 0, 0, 1f,
+            CInput.e_AutoFire.none, stMissileInfo.e_damageType.NONE, true);
     }
 }

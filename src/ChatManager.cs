@@ -152,6 +152,40 @@ public class ChatManager : MonoBehaviour
 		pUserInfo.SortCalcPowerFriendSummon();
 	}
 
+	/// <summary>Players to recommend as friends (cmd=friendrecommend); their online state is asked of the chat server.</summary>
+	public void RequestFriendRecommend()
+	{
+		WWWForm form = new WWWForm();
+		form.AddField("cmd", "friendrecommend");
+		form.AddField("userseq", CSingleton<CClient>.Instance.pUser.lUserSeq.ToString());
+		CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, form.data, ResponseFriendRecommend, false, 21802));
+	}
+
+	void ResponseFriendRecommend(string data)
+	{
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		pUserInfo.ClearRecommend();
+		JSONNode node = JSON.Parse(data);
+		for (int i = 0; i < node.Count; i++)
+		{
+			for (int j = 0; j < node[i].Count; j++)
+			{
+				JSONNode row = node[i][j];
+				if ((string)row["strSection"] != "RECOMMEND")
+					continue;
+				cFriend pFriend = new cFriend();
+				pFriend.lUserSeq = long.Parse((string)row["lUserSeq"]);
+				pFriend.strNick = (string)row["strNick"];
+				pFriend.strCountry = (string)row["strCountry"];
+				pFriend.iEmblem = int.Parse((string)row["iEmblem"]);
+				pFriend.sHunterRank = short.Parse((string)row["sHunterRank"]);
+				pUserInfo.AddRecommend(pFriend);
+			}
+		}
+		GetChatClient().SendC_CS_FRIEND_RECOMMEND();
+		RefreshFriendUI();
+	}
+
 	void RefreshFriendUI()
 	{
 		if (m_CUI == null)

@@ -822,6 +822,49 @@ public partial class GuildManager : MonoBehaviour
 			pSave.btMasterRank = pCharacter.btMasterRank;
 			m_dicSaveGWarMastery.Add(pSave.iCharacterIndex, pSave);
 		}
+		pUserInfo.GetTeam(e_TeamType.guild_war_Buffer).Copy(pTeam);
+		// The opponent plays its war line-up (the heroes' stats as the war info gave them).
+		CUserControl pUserControl = (CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
+		pUserControl.RemoveUser(m_pEnemyFriend.lUserSeq);
+		CUser pEnemy = new CUser();
+		pEnemy.lUserSeq = m_pEnemyFriend.lUserSeq;
+		pEnemy.eFriendType = CUser.e_FriendType.play;
+		pEnemy.pUserInfo.strName = m_pEnemyFriend.strNick;
+		cTeamInfo pEnemyTeam = pEnemy.pUserInfo.GetTeam(e_TeamType.guild_war_Buffer);
+		pEnemyTeam.eTeamFormation = m_pEnemyFriend.pWar.eTeamFormation;
+		foreach (byte btSlot in m_pEnemyFriend.pWar.dicCharacter.Keys)
+		{
+			cPVPChar pChar = m_pEnemyFriend.pWar.dicCharacter[btSlot];
+			if (pChar.iCharacterIndex == 99)
+				continue;
+			CCharacter pCharacter = new CCharacter();
+			pCharacter.iCharacterIndex = pChar.iCharacterIndex;
+			pCharacter.iSkin = pChar.iSkinIndex;
+			pCharacter.btGrade = pChar.btGrade;
+			pCharacter.btMastery = pChar.btMastery;
+			pCharacter.btMasterRank = pChar.btMasterRank;
+			pCharacter.pPlayerInfo.bBot = true;
+			pCharacter.pPlayerInfo.biBotAttack = pChar.biAttack;
+			pCharacter.pPlayerInfo.biBotDefence = pChar.biDefence;
+			pCharacter.pPlayerInfo.biBotMaxHP = pChar.biMaxHP;
+			pCharacter.pPlayerInfo.iBotCriticalPercent = pChar.iCriticalPercent;
+			pCharacter.pPlayerInfo.iBotCriticalAttack = pChar.iCriticalAttack;
+			pCharacter.pPlayerInfo.iBotAttackSpeed = pChar.iAttackSpeed;
+			pCharacter.pPlayerInfo.iBotMoveSpeed = pChar.iMoveSpeed;
+			pCharacter.pPlayerInfo.iBotDefencePenetrate = pChar.iDefencePenetrate;
+			pCharacter.pPlayerInfo.iBotDefenceMastery = pChar.iDefenceMastery;
+			pCharacter.SetSkillPowerAtSlot(1, pChar.btSkill1);
+			pCharacter.SetSkillPowerAtSlot(2, pChar.btSkill2);
+			pCharacter.SetSkillPowerAtSlot(5, pChar.btSkill5);
+			pCharacter.SetSkillPowerAtSlot(11, pChar.btSkill11);
+			pCharacter.SetSkillPowerAtSlot(21, pChar.btSkill21);
+			pCharacter.SetSkillPowerAtSlot(25, pChar.btSkill25);
+			pEnemy.pUserInfo.AddCharacter(pCharacter);
+			pEnemyTeam.AddTeamCharacter(new cTeamCharacter(btSlot, pChar.iCharacterIndex, 0));
+		}
+		pUserControl.AddUser(pEnemy);
+		CSingleton<CClient>.Instance.pGameMode.lGuildWar3v3UserSeq = pEnemy.lUserSeq;
+		CSingleton<CGlobalUI>.Instance.iSelectMap = CSingleton<CClient>.Instance.pGameMode.iSelectMap = 1070000;	// CChildGuildWarReadyUI's map
 		CSingleton<CClient>.Instance.pGameMode.fStartTime = Time.time;
 		m_CUI.requestNetworkStateLoadScene();
 	}
@@ -903,7 +946,10 @@ public partial class GuildManager : MonoBehaviour
 			return;
 		CChildUI pChild = m_CUI.GetChildUI(CChildUI.EChildID.guildCoop);
 		if (pChild != null)
+		{
+			((CChildGuildCoopUI)pChild).InitUI();
 			((CChildGuildCoopUI)pChild).ResetDisplay();
+		}
 	}
 
 	/// <summary>The player's own line of a co-op ranking (solo or guild).</summary>

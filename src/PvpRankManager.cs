@@ -83,6 +83,17 @@ public class PvpRankManager : MonoBehaviour
 						pInfo.iPvpMaxCount = int.Parse((string)row["iPvpMaxCount"]);
 						pInfo.lPvpCountDateKey = long.Parse((string)row["lPvpCountDateKey"]);
 						pInfo.btRefresh = byte.Parse((string)row["btRefresh"]);
+						// The arena team the server keeps (slot 99 = empty), also the team the ready panel shows.
+						cTeamInfo pTeam = pUserInfo.GetTeam(e_TeamType.pvp, false);
+						pTeam.Reset();
+						pTeam.eTeamFormation = (e_TeamFormation)byte.Parse((string)row["btTeamFormation"]);
+						for (byte s = 0; s < 5; s++)
+						{
+							int iIndex = int.Parse((string)row["btSlot" + (s + 1)]);
+							if (iIndex != 99)
+								pTeam.AddTeamCharacter(new cTeamCharacter(s, iIndex, 0));
+						}
+						CSingleton<CGlobalUI>.Instance.pPVPTeamInfo.Copy(pTeam);
 						break;
 					case "ITEMINFO":
 						pUserInfo.SetItemCount(int.Parse((string)row["iItemIndex"]), int.Parse((string)row["iItemCount"]));
@@ -168,11 +179,21 @@ public class PvpRankManager : MonoBehaviour
 		return iResultCode == 1;
 	}
 
-	/// <summary>Fight registered: the arena scene is loaded.</summary>
+	/// <summary>Fight registered: both sides take their arena team as the map's team (pvpBuffer), the opponent playing; the arena is loaded.</summary>
 	public void ResponsePvpStart(string data)
 	{
 		if (!ReadStart(data))
 			return;
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		pUserInfo.GetTeam(e_TeamType.pvpBuffer).Copy(CSingleton<CGlobalUI>.Instance.pPVPTeamInfo);
+		CUserControl pUserControl = (CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
+		CUser pEnemy = pUserControl.GetUser(CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq) ?? pUserControl.GetUser(pUserInfo.pPVPInfo.lEnemySeq);
+		if (pEnemy != null)
+		{
+			pEnemy.eFriendType = CUser.e_FriendType.play;
+			pEnemy.pUserInfo.GetTeam(e_TeamType.pvpBuffer).Copy(pEnemy.pUserInfo.GetTeam(e_TeamType.pvp));
+		}
+		CSingleton<CGlobalUI>.Instance.iSelectMap = CSingleton<CClient>.Instance.pGameMode.iSelectMap = 1070001;	// CChildPvpReadyUI's map
 		CSingleton<CClient>.Instance.pGameMode.fStartTime = Time.time;
 		CSingleton<CFileControl>.Instance.SaveFile(false);
 		if (m_CUI != null)

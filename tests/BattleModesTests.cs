@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -7,22 +8,32 @@ using Xunit;
 public class BattleModesTests : IDisposable
 {
 	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
+	static long Seq => CSingleton<CClient>.Instance.pUser.lUserSeq;
+	static ServerState Server => StandInServers.State;
 	static CState State => CSingleton<CState>.Instance;
 	static T Manager<T>(CManager.EManagerID e) where T : CManager => (T)CManager.Manager(e);
 	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
 
 	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
 
-	static void Boot()
+	// bOwnAccount: a device of its own, so a new account on the shared servers (logged in to chat too).
+	static void Boot(bool bOwnAccount = false)
 	{
 		GameHost.Start(Path.Combine(Path.GetTempPath(), "battlemodes", Guid.NewGuid().ToString("N")));
-		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+		if (bOwnAccount)
+			CSingleton<CGlobalUI>.Instance.m_strDeviceID = Guid.NewGuid().ToString("N");
+		Assert.True(Until(() => Shows("Btt_play") && (!bOwnAccount || StandInServers.IsOnline(Seq))), GameHost.Screen());
 	}
 
 	// Title -> Play -> Opening -> skip -> Loading -> the main (rotation) map, until the round plays.
 	static void Play()
 	{
 		Boot();
+		EnterField();
+	}
+
+	static void EnterField()
+	{
 		GameHost.Run("click Btt_play");
 		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
 		GameHost.Run("click Btt_opening_skip");
@@ -252,6 +263,102 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bLose, 900));
 	}
 
+	// Another player of the servers with a team of that kind (2 chaos: formation, slot1..10; 3 guild
+	// war: formation, slot1..5, power, arena rank), its heroes' stats as its device uploaded them.
+	static ServerState.User Rival(int iTeamKind, params string[] team)
+	{
+		ServerState.User rival = Server.Login(Guid.NewGuid().ToString("N"), "US", out bool bNew);
+		rival.strNick = "Rival";
+		if (team.Length > 0)
+			rival.dicTeam[iTeamKind] = team;
+		foreach (string strHero in new[] { "0", "1" })
+			rival.dicChar[int.Parse(strHero)] = new System.Collections.Generic.Dictionary<string, string> { ["character"] = strHero, ["skin"] = "0", ["grade"] = "1",
+				["mastery"] = "1", ["masterrank"] = "0", ["attack"] = "50", ["defence"] = "10", ["maxhp"] = "3000", ["cri_percent"] = "0", ["cri_attack"] = "0",
+				["attack_speed"] = "0", ["move_speed"] = "0", ["defence_penetrate"] = "0", ["defence_mastery"] = "0", ["skill1"] = "1", ["skill2"] = "1",
+				["skill5"] = "0", ["skill11"] = "0", ["skill21"] = "0", ["skill25"] = "0" };
+		return rival;
+	}
+
+	[Fact] // B12
+	public void Chaos_FromTheLobby_RivalTeamSpawnsAndTheResultGoesToTheServer()
+	{
+		Boot(true);
+		User.iTotalMaxStage = 1000; // chaos opens at stage 1000
+		ServerState.User rival;
+		lock (Server.Lock)
+		{
+			rival = Rival(2, "0", "0", "1", "99", "99", "99", "99", "99", "99", "99", "99");
+			// Nothing in the game saves a chaos team to the server yet: the team as a save would leave it.
+			Server.GetUser(Seq).dicTeam[2] = new[] { "0", "0", "1", "99", "99", "99", "99", "99", "99", "99", "99" };
+		}
+		EnterField();
+		Assert.Empty(GameHost.Run("click Btt_chaos"));
+		Assert.True(Until(() => User.pChaosInfo.lEnemySeq == rival.lUserSeq, 300), GameHost.Screen());
+		int iTickets = User.pChaosInfo.iPvpCount;
+		Assert.Empty(GameHost.Run("click Btt_PvP_start_chaos"));
+		PlayAgain();
+		Assert.Equal("Chaos", GameHost.Scene);
+		// One ticket spent (the server's count: the client's clock runs 4 h ahead of the stand-in's date keys, see report).
+		lock (Server.Lock)
+			Assert.Equal(iTickets - 1, Server.GetUser(Seq).chaos.iCount);
+		Assert.Equal(2, Units.lstUnit.Count(u => u != null && u.lUserSeq == rival.lUserSeq));
+		Assert.Equal(2, Units.lstUnit.Count(u => u != null && u.lUserSeq == Seq));
+		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bEnd, 2400));
+		bool bWin = CSingleton<CClient>.Instance.pGameMode.bWin;
+		Assert.True(Until(() => StandInServers.Count("chaosresult") > 0 && User.pChaosInfo.iPvpWin + User.pChaosInfo.iPvpLose == 1, 600), GameHost.Screen());
+		Assert.Equal(bWin ? 1 : 0, User.pChaosInfo.iPvpWin);
+		Assert.Equal(bWin ? 1010 : 990, User.pChaosInfo.iPoint);
+	}
+
+	[Fact] // B12
+	public void GuildWar_FromTheWarPanel_RivalTeamSpawnsAndTheResultGoesToBothGuilds()
+	{
+		// A war day (Thursday noon of this week) on the servers' clock.
+		DateTime dtNow = DateTime.Now;
+		StandInServers.TestClockShift = dtNow.Date.AddDays(-(((int)dtNow.DayOfWeek + 6) % 7)).AddDays(3.5) - dtNow;
+		Boot(true);
+		EnterField();
+		CUI pUI = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
+		lock (Server.Lock)
+			if (Server.dicGuild.Count % 2 == 1) // guilds are paired by creation order: ours, then the rival's
+				Server.CreateGuild(Rival(3), "Filler", "00");
+		User.sHunterRank = 3;
+		pUI.EH_btn_GoGuild();
+		GameHost.Frames(3);
+		GameHost.Run("type input_guild_name_guild Warband");
+		GameHost.Run("click Btt_guild_create_guild");
+		Assert.True(Until(() => User.pGuild != null), GameHost.Screen());
+		ServerState.User rival;
+		ServerState.Guild pMine, pTheirs;
+		lock (Server.Lock)
+		{
+			rival = Rival(3, "0", "0", "1", "99", "99", "99", "0", "0");
+			pMine = Server.GetGuild(User.pGuild.lGuildSeq);
+			pTheirs = Server.CreateGuild(rival, "Bears", "01");
+			// The leaders' war teams of slot 0, as their chat packets leave them.
+			pMine.dicWarTeam[0] = new[] { Seq, 0L, 0L, 0L, 0L };
+			pTheirs.dicWarTeam[0] = new[] { rival.lUserSeq, 0L, 0L, 0L, 0L };
+		}
+		pUI.EH_btn_GoGuildWar();
+		cFriend pFoe = null;
+		Assert.True(Until(() => (pFoe = User.pGuild.pGWar?.GetTeamGWar(User.pGuild.lGuildSeq, (byte)0).pEnemyTeamGWar?.pGuild?.GetFriend(rival.lUserSeq)) != null
+			&& pFoe.pWar.biTeamPower > 0, 600), GameHost.Screen());
+		CSingletonMono<GuildManager>.newInstance.SetGuildWarEnemyFriend(pFoe);
+		pUI.EH_btn_GoGuildWarReady();
+		GameHost.Frames(6);
+		Assert.Empty(GameHost.Run("click Btt_PvP_start_ready"));
+		PlayAgain();
+		Assert.Equal(stMapInfo.e_Type.guild_war, Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).sMapInfo.eType);
+		Assert.Equal(2, Units.lstUnit.Count(u => u != null && u.lUserSeq == rival.lUserSeq));
+		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bEnd, 2400));
+		bool bWin = CSingleton<CClient>.Instance.pGameMode.bWin;
+		Assert.True(Until(() => { lock (Server.Lock) return pMine.lstWarResult.Count == 1; }, 600), GameHost.Screen());
+		Assert.Equal(rival.lUserSeq, pMine.lstWarResult[0].lEnemySeq);
+		Assert.Equal(bWin, pMine.lstWarResult[0].bPvpWin);
+		// The chat server passes it back: the attack is counted on the player's war team.
+		Assert.True(Until(() => User.pGuild.pGWar.GetTeamGWar(User.pGuild.lGuildSeq, Seq).lstRankGWar.Count == 1, 300));
+	}
+
 	[Fact] // B16
 	public void Pause_Speed_GiveUp()
 	{
@@ -331,6 +438,7 @@ public class BattleModesTests : IDisposable
 	public void Dispose()
 	{
 		Time.timeScale = 1f;
+		StandInServers.TestClockShift = TimeSpan.Zero;
 		Input.joystickNames = new string[0];
 		GameHost.IdleFrames = 5;
 	}

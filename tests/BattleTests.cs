@@ -277,4 +277,117 @@ public class BattleTests : IDisposable
 		Kill(arrMonster[2]);
 		Assert.True(Until(() => Mode.bWin, 300), "kills " + (Map.GetKillCount(1001) + Map.GetKillCount(1002)));
 	}
+
+	// The play UI's guild panel (hunter rank 3 opens it) makes the player's own guild.
+	static cGuild MakeGuild()
+	{
+		User.sHunterRank = 3;
+		CGamePlayUI.Instance.EH_btn_GoGuild();
+		GameHost.Frames(6);
+		GameHost.Run("type input_guild_name_guild Raid" + Guid.NewGuid().ToString("N").Substring(0, 8));
+		GameHost.Run("click Btt_guild_create_guild");
+		Assert.True(Until(() => User.pGuild != null, 300), GameHost.Screen());
+		return User.pGuild;
+	}
+
+	// Through Loading into the raid's play scene, until it plays.
+	static void LoadRaid(string strScene)
+	{
+		Assert.True(Until(() => GameHost.Scene == "Loading", 300), GameHost.Screen());
+		Assert.True(Until(() => GameHost.Scene == strScene && CManager.Manager(CManager.EManagerID.MI_UNIT_MANAGER) != null
+			&& State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
+	}
+
+	[Fact] // B13: the co-op raid from the guild's co-op panel in its war days: the boss keeps its HP but every hit counts; the time limit ends it.
+	public void GuildCoop_FromThePanel_BossKeepsItsHpHitsCountAndTimeEndsIt()
+	{
+		Play();
+		cGuild pGuild = MakeGuild();
+		lock (StandInServers.State.Lock)
+			StandInServers.State.GetGuild(pGuild.lGuildSeq).dtCoopWeek = DateTime.Now.Date.AddDays(-2);
+		CGamePlayUI.Instance.EH_btn_GoGuildCoop();
+		Assert.True(Until(() => GameHost.FindActive("Btt_play_guild_coop_coop")?.GetComponent<UIButton>().isEnabled == true, 300), GameHost.Screen());
+		GameHost.Run("click Btt_play_guild_coop_coop");
+		LoadRaid("GamePlay");
+		Assert.Equal(stMapInfo.e_Type.guild_coop, Map.sMapInfo.eType);
+		Assert.True(Until(() => Monsters.Length > 0));
+		CUnit pBoss = Monsters[0];
+		BigInteger biHP = pBoss.pUnitInfo.biHP;
+		BigInteger biDealt = Leader.pPlayerInfo.biTotalAttackDamage;
+		Units.DamageProcess(Leader, pBoss, pBoss.pMove.vPosition, biHP * 2);
+		Assert.Equal(biHP, pBoss.pUnitInfo.biHP);
+		// The whole hit counts, past the boss's HP (a hit spreads by up to 10%).
+		Assert.True(Leader.pPlayerInfo.biTotalAttackDamage >= biDealt + biHP * 18 / 10);
+		Assert.True(Until(() => Mode.bLose, 900));
+		Assert.True(Until(() => GameHost.FindActive("Btt_result_ok_result") != null, 600), GameHost.Screen());
+		// The result sends the fight's damage to the guild (chat 402): the server counts it as the player's.
+		long lDealt = long.Parse(Leader.pPlayerInfo.biTotalAttackDamage.ToString());
+		ServerState.Guild guild = StandInServers.State.GetGuild(pGuild.lGuildSeq);
+		Assert.True(Until(() => { lock (StandInServers.State.Lock) return guild.dicCoopDamage.TryGetValue(CSingleton<CClient>.Instance.pUser.lUserSeq, out long l) && l >= lDealt; }, 300));
+	}
+
+	[Fact] // B13: the new guild raid: the boss comes back with the HP it had left, only hits on it count, and at the time limit the team falls.
+	public void NewGuildRaid_BossKeepsItsRestHpOnlyBossHitsCountAndTimeEndsIt()
+	{
+		Play();
+		// The new raid's screens have saved a raid team and kept what is left of the boss (1003).
+		User.GetTeam(e_TeamType.guild_newraid).AddTeamCharacter(new cTeamCharacter(0, 0, 0));
+		CSingleton<CGlobalUI>.Instance.m_iNewRaidMonsterIndex = 1003;
+		CSingleton<CGlobalUI>.Instance.m_biNewRaidMonsterRestHP = 400;
+		CSingleton<CGlobalUI>.Instance.iSelectMap = Mode.iSelectMap = 9010;
+		CGamePlayUI.Instance.requestNetworkStateLoadScene();
+		LoadRaid("GuildRaid");
+		Assert.Equal(stMapInfo.e_Type.guild_newraid, Map.sMapInfo.eType);
+		Assert.True(Until(() => Monsters.Length > 0));
+		CUnit pBoss = Monsters[0];
+		Assert.Equal(new BigInteger(400), pBoss.pUnitInfo.biHP);
+		BigInteger biDealt = Leader.pPlayerInfo.biTotalAttackDamage;
+		Assert.Equal(100, Hit(pBoss, 100));
+		Assert.True(Leader.pPlayerInfo.biTotalAttackDamage >= biDealt + 100);
+		Assert.True(Until(() => Mode.bLose, 900));
+		Assert.True(Leader.pUnitInfo.bDied);
+		Assert.True(Until(() => GameHost.FindActive("Btt_result_ok_result") != null, 600), GameHost.Screen());
+	}
+
+	[Fact] // B3/B5: the fury button does nothing while the fury gauge is short; the leader's hits fill it, then a tap starts the fury.
+	public void Fury_HitsFillTheGaugeThenTheButtonStartsIt()
+	{
+		Play();
+		Enter(2010);
+		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
+			u.bUseAuto = false;
+		Assert.True(Until(() => Monsters.Length > 0));
+		CPlayerInfo.cEquipSkill pFury = Leader.pPlayerInfo.GetEquipSkillInfoByInvokeType(stSkillInfo.e_InvokeType.fury);
+		GameHost.IdleFrames = 0;
+		pFury.fSkillGage = 0f;	// (the auto fight up to here may have filled it)
+		GameHost.Run("press Btt_fury_all_set");
+		Assert.Null(Leader.pPlayerInfo.GetHavePlayerSkill(pFury.iIndex));
+		// Each of the leader's own hits charges his 분노공격 (10) of the 100 the skill needs.
+		while (pFury.fSkillGage < pFury.fMaxSkillGage)
+			Hit(Monsters[0], 1);
+		GameHost.Run("press Btt_fury_all_set");
+		Assert.NotNull(Leader.pPlayerInfo.GetHavePlayerSkill(pFury.iIndex));
+		Assert.True(pFury.fSkillGage < pFury.fMaxSkillGage);
+		// It holds for its time (skill level attackDelay, 10 s), its burst (skill 57) refilling the cooltime skills after 1 s.
+		GameHost.Frames(60);
+		Assert.NotNull(Leader.pPlayerInfo.GetHavePlayerSkill(pFury.iIndex));
+		Assert.True(Leader.pPlayerInfo.lstEquipSkill.Where(e => e.sSkillInfo.eInvokeType == stSkillInfo.e_InvokeType.cooltime).All(e => e.fSkillGage >= e.fMaxSkillGage));
+	}
+
+	[Fact] // B3: a monster the table marks clickable (클릭) gets a tap marker; a tap hits it four times, and the heroes leave it alone.
+	public void TapMonster_MarkedMonsterIsHitByATapAndLeftToThePlayer()
+	{
+		Play();
+		Enter(2010);
+		Assert.True(Until(() => Monsters.Length > 0));
+		CUnit pEgg = Units.CreateMonster(0, 0, 1004, Map.GetFirstRegen(), Leader.pMove.vPosition + Vector3.right * 2);
+		Assert.Null(GameHost.FindActive("Btt_click_monster" + Monsters.First(u => u != pEgg).iIndex));
+		Assert.False(Units.AttackAble(Leader, pEgg, true, true));
+		BigInteger biHP = pEgg.pUnitInfo.biHP;
+		GameHost.IdleFrames = 0;
+		GameHost.Run("press Btt_click_monster" + pEgg.iIndex);
+		GameHost.Frames(10);
+		// Four direct hits of 100 (no hit does less than 100).
+		Assert.True(pEgg.pUnitInfo.biHP <= biHP - 400, biHP.ToString() + " -> " + pEgg.pUnitInfo.biHP.ToString());
+	}
 }

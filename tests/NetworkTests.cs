@@ -31,6 +31,13 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null && StandInServers.IsOnline(Seq)), GameHost.Screen());
 	}
 
+	// The same player in the lobby (the main field).
+	static void Lobby()
+	{
+		Click("Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && UI is CGamePlayUI, 3000), GameHost.Screen());
+	}
+
 	static T Open<T>(CChildUI.EChildID e) where T : CChildUI
 	{
 		UI.AddChildUI(e);
@@ -223,6 +230,45 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => User.GetFriend(other.lUserSeq) == null && peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_REMOVE)));
 	}
 
+	[Fact] // N14: the recommend list fills from other players the servers know, online state included; one is invited from its row
+	public void Friends_RecommendThenInvite()
+	{
+		Start();
+		ServerState.User other = Other("Marian");
+		var peer = new Peer(other.lUserSeq);
+		Open<CChildFriendUI>(CChildUI.EChildID.friend);
+		Click("Btt_friend_recommend_friend");
+		Assert.True(Until(() => User.GetRecommend(other.lUserSeq) != null && User.GetRecommend(other.lUserSeq).bConnectFlag), GameHost.Screen());
+		Assert.Null(User.GetRecommend(Seq));
+		Assert.Contains("txt_friend_recommend_name0 label \"Marian\"", GameHost.Screen());
+		Click("Btt_friend_recommend_search_ok0");
+		Assert.True(Until(() => peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_INVITE)));
+		Assert.Equal(cFriend.e_Type.invite, User.GetFriend(other.lUserSeq).eType);
+		Assert.Null(User.GetRecommend(other.lUserSeq));
+	}
+
+	[Fact] // N15: the lobby's chat window: closed, a guild line counted unread, opened on the guild tab to show it, then the notice tab
+	public void ChatWindow_CloseOpenAndTabs()
+	{
+		Start();
+		Lobby();
+		Assert.NotNull(GameHost.FindActive("txt_No_Guild"));
+		cGuild pGuild = CreateGuild("Ravens");
+		Click("Btt_Chat_close");
+		Assert.Null(GameHost.FindActive("Guild_Chat_Window"));
+		Open<CChildGuildInfoUI>(CChildUI.EChildID.guildInfo);
+		GameHost.Run("type input_guild_chat_guildinfo hello lobby");
+		Click("Btt_guild_chat_guildinfo");
+		Assert.True(Until(() => User.pGuild.iNewChat == 1));
+		Click("Btt_Chat_close");
+		Assert.Contains("hello lobby", GameHost.FindActive("Label_guild_chat").GetComponent<UILabel>().text);
+		Assert.Equal(0, User.pGuild.iNewChat);
+		User.AddNoticeChat(9, "RED", "GM", "Maintenance at six", DateTime.Now);
+		Click("Tab_Chat_notice");
+		Assert.Null(GameHost.FindActive("Guild_Chat_Window"));
+		Assert.Contains("[GM] Maintenance at six", GameHost.FindActive("ChatArea_window").GetComponent<UILabel>().text);
+	}
+
 	[Fact] // N1: from the options, another server of the list picked and confirmed
 	public void SelectServer_OkSwitchesAddressesAndLogsOutOfChat()
 	{
@@ -260,21 +306,29 @@ public class NetworkTests : IDisposable
 		Assert.False(GameHost.FindActive("Btt_nation_oknationok") != null);
 	}
 
-	[Fact] // N12: the arena's opponent, then a fight registered (a ticket spent)
-	public void PvpArena_MatchThenStartSpendsATicket()
+	[Fact] // N12: the arena panel from the lobby: the team the server keeps, a bot opponent, a free refresh, then the start spends a ticket and the fight begins
+	public void PvpArena_ReadyRefreshStart()
 	{
 		Start();
-		Other("Rival");
-		var pPvp = CSingletonMono<PvpRankManager>.newInstance;
-		cPVPInfo pInfo = User.pPVPInfo;
-		pPvp.RequestPvpInfo(31001);
-		Assert.True(Until(() => pInfo.lEnemySeq > 0));
-		long lEnemy = pInfo.lEnemySeq;
-		int iCount = pInfo.iPvpCount;
-		Assert.True(iCount > 0);
-		pPvp.RequestPvpStart(CSingleton<CGlobalUI>.Instance.pPVPTeamInfo, false, pPvp.ResponsePvpExit);
-		Assert.True(Until(() => pInfo.iPvpCount == iCount - 1));
-		Assert.Contains(lEnemy, Server.GetUser(Seq).pvp.lstFought);
+		Lobby();
+		Assert.True(Until(() => User.pPVPInfo.iPvpKey != 0));
+		UI.EH_btn_GoPvpReady();
+		GameHost.Frames(6);
+		// A new player's arena team is the starting pair; the opponent is a bot of five.
+		Assert.Contains("slot_image2pvp_ready sprite icon_crow", GameHost.Screen());
+		Assert.Equal(5, ((CUserControl)Client.Control(CControl.EControlID.CI_USER_CONTROL)).GetUser(Client.pGameMode.l3v3UserSeq).pUserInfo.GetTeam(e_TeamType.pvp).CharacterCount());
+		Click("Btt_refresh_pvppvp_ready");
+		Assert.True(Until(() => User.pPVPInfo.btRefresh == 1 && !GameHost.Screen().Contains("label_refresh_pvp_free")), GameHost.Screen());
+		int iCount = User.pPVPInfo.iPvpCount;
+		Click("Btt_PvP_startpvp_ready");
+		Assert.True(Until(() => GameHost.Scene == "Loading"), GameHost.Screen());
+		Assert.Equal(iCount - 1, User.pPVPInfo.iPvpCount);
+		Assert.Equal(new[] { "0", "0", "1", "99", "99", "99" }, Server.GetUser(Seq).dicTeam[1]);
+		// On the arena map both sides stand: the player's two heroes and the bot.
+		Func<CUnitManager> units = () => (CUnitManager)CManager.Manager(CManager.EManagerID.MI_UNIT_MANAGER);
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && units() != null && units().GetOtherUserUnit(Seq) != null, 1800), GameHost.Screen());
+		Assert.Equal(stMapInfo.e_Type.pvp, ((CMapControl)Client.Control(CControl.EControlID.CI_START_INIT)).GetMapInfo(Client.pGameMode.iSelectMap).eType);
+		Assert.NotNull(units().GetUserUnit());
 	}
 
 	[Fact] // N13: the chaos ranking lists the players by points; the match's tickets, one bought with ruby

@@ -236,13 +236,13 @@ public partial class ChatStandIn
 				break;
 			case Sub.C_CS_GUILD_COOP_DAMAGE:
 				{
-					// lGuildSeq, strGuildDamage (the sender's best), strAllDamage.
+					// lGuildSeq, strGuildDamage (the guild's total with the sender's fight), strAllDamage: the rise is the sender's.
 					long lDamage;
 					if (!long.TryParse(Str(p, 1), out lDamage))
 						break;
 					long lOld;
 					guild.dicCoopDamage.TryGetValue(lMe, out lOld);
-					guild.dicCoopDamage[lMe] = Math.Max(lOld, lDamage);
+					guild.dicCoopDamage[lMe] = lOld + Math.Max(0, lDamage - guild.dicCoopDamage.Values.Sum());
 					PKS_PACKET own = New(Sub.CS_C_GUILD_COOP_DAMAGE);
 					Set(own, 0, (byte)0);
 					Set(own, 1, guild.dicCoopDamage.Values.Sum().ToString());

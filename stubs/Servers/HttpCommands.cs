@@ -42,10 +42,13 @@ public partial class HttpStandIn
 
 	static string DateKey(DateTime dt) { return dt.ToString("yyyyMMddHHmmss"); }
 
+	/// <summary>The server's clock for the arena and war weeks (the time replies' clock).</summary>
+	static DateTime Now { get { return DateTime.Now + StandInServers.TestClockShift; } }
+
 	/// <summary>The weekly arena key (days since 2000-01-03, a Monday, over 7) and its start.</summary>
 	static int WeekKey(out DateTime dtStart)
 	{
-		int iWeek = (int)((DateTime.Now.Date - new DateTime(2000, 1, 3)).TotalDays / 7);
+		int iWeek = (int)((Now.Date - new DateTime(2000, 1, 3)).TotalDays / 7);
 		dtStart = new DateTime(2000, 1, 3).AddDays(iWeek * 7);
 		return iWeek;
 	}
@@ -54,9 +57,15 @@ public partial class HttpStandIn
 	{
 		Func<F, Reply> nothing = f => Result(0);
 		foreach (string strCmd in new[] { "oldspecial", "oldstarterpack", "userapp", "chaosreward", "pvpreward", "recordoffline", "userrecord",
-			"shopartifactrecord", "shopequiprecord", "setchar", "setleader", "cloudsave" })
+			"shopartifactrecord", "shopequiprecord", "setleader", "cloudsave" })
 			m_dicCommand[strCmd] = nothing;
 
+		// A hero's stats as the device uploads them for the arenas: the opponents' side reads them back.
+		m_dicCommand["setchar"] = f =>
+		{
+			U(f).dicChar[(int)L(f, "character")] = f;
+			return Result(1);
+		};
 		m_dicCommand["login"] = f =>
 		{
 			bool bNew;
@@ -228,13 +237,16 @@ public partial class HttpStandIn
 			int iKey = WeekKey(out dtStart);
 			int iTotal;
 			int iRank = ArenaRank(user, false, out iTotal);
+			// The team of the last fight; before any, the starting heroes 0 and 1 (as CUserInfo.ResetTeam sets them).
+			string[] team = Team(user, 1) ?? new[] { "0", "0", "1", "99", "99", "99" };
 			// The opponent: the player nearest in points, not yet fought this week, with a name.
 			ServerState.User enemy = m_state.dicUser.Values.Where(u => u != user && !string.IsNullOrEmpty(u.strNick) && !user.pvp.lstFought.Contains(u.lUserSeq))
 				.OrderBy(u => Math.Abs(u.pvp.iPoint - user.pvp.iPoint)).FirstOrDefault();
 			Reply reply = new Reply()
 				.Row("strSection", "PVPDATE", "iPvpKey", iKey, "dtPvpDate", dtStart)
 				.Row("strSection", "PVPINFO", "iPoint", user.pvp.iPoint, "iPvpWin", user.pvp.iWin, "iPvpLose", user.pvp.iLose, "iRank", iRank, "iTotalUser", iTotal, "btBotCount", enemy == null ? 0 : 5)
-				.Row("strSection", "PVPTEAM", "iPvpCount", user.pvp.iCount, "iPvpMaxCount", user.pvp.iMaxCount, "lPvpCountDateKey", user.pvp.lCountDateKey, "btRefresh", user.pvp.btRefresh);
+				.Row("strSection", "PVPTEAM", "iPvpCount", user.pvp.iCount, "iPvpMaxCount", user.pvp.iMaxCount, "lPvpCountDateKey", user.pvp.lCountDateKey, "btRefresh", user.pvp.btRefresh,
+					"btTeamFormation", team[0], "btSlot1", team[1], "btSlot2", team[2], "btSlot3", team[3], "btSlot4", team[4], "btSlot5", team[5]);
 			if (enemy != null)
 			{
 				user.pvp.lEnemySeq = enemy.lUserSeq;
@@ -327,14 +339,31 @@ public partial class HttpStandIn
 			int iTotal;
 			int iRank = ArenaRank(user, true, out iTotal);
 			string[] team = Team(user, 2) ?? new[] { "0", "99", "99", "99", "99", "99", "99", "99", "99", "99", "99" };
-			return new Reply()
+			ServerState.User enemy = m_state.dicUser.Values.Where(u => u != user && !string.IsNullOrEmpty(u.strNick) && Team(u, 2) != null)
+				.OrderBy(u => Math.Abs(u.chaos.iPoint - user.chaos.iPoint)).FirstOrDefault();
+			Reply reply = new Reply()
 				.Row("strSection", "PVPDATE", "iPvpKey", iKey, "dtPvpDate", dtStart)
 				.Row("strSection", "PVPINFO", "iPoint", user.chaos.iPoint, "iPvpWin", user.chaos.iWin, "iPvpLose", user.chaos.iLose, "iWinStreak", 0,
 					"iRank", iRank, "iTotalUser", iTotal, "btBotCount", 0, "btBotLevel", 2)
 				.Row("strSection", "PVPTEAM", "iPvpCount", user.chaos.iCount, "iPvpMaxCount", user.chaos.iMaxCount, "lPvpCountDateKey", user.chaos.lCountDateKey,
 					"iPvpBattle", user.chaos.iWin + user.chaos.iLose, "btRefresh", user.chaos.btRefresh, "dtResetDate", DateTime.Now.Date.AddDays(1),
 					"btSlot1", team[1], "btSlot2", team[2], "btSlot3", team[3], "btSlot4", team[4], "btSlot5", team[5],
-					"btSlot6", team.Length > 6 ? team[6] : "99", "btSlot7", "99", "btSlot8", "99", "btSlot9", "99", "btSlot10", "99");
+					"btSlot6", team[6], "btSlot7", team[7], "btSlot8", team[8], "btSlot9", team[9], "btSlot10", team[10]);
+			if (enemy == null)
+				return reply;
+			// The opponent: nearest in points among the players with a chaos team, with the heroes' uploaded stats.
+			user.chaos.lEnemySeq = enemy.lUserSeq;
+			string[] et = Team(enemy, 2);
+			reply.Row("strSection", "ENEMYINFO", "lUserSeq", enemy.lUserSeq, "strNick", enemy.strNick, "iEmblem", enemy.iEmblem)
+				.Row("strSection", "ENEMYTEAM", "lUserSeq", enemy.lUserSeq, "iEnemyPoint", enemy.chaos.iPoint, "btArenaRank", 0, "btSlot1", et[1], "btSlot2", et[2],
+					"btSlot3", et[3], "btSlot4", et[4], "btSlot5", et[5], "btSlot6", et[6], "btSlot7", et[7], "btSlot8", et[8], "btSlot9", et[9], "btSlot10", et[10]);
+			foreach (F c in et.Skip(1).Select(x => { F h; enemy.dicChar.TryGetValue(int.Parse(x), out h); return h; }).Where(h => h != null))
+				reply.Row("strSection", "ENEMYCHARACTER", "lUserSeq", enemy.lUserSeq, "iCharacterIndex", S(c, "character"), "iSkinIndex", S(c, "skin"),
+					"btGrade", S(c, "grade"), "btMastery", S(c, "mastery"), "btMasterRank", S(c, "masterrank"), "biAttack", S(c, "attack"), "biDefence", S(c, "defence"),
+					"biMaxHP", S(c, "maxhp"), "iCriticalPercent", S(c, "cri_percent"), "iCriticalAttack", S(c, "cri_attack"), "iAttackSpeed", S(c, "attack_speed"),
+					"iMoveSpeed", S(c, "move_speed"), "iDefencePenetrate", S(c, "defence_penetrate"), "iDefenceMastery", S(c, "defence_mastery"),
+					"btSkill1", S(c, "skill1"), "btSkill2", S(c, "skill2"), "btSkill5", S(c, "skill5"), "btSkill11", S(c, "skill11"), "btSkill21", S(c, "skill21"), "btSkill25", S(c, "skill25"));
+			return reply;
 		};
 		m_dicCommand["chaoscountreset"] = f =>
 		{
@@ -362,6 +391,15 @@ public partial class HttpStandIn
 			if (user.chaos.iCount-- >= user.chaos.iMaxCount)
 				user.chaos.lCountDateKey = long.Parse(DateKey(DateTime.Now));
 			return Result(1, "iPvpCount", user.chaos.iCount, "lPvpCountDateKey", user.chaos.lCountDateKey);
+		};
+		// A chaos fight's result: 10 points won or lost (never below 0).
+		m_dicCommand["chaosresult"] = f =>
+		{
+			ServerState.User user = U(f);
+			bool bWin = S(f, "win") == "1";
+			if (bWin) user.chaos.iWin++; else user.chaos.iLose++;
+			user.chaos.iPoint = Math.Max(0, user.chaos.iPoint + (bWin ? 10 : -10));
+			return Result(1, "iPoint", user.chaos.iPoint);
 		};
 		m_dicCommand["chaosrank"] = f =>
 		{

@@ -26,7 +26,7 @@ public partial class HttpStandIn
 	/// <summary>The guild war week: day 0 matching, day 1 ready, days 2-5 war, day 6 totals.</summary>
 	static byte WarProcess(DateTime dtStart)
 	{
-		int iDay = (int)(DateTime.Now - dtStart).TotalDays;
+		int iDay = (int)(Now - dtStart).TotalDays;
 		return (byte)(iDay < 1 ? 0 : iDay < 2 ? 2 : iDay < 6 ? 3 : 4);
 	}
 
@@ -50,6 +50,18 @@ public partial class HttpStandIn
 			for (int i = 0; i <= 10; i++)
 				reply.Row("strSection", "COMIC", "iIndex", i, "iStage", i * 100, "KOR", "kor/" + i + ".png", "ENG", "eng/" + i + ".png",
 					"JPN", string.Empty, "CHI", string.Empty, "TAI", string.Empty, "THA", string.Empty);
+			return reply;
+		};
+		// Up to 10 other named players not linked to the asker, the newest first.
+		m_dicCommand["friendrecommend"] = f =>
+		{
+			ServerState.User user = U(f);
+			Reply reply = Result(1);
+			foreach (ServerState.User other in m_state.dicUser.Values.Where(u => u != user && !string.IsNullOrEmpty(u.strNick)
+				&& !m_state.lstFriend.Any(l => l.lFrom == user.lUserSeq && l.lTo == u.lUserSeq || l.lTo == user.lUserSeq && l.lFrom == u.lUserSeq))
+				.OrderByDescending(u => u.lUserSeq).Take(10))
+				reply.Row("strSection", "RECOMMEND", "lUserSeq", other.lUserSeq, "strNick", other.strNick, "strCountry", other.strCountry,
+					"iEmblem", other.iEmblem, "sHunterRank", other.sHunterRank);
 			return reply;
 		};
 		m_dicCommand["friendsummonall"] = f =>

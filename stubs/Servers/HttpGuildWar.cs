@@ -1,7 +1,7 @@
 // Stand-in for the game's HTTP server: guild war, co-op raid and raid commands. Guilds are paired
 // by their order of creation (1st with 2nd, 3rd with 4th, ...); the war week runs from Monday:
-// day 0 matching, day 1 ready, days 2-5 war, day 6 totals. Teams and fights come from the
-// members' updates and the chat server's war packets.
+// day 0 matching, day 1 ready, days 2-5 war, day 6 totals (each dtTimeDay* time ends its phase).
+// Teams and fights come from the members' updates and the chat server's war packets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -49,9 +49,9 @@ public partial class HttpStandIn
 			ServerState.Guild guild = G(f);
 			DateTime dtStart;
 			int iKey = WeekKey(out dtStart);
-			Reply reply = new Reply().Row("strSection", "PVPDATE", "iPvpKey", iKey, "dtStartDate", dtStart, "btDayMatch", 0, "btDayReady", 1, "btDayWar", 2,
-				"btDayTotal", 6, "iLimitWarSecond", 3600, "btProcess", WarProcess(dtStart), "iTimeKey", iKey, "dtTimeDayMatch", dtStart,
-				"dtTimeDayReady", dtStart.AddDays(1), "dtTimeDayWar", dtStart.AddDays(2), "dtTimeDayTotal", dtStart.AddDays(6));
+			Reply reply = new Reply().Row("strSection", "PVPDATE", "iPvpKey", iKey, "dtStartDate", dtStart, "btDayMatch", 1, "btDayReady", 2, "btDayWar", 6,
+				"btDayTotal", 7, "iLimitWarSecond", 3600, "btProcess", WarProcess(dtStart), "iTimeKey", iKey, "dtTimeDayMatch", dtStart.AddDays(1),
+				"dtTimeDayReady", dtStart.AddDays(2), "dtTimeDayWar", dtStart.AddDays(6), "dtTimeDayTotal", dtStart.AddDays(7));
 			if (guild == null)
 				return reply;
 			byte btSlot = (byte)L(f, "teamslot");
@@ -100,7 +100,7 @@ public partial class HttpStandIn
 			ServerState.Guild guild = G(f);
 			DateTime dtStart;
 			int iKey = WeekKey(out dtStart);
-			bool bOk = guild != null && WarProcess(dtStart) == 3 && guild.lstWarResult.Count(r => r.iPvpKey == iKey && r.lUserSeq == user.lUserSeq && r.dtPvpDate.Date == DateTime.Now.Date) < 2;
+			bool bOk = guild != null && WarProcess(dtStart) == 3 && guild.lstWarResult.Count(r => r.iPvpKey == iKey && r.lUserSeq == user.lUserSeq && r.dtPvpDate.Date == Now.Date) < 2;
 			return Result(bOk ? 1 : 0, "iPvpKey", iKey);
 		};
 		m_dicCommand["guildwarreward"] = f =>
@@ -120,14 +120,17 @@ public partial class HttpStandIn
 			Refill(user.coop);
 			DateTime dtStart;
 			WeekKey(out dtStart);
-			int iDay = (int)(DateTime.Now - dtStart).TotalDays;
+			if (guild.dtCoopWeek != default(DateTime))
+				dtStart = guild.dtCoopWeek;
+			double dDay = (DateTime.Now - dtStart).TotalDays;
 			long lAll = m_state.dicGuild.Values.Sum(g => g.dicCoopDamage.Values.Sum());
 			long lMine;
 			guild.dicCoopDamage.TryGetValue(user.lUserSeq, out lMine);
-			return new Reply().Row("strSection", "COOP", "btProcess", iDay < 1 ? 0 : iDay < 6 ? 1 : 2, "iPvpCount", user.coop.iCount, "iPvpMaxCount", user.coop.iMaxCount,
+			// Each dtTime is the end of its phase: ready day 0, war days 1-5, result the first 10 minutes of day 6, then totals.
+			return new Reply().Row("strSection", "COOP", "btProcess", dDay < 1 ? 0 : dDay < 6 ? 1 : dDay < 6 + 10 / 1440.0 ? 2 : 3, "iPvpCount", user.coop.iCount, "iPvpMaxCount", user.coop.iMaxCount,
 				"lPvpCountDateKey", user.coop.lCountDateKey, "iChargeTime", 1800, "iChargeCount", user.iCoopChargeCount, "dtResetDate", DateTime.Now.Date.AddDays(1),
 				"iDateKey", DateTime.Now.ToString("yyyyMMdd"), "iUserDateKey", DateTime.Now.ToString("yyyyMMdd"), "biDamageAll", lAll, "biMaxHP", 100000000,
-				"dtTimeDayReady", dtStart, "dtTimeDayWar", dtStart.AddDays(1), "dtTimeDayTotal", dtStart.AddDays(6), "dtTimeMinuteResult", dtStart.AddDays(6).AddMinutes(10))
+				"dtTimeDayReady", dtStart.AddDays(1), "dtTimeDayWar", dtStart.AddDays(6), "dtTimeDayTotal", dtStart.AddDays(7), "dtTimeMinuteResult", dtStart.AddDays(6).AddMinutes(10))
 				.Row("strSection", "USER", "btType", 0, "iRank", CoopRank(user.lUserSeq, false), "biDamage", lMine)
 				.Row("strSection", "USER", "btType", 1, "iRank", CoopRank(guild.lGuildSeq, true), "biDamage", guild.dicCoopDamage.Values.Sum());
 		};

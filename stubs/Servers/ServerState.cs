@@ -30,7 +30,8 @@ public class ServerState
 		public readonly Arena chaos = new Arena();
 		public readonly Arena coop = new Arena { iCount = 3, iMaxCount = 3 };
 		public int iCoopChargeCount;
-		public readonly Dictionary<int, string[]> dicTeam = new Dictionary<int, string[]>();	// team kind -> formation, slot1..5, power, arena rank
+		public readonly Dictionary<int, string[]> dicTeam = new Dictionary<int, string[]>();	// team kind -> formation, slot1..5, power, arena rank (chaos: formation, slot1..10)
+		public readonly Dictionary<int, Dictionary<string, string>> dicChar = new Dictionary<int, Dictionary<string, string>>();	// hero -> its uploaded stats (setchar)
 		public readonly List<Mail> lstMail = new List<Mail>();
 		public int iReportCount;
 		public int iLoginCount;
@@ -90,6 +91,7 @@ public class ServerState
 		public readonly List<Reserve> lstReserve = new List<Reserve>();
 		public long lNextReserve = 1;
 		public readonly Dictionary<long, long> dicCoopDamage = new Dictionary<long, long>();	// user -> co-op raid damage
+		public DateTime dtCoopWeek;	// start (a Monday) of the guild's co-op week when not this week's
 		public readonly Dictionary<byte, long[]> dicWarTeam = new Dictionary<byte, long[]>();	// war team slot -> its five members
 		public readonly List<WarResult> lstWarResult = new List<WarResult>();
 
