@@ -269,16 +269,12 @@ public class NetworkTests : IDisposable
 		Assert.Contains("[GM] Maintenance at six", GameHost.FindActive("ChatArea_window").GetComponent<UILabel>().text);
 	}
 
-	[Fact] // N1: from the options, another server of the list picked and confirmed
+	[Fact] // N1: from the options, another server of the list (handed in at the start) picked and confirmed
 	public void SelectServer_OkSwitchesAddressesAndLogsOutOfChat()
 	{
 		Start();
-		// The list the start hands SetServerInfo (nothing in src fetches it): the stand-in twice.
 		string strAddress = CDefine.SERVER_URL + "index.php";
-		string Row(int i) => "{\"strSection\":\"SERVER_INFO\",\"iIndex\":\"" + i + "\",\"btDefault\":\"" + i + "\",\"bActive\":\"1\",\"strName\":\"S" + i +
-			"\",\"iNameCode\":\"32000001\",\"btOrder\":\"" + i + "\",\"strAddress\":\"" + strAddress + "\",\"strSaveFile\":\"s\",\"strSaveFileRetail\":\"save" + i + "\",\"strCountry\":\"\"}";
-		SelectServerManager.newInstance.SetServerInfo("[[" + Row(1) + "," + Row(2) + "]]");
-		SelectServerManager.newInstance.iServerIndex = 1;
+		Assert.Equal(1, SelectServerManager.newInstance.iServerIndex);
 		CDefine.ACCOUNT_URL = CDefine.TIME_URL1 = null;
 		Open<CChildOptionUI>(CChildUI.EChildID.option);
 		Click("Btt_server");
