@@ -375,9 +375,9 @@ public partial class CUnitManager : CManager
                     }
 
 
-                    // After 1 second a lost stage whose map has a continue price offers to continue;
+                    // After 1 second a team wiped out on a map with a continue price is offered to continue;
                     // anything else opens the result screen. This runs on every wipe, outside the bEnd guard.
-                    CSingleton<CState>.Instance.ChangeEventStateDelay(CSingleton<CClient>.Instance.pGameMode.bLose && pMapManager.sMapInfo.btContinue > 0 ? CState.E_EVENT_STATES.ESTATE_CONTINUE : CState.E_EVENT_STATES.ESTATE_RESULT, 1f);
+                    CSingleton<CState>.Instance.ChangeEventStateDelay(CSingleton<CClient>.Instance.pGameMode.bDie && pMapManager.sMapInfo.btContinue > 0 ? CState.E_EVENT_STATES.ESTATE_CONTINUE : CState.E_EVENT_STATES.ESTATE_RESULT, 1f);
                 }
             }
             else

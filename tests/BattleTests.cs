@@ -390,4 +390,20 @@ public class BattleTests : IDisposable
 		// Four direct hits of 100 (no hit does less than 100).
 		Assert.True(pEgg.pUnitInfo.biHP <= biHP - 400, biHP.ToString() + " -> " + pEgg.pUnitInfo.biHP.ToString());
 	}
+
+	[Fact] // B16: a lost stage offers to continue; gems pay for it and the team stands again
+	public void LostStage_ContinueForGemsRevivesTheTeam()
+	{
+		Play();
+		Enter(2010);
+		Assert.True(Until(() => Monsters.Length > 0));
+		User.AddCash(20);
+		int iCash = User.GetCash();
+		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user).ToArray())
+			Units.DamageProcess(Monsters[0], u, u.pMove.vPosition, u.pUnitInfo.biHP * 2);
+		Assert.True(Until(() => GameHost.FindActive("Btt_popup_set_continue_reload") != null), GameHost.Screen());
+		GameHost.Run("click Btt_popup_set_continue_reload");
+		Assert.Equal(iCash - 10, User.GetCash());
+		Assert.True(Until(() => Playing && !Leader.pUnitInfo.bDied && !Mode.bLose), GameHost.Screen());
+	}
 }

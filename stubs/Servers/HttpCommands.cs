@@ -45,6 +45,9 @@ public partial class HttpStandIn
 	/// <summary>The server's clock for the arena and war weeks (the time replies' clock).</summary>
 	static DateTime Now { get { return DateTime.Now + StandInServers.TestClockShift; } }
 
+	/// <summary>The clock of the ticket date keys: the server's 4 hours on, as the client counts them (CWebManager.GetServerTime).</summary>
+	static DateTime TicketNow { get { return Now.AddHours(4); } }
+
 	/// <summary>The weekly arena key (days since 2000-01-03, a Monday, over 7) and its start.</summary>
 	static int WeekKey(out DateTime dtStart)
 	{
@@ -197,7 +200,7 @@ public partial class HttpStandIn
 	/// <summary>Tickets refill one per 1800 s up to the maximum, from the date key of the last count.</summary>
 	static void Refill(ServerState.Arena arena)
 	{
-		DateTime dtNow = DateTime.Now;
+		DateTime dtNow = TicketNow;
 		if (arena.lCountDateKey == 0)
 			arena.lCountDateKey = long.Parse(DateKey(dtNow));
 		if (arena.iCount >= arena.iMaxCount)
@@ -266,7 +269,7 @@ public partial class HttpStandIn
 			if (user.pvp.iCount <= 0)
 				return Result(0);
 			if (user.pvp.iCount-- >= user.pvp.iMaxCount)
-				user.pvp.lCountDateKey = long.Parse(DateKey(DateTime.Now));
+				user.pvp.lCountDateKey = long.Parse(DateKey(TicketNow));
 			long lEnemy = L(f, "enemyseq");
 			if (lEnemy > 0 && !user.pvp.lstFought.Contains(lEnemy))
 				user.pvp.lstFought.Add(lEnemy);
@@ -389,7 +392,7 @@ public partial class HttpStandIn
 			if (user.chaos.iCount <= 0)
 				return Result(0);
 			if (user.chaos.iCount-- >= user.chaos.iMaxCount)
-				user.chaos.lCountDateKey = long.Parse(DateKey(DateTime.Now));
+				user.chaos.lCountDateKey = long.Parse(DateKey(TicketNow));
 			return Result(1, "iPvpCount", user.chaos.iCount, "lPvpCountDateKey", user.chaos.lCountDateKey);
 		};
 		// A chaos fight's result: 10 points won or lost (never below 0).
