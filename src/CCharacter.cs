@@ -508,6 +508,13 @@ public class CCharacter
 		pPlayerInfo.biAttack = pCharacterControl.GetStats(m_pUserInfo, iCharacterIndex, iStatLevel, 1, CItem.e_OptionType.attackIncrease, 0f, GetEquipStats(CItem.e_OptionType.attackIncrease) + OwnOption(CItem.e_OptionType.attackIncrease), CItem.e_ItemPart.none, 3);
 		pPlayerInfo.biDeffence = pCharacterControl.GetStats(m_pUserInfo, iCharacterIndex, iStatLevel, 1, CItem.e_OptionType.defenceIncrease, 0f, GetEquipStats(CItem.e_OptionType.defenceIncrease) + OwnOption(CItem.e_OptionType.defenceIncrease), CItem.e_ItemPart.none, 3);
 		pPlayerInfo.biMaxHP = pCharacterControl.GetStats(m_pUserInfo, iCharacterIndex, iStatLevel, 1, CItem.e_OptionType.hpIncrease, 0f, GetEquipStats(CItem.e_OptionType.hpIncrease) + OwnOption(CItem.e_OptionType.hpIncrease), CItem.e_ItemPart.none, 3);
+		// A bot (an arena or war opponent, a summoned double) fights with the stats it was given.
+		if (pPlayerInfo.bBot)
+		{
+			pPlayerInfo.biAttack = pPlayerInfo.biBotAttack;
+			pPlayerInfo.biDeffence = pPlayerInfo.biBotDefence;
+			pPlayerInfo.biMaxHP = pPlayerInfo.biBotMaxHP;
+		}
 
 		if (bFillHP || pPlayerInfo.biHP > pPlayerInfo.biMaxHP || biPrevMaxHP == 0)
 			pPlayerInfo.biHP = pPlayerInfo.biMaxHP;

@@ -325,6 +325,8 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => GameHost.Scene == "GamePlay" && units() != null && units().GetOtherUserUnit(Seq) != null, 1800), GameHost.Screen());
 		Assert.Equal(stMapInfo.e_Type.pvp, ((CMapControl)Client.Control(CControl.EControlID.CI_START_INIT)).GetMapInfo(Client.pGameMode.iSelectMap).eType);
 		Assert.NotNull(units().GetUserUnit());
+		CUnit pBot = units().GetOtherUserUnit(Seq);
+		Assert.Equal(pBot.pPlayerInfo.biBotMaxHP, pBot.pPlayerInfo.biMaxHP);	// the bot fights with the stats it was built with
 	}
 
 	[Fact] // N13: the chaos ranking lists the players by points; the match's tickets, one bought with ruby
