@@ -34,12 +34,11 @@ public class CAIManager : CManager
 
     #region 플레이어 스킬
     /// <summary>
-    /// Starts the skill in the unit's slot; its gauge must be full, whoever asks (a button press, the
-    /// auto play's press of the fury button for the whole team, a die skill). False when the slot
-    /// is empty, the skill is already running, has no class or the gauge is not full. bPress is
-    /// the callers' flag for a press; it changes nothing here.
+    /// Starts the skill in the unit's slot; its gauge must be full. False when the slot is empty,
+    /// the skill is already running, has no class or the gauge is not full. A press (bAuto false)
+    /// before the gauge is full books a fury skill (bReserve): the unit casts it once it is full.
     /// </summary>
-    public bool CreatePlayerSkill(CUnit pUnit, byte btSlot, float fValue = 0f, bool bPress = true)
+    public bool CreatePlayerSkill(CUnit pUnit, byte btSlot, float fValue = 0f, bool bAuto = true)
     {
         if (pUnit == null || pUnit.pPlayerInfo == null)
             return false;
@@ -48,7 +47,11 @@ public class CAIManager : CManager
         if (pEquipSkill == null || pEquipSkill.sSkillInfo == null)
             return false;
         if (pEquipSkill.fSkillGage < pEquipSkill.fMaxSkillGage)
+        {
+            if (!bAuto && pEquipSkill.sSkillInfo.eInvokeType == stSkillInfo.e_InvokeType.fury)
+                pEquipSkill.bReserve = true;
             return false;
+        }
         if (pUnit.pPlayerInfo.GetHavePlayerSkill(pEquipSkill.iIndex) != null)
             return false;
 

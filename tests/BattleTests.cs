@@ -362,6 +362,7 @@ public class BattleTests : IDisposable
 		pFury.fSkillGage = 0f;	// (the auto fight up to here may have filled it)
 		GameHost.Run("press Btt_fury_all_set");
 		Assert.Null(Leader.pPlayerInfo.GetHavePlayerSkill(pFury.iIndex));
+		Assert.True(pFury.bReserve);	// booked: the auto fight casts it once the gauge is full
 		// Each of the leader's own hits charges his 분노공격 (10) of the 100 the skill needs.
 		while (pFury.fSkillGage < pFury.fMaxSkillGage)
 			Hit(Monsters[0], 1);
