@@ -34,6 +34,8 @@ public class CChildResultUI : CChildUI
 			SendGuildWarResult(bWin);
 		else if (sMapInfo.eType == stMapInfo.e_Type.guild_coop)
 			SendCoopDamage();
+		else if (sMapInfo.eType == stMapInfo.e_Type.guild_newraid)
+			KeepNewRaidRestHP();
 
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_result_ok", RESULT), this, UIButtonMessage.Trigger.OnClick);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_result_ok", RESULT), "EH_btn_ResultOK", UIButtonMessage.Trigger.OnClick);
@@ -91,6 +93,21 @@ public class CChildResultUI : CChildUI
 		pGuildManager.GetCoopRankUser(COptionControl.e_CoopRank.guild).biDamage += biDamage;
 		pGuild.pGCoop.biDamageAll += biDamage;
 		((ChatServer.CChatClient)CSingleton<CNetClient>.Instance.GetClient(CNetClient.E_CLIENT.CLIENT_CHAT)).SendC_CS_GUILD_COOP_DAMAGE();
+	}
+
+	/// <summary>
+	/// The new raid boss keeps the HP it has left for the next entry (CUnitManager.2 starts it there);
+	/// once it has fallen, the guild hears that the raid is closed (chat 408).
+	/// </summary>
+	void KeepNewRaidRestHP()
+	{
+		ScottGarland.BigInteger biRest = 0;
+		foreach (CUnit pUnit in ((CUnitManager)CManager.Manager(CManager.EManagerID.MI_UNIT_MANAGER)).lstUnit)
+			if (pUnit != null && pUnit.eUnitType == CUnit.e_UnitType.monster && pUnit.sCardInfo.eGrade == stCardInfo.e_Grade.boss && !pUnit.pUnitInfo.bDied)
+				biRest = pUnit.pUnitInfo.biHP;
+		CSingleton<CGlobalUI>.Instance.m_biNewRaidMonsterRestHP = biRest;
+		if (biRest <= 0)
+			((ChatServer.CChatClient)CSingleton<CNetClient>.Instance.GetClient(CNetClient.E_CLIENT.CLIENT_CHAT)).SendC_CS_GUILD_NEWRAID_ALARM(true);
 	}
 
 	void EH_btn_ResultOK()

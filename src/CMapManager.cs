@@ -502,6 +502,15 @@ public class CMapManager : CManager
     public void NextRotationRound(int iAddStage, float fDelay = 1f, bool bRemoveMonster = false)
     {
         SetStage(Mathf.Max(1, m_iStage + iAddStage));
+        // The next stage starts with the team standing: the fallen come back at full HP.
+        CUnitManager pUnits = (CUnitManager)Manager(EManagerID.MI_UNIT_MANAGER);
+        cTeamInfo pTeam = CSingleton<CClient>.Instance.pUser.pUserInfo.GetTeam(e_TeamType.pve);
+        foreach (byte btSlot in pTeam.dicTeamCharacter.Keys)
+        {
+            CUnit pUnit = pUnits.GetUnit(pTeam.GetUnitIndex(btSlot));
+            if (pUnit != null && pUnit.pUnitInfo.bDied)
+                ((CTriggerManager)Manager(EManagerID.MI_TRIGGER_MANAGER)).CreateTrigger(new CTriggerResurrectionPlayer(Time.time + fDelay, 0f, pUnit.iIndex, 100f, true));
+        }
         // A reserved return fires once the run reaches its stage (ResponseReserveReturn clears it).
         if (CSingleton<CGlobalUI>.Instance.iReserveReturn > 0 && m_iStage >= CSingleton<CGlobalUI>.Instance.iReserveReturn)
             CSingletonMono<CWebManager>.newInstance.ReTimeServerForReserveReturn();

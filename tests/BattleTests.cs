@@ -326,27 +326,40 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => { lock (StandInServers.State.Lock) return guild.dicCoopDamage.TryGetValue(CSingleton<CClient>.Instance.pUser.lUserSeq, out long l) && l >= lDealt; }, 300));
 	}
 
-	[Fact] // B13: the new guild raid: the boss comes back with the HP it had left, only hits on it count, and at the time limit the team falls.
+	[Fact] // B13: the new guild raid from its panels: the chosen boss comes at its full HP (new raid table) and the guild hears the raid is open; only hits on it count; at the time limit the team falls; the next entry brings the boss back with the HP it had left.
 	public void NewGuildRaid_BossKeepsItsRestHpOnlyBossHitsCountAndTimeEndsIt()
 	{
 		Play();
-		// The new raid's screens have saved a raid team and kept what is left of the boss (1003).
-		User.GetTeam(e_TeamType.guild_newraid).AddTeamCharacter(new cTeamCharacter(0, 0, 0));
-		CSingleton<CGlobalUI>.Instance.m_iNewRaidMonsterIndex = 1003;
-		CSingleton<CGlobalUI>.Instance.m_biNewRaidMonsterRestHP = 400;
-		CSingleton<CGlobalUI>.Instance.iSelectMap = Mode.iSelectMap = 9010;
-		CGamePlayUI.Instance.requestNetworkStateLoadScene();
-		LoadRaid("GuildRaid");
-		Assert.Equal(stMapInfo.e_Type.guild_newraid, Map.sMapInfo.eType);
-		Assert.True(Until(() => Monsters.Length > 0));
-		CUnit pBoss = Monsters[0];
-		Assert.Equal(new BigInteger(400), pBoss.pUnitInfo.biHP);
+		MakeGuild();
+		// The boss list -> its boss -> the raid panel -> play.
+		CUnit Go()
+		{
+			CGamePlayUI.Instance.EH_btn_GoGuildNewRaidBoss();
+			Assert.True(Until(() => GameHost.FindActive("Btt_select_newraid_boss0") != null, 300), GameHost.Screen());
+			GameHost.Frames(6);
+			GameHost.Run("click Btt_select_newraid_boss0");
+			Assert.True(Until(() => GameHost.FindActive("Btt_play_guild_newraid_guildnewraid")?.GetComponent<UIButton>().isEnabled == true, 300), GameHost.Screen());
+			GameHost.Run("click Btt_play_guild_newraid_guildnewraid");
+			LoadRaid("GuildRaid");
+			Assert.Equal(stMapInfo.e_Type.guild_newraid, Map.sMapInfo.eType);
+			Assert.True(Until(() => Monsters.Length > 0));
+			return Monsters[0];
+		}
+		CUnit pBoss = Go();
+		BigInteger biFull = new BigInteger("1000000000000");
+		Assert.Equal(biFull, pBoss.pUnitInfo.biHP);
+		Assert.True(Until(() => !CSingleton<CGlobalUI>.Instance.bNewRaidClosed, 300));
 		BigInteger biDealt = Leader.pPlayerInfo.biTotalAttackDamage;
 		Assert.Equal(100, Hit(pBoss, 100));
 		Assert.True(Leader.pPlayerInfo.biTotalAttackDamage >= biDealt + 100);
 		Assert.True(Until(() => Mode.bLose, 900));
 		Assert.True(Leader.pUnitInfo.bDied);
 		Assert.True(Until(() => GameHost.FindActive("Btt_result_ok_result") != null, 600), GameHost.Screen());
+		BigInteger biRest = pBoss.pUnitInfo.biHP;
+		Assert.True(biRest > 0 && biRest <= biFull - 100);
+		GameHost.Run("click Btt_result_ok_result");
+		Assert.True(Until(() => Playing), GameHost.Screen());
+		Assert.Equal(biRest, Go().pUnitInfo.biHP);
 	}
 
 	[Fact] // B3/B5: the fury button does nothing while the fury gauge is short; the leader's hits fill it, then a tap starts the fury.
@@ -406,5 +419,17 @@ public class BattleTests : IDisposable
 		GameHost.Run("click Btt_popup_set_continue_reload");
 		Assert.Equal(iCash - 10, User.GetCash());
 		Assert.True(Until(() => Playing && !Leader.pUnitInfo.bDied && !Mode.bLose), GameHost.Screen());
+	}
+
+	[Fact] // B2: a wipe on the main field sends the run two stages back, and the team stands again for it
+	public void MainField_WipeGoesTwoStagesBackWithTheTeamStanding()
+	{
+		Play();
+		Assert.True(Until(() => Monsters.Length > 0));
+		int iStage = Map.GetStage();
+		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user).ToArray())
+			Units.DamageProcess(Monsters[0], u, u.pMove.vPosition, u.pUnitInfo.biHP * 2);
+		Assert.True(Until(() => Map.GetStage() == Math.Max(1, iStage - 2) && !Leader.pUnitInfo.bDied && Playing), GameHost.Screen());
+		Assert.Equal(Leader.pUnitInfo.biMaxHP, Leader.pUnitInfo.biHP);
 	}
 }

@@ -110,4 +110,39 @@ public class UserDataTests
 		Assert.Equal(COptionControl.E_GRAPHIC.GRAPHIC_NORMAL, Option.eGraphic);
 		Assert.True(File.Exists(Path.Combine(Dir, "account.lkt")));
 	}
+
+	[Fact] // M25 training: a hero put into a slot through the hunter picker earns into the sack while the azit runs; received and saved
+	public void Training_HunterEarnsIntoTheSack_ReceivedAndSaved()
+	{
+		string strFolder = NewFolder();
+		PlayAndSave(strFolder);
+		Func<CUI> ui = () => Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
+		Assert.True(Wait.Until(() => GameHost.Scene == "GamePlay" && ui() is CGamePlayUI, 3000, () => GameHost.Frames(1)));
+		User.iNowMaxStage = User.iNowStage = User.iTotalMaxStage = 60;   // the first return brings the azit, whose gold skill runs training
+		ui().AddChildUI(CChildUI.EChildID.goReturn);
+		GameHost.Frames(5);
+		GameHost.Run("click Btt_return_return");
+		Assert.True(Wait.Until(() => User.iReturnCount == 1, 200, () => GameHost.Frames(1)));
+		ui().DestroyChildUI(CChildUI.EChildID.goReturn);
+
+		ui().EH_btn_GoTraining();                              // the lobby's training button
+		GameHost.Frames(5);
+		foreach (string s in new[] { "btt_training_hunter_slot_in0", "btt_hunter_select0", "Btt_hunter_select_ok_training_select" })
+			Assert.Equal(string.Empty, GameHost.Run("click " + s));
+		cTrainingHunter pHunter = User.GetTrainingHunterSlot(0);
+		Assert.True(pHunter != null && User.GetTrainingHunterCharacter(pHunter.iCharacterIndex) == pHunter);
+
+		Assert.True(Wait.Until(() => User.lstTrainingItem.Count > 0, 900, () => GameHost.Frames(1)), GameHost.Screen());
+		cTrainingItem pItem = User.lstTrainingItem[0];
+		Func<ScottGarland.BigInteger> wallet = pItem.iItemIndex switch { 899998 => () => User.biGold, 899994 => () => User.biReturn, _ => () => User.GetCash() };
+		ScottGarland.BigInteger biBefore = wallet(), biCount = pItem.biItemCount;
+		Assert.True(biCount > 0);
+		Assert.Equal(string.Empty, GameHost.Run("click btt_training_receive0"));
+		Assert.True(wallet() - biBefore >= biCount && !User.lstTrainingItem.Contains(pItem));
+		int iHero = pHunter.iCharacterIndex;
+
+		Run(strFolder);
+		Assert.Equal(iHero, User.GetTrainingHunterSlot(0)?.iCharacterIndex);
+		Assert.True(wallet() >= biBefore + biCount);
+	}
 }
