@@ -11,21 +11,6 @@ public class CPatchUI : CSingletonMono<CPatchUI>
 	string m_strProgress = string.Empty;
 	bool m_bSelectServer;
 
-	public float fProgress
-	{
-		get { return m_fProgress; }
-	}
-
-	public string strProgress
-	{
-		get { return m_strProgress; }
-	}
-
-	public bool bSelectServer
-	{
-		get { return m_bSelectServer; }
-	}
-
 	/// <summary>Takes the download's total progress (0..1) and its text from ResourceSwitcher.</summary>
 	public void ProgressBar()
 	{

@@ -60,6 +60,7 @@ public class BattleTests : IDisposable
 	{
 		GameHost.IdleFrames = 5;
 		Time.timeScale = 1f;
+		StandInServers.TestClockShift = TimeSpan.Zero;
 		try { Directory.Delete(GameHost.RunDir, true); } catch (IOException) { }
 	}
 
@@ -302,9 +303,10 @@ public class BattleTests : IDisposable
 	public void GuildCoop_FromThePanel_BossKeepsItsHpHitsCountAndTimeEndsIt()
 	{
 		Play();
+		// A war day (Thursday noon of this week) on the servers' clock.
+		DateTime dtNow = DateTime.Now;
+		StandInServers.TestClockShift = dtNow.Date.AddDays(-(((int)dtNow.DayOfWeek + 6) % 7)).AddDays(3.5) - dtNow;
 		cGuild pGuild = MakeGuild();
-		lock (StandInServers.State.Lock)
-			StandInServers.State.GetGuild(pGuild.lGuildSeq).dtCoopWeek = DateTime.Now.Date.AddDays(-2);
 		CGamePlayUI.Instance.EH_btn_GoGuildCoop();
 		Assert.True(Until(() => GameHost.FindActive("Btt_play_guild_coop_coop")?.GetComponent<UIButton>().isEnabled == true, 300), GameHost.Screen());
 		GameHost.Run("click Btt_play_guild_coop_coop");

@@ -120,9 +120,7 @@ public partial class HttpStandIn
 			Refill(user.coop);
 			DateTime dtStart;
 			WeekKey(out dtStart);
-			if (guild.dtCoopWeek != default(DateTime))
-				dtStart = guild.dtCoopWeek;
-			double dDay = (DateTime.Now - dtStart).TotalDays;
+			double dDay = (Now - dtStart).TotalDays;
 			long lAll = m_state.dicGuild.Values.Sum(g => g.dicCoopDamage.Values.Sum());
 			long lMine;
 			guild.dicCoopDamage.TryGetValue(user.lUserSeq, out lMine);

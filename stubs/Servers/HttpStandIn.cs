@@ -114,7 +114,7 @@ public partial class HttpStandIn
 			}
 			if (strPath.StartsWith("servertime"))
 			{
-				Write(res, Gzip(Encoding.ASCII.GetBytes((DateTime.Now + StandInServers.TestClockShift).ToString("yyyy-MM-dd HH:mm:ss"))), 1);
+				Write(res, Gzip(Encoding.ASCII.GetBytes(Now.ToString("yyyy-MM-dd HH:mm:ss"))), 1);
 				return;
 			}
 			if (strPath.StartsWith("time"))

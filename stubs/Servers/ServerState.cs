@@ -91,7 +91,6 @@ public class ServerState
 		public readonly List<Reserve> lstReserve = new List<Reserve>();
 		public long lNextReserve = 1;
 		public readonly Dictionary<long, long> dicCoopDamage = new Dictionary<long, long>();	// user -> co-op raid damage
-		public DateTime dtCoopWeek;	// start (a Monday) of the guild's co-op week when not this week's
 		public readonly Dictionary<byte, long[]> dicWarTeam = new Dictionary<byte, long[]>();	// war team slot -> its five members
 		public readonly List<WarResult> lstWarResult = new List<WarResult>();
 
