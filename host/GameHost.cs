@@ -72,7 +72,8 @@ public static class GameHost
 		Messages.Clear();
 		DataRoot = Path.Combine(AppContext.BaseDirectory, "data");
 		RunDir = Path.GetFullPath(strRunDir ?? Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.Combine(Directory.GetCurrentDirectory(), "run"));
-		string strStreaming = Path.Combine(RunDir, "StreamingAssets");
+		// Where the Android player reads its tables: the files folder's Assets/StreamingAssets (ResourceSwitcher).
+		string strStreaming = Path.Combine(RunDir, "Assets", "StreamingAssets");
 		PackTables(Path.Combine(DataRoot, "StreamingAssets"), strStreaming);
 		EngineLoop.SetFolders(RunDir, strStreaming, DataRoot);
 		EngineLoop.SceneBuilder = BuildScene;

@@ -55,8 +55,9 @@ public class ShellTests : IDisposable
 	[Fact] // S3, S4
 	public void Opening_TapFlushesThenAdvances_SkipLoadsTheGame()
 	{
-		Start("Opening");
-		GameHost.Frames(3);
+		Boot();	// the tables are read (with WWW, as on the phone) at the title
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "Opening"), GameHost.Screen());
 		Assert.Equal("Lucy", Label("txt_opening_name_ex"));
 		GameHost.Run("tap");
 		Assert.Contains("Hunters, the monsters are coming!", GameHost.Screen());

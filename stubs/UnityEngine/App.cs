@@ -18,7 +18,8 @@ namespace UnityEngine
         public static string streamingAssetsPath => s_streaming;
         public static string dataPath => Path.GetFullPath(Core.s_dataRoot);
         public static string temporaryCachePath { get { string p = Path.Combine(s_persistent, "Cache"); Directory.CreateDirectory(p); return p; } }
-        public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+        // The game is built for Android (UNITY_ANDROID): its player reports that platform.
+        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static int targetFrameRate = -1;
         public static bool isPlaying => true;
         public static string loadedLevelName => Core.s_sceneName;
