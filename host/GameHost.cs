@@ -275,6 +275,28 @@ public static class GameHost
 				if (tok[0] != "press") go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 				if (tok[0] == "click") go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				break;
+			case "drag":
+				// As NGUI's UICamera while a touch held on the widget moves: OnDrag with the move in pixels.
+				if (go == null)
+					return "no active " + (tok.Length > 1 ? tok[1] : "widget") + "\n";
+				string[] arrDelta = (tok.Length > 2 ? tok[2] : "0 0").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				go.SendMessage("OnDrag", new Vector2(float.Parse(arrDelta[0]), float.Parse(arrDelta[1])), SendMessageOptions.DontRequireReceiver);
+				break;
+			case "pad":
+				// A gamepad plugged in under that name; with no name, its slot empties (unplugged).
+				Input.joystickNames = new[] { strLine.Trim().Substring(3).Trim() };
+				break;
+			case "button":
+				// Gamepad button N pushed for a frame, then let go.
+				Input.SetKey("joystick button " + tok[1], true);
+				Frames(1);
+				Input.SetKey("joystick button " + tok[1], false);
+				break;
+			case "tilt":
+				// The gamepad's left stick held at X Y (-1..1; 0 0 lets it go back).
+				Input.SetAxis("X axis", float.Parse(tok[1]));
+				Input.SetAxis("Y axis", float.Parse(tok[2]));
+				break;
 			case "type":
 				UIInput input = go != null ? go.GetComponent<UIInput>() : null;
 				if (input == null)
@@ -293,10 +315,11 @@ public static class GameHost
 				strResult = Screen();
 				break;
 			case "quit":
-				EngineLoop.QuitRequested = true;
+				// As a phone ends the app: the game hears the pause and the quit (and saves), then the program ends.
+				EngineLoop.ApplicationQuit();
 				return string.Empty;
 			default:
-				return "commands: frames N, click NAME, press NAME, release NAME, type NAME TEXT, tap, ui, quit\n";
+				return "commands: frames N, click NAME, press NAME, release NAME, drag NAME DX DY, type NAME TEXT, tap, pad [NAME], button N, tilt X Y, ui, quit\n";
 		}
 		Frames(IdleFrames);
 		return strResult;

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// `dotnet run --project host`: starts the game at the title and runs one command a line from
-/// standard input (frames N, click NAME, press NAME, release NAME, type NAME TEXT, tap, ui, quit).
+/// standard input (frames N, click NAME, press NAME, release NAME, drag NAME DX DY, type NAME TEXT, tap,
+/// pad [NAME], button N, tilt X Y, ui, quit).
 /// </summary>
 public static class Program
 {

@@ -536,6 +536,8 @@ public class CMapManager : CManager
         pUserInfo.iNowStage = m_iStage;
         if (pUserInfo.iNowMaxStage < m_iStage)
             pUserInfo.iNowMaxStage = m_iStage;
+        if (pUserInfo.iTotalMaxStage < m_iStage)
+            pUserInfo.iTotalMaxStage = m_iStage;
     }
 
     /// <summary>

@@ -40,30 +40,24 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
 	}
 
-	// A player who had reached stage 50 comes back two hours after the last save: the pause and
-	// resume of the app run the offline progress (CalcOffLineStage) and report it to the server.
-	static void ComeBackAfterTwoHours()
-	{
-		int iSent = StandInServers.Count("recordoffline");
-		EngineLoop.ApplicationPause(true);
-		GameHost.Frames(2);
-		DateTime dtSave = DateTime.ParseExact(User.lSaveDateKey.ToString(), "yyyyMMddHHmmss", null);
-		User.lSaveDateKey = long.Parse(dtSave.AddHours(-2).ToString("yyyyMMddHHmmss"));
-		User.iTotalMaxStage = 50;
-		EngineLoop.ApplicationPause(false);
-		Assert.True(Until(() => StandInServers.Count("recordoffline") == iSent + 1, 300));
-		GameHost.Frames(30);
-	}
-
-	[Fact] // B15
-	public void OfflineProgress_SkipsStagesUpToTheMaxAndRecordsIt()
+	[Fact] // B15: the best stage rises with play; `quit` saves as a phone's app end does; started again two minutes later, the field runs the battles missed, up to the best stage, and pays their gold
+	public void OfflineProgress_QuitThenRestartTwoMinutesLater_PaysUpToTheBestStage()
 	{
 		Play();
-		GameHost.Frames(10);
-		ComeBackAfterTwoHours();
-		// 7200 s at 60 s a battle is 120 stages, capped at the best stage reached.
-		Assert.Equal(50, User.iNowStage);
-		Assert.Equal(50, Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetStage());
+		CMapManager pMap = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER);
+		Assert.True(Until(() => pMap.GetStage() >= 3, 3600), "stage " + pMap.GetStage());
+		Assert.Equal(pMap.GetStage(), User.iTotalMaxStage);
+		GameHost.Run("quit");
+		int iStage = User.iNowStage, iBest = User.iTotalMaxStage, iSent = StandInServers.Count("recordoffline");
+		StandInServers.TestClockShift = TimeSpan.FromMinutes(2);
+		GameHost.Start(GameHost.RunDir);
+		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => Shows("popup_item_num1_offline")), GameHost.Screen());
+		Assert.NotEqual("0", GameHost.FindActive("popup_item_num1_offline").GetComponent<UILabel>().text);
+		Assert.Equal(iSent + 1, StandInServers.Count("recordoffline"));
+		Assert.Equal(iBest, User.iTotalMaxStage);
+		Assert.Equal(Math.Min(iStage + 2, iBest), Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetStage());
 	}
 
 	[Fact] // B14
@@ -104,13 +98,12 @@ public class BattleModesTests : IDisposable
 		Play();
 		GameHost.Frames(10);
 		User.AddItem(899978, 1);
-		CSingleton<CGlobalUI>.Instance.iReserveReturn = 40;
+		CSingleton<CGlobalUI>.Instance.iReserveReturn = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetStage() + 1;
 		int iSent = StandInServers.Count("userrecord");
-		ComeBackAfterTwoHours();
+		Assert.True(Until(() => StandInServers.Count("userrecord") == iSent + 1, 3600));
 		// The field holds still from here on, so that the stage read below is the one the return set
 		// (left running, it may win stage 1 before the server's answers are in).
 		Time.timeScale = 0f;
-		Assert.True(Until(() => StandInServers.Count("userrecord") == iSent + 1, 300));
 		GameHost.Frames(60);
 		Assert.Equal(iSent + 1, StandInServers.Count("userrecord"));
 		Assert.Equal(1, User.iReturnCount);
@@ -397,31 +390,31 @@ public class BattleModesTests : IDisposable
 		Assert.Equal("AudioSource", GameObject.Find("lucy_start").transform.parent.name);
 	}
 
-	static void Pad(string strButton)
-	{
-		Input.SetKey(strButton, true);
-		GameHost.Frames(1);
-		Input.SetKey(strButton, false);
-		GameHost.Frames(5);
-	}
-
-	[Fact] // B18
+	[Fact] // B18: a pad plugged in at the title points at Play and its A button plays; in the field its stick runs the leader, Start pauses and Back opens the give-up
 	public void Gamepad_PicksAndPressesTheTitleMenu_StartPausesAndBackOpensGiveUp()
 	{
 		Boot();
-		Input.joystickNames = new[] { "Controller" };
+		GameHost.Run("pad Controller");
 		Assert.True(Until(() => Shows("demong_joypad_point(Clone)"), 60), GameHost.Screen());
 		Assert.Equal("Btt_play", GameHost.FindActive("demong_joypad_point(Clone)").transform.parent.name);
-		Pad("joystick button 0");
+		GameHost.Run("button 0");
 		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
 		GameHost.Run("click Btt_opening_skip");
 		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
-		GameHost.Frames(10);
-		Pad("joystick button 6");
+		// The left stick runs the leader (the heroes' own fight off).
+		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
+			u.bUseAuto = false;
+		GameHost.Frames(60);
+		Vector3 v3Start = Units.GetUserUnit().pMove.vPosition;
+		GameHost.Run("tilt 1 0");
+		GameHost.Frames(30);
+		Assert.True(Units.GetUserUnit().pMove.vPosition.x > v3Start.x + 1f, v3Start + " -> " + Units.GetUserUnit().pMove.vPosition);
+		GameHost.Run("tilt 0 0");
+		GameHost.Run("button 6");
 		Assert.True(Shows("Btt_stop_closestop"));
 		Assert.Equal(0f, Time.timeScale);
 		GameHost.Run("click Btt_stop_closestop");
-		Pad("joystick button 4");
+		GameHost.Run("button 4");
 		Assert.True(Shows("Btt_giveup_okOpenGiveUp"));
 		Assert.Equal(0f, Time.timeScale);
 	}
@@ -439,7 +432,6 @@ public class BattleModesTests : IDisposable
 	{
 		Time.timeScale = 1f;
 		StandInServers.TestClockShift = TimeSpan.Zero;
-		Input.joystickNames = new string[0];
 		GameHost.IdleFrames = 5;
 	}
 }

@@ -120,7 +120,7 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Leader.GetAnimState().ToString().StartsWith("Attack"), 30), Leader.GetAnimState().ToString());
 	}
 
-	[Fact] // B3: the move stick runs the leader the way it is pushed.
+	[Fact] // B3: the move stick, dragged, runs the leader the way it is pushed.
 	public void Controls_MoveStickRunsTheLeader()
 	{
 		Play();
@@ -130,7 +130,7 @@ public class BattleTests : IDisposable
 		GameHost.Frames(120);
 		Vector3 v3Start = Leader.pMove.vPosition;
 		GameHost.Run("press Joystick_move");
-		GameHost.FindActive("Joystick_move").GetComponent<UIJoystick>().position = new Vector2(1f, 0f);
+		GameHost.Run("drag Joystick_move 40 0");
 		GameHost.Frames(30);
 		Assert.True(Leader.pMove.vPosition.x > v3Start.x + 1f, v3Start + " -> " + Leader.pMove.vPosition);
 		Assert.True(Mathf.Abs(Leader.pMove.vPosition.z - v3Start.z) < 0.5f, v3Start + " -> " + Leader.pMove.vPosition);

@@ -24,6 +24,8 @@ namespace UnityEngine
         // A fresh engine for the next game: every object gone (no game code runs), no coroutines, invokes or loads; time, input, scene, assets anew.
         public static void Reset() => Core.Reset();
         public static void ApplicationPause(bool paused) => Core.AppPause(paused);
+        // The app ends as a phone ends it: each live script hears OnApplicationPause(true), then OnApplicationQuit.
+        public static void ApplicationQuit() { Core.AppPause(true); Core.Message("OnApplicationQuit"); QuitRequested = true; }
         public static IEnumerable<GameObject> Roots => Core.s_objects.Where(g => !g.m_destroyed && g.transform.parent == null).ToList();
         public static GameObject BuildView(string viewPath) => Core.BuildView(viewPath, false);
     }
@@ -77,7 +79,7 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        static void Message(string name)
+        internal static void Message(string name)
         {
             foreach (MonoBehaviour b in s_live.ToArray())
                 if (b.m_live && b.m_started) Call(b, name);
