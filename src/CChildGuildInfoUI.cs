@@ -36,6 +36,10 @@ public class CChildGuildInfoUI : CChildUI
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_setting_join", strIndex), "EH_btn_guild_setting_join");
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_chat", strIndex), this);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_chat", strIndex), "EH_btn_guild_chat");
+		// A new mark for the own guild (CUI.EH_btn_select_guild_mark; the mark panel tells whether it is the first).
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("guild_mark", strIndex), m_CUI);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("guild_mark", strIndex), "EH_btn_select_guild_mark");
+		m_CUI.SetUIData(m_CUI.SbString("guild_mark", strIndex), false);
 		if (m_pGuild == null)
 			m_pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
 		if (m_pGuild != null)
@@ -89,21 +93,32 @@ public class CChildGuildInfoUI : CChildUI
 		m_CUI.EditUILabelText(m_CUI.SbString("txt_guild_num", strIndex), m_CUI.SbString(pGuild.GetCount(), "/", pGuild.btMaxCount));
 		m_CUI.EditUILabelText(m_CUI.SbString("txt_guild_message", strIndex), pGuild.strMessage);
 		m_CUI.EditUISprite(m_CUI.SbString("guild_mark", strIndex), m_CUI.SbString("guild_mark_", pGuild.strMarkFront));
-		string strMember = string.Empty;
-		string strJoin = string.Empty;
-		for (int i = 0; i < pGuild.lstFriend.Count; i++)
-		{
-			cFriend pFriend = pGuild.lstFriend[i];
-			string strLine = m_CUI.SbString(pFriend.lUserSeq, " ", pFriend.strNick, " ", pFriend.eGuildGrade, pFriend.bConnectFlag ? " on" : " off", "\n");
-			if (pFriend.bGuildJoin)
-				strJoin += strLine;
-			else
-				strMember += strLine;
-		}
-		m_CUI.EditUILabelText(m_CUI.SbString("txt_guild_member_list", strIndex), strMember);
-		m_CUI.EditUILabelText(m_CUI.SbString("txt_guild_join_list", strIndex), IsMine() ? strJoin : string.Empty);
+		FillGrid("guild_member_grid", "guild_member_element", pGuild.lstFriend.FindAll(f => !f.bGuildJoin), pGuild);
+		FillGrid("guild_member_join_grid", "guild_member_join_element", IsMine() ? pGuild.lstFriend.FindAll(f => f.bGuildJoin) : new List<cFriend>(), pGuild);
 		m_CUI.ActiveUI(m_CUI.SbString("Btt_guild_out", strIndex), IsMine(), false);
 		m_CUI.ActiveUI(m_CUI.SbString("Btt_guild_setting", strIndex), IsMine() && GetMyGrade() >= cFriend.e_GuildGrade.subMaster, false);
+	}
+
+	/// <summary>
+	/// One cell per member (CReuseCellUIGuildMemberElement: its info button opens the member's popup) or
+	/// applicant (CReuseCellUIGuildMemberJoinElement: accept and refuse), filled as the stage ranking fills its grid.
+	/// </summary>
+	void FillGrid(string strGrid, string strElement, List<cFriend> lstFriend, cGuild pGuild)
+	{
+		strGrid = m_CUI.SbString(strGrid, strIndex);
+		int iCellCount = m_CUI.GetUIReuseGridCellCount(strGrid);
+		m_CUI.UIReuseGridClearItem(strGrid, false);
+		for (int i = 0; i < lstFriend.Count; i++)
+		{
+			m_CUI.UIReuseGridAddItem(strGrid, new CReuseCellData(i, lstFriend[i], pGuild), false);
+			if (i < iCellCount && m_CUI.GetUI(m_CUI.SbString(strElement, "(Clone)", i)) == null)
+			{
+				UIReuseScrollViewCell pCell = m_CUI.UIReuseGridGetScrollViewCell(strGrid, i);
+				m_CUI.AddDynamicUI(pCell, strGrid, i.ToString());
+				pCell.SetIndex(i.ToString());
+			}
+		}
+		m_CUI.UIReuseGridUpdateAllCellData(strGrid);
 	}
 
 	/// <summary>One member's detail popup.</summary>

@@ -26,6 +26,20 @@ public class CChildGuildUI : CChildUI
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_search", strIndex), "EH_btn_guild_search");
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_join", strIndex), this);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_join", strIndex), "EH_btn_guild_join");
+		// The mark of the guild to be made (CUI.EH_btn_select_guild_mark, first mark).
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_mark", strIndex), m_CUI);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_mark", strIndex), "EH_btn_select_guild_mark");
+		m_CUI.SetUIData(m_CUI.SbString("Btt_guild_mark", strIndex), true);
+		// The own guild's panels: its info, skills, war, co-op raid, raid and new raid.
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_info", strIndex), this);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_info", strIndex), "EH_btn_guild_info");
+		string[] arrPanel = { "Btt_guild_skill", "EH_btn_GoGuildSkill", "Btt_guild_war", "EH_btn_GoGuildWar", "Btt_guild_coop", "EH_btn_GoGuildCoop",
+			"Btt_guild_raid", "EH_btn_GoGuildRaid", "Btt_guild_newraid", "EH_btn_GoGuildNewRaid" };
+		for (int i = 0; i < arrPanel.Length; i += 2)
+		{
+			m_CUI.EditButtonLinkScript(m_CUI.SbString(arrPanel[i], strIndex), m_CUI);
+			m_CUI.EditButtonLinkFunction(m_CUI.SbString(arrPanel[i], strIndex), arrPanel[i + 1]);
+		}
 		ResetDisplay();
 	}
 
@@ -48,6 +62,7 @@ public class CChildGuildUI : CChildUI
 			m_CUI.EditUISprite(m_CUI.SbString("guild_mark", strIndex), m_CUI.SbString("guild_mark_", pGuild.strMarkFront));
 			return;
 		}
+		m_CUI.EditUISprite(m_CUI.SbString("Btt_guild_mark", strIndex), m_CUI.SbString("guild_mark_", CSingleton<CGlobalUI>.Instance.m_iTempMarkNum.ToString("00")));
 		string strList = string.Empty;
 		for (int i = 0; i < pUserInfo.lstGuildRecommend.Count; i++)
 		{
@@ -167,6 +182,11 @@ public class CChildGuildUI : CChildUI
 		CSingleton<CGlobalUI>.Instance.m_iTempMarkNum = (int)m_CUI.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnClick);
 		m_CUI.RemovePopupUI("popup_guild_setting_mark_Panel(Clone)", true);
 		ResetDisplay();
+	}
+
+	void EH_btn_guild_info(object data)
+	{
+		m_CUI.EH_btn_GoGuildInfo(CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild);
 	}
 
 	/// <summary>An applicant's line in the applicant list: opens the own guild's info.</summary>

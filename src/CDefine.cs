@@ -31,7 +31,7 @@ public class CDefine
 		return string.IsNullOrEmpty(strValue) ? strDefault : strValue;
 	}
 
-	// ---- servers (settings GAME_SERVER_HOST, GAME_HTTP_PORT, GAME_CHAT_PORT; SetServers) ----
+	// ---- servers (settings GAME_SERVER_HOST, GAME_HTTP_PORT, GAME_CHAT_PORT, GAME_TIME_URL1, GAME_TIME_URL11-13; SetServers) ----
 	public static string SERVER_URL;
 	public static string ACCOUNT_URL;
 	public static string TIME_URL1;
@@ -57,10 +57,10 @@ public class CDefine
 	{
 		SERVER_URL = "http://" + strHost + ":" + usHttpPort + "/";
 		ACCOUNT_URL = SERVER_URL + "index.php";
-		TIME_URL1 = SERVER_URL + "servertime.php";
-		TIME_URL11 = SERVER_URL + "time1";
-		TIME_URL12 = SERVER_URL + "time2";
-		TIME_URL13 = SERVER_URL + "time3";
+		TIME_URL1 = Setting("GAME_TIME_URL1", SERVER_URL + "servertime.php");
+		TIME_URL11 = Setting("GAME_TIME_URL11", SERVER_URL + "time1");
+		TIME_URL12 = Setting("GAME_TIME_URL12", SERVER_URL + "time2");
+		TIME_URL13 = Setting("GAME_TIME_URL13", SERVER_URL + "time3");
 		PATCH_SERVER_URL = SERVER_URL + "cdn";
 		PORTAL_URL = SERVER_URL + "portal";
 		VERSION_SERVER_ADDRESS = strHost;

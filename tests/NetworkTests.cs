@@ -222,10 +222,15 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => pFriend.iNewChat == 1));
 		// Summons: the friend's arena hunter, as their last arena fight left it on the server.
 		lock (Server.Lock)
+		{
 			other.dicTeam[1] = new[] { "0", "3", "99", "99", "99", "99" };
+			other.dicChar[3] = new System.Collections.Generic.Dictionary<string, string> { { "character", "3" }, { "skin", "0" }, { "grade", "2" }, { "mastery", "1" },
+				{ "attack", "1500" }, { "defence", "700" }, { "maxhp", "3000" } };
+		}
 		CSingletonMono<ChatManager>.newInstance.RequestFriendSummonAll();
 		Assert.True(Until(() => User.GetFriendSummonInfo(other.lUserSeq) != null));
 		Assert.Equal(3, User.GetFriendSummonInfo(other.lUserSeq).iCharacterIndex);
+		Assert.Equal("1500", User.GetFriendSummonInfo(other.lUserSeq).biAttack.ToString());
 		Chat("SendC_CS_FRIEND_REMOVE", pFriend);
 		Assert.True(Until(() => User.GetFriend(other.lUserSeq) == null && peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_REMOVE)));
 	}

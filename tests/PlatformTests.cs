@@ -21,7 +21,6 @@ public class PlatformTests : IDisposable
 	{
 		AndroidPlatform.Activity.TestPurchaseResult = null;
 		StandInServers.TestBillingPaid = false;
-		StandInServers.TestDiamondAfter = 0;
 		GoogleMobileAds.Api.RewardBasedVideoAd.TestCompletes = false;
 		IgaworksUnityAOS.IgaworksUnityPluginAOS.Coupon.bDialogShown = false;
 	}
@@ -126,7 +125,8 @@ public class PlatformTests : IDisposable
 		Lobby();
 		OfferDiamondPackage(Package.iPriceKCoin + 5);
 		StandInServers.TestBillingPaid = true;
-		StandInServers.TestDiamondAfter = 42;	// the server's balance, whatever the local sum would be
+		lock (StandInServers.State.Lock)
+			StandInServers.State.GetUser(Client.pUser.lUserSeq).iDiamond = Package.iPriceKCoin + 42;	// the server's balance, whatever the local sum would be
 		Click("Btt_buy_item_Q_ok_item");
 		Assert.True(Until(() => Popup != null), GameHost.Screen());
 		Assert.Equal(42, User.GetDiamond());

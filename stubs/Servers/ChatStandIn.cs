@@ -335,11 +335,10 @@ public partial class ChatStandIn
 				}
 				break;
 			case Sub.C_CS_LOGOUT:
+				// The server ends the connection after a logout: the client connects and logs in anew.
 				Send(session, New(Sub.CS_C_LOGOUT));
 				Logout(session);
-				session.lUserSeq = 0;
-				lock (m_lstSession)
-					m_lstSession.Add(session);
+				try { session.socket.Shutdown(SocketShutdown.Both); } catch (Exception) { }
 				break;
 			case Sub.C_CS_CHAT_CHANNEL_LIST:
 				{

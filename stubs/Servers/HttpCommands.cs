@@ -82,9 +82,9 @@ public partial class HttpStandIn
 				user.strCountry = S(f, "country");
 			return new Reply().Row("iResultCode", 1).Row("strSection", "USER_INFO", "strNick", user.strNick, "strCountry", user.strCountry,
 				"iEmblem", user.iEmblem, "iPrevEmblem", user.iEmblem, "iUseCash", user.iUseCash, "iCountryCount", user.iCountryCount,
-				"iGuildCreateCount", user.iGuildCreateCount, "iDiamond", 0, "btFriendMax", 30, "btMaxTrainingExpand", 1, "bRestoreBlock", 0,
+				"iGuildCreateCount", user.iGuildCreateCount, "iDiamond", user.iDiamond, "btFriendMax", 30, "btMaxTrainingExpand", 1, "bRestoreBlock", 0,
 				"bUserBlock", 0, "btItemSell", 0, "iPriceCash", 480, "iPriceUp", 60, "iPriceTicket", 50, "iAutoCloudTime", 30,
-				"strOtherNickStart", string.Empty, "strOtherNickResult", string.Empty, "iLeaderIndex", 99, "dtMagoReset", user.dtMagoReset);
+				"strOtherNickStart", user.strOtherNickStart, "strOtherNickResult", user.strOtherNickResult, "iLeaderIndex", 99, "dtMagoReset", user.dtMagoReset);
 		};
 		// Login log: the count of the account's logins, which the client sends back as "count".
 		m_dicCommand["logger"] = f => Result(1, "lLogger", ++U(f).iLoginCount);
@@ -262,15 +262,25 @@ public partial class HttpStandIn
 				reply.Row("strSection", "ITEMINFO", "iItemIndex", kv.Key, "iItemCount", kv.Value);
 			return reply;
 		};
+		// A fight's start spends a ticket and names its opponent; rematch 1 closes that fight (after it, or
+		// when it is fought again), for no ticket. A fight started and never closed is offered again at login.
 		m_dicCommand["pvpstart"] = f =>
 		{
 			ServerState.User user = U(f);
 			Refill(user.pvp);
+			if (L(f, "rematch") == 1)
+			{
+				user.strOtherNickResult = user.strOtherNickStart;
+				return Result(1, "iPvpCount", user.pvp.iCount, "lPvpCountDateKey", user.pvp.lCountDateKey, "iPoint", user.pvp.iPoint);
+			}
 			if (user.pvp.iCount <= 0)
 				return Result(0);
 			if (user.pvp.iCount-- >= user.pvp.iMaxCount)
 				user.pvp.lCountDateKey = long.Parse(DateKey(TicketNow));
 			long lEnemy = L(f, "enemyseq");
+			ServerState.User enemy = m_state.GetUser(lEnemy);
+			user.strOtherNickStart = enemy == null ? lEnemy.ToString() : enemy.strNick;
+			user.strOtherNickResult = string.Empty;
 			if (lEnemy > 0 && !user.pvp.lstFought.Contains(lEnemy))
 				user.pvp.lstFought.Add(lEnemy);
 			user.dicTeam[1] = new[] { S(f, "formation"), S(f, "slot1"), S(f, "slot2"), S(f, "slot3"), S(f, "slot4"), S(f, "slot5") };

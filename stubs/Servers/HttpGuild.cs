@@ -71,11 +71,13 @@ public partial class HttpStandIn
 			foreach (ServerState.Friend link in m_state.lstFriend.Where(l => l.bAccepted && (l.lFrom == user.lUserSeq || l.lTo == user.lUserSeq)))
 			{
 				ServerState.User other = m_state.GetUser(link.lFrom == user.lUserSeq ? link.lTo : link.lFrom);
+				// The leader of the friend's arena team, with the stats their device uploaded for it.
 				string[] team = other == null ? null : Team(other, 1);
-				if (team == null)
+				F c;
+				if (team == null || !other.dicChar.TryGetValue(int.Parse(team[1]), out c))
 					continue;
-				reply.Row("strSection", "SUMMON", "lUserSeq", other.lUserSeq, "iCharacterIndex", team[1], "iSkinIndex", 0, "btGrade", 1, "btMastery", 1,
-					"biAttack", 1000, "biDefence", 500, "biMaxHP", 2000);
+				reply.Row("strSection", "SUMMON", "lUserSeq", other.lUserSeq, "iCharacterIndex", team[1], "iSkinIndex", S(c, "skin"), "btGrade", S(c, "grade"),
+					"btMastery", S(c, "mastery"), "biAttack", S(c, "attack"), "biDefence", S(c, "defence"), "biMaxHP", S(c, "maxhp"));
 			}
 			return reply;
 		};

@@ -104,11 +104,13 @@ public partial class HttpStandIn
 			}
 			if (strPath == "serverlist")
 			{
-				// The list of game servers that the patch scene reads: both are served here, each with its own save file.
+				// The list of game servers that the patch scene reads: both are served here, each with its own save file
+				// and its name's text code (language table). The game finds its saves by a name that holds the save file's
+				// name and takes every digit as the file's number, so neither name holds the other or a digit.
 				Reply list = new Reply();
 				for (int i = 1; i <= 2; ++i)
-					list.Row("strSection", "SERVER_INFO", "iIndex", i, "btDefault", i, "bActive", 1, "strName", "Server " + i, "iNameCode", 0, "btOrder", i,
-						"strAddress", m_strUrl + "index.php", "strSaveFile", i == 1 ? "link" : "link" + i, "strSaveFileRetail", i == 1 ? "link" : "link" + i, "strCountry", string.Empty);
+					list.Row("strSection", "SERVER_INFO", "iIndex", i, "btDefault", i, "bActive", 1, "strName", "Hunters " + i, "iNameCode", 32000010 + i, "btOrder", i,
+						"strAddress", m_strUrl + "index.php", "strSaveFile", i == 1 ? "link" : "hunt", "strSaveFileRetail", i == 1 ? "link" : "hunt", "strCountry", string.Empty);
 				Write(res, Encoding.UTF8.GetBytes(ToJson(list)), list.Rows());
 				return;
 			}
@@ -268,12 +270,34 @@ public partial class HttpStandIn
 		return form.TryGetValue(strKey, out s) ? s : string.Empty;
 	}
 
-	/// <summary>Store purchases: never paid here.</summary>
+	/// <summary>
+	/// Store purchases: unpaid unless a test's own call has set StandInServers.TestBillingPaid. A paid
+	/// billing_diamond takes the shop row's diamond price (pricekcoin of the game's shop table) from the
+	/// stored balance; each answer carries the balance.
+	/// </summary>
 	Reply Billing(Dictionary<string, string> form)
 	{
-		// Unpaid unless a test's own call has set StandInServers.TestBillingPaid.
-		bool bPaid = StandInServers.TestBillingPaid;
+		int iPrice = S(form, "cmd") == "billing_diamond" ? DiamondPrice(L(form, "shopindex")) : 0;
+		bool bPaid;
+		int iDiamond;
+		lock (m_state.Lock)
+		{
+			ServerState.User user = m_state.GetUser(L(form, "userseq")) ?? m_state.GetUser(L(form, "userid"));
+			iDiamond = user == null ? 0 : user.iDiamond;
+			bPaid = StandInServers.TestBillingPaid && iDiamond >= iPrice;
+			if (bPaid && user != null)
+				iDiamond = user.iDiamond -= iPrice;
+		}
 		return new Reply().Row("strSection", "RESULT", "iResultCode", bPaid, "bReceipt", bPaid, "iIOSReturn", bPaid, "strOrderId", S(form, "orderId"),
-			"strProductId", S(form, "productId"), "iDiamond", bPaid ? StandInServers.TestDiamondAfter : 0, "iShopIndex", L(form, "shopindex"));
+			"strProductId", S(form, "productId"), "iDiamond", iDiamond, "iShopIndex", L(form, "shopindex"));
+	}
+
+	/// <summary>The diamond price of a shop row, from the game's shop table beside the host (none: more than any balance).</summary>
+	static int DiamondPrice(long lShopIndex)
+	{
+		string strTable = Path.Combine(AppContext.BaseDirectory, "data", "StreamingAssets", "demong_shop_table.lkt.xml");
+		System.Xml.Linq.XElement row = File.Exists(strTable) ? System.Xml.Linq.XDocument.Load(strTable).Descendants("row")
+			.FirstOrDefault(r => (string)r.Attribute("index") == lShopIndex.ToString() && r.Attribute("pricekcoin") != null) : null;
+		return row == null ? int.MaxValue : int.Parse((string)row.Attribute("pricekcoin"));
 	}
 }

@@ -1,11 +1,16 @@
 // Stand-in for the game server's database: the users, guilds, friend links and rankings that a
-// later request reads back. Every access takes the state's lock.
+// later request reads back. Every access takes the state's lock. It can be kept in a file between
+// starts (Load, Save).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 
 public class ServerState
 {
+	[JsonIgnore]
 	public readonly object Lock = new object();
 
 	public class User
@@ -17,6 +22,9 @@ public class ServerState
 		public int iEmblem = 200000;
 		public short sHunterRank;
 		public int iUseCash;
+		public int iDiamond;				// bought diamonds, spent by billing_diamond
+		public string strOtherNickStart = string.Empty;		// the opponent of the last arena fight started
+		public string strOtherNickResult = string.Empty;	// ... and of the last one closed (the same unless a fight was cut off)
 		public int iCountryCount;
 		public int iGuildCreateCount;
 		public string strSave;				// cloud save (XML)
@@ -129,9 +137,23 @@ public class ServerState
 		dicAsked.TryGetValue(strWhat, out iCount);
 		dicAsked[strWhat] = iCount + 1;
 	}
-	long m_lNextUser = 1000;
-	long m_lNextGuild = 1;
-	long m_lNextMail = 1;
+	[JsonInclude] long m_lNextUser = 1000;
+	[JsonInclude] long m_lNextGuild = 1;
+	[JsonInclude] long m_lNextMail = 1;
+
+	static readonly JsonSerializerOptions s_json = new JsonSerializerOptions { IncludeFields = true, PreferredObjectCreationHandling = JsonObjectCreationHandling.Populate };
+
+	/// <summary>The state kept in strFile (none: a new one).</summary>
+	public static ServerState Load(string strFile)
+	{
+		return strFile != null && File.Exists(strFile) ? JsonSerializer.Deserialize<ServerState>(File.ReadAllText(strFile), s_json) : new ServerState();
+	}
+
+	public void Save(string strFile)
+	{
+		lock (Lock)
+			File.WriteAllText(strFile, JsonSerializer.Serialize(this, s_json));
+	}
 
 	public User GetUser(long lUserSeq)
 	{

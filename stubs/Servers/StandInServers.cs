@@ -8,8 +8,6 @@ public static class StandInServers
 
 	/// <summary>Test hook, set by tests only (and reset after): billing_* answer paid instead of unpaid.</summary>
 	public static bool TestBillingPaid;
-	/// <summary>Test hook: the diamond balance a paid billing_diamond answers.</summary>
-	public static int TestDiamondAfter;
 	/// <summary>Test hook: added to the clock that the time replies (the Date header, servertime, time) report.</summary>
 	public static TimeSpan TestClockShift;
 	static ChatStandIn s_chat;
@@ -17,10 +15,17 @@ public static class StandInServers
 	/// <summary>The shared state (users, guilds, rankings) the servers answer from.</summary>
 	public static ServerState State { get; private set; }
 
+	/// <summary>Where the servers keep their state between starts: GAME_DATA_DIR/servers.json when that setting is given.</summary>
+	static string StateFile()
+	{
+		string strDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+		return string.IsNullOrEmpty(strDir) ? null : System.IO.Path.Combine(strDir, "servers.json");
+	}
+
 	public static void Start(string strHost, int iHttpPort, int iChatPort)
 	{
 		Stop();
-		State = new ServerState();
+		State = ServerState.Load(StateFile());
 		s_http = new HttpStandIn(State, strHost, iHttpPort);
 		s_chat = new ChatStandIn(State, strHost, iChatPort);
 		s_http.Start();
@@ -49,5 +54,7 @@ public static class StandInServers
 			s_chat.Stop();
 		s_http = null;
 		s_chat = null;
+		if (State != null && StateFile() != null)
+			State.Save(StateFile());
 	}
 }
