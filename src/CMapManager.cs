@@ -536,11 +536,11 @@ public class CMapManager : CManager
         pUserInfo.iNowStage = m_iStage;
         if (pUserInfo.iNowMaxStage < m_iStage)
             pUserInfo.iNowMaxStage = m_iStage;
+        if (pUserInfo.iTotalMaxStage < m_iStage)
+            pUserInfo.iTotalMaxStage = m_iStage;
         // The stage now played is shown at the screen's center (its only callers were the start and a language change).
         CUIManager pUIManager = (CUIManager)Manager(EManagerID.MI_UI_MANAGER);
         pUIManager.pGamePlayUI.StartCoroutine(pUIManager.SetCenterStageSet(0f, m_iStage));
-        if (pUserInfo.iTotalMaxStage < m_iStage)
-            pUserInfo.iTotalMaxStage = m_iStage;
     }
 
     /// <summary>
