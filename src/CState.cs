@@ -27,10 +27,10 @@ public class CState
 		ESTATE_END_GAME,
 	}
 
-	/// <summary>Named points of the event-state order.</summary>
+	/// <summary>Named points of the event-state order: past PLAY (its intro) the battle plays.</summary>
 	public static class EVENT_STATE
 	{
-		public const E_EVENT_STATES PLAY = E_EVENT_STATES.ESTATE_PLAYING;
+		public const E_EVENT_STATES PLAY = E_EVENT_STATES.ESTATE_INTRO;
 	}
 
 	public static class eEventState

@@ -424,9 +424,9 @@ public partial class CUI : MonoBehaviour
 
 	public bool GetParentActiveUI(string strUIName)
 	{
-		if (SetUI(strUIName) == false || m_pComponent == null)
+		if (SetUI(strUIName) == false || m_pComponent == null || m_pComponent.transform.parent == null)
 			return false;
-		return m_pComponent.gameObject.activeInHierarchy;
+		return m_pComponent.transform.parent.gameObject.activeInHierarchy;
 	}
 
 	public void RemoveActiveUI(string strUIName)

@@ -14,7 +14,14 @@ public class BattleModesTests : IDisposable
 	static T Manager<T>(CManager.EManagerID e) where T : CManager => (T)CManager.Manager(e);
 	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
 
-	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
+	// The once-a-session popups of the main field (the notice, the daily check-in, the day's offer) are closed as a player would.
+	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () =>
+	{
+		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily", "Btt_close_event_package_set_ads" })
+			if (Shows(strButton))
+				GameHost.Run("click " + strButton);
+		GameHost.Frames(1);
+	});
 
 	// bOwnAccount: a device of its own, so a new account on the shared servers (logged in to chat too).
 	static void Boot(bool bOwnAccount = false)
@@ -37,7 +44,7 @@ public class BattleModesTests : IDisposable
 		GameHost.Run("click Btt_play");
 		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
 		GameHost.Run("click Btt_opening_skip");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING && CSingleton<CGlobalUI>.Instance.bPackageAdsToday && !Shows("Btt_close_event_package_set_ads")), GameHost.Screen());   // past the day's first popups
 	}
 
 	[Fact] // B15: the best stage rises with play; `quit` saves as a phone's app end does; started again two minutes later, the field runs the battles missed, up to the best stage, and pays their gold
@@ -400,7 +407,7 @@ public class BattleModesTests : IDisposable
 		GameHost.Run("button 0");
 		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
 		GameHost.Run("click Btt_opening_skip");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING && CSingleton<CGlobalUI>.Instance.bPackageAdsToday && !Shows("Btt_close_event_package_set_ads")), GameHost.Screen());   // past the day's first popups
 		// The left stick runs the leader (the heroes' own fight off).
 		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
 			u.bUseAuto = false;

@@ -37,7 +37,7 @@ public class BattleTests : IDisposable
 		GameHost.Run("click Btt_play");
 		Assert.True(Until(() => GameHost.FindActive("Btt_opening_skip") != null), GameHost.Screen());
 		GameHost.Run("click Btt_opening_skip");
-		Assert.True(Until(() => Playing), GameHost.Screen());
+		Assert.True(Until(() => Playing && CSingleton<CGlobalUI>.Instance.bPackageAdsToday), GameHost.Screen());   // past the day's first popups
 	}
 
 	// From the main field into a stage, as the dungeon screen does (CChildGoDungeonDetailUI.ResponseGoDungeon).

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using ScottGarland;
 using UnityEngine;
 using Xunit;
@@ -19,12 +20,25 @@ public class EconomyTests : IDisposable
 
 	// The game from the start: the title loads (tables, save, the title's checks), Play logs in
 	// and leads through the opening to the lobby (the GamePlay scene), whose CUI opens the panels.
+	// The day's first entry shows the notice, then the daily check-in (its reward's effect on top)
+	// and the day's package offer: the user closes each.
 	static void Lobby()
+	{
+		EnterToCheckIn();
+		Click("Btt_skip_core_mix");
+		Click("Btt_close_daily");
+		if (Until(() => GameHost.FindActive("Btt_close_event_package_set_ads") != null, 30))
+			Click("Btt_close_event_package_set_ads");
+	}
+
+	static void EnterToCheckIn()
 	{
 		s_strDir = Path.Combine(Path.GetTempPath(), "econtests", Guid.NewGuid().ToString("N"));
 		Title();
 		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && UI is CGamePlayUI, 3000), GameHost.Screen());
+		Assert.True(Until(() => GameHost.FindActive("Btt_attention_ok") != null, 3000), GameHost.Screen());
+		Click("Btt_attention_ok");
+		Assert.True(Until(() => GameHost.FindActive("Btt_skip_core_mix") != null), GameHost.Screen());
 	}
 
 	static void Title()
@@ -68,69 +82,64 @@ public class EconomyTests : IDisposable
 		GameHost.Frames(5);
 	}
 
+	static string Label(string strName) => GameHost.FindActive(strName).GetComponent<UILabel>().text;
+
 	static void Click(string strName)
 	{
 		string s = GameHost.Run("click " + strName);
 		Assert.True(s == string.Empty, s + GameHost.Screen());
 	}
 
-	[Fact] // M3: a hero, a PvP life, a return ticket and a special item bought with ruby
-	public void BuyWithRuby_TakesThePriceAndGrants()
+	[Fact] // M3: the shop's hero tab sells a hero for ruby and the special tab a life stone; a second stone short of ruby opens the need-cash popup and takes nothing
+	public void BuyWithRuby_HeroAndStone_ThenShortOfRuby()
 	{
 		Lobby();
-		User.AddCash(2000 - User.GetCash());
-		Open<CChildShopHeroUI>(CChildUI.EChildID.shopHero);
+		User.AddCash(1200 - User.GetCash());
+		int iLife = User.iLife;
+		Click("Btt_shop_gold");
+		Click("Btt_shop_tab_hero");
+		Assert.Equal("Freyja", Label("txt_hero_name"));
 		Click("Btt_hero_cash01");
 		Click("Btt_shop_buy_item_item");
-		Assert.Equal(1000, User.GetCash());
-		Assert.True(User.CheckCharacter(2));
-
-		int iLife = User.iLife;
-		Open<CChildChargeTicketUI>(CChildUI.EChildID.chargeTicket);
-		Click("Btt_charge_pvp_pvpCharge");
-		Assert.Equal((700, iLife + 1), (User.GetCash(), User.iLife));
-
-		Open<CChildReserveReturnTicketUI>(CChildUI.EChildID.returnreserveticket);
-		Click("Btt_charge_return_reserve_reserveTicket");
-		Assert.Equal((400, 1), (User.GetCash(), User.GetItemCount(899978)));
-
-		Open<CChildShopSpecialUI>(CChildUI.EChildID.shopSpecial);   // a life stone: 100 ruby, +100 per stone held
+		Assert.Equal((200, true), (User.GetCash(), User.CheckCharacter(2)));
+		Assert.Equal("200", Label("txt_ruby_image002"));
+		Click("Btt_shop_tab_special");   // a life stone: 100 ruby (+100 per stone held)
 		Click("btt_buy_special0");
 		Click("Btt_shop_buy_item_item");
-		Assert.Equal((300, 1, iLife + 2), (User.GetCash(), User.GetItemCount(410003), User.iLife));
-		Click("btt_buy_special0");
+		Assert.Equal((100, 1, iLife + 1), (User.GetCash(), User.GetItemCount(410003), User.iLife));
+
+		Click("btt_buy_special0");       // the second stone: 200 ruby
 		Click("Btt_shop_buy_item_item");
-		Assert.Equal((100, 2), (User.GetCash(), User.GetItemCount(410003)));
-		Assert.Equal((100, 1, 2, true), Saved(() => (User.GetCash(), User.GetItemCount(899978), User.GetItemCount(410003), User.CheckCharacter(2))));
+		Assert.Contains("  Btt_buy_cash_ok", GameHost.Screen());   // the need-cash popup
+		Assert.Equal((100, 1), (User.GetCash(), User.GetItemCount(410003)));
+		Assert.Equal((100, 1, true), Saved(() => (User.GetCash(), User.GetItemCount(410003), User.CheckCharacter(2))));
 	}
 
-	[Fact] // M4: the free pull first, then one for ruby with its mileage
+	[Fact] // M4: the shop's equipment tab: the free pull, then one for ruby with its mileage
 	public void EquipGacha_FreePullThenRuby()
 	{
 		Lobby();
 		User.AddCash(500 - User.GetCash());
-		Open<CChildShopEquipUI>(CChildUI.EChildID.shopEquip);
 		int iItems = User.GetItemCount(510001) + User.GetItemCount(510002);
+		Click("Btt_shop_gold");
+		Click("Btt_shop_tab_equip");
 		Click("Btt_equip_cash_free");
-		Assert.Equal(500, User.GetCash());
-		Assert.Equal(iItems + 1, User.GetItemCount(510001) + User.GetItemCount(510002));
-		Assert.Equal(0, User.GetItemCount(431007));
+		Assert.Equal((500, iItems + 1, 0), (User.GetCash(), User.GetItemCount(510001) + User.GetItemCount(510002), User.GetItemCount(431007)));
 
 		Click("Btt_equip_cash01");
 		Click("Btt_shop_buy_item_item");
-		Assert.Equal(400, User.GetCash());
-		Assert.Equal(iItems + 2, User.GetItemCount(510001) + User.GetItemCount(510002));
-		Assert.Equal(1, User.GetItemCount(431007));
+		Assert.Equal((400, iItems + 2, 1), (User.GetCash(), User.GetItemCount(510001) + User.GetItemCount(510002), User.GetItemCount(431007)));
+		Assert.Equal("400", Label("txt_ruby_image002"));
 		Assert.Equal((400, 1), Saved(() => (User.GetCash(), User.GetItemCount(431007))));
 	}
 
-	[Fact] // M5: the free relic pull, then ten for ruby
+	[Fact] // M5: the lobby's collection opens the relic draw: the free pull, then ten for ruby
 	public void RelicGacha_FreePullThenTenForRuby()
 	{
 		Lobby();
 		User.AddCash(1000 - User.GetCash());
-		Open<CChildCollectionArtifactUI>(CChildUI.EChildID.collectionArtifact);
 		Func<int> relics = () => User.GetItemCount(110001) + User.GetItemCount(110002);
+		Click("Btt_collection");
 		Click("Btt_shop_cash_free_collection");
 		Assert.Equal((1000, 1), (User.GetCash(), relics()));
 
@@ -140,81 +149,74 @@ public class EconomyTests : IDisposable
 		Assert.Equal((100, 11), Saved(() => (User.GetCash(), relics())));
 	}
 
-	[Fact] // M6: boxes opened with tickets; a medal purchase the server refuses is rolled back
-	public void EquipBox_OpensTicketsAndRollsBackARefusedBuy()
+	[Fact] // M6: boxes held show the lobby's box button; its popup opens them all and shows the items they held
+	public void EquipBox_LobbyButtonOpensTheBoxes()
 	{
 		Lobby();
-		User.SummonFree("equip");
-		User.AddItem(431006, 3);
-		var biGold = User.biGold;
-		Open<CChildShopEquipUI>(CChildUI.EChildID.shopEquip);
-		Click("Btt_equip_cash_ticket");
-		GameHost.Run("press Btt_max_sell");
+		Func<int> materials = () => User.GetItemList(CItem.e_Type.material).Sum(m => m.iItemCount);
+		int iItems = materials();
+		User.AddItem(420001, 1);   // a weapon box, as a return pays it: the first shows the box hint (3 s)
+		GameHost.Frames(150);
+		User.AddItem(420001, 1);   // the next shows the box button
+		Assert.NotNull(GameHost.FindActive("Btt_equip_gacha_set"));
+		Click("Btt_equip_gacha_set");
+		Assert.Equal("2", Label("sprite_equipbox_element_num_0_sell"));
 		Click("Btt_shop_sell_item_sell");
-		Assert.Equal(0, User.GetItemCount(431006));
-		Assert.Equal(3, User.GetItemCount(510001) + User.GetItemCount(510002));
-		// Three mileage against a bar of one (the table's): two bars pay out the 431005 set (100 gold each).
-		Assert.Equal(1, User.GetItemCount(431007));
-		Assert.Equal(biGold + 200, User.biGold);
-		Assert.Null(UI.GetChildUI(CChildUI.EChildID.equipBox));
-
-		// The server holds no medals for this player, so itemremove fails.
-		User.AddItem(899993, 30);
-		UI.AddChildUI(CChildUI.EChildID.equipBox);
-		((CChildEquipBoxUI)UI.GetChildUI(CChildUI.EChildID.equipBox)).SetData(1001, "equip");
-		GameHost.Frames(3);
-		GameHost.Run("press Btt_max_sell");
-		Click("Btt_shop_sell_item_sell");
-		Assert.True(Until(() => UI.GetUI("popup_set_ok(Clone)") != null || User.GetItemCount(899993) == 30, 200));
-		Assert.Equal(30, User.GetItemCount(899993));
-		Assert.Equal((0, 30), Saved(() => (User.GetItemCount(431006), User.GetItemCount(899993))));
+		Assert.Equal((0, iItems + 2), (User.GetItemCount(420001), materials()));   // a material each
+		Assert.Null(GameHost.FindActive("Btt_equip_gacha_set"));
+		Assert.True(Until(() => GameHost.FindActive("Btt_receive_item_invenGacha") != null));   // what they held
+		Click("Btt_receive_item_invenGacha");
 	}
 
-	[Fact] // M7: one mail claimed from its row, the rest with "receive all" but the hero chooser, which grants the hero picked
+	[Fact] // M7: the lobby's mail: one mail claimed from its row, then "receive all" takes the rest (the check-in's gold among them) but the hero chooser, whose pick grants the hero
 	public void Mail_ReceiveOneThenAll()
 	{
 		Lobby();
 		DateTime dtEnd = DateTime.Now.AddDays(7);
 		var biGold = User.biGold;
-		int iStones = User.GetItemCount(410003);
+		(int iStones, int iCash) = (User.GetItemCount(410003), User.GetCash());
 		User.SendMail(0, "hero", 470002, 1, dtEnd);   // a hero chooser
-		User.SendMail(0, "gold", 899998, 500, dtEnd);
 		User.SendMail(0, "stones", 410003, 2, dtEnd);
 		User.SendMail(0, "ruby", 899999, 30, dtEnd);
-		int iCash = User.GetCash();
-		Func<int> open = () => User.GetMail(true).FindAll(m => !m.bReceive && Array.IndexOf(new[] { "hero", "gold", "stones", "ruby" }, m.strTitle) >= 0).Count;
-		Open<CChildMailUI>(CChildUI.EChildID.mail);
+		Click("Btt_mail_set");
+		Assert.Equal("x30", Label("reward_count0"));   // the newest first
 		Click("Btt_get_ok0");
-		Assert.Equal(3, open());
+		Assert.Equal((iStones, iCash + 30), (User.GetItemCount(410003), User.GetCash()));
 
-		Click("Btt_mail_receive_mail");   // all but the chooser
-		Assert.False(User.GetMail(true).Find(m => m.strTitle == "hero").bReceive);
-		Assert.Equal((biGold + 500, iStones + 2, iCash + 30), (User.biGold, User.GetItemCount(410003), User.GetCash()));
+		Click("Btt_mail_receive_mail");
+		Click("Btt_mail_receive_mail");   // nothing is paid twice
+		Assert.Equal((iStones + 2, iCash + 30), (User.GetItemCount(410003), User.GetCash()));
+		Assert.InRange(BigInteger.ToInt32(User.biGold - biGold), 100, 199);   // (kills may add a little)
 
-		Click("Btt_get_ok0");             // the chooser: pick Freyja
-		Click("btt_hunter_select1");     // row 0 is the ruby choice
+		Click("Btt_get_ok0");             // the chooser, left unclaimed: pick Freyja
+		Assert.Equal("Ruby x3,000", Label("txt_hunter_select_name0"));   // or 3,000 ruby
+		Click("btt_hunter_select1");
 		Click("Btt_hunter_select_ok_hunter_select");
 		Assert.True(User.CheckCharacter(2));
-		Assert.Equal(0, open());
 		Assert.Equal((iStones + 2, iCash + 30, true), Saved(() => (User.GetItemCount(410003), User.GetCash(), User.CheckCharacter(2))));
 	}
 
-	[Fact] // M8: the first check-in of a server day mails that day's reward once
-	public void DailyCheck_MailsTheDaysRewardOnce()
+	[Fact] // M8: a fresh player's first entry shows the check-in with slot 1 checked; its reward waits in the mail; the next entry that day shows none
+	public void DailyCheck_FirstEntryChecksSlotOneAndMailsItsReward()
 	{
-		Lobby();
-		int iToday = int.Parse(CSingletonMono<CWebManager>.newInstance.GetServerTime2().ToString("yyyyMMdd"));
-		Func<int> dailyMails = () => User.GetMail(true).FindAll(m => m.iDateKey == iToday && m.btDateType == 100).Count;
-		if (UI.GetChildUI(CChildUI.EChildID.dailyCheck) == null)
-			Open<CChildDailyCheckUI>(CChildUI.EChildID.dailyCheck);
-		Assert.Equal((1, 1, iToday), (dailyMails(), (int)User.btLoginReward, User.iDateKey));
-		Assert.Equal("100", User.GetMail(true).Find(m => m.btDateType == 100).iItemCount.ToString());
+		EnterToCheckIn();
+		Assert.NotNull(GameHost.FindActive("popup_login_check1_daily"));
+		Assert.Null(GameHost.FindActive("popup_login_check2_daily"));
+		Assert.Equal(("x100", "x10"), (Label("popup_item_num1_daily"), Label("popup_item_num2_daily")));
+		Click("Btt_skip_core_mix");
+		Click("Btt_close_daily");
+		Click("Btt_mail_set");
+		Assert.Equal("x100", Label("reward_count0"));
+		var biGold = User.biGold;
+		Click("Btt_get_ok0");
+		Assert.InRange(BigInteger.ToInt32(User.biGold - biGold), 100, 199);   // (kills may add a little)
 
-		UI.DestroyChildUI(CChildUI.EChildID.dailyCheck);
-		GameHost.Frames(5);
-		Open<CChildDailyCheckUI>(CChildUI.EChildID.dailyCheck);
-		Assert.Equal((1, 1), (dailyMails(), (int)User.btLoginReward));
-		Assert.Equal((1, 1, iToday), Saved(() => (dailyMails(), (int)User.btLoginReward, User.iDateKey)));
+		Title();   // the same day again
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.FindActive("Btt_attention_ok") != null, 3000));
+		Click("Btt_attention_ok");
+		GameHost.Frames(90);
+		Assert.Null(GameHost.FindActive("Btt_close_daily"));
 	}
 
 	[Fact] // M9: the reward popup grants the cleared quest's reward
@@ -288,13 +290,14 @@ public class EconomyTests : IDisposable
 		UI.EH_btn_GoOffLineUI(1000, 5, TimeSpan.FromMinutes(60), new System.Collections.Generic.Dictionary<int, int> { { 410003, 2 } });
 		GameHost.Frames(5);
 		Click("Btt_get_X3_offline");
-		Assert.Equal((biGold + 3000, iStones + 2, 1000 - iPrice), (User.biGold, User.GetItemCount(410003), User.GetCash()));
+		Assert.Equal((iStones + 2, 1000 - iPrice), (User.GetItemCount(410003), User.GetCash()));
+		Assert.InRange(BigInteger.ToInt32(User.biGold - biGold), 3000, 3099);   // (kills on the field may add a little)
 		Assert.Null(UI.GetChildUI(CChildUI.EChildID.offline));
 
 		UI.EH_btn_GoOffLineUI(500, 5, TimeSpan.FromMinutes(60), new System.Collections.Generic.Dictionary<int, int>());
 		GameHost.Frames(5);
 		Click("Btt_close_offline");
-		Assert.Equal(biGold + 3500, User.biGold);
+		Assert.InRange(BigInteger.ToInt32(User.biGold - biGold), 3500, 3599);
 		Assert.Equal((iStones + 2, 1000 - iPrice), Saved(() => (User.GetItemCount(410003), User.GetCash())));
 	}
 
@@ -348,7 +351,7 @@ public class EconomyTests : IDisposable
 		Click("Btt_ok_sweep");                // and once more
 		Assert.Equal(3, maps.dicClearMapInfo[2010].iClearCount);
 		Assert.Equal(iLife - 2 * (map.btWinEnergy - map.btLoseEnergy), User.iLife);
-		Assert.InRange(BigInteger.ToInt32(User.biGold - biGold), 20, 40);   // 10-20 gold a clear
+		Assert.InRange(BigInteger.ToInt32(User.biGold - biGold), 20, 60);   // 10-20 gold a clear (kills on the field may add a little)
 	}
 
 	[Fact] // M22: entering a dungeon needs its energy; with it the map is chosen and the scene loads

@@ -8,7 +8,14 @@ public class LobbyTests : IDisposable
 	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
 	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
 	static string Label(string strName) => GameHost.FindActive(strName)?.GetComponent<UILabel>().text;
-	static bool Until(Func<bool> done, int iFrames = 900) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
+	// The once-a-session popups that halt the main field (the notice, the daily check-in) are closed as a player would.
+	static bool Until(Func<bool> done, int iFrames = 900) => Wait.Until(done, iFrames, () =>
+	{
+		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily" })
+			if (Shows(strButton))
+				GameHost.Run("click " + strButton);
+		GameHost.Frames(1);
+	});
 
 	public void Dispose()
 	{
@@ -23,7 +30,7 @@ public class LobbyTests : IDisposable
 		GameHost.Run("click Btt_play");
 		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
 		GameHost.Run("click Btt_opening_skip");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && !string.IsNullOrEmpty(Label("txt_stage_number"))), GameHost.Screen());
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && !string.IsNullOrEmpty(Label("txt_stage_number")) && CSingleton<CGlobalUI>.Instance.bPackageAdsToday), GameHost.Screen());
 		string strGold = Label("gold_game_count"), strStage = Label("txt_stage_number");
 		Assert.Equal(User.GetCash().ToString(), Label("ruby_game_count"));
 		Assert.Equal(User.iLife + "/10", Label("life_count"));

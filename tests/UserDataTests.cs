@@ -118,6 +118,11 @@ public class UserDataTests
 		PlayAndSave(strFolder);
 		Func<CUI> ui = () => Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
 		Assert.True(Wait.Until(() => GameHost.Scene == "GamePlay" && ui() is CGamePlayUI, 3000, () => GameHost.Frames(1)));
+		foreach (string s in new[] { "Btt_attention_ok", "Btt_skip_core_mix", "Btt_close_daily" })   // the popups that halt the field
+		{
+			Assert.True(Wait.Until(() => GameHost.FindActive(s) != null, 300, () => GameHost.Frames(1)));
+			GameHost.Run("click " + s);
+		}
 		User.iNowMaxStage = User.iNowStage = User.iTotalMaxStage = 60;   // the first return brings the azit, whose gold skill runs training
 		ui().AddChildUI(CChildUI.EChildID.goReturn);
 		GameHost.Frames(5);
