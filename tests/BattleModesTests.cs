@@ -14,10 +14,10 @@ public class BattleModesTests : IDisposable
 	static T Manager<T>(CManager.EManagerID e) where T : CManager => (T)CManager.Manager(e);
 	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
 
-	// The once-a-session popups of the main field (the notice, the daily check-in, the day's offer) are closed as a player would.
+	// The once-a-session popups of the main field (the notice, the daily check-in, a new player's event rewards, the day's offer) are closed as a player would.
 	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () =>
 	{
-		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily", "Btt_close_event_package_set_ads" })
+		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily", "Btt_close_total", "Btt_close_event_package_set_ads" })
 			if (Shows(strButton))
 				GameHost.Run("click " + strButton);
 		GameHost.Frames(1);

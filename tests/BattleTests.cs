@@ -19,11 +19,11 @@ public class BattleTests : IDisposable
 	// The play scene's own game (CGameMain made) has reached PLAYING.
 	static bool Playing => GameHost.Scene == "GamePlay" && CManager.Manager(CManager.EManagerID.MI_UNIT_MANAGER) != null && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING;
 
-	// Steps frames until done; the once-a-session popups that halt the main field (the notice, the
-	// daily check-in) are closed as a player would.
+	// Steps frames until done; the once-a-session popups of the main field (the notice, the daily
+	// check-in, a new player's event rewards) are closed as a player would.
 	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () =>
 	{
-		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily" })
+		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily", "Btt_close_total" })
 			if (GameHost.FindActive(strButton) != null)
 				GameHost.Run("click " + strButton);
 		GameHost.Frames(1);

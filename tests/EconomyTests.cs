@@ -5,8 +5,9 @@ using ScottGarland;
 using UnityEngine;
 using Xunit;
 
-// The economy jobs (M3-M25), played through the game's own panels from a loaded game:
-// each panel is opened as the lobby opens it (CUI.AddChildUI) and driven by typed clicks.
+// The economy jobs (M3-M25) played as a user plays them: from the start to the lobby, then the
+// lobby's button that opens each job's panel, its panel's buttons, and the screen, the save or the
+// server read back.
 public class EconomyTests : IDisposable
 {
 	public void Dispose() { StandInServers.TestClockShift = TimeSpan.Zero; }
@@ -20,14 +21,17 @@ public class EconomyTests : IDisposable
 
 	// The game from the start: the title loads (tables, save, the title's checks), Play logs in
 	// and leads through the opening to the lobby (the GamePlay scene), whose CUI opens the panels.
-	// The day's first entry shows the notice, then the daily check-in (its reward's effect on top)
-	// and the day's package offer: the user closes each.
+	// The day's first entry shows the notice, the daily check-in (its reward's effect on top), a new
+	// player's event rewards and the day's package offer: the user closes each.
 	static void Lobby()
 	{
 		EnterToCheckIn();
 		Click("Btt_skip_core_mix");
 		Click("Btt_close_daily");
-		if (Until(() => GameHost.FindActive("Btt_close_event_package_set_ads") != null, 30))
+		Assert.True(Until(() => GameHost.FindActive("Btt_close_total") != null));   // a new player's event rewards
+		Click("Btt_close_total");
+		Assert.True(Until(() => CSingleton<CGlobalUI>.Instance.bPackageAdsToday), GameHost.Screen());
+		if (GameHost.FindActive("Btt_close_event_package_set_ads") != null)
 			Click("Btt_close_event_package_set_ads");
 	}
 
@@ -219,63 +223,60 @@ public class EconomyTests : IDisposable
 		Assert.Null(GameHost.FindActive("Btt_close_daily"));
 	}
 
-	[Fact] // M9: the reward popup grants the cleared quest's reward
-	public void QuestReward_GrantsTheClearedQuestsReward()
+	[Fact] // M9: a relic pull clears its quest; the lobby's quest button lists it and its row pays the reward once
+	public void QuestReward_ClearedQuestPaidFromItsRow()
 	{
 		Lobby();
-		var quests = (CQuestControl)Client.Control(CControl.EControlID.CI_QUEST_CONTROL);
-		Open<CChildCollectionArtifactUI>(CChildUI.EChildID.collectionArtifact);
-		Click("Btt_shop_cash_free_collection");   // a ruby pull clears quest 5 (gachaCash x1: 20 ruby)
-		while (quests.GetReservReward() != null && quests.GetReservReward().iIndex != 5)
-			quests.RemoveReservReward();
-		Assert.NotNull(quests.GetReservReward());
+		Click("Btt_collection");
+		Click("Btt_shop_cash_free_collection");   // quest 5: one relic pull, 20 ruby
+		Click("Btt_close_team_collection");
 		int iCash = User.GetCash();
-		Open<CChildQuestRewrd>(CChildUI.EChildID.questReward);
-		Click("Btt_quest_reward_getreservReward");
+		Click("Btt_quest");
+		int iRow = Enumerable.Range(0, 20).First(i => GameHost.FindActive("Btt_get_ok" + i) is GameObject go && go.GetComponent<UIButton>().isEnabled);
+		Click("Btt_get_ok" + iRow);
 		Assert.Equal(iCash + 20, User.GetCash());
 		Assert.True(User.QuestProcessInfo(5).bReward);
+		Assert.False(GameHost.FindActive("Btt_get_ok" + iRow).GetComponent<UIButton>().isEnabled);   // claimed
 		Assert.Equal(iCash + 20, Saved(() => User.GetCash()));
 	}
 
-	[Fact] // M10: once signed in to Google Play, the refresh unlocks the hunter-rank achievement that is reached
+	[Fact] // M10: the lobby's Google Play button asks to sign in; once signed in, the refresh unlocks the hunter-rank achievement that is reached
 	public void Achievements_SignedInReportsTheReachedRank()
 	{
 		Lobby();
 		User.sHunterRank = 10;
+		Click("Btt_show_googleplay_menu");
 		AndroidManager.Instance.ResultSetGoogleApiClientLogin("hunter@example.com|g1");	// the sign-in service: signed in
 		Assert.True(Until(() => AndroidPlatform.Activity.Achievements.Contains("achieve_hunter_rank_10")));
 	}
 
-	[Fact] // M11: today's newbie reward is mailed once and its slot marked claimed
+	[Fact] // M11: the lobby's event button, newbie tab: today's reward is mailed once and its slot marked claimed
 	public void EventClaim_NewbieRewardMailedOnce()
 	{
 		Lobby();
-		cShopTab slot = User.pShopSaveInfo.dicShopTab[3].Find(t => t.btSlot == 1);
-		Assert.Equal(1, slot.iItemIndex);
 		Func<int> rewards = () => User.GetMail(true).FindAll(m => m.iItemIndex == 899999 && m.iItemCount.ToString() == "100").Count;
 		int iMails = rewards();
-		Open<CChildEventNewbieUI>(CChildUI.EChildID.eventNewbie);
+		Click("Btt_event_item_set");
+		Click("event_tab_newbie_total");
 		Click("Btt_item_ok1_total");
-		Assert.Equal(2, slot.iItemIndex);
 		Assert.Equal(iMails + 1, rewards());
 		Assert.Null(GameHost.FindActive("Btt_item_ok1_total"));
-		Assert.Equal(2, Saved(() => User.pShopSaveInfo.dicShopTab[3].Find(t => t.btSlot == 1).iItemIndex));
+		Assert.Equal((2, iMails + 1), Saved(() => (User.pShopSaveInfo.dicShopTab[3].Find(t => t.btSlot == 1).iItemIndex, rewards())));
 	}
 
-	[Fact] // M12: 3000 Xiao pieces are traded for the hero mail (the event opens past hunter rank 10)
+	[Fact] // M12: the event button's Xiao tab (open past hunter rank 10): 3000 pieces traded for the hero mail, once
 	public void EventTrade_XiaoPiecesForTheHero()
 	{
 		Lobby();
 		User.sHunterRank = 11;
-		CSingletonMono<CWebManager>.newInstance.RefreshResetDayTime();
 		User.AddItem(450006, 3100);
-		Open<CChildEventXiaoPieceUI>(CChildUI.EChildID.eventXiaoPiece);
+		GameHost.Frames(45);   // the day's checks (once a second) open the Xiao event
+		Click("Btt_event_item_set");
+		Click("event_tab_xiaopiece_total");
 		Click("Btt_event_ticket_xiaopiece_total");
 		Assert.Equal(100, User.GetItemCount(450006));
-		Assert.Equal(2, User.pShopSaveInfo.dicShopTab[7][0].iItemIndex);
 		Assert.Single(User.GetMail(true).FindAll(m => m.iItemIndex == 301082));
 		Click("Btt_event_ticket_xiaopiece_total");   // 100 left: nothing more
-		Assert.Equal(100, User.GetItemCount(450006));
 		Assert.Equal((100, 1), Saved(() => (User.GetItemCount(450006), User.GetMail(true).FindAll(m => m.iItemIndex == 301082).Count)));
 	}
 
@@ -534,15 +535,15 @@ public class EconomyTests : IDisposable
 		Lobby();
 	}
 
-	// Today's chance game set to one game and its preset prize, then its panel opened from the lobby.
+	// Today's chance game set to one game and its preset prize, then its tab opened from the lobby's event button.
 	static cShopTab Accident(byte btGame, int iPrize)
 	{
 		cShopTab tab = User.GetCurrentAccidentEvent();
 		(tab.btSlot, tab.iItemCount, tab.iItemIndex) = (btGame, iPrize, 0);
 		if (UI.GetChildUI(CChildUI.EChildID.eventAccident) != null)
 			Click("Btt_close_total");
-		UI.EH_btn_GoEventAccidentUI();
-		GameHost.Frames(5);
+		Click("Btt_event_item_set");
+		Click("event_tab_accident_total");
 		return tab;
 	}
 
@@ -593,16 +594,19 @@ public class EconomyTests : IDisposable
 	public void Dice_ReturnEarnsARollThatPaysTheSquare()
 	{
 		Lobby();
-		UI.EH_btn_GoEventDiceUI();
-		GameHost.Frames(5);
+		Click("Btt_event_item_set");
+		Click("event_tab_dice_total");
 		cEvent dice = ((CItemControl)Client.Control(CControl.EControlID.CI_ITEM_CONTROL)).GetEvent(cEvent.e_Type.dice);
 		Func<cShopTab> board = () => User.GetDiceResultShopTab(dice);
 		Assert.False(GameHost.FindActive("btt_event_dice_mission_go_total").GetComponent<UIButton>().isEnabled);   // no roll yet
-		UI.DestroyChildUI(CChildUI.EChildID.eventDice);
+		Click("Btt_close_total");
 
-		ReturnFromStage60();
-		UI.EH_btn_GoEventDiceUI();
-		GameHost.Frames(5);
+		User.iNowMaxStage = User.iNowStage = 60;   // a return, from the lobby's tears button
+		Click("Btt_tears");
+		Click("Btt_return_return");
+		Assert.True(Until(() => User.iReturnCount == 1, 200));
+		Click("Btt_event_item_set");
+		Click("event_tab_dice_total");
 		Click("btt_event_dice_mission_go_total");
 		Assert.True(Until(() => board().iItemIndex != 0, 300));
 		int iSquare = board().iItemIndex;

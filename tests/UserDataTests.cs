@@ -118,7 +118,7 @@ public class UserDataTests
 		PlayAndSave(strFolder);
 		Func<CUI> ui = () => Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
 		Assert.True(Wait.Until(() => GameHost.Scene == "GamePlay" && ui() is CGamePlayUI, 3000, () => GameHost.Frames(1)));
-		foreach (string s in new[] { "Btt_attention_ok", "Btt_skip_core_mix", "Btt_close_daily" })   // the popups that halt the field
+		foreach (string s in new[] { "Btt_attention_ok", "Btt_skip_core_mix", "Btt_close_daily", "Btt_close_total", "Btt_close_event_package_set_ads" })   // the day's first popups
 		{
 			Assert.True(Wait.Until(() => GameHost.FindActive(s) != null, 300, () => GameHost.Frames(1)));
 			GameHost.Run("click " + s);
