@@ -42,27 +42,27 @@ public class CChildFriendUI : CChildUI
 		return (CChatClient)CSingleton<CNetClient>.Instance.GetClient(CNetClient.E_CLIENT.CLIENT_CHAT);
 	}
 
-	/// <summary>Friends first, then invites received and sent, each with its connection state.</summary>
+	/// <summary>
+	/// The friends with the invites received and sent (CReuseCellUIFriendElement: accept, refuse, remove,
+	/// message), and the recommended players (CReuseCellUIFriendRecommendElement), one cell each.
+	/// </summary>
 	public void ResetDisplay()
 	{
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
-		string strList = string.Empty;
-		for (int i = 0; i < pUserInfo.lstFriend.Count; i++)
-		{
-			cFriend pFriend = pUserInfo.lstFriend[i];
-			strList += m_CUI.SbString(pFriend.lUserSeq, " ", pFriend.strNick, " ", pFriend.eType, pFriend.bConnectFlag ? " on" : " off", pFriend.iNewChat > 0 ? " *" : string.Empty, "\n");
-		}
-		m_CUI.EditUILabelText(m_CUI.SbString("txt_friend_list", strIndex), strList);
 		m_CUI.EditUILabelText(m_CUI.SbString("txt_friend_count", strIndex), m_CUI.SbString(pUserInfo.GetFriendTypeCount(cFriend.e_Type.friend)));
+		FillGrid("friend_grid", "friend_element", pUserInfo.lstFriend);
+		FillGrid("friend_recommend_grid", "friend_recommend_element", pUserInfo.lstRecommend);
+	}
 
-		// The recommended players, one cell each (CReuseCellUIFriendRecommendElement).
-		string strGrid = m_CUI.SbString("friend_recommend_grid", strIndex);
+	void FillGrid(string strGrid, string strElement, System.Collections.Generic.List<cFriend> lstFriend)
+	{
+		strGrid = m_CUI.SbString(strGrid, strIndex);
 		int iCellCount = m_CUI.GetUIReuseGridCellCount(strGrid);
 		m_CUI.UIReuseGridClearItem(strGrid, false);
-		for (int i = 0; i < pUserInfo.lstRecommend.Count; i++)
+		for (int i = 0; i < lstFriend.Count; i++)
 		{
-			m_CUI.UIReuseGridAddItem(strGrid, new CReuseCellData(i, pUserInfo.lstRecommend[i]), false);
-			if (i < iCellCount && m_CUI.GetUI(m_CUI.SbString("friend_recommend_element(Clone)", i)) == null)
+			m_CUI.UIReuseGridAddItem(strGrid, new CReuseCellData(i, lstFriend[i]), false);
+			if (i < iCellCount && m_CUI.GetUI(m_CUI.SbString(strElement, "(Clone)", i)) == null)
 			{
 				UIReuseScrollViewCell pCell = m_CUI.UIReuseGridGetScrollViewCell(strGrid, i);
 				m_CUI.AddDynamicUI(pCell, strGrid, i.ToString());

@@ -1,16 +1,55 @@
 using UnityEngine;
 
-/// <summary>Guild raid panel: the raid team being edited.</summary>
+/// <summary>Guild raid panel: the members' raid teams, the raid team being edited, and the way to the bosses.</summary>
 public class CChildGuildRaidUI : CChildUI
 {
+	const string strIndex = "_guildraid";
 	private cTeamInfo m_pTeamInfo = new cTeamInfo();
 
-	/// <summary>Redraws the raid lists.</summary>
+	public void Start()
+	{
+		if (m_CUI.GetUI("popup_guild_raid_panel(Clone)" + strIndex) == null)
+		{
+			GameObject go = (GameObject)Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_guild_raid_panel"));
+			m_CUI.AddDynamicUI(go.transform, "Anchor", strIndex);
+			m_CUI.AddPopupUI(go.name, EChildID.guildRaid);
+		}
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_close", strIndex), m_CUI);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_close", strIndex), "RemovePopupUI");
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_raid_boss", strIndex), m_CUI);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_raid_boss", strIndex), "EH_btn_GoGuildRaidBoss");
+		RecoverTeamInfo();
+		CSingletonMono<GuildManager>.newInstance.RequestRaidCharacter();
+		ResetDisplay();
+	}
+
+	public override bool Escape()
+	{
+		return false;
+	}
+
+	/// <summary>The members whose raid team is known, one cell each (CReuseCellUIGuildRaidElement), in SortByOrder.</summary>
 	public void ResetDisplay()
 	{
-		UIReuseGrid[] pGrids = GetComponentsInChildren<UIReuseGrid>(true);
-		for (int i = 0; i < pGrids.Length; i++)
-			pGrids[i].UpdateAllCellData();
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null)
+			return;
+		System.Collections.Generic.List<cFriend> lstFriend = pGuild.lstFriend.FindAll(f => !f.bGuildJoin && f.pRaid != null);
+		lstFriend.Sort(SortByOrder);
+		string strGrid = m_CUI.SbString("guild_raid_grid", strIndex);
+		int iCellCount = m_CUI.GetUIReuseGridCellCount(strGrid);
+		m_CUI.UIReuseGridClearItem(strGrid, false);
+		for (int i = 0; i < lstFriend.Count; i++)
+		{
+			m_CUI.UIReuseGridAddItem(strGrid, new CReuseCellData(i, lstFriend[i]), false);
+			if (i < iCellCount && m_CUI.GetUI(m_CUI.SbString("guild_raid_element(Clone)", i)) == null)
+			{
+				UIReuseScrollViewCell pCell = m_CUI.UIReuseGridGetScrollViewCell(strGrid, i);
+				m_CUI.AddDynamicUI(pCell, strGrid, i.ToString());
+				pCell.SetIndex(i.ToString());
+			}
+		}
+		m_CUI.UIReuseGridUpdateAllCellData(strGrid);
 	}
 
 	/// <summary>Takes the edited team back from the user's stored raid team.</summary>

@@ -143,6 +143,10 @@ public class CClient : CSingleton<CClient>
 		{
 			m_bFileLoadComplete = true;
 			CSingleton<CFileControl>.Instance.LoadAccount();
+			// The server the account was on (the patch scene's part): its addresses and its save file.
+			SelectServerManager pServers = SelectServerManager.newInstance;
+			if (pServers.GetServerList().Exists(s => s.iIndex == pServers.iServerIndex))
+				pServers.SelectServerOK(pServers.iServerIndex);
 			CSingleton<CFileControl>.Instance.LoadFile();
 		}
 	}

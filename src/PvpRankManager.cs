@@ -137,6 +137,9 @@ public class PvpRankManager : MonoBehaviour
 		CChildUI pChild = m_CUI.GetChildUI(CChildUI.EChildID.pvpReady);
 		if (pChild != null)
 			((CChildPvpReadyUI)pChild).ResetDisplay();
+		pChild = m_CUI.GetChildUI(CChildUI.EChildID.pvpmatch);
+		if (pChild != null)
+			((CChildPvpMatchUI)pChild).ResetDisplayTicket();
 	}
 
 	/// <summary>Spends one ticket and registers the fight against the matched opponent.</summary>

@@ -31,11 +31,15 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null && StandInServers.IsOnline(Seq)), GameHost.Screen());
 	}
 
-	// The same player in the lobby (the main field).
+	// The same player in the lobby (the main field), with what a save would hold for the social
+	// panels: hunter rank 3 (the guild) and three returns (the arena).
 	static void Lobby()
 	{
+		User.sHunterRank = 3;
+		User.iReturnCount = 3;
 		Click("Btt_play");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && UI is CGamePlayUI, 3000), GameHost.Screen());
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && UI is CGamePlayUI && GameHost.FindActive("Btt_guild_set") != null, 3000), GameHost.Screen());
+		GameHost.Frames(6);	// past CUI's 0.1 s guard between two panels
 	}
 
 	static T Open<T>(CChildUI.EChildID e) where T : CChildUI
@@ -44,6 +48,10 @@ public class NetworkTests : IDisposable
 		GameHost.Frames(6);	// past CUI's 0.1 s guard between two panels
 		return (T)UI.GetChildUI(e);
 	}
+
+	// The index of the grid cell whose label strLabel<i> reads strText.
+	static int Cell(string strLabel, string strText) =>
+		Enumerable.Range(0, 10).FirstOrDefault(i => GameHost.FindActive(strLabel + i)?.GetComponent<UILabel>().text == strText, -1);
 
 	// The game's chat client (an internal class): a send by name.
 	static void Chat(string strSend, params object[] args)
@@ -54,6 +62,7 @@ public class NetworkTests : IDisposable
 
 	public void Dispose()
 	{
+		Environment.SetEnvironmentVariable("GAME_TIME_URL11", null);
 		s_peer?.m_connection.Disconnect();
 		s_peer = null;
 		CDefine.SetServers(GameHost.ServerHost, (ushort)GameHost.HttpPort, (ushort)GameHost.ChatPort);
@@ -77,12 +86,10 @@ public class NetworkTests : IDisposable
 		}
 	}
 
-	// The player's own guild, made through the guild panel (rank 3 opens it).
+	// The player's own guild, made through the lobby's guild panel (Lobby first).
 	static cGuild CreateGuild(string strName)
 	{
-		User.sHunterRank = 3;
-		UI.EH_btn_GoGuild();
-		GameHost.Frames(3);
+		Click("Btt_guild_set");
 		GameHost.Run("type input_guild_name_guild " + strName);
 		Click("Btt_guild_create_guild");
 		Assert.True(Until(() => User.pGuild != null), GameHost.Screen());
@@ -118,18 +125,21 @@ public class NetworkTests : IDisposable
 		int iAlive = StandInServers.Count("chat C_CS_KEEP_ALIVE " + Seq);
 		StandInServers.SendKeepAlive();
 		Assert.True(Until(() => StandInServers.Count("chat C_CS_KEEP_ALIVE " + Seq) > iAlive));
+		// The server ends the link after a logout; the client connects and logs in anew.
 		Chat("SendC_CS_LOGOUT");
 		Assert.True(Until(() => !StandInServers.IsOnline(Seq)));
+		Assert.True(Until(() => StandInServers.IsOnline(Seq)));
 	}
 
-	[Fact] // N3: the time sources; the second one fails over from URL11 to URL12
+	[Fact] // N3: the time sources; the second one, its first address set to a closed port, fails over from URL11 to URL12
 	public void ServerTime_SyncsAndFailsOver()
 	{
+		Environment.SetEnvironmentVariable("GAME_TIME_URL11", "http://127.0.0.1:1/time1");
 		Start();
+		Assert.Equal("http://127.0.0.1:1/time1", CDefine.TIME_URL11);
 		Assert.True(Until(() => Web.CompleteLoad()));
 		Assert.True(Math.Abs((Web.GetRealServerTime() - DateTime.Now).TotalSeconds) < 5);
 		Assert.Equal(4.0, Math.Round((Web.GetServerTime() - Web.GetRealServerTime()).TotalHours));
-		CDefine.TIME_URL11 = "http://127.0.0.1:1/time1";
 		int iTime2 = StandInServers.Count("/time2");
 		Web.TimeServer2();
 		Assert.True(Until(() => StandInServers.Count("/time2") > iTime2));
@@ -137,49 +147,48 @@ public class NetworkTests : IDisposable
 		Assert.True(Math.Abs((Web.GetServerTime2() - DateTime.Now).TotalSeconds) < 5);
 	}
 
-	[Fact] // N5: create, settings, an applicant accepted, graded and kicked, then leave
+	[Fact] // N5: from the lobby's guild button: create, settings, an applicant accepted, graded and kicked, then leave
 	public void GuildMembership_CreateAcceptGradeKickLeave()
 	{
 		Start();
+		Lobby();
 		cGuild pGuild = CreateGuild("Wolves");
-		Assert.Contains("Wolves", GameHost.Screen());
+		Assert.Contains("txt_guild_name_guild label \"Wolves\"", GameHost.Screen());
 		Assert.Equal((byte)3, Server.GetGuild(pGuild.lGuildSeq).Get(Seq).btGrade);
-		ServerState.User other = Other("Robin");
-		lock (Server.Lock)
-			Server.JoinGuild(other, Server.GetGuild(pGuild.lGuildSeq));
-		var pInfo = Open<CChildGuildInfoUI>(CChildUI.EChildID.guildInfo);
+		Click("Btt_guild_info_guild");
 		GameHost.Run("type input_guild_message_guildinfo Hunt at nine");
 		Click("Btt_guild_setting_guildinfo");
-		Assert.True(Until(() => Server.GetGuild(pGuild.lGuildSeq).strMessage == "Hunt at nine"));
-		// The applicant comes with the guild's info; the leader accepts, raises and then kicks.
-		Guild.RequestGuildMyInfo(GuildManager.e_InfoType.detail);
-		Assert.True(Until(() => pGuild.GetFriend(other.lUserSeq) != null || User.pGuild.GetFriend(other.lUserSeq) != null));
-		pGuild = User.pGuild;
-		cFriend pOther = pGuild.GetFriend(other.lUserSeq);
-		pInfo.DisplayGuildMemberInfo(pOther, pGuild);
-		GameHost.Frames(2);
-		pInfo.SendMessage("EH_btn_guild_member_invite_ok", GameHost.FindActive("Btt_member_grade_guildmember"));
-		Assert.True(Until(() => !Server.GetGuild(pGuild.lGuildSeq).Get(other.lUserSeq).bJoin && !User.pGuild.GetFriend(other.lUserSeq).bGuildJoin));
+		Click("Btt_guild_setting_join_guildinfo");	// by approval
+		Assert.True(Until(() => Server.GetGuild(pGuild.lGuildSeq).strMessage == "Hunt at nine" && Server.GetGuild(pGuild.lGuildSeq).btType == 1));
+		// Another player applies; the leader sees the applicant, accepts, raises and then kicks.
+		ServerState.User other = Other("Robin");
+		var peer = new Peer(other.lUserSeq);
+		var join = new ChatServer.CChatPacket.C_CS_GUILD_JOIN();
+		join.lGuildSeq.n = pGuild.lGuildSeq;
+		join.btType.n = 1;
+		peer.Send(join);
+		Assert.True(Until(() => Cell("txt_guild_member_join_name", "Robin") >= 0), GameHost.Screen());
+		Click("Btt_guild_invite_ok" + Cell("txt_guild_member_join_name", "Robin"));
+		Assert.True(Until(() => !Server.GetGuild(pGuild.lGuildSeq).Get(other.lUserSeq).bJoin && Cell("txt_guild_member_name", "Robin") >= 0), GameHost.Screen());
+		Click("Btt_guild_member_info" + Cell("txt_guild_member_name", "Robin"));
 		Click("Btt_member_grade_guildmember");
 		Assert.True(Until(() => User.pGuild.GetFriend(other.lUserSeq).eGuildGrade == cFriend.e_GuildGrade.elite));
 		Click("Btt_member_out_guildmember");
 		Assert.True(Until(() => User.pGuild.GetFriend(other.lUserSeq) == null && Server.GetGuild(pGuild.lGuildSeq).Get(other.lUserSeq) == null));
-		pInfo.PopupGuild(User.pGuild);
 		Click("Btt_guild_out_guildinfo");
 		Assert.True(Until(() => User.pGuild == null));
 		Assert.Equal(0L, Server.GetUser(Seq).lGuildSeq);
 	}
 
-	[Fact] // N5: search and join an open guild of another player
+	[Fact] // N5: from the guild button: search and join an open guild of another player
 	public void GuildMembership_SearchAndJoinOpenGuild()
 	{
 		Start();
 		ServerState.Guild guild;
 		lock (Server.Lock)
 			guild = Server.CreateGuild(Other("Lead"), "Falcons", "03");
-		User.sHunterRank = 3;
-		UI.EH_btn_GoGuild();
-		GameHost.Frames(3);
+		Lobby();
+		Click("Btt_guild_set");
 		GameHost.Run("type input_guild_search_guild Falc");
 		Click("Btt_guild_search_guild");
 		Assert.True(Until(() => GameHost.Screen().Contains("Falcons")));
@@ -189,37 +198,29 @@ public class NetworkTests : IDisposable
 		Assert.False(guild.Get(Seq).bJoin);
 	}
 
-	[Fact] // N7: a guild chat line goes round through the chat server
-	public void GuildChat_LineComesBack()
+	[Fact] // N14: from the lobby's friend button: another player's invite accepted, a message from them read, their hunter for summons, then removed
+	public void Friends_AcceptMessageRemove()
 	{
 		Start();
-		cGuild pGuild = CreateGuild("Owls");
-		Open<CChildGuildInfoUI>(CChildUI.EChildID.guildInfo);
-		GameHost.Run("type input_guild_chat_guildinfo hello guild");
-		Click("Btt_guild_chat_guildinfo");
-		Assert.True(Until(() => User.pGuild.lstChat.Any(c => c.strMessage.Contains("hello guild"))));
-	}
-
-	[Fact] // N14: an invite accepted by the other player, a message from them, their hunter for summons, then remove
-	public void Friends_InviteAcceptMessageRemove()
-	{
-		Start();
+		Lobby();
 		ServerState.User other = Other("Robin");
 		var peer = new Peer(other.lUserSeq);
-		Chat("SendC_CS_FRIEND_INVITE", new cFriend { lUserSeq = other.lUserSeq });
-		Assert.True(Until(() => peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_INVITE)));
-		var ok = new ChatServer.CChatPacket.C_CS_FRIEND_INVITE_OK();
-		ok.lUserSeq.n = Seq;
-		peer.Send(ok);
-		Assert.True(Until(() => User.GetFriend(other.lUserSeq) != null && User.GetFriend(other.lUserSeq).eType == cFriend.e_Type.friend));
+		var invite = new ChatServer.CChatPacket.C_CS_FRIEND_INVITE();
+		invite.lUserSeq.n = Seq;
+		peer.Send(invite);
+		Assert.True(Until(() => User.GetFriend(other.lUserSeq) != null));
+		Click("Btt_friend_set");
+		Click("Btt_friend_invite_ok" + Cell("txt_friend_name", "Robin"));
+		Assert.True(Until(() => User.GetFriend(other.lUserSeq).eType == cFriend.e_Type.friend && peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_INVITE_OK)));
 		cFriend pFriend = User.GetFriend(other.lUserSeq);
-		Assert.Equal("Robin", pFriend.strNick);
 		Assert.True(pFriend.bConnectFlag);
 		var msg = new ChatServer.CChatPacket.C_CS_CHAT_MESSAGE();
 		msg.lUserSeq.n = Seq;
 		msg.strMessage.str = "hi there";
 		peer.Send(msg);
-		Assert.True(Until(() => pFriend.iNewChat == 1));
+		Assert.True(Until(() => GameHost.FindActive("new_mark_friend_talk" + Cell("txt_friend_name", "Robin")) != null), GameHost.Screen());
+		Click("Btt_friend_message" + Cell("txt_friend_name", "Robin"));
+		Assert.Equal(0, pFriend.iNewChat);
 		// Summons: the friend's arena hunter, as their last arena fight left it on the server.
 		lock (Server.Lock)
 		{
@@ -231,7 +232,8 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => User.GetFriendSummonInfo(other.lUserSeq) != null));
 		Assert.Equal(3, User.GetFriendSummonInfo(other.lUserSeq).iCharacterIndex);
 		Assert.Equal("1500", User.GetFriendSummonInfo(other.lUserSeq).biAttack.ToString());
-		Chat("SendC_CS_FRIEND_REMOVE", pFriend);
+		Click("Btt_friend_remove_mode_friend");
+		Click("Btt_friend_remove_ok" + Cell("txt_friend_name", "Robin"));
 		Assert.True(Until(() => User.GetFriend(other.lUserSeq) == null && peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_REMOVE)));
 	}
 
@@ -239,9 +241,10 @@ public class NetworkTests : IDisposable
 	public void Friends_RecommendThenInvite()
 	{
 		Start();
+		Lobby();
 		ServerState.User other = Other("Marian");
 		var peer = new Peer(other.lUserSeq);
-		Open<CChildFriendUI>(CChildUI.EChildID.friend);
+		Click("Btt_friend_set");
 		Click("Btt_friend_recommend_friend");
 		Assert.True(Until(() => User.GetRecommend(other.lUserSeq) != null && User.GetRecommend(other.lUserSeq).bConnectFlag), GameHost.Screen());
 		Assert.Null(User.GetRecommend(Seq));
@@ -250,6 +253,7 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_INVITE)));
 		Assert.Equal(cFriend.e_Type.invite, User.GetFriend(other.lUserSeq).eType);
 		Assert.Null(User.GetRecommend(other.lUserSeq));
+		Assert.Contains("txt_friend_name0 label \"Marian\"", GameHost.Screen());
 	}
 
 	[Fact] // N15: the lobby's chat window: closed, a guild line counted unread, opened on the guild tab to show it, then the notice tab
@@ -261,7 +265,7 @@ public class NetworkTests : IDisposable
 		cGuild pGuild = CreateGuild("Ravens");
 		Click("Btt_Chat_close");
 		Assert.Null(GameHost.FindActive("Guild_Chat_Window"));
-		Open<CChildGuildInfoUI>(CChildUI.EChildID.guildInfo);
+		Click("Btt_guild_info_guild");
 		GameHost.Run("type input_guild_chat_guildinfo hello lobby");
 		Click("Btt_guild_chat_guildinfo");
 		Assert.True(Until(() => User.pGuild.iNewChat == 1));
@@ -274,30 +278,38 @@ public class NetworkTests : IDisposable
 		Assert.Contains("[GM] Maintenance at six", GameHost.FindActive("ChatArea_window").GetComponent<UILabel>().text);
 	}
 
-	[Fact] // N1: from the options, another server of the list (handed in at the start) picked and confirmed
-	public void SelectServer_OkSwitchesAddressesAndLogsOutOfChat()
+	[Fact] // N1: from the lobby's options, another server of the list picked and confirmed; the chat logs out, and in again after the restart
+	public void SelectServer_OkSwitchesAddressesAndChatLogsInAgain()
 	{
 		Start();
+		Lobby();
+		long lSeq = Seq;
 		string strAddress = CDefine.SERVER_URL + "index.php";
 		Assert.Equal(1, SelectServerManager.newInstance.iServerIndex);
 		CDefine.ACCOUNT_URL = CDefine.TIME_URL1 = null;
-		Open<CChildOptionUI>(CChildUI.EChildID.option);
+		Click("Btt_option");
+		Assert.Contains("Label_current_server label \"Current server\n(Hunters 1)\"", GameHost.Screen());
 		Click("Btt_server");
+		Assert.Contains("txt_select_server2_server label \"Hunters 2\"", GameHost.Screen());
 		Assert.True(GameHost.Screen().Contains("checkmark_select_server1_server"), GameHost.Screen());
 		Click("element_select_server(Clone)2_server");
 		Click("Btt_set_server_server");
 		Assert.Equal(2, SelectServerManager.newInstance.iServerIndex);
 		Assert.Equal(strAddress, CDefine.ACCOUNT_URL);
 		Assert.Equal(CDefine.SERVER_URL + "servertime.php", CDefine.TIME_URL1);
-		Assert.True(Until(() => !StandInServers.IsOnline(Seq)));
-		Assert.NotNull(GameHost.FindActive("Btt_popup_set_ok9999"));
+		Assert.Contains("txt_popup_set_ok_contents9999 label \"Moved to Hunters 2. The game starts again.\"", GameHost.Screen());
+		Assert.True(Until(() => !StandInServers.IsOnline(lSeq)));
+		Click("Btt_popup_set_ok9999");
+		Assert.True(Until(() => StandInServers.IsOnline(lSeq)), GameHost.Screen());
 	}
 
-	[Fact] // N2: a flag picked and confirmed: setnation, free the first time
+	[Fact] // N2: from the lobby's team info, a flag picked and confirmed: setnation, free the first time
 	public void SelectNation_FirstChangeIsFree()
 	{
 		Start();
-		Open<CChildSelectNationUI>(CChildUI.EChildID.selectNation);
+		Lobby();
+		Click("Btt_team_name_back");
+		Click("Btt_nations_change_teamInfo");
 		string strFlag = ((CLanguageControl)Client.Control(CControl.EControlID.CI_LANG_CONTROL)).GetFlag().First(f => f != CSingleton<CGlobalUI>.Instance.m_strCountry);
 		Click("demong_nation_element(Clone)" + strFlag);
 		Click("Btt_nation_oknationok");
@@ -305,16 +317,17 @@ public class NetworkTests : IDisposable
 		Assert.Equal(strFlag, Server.GetUser(Seq).strCountry);
 		Assert.Equal(1, User.iCountryCount);
 		Assert.False(GameHost.FindActive("Btt_nation_oknationok") != null);
+		Assert.Contains("image_nations_flag_teamInfo sprite flag_" + strFlag, GameHost.Screen());
 	}
 
-	[Fact] // N12: the arena panel from the lobby: the team the server keeps, a bot opponent, a free refresh, then the start spends a ticket and the fight begins
+	[Fact] // N12: the arena from the lobby's button: the team the server keeps, a bot opponent, a free refresh, then the start spends a ticket and the fight begins
 	public void PvpArena_ReadyRefreshStart()
 	{
 		Start();
 		Lobby();
-		Assert.True(Until(() => User.pPVPInfo.iPvpKey != 0));
-		UI.EH_btn_GoPvpReady();
-		GameHost.Frames(6);
+		Click("Btt_arena");
+		Assert.True(Until(() => User.pPVPInfo.iPvpKey != 0 && GameHost.Screen().Contains("txt_pvp_ticket_pvp label \"5/5\"")), GameHost.Screen());
+		Click("Btt_PvP_ready_pvp");
 		// A new player's arena team is the starting pair; the opponent is a bot of five.
 		Assert.Contains("slot_image2pvp_ready sprite icon_crow", GameHost.Screen());
 		Assert.Equal(5, ((CUserControl)Client.Control(CControl.EControlID.CI_USER_CONTROL)).GetUser(Client.pGameMode.l3v3UserSeq).pUserInfo.GetTeam(e_TeamType.pvp).CharacterCount());
@@ -357,65 +370,88 @@ public class NetworkTests : IDisposable
 		Assert.Equal(Server.GetUser(Seq).iUseCash, User.iUseCash);
 	}
 
-	[Fact] // N16: a stage record sent, then the stage ranking shows it
+	[Fact] // N16: a stage record sent, then the stage ranking from the lobby's trophy button shows it
 	public void StageRank_RecordThenRanking()
 	{
 		Start();
+		Lobby();
 		User.iTotalMaxStage = 321;
-		var pRank = CSingletonMono<StageRankManager>.newInstance;
-		// Other tests' records count too: wait for this one, or the ranking may be asked before it lands.
 		int iSet = StandInServers.Count("stagerankset");
-		pRank.SendStageResult(COptionControl.e_RankType.stage, 0, 0);
-		Assert.True(Until(() => StandInServers.Count("stagerankset") > iSet && Server.dicStageRank.Count > 0));
-		Open<CChildStageRankUI>(CChildUI.EChildID.stageRank);
-		Assert.True(Until(() => pRank.GetList().Any(r => r.lUserSeq == Seq && r.lValue == 321)));
-		Assert.Equal(321, pRank.GetUser().lValue);
+		CSingletonMono<StageRankManager>.newInstance.SendStageResult(COptionControl.e_RankType.stage, 0, 0);
+		Assert.True(Until(() => StandInServers.Count("stagerankset") > iSet));
+		Click("Btt_trophy_set");
+		// The player's own line (-1) under the list.
+		Assert.True(Until(() => GameHost.Screen().Contains("txt_stage_no-1 label \"321\"")), GameHost.Screen());
+		Assert.True(Cell("txt_stage_no", "321") >= 0);
 	}
 
-	[Fact] // N6: a new mark for the own guild (the first one free), kept by the server
+	[Fact] // N6: a new mark for the own guild from its info panel (the first one free), kept by the server
 	public void GuildMark_ChangesOnServerAndGuild()
 	{
 		Start();
+		Lobby();
 		cGuild pGuild = CreateGuild("Larks");
-		var pInfo = Open<CChildGuildInfoUI>(CChildUI.EChildID.guildInfo);
-		UI.SetUIData("guild_mark_guildinfo", 7);
-		UI.SetUIData2("guild_mark_guildinfo", true);
-		pInfo.SendMessage("EH_btn_guildMark", GameHost.FindActive("guild_mark_guildinfo"));
+		Click("Btt_guild_info_guild");
+		Click("guild_mark_guildinfo");
+		Click("Btt_guild_mark_temp_set_07_guildmark");
+		Click("Btt_guild_confirm_setting_mark_guildmark");
 		Assert.True(Until(() => User.pGuild.strMarkFront == "07"), GameHost.Screen());
 		Assert.Equal("07", Server.GetGuild(pGuild.lGuildSeq).strMark);
+		Assert.Contains("guild_mark_guildinfo sprite guild_mark_07", GameHost.Screen());
 	}
 
-	[Fact] // N8: the guild's skills and its day's reservations from the server
+	[Fact] // N8: the guild's skills from its panel, and its day's reservations with the guild's info
 	public void GuildSkills_GetAndReservations()
 	{
 		Start();
+		Lobby();
 		CreateGuild("Crows");
-		Guild.RequestGuildSkillGet();
-		Assert.True(Until(() => User.pGuild.pGSkill != null));
-		Guild.RequestGuildSkillReserveGet();
 		Assert.True(Until(() => StandInServers.Count("guildskillreserveget") > 0));
+		Click("Btt_guild_skill_guild");
+		Assert.True(Until(() => User.pGuild.pGSkill != null && GameHost.FindActive("txt_guild_point_guildskill") != null), GameHost.Screen());
 	}
 
-	[Fact] // N9: the guild war's match and ranking
+	[Fact] // N8, N5: a member's next start reads the guild back, and a reservation running now is activated once
+	public void GuildMember_NextStart_ActivatesRunningReservation()
+	{
+		Start();
+		string strDevice = CSingleton<CGlobalUI>.Instance.m_strDeviceID;
+		Lobby();
+		cGuild pGuild = CreateGuild("Owls");
+		// Skill 0 reserved for five minutes ago, inside the 30-minute window of buff time level 0.
+		DateTime dt = DateTime.Now.AddMinutes(-5);
+		lock (Server.Lock)
+			Server.GetGuild(pGuild.lGuildSeq).lstReserve.Add(new ServerState.Reserve { lSeq = 1, values = new[] { "0", HttpStandIn.Str(dt),
+				dt.Hour >= 12 ? "1" : "0", (dt.Hour % 12 == 0 ? 12 : dt.Hour % 12).ToString(), dt.Minute.ToString(), "0", "0", "0", "0", "0", "0", "0" } });
+		int iActive = StandInServers.Count("guildskillactive");
+		Start(strDevice);
+		Assert.True(Until(() => User.pGuild != null && StandInServers.Count("guildskillactive") == iActive + 1), GameHost.Screen());
+		GameHost.Frames(60);
+		Assert.Equal(iActive + 1, StandInServers.Count("guildskillactive"));
+	}
+
+	[Fact] // N9: the guild war's match and ranking, from the guild's war button
 	public void GuildWar_InfoArrives()
 	{
 		Start();
+		Lobby();
 		CreateGuild("Hawks");
-		Guild.RequestGuildWarInfo(0, true);
-		Assert.True(Until(() => User.pGuild.pGWar != null), GameHost.Screen());
+		Click("Btt_guild_war_guild");
+		Assert.True(Until(() => User.pGuild.pGWar != null && GameHost.FindActive("txt_guild_war_process_guildwar") != null), GameHost.Screen());
 	}
 
-	[Fact] // N10: the co-op raid's state, then a ticket bought with ruby
+	[Fact] // N10: the co-op raid's state from the guild's co-op button, then a ticket bought with ruby
 	public void GuildCoop_InfoThenTicketForRuby()
 	{
 		Start();
+		Lobby();
 		CreateGuild("Doves");
 		lock (Server.Lock)
 			Server.GetUser(Seq).coop.iCount = 1;	// two raids played today
-		Guild.RequestGuildCoopInfo(false, true);
-		Assert.True(Until(() => User.pGuild.pGCoop != null && User.pGuild.pGCoop.iPvpCount == 1), GameHost.Screen());
 		User.AddCash(1000 - User.GetCash());
-		Open<CChildGuildCoopTicketUI>(CChildUI.EChildID.guildCoopTicket);
+		Click("Btt_guild_coop_guild");
+		Assert.True(Until(() => User.pGuild.pGCoop != null && User.pGuild.pGCoop.iPvpCount == 1), GameHost.Screen());
+		Click("Btt_point_upgrade_coop");
 		Assert.Contains("coop_ticket_count_ticket label \"1/3\"", GameHost.Screen());
 		Click("btt_buy_coop_cash_ticket");
 		Assert.True(Until(() => User.pGuild.pGCoop.iPvpCount == 2), GameHost.Screen());
@@ -423,17 +459,19 @@ public class NetworkTests : IDisposable
 		Assert.Contains("coop_ticket_count_ticket label \"2/3\"", GameHost.Screen());
 	}
 
-	[Fact] // N11: the members' raid teams
+	[Fact] // N11: the members' raid teams, in the guild's raid panel
 	public void GuildRaid_MembersTeams()
 	{
 		Start();
+		Lobby();
 		CreateGuild("Swans");
 		// Nothing in the game saves a raid team to the server yet: the team as a save would leave it.
 		lock (Server.Lock)
 			Server.GetUser(Seq).dicTeam[4] = new[] { "0", "0", "1", "99", "99", "99", "12345" };
-		Guild.RequestRaidCharacter();
+		Click("Btt_guild_raid_guild");
 		Assert.True(Until(() => StandInServers.Count("guildraidcharacterget") > 0));
-		Assert.True(Until(() => User.pGuild.GetFriend(Seq).pRaid.biTeamPower != 0), GameHost.Screen());
+		Assert.True(Until(() => User.pGuild.GetFriend(Seq).pRaid.biTeamPower != 0 && GameHost.FindActive("point_guild_raid0") != null), GameHost.Screen());
+		Assert.Contains("slot2_guild_raid0 sprite icon_crow", GameHost.Screen());
 	}
 
 	[Fact] // The game's packets survive the wire: fields in table order, version and error kept, a reply code maps to its class

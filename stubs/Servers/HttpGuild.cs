@@ -52,12 +52,12 @@ public partial class HttpStandIn
 					"JPN", string.Empty, "CHI", string.Empty, "TAI", string.Empty, "THA", string.Empty);
 			return reply;
 		};
-		// Up to 10 other named players not linked to the asker, the newest first.
+		// Up to 10 other players not linked to the asker, the newest first (the client names a nameless one by its number).
 		m_dicCommand["friendrecommend"] = f =>
 		{
 			ServerState.User user = U(f);
 			Reply reply = Result(1);
-			foreach (ServerState.User other in m_state.dicUser.Values.Where(u => u != user && !string.IsNullOrEmpty(u.strNick)
+			foreach (ServerState.User other in m_state.dicUser.Values.Where(u => u != user
 				&& !m_state.lstFriend.Any(l => l.lFrom == user.lUserSeq && l.lTo == u.lUserSeq || l.lTo == user.lUserSeq && l.lFrom == u.lUserSeq))
 				.OrderByDescending(u => u.lUserSeq).Take(10))
 				reply.Row("strSection", "RECOMMEND", "lUserSeq", other.lUserSeq, "strNick", other.strNick, "strCountry", other.strCountry,
