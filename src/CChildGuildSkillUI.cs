@@ -15,6 +15,11 @@ public class CChildGuildSkillUI : CChildUI
 		}
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_close", strIndex), m_CUI);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_close", strIndex), "RemovePopupUI");
+		// The day's reservations, and the spirit ranking (its tabs lead to the contribution ranking).
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_skill_reserve", strIndex), m_CUI);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_skill_reserve", strIndex), "EH_btn_GoGuildSkillReserve");
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_skill_spirit", strIndex), m_CUI);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_skill_spirit", strIndex), "EH_btn_GoGuildSkillSpirit");
 		CSingletonMono<GuildManager>.newInstance.RequestGuildSkillGet();
 		ResetDisplay();
 	}

@@ -26,6 +26,11 @@ public class CChildGuildWarUI : CChildUI
 		}
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_close", strIndex), m_CUI);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_close", strIndex), "RemovePopupUI");
+		// The own war team's line-up and its members (leaders).
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_war_formation", strIndex), m_CUI);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_war_formation", strIndex), "EH_btn_GoGuildWarFormation");
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_war_member", strIndex), m_CUI);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_war_member", strIndex), "EH_btn_GoGuildWarMember");
 	}
 
 	/// <summary>Phase and score of the own team and its opponent; bSimple skips the member lines.</summary>
@@ -47,6 +52,25 @@ public class CChildGuildWarUI : CChildUI
 				strList += m_CUI.SbString(pFriend.strNick, " ", pFriend.pWar.biTeamPower, "\n");
 		}
 		m_CUI.EditUILabelText(m_CUI.SbString("txt_guild_war_member", strIndex), strList);
+		// The opposing team's members, one cell each (CReuseCellUIGuildWarElement: a click picks the opponent).
+		cGuild.cTeamGWar pEnemy = pTeam.pEnemyTeamGWar;
+		System.Collections.Generic.List<cFriend> lstEnemy = new System.Collections.Generic.List<cFriend>();
+		if (pEnemy != null && pEnemy.pGuild != null)
+			lstEnemy = pEnemy.lstGuildWarUserSeq.ConvertAll(l => pEnemy.pGuild.GetFriend(l)).FindAll(f => f != null);
+		string strGrid = m_CUI.SbString("guild_war_grid", strIndex);
+		int iCellCount = m_CUI.GetUIReuseGridCellCount(strGrid);
+		m_CUI.UIReuseGridClearItem(strGrid, false);
+		for (int i = 0; i < lstEnemy.Count; i++)
+		{
+			m_CUI.UIReuseGridAddItem(strGrid, new CReuseCellData(i, lstEnemy[i], pGuild, pEnemy), false);
+			if (i < iCellCount && m_CUI.GetUI(m_CUI.SbString("guild_war_element(Clone)", i)) == null)
+			{
+				UIReuseScrollViewCell pCell = m_CUI.UIReuseGridGetScrollViewCell(strGrid, i);
+				m_CUI.AddDynamicUI(pCell, strGrid, i.ToString());
+				pCell.SetIndex(i.ToString());
+			}
+		}
+		m_CUI.UIReuseGridUpdateAllCellData(strGrid);
 	}
 
 	/// <summary>An enemy member chosen as the next opponent.</summary>

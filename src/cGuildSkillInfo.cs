@@ -1,9 +1,11 @@
 // 길드 스킬 테이블 한 줄
 public class cGuildSkillInfo
 {
+    // The table's index is the type (CSkillControl), and the skills are numbered from 1
+    // (stLiveItem.GetGuildSkillIndex, the reservations' index 0 = none).
     public enum e_Type
     {
-        skill_normal,
+        skill_normal = 1,
         skill_dungeon,
         skill_hellgate,
         skill_buff_time,

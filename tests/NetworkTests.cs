@@ -63,6 +63,7 @@ public class NetworkTests : IDisposable
 	public void Dispose()
 	{
 		Environment.SetEnvironmentVariable("GAME_TIME_URL11", null);
+		StandInServers.TestClockShift = TimeSpan.Zero;
 		s_peer?.m_connection.Disconnect();
 		s_peer = null;
 		CDefine.SetServers(GameHost.ServerHost, (ushort)GameHost.HttpPort, (ushort)GameHost.ChatPort);
@@ -418,10 +419,10 @@ public class NetworkTests : IDisposable
 		string strDevice = CSingleton<CGlobalUI>.Instance.m_strDeviceID;
 		Lobby();
 		cGuild pGuild = CreateGuild("Owls");
-		// Skill 0 reserved for five minutes ago, inside the 30-minute window of buff time level 0.
+		// Skill 1 (normal) reserved for five minutes ago, inside the 30-minute window of buff time level 0.
 		DateTime dt = DateTime.Now.AddMinutes(-5);
 		lock (Server.Lock)
-			Server.GetGuild(pGuild.lGuildSeq).lstReserve.Add(new ServerState.Reserve { lSeq = 1, values = new[] { "0", HttpStandIn.Str(dt),
+			Server.GetGuild(pGuild.lGuildSeq).lstReserve.Add(new ServerState.Reserve { lSeq = 1, values = new[] { "1", HttpStandIn.Str(dt),
 				dt.Hour >= 12 ? "1" : "0", (dt.Hour % 12 == 0 ? 12 : dt.Hour % 12).ToString(), dt.Minute.ToString(), "0", "0", "0", "0", "0", "0", "0" } });
 		int iActive = StandInServers.Count("guildskillactive");
 		Start(strDevice);
@@ -430,14 +431,31 @@ public class NetworkTests : IDisposable
 		Assert.Equal(iActive + 1, StandInServers.Count("guildskillactive"));
 	}
 
-	[Fact] // N9: the guild war's match and ranking, from the guild's war button
-	public void GuildWar_InfoArrives()
+	[Fact] // N9: the guild war from the guild's war button: the match, then an opposing member picked for the ready panel
+	public void GuildWar_InfoThenOpponentPicked()
 	{
+		// A war day (Thursday noon of this week) on the servers' clock.
+		DateTime dtNow = DateTime.Now;
+		StandInServers.TestClockShift = dtNow.Date.AddDays(-(((int)dtNow.DayOfWeek + 6) % 7)).AddDays(3.5) - dtNow;
 		Start();
 		Lobby();
-		CreateGuild("Hawks");
+		lock (Server.Lock)
+			if (Server.dicGuild.Count % 2 == 1)	// guilds are paired by creation order: ours, then the rival's
+				Server.CreateGuild(Other("Filler"), "Filler", "00");
+		cGuild pGuild = CreateGuild("Hawks");
+		ServerState.User rival = Other("Rival");
+		lock (Server.Lock)
+		{
+			rival.dicTeam[3] = new[] { "0", "0", "1", "99", "99", "99", "100", "0" };	// their war team
+			ServerState.Guild pTheirs = Server.CreateGuild(rival, "Bears", "01");
+			Server.GetGuild(pGuild.lGuildSeq).dicWarTeam[0] = new[] { Seq, 0L, 0L, 0L, 0L };
+			pTheirs.dicWarTeam[0] = new[] { rival.lUserSeq, 0L, 0L, 0L, 0L };
+		}
 		Click("Btt_guild_war_guild");
-		Assert.True(Until(() => User.pGuild.pGWar != null && GameHost.FindActive("txt_guild_war_process_guildwar") != null), GameHost.Screen());
+		Assert.True(Until(() => User.pGuild.pGWar != null && Cell("name_guild_war_character", "Rival") >= 0), GameHost.Screen());
+		Click("guild_war_element(Clone)" + Cell("name_guild_war_character", "Rival"));
+		Assert.True(Until(() => GameHost.FindActive("Btt_PvP_start_ready") != null), GameHost.Screen());
+		Assert.Equal(rival.lUserSeq, Guild.GetGuildWarEnemyFriend().lUserSeq);
 	}
 
 	[Fact] // N10: the co-op raid's state from the guild's co-op button, then a ticket bought with ruby
