@@ -34,7 +34,8 @@ public class LobbyTests : IDisposable
 		Assert.NotEqual(strGold, Label("gold_game_count"));
 		Assert.NotEqual(strStage, Label("txt_stage_number"));
 		Assert.Equal("Stage " + User.iNowStage, Label("txt_stage_number"));
-		// The first slot's level bought with the gold the play brought in.
+		// The first slot's level bought with the gold the play brought in (not while a boss makes its entrance).
+		Assert.True(Until(() => CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
 		GameHost.Run("press btt_lvup_set0");
 		GameHost.Run("release btt_lvup_set0");
 		Assert.Equal("Lv." + User.GetCharacter(0).iLevel, Label("ui_btt_Lv_num0"));
