@@ -81,7 +81,7 @@ public class CAchieveControl : CControl
         string strFile = System.IO.Path.GetFileNameWithoutExtension(Table);
         XElement Xmldoc = null;
 
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle) || (Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM))
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.XMLResourceMode.LOCAL) || (Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM))
         {
 
             using (WWW wwwUrl = new WWW(Table))

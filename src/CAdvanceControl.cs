@@ -50,7 +50,7 @@ public class CAdvanceControl : CControl
         // On these platforms the streaming assets path is read through WWW instead of the file
         // system. Both branches decrypt with the same key built from the file name without its
         // extension.
-        if(Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle
+        if(Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.EXMLResourceMode.JAR_COMPRESSED_ZIP
             || Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
         {
             using (WWW wwwUrl = new WWW(strFilePath))

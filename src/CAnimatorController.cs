@@ -152,6 +152,9 @@ public class CAnimatorController : MonoBehaviour
 
 
 		Max = 120,
+
+		// Named by callers only: no animator state carries it.
+		Anger,
 	};
 	
 	protected Animator pAnimator = null;

@@ -198,7 +198,7 @@ public class CAnimatorPet : CAnimatorController
 
                         switch (eState)
                         {
-                            case e_State.Casting:
+                            case e_State.Anger:
                                 break;
                             case e_State.DashMid:
                                 break;

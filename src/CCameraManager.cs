@@ -75,7 +75,7 @@ public class CCameraManager : CManager
         // On Android in this resource mode, and on all WSA players, the streaming assets path is
         // read through WWW rather than as a plain file. Every other platform decrypts directly
         // from the file path.
-        if ((Application.platform == RuntimePlatform.Android && (int)ResourceSwitcher.eXMLResourceMode == (int)ResourceSwitcher.eMode.eAssetbundle)
+        if ((Application.platform == RuntimePlatform.Android && (int)ResourceSwitcher.eXMLResourceMode == (int)ResourceSwitcher.STREAMING_ASSETS_MODE.INESCAPE)
            || (Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM))
         {
             using (WWW wwwUrl = new WWW(strFilePath))

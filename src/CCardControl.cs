@@ -88,7 +88,7 @@ public class CCardControl : CControl
         string strFile = Path.GetFileNameWithoutExtension(strFilePath);
 		XElement Xmldoc = null;
 		
-		if(Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode== ResourceSwitcher.eMode.eAssetbundle 
+		if(Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode== ResourceSwitcher.eXMLResourceType.OnlyStreamingAssets 
         || Application.platform == RuntimePlatform.WSAPlayerX86 
         || Application.platform == RuntimePlatform.WSAPlayerX64
         || Application.platform == RuntimePlatform.WSAPlayerARM)  

@@ -62,7 +62,7 @@ public class CCharacterControl : CControl
 		// Android in streaming mode and the WSA players read the file through WWW; every other
 		// platform reads it straight from disk. The WWW branch has to yield until the download
 		// finishes before its bytes can be read.
-		if(((Application.platform == RuntimePlatform.Android) && ( ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle )) //안드로이드 이면서... 스트리밍이면...
+		if(((Application.platform == RuntimePlatform.Android) && ( ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eXML_RESOURCE_MODE.STREAMING )) //안드로이드 이면서... 스트리밍이면...
 		   || (Application.platform == RuntimePlatform.WSAPlayerX86) || (Application.platform == RuntimePlatform.WSAPlayerX64) || (Application.platform == RuntimePlatform.WSAPlayerARM))
 		{
 			using( WWW wwwUrl = new WWW( strFilePath ))

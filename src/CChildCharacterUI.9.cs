@@ -40,8 +40,8 @@ public partial class CChildCharacterUI : CChildUI
         select_4,
         select_5,
         select_6,
-        select_7,
-        max = select_7,
+        max,
+        select_7 = max,
         main = select_0,
     }
     #endregion

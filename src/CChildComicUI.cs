@@ -166,7 +166,7 @@ public class CChildComicUI : CChildUI {
 			strComic = pComic.ENG;
 		}
 
-		string strURL = "http://cdn.example/dbh_global/comic/" + strComic;
+		string strURL = CDefine.PATCH_SERVER_URL + "/comic/" + strComic;
 
 		// 파일의 경로에서 파일명을 제거한다.
 		string NonFileFolder = Path.GetDirectoryName(strComic).Replace("\\", "/");

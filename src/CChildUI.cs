@@ -1057,7 +1057,7 @@ public class CChildUI : MonoBehaviour
         m_CUI.ActiveUI(m_CUI.SbString("sprite_char_slot", strIndex), eItemType == CItem.e_Type.character, false);
 
         m_CUI.ActiveUI(m_CUI.SbString("sprite_item_grade", strIndex), eItemType == CItem.e_Type.rune, false);
-        m_CUI.ActiveUI(m_CUI.SbString("txt_item_base_Status", strIndex), eItemType == CItem.e_Type.etc || eItemType == CItem.e_Type.relic, false);
+        m_CUI.ActiveUI(m_CUI.SbString("txt_item_base_Status", strIndex), eItemType == CItem.e_Type.None || eItemType == CItem.e_Type.relic, false);
 
         m_CUI.EditUILabelText(m_CUI.SbString("txt_slot_num", strIndex), m_CUI.SbString("x", stShopItem.iItemCount));
         m_CUI.ActiveUI(m_CUI.SbString("txt_item_level", strIndex), stShopItem.btDailyLimit > 0 || stShopItem.iIndex == 20005, false);

@@ -127,7 +127,7 @@ public class CDailyControl : CControl
 		string strFilePath = ResourceSwitcher.STREAMING_ASSETS_PATH + "demong_daily_table.lkt";
 		string strFile = System.IO.Path.GetFileNameWithoutExtension(strFilePath);
 		XElement Xmldoc = null;
-		if (((Application.platform == RuntimePlatform.Android) && (ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle)) ||
+		if (((Application.platform == RuntimePlatform.Android) && (ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.e_XMLReadMode.ReadXML)) ||
 			Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM)
 		{
 			using(WWW wwwUrl = new WWW (strFilePath))

@@ -24,6 +24,12 @@ public class CDefine
 		public const CUnit.e_UnitType UNIT_TYPE_CHARACTER = CUnit.e_UnitType.user;
 	}
 
+	/// <summary>The tutorial table's name for ResourceSwitcher's Android table mode.</summary>
+	public static class eXMLResourceMode
+	{
+		public const ResourceSwitcher.eMode NonCompress = ResourceSwitcher.eMode.eAssetbundle;
+	}
+
 	/// <summary>The value of environment variable strName, or strDefault when it is not set.</summary>
 	public static string Setting(string strName, string strDefault)
 	{

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using System;
+using eLiveType = stLiveItem.e_LiveType;
 
 
 /// <summary>
@@ -87,9 +88,9 @@ public partial class CFileControl : CComponent
                     ResetProcessAutoCloudTime();
                                         
                     // An automatic upload is allowed only when the chosen platform has an account
-                    // to send to. For google that is an email or game ID; for Facebook it is a
+                    // to send to. For demon that is an email or game ID; for Facebook it is a
                     // login plus a provider UID. For any other platform the flag stays false.
-                    if (CSingleton<CFileControl>.Instance.eCloudPlatform == CFileControl.e_CloudPlatform.google)
+                    if (CSingleton<CFileControl>.Instance.eCloudPlatform == CFileControl.e_CloudPlatform.demon)
                         m_bAutoSaveToCloud = !string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudEmail) || !string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudGameID);
                     else if (CSingleton<CFileControl>.Instance.eCloudPlatform == CFileControl.e_CloudPlatform.facebook)
                         m_bAutoSaveToCloud = FacebookManager2.newInstance.IsLogin() && !string.IsNullOrEmpty(FacebookManager2.newInstance.m_strProviderUID);
@@ -1247,9 +1248,9 @@ public partial class CFileControl : CComponent
             child = xmlDoc.CreateElement("listLiveItem");
             for (int i = 0; i < listItem.Count; i++)
             {
-                // Guild buffs (guild_skill_normal and later) come from the guild info, so they are left
+                // Live items whose type is FIRST_TIME_USING or later in the enum order are left
                 // out of the file.
-                if(listItem[i].eLiveType >= stLiveItem.e_LiveType.guild_skill_normal)
+                if(listItem[i].eLiveType >= eLiveType.FIRST_TIME_USING)
                     continue;
 
                 XmlElement childLeaf = xmlDoc.CreateElement("liveitem");
@@ -1535,21 +1536,21 @@ public partial class CFileControl : CComponent
         }
 
         // The account is checked again before uploading, even though the auto-save path checked it
-        // earlier. An explicit bSaveToCloud request skips that earlier check. With no google email
+        // earlier. An explicit bSaveToCloud request skips that earlier check. With no demon email
         // or game ID, or no Facebook login with a provider UID, nothing is sent and only the local
         // file is written.
         if (m_bSaveToCloud == true)
         {
             // 클라우드 저장!
-            if ((m_eCloudPlatform == e_CloudPlatform.google &&(!string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudEmail) || !string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudGameID))) || (m_eCloudPlatform == e_CloudPlatform.facebook && FacebookManager2.newInstance.IsLogin() && !string.IsNullOrEmpty(FacebookManager2.newInstance.m_strProviderUID)))
+            if ((m_eCloudPlatform == e_CloudPlatform.demon &&(!string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudEmail) || !string.IsNullOrEmpty(CSingleton<CFileControl>.Instance.strCloudGameID))) || (m_eCloudPlatform == e_CloudPlatform.facebook && FacebookManager2.newInstance.IsLogin() && !string.IsNullOrEmpty(FacebookManager2.newInstance.m_strProviderUID)))
             {
                 WWWForm form = new WWWForm();
                 form.AddField("cmd", "datacloudsave");
                 form.AddField("userseq", CSingleton<CClient>.Instance.pUser.lUserSeq.ToString());
 
-                if (m_eCloudPlatform == e_CloudPlatform.google)
+                if (m_eCloudPlatform == e_CloudPlatform.demon)
                 {
-                    // For the google platform the game ID wins over the email. Only one of them is
+                    // For the demon platform the game ID wins over the email. Only one of them is
                     // sent, always in the "email" field.
                     string strCloudId = CSingleton<CFileControl>.Instance.strCloudGameID;
                     if (string.IsNullOrEmpty(strCloudId))

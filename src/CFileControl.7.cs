@@ -58,6 +58,8 @@ public partial class CFileControl
         google = 0,
         facebook,
         none = 100,
+        // The platform of the Google sign-in's email and game ID (the one a new account gets).
+        demon = google,
     }
 
     public enum e_CloudLoadType

@@ -60,7 +60,7 @@ public class CGachaControl : CControl
 
         // On these platforms the streaming assets must be read through WWW, elsewhere the file is
         // read directly from its path.
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle)
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.EXMLResourceMode.NEW_USE_BY_WWW)
             || Application.platform == RuntimePlatform.WSAPlayerARM || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerX86
             )
         {

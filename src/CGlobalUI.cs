@@ -155,6 +155,12 @@ public class CGlobalUI
     public int m_iTempMarkNum = 0;
     public bool m_bEventDropOn = false;
 
+    /// <summary>The empty popup on the current screen.</summary>
+    public void NGUIPopupSetEmpty()
+    {
+        NGUIPopupSetEmpty(string.Empty, CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL).pUI);
+    }
+
     public void NGUIPopupSetEmpty(string strMessage, CUI pUI)
     {
         if (pUI == null)

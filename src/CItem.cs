@@ -17,7 +17,10 @@ public class CItem {
         pet,
         guildrelic,
 
-        max
+        max,
+        // The type of an index that no item table holds (GetItemType gives max for it).
+        none = max,
+        None = none,
     }
 
     public enum e_Grade {

@@ -123,7 +123,7 @@ public class CItemControl : CControl
         string strFile = Path.GetFileNameWithoutExtension(strFilePath);
 
         XElement Xmldoc = null ;
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle) ||
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.XMLResource.BINARY) ||
             Application.platform == RuntimePlatform.MetroPlayerX86 || Application.platform == RuntimePlatform.MetroPlayerX64 || Application.platform == RuntimePlatform.MetroPlayerARM)
 		{
             using (WWW wwwUrl = new WWW(strFilePath))

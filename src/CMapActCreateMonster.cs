@@ -84,7 +84,7 @@ public class CMapActCreateMonster : CMapAction
 			}
 		}
 
-		if( m_eRegenType == stMapRegen.e_RegenType.reSpawn )
+		if( m_eRegenType == stMapRegen.e_RegenType.wave )
 		{
 			// Wave mode waits for SetSaveUnit to name a unit; the regen timer starts only when
 			// that unit is gone or dead.

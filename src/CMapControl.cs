@@ -84,7 +84,7 @@ public class CMapControl : CControl {
 
         // Android internal mode and Windows Store players read the file through WWW; other
         // platforms read it from disk directly.
-        if ((UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle)
+        if ((UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.EXMLResourceMode.INTERNAL)
             || (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerX86 || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerX64
             || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerARM)) {
             using (UnityEngine.WWW wwwUrl = new UnityEngine.WWW(strFilePath)) {
@@ -252,7 +252,7 @@ public class CMapControl : CControl {
                     }
                     m_dicSortCategoryMapInfo[sMapInfo.eCategory][sMapInfo.eType].Add(sMapInfo);
                     // Only normal-category stages with map number 10 are collected here.
-                    if (sMapInfo.usMapNo == 10 && sMapInfo.eCategory == stMapInfo.e_Category.hunt) {
+                    if (sMapInfo.usMapNo == 10 && sMapInfo.eCategory == stMapInfo.e_Category.normal) {
                         if (!m_dicSortFirstHuntMapInfo.ContainsKey(sMapInfo.eType)) {
                             m_dicSortFirstHuntMapInfo.Add(sMapInfo.eType, new System.Collections.Generic.List<stMapInfo>());
                         }

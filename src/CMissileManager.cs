@@ -124,7 +124,7 @@ public class CMissileManager : CManager
         string strFilePath = ResourceSwitcher.STREAMING_ASSETS_PATH + "missile_table" + ".lkt";
         string strFile = Path.GetFileNameWithoutExtension(strFilePath);
         XElement Xmldoc = null;
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle)
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.X_EXML_RESOURCE_MODE.X_LOCAL_XML)
             || Application.platform == RuntimePlatform.WSAPlayerX86
             || Application.platform == RuntimePlatform.WSAPlayerX64
             || Application.platform == RuntimePlatform.WSAPlayerARM

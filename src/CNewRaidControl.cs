@@ -50,7 +50,7 @@ public class CNewRaidControl : CControl
 
         if (((Application.platform == RuntimePlatform.Android) &&
             (ResourceSwitcher.eXMLResourceMode ==
-                ResourceSwitcher.eMode.eAssetbundle)) ||
+                ResourceSwitcher.EXMLResourceMode.WWW_CONNECTION_AN)) ||
             (Application.platform == RuntimePlatform.WSAPlayerX86) ||
             (Application.platform == RuntimePlatform.WSAPlayerX64) ||
             (Application.platform == RuntimePlatform.WSAPlayerARM))

@@ -53,7 +53,7 @@ public class CPetControl : CControl
         string strFile = Path.GetFileNameWithoutExtension(strFilePath);
 		XElement Xmldoc = null;
 		
-		if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle) ||
+		if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eXML_FILE_RESOURCE_MODE.eXML_RESOURCE_MODE_USE_WWW) ||
 			(Application.platform == RuntimePlatform.WSAPlayerX86 || Application.platform == RuntimePlatform.WSAPlayerX64 || Application.platform == RuntimePlatform.WSAPlayerARM))
 		{				
 			using (WWW wwwUrl = new WWW(strFilePath))

@@ -151,7 +151,7 @@ public class CPlayerSkill_Crow1_Flare : CPlayerSkill
                 , m_sSkillLevel.iMissileIndex, m_sSkillInfo.iIndex, 1f, CSingleton<CInput>.Instance.eAutoFire);
 
             // Effects play only when damage landed, including kills.
-            if (eResult == CUnitManager.e_DamageResult.ok || eResult == CUnitManager.e_DamageResult.ok)
+            if (eResult == CUnitManager.e_DamageResult.ok || eResult == CUnitManager.e_DamageResult.dead_monster)
             {
                 CMissileManager pMissileManager = (CMissileManager)Manager(CManager.EManagerID.MI_MISSILE_MANAGER);
                 stMissileInfo sMissileInfo = pMissileManager.GetMissileInfo(m_sSkillLevel.iMissileIndex);

@@ -146,7 +146,7 @@ public class CPlayerSkill_Crow6_CastNet : CPlayerSkill
                 , m_sSkillLevel.iMissileIndex, m_sSkillInfo.iIndex, 1f, CSingleton<CInput>.Instance.eAutoFire);
 
             // Effect and sound play only for hits that did damage or killed.
-            if (eResult == CUnitManager.e_DamageResult.ok || eResult == CUnitManager.e_DamageResult.ok)
+            if (eResult == CUnitManager.e_DamageResult.ok || eResult == CUnitManager.e_DamageResult.dead_monster)
             {
                 CMissileManager pMissileManager = (CMissileManager)Manager(CManager.EManagerID.MI_MISSILE_MANAGER);
                 stMissileInfo sMissileInfo = pMissileManager.GetMissileInfo(m_sSkillLevel.iMissileIndex);

@@ -187,7 +187,7 @@ public class CPlayerSkill_Freyja1_WrathOfGod : CPlayerSkill
                 , 0, 0, m_sSkillLevel.iMissileIndex, m_sSkillInfo.iIndex
                 , 1.0f, CSingleton<CInput>.Instance.eAutoFire
                 , stMissileInfo.e_damageType.NONE);
-            if( eRtn == CUnitManager.e_DamageResult.ok || eRtn == CUnitManager.e_DamageResult.ok )
+            if( eRtn == CUnitManager.e_DamageResult.ok || eRtn == CUnitManager.e_DamageResult.lastHit )
             {
                 // 미사일 인스턴스
                 CMissileManager pMissileManager = (CMissileManager)Manager(CManager.EManagerID.MI_MISSILE_MANAGER);

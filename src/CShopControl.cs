@@ -58,7 +58,7 @@ public class CShopControl : CControl
         string strFilePath = ResourceSwitcher.STREAMING_ASSETS_PATH + "demong_shop_table.lkt";
         string strFile = Path.GetFileNameWithoutExtension(strFilePath);
         XElement Xmldoc = null;
-        if ((UnityEngine.Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle) || UnityEngine.Application.platform == RuntimePlatform.WSAPlayerX86 || UnityEngine.Application.platform == RuntimePlatform.WSAPlayerX64 || UnityEngine.Application.platform == RuntimePlatform.WSAPlayerARM)
+        if ((UnityEngine.Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.E_XML_RESOURCE_MODE.LOAD_FROM_WWW) || UnityEngine.Application.platform == RuntimePlatform.WSAPlayerX86 || UnityEngine.Application.platform == RuntimePlatform.WSAPlayerX64 || UnityEngine.Application.platform == RuntimePlatform.WSAPlayerARM)
         {
             using (WWW wwwUrl = new WWW(strFilePath))
             {

@@ -90,7 +90,7 @@ public class CSkillControl : CControl
         // Android in FASTSTART mode and the Windows Store players read the file through WWW and
         // yield until it is downloaded. All other platforms decrypt straight from the file path,
         // synchronously.
-        if ((UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle) ||
+        if ((UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.EXML_Resource_Mode.FASTSTART) ||
             (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerX86 || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerX64 || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerARM))
         {
             using (UnityEngine.WWW wwwUrl = new UnityEngine.WWW(strFilePath))

@@ -158,7 +158,7 @@ public class CSoundControl : CControl
 
         XElement Xmldoc = null;
 
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle)
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.EXMLResourceMode.XRM_CRYPTOR)
             || 
             Application.platform == RuntimePlatform.WSAPlayerX86
             || Application.platform == RuntimePlatform.WSAPlayerX64

@@ -993,6 +993,8 @@ public class cFriend
 		online = 0,
 		offline,
 		sleep,
+		// Named by the friend mark only: no show setting a player picks, and no packet, carries it.
+		arena,
 	}
 	public enum e_GuildGrade
 	{

@@ -61,7 +61,7 @@ public class CTitleUI : CUI
         ActiveUI("Btt_langage", false);
         ActiveUI("Btt_cloud", false);
         ActiveUI("Btt_more", false);
-        CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, this);
+        CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty();
         var pOption = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL) as COptionControl;
         ActiveUI("title_bg", pOption.eLang == COptionControl.E_LANG.LANG_KOR);
         ActiveUI("title_bg_jap", pOption.eLang == COptionControl.E_LANG.LANG_JAP);
@@ -286,7 +286,7 @@ public class CTitleUI : CUI
         CSingleton<Table.CTableForbiddenNames>.Instance.CompleteLoad() == false ||
         CSingletonMono<CWebManager>.Instance.CompleteLoad() == false)
         {
-            CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, this);
+            CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty();
             return;
         }
 
@@ -465,7 +465,7 @@ public class CTitleUI : CUI
         frm.AddField("country", CSingleton<CGlobalUI>.Instance.m_strCountry);
         frm.AddField("language", pLang.GetLanguageString());
         CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, frm.data, ResponseLogin, false, 10700));
-        CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, this);
+        CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty();
     }
     void ResponseLogin(string data)
     {
@@ -569,7 +569,7 @@ public class CTitleUI : CUI
         frm3.AddField("storetype", (int)CDefine.STORETYPE);
         frm3.AddField("count", CSingleton<CGlobalUI>.Instance.lLogger.ToString());
         CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, frm3.data, ResponseUserInfo, false, 23500));
-        CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, this);
+        CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty();
     }
 
     void ResponseOldSpecial(string data)
@@ -736,7 +736,7 @@ public class CTitleUI : CUI
         frm.AddField("totalmaxstage", pInfo.iTotalMaxStage);
         frm.AddField("cashcount", pInfo.GetCash());
 
-        CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, this);
+        CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty();
         CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, frm.data, ResponseForceLoad, false, 90009));
 
     }

@@ -36,7 +36,7 @@ public class CTriggerAfterDamage : CTrigger
         // The damage is given as a value, so the percent and skill arguments are 0 and the hit
         // never counts as a first attack.
         CUnitManager.e_DamageResult eDamageResult = pUnitMgr.DamageProcess(pUnitAttack, pUnitTarget, pUnitTarget.GetHitPos(), m_biDamage, false, CCollisionProcess.e_CollisionPart.BODY, 0, 0, m_iMissileIndex, 0, 1f, CSingleton<CInput>.Instance.eAutoFire);
-        if (eDamageResult == CUnitManager.e_DamageResult.ok || eDamageResult == CUnitManager.e_DamageResult.ok)
+        if (eDamageResult == CUnitManager.e_DamageResult.ok || eDamageResult == CUnitManager.e_DamageResult.kill)
         {
             CUIManager UIMgr = (CUIManager)Manager(CManager.EManagerID.MI_UI_MANAGER);
             CSoundManager SoundMgr = (CSoundManager)Manager(CManager.EManagerID.MI_SOUND_MANAGER);

@@ -234,7 +234,7 @@ public class CTriggerDamageAreaAngle : CTrigger
 
             CUnitManager.e_DamageResult eDamageResult = pUnitMgr.DamageProcess(pUnit, pTarget, vHitPos + v3BulletPos, 0, m_bFirstAttack, CCollisionProcess.e_CollisionPart.BODY, fDamagePer, 0f, iMissileIndex, m_iSkillindex);
 
-            if (eDamageResult == CUnitManager.e_DamageResult.ok || eDamageResult == CUnitManager.e_DamageResult.ok)
+            if (eDamageResult == CUnitManager.e_DamageResult.ok || eDamageResult == CUnitManager.e_DamageResult.kill)
             {
                 if (m_bHitEffect == true)
                 {

@@ -183,7 +183,7 @@ public class CTriggerDamageAreaCircle : CTrigger
                 // skill and missile indices.
                 CUnitManager.e_DamageResult eDamageResult = UnitMgr.DamageProcess(Unit, Other, v3HitPos+v3Heigt, BigInteger.Zero, m_bFirstAttack, CCollisionProcess.e_CollisionPart.BODY, 0, 0, iMissileIndex, m_iSkillindex, 1f);
                 if ((CUnitManager.e_DamageResult.ok == eDamageResult) ||
-                    (CUnitManager.e_DamageResult.ok == eDamageResult))
+                    (CUnitManager.e_DamageResult.shield == eDamageResult))
                 {
                     CMissileManager MissileMgr = (CMissileManager)Manager(EManagerID.MI_MISSILE_MANAGER);
                     stMissileInfo sMissileInfo = MissileMgr.GetMissileInfo(iMissileIndex);

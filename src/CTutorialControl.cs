@@ -68,7 +68,7 @@ public class CTutorialControl : CControl {
         XElement Xmldoc = null;
         // On these platforms the file is read through WWW, which yields until the download ends;
         // on the other platforms it is read straight from the file path.
-        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle) ||
+        if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == CDefine.eXMLResourceMode.NonCompress) ||
              Application.platform == RuntimePlatform.WSAPlayerX86 ||
              Application.platform == RuntimePlatform.WSAPlayerX64 ||
              Application.platform == RuntimePlatform.WSAPlayerARM ) {

@@ -145,6 +145,8 @@ public partial class CUI : MonoBehaviour
         review,
         cancel,
         ad,
+        // Where the review flow of a new screen begins.
+        INFORMATION,
     }
 
     public class cPopupUI

@@ -48,7 +48,7 @@ public partial class CUI : MonoBehaviour
 		this.ActiveUI("sprite_item_grade" + text, itemType == CItem.e_Type.rune, false);
 		// The base-status label is on for relics, which fill it below, and for type none, which
 		// leaves the prefab's own text.
-		this.ActiveUI("txt_item_base_Status" + text, itemType == CItem.e_Type.etc || itemType == CItem.e_Type.relic, false);
+		this.ActiveUI("txt_item_base_Status" + text, itemType == CItem.e_Type.none || itemType == CItem.e_Type.relic, false);
 		this.EditUILabelText("txt_slot_num" + text, "x" + shopItemInfo.iItemCount);
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 		// The price-type switch only sets currency icons. The owned amount is shown only for gold

@@ -159,9 +159,9 @@ public partial class CUI : MonoBehaviour
 	private Color m_colorSmelt = new Color(141.0f / 255.0f, 93.0f / 255.0f, 75.0f / 255.0f, 255.0f / 255.0f);
 
 	/// <summary>
-	/// Review flow begins at none each time a screen is created (e_Review is declared in CUI.18.cs).
+	/// Review flow begins at INFORMATION each time a screen is created.
 	/// </summary>
-	public e_Review m_eReview = e_Review.none;
+	public e_Review m_eReview = e_Review.INFORMATION;
 
 	/// <summary>
 	/// Once set, the storage permission request is never sent again from this screen.

@@ -56,7 +56,7 @@ public class CUnitControl : CControl {
 
 		System.Xml.Linq.XElement Xmldoc = null;
 
-        if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle || (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerX86 || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerX64 || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerARM)) {
+        if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.EXMLResourceMode.Asset || (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerX86 || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerX64 || UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WSAPlayerARM)) {
             using (UnityEngine.WWW wwwUrl = new UnityEngine.WWW(strFilePath)) {
                 yield return wwwUrl;
                 // An error is only logged. The decrypt and parse below still run on whatever bytes

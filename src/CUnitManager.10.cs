@@ -16,6 +16,12 @@ public partial class CUnitManager : CManager
         no = 0,
         autoRoll,
         ok,
+        // The results that callers accept beside ok. DamageProcess gives ok for a hit that reaches
+        // HP, the killing hit included, and no for a hit a shield absorbs, so it returns none of these.
+        dead_monster,
+        kill,
+        lastHit,
+        shield,
     }
 
     public enum e_DropItem

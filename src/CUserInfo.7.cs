@@ -897,7 +897,7 @@ public partial class CUserInfo
         for (int i = 0; i < m_lstFriend.Count; i++)
         {
             if (m_lstFriend[i].eType == cFriend.e_Type.friend && m_lstFriend[i].bConnectFlag == true
-                && m_lstFriend[i].eShow == cFriend.e_Show.online && m_lstFriend[i].iNewChat > 0)
+                && m_lstFriend[i].eShow == cFriend.e_Show.arena && m_lstFriend[i].iNewChat > 0)
             {
                 return true;
             }

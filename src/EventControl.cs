@@ -6,6 +6,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.Linq;
 using UnityEngine;
+using CResourceSwitcher = ResourceSwitcher;
 
 #region Event
 
@@ -166,7 +167,7 @@ public class CEventControl : CControl
         // Android in WWW mode and the Windows Store players read the file through WWW, because the
         // streaming assets path there is not a plain file path. All other platforms decrypt
         // straight from the file.
-        if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle
+        if (Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == CResourceSwitcher.e_XMLResource_Reading_Mode.ANDROID_WWW
             || Application.platform == RuntimePlatform.MetroPlayerX86 || Application.platform == RuntimePlatform.MetroPlayerX64 || Application.platform == RuntimePlatform.MetroPlayerARM)
         {
             WWW wwwUrl = new WWW(strFilePath);

@@ -31,6 +31,8 @@ public struct stMapRegen
 		reSpawn,			//몬스터 죽으면 다시 등장
 		spawn,				//다 잡으면 다시 등장
 		once,				//한번만등장
+		// reSpawn's rule: the next monster comes regenTime after the last one is gone or dead.
+		wave = reSpawn,
 	}
 
 	public string strIndex;

@@ -24,6 +24,26 @@ public static class ResourceSwitcher
 		eAssetbundle,
 	}
 
+	// The names that the table loaders give eXMLResourceMode's Android value when they pick the
+	// WWW read: each is the mode that Init sets on Android.
+	public static class XMLResourceMode { public const eMode LOCAL = eMode.eAssetbundle; }
+	public static class EXMLResourceMode
+	{
+		public const eMode JAR_COMPRESSED_ZIP = eMode.eAssetbundle, NEW_USE_BY_WWW = eMode.eAssetbundle, INTERNAL = eMode.eAssetbundle,
+			WWW_CONNECTION_AN = eMode.eAssetbundle, XRM_CRYPTOR = eMode.eAssetbundle, Asset = eMode.eAssetbundle;
+	}
+	public static class STREAMING_ASSETS_MODE { public const eMode INESCAPE = eMode.eAssetbundle; }
+	public static class eXMLResourceType { public const eMode OnlyStreamingAssets = eMode.eAssetbundle; }
+	public static class eXML_RESOURCE_MODE { public const eMode STREAMING = eMode.eAssetbundle; }
+	public static class e_XMLReadMode { public const eMode ReadXML = eMode.eAssetbundle; }
+	public static class XMLResource { public const eMode BINARY = eMode.eAssetbundle; }
+	public static class X_EXML_RESOURCE_MODE { public const eMode X_LOCAL_XML = eMode.eAssetbundle; }
+	public static class eXML_FILE_RESOURCE_MODE { public const eMode eXML_RESOURCE_MODE_USE_WWW = eMode.eAssetbundle; }
+	public static class E_XML_RESOURCE_MODE { public const eMode LOAD_FROM_WWW = eMode.eAssetbundle; }
+	public static class EXML_Resource_Mode { public const eMode FASTSTART = eMode.eAssetbundle; }
+	public static class eTableLoadingMethod { public const eMode Resource = eMode.eAssetbundle; }
+	public static class e_XMLResource_Reading_Mode { public const eMode ANDROID_WWW = eMode.eAssetbundle; }
+
 	public enum e_Cashing
 	{ 
 		none,

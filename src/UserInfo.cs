@@ -719,6 +719,10 @@ public class stLiveItem
         guild_skill_normal = 101,
         guild_skill_dungeon = 102,
         guild_skill_hellgate = 103,
+
+        // SaveFile leaves this type and the later ones out of the file: the guild buffs, which the
+        // guild info hands out.
+        FIRST_TIME_USING = guild_skill_normal,
     };
 
     /// <summary>

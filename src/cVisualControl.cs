@@ -92,7 +92,7 @@ public class CVisualControl : CControl {
 		XElement Xmldoc = null;
 		// On these platforms the file is read through WWW, since the path may not be a plain
 		// filesystem path there.
-		if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle) ||
+		if ((Application.platform == RuntimePlatform.Android && ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eTableLoadingMethod.Resource) ||
 			Application.platform == RuntimePlatform.MetroPlayerARM ||
 			Application.platform == RuntimePlatform.MetroPlayerX64 || Application.platform == RuntimePlatform.MetroPlayerX86) {
 			using (WWW wwwUrl = new WWW(strFilePath)) {

@@ -165,7 +165,7 @@ public class	stCharacterInfo
 	}
 
 	/// <summary>
-	/// Members count up implicitly from 0 through tob (new hunters are added after sparta), then jump to the explicit values 99 and
+	/// Members count up implicitly from 0 through sparta, then jump to the explicit values 99 and
 	/// 101. guild_lancer through guild_wizard follow as 102 to 104. Inserting or reordering a
 	/// member renumbers every implicit member after it, up to the next explicit value, which
 	/// changes any number stored or compared elsewhere.
@@ -215,6 +215,7 @@ public class	stCharacterInfo
 		duel,
 		hammer,
 		sparta,
+		// Hunters named by callers, counting on after sparta.
 		senshi,
 		mystic,
 		griffon,

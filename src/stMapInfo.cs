@@ -15,6 +15,8 @@ public class stMapInfo
 		hunt,
 		dungeon,
 		boss,
+		// The hunt stages (the first-hunt list is filled from them).
+		normal = hunt,
 	}
 	public enum e_GoCondition
 	{

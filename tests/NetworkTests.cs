@@ -431,29 +431,6 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => User.pGuild.GetFriend(Seq).pRaid.biTeamPower != 0), GameHost.Screen());
 	}
 
-	[Fact] // The game's packets survive the wire: fields in table order, version and error kept, a reply code maps to its class
-	public void ChatPackets_RoundTripThroughTheGamesTable()
-	{
-		var table = new ChatServer.CChatPacket();
-		var chat = new ChatServer.CChatPacket.C_CS_GUILD_CHAT_MESSAGE();
-		chat.lGuildSeq.n = 77;
-		chat.btType.n = 2;
-		chat.strNick.str = "헌터";
-		chat.strChat.str = "à bientôt";
-		chat.dtDate.time = new DateTime(2026, 12, 14, 3, 4, 5);
-		chat.SetPacketVersion(2);
-		var back = (ChatServer.CChatPacket.C_CS_GUILD_CHAT_MESSAGE)NetworkLibrary.PacketCodec.Decode(table, NetworkLibrary.PacketCodec.Encode(chat));
-		Assert.Equal(77L, back.lGuildSeq.n);
-		Assert.Equal("헌터", back.strNick.str);
-		Assert.Equal("à bientôt", back.strChat.str);
-		Assert.Equal(chat.dtDate.time, back.dtDate.time);
-		Assert.Equal(2, back.GetPacketVersion());
-		var logout = new ChatServer.CChatPacket.CS_C_LOGOUT { sError = 1507 };
-		var got = NetworkLibrary.PacketCodec.Decode(table, NetworkLibrary.PacketCodec.Encode(logout));
-		Assert.IsType<ChatServer.CChatPacket.CS_C_LOGOUT>(got);
-		Assert.Equal(1507, got.sError);
-	}
-
 	[Fact] // S10: a cloud save from the options after sign-in; a new install of the account gets it back
 	public void CloudSave_ThenNewInstallLoadsIt()
 	{

@@ -1,4 +1,5 @@
-// Stand-in for Unity's WWW and WWWForm: real HTTP through HttpClient on a background task (POST when there is a body), file:// read from disk.
+// Stand-in for Unity's WWW and WWWForm: real HTTP through HttpClient on a background task (POST when there is a body) to loopback
+// hosts only, file:// read from disk.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,6 +47,8 @@ namespace UnityEngine
                     else m_error = "Couldn't open file " + path;
                     return;
                 }
+                // Only this machine is asked: any other host fails the way an unreachable one does.
+                if (!new Uri(address).IsLoopback) { m_error = "Cannot resolve destination host"; return; }
                 var req = new HttpRequestMessage(body != null ? HttpMethod.Post : HttpMethod.Get, address);
                 if (body != null)
                 {
