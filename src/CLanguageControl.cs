@@ -69,7 +69,7 @@ public class CLanguageControl : CControl {
 
 #if UNITY_IPHONE || UNITY_ANDROID || UNITY_WP8 || UNITY_IOS || UNITY_EDITOR_WIN || UNITY_WEBGL
 		if (((Application.platform == RuntimePlatform.Android) &&
-			(ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eMode.eAssetbundle)) ||
+			(ResourceSwitcher.eXMLResourceMode == ResourceSwitcher.eXMLResourceType.STREAMING_IN_APK)) ||
 			((Application.platform == RuntimePlatform.WSAPlayerX86) || (Application.platform == RuntimePlatform.WSAPlayerX64) || (Application.platform == RuntimePlatform.WSAPlayerARM)))
 		{
 			using (WWW wwwUrl = new WWW(strFilePath))

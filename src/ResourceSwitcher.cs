@@ -33,7 +33,7 @@ public static class ResourceSwitcher
 			WWW_CONNECTION_AN = eMode.eAssetbundle, XRM_CRYPTOR = eMode.eAssetbundle, Asset = eMode.eAssetbundle;
 	}
 	public static class STREAMING_ASSETS_MODE { public const eMode INESCAPE = eMode.eAssetbundle; }
-	public static class eXMLResourceType { public const eMode OnlyStreamingAssets = eMode.eAssetbundle; }
+	public static class eXMLResourceType { public const eMode OnlyStreamingAssets = eMode.eAssetbundle, STREAMING_IN_APK = eMode.eAssetbundle; }
 	public static class eXML_RESOURCE_MODE { public const eMode STREAMING = eMode.eAssetbundle; }
 	public static class e_XMLReadMode { public const eMode ReadXML = eMode.eAssetbundle; }
 	public static class XMLResource { public const eMode BINARY = eMode.eAssetbundle; }
