@@ -30,6 +30,12 @@ public static class GameHost
 		{ "Editor", new[] { "CSoundEditorUI" } },
 	};
 
+	/// <summary>Scene name the code loads -> the scene that stands for it (the Ending's "main_ver2", a main scene not in src: the Loading scene, the game's way to its main map).</summary>
+	public static readonly Dictionary<string, string> SceneAlias = new Dictionary<string, string>
+	{
+		{ "main_ver2", "Loading" },
+	};
+
 	/// <summary>Scene name -> the scene's other objects: each type on its own root named after it.</summary>
 	public static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
 	{
@@ -84,8 +90,18 @@ public static class GameHost
 			pServers.SelectServerOK(pServers.GetServerList()[0].iIndex);
 		}
 		catch (Exception e) { Say("no server list: " + e.Message); }
+		// Also the patch scene's part: a first scene other than the title finds the client ready, its controls' tables loaded.
+		if (strFirstScene != "Title")
+		{
+			CSingleton<CClient>.Instance.Init();
+			for (int i = 0; i < 300 && !CSingleton<CClient>.Instance.IsControlLoadComplete(); ++i)
+				Frames(1);
+		}
 		SceneManager.LoadScene(strFirstScene);
 		Frames(1);
+		// ... and hands the client the scene's UI, as every scene's Awake does (the Editor's does not).
+		if (strFirstScene != "Title")
+			CSingleton<CClient>.Instance.Init();
 	}
 
 	public static void Stop()
@@ -195,6 +211,7 @@ public static class GameHost
 	static void BuildScene(string strScene)
 	{
 		string strName = strScene.StartsWith("5_") ? strScene.Substring(2) : strScene;
+		strName = SceneAlias.TryGetValue(strName, out string strAlias) ? strAlias : strName;
 		GameObject goView = EngineLoop.BuildView("Scenes/" + strName);
 		string[] arrDriver;
 		if (!SceneTable.TryGetValue(strName, out arrDriver))
@@ -316,7 +333,7 @@ public static class GameHost
 
 	public static GameObject FindActive(string strName) => AllActive().FirstOrDefault(g => g.name == strName);
 
-	/// <summary>The scene and every active widget: labels with their text, sprites with their sprite, buttons.</summary>
+	/// <summary>The scene and every active widget: labels with their text, sprites with their sprite, toggles on or off, buttons; each playing sound with its clip.</summary>
 	public static string Screen()
 	{
 		var sb = new StringBuilder("scene " + Scene + "\n");
@@ -328,8 +345,13 @@ public static class GameHost
 				sb.Append("  " + go.name + " label \"" + label.text + "\"\n");
 			else if (sprite != null)
 				sb.Append("  " + go.name + " sprite " + sprite.spriteName + "\n");
+			else if (go.GetComponent<UIToggle>() != null)
+				sb.Append("  " + go.name + " toggle " + (go.GetComponent<UIToggle>().value ? "on" : "off") + "\n");
 			else if (go.GetComponent<UIButton>() != null || go.GetComponent<UIButtonMessage>() != null)
 				sb.Append("  " + go.name + " button\n");
+			AudioSource audio = go.GetComponent<AudioSource>();
+			if (audio != null && audio.isPlaying)
+				sb.Append("  " + go.name + " plays " + (audio.clip == null ? "nothing" : audio.clip.name) + (audio.mute ? " (muted)" : "") + "\n");
 		}
 		return sb.ToString();
 	}

@@ -6,7 +6,8 @@ using com.adjust.sdk;
 
 /// <summary>
 /// The client: owns every control (CControl.EControlID), the player's user and the play mode,
-/// counts the controls' table loads and, once they are in, loads the account and save files.
+/// reads the account (the options) when it creates them, before the first scene reads them, counts
+/// the controls' table loads and, once they are in, loads the save file.
 /// Every scene's UI calls Init in Awake and Update each frame.
 /// </summary>
 public class CClient : CSingleton<CClient>
@@ -19,6 +20,7 @@ public class CClient : CSingleton<CClient>
 	int m_iTryControlLoad;
 	int m_iControlLoadComplete;
 	bool m_bFileLoadComplete;
+	bool m_bUITableLoad;
 
 	public CUser pUser
 	{
@@ -43,6 +45,7 @@ public class CClient : CSingleton<CClient>
 		if (m_dicControl == null)
 		{
 			CreateControl();
+			CSingleton<CFileControl>.Instance.LoadAccount();
 
 			ResourceSwitcher.Init();
 			ResourceSwitcher.LoadDefaultSettingXML();
@@ -53,8 +56,12 @@ public class CClient : CSingleton<CClient>
 			pWebManager.TimeServer2();
 			foreach (CControl pControl in m_dicControl.Values)
 				pWebManager.StartCoroutine(pControl.LoadFromFile());
-			if (m_pUI != null)
-				m_pUI.LoadFromFileControl();
+		}
+		// The first scene UI loads the tables that run on it (a client readied before any scene waits for one).
+		if (m_pUI != null && m_bUITableLoad == false)
+		{
+			m_bUITableLoad = true;
+			m_pUI.LoadFromFileControl();
 		}
 
 		foreach (CControl pControl in m_dicControl.Values)
@@ -67,6 +74,7 @@ public class CClient : CSingleton<CClient>
 		m_iTryControlLoad = 0;
 		m_iControlLoadComplete = 0;
 		m_bFileLoadComplete = false;
+		m_bUITableLoad = false;
 
 		AddControl(new CMapControl(EControlID.CI_MAP_CONTROL, 0f));
 		AddControl(new CUnitControl(EControlID.CI_UNIT_CONTROL, 0f));
@@ -124,7 +132,7 @@ public class CClient : CSingleton<CClient>
 
 	/// <summary>
 	/// Reads the frame's touches, drives the network clients, steps the controls on their periods,
-	/// and loads the account and save once the tables are in.
+	/// and loads the save once the tables are in.
 	/// </summary>
 	public void Update()
 	{
@@ -142,7 +150,6 @@ public class CClient : CSingleton<CClient>
 		if (m_bFileLoadComplete == false && IsControlLoadComplete())
 		{
 			m_bFileLoadComplete = true;
-			CSingleton<CFileControl>.Instance.LoadAccount();
 			CSingleton<CFileControl>.Instance.LoadFile();
 		}
 	}

@@ -4,7 +4,8 @@
 /// </summary>
 public class CGameMode
 {
-	public int iSelectMap;
+	/// <summary>The chosen map; until one is chosen, the main map (1-1, where EH_btn_GoMain goes).</summary>
+	public int iSelectMap = 1010;
 	public int iSelectRound;
 	public long l3v3UserSeq;
 	public long lChaos3v3UserSeq;

@@ -1,6 +1,8 @@
+using Facebook.Unity;
+
 /// <summary>
-/// Facebook sign-in for cloud saves. No Facebook SDK is linked into this build, so a login never
-/// completes: IsLogin stays false and m_strProviderUID empty.
+/// Facebook sign-in for cloud saves: GoLogin asks the SDK to log in (the answer comes through its
+/// callback) and the provider UID is the logged-in user's id.
 /// </summary>
 public class FacebookManager2 : CSingletonMono<FacebookManager2>
 {
@@ -18,14 +20,30 @@ public class FacebookManager2 : CSingletonMono<FacebookManager2>
 		return m_bLogin;
 	}
 
-	/// <summary>Asks for a login and answers whether the user is logged in.</summary>
+	/// <summary>True when logged in; otherwise asks for a login and answers false (the caller stops there).</summary>
 	public bool GoLogin()
 	{
-		return IsLogin();
+		if (IsLogin())
+			return true;
+
+		FB.LogInWithReadPermissions(new[] { "public_profile" }, OnLogin);
+		return false;
+	}
+
+	void OnLogin(ILoginResult result)
+	{
+		m_bLogin = result.AccessToken != null;
+		m_strProviderUID = m_bLogin ? result.AccessToken.UserId : string.Empty;
+
+		// The options panel, when open, shows the new state.
+		CChildOptionUI pOptionUI = m_CUI != null ? m_CUI.GetChildUI(CChildUI.EChildID.option) as CChildOptionUI : null;
+		if (pOptionUI != null)
+			pOptionUI.StartCoroutine(pOptionUI.DelaySetTextFacebookLogin(0.1f));
 	}
 
 	public void LogOut()
 	{
+		FB.LogOut();
 		m_bLogin = false;
 		m_strProviderUID = string.Empty;
 	}

@@ -25,7 +25,6 @@ public class LoginManager : CSingletonMono<LoginManager>
 	public bool m_bCloudLoadOK;
 
 	CUI m_pUI;
-	bool m_bGoogleLogin;
 	bool m_bCloudAfterLogin;
 	e_GoogleLogin m_eGoogleLogin = e_GoogleLogin.option;
 	e_CloudType m_eCloudType = e_CloudType.load;
@@ -33,9 +32,10 @@ public class LoginManager : CSingletonMono<LoginManager>
 	const string CLOUD_SAVE_PANEL = "demong_cloud_set";
 	const string CLOUD_LOAD_PANEL = "demong_cloud_load_set";
 
+	/// <summary>Signed in: the service's own state, so a sign-out (SetGoogleApiClientLogout) counts at once.</summary>
 	public bool bGoogleLogin
 	{
-		get { return m_bGoogleLogin; }
+		get { return AndroidManager.Instance.IsConnectedGoogleApiClient(); }
 	}
 
 	public void SetUI(CUI pUI)
@@ -50,7 +50,7 @@ public class LoginManager : CSingletonMono<LoginManager>
 	public bool EH_btn_Login_GooglePlay(e_GoogleLogin eLogin)
 	{
 		m_eGoogleLogin = eLogin;
-		if (m_bGoogleLogin)
+		if (bGoogleLogin)
 			return true;
 
 		AndroidManager.Instance.SetGoogleApiClientLogin();
@@ -63,10 +63,13 @@ public class LoginManager : CSingletonMono<LoginManager>
 	/// </summary>
 	public void onInitGooglePlayComplete(bool bSuccess)
 	{
-		m_bGoogleLogin = bSuccess;
 		// Signed in, the account is a Google one (the options' logout sets it back to none).
 		if (bSuccess)
 			CSingleton<CFileControl>.Instance.eLoginType = CFileControl.e_LoginType.google;
+		// The options panel, when open, shows the new state.
+		CChildOptionUI pOptionUI = m_pUI != null ? m_pUI.GetChildUI(CChildUI.EChildID.option) as CChildOptionUI : null;
+		if (pOptionUI != null)
+			pOptionUI.SetTextGoogleLogin();
 		bool bCloud = m_bCloudAfterLogin;
 		m_bCloudAfterLogin = false;
 		if (bCloud == false)

@@ -240,7 +240,7 @@ public class EconomyTests : IDisposable
 	{
 		Lobby();
 		User.sHunterRank = 10;
-		AndroidManager.Instance.ResultSetGoogleApiClientLogin("hunter@example.com|g1");	// the sign-in service: signed in
+		AndroidManager.Instance.SetGoogleApiClientLogin();	// the sign-in service signs the device's account in
 		Assert.True(Until(() => AndroidPlatform.Activity.Achievements.Contains("achieve_hunter_rank_10")));
 	}
 

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// The shell's jobs (S1-S7, S11-S16), played from the start through the host as a player would.
+// The shell's jobs (S1-S16), played from the start through the host as a player would.
 public class ShellTests : IDisposable
 {
 	static T Control<T>(CControl.EControlID e) where T : CControl => (T)CSingleton<CClient>.Instance.Control(e);
@@ -24,6 +24,20 @@ public class ShellTests : IDisposable
 		Start();
 		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
 	}
+
+	// From the title (through the opening, the first time) to the lobby: the field, map 1010.
+	static void Lobby()
+	{
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => Shows("Btt_opening_skip") || GameHost.Scene == "Loading" || GameHost.Scene == "GamePlay"), GameHost.Screen());
+		GameHost.Run("click Btt_opening_skip");   // the first play only
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
+	}
+
+	// The same install started again (its save folder kept).
+	static void Restart(string strScene = "Title") => GameHost.Start(GameHost.RunDir, strScene);
+
+	static bool On(string strName) => GameHost.FindActive(strName).GetComponent<UIToggle>().value;
 
 	public void Dispose()
 	{
@@ -69,16 +83,22 @@ public class ShellTests : IDisposable
 		Assert.True(Until(() => GameHost.Scene == "GamePlay"), GameHost.Screen());
 	}
 
-	[Fact] // S5
-	public void Ending_TapTogglesFourTimesSpeed_NoSkipBeforeClears()
+	[Fact] // S5: a player's ending credits scroll (a tap toggles 4x speed), then the game goes on to the main map
+	public void Ending_TapTogglesFourTimesSpeed_TheEndLeadsToTheMainMap()
 	{
-		Start("Ending");
+		Boot();
+		Lobby();
+		Restart("Ending");
 		GameHost.Frames(3);
 		Assert.False(Shows("Btt_skip"));
+		float fStart = GameHost.FindActive("txt_staff").transform.localPosition.y;
 		GameHost.Run("tap");
 		Assert.Equal(4f, Time.timeScale);
 		GameHost.Run("tap");
 		Assert.Equal(1f, Time.timeScale);
+		Assert.True(Until(() => GameHost.Scene != "Ending" || GameHost.FindActive("txt_staff").transform.localPosition.y > fStart));
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Shows("Btt_option"), 3000), GameHost.Screen());
+		Assert.Equal(1010, CSingleton<CClient>.Instance.pGameMode.iSelectMap);
 	}
 
 	[Fact] // S6: a pick of the language in use keeps it but still saves; another pick relabels.
@@ -100,21 +120,89 @@ public class ShellTests : IDisposable
 		Assert.Equal("English", Label("Label_flag"));
 	}
 
-	[Fact] // S7
-	public void Options_SoundOffAlsoMutesEffects_AndSaves()
+	[Fact] // S7: every row of the lobby's options changes its option, and the next run's options show it
+	public void Options_EveryRowChangesItsOption_TheNextRunKeepsIt()
 	{
 		Boot();
-		UI.AddChildUI(CChildUI.EChildID.option);
-		GameHost.Frames(3);
-		Assert.True(Shows("Btt_server") && Label("Label_current_server").Contains("\n("), GameHost.Screen());
-		GameHost.Run("click BGM_Checkbox02");
-		Assert.Equal(COptionControl.E_SOUND.SOUND_OFF, Option.eSound);
+		Lobby();
+		GameHost.Run("click Btt_option");
+		Assert.True(Until(() => Shows("BGM_Checkbox01") && On("BGM_Checkbox01") && On("control_Checkbox02")), GameHost.Screen());
+		foreach (string strRow in new[] { "BGM_Checkbox02", "event_Checkbox02", "graphic_Checkbox03", "control_Checkbox01", "Vibration_Checkbox01", "text_effect_Checkbox01", "camera_effect_Checkbox01" })
+			GameHost.Run("click " + strRow);
+		// Music off also turns the effects off.
 		Assert.Equal(COptionControl.E_FX.FX_OFF, Option.eFx);
-		GameHost.Run("click graphic_Checkbox03");
-		Assert.Equal(COptionControl.E_GRAPHIC.GRAPHIC_LOW, Option.eGraphic);
 		GameHost.Run("click Btt_close");
 		Assert.False(Shows("BGM_Checkbox01"));
-		Assert.True(File.Exists(Path.Combine(SaveDir, "account.lkt")));
+
+		Restart();
+		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+		Lobby();
+		GameHost.Run("click Btt_option");
+		string[] arrOn = { "BGM_Checkbox02", "FXS_Checkbox02", "event_Checkbox02", "graphic_Checkbox03", "control_Checkbox01", "Vibration_Checkbox01", "text_effect_Checkbox02", "camera_effect_Checkbox02" };
+		Assert.True(Until(() => Shows("BGM_Checkbox02") && Array.TrueForAll(arrOn, On)), GameHost.Screen());
+		Assert.False(On("BGM_Checkbox01") || On("graphic_Checkbox02") || On("control_Checkbox02") || On("text_effect_Checkbox01") || On("camera_effect_Checkbox01"));
+		Assert.Equal(COptionControl.E_VIBRATE.VIBRATE_ON, Option.eVibrate);
+		Assert.Equal(COptionControl.E_CAMERA_SHAKE.CAMERA_SHAKE_OFF, Option.eCameraShake);
+	}
+
+	[Fact] // S9: a language and the music chosen in one run show on the next run's title (its flag label, its art, no title music)
+	public void Account_LanguageAndMusicChosenShowOnTheNextTitle()
+	{
+		Boot();
+		GameHost.Run("click Btt_langage");
+		GameHost.Run("click Btt_langage_eng_lang");
+		Lobby();
+		GameHost.Run("click Btt_option");
+		Assert.True(Until(() => Shows("BGM_Checkbox02")), GameHost.Screen());
+		GameHost.Run("click BGM_Checkbox02");
+
+		Restart();
+		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+		Assert.Equal("English", Label("Label_flag"));
+		Assert.True(Shows("title_bg_eng") && !Shows("title_bg"));
+		Assert.DoesNotContain("plays bgm_title", GameHost.Screen());
+	}
+
+	[Fact] // S10, S16: the options' cloud save signs in and uploads; logout asks OK or No; a new install on this device gets the save back
+	public void Cloud_SaveSignsInAndUploads_LogoutAsks_NewInstallGetsItBack()
+	{
+		// A device of its own, a new account on the shared servers.
+		string strDevice = Guid.NewGuid().ToString("N");
+		Start();
+		CSingleton<CGlobalUI>.Instance.m_strDeviceID = strDevice;
+		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+		long lSeq = CSingleton<CClient>.Instance.pUser.lUserSeq;
+		Lobby();
+		User.iTotalMaxStage = 40;   // progress the player has made
+		GameHost.Run("click Btt_option");
+		Assert.True(Until(() => Shows("Btt_cloud_save_menu")), GameHost.Screen());
+		GameHost.Run("click Btt_cloud_save_menu");
+		Assert.True(Until(() => Shows("txt_popup_set_ok_contents9999")), GameHost.Screen());
+		Assert.Equal("Cloud save complete.", Label("txt_popup_set_ok_contents9999"));
+		Assert.Contains("iTotalMaxStage=\"40\"", StandInServers.State.GetUser(lSeq).strSave);
+		GameHost.Run("click Btt_popup_set_ok9999");
+		GameHost.Run("click Btt_cloud_close");
+		Assert.Equal("Log out", Label("Label_login_google"));
+
+		GameHost.Run("click Btt_google_logout");
+		Assert.Equal("Do you want to log out?", Label("txt_popup_set_ok_no_contents9999"));
+		GameHost.Run("click Btt_popup_set_ok_no_no9999");
+		Assert.True(CSingleton<CClient>.Instance.IsSociallocalUserauthenticated());
+		GameHost.Run("click Btt_google_logout");
+		GameHost.Run("click Btt_popup_set_ok_no_ok9999");
+		Assert.False(CSingleton<CClient>.Instance.IsSociallocalUserauthenticated());
+		Assert.Equal("Log in", Label("Label_login_google"));
+		// Facebook: the first click signs in, the next asks.
+		GameHost.Run("click Btt_facebook_logout");
+		Assert.Equal("Log out", Label("Label_login_facebook"));
+		GameHost.Run("click Btt_facebook_logout");
+		GameHost.Run("click Btt_popup_set_ok_no_ok9999");
+		Assert.Equal("Log in", Label("Label_login_facebook"));
+
+		Start();
+		CSingleton<CGlobalUI>.Instance.m_strDeviceID = strDevice;
+		Assert.True(Until(() => User.iTotalMaxStage == 40), GameHost.Screen());
+		Assert.Equal(lSeq, CSingleton<CClient>.Instance.pUser.lUserSeq);
 	}
 
 	[Fact] // S11
@@ -187,29 +275,28 @@ public class ShellTests : IDisposable
 		Assert.Equal("Maintenance now", Label("txt_popup_set_ok_contents9999"));
 	}
 
-	[Fact] // S14
-	public void Sound_EachSceneGetsItsMusic()
+	[Fact] // S14, B17: `ui` lists what plays: the title's music, then the field's music and its fight's effects
+	public void Sound_UiShowsEachScenesMusicAndTheFightsEffects()
 	{
 		Boot();
-		var pSound = Control<CSoundControl>(CControl.EControlID.CI_SOUND_CONTROL);
-		Assert.True(pSound.IsPlaying("bgm_title_01") || pSound.IsPlaying("bgm_title_02"));
-		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => GameHost.Scene == "Opening"));
-		Assert.True(Until(() => pSound.IsPlaying("bgm_opening_mago")));
+		Assert.True(Until(() => GameHost.Screen().Contains(" plays bgm_title_0")), GameHost.Screen());
+		Lobby();
+		Assert.True(Until(() => GameHost.Screen().Contains("bgm_stage1 plays bgm_stage1")), GameHost.Screen());
+		Assert.True(Until(() => System.Text.RegularExpressions.Regex.IsMatch(GameHost.Screen(), @"_(shoot|hit|die|attack) plays")), GameHost.Screen());
 	}
 
-	[Fact] // S15
+	[Fact] // S15: the host starts the Editor scene with the client ready; its sound files load, play, stop and go
 	public void SoundEditor_LoadPlayStopDelete()
 	{
-		Boot();
-		UI.StartCoroutine(UI.LoadScene("Editor"));
-		Assert.True(Until(() => Shows("txt_select_sound_file0")), GameHost.Screen());
-		string strName = Label("txt_select_sound_file0");
-		GameHost.Run("click btt_select_sound_file0");
+		Start("Editor");
+		Assert.True(Until(() => Shows("txt_select_sound_file1")), GameHost.Screen());
+		Assert.Equal("bgm_title_01", Label("txt_select_sound_file1"));
+		GameHost.Run("click btt_select_sound_file1");
 		GameHost.Run("click btt_load_sound_soundeditor");
-		Assert.Equal(strName, Label("txt_control_sound_file0"));
+		Assert.Equal("bgm_title_01", Label("txt_control_sound_file0"));
 		GameHost.Run("click btt_play_sound_soundeditor");
 		Assert.True(Until(() => Shows("control_sound_play_image0")));
+		Assert.Contains("plays bgm_title_01", GameHost.Screen());
 		GameHost.Run("click btt_stop_sound_soundeditor");
 		Assert.True(Until(() => !Shows("control_sound_play_image0")));
 		GameHost.Run("click btt_delete_sound_soundeditor");

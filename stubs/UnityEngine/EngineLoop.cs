@@ -483,18 +483,29 @@ namespace UnityEngine
                         // "Type.field=@path" links it to the view's object at path (its GameObject, Transform or component of the field's type).
                         int eq = tok[i].IndexOf('='), dot = eq < 0 ? -1 : tok[i].LastIndexOf('.', eq);
                         string typeName = dot < 0 ? tok[i] : tok[i].Substring(0, dot);
+                        // "Type.member.field=value" sets a field of the component's asset in that member (an AudioSource's clip: its length), made blank and named after the object.
                         Type ct = FindType(typeName);
+                        string assetField = null;
+                        if (ct == null && typeName.Contains('.')) { assetField = typeName.Substring(typeName.LastIndexOf('.') + 1); ct = FindType(typeName.Substring(0, typeName.LastIndexOf('.'))); }
                         if (ct == null) { Debug.LogWarning("View " + viewPath + ": no component type " + typeName); continue; }
                         Component c = t.gameObject.GetComponent(ct) ?? t.gameObject.AddComponent(ct);
                         if (dot < 0) continue;
+                        object target = c;
+                        MemberInfo am = assetField == null ? null : (MemberInfo)ct.GetField(assetField) ?? ct.GetProperty(assetField);
+                        if (am != null && (target = am is FieldInfo af ? af.GetValue(c) : ((PropertyInfo)am).GetValue(c)) == null)
+                        {
+                            var o = (Object)Activator.CreateInstance(MemberType(am), true);
+                            o.name = t.gameObject.name;
+                            SetMember(c, am, target = o);
+                        }
                         string field = tok[i].Substring(dot + 1, eq - dot - 1), v = tok[i].Substring(eq + 1);
-                        MemberInfo m = (MemberInfo)ct.GetField(field) ?? ct.GetProperty(field);
+                        MemberInfo m = target == null ? null : (MemberInfo)target.GetType().GetField(field) ?? target.GetType().GetProperty(field);
                         if (m == null) Debug.LogWarning("View " + viewPath + ": no field " + tok[i]);
                         else if (v.StartsWith("@")) links.Add((c, m, v.Substring(1)));
                         else
                         {
                             Type vt = MemberType(m);
-                            SetMember(c, m, vt.IsEnum ? Enum.Parse(vt, v) : Convert.ChangeType(v, vt, System.Globalization.CultureInfo.InvariantCulture));
+                            SetMember(target, m, vt.IsEnum ? Enum.Parse(vt, v) : Convert.ChangeType(v, vt, System.Globalization.CultureInfo.InvariantCulture));
                         }
                     }
                 }
