@@ -7,7 +7,7 @@ using com.adjust.sdk;
 /// <summary>
 /// The client: owns every control (CControl.EControlID), the player's user and the play mode,
 /// reads the account (the options) when it creates them, before the first scene reads them, counts
-/// the controls' table loads and, once they are in, loads the save file.
+/// the controls' table loads and, once they are in, loads the account and save files.
 /// Every scene's UI calls Init in Awake and Update each frame.
 /// </summary>
 public class CClient : CSingleton<CClient>
@@ -132,7 +132,7 @@ public class CClient : CSingleton<CClient>
 
 	/// <summary>
 	/// Reads the frame's touches, drives the network clients, steps the controls on their periods,
-	/// and loads the save once the tables are in.
+	/// and, once the tables are in, loads the account again (its settings now applied with the texts) and the save.
 	/// </summary>
 	public void Update()
 	{
@@ -150,6 +150,7 @@ public class CClient : CSingleton<CClient>
 		if (m_bFileLoadComplete == false && IsControlLoadComplete())
 		{
 			m_bFileLoadComplete = true;
+			CSingleton<CFileControl>.Instance.LoadAccount();
 			CSingleton<CFileControl>.Instance.LoadFile();
 		}
 	}
