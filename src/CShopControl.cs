@@ -238,6 +238,9 @@ public class CShopControl : CControl
                                 case "active_retail":
                                     sShopPrice.bActiveItem = (byte.Parse(xAttr.Value) == 1);
                                     break;
+                                case "diamonditem":
+                                    sShopPrice.bDiamondItem = (byte.Parse(xAttr.Value) == 1);
+                                    break;
                                 case "order":
                                     sShopPrice.btOrder = byte.Parse(xAttr.Value);
                                     break;

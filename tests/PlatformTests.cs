@@ -4,17 +4,20 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The Platform jobs (M1, M2, M26, M27) from a loaded game: each ends unpaid or unrewarded behind
-// its check; only the tests that set a stand-in's test hook see a purchase or an ad complete.
+// The Platform jobs (M1, M2, M26, M27), from the lobby's buttons of the Android build: each ends
+// unpaid or unrewarded behind its check; only the tests that set a stand-in's test hook see a
+// purchase, an ad or a campaign complete.
 public class PlatformTests : IDisposable
 {
 	static CClient Client => CSingleton<CClient>.Instance;
 	static CUserInfo User => Client.pUser.pUserInfo;
 	static CUI UI => Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
 	static string Text(int iCode) => ((CLanguageControl)Client.Control(CControl.EControlID.CI_LANG_CONTROL)).GetText(iCode);
-	static stShopPrice Package => ((CShopControl)Client.Control(CControl.EControlID.CI_SHOP_CONTROL)).GetShopCash(705);
+	static stShopPrice Shop(int iIndex) => ((CShopControl)Client.Control(CControl.EControlID.CI_SHOP_CONTROL)).GetShopCash(iIndex);
 	static int Mails(int iItem) => User.GetMailList().Count(m => m.iItemIndex == iItem);
-	static string Popup => GameHost.FindActive("txt_popup_set_ok_contents9999")?.GetComponent<UILabel>().text;
+	static long Cash => (long)User.GetCash();
+	static string Label(string strName) => GameHost.FindActive(strName)?.GetComponent<UILabel>().text;
+	static string Popup => Label("txt_popup_set_ok_contents9999");
 	const string PAID = "{\"orderId\":\"GPA.705-1\",\"packageName\":\"pkg\",\"productId\":\"package_705\",\"purchaseTime\":\"1\",\"purchaseState\":\"0\",\"purchaseToken\":\"t\"}|sig";
 
 	public void Dispose()
@@ -24,15 +27,20 @@ public class PlatformTests : IDisposable
 		StandInServers.TestDiamondAfter = 0;
 		GoogleMobileAds.Api.RewardBasedVideoAd.TestCompletes = false;
 		IgaworksUnityAOS.IgaworksUnityPluginAOS.Coupon.bDialogShown = false;
+		IgaworksUnityAOS.IgaworksUnityPluginAOS.Adpopcorn.bOfferwallShown = false;
 	}
 
 	static bool Until(Func<bool> done, int iFrames = 600) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
 
-	// A loaded game whose login is through (the server's user info, diamonds included, is in).
+	// From the start: the title, Play, the opening's skip, and the lobby's field under way.
 	static void Lobby()
 	{
 		GameHost.Start(Path.Combine(Path.GetTempPath(), "platformtests", Guid.NewGuid().ToString("N")));
-		Assert.True(Until(() => Client.IsFileLoadComplete() && GameHost.FindActive("Btt_play") != null), GameHost.Screen());
+		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null), GameHost.Screen());
+		Click("Btt_play");
+		Assert.True(Until(() => GameHost.FindActive("Btt_opening_skip") != null), GameHost.Screen());
+		Click("Btt_opening_skip");
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING, 3000), GameHost.Screen());
 	}
 
 	static void Click(string strName)
@@ -41,18 +49,24 @@ public class PlatformTests : IDisposable
 		Assert.True(s == string.Empty, s + GameHost.Screen());
 	}
 
-	// The lobby offers the returner package (705) to a player who returned twice.
-	static void OfferPackage()
+	static void Open(string strButton, string strShows)
 	{
-		User.iReturnCount = 2;
-		UI.EH_btn_GoPackageAdsUI(705);
-		Assert.True(Until(() => GameHost.FindActive("Btt_event_package_ads") != null), GameHost.Screen());
+		Click(strButton);
+		Assert.True(Until(() => GameHost.FindActive(strShows) != null), GameHost.Screen());
 	}
 
-	// Buys the offered package; returns once the store/server answer shows its popup.
-	static string Buy()
+	// The shop's package tab: the store package 705 (order 0) and the diamond package 706 (order 1).
+	static void PackageTab()
 	{
-		Click("Btt_event_package_ads");
+		Lobby();
+		Open("Btt_package_shop_set", "btt_buy_package_S0");
+	}
+
+	// Buys the store package 705 from its popup; returns once the store/server answer shows its popup.
+	static string BuyPackage()
+	{
+		Open("btt_buy_package_S0", "btn_start_event_element_first");
+		Click("btn_start_event_element_first");
 		Assert.True(Until(() => Popup != null), GameHost.Screen());
 		return Popup;
 	}
@@ -60,9 +74,8 @@ public class PlatformTests : IDisposable
 	[Fact] // M1: the package's buy button goes to the store, which answers unpaid
 	public void BuyPackage_StoreAnswersUnpaid_NothingGranted()
 	{
-		Lobby();
-		OfferPackage();
-		Assert.Equal(Text(10006029), Buy());
+		PackageTab();
+		Assert.Equal(Text(10006029), BuyPackage());
 		Assert.Equal(0, Mails(899978));
 		Assert.False(User.dicBuyPackageOnlyOneItem.ContainsKey(705));
 	}
@@ -70,11 +83,10 @@ public class PlatformTests : IDisposable
 	[Fact] // M1 paid: the store and the server's receipt check both say paid; the package is mailed once
 	public void BuyPackage_Paid_MailsTheContents()
 	{
-		Lobby();
-		OfferPackage();
+		PackageTab();
 		AndroidPlatform.Activity.TestPurchaseResult = PAID;
 		StandInServers.TestBillingPaid = true;
-		Assert.StartsWith(Text(10006043) + "\n\n" + Text(Package.iCodeName), Buy());
+		Assert.StartsWith(Text(10006043) + "\n\n" + Text(Shop(705).iCodeName), BuyPackage());
 		Assert.Equal(1, Mails(899978));
 		Assert.True(User.dicBuyPackageOnlyOneItem.ContainsKey(705));
 		Assert.True(User.ExistPurchaseInfo("GPA.705-1"));
@@ -83,48 +95,44 @@ public class PlatformTests : IDisposable
 	[Fact] // BillingManager.ResponseBillingGoogle / CUI.onPaymentCompleted: a store receipt the server refuses, or an order already granted, grants nothing
 	public void Receipt_RefusedOrRepeated_GrantsNothing()
 	{
-		Lobby();
-		OfferPackage();
+		PackageTab();
 		AndroidPlatform.Activity.TestPurchaseResult = PAID;
-		Assert.Equal(Text(10010878), Buy());
+		Assert.Equal(Text(10010878), BuyPackage());
 		Assert.Equal(0, Mails(899978));
 
 		User.AddPurchaseInfo("GPA.705-1");
 		StandInServers.TestBillingPaid = true;
-		GameHost.Run("click Btt_popup_set_ok9999");
-		Assert.Equal(Text(10006029), Buy());
+		Click("Btt_popup_set_ok9999");
+		Assert.Equal(Text(10006029), BuyPackage());
 		Assert.Equal(0, Mails(899978));
 		Assert.False(User.dicBuyPackageOnlyOneItem.ContainsKey(705));
 	}
 
-	// The diamond-priced package: the table loader reads no column for bDiamondItem, so the offer
-	// is marked here as the shop would mark it.
-	static void OfferDiamondPackage(int iDiamond)
+	// The diamond package 706 (diamonditem in the shop table), the wallet holding its price and iMoreThanThePrice: its
+	// buy button asks to pay in diamonds.
+	static void OfferDiamondPackage(int iMoreThanThePrice)
 	{
-		Package.bDiamondItem = true;
-		User.SetDiamond(iDiamond);
-		OfferPackage();
-		Click("Btt_event_package_ads");
-		Assert.True(Until(() => GameHost.FindActive("Btt_buy_item_Q_ok_item") != null), GameHost.Screen());
+		PackageTab();
+		User.SetDiamond(Shop(706).iPriceKCoin + iMoreThanThePrice);
+		Open("btt_buy_package_S1", "btn_first_event_element_first");
+		Open("btn_first_event_element_first", "Btt_buy_item_Q_ok_item");
 	}
 
 	[Fact] // M2: the diamond package's OK asks billing_diamond, which answers unpaid: the diamonds stay
 	public void DiamondPackage_ServerAnswersUnpaid_DiamondsKept()
 	{
-		Lobby();
-		OfferDiamondPackage(Package.iPriceKCoin);
+		OfferDiamondPackage(0);
 		Click("Btt_buy_item_Q_ok_item");
 		Assert.True(Until(() => Popup != null), GameHost.Screen());
 		Assert.Equal(Text(10006028), Popup);
-		Assert.Equal(Package.iPriceKCoin, User.GetDiamond());
+		Assert.Equal(Shop(706).iPriceKCoin, User.GetDiamond());
 		Assert.Equal(0, Mails(899978));
 	}
 
 	[Fact] // M2 paid: the server takes the diamonds; its balance is the one kept, and the package is mailed
 	public void DiamondPackage_Paid_TakesTheServersBalance()
 	{
-		Lobby();
-		OfferDiamondPackage(Package.iPriceKCoin + 5);
+		OfferDiamondPackage(5);
 		StandInServers.TestBillingPaid = true;
 		StandInServers.TestDiamondAfter = 42;	// the server's balance, whatever the local sum would be
 		Click("Btt_buy_item_Q_ok_item");
@@ -133,93 +141,100 @@ public class PlatformTests : IDisposable
 		Assert.Equal(1, Mails(899978));
 	}
 
-	[Fact] // CUI.EH_btn_Buy_Diamond_OK: too few diamonds sends no request and opens the need-diamond popup
-	public void DiamondPackage_TooFewDiamonds_AsksNothing()
+	[Fact] // CUI.EH_btn_Buy_Diamond_OK: too few diamonds sends no request and offers the diamond shop, whose diamonds the store answers unpaid
+	public void DiamondPackage_TooFewDiamonds_AsksNothing_DiamondShopUnpaid()
 	{
-		Lobby();
-		OfferDiamondPackage(Package.iPriceKCoin - 1);
+		OfferDiamondPackage(-1);
 		StandInServers.TestBillingPaid = true;	// a request would be paid: none may go out
-		Click("Btt_buy_item_Q_ok_item");
-		Assert.True(Until(() => GameHost.FindActive("Btt_buy_cash_ok1") != null), GameHost.Screen());
+		Open("Btt_buy_item_Q_ok_item", "Btt_buy_cash_ok2");
 		GameHost.Frames(60);
-		Assert.Equal(Package.iPriceKCoin - 1, User.GetDiamond());
+		Assert.Equal(Shop(706).iPriceKCoin - 1, User.GetDiamond());
 		Assert.Equal(0, Mails(899978));
+
+		Open("Btt_buy_cash_ok2", "btt_buy_diamond0");
+		Assert.Equal("100", Label("txt_diamond_num0"));
+		Click("btt_buy_diamond0");
+		Assert.True(Until(() => Popup != null), GameHost.Screen());
+		Assert.Equal(Text(10006029), Popup);
+		Assert.Equal(Shop(706).iPriceKCoin - 1, User.GetDiamond());
 	}
 
+	// The lobby's ruby button opens the ruby panel, whose cash ad button plays an ad: not within the
+	// game's first second (CGlobalUI.m_dtStartMovieAd starts at the start-up's time).
 	static void OpenBuyCash()
 	{
-		UI.AddChildUI(CChildUI.EChildID.buyCash);
-		Assert.True(Until(() => GameHost.FindActive("quick_btt_buy_special3") != null), GameHost.Screen());
+		Lobby();
+		Open("Btt_ruby", "quick_btt_buy_special3");
+		System.Threading.Thread.Sleep(1000);
 	}
 
-	[Fact] // M26: the ad button asks for the movie permission; on this desktop build no answer is wired, so no ad plays
+	static bool NoAdSaid() => GameHost.Screen().Contains("\"" + Text(10010920) + "\"");
+
+	[Fact] // M26: the cash ad (lobby Btt_ruby) and the offline panel's X2 ask the ad networks, which have no video: none plays, nothing is paid
 	public void WatchAd_NoAdPlays_NoReward()
 	{
-		Lobby();
 		OpenBuyCash();
-		long lCash = (long)User.GetCash();
-		string strAnswer = null;	// the permission answer reaches the game only through this event (CUI.3 wires it for Android)
-		AndroidManager.Instance.onCheckPermissionMovieEvent = s => strAnswer = s;
+		long lCash = Cash;
 		Click("quick_btt_buy_special3");
-		GameHost.Frames(200);
-		Assert.Equal("YES", strAnswer);
-		Assert.Equal(lCash, (long)User.GetCash());
+		Assert.True(Until(NoAdSaid), GameHost.Screen());
+		Assert.True(Until(() => !NoAdSaid()), GameHost.Screen());
+		Assert.Equal(lCash, Cash);
 		Assert.False(CSingleton<CGlobalUI>.Instance.m_bStartMovieAd);
-		AndroidManager.Instance.onCheckPermissionMovieEvent = null;
+		Click("Btt_buy_point_close");
+
+		// Back after two hours away: the offline panel offers its gold twice over for an ad.
+		EngineLoop.ApplicationPause(true);
+		GameHost.Frames(2);
+		User.lSaveDateKey = long.Parse(DateTime.ParseExact(User.lSaveDateKey.ToString(), "yyyyMMddHHmmss", null).AddHours(-2).ToString("yyyyMMddHHmmss"));
+		User.iTotalMaxStage = 50;
+		EngineLoop.ApplicationPause(false);
+		Assert.True(Until(() => GameHost.FindActive("Btt_get_X2_offline") != null), GameHost.Screen());
+		Click("Btt_get_X2_offline");
+		Assert.True(Until(NoAdSaid), GameHost.Screen());
+		Assert.NotNull(UI.GetChildUI(CChildUI.EChildID.offline));	// its gold not taken
+		Assert.False(CSingleton<CGlobalUI>.Instance.m_bStartMovieAd);
 	}
 
-	// What CUI.goPlayAdsVideo does for AdMob: marks the ad as started (here 6 s ago: a video plays
-	// longer than the 5 s MovieSuccess asks for), then shows it.
+	// What CUI.goPlayAdsVideo does for AdMob, for a video that started fStartedSecondsAgo: marks the
+	// ad as started, then shows it.
 	static void PlayAdMob(double fStartedSecondsAgo)
 	{
-		CSingletonMono<AdMobManager>.newInstance.Init();	// up since start-up (BillingManager.Initialize); its Start requests a video
-		GameHost.Frames(1);
 		CSingleton<CGlobalUI>.Instance.m_bStartMovieAd = true;
 		CSingleton<CGlobalUI>.Instance.m_dtStartMovieAd = DateTime.Now.AddSeconds(-fStartedSecondsAgo);
 		CSingletonMono<AdMobManager>.newInstance.UserOptToWatchAd();
 		GameHost.Frames(30);
 	}
 
-	[Fact] // M26 rewarded: a completed AdMob video pays the cash ad's 10 ruby, once
-	public void WatchAd_Completed_PaysOnce()
+	[Fact] // M26 rewarded (CUI.MovieSuccess): a completed AdMob video pays the cash ad's 10 ruby once, and nothing when it is reported within 5 s of its start
+	public void WatchAd_Completed_PaysOnceAfterFiveSeconds()
 	{
-		Lobby();
 		OpenBuyCash();
-		Click("quick_btt_buy_special3");
-		long lCash = (long)User.GetCash();
+		long lCash = Cash;
 		GoogleMobileAds.Api.RewardBasedVideoAd.TestCompletes = true;
+		Click("quick_btt_buy_special3");	// the stand-in's video ends as soon as it shows: too soon
+		GameHost.Frames(30);
+		Assert.Equal(lCash, Cash);
+
 		PlayAdMob(6);
-		Assert.Equal(lCash + 10, (long)User.GetCash());
-		Assert.Equal("10 " + Text(10008566), GameHost.FindActive("ruby_numadpop").GetComponent<UILabel>().text);
+		Assert.Equal(lCash + 10, Cash);
+		Assert.Equal("10 " + Text(10008566), Label("ruby_numadpop"));
 		UI.MovieSuccess(COptionControl.e_SelectVideoAds.admob);
 		GameHost.Frames(30);
-		Assert.Equal(lCash + 10, (long)User.GetCash());
+		Assert.Equal(lCash + 10, Cash);
 	}
 
-	[Fact] // CUI.MovieSuccess: a reward reported within 5 s of the ad's start pays nothing
-	public void AdReward_TooSoon_PaysNothing()
-	{
-		Lobby();
-		OpenBuyCash();
-		Click("quick_btt_buy_special3");
-		long lCash = (long)User.GetCash();
-		GoogleMobileAds.Api.RewardBasedVideoAd.TestCompletes = true;
-		PlayAdMob(1);
-		Assert.Equal(lCash, (long)User.GetCash());
-	}
-
-	[Fact] // M27: the offerwall opens and the coupon dialog shows; no campaign is done and no coupon entered: nothing is granted
+	[Fact] // M27: the free shop opens the offerwall and the options' coupon button its dialog; no campaign is done and no coupon entered: nothing is granted
 	public void OfferwallAndCoupon_NothingDone_NothingGranted()
 	{
 		Lobby();
-		long lCash = (long)User.GetCash();
-		CSingletonMono<IgaworksManager>.newInstance.OpenOfferWall();
-		UI.AddChildUI(CChildUI.EChildID.option);
-		Assert.True(Until(() => GameHost.FindActive("Btt_coupon") != null), GameHost.Screen());
+		long lCash = Cash;
+		Click("Btt_free_shop_set");
+		Assert.True(Until(() => IgaworksUnityAOS.IgaworksUnityPluginAOS.Adpopcorn.bOfferwallShown), GameHost.Screen());
+		Open("Btt_option", "Btt_coupon");
 		Click("Btt_coupon");
 		Assert.True(IgaworksUnityAOS.IgaworksUnityPluginAOS.Coupon.bDialogShown);
 		GameHost.Frames(60);
-		Assert.Equal(lCash, (long)User.GetCash());
+		Assert.Equal(lCash, Cash);
 		Assert.Equal(0, Mails(899978));
 		Assert.Empty(User.lstAdpopcornInfo);
 	}
@@ -228,18 +243,18 @@ public class PlatformTests : IDisposable
 	public void OfferwallCampaignAndCoupon_Completed_GrantOnce()
 	{
 		Lobby();
-		long lCash = (long)User.GetCash();
-		CSingletonMono<IgaworksManager>.newInstance.OpenOfferWall();
+		long lCash = Cash;
+		Click("Btt_free_shop_set");
+		Assert.True(Until(() => IgaworksUnityAOS.IgaworksUnityPluginAOS.Adpopcorn.bOfferwallShown), GameHost.Screen());
 		IgaworksUnityAOS.IgaworksUnityPluginAOS.Adpopcorn.TestCompleteCampaign("c1", "Campaign", 30);
-		Assert.True(Until(() => (long)User.GetCash() == lCash + 30), GameHost.Screen());
+		Assert.True(Until(() => Cash == lCash + 30), GameHost.Screen());
 		cAdpopcornInfo info = User.lstAdpopcornInfo.Single();
 		GameObject.Find("IgaworksManager").SendMessage("HandleOnRewardRequestResult", "result=1&message=&quantity=30&item_key=&campaign_key=c1&campaign_name=Campaign&reward_key=" + info.strRTID + "&cv=0");
 		GameHost.Frames(60);
-		Assert.Equal(lCash + 30, (long)User.GetCash());
+		Assert.Equal(lCash + 30, Cash);
 		Assert.Single(User.lstAdpopcornInfo);
 
-		UI.AddChildUI(CChildUI.EChildID.option);
-		Assert.True(Until(() => GameHost.FindActive("Btt_coupon") != null), GameHost.Screen());
+		Open("Btt_option", "Btt_coupon");
 		Click("Btt_coupon");
 		IgaworksUnityAOS.IgaworksUnityPluginAOS.Coupon.TestEnterCoupon(0, string.Empty, 1);
 		Assert.True(Until(() => Mails(899978) == 1), GameHost.Screen());

@@ -45,7 +45,9 @@ namespace IgaworksUnityAOS
 			// Completed campaigns whose reward was not given yet: reward key -> request result text.
 			private static readonly Dictionary<string, string> s_dicPending = new Dictionary<string, string>();
 
-			public static void openOfferwall() { }
+			public static bool bOfferwallShown;
+
+			public static void openOfferwall() { bOfferwallShown = true; UnityEngine.Debug.Log("Adpopcorn offerwall open"); }
 
 			public static void getClientPendingRewardItems()
 			{
@@ -60,9 +62,11 @@ namespace IgaworksUnityAOS
 				AndroidPlatform.Activity.Send(CALLBACK_OBJECT, "HandleOnRewardCompleteResult", "success=" + (bSuccess ? 1 : 0) + "&code=&message=&reward_key=" + rewardKey);
 			}
 
-			// Test hook, called by tests only: the player completes a campaign in the offerwall.
+			// Test hook, called by tests only: the player completes a campaign in the open offerwall.
 			public static void TestCompleteCampaign(string campaignKey, string campaignName, int quantity)
 			{
+				if (!bOfferwallShown)
+					return;
 				string strRewardKey = Guid.NewGuid().ToString("N");
 				string strResult = "result=1&message=&quantity=" + quantity + "&item_key=&campaign_key=" + campaignKey +
 					"&campaign_name=" + campaignName + "&reward_key=" + strRewardKey + "&cv=0";
