@@ -24,6 +24,12 @@ public class CDefine
 		public const CUnit.e_UnitType UNIT_TYPE_CHARACTER = CUnit.e_UnitType.user;
 	}
 
+	/// <summary>The tutorial table's name for ResourceSwitcher's Android table mode.</summary>
+	public static class eXMLResourceMode
+	{
+		public const ResourceSwitcher.eMode NonCompress = ResourceSwitcher.eMode.eAssetbundle;
+	}
+
 	/// <summary>The value of environment variable strName, or strDefault when it is not set.</summary>
 	public static string Setting(string strName, string strDefault)
 	{
@@ -31,7 +37,7 @@ public class CDefine
 		return string.IsNullOrEmpty(strValue) ? strDefault : strValue;
 	}
 
-	// ---- servers (settings GAME_SERVER_HOST, GAME_HTTP_PORT, GAME_CHAT_PORT; SetServers) ----
+	// ---- servers (settings GAME_SERVER_HOST, GAME_HTTP_PORT, GAME_CHAT_PORT, GAME_TIME_URL1, GAME_TIME_URL11-13; SetServers) ----
 	public static string SERVER_URL;
 	public static string ACCOUNT_URL;
 	public static string TIME_URL1;
@@ -57,10 +63,10 @@ public class CDefine
 	{
 		SERVER_URL = "http://" + strHost + ":" + usHttpPort + "/";
 		ACCOUNT_URL = SERVER_URL + "index.php";
-		TIME_URL1 = SERVER_URL + "servertime.php";
-		TIME_URL11 = SERVER_URL + "time1";
-		TIME_URL12 = SERVER_URL + "time2";
-		TIME_URL13 = SERVER_URL + "time3";
+		TIME_URL1 = Setting("GAME_TIME_URL1", SERVER_URL + "servertime.php");
+		TIME_URL11 = Setting("GAME_TIME_URL11", SERVER_URL + "time1");
+		TIME_URL12 = Setting("GAME_TIME_URL12", SERVER_URL + "time2");
+		TIME_URL13 = Setting("GAME_TIME_URL13", SERVER_URL + "time3");
 		PATCH_SERVER_URL = SERVER_URL + "cdn";
 		PORTAL_URL = SERVER_URL + "portal";
 		VERSION_SERVER_ADDRESS = strHost;

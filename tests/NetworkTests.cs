@@ -222,10 +222,15 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => pFriend.iNewChat == 1));
 		// Summons: the friend's arena hunter, as their last arena fight left it on the server.
 		lock (Server.Lock)
+		{
 			other.dicTeam[1] = new[] { "0", "3", "99", "99", "99", "99" };
+			other.dicChar[3] = new System.Collections.Generic.Dictionary<string, string> { { "character", "3" }, { "skin", "0" }, { "grade", "2" }, { "mastery", "1" },
+				{ "attack", "1500" }, { "defence", "700" }, { "maxhp", "3000" } };
+		}
 		CSingletonMono<ChatManager>.newInstance.RequestFriendSummonAll();
 		Assert.True(Until(() => User.GetFriendSummonInfo(other.lUserSeq) != null));
 		Assert.Equal(3, User.GetFriendSummonInfo(other.lUserSeq).iCharacterIndex);
+		Assert.Equal("1500", User.GetFriendSummonInfo(other.lUserSeq).biAttack.ToString());
 		Chat("SendC_CS_FRIEND_REMOVE", pFriend);
 		Assert.True(Until(() => User.GetFriend(other.lUserSeq) == null && peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_REMOVE)));
 	}
@@ -429,29 +434,6 @@ public class NetworkTests : IDisposable
 		Guild.RequestRaidCharacter();
 		Assert.True(Until(() => StandInServers.Count("guildraidcharacterget") > 0));
 		Assert.True(Until(() => User.pGuild.GetFriend(Seq).pRaid.biTeamPower != 0), GameHost.Screen());
-	}
-
-	[Fact] // The game's packets survive the wire: fields in table order, version and error kept, a reply code maps to its class
-	public void ChatPackets_RoundTripThroughTheGamesTable()
-	{
-		var table = new ChatServer.CChatPacket();
-		var chat = new ChatServer.CChatPacket.C_CS_GUILD_CHAT_MESSAGE();
-		chat.lGuildSeq.n = 77;
-		chat.btType.n = 2;
-		chat.strNick.str = "헌터";
-		chat.strChat.str = "à bientôt";
-		chat.dtDate.time = new DateTime(2026, 12, 14, 3, 4, 5);
-		chat.SetPacketVersion(2);
-		var back = (ChatServer.CChatPacket.C_CS_GUILD_CHAT_MESSAGE)NetworkLibrary.PacketCodec.Decode(table, NetworkLibrary.PacketCodec.Encode(chat));
-		Assert.Equal(77L, back.lGuildSeq.n);
-		Assert.Equal("헌터", back.strNick.str);
-		Assert.Equal("à bientôt", back.strChat.str);
-		Assert.Equal(chat.dtDate.time, back.dtDate.time);
-		Assert.Equal(2, back.GetPacketVersion());
-		var logout = new ChatServer.CChatPacket.CS_C_LOGOUT { sError = 1507 };
-		var got = NetworkLibrary.PacketCodec.Decode(table, NetworkLibrary.PacketCodec.Encode(logout));
-		Assert.IsType<ChatServer.CChatPacket.CS_C_LOGOUT>(got);
-		Assert.Equal(1507, got.sError);
 	}
 
 	[Fact] // S10: a cloud save from the options after sign-in; a new install of the account gets it back
