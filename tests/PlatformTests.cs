@@ -134,7 +134,7 @@ public class PlatformTests : IDisposable
 		OfferDiamondPackage(5);
 		StandInServers.TestBillingPaid = true;
 		lock (StandInServers.State.Lock)
-			StandInServers.State.GetUser(Client.pUser.lUserSeq).iDiamond = Package.iPriceKCoin + 42;	// the server's balance, whatever the local sum would be
+			StandInServers.State.GetUser(Client.pUser.lUserSeq).iDiamond = Shop(706).iPriceKCoin + 42;	// the server's balance, whatever the local sum would be
 		Click("Btt_buy_item_Q_ok_item");
 		Assert.True(Until(() => Popup != null), GameHost.Screen());
 		Assert.Equal(42, User.GetDiamond());
