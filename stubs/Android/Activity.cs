@@ -12,6 +12,7 @@ namespace AndroidPlatform
 	public static class Activity
 	{
 		public const string CLASS_NAME = "com.unity3d.player.UnityPlayer.currentActivity";
+		const string BATTERY = "/sys/class/power_supply/BAT0/capacity";
 
 		// Test hook, set by tests only: the purchase text ("purchaseJson|signature") that doPurchase
 		// answers instead of "failed".
@@ -22,6 +23,10 @@ namespace AndroidPlatform
 
 		public static object Call(string className, string methodName, object[] args)
 		{
+			// The sticky battery intent that registerReceiver(null, BATTERY_CHANGED) returns: this
+			// machine's battery level, full when it has none.
+			if (className == "android.content.Intent" && methodName == "getIntExtra")
+				return (string)args[0] == "scale" ? 100 : System.IO.File.Exists(BATTERY) ? int.Parse(System.IO.File.ReadAllText(BATTERY).Trim()) : 100;
 			if (className != CLASS_NAME)
 				return null;
 
@@ -32,6 +37,7 @@ namespace AndroidPlatform
 				case "IsConnectedGoogleApiClient":		return false;
 				case "getLinkEventParentUID":			return string.Empty;
 				case "requestRunningApp":				return string.Empty;
+				case "registerReceiver":				return new AndroidJavaObject("android.content.Intent");
 
 				case "requestCheckNetworkState":	Send("AndroidManager", "onCheckNetworkState" + args[0], "TYPE_ETHERNET"); break;
 				case "checkPermission":				Send("AndroidManager", "onCheckPermissionAll", "YES"); break;
