@@ -451,6 +451,8 @@ public class CChildTeamInfoUI : CChildUI
 			base.m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.none);
 		}
 		base.m_CUI.EditUILabelText("UILabelNick", string.Empty);
+		// The typed name is checked as it changes (the check enables Btt_confirm).
+		EventDelegate.Add(base.m_CUI.GetUI("UILabelNick").GetComponent<UIInput>().onChange, EH_btn_check_nick_name);
 		base.m_CUI.EditButtonLinkScript("Btt_confirm", this, UIButtonMessage.Trigger.OnClick);
 		base.m_CUI.EditButtonLinkFunction("Btt_confirm", "EH_btn_Nickname", UIButtonMessage.Trigger.OnClick);
 		base.m_CUI.SetUIButtonEnabled("Btt_confirm", false);
