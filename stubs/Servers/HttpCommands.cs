@@ -60,7 +60,7 @@ public partial class HttpStandIn
 	{
 		Func<F, Reply> nothing = f => Result(0);
 		foreach (string strCmd in new[] { "oldspecial", "oldstarterpack", "userapp", "chaosreward", "pvpreward", "recordoffline", "userrecord",
-			"shopartifactrecord", "shopequiprecord", "setleader", "cloudsave" })
+			"shopartifactrecord", "shopequiprecord", "cloudsave" })
 			m_dicCommand[strCmd] = nothing;
 
 		// A hero's stats as the device uploads them for the arenas: the opponents' side reads them back.
@@ -84,7 +84,7 @@ public partial class HttpStandIn
 				"iEmblem", user.iEmblem, "iPrevEmblem", user.iEmblem, "iUseCash", user.iUseCash, "iCountryCount", user.iCountryCount,
 				"iGuildCreateCount", user.iGuildCreateCount, "iDiamond", user.iDiamond, "btFriendMax", 30, "btMaxTrainingExpand", 1, "bRestoreBlock", 0,
 				"bUserBlock", 0, "btItemSell", 0, "iPriceCash", 480, "iPriceUp", 60, "iPriceTicket", 50, "iAutoCloudTime", 30,
-				"strOtherNickStart", user.strOtherNickStart, "strOtherNickResult", user.strOtherNickResult, "iLeaderIndex", 99, "dtMagoReset", user.dtMagoReset);
+				"strOtherNickStart", user.strOtherNickStart, "strOtherNickResult", user.strOtherNickResult, "iLeaderIndex", user.iLeaderIndex, "dtMagoReset", user.dtMagoReset);
 		};
 		// Login log: the count of the account's logins, which the client sends back as "count".
 		m_dicCommand["logger"] = f => Result(1, "lLogger", ++U(f).iLoginCount);
@@ -143,6 +143,12 @@ public partial class HttpStandIn
 				return Result(0);
 			user.strNick = S(f, "nick");
 			return Result(1);
+		};
+		// The hero shown to others as the player's leader, read back at login.
+		m_dicCommand["setleader"] = f =>
+		{
+			U(f).iLeaderIndex = (int)L(f, "leader");
+			return Result(0);
 		};
 		m_dicCommand["setemblem"] = f =>
 		{

@@ -20,6 +20,7 @@ public class ServerState
 		public string strNick = string.Empty;
 		public string strCountry = string.Empty;
 		public int iEmblem = 200000;
+		public int iLeaderIndex = 99;		// no leader chosen
 		public short sHunterRank;
 		public int iUseCash;
 		public int iDiamond;				// bought diamonds, spent by billing_diamond

@@ -1,0 +1,422 @@
+using System;
+using System.IO;
+using System.Linq;
+using ScottGarland;
+using Xunit;
+
+// The progression jobs (M14-M25), each from the lobby button that opens its panel, by typed clicks;
+// results read from the screen, the save (a new start on the same folder) or the server stand-in.
+public class ProgressionTests : IDisposable
+{
+	public void Dispose() { StandInServers.TestClockShift = TimeSpan.Zero; }
+
+	static CClient Client => CSingleton<CClient>.Instance;
+	static CUserInfo User => Client.pUser.pUserInfo;
+	static string s_strDir;
+
+	static bool Until(Func<bool> done, int iFrames = 600) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
+	static string Label(string strName) => GameHost.FindActive(strName)?.GetComponent<UILabel>().text;
+	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
+
+	// A new player from the start: the title, Play, the opening skipped, the lobby.
+	static void Lobby()
+	{
+		s_strDir = Path.Combine(Path.GetTempPath(), "progresstests", Guid.NewGuid().ToString("N"));
+		Title();
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => Shows("Btt_opening_skip"), 3000), GameHost.Screen());
+		GameHost.Run("click Btt_opening_skip");
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Shows("Btt_tears"), 3000), GameHost.Screen());
+		GameHost.Frames(60);   // the lobby's first round starts
+	}
+
+	static void Title()
+	{
+		GameHost.Start(s_strDir);
+		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+	}
+
+	// The game saved and started again: the lobby as the save left it (its buttons follow the saved progress).
+	static void Relaunch()
+	{
+		CSingleton<CFileControl>.Instance.SaveFile();
+		Title();
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Shows("Btt_tears"), 3000), GameHost.Screen());
+		GameHost.Frames(60);   // the lobby's first round starts
+	}
+
+	// What the next run of the game reads back from the save.
+	static T Saved<T>(Func<T> read)
+	{
+		Title();
+		return read();
+	}
+
+	static void Click(string strName)
+	{
+		string s = GameHost.Run("click " + strName);
+		Assert.True(s == string.Empty, s + GameHost.Screen());
+	}
+
+	// The i-th of the character panel's hero (or pet) slots, as the screen lists them.
+	static string Slot(int i) => GameHost.Screen().Split('\n').Select(l => l.Trim().Split(' ')[0]).Where(n => n.StartsWith("Pet_slot(Clone)")).ElementAt(i);
+
+	// A return (rebirth) from stage 60 through the lobby's return button.
+	static void ReturnFromStage60()
+	{
+		User.iNowMaxStage = User.iNowStage = 60;
+		int iCount = User.iReturnCount;
+		Click("Btt_tears");
+		Click("Btt_return_return");
+		Assert.True(Until(() => User.iReturnCount == iCount + 1, 200));
+	}
+
+	static long Cost(string strLink, int iLevel) => ((CSkillControl)Client.Control(CControl.EControlID.CI_SKILL_CONTROL)).GetSkillCost(strLink, iLevel);
+
+	[Fact] // M14: a hero skill level is paid in tears at the cost of its current level; two levels bought
+	public void HeroSkill_UpForTears()
+	{
+		Lobby();
+		User.AddReturn(500);
+		var biTears = User.biReturn;
+		Click("Btt_select_character");
+		Click("Btt_Skill");
+		Assert.Equal("Lv.1", Label("txt_skill_lv0"));
+		Click("Btt_upgrade_skill0");
+		Click("Btt_upgrade_skill0");
+		Assert.Equal("Lv.3", Label("txt_skill_lv0"));
+		Assert.Equal(biTears - Cost("c1", 1) - Cost("c1", 2), User.biReturn);
+		Assert.Equal(Cost("c1", 3).ToString(), Label("label_upgrade_skill_num0"));
+	}
+
+	[Fact] // M14: the 40th star of a grade raises the hero's grade (star), shown in its result popup and saved
+	public void HeroStar_FortiethStarRaisesTheGrade()
+	{
+		Lobby();
+		User.AddReturn(1000000);
+		Click("Btt_select_character");
+		Click("Btt_mastery");
+		Click("Btt_upgrade_mastery");   // mastery 2 lets each skill reach level 20
+		Click("Btt_Skill");
+		for (int i = 0; i < 19; i++)
+			Click("Btt_upgrade_skill0");
+		for (int i = 0; i < 18; i++)
+			Click("Btt_upgrade_skill1");
+		Assert.Equal("39 / 60", Label("txt_skill_star_count"));
+		Assert.Equal("1", Label("txt_stars_num"));
+		Click("Btt_upgrade_skill1");
+		Assert.Equal("40 / 60", Label("txt_skill_star_count"));
+		Assert.Equal("2", Label("txt_stars_num"));
+		Assert.Equal("2", Label("cha02_item_txt_rank_num"));   // the rank-up effect: grade 1 -> 2
+		Assert.True(Until(() => Shows("Btt_star_rank_upgrade_result_rank"), 120), GameHost.Screen());
+		Assert.Equal(2, Saved(() => (int)User.GetCharacter(0).btGrade));
+	}
+
+	[Fact] // M15: a pet skill level is paid in the pet's currency (ruby for this pet); two levels bought, saved
+	public void PetSkill_UpForRuby()
+	{
+		Lobby();
+		User.NewPet(1);
+		User.AddCash(500 - User.GetCash());
+		Click("Btt_select_character");
+		Click("Btt_view_pet_menu");
+		Click("Btt_Skill");
+		Assert.Equal("Lv.0", Label("txt_skill_lv0"));
+		Click("Btt_upgrade_skill0");
+		Click("Btt_upgrade_skill0");
+		Assert.Equal("Lv.2", Label("txt_skill_lv0"));
+		Assert.Equal("2 / 60", Label("txt_skill_star_count"));
+		Assert.Equal(500 - Cost("c1", 0) - Cost("c1", 1), User.GetCash());
+		Assert.Equal((2, 500 - Cost("c1", 0) - Cost("c1", 1)), Saved(() => (User.GetPet(1).iLevel, (long)User.GetCash())));
+	}
+
+	[Fact] // M16: mastery up is paid in tears; the mastery tab and its result popup show the new mastery
+	public void Mastery_UpForTears()
+	{
+		Lobby();
+		User.AddReturn(500);
+		var biTears = User.biReturn;
+		Click("Btt_select_character");
+		Click("Btt_mastery");
+		Assert.Equal("200", Label("popup_txt_cost_num"));
+		string strNow = Label("txt_mastery_level_now_1"), strNext = Label("txt_mastery_level_next_1");
+		Click("Btt_upgrade_mastery");
+		Assert.Equal(strNext, Label("txt_mastery_level_now_1"));
+		Assert.Equal(2, (int)User.GetCharacter(0).btMastery);
+		Assert.Equal(biTears - 200, User.biReturn);
+		Assert.True(Until(() => Shows("Btt_mastery_upgrade_result_mastery"), 120), GameHost.Screen());
+		Assert.Equal((strNow, strNext), (Label("cha01_item_txt_mastery_title_mastery"), Label("cha02_item_txt_mastery_title_mastery")));
+	}
+
+	[Fact] // M17: the mago reset (server-checked, once a day) takes oblivion stones and refunds the tears spent on skills
+	public void MagoReset_RefundsTearsForStonesOncePerDay()
+	{
+		Lobby();
+		User.AddReturn(500);
+		User.AddItem(899995, 10);
+		CCharacter lucy = User.GetCharacter(0);
+		Click("Btt_select_character");
+		Click("Btt_Skill");
+		Click("Btt_upgrade_skill0");
+		var biTears = User.biReturn;
+		var biMago = lucy.GetAllMago();
+		int iStones = 10 - (int)Cost("r1", System.Math.Max(1, (int)lucy.btGrade));
+		// The panel keeps its button hidden (CChildCharacterUI.3.cs hides Btt_mago_reset right after
+		// showing it): its handler opens the popup.
+		var hunters = (CChildCharacterUI)Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI.GetChildUI(CChildUI.EChildID.character);
+		hunters.EH_btn_mago_reset(null);
+		GameHost.Frames(3);
+		Click("Btt_ok_mago_reset");
+		Assert.True(Until(() => User.GetItemCount(899995) < 10, 200));
+		Assert.Equal(iStones, User.GetItemCount(899995));
+		Assert.Equal(biTears + biMago, User.biReturn);
+		Assert.Equal("Lv.1", Label("txt_skill_lv0"));
+
+		Click("Btt_close_mago_reset_ok");
+		hunters.EH_btn_mago_reset(null);
+		GameHost.Frames(3);
+		Click("Btt_ok_mago_reset");   // the server refuses a second reset today
+		GameHost.Frames(60);
+		Assert.Equal(iStones, User.GetItemCount(899995));
+		Assert.Equal((iStones, biTears + biMago), Saved(() => (User.GetItemCount(899995), User.biReturn)));
+	}
+
+	[Fact] // M18: an equipment level is paid in its material at the cost of its current level; two levels bought
+	public void EquipUpgrade_SpendsMaterial()
+	{
+		Lobby();
+		User.AddItem(510001, 5);
+		var items = (CItemControl)Client.Control(CControl.EControlID.CI_ITEM_CONTROL);
+		string strCost = items.GetEquipInfo(0, CItem.e_ItemPart.weapon).strCountUpgrade;
+		int iCost = (int)items.GetMaterialCost(strCost, 0) + (int)items.GetMaterialCost(strCost, 1);
+		Click("Btt_select_character");
+		Click("Btt_Upgrade");
+		Assert.Equal("Lv.0", Label("txt_equip_detail_0"));
+		Click("Btt_upgrade_item0");
+		Click("Btt_upgrade_item0");
+		Assert.Equal("Lv.2", Label("txt_equip_detail_0"));
+		Assert.Equal(2, (int)User.GetItemUpgrade(0, CItem.e_ItemPart.weapon).sLevel);
+		Assert.Equal(5 - iCost, User.GetItemCount(510001));
+		Assert.Equal((5 - iCost) + " / " + (int)items.GetMaterialCost(strCost, 2), Label("txt_equip_material_count_0"));
+	}
+
+	[Fact] // M19: an owned skin is chosen, the second hero becomes the leader (kept by the server), an owned pet is equipped (saved)
+	public void Equip_SkinLeaderAndPet()
+	{
+		Lobby();
+		User.AddSkin(0, 1);
+		User.NewPet(1);
+		Click("Btt_select_character");
+		Click("Btt_costume");
+		Click("btt_costume1");
+		Click("Btt_costume_ok");
+		Assert.Equal(1, User.GetCharacter(0).iReservSkin);   // Lucy fights: the skin waits for her (CChildCharacterUI.8.cs)
+		Assert.False(Shows("Btt_costume_ok"));   // the chosen skin needs no button
+
+		Click(Slot(1));                          // Crow
+		Assert.Equal("Crow", Label("txt_character"));
+		Click("btt_leader_set");
+		Assert.Equal(1, User.iLeaderIndex);
+		Assert.True(Shows("checkmark_leader_set"));
+
+		Click("Btt_view_pet_menu");
+		Click("btt_pet_equip_set");
+		Assert.True(User.GetPet(1).bEquip);
+		Assert.True(Shows("checkmark_pet_equip_set"));
+		Relaunch();
+		Assert.Equal((1, true), (User.iLeaderIndex, User.GetPet(1).bEquip));
+	}
+
+	[Fact] // M19: the emblem earned by the first return is worn (the server records it); a new nickname is checked, confirmed and saved
+	public void EmblemAndNickname_ChangedAndSaved()
+	{
+		Lobby();
+		ReturnFromStage60();
+		Click("Btt_collection");
+		Click("Tab_team_emblem_collection");
+		Click("Btt_emblem1_collection");
+		Click("Btt_emblem_change_collection");
+		Assert.True(Until(() => User.iEmblem == 1, 200));
+		Assert.True(Shows("image_emblem_check_collection"));
+		Click("Btt_close_team_collection");
+
+		Click("Btt_team_name_back");
+		Click("Btt_nick_change_teamInfo");
+		Func<bool> confirm = () => GameHost.FindActive("Btt_confirm").GetComponent<UIButton>().isEnabled;
+		GameHost.Run("type UILabelNick Hunter7");
+		Assert.True(Until(confirm, 200));   // the server finds the name free
+		GameHost.Run("type UILabelNick a");
+		Assert.False(confirm());            // too short
+		GameHost.Run("type UILabelNick Hunter7");
+		Assert.True(Until(confirm, 200));
+		Click("Btt_confirm");
+		Click("Btt_popup_set_ok_no_ok9999");
+		Assert.True(Until(() => Label("Label_nicnname_num_teamInfo") == "Hunter7", 200), GameHost.Screen());
+		Assert.Equal(("Hunter7", 1), Saved(() => (User.strName, User.iEmblem)));
+	}
+
+	[Fact] // M20: a hero taken out of the team is saved out of it
+	public void Formation_SavedTeamHasTheHeroOut()
+	{
+		Lobby();
+		Assert.True(User.GetTeam(e_TeamType.pve, true).CheckTeam(1));
+		Click("Btt_formation_set");
+		Assert.Equal("icon_crow", GameHost.FindActive("slot_image02formationUI").GetComponent<UISprite>().spriteName);
+		Click("Btt_Character1formationUI");
+		Assert.False(Shows("slot_image02formationUI"));
+		Click("Btt_save_formationformationUI");
+		// The team in play takes the change at its next round: the save goes to its buffer.
+		Assert.False(User.GetTeam(e_TeamType.pveBuffer, true).CheckTeam(1));
+		Assert.True(User.GetTeam(e_TeamType.pveBuffer, true).CheckTeam(0));
+		Assert.False(Saved(() => User.GetTeam(e_TeamType.pveBuffer, true).CheckTeam(1)));
+	}
+
+	// The dungeon list of zone 0 (open every day), from the lobby's dungeon button (shown after two returns).
+	static CMapControl Dungeons()
+	{
+		Click("Btt_dungeon");
+		Click("Btt_dungeon_element0");
+		return (CMapControl)Client.Control(CControl.EControlID.CI_START_INIT);
+	}
+
+	[Fact] // M21: a sweep needs the bought repeat ticket (810) and a solo clear; each clear costs energy and pays drops
+	public void Sweep_NeedsTheTicketThenClearsForDrops()
+	{
+		Lobby();
+		User.iReturnCount = 2;
+		((CMapControl)Client.Control(CControl.EControlID.CI_START_INIT)).SetClearMap(new stClearMapInfo { iMapIndex = 2010, bMapClear = true, bSoloPlay = true, iClearCount = 1 });
+		Relaunch();
+		Dungeons();
+		Assert.False(Shows("Btt_dungeon_detail_sweep0"));   // no ticket, no sweep
+		Click("Btt_detail_close_dungeon_detail");
+		Click("Btt_close_dungeon");
+
+		User.dicBuyPackageDayItem[810] = 1;   // the repeat ticket, as its purchase records it
+		CMapControl maps = Dungeons();
+		stMapInfo map = maps.GetMapInfo(2010);
+		int iLife = User.iLife;
+		var biGold = User.biGold;
+		Click("Btt_dungeon_detail_sweep0");   // the sweep panel opens and clears once
+		Assert.Equal("Dungeon 1", Label("txt_result_map_num_sweep"));
+		Click("Btt_ok_sweep");                // and once more
+		Assert.Equal(3, maps.dicClearMapInfo[2010].iClearCount);
+		Assert.Equal(iLife - 2 * (map.btWinEnergy - map.btLoseEnergy), User.iLife);
+		Assert.True(User.biGold - biGold >= 20);   // 10-20 gold a clear (and the lobby's kills)
+		Assert.StartsWith("x ", Label("txt_reward_item_slot_sweep0"));
+	}
+
+	[Fact] // M22: entering a dungeon needs its energy; with it the map is chosen and the dungeon loads
+	public void Dungeon_EntersWithEnergyOnly()
+	{
+		Lobby();
+		User.iReturnCount = 2;
+		Relaunch();
+		int iLife = User.iLife;
+		User.AddLife(-iLife);
+		Dungeons();
+		Click("Btt_dungeon_detail_entrance0");
+		Assert.NotNull(Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI.GetChildUI(CChildUI.EChildID.chargeTicket));
+		Assert.NotEqual(2010, Client.pGameMode.iSelectMap);
+
+		User.AddLife(iLife);
+		Click("Btt_dungeon_detail_entrance0");
+		Assert.True(Until(() => Client.pGameMode.iSelectMap == 2010, 300));
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Label("txt_stage_number") == "Dungeon 1", 900), GameHost.Screen());
+	}
+
+	[Fact] // M23: back after an hour away the offline reward shows: gold x3 for ruby, items x1; closing it pays gold x1
+	public void OfflineReward_RubyTriplesTheGoldNotTheItems()
+	{
+		Lobby();
+		User.iNowStage = 20;
+		User.iTotalMaxStage = 40;
+		User.AddCash(1000 - User.GetCash());
+		StandInServers.TestClockShift = TimeSpan.FromHours(1);
+		Relaunch();
+		Assert.True(Until(() => Shows("Btt_get_X3_offline"), 300), GameHost.Screen());
+		Assert.EndsWith(" 20", Label("popup_offline_stage_offline"));   // from stage 20 to the best stage 40
+		long lOffline = long.Parse(Label("popup_item_num1_offline").Replace(",", ""));
+		int iPrice = int.Parse(Label("txt_get_X3_num_offline"));
+		int iItems = int.Parse(Label("popup_item_num2_offline"));
+		Assert.True(lOffline > 0 && iPrice > 0);
+		var biGold = User.biGold;
+		long lItems = User.lstItem.Sum(i => (long)i.iItemCount);
+		Click("Btt_get_X3_offline");
+		Assert.Equal(biGold + lOffline * 3, User.biGold);
+		Assert.Equal(1000 - iPrice, User.GetCash());
+		Assert.Equal(lItems + iItems, User.lstItem.Sum(i => (long)i.iItemCount));
+		Assert.False(Shows("Btt_get_X3_offline"));
+
+		StandInServers.TestClockShift = TimeSpan.FromHours(2);
+		Relaunch();
+		Assert.True(Until(() => Shows("Btt_close_offline"), 300), GameHost.Screen());
+		lOffline = long.Parse(Label("popup_item_num1_offline").Replace(",", ""));
+		biGold = User.biGold;
+		Click("Btt_close_offline");
+		Assert.Equal(biGold + lOffline, User.biGold);
+		Assert.Equal(1000 - iPrice, Saved(() => User.GetCash()));
+	}
+
+	[Fact] // M24: a return from stage 30+ resets the stage and gold and pays tears and boxes; saved
+	public void Return_ResetsTheRunAndPaysTears()
+	{
+		Lobby();
+		User.AddGold(5000);
+		var biTears = User.biReturn;
+		int iBoxes = User.GetItemCount(420001);
+		ReturnFromStage60();
+		Assert.Equal(1, User.iNowStage);
+		Assert.True(User.iNowMaxStage <= 1);
+		Assert.True(User.biGold < 5000);   // reset to 0 (the new run may have earned a little since)
+		Assert.True(User.biReturn > biTears);
+		Assert.Equal(iBoxes + 2, User.GetItemCount(420001));
+		Assert.True(Shows("Btt_city"));   // the first return opens the azit
+		Assert.Equal((1, iBoxes + 2), Saved(() => (User.iReturnCount, User.GetItemCount(420001))));
+	}
+
+	[Fact] // M24: a reserved return (one return ticket) fires when the run reaches the chosen stage
+	public void ReturnReserve_FiresAtTheStageForATicket()
+	{
+		Lobby();
+		User.AddItem(899978, 1);
+		User.iNowMaxStage = User.iTotalMaxStage = 40;
+		Click("Btt_tears");
+		Assert.Equal("1", Label("ui_return_reserve_ticket_num_return"));
+		Click("Btt_return_reserve_return");
+		Assert.Equal("40", Label("Label_target_stage_num_reserve"));
+		Click("Btt_return_reserve");   // the reserve popup's return button, target = the best stage (40)
+		Assert.Equal(40, CSingleton<CGlobalUI>.Instance.iReserveReturn);
+		Assert.Equal(0, User.iReturnCount);
+
+		var map = (CMapManager)CManager.Manager(CManager.EManagerID.MI_MAP_MANAGER);
+		map.NextRotationRound(40 - map.GetStage());   // the run reaching stage 40 (minutes of play)
+		Assert.True(Until(() => User.iReturnCount == 1, 300));
+		Assert.Equal((0, 0), (User.GetItemCount(899978), CSingleton<CGlobalUI>.Instance.iReserveReturn));
+		Assert.Equal(1, User.iNowStage);
+	}
+
+	[Fact] // M25: an azit skill level is paid in tears (the azit opens with the first return, its skills at hunter rank 3); the azit pays gold each cool time
+	public void Azit_SkillForTearsAndAutoGold()
+	{
+		Lobby();
+		User.iTotalMaxStage = 250;   // hunter rank 3
+		ReturnFromStage60();
+		User.AddReturn(500);
+		var biTears = User.biReturn;
+		CCharacter azit = User.GetCharacter(stCharacterInfo.e_Character.azit);
+		Click("Btt_city");
+		Assert.Equal("Lv.1", Label("txt_skill_lv0"));
+		Click("Btt_upgrade_skill0");
+		Click("Btt_upgrade_skill0");
+		Assert.Equal("Lv.3", Label("txt_skill_lv0"));
+		Assert.Equal(biTears - Cost("c1", 1) - Cost("c1", 2), User.biReturn);
+		Click("Btt_close_azit");
+
+		// Auto gold: each time the azit's cool time (10 s) runs out its skill pays gold.
+		BigInteger biBefore = User.biTotalGold;
+		GameHost.Frames(600);
+		var autoGold = (CPlayerSkill_AzitGold)azit.pPlayerInfo.lstPlayerSkill.Find(k => k is CPlayerSkill_AzitGold);
+		Assert.True(User.biTotalGold - biBefore >= autoGold.GetGold(false));   // (kills may add more)
+	}
+}
