@@ -167,37 +167,20 @@ public class BattleModesTests : IDisposable
 
 	static CUnitManager Units => Manager<CUnitManager>(CManager.EManagerID.MI_UNIT_MANAGER);
 
-	// The arena's ready screen has matched an opponent (a user with a team, of friend type play)
-	// and starts the fight on the arena map (5010, type pvp), as PvpRankManager.ResponsePvpStart does.
-	static CUser StartArenaFight()
+	[Fact] // B12: the arena from the lobby's arena button (open from the third return): its panel, the ready screen, the fight against the matched opponent; the time limit decides by HP
+	public void Arena_FromTheArenaButton_EnemyTeamSpawnsAndTheTimeLimitDecidesByHp()
 	{
-		CUserControl pUserControl = (CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
-		CUser pEnemy = new CUser();
-		pEnemy.lUserSeq = 900001;
-		pEnemy.eFriendType = CUser.e_FriendType.play;
-		pEnemy.pUserInfo.strName = "Rival";
-		pUserControl.AddUser(pEnemy);
-		pEnemy.pUserInfo.NewCharacter(1);
-		pEnemy.pUserInfo.GetTeam(e_TeamType.pvp).AddTeamCharacter(new cTeamCharacter(0, 1, 0));
-		pEnemy.pUserInfo.GetTeam(e_TeamType.pvpBuffer).AddTeamCharacter(new cTeamCharacter(0, 1, 0));
-		User.GetTeam(e_TeamType.pvpBuffer).AddTeamCharacter(new cTeamCharacter(0, 0, 0));
-		CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq = pEnemy.lUserSeq;
-		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap = 5010;
-		CGamePlayUI.Instance.requestNetworkStateLoadScene();
+		ReturnedSave.Play();
+		Assert.True(Until(() => User.pPVPInfo.iPvpKey != 0 && Shows("Btt_arena")), GameHost.Screen());
+		GameHost.Run("click Btt_arena");
+		GameHost.Run("click Btt_PvP_ready_pvpmatch");
+		Assert.True(Until(() => Shows("Btt_PvP_startpvp_ready"), 60), GameHost.Screen());
+		GameHost.Run("click Btt_PvP_startpvp_ready");
 		PlayAgain();
-		return pEnemy;
-	}
-
-	[Fact] // B12
-	public void Arena_EnemyTeamSpawnsAndTheTimeLimitDecidesByHp()
-	{
-		Play();
-		GameHost.Frames(10);
-		CUser pEnemy = StartArenaFight();
+		Assert.Equal(stMapInfo.e_Type.pvp, Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).sMapInfo.eType);
 		CUnit pMine = Units.GetUserUnit();
 		CUnit pTheirs = Units.GetOtherUserUnit(CSingleton<CClient>.Instance.pUser.lUserSeq);
-		Assert.Equal(pEnemy.lUserSeq, pTheirs.lUserSeq);
-		Assert.Equal(1, pEnemy.pUserInfo.btPVPTeam);
+		Assert.Equal(CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq, pTheirs.lUserSeq);
 		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bEnd, 2400));
 		float fMine = CDefine.CalPercent(pMine.pUnitInfo.biMaxHP, pMine.pUnitInfo.biHP);
 		float fTheirs = CDefine.CalPercent(pTheirs.pUnitInfo.biMaxHP, pTheirs.pUnitInfo.biHP);

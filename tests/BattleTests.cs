@@ -23,7 +23,7 @@ public class BattleTests : IDisposable
 	// daily check-in) are closed as a player would.
 	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () =>
 	{
-		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily" })
+		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily", "Btt_close_offline" })
 			if (GameHost.FindActive(strButton) != null)
 				GameHost.Run("click " + strButton);
 		GameHost.Frames(1);
@@ -40,15 +40,20 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Playing), GameHost.Screen());
 	}
 
-	// From the main field into a stage, as the dungeon screen does (CChildGoDungeonDetailUI.ResponseGoDungeon).
-	static void Enter(int iMap)
+	// A player who has come back three times (the returned save below) starts, and enters the dungeon
+	// stage as a player does: the lobby's dungeon button, the zone, the stage's entrance.
+	static void Dungeon()
 	{
-		CMapControl pMapControl = (CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT);
-		User.SetLastSelectMap(pMapControl.GetMapInfo(iMap));
-		CSingleton<CGlobalUI>.Instance.iSelectMap = Mode.iSelectMap = iMap;
-		CGamePlayUI.Instance.requestNetworkStateLoadScene();
-		Assert.True(Until(() => GameHost.Scene != "GamePlay", 300));
+		ReturnedSave.Play();
+		Assert.True(Until(() => GameHost.FindActive("Btt_dungeon") != null), GameHost.Screen());
+		GameHost.Run("click Btt_dungeon");
+		Assert.True(Until(() => GameHost.FindActive("Btt_dungeon_element0") != null, 60), GameHost.Screen());
+		GameHost.Run("click Btt_dungeon_element0");
+		Assert.True(Until(() => GameHost.FindActive("Btt_dungeon_detail_entrance0") != null, 60), GameHost.Screen());
+		GameHost.Run("click Btt_dungeon_detail_entrance0");
+		Assert.True(Until(() => GameHost.Scene != "GamePlay", 300), GameHost.Screen());
 		Assert.True(Until(() => Playing), GameHost.Screen());
+		Assert.Equal(2010, Mode.iSelectMap);
 	}
 
 	// A direct hit (the damage spreads by up to 10%, so a kill takes twice the HP).
@@ -67,8 +72,7 @@ public class BattleTests : IDisposable
 	[Fact] // B1: a stage is won, its result screen pays the clear gold and leads back to the main field.
 	public void Stage_IsWonAndTheResultLeadsBack()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		BigInteger biGold = User.biGold;
 		Assert.True(Until(() => GameHost.FindActive("Btt_result_ok_result") != null, 3600), GameHost.Screen());
 		Assert.True(Mode.bWin && Mode.bEnd && !Mode.bLose);
@@ -82,8 +86,7 @@ public class BattleTests : IDisposable
 	[Fact] // Rules: the stage is lost when the whole team falls; the result says so and pays nothing.
 	public void Rules_StageIsLostWhenTheTeamFalls()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		Assert.True(Until(() => Monsters.Length > 0));
 		BigInteger biGold = User.biGold;
 		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user).ToArray())
@@ -106,8 +109,7 @@ public class BattleTests : IDisposable
 	[Fact] // B3: the roll button rolls the leader, the attack button swings it.
 	public void Controls_RollAndAttackButtonsDriveTheLeader()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
 			u.bUseAuto = false;
 		GameHost.Frames(120);
@@ -123,8 +125,7 @@ public class BattleTests : IDisposable
 	[Fact] // B3: the move stick, dragged, runs the leader the way it is pushed.
 	public void Controls_MoveStickRunsTheLeader()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
 			u.bUseAuto = false;
 		GameHost.Frames(120);
@@ -144,8 +145,7 @@ public class BattleTests : IDisposable
 	[Fact] // B4: with no input the heroes find the monsters, close in and hurt them.
 	public void AutoPlay_HeroesGoForTheMonsters()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		Assert.True(Until(() => Monsters.Length > 0));
 		CUnit pMonster = Monsters[0];
 		BigInteger biHP = pMonster.pUnitInfo.biHP;
@@ -156,8 +156,7 @@ public class BattleTests : IDisposable
 	[Fact] // B5: the leader's skill starts when its gauge is full, and not again while it runs.
 	public void PlayerSkill_CastsWhenTheGaugeIsFull()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		CPlayerInfo.cEquipSkill pSkill = Leader.pPlayerInfo.lstEquipSkill.First(s => s.sSkillInfo.eInvokeType == stSkillInfo.e_InvokeType.cooltime);
 		Leader.bUseAuto = false;
 		pSkill.fSkillGage = pSkill.fMaxSkillGage;
@@ -178,8 +177,7 @@ public class BattleTests : IDisposable
 	[Fact] // B7: a hit takes HP off, the last hit kills and counts the kill.
 	public void Damage_HitThenKillCounts()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		Assert.True(Until(() => Monsters.Length > 0));
 		CUnit pMonster = Monsters[0];
 		int iKills = Map.GetKillCount(pMonster.sCardInfo.iIndex);
@@ -194,8 +192,7 @@ public class BattleTests : IDisposable
 	[Fact] // B8: the archer's arrows fly as missiles and hit.
 	public void Missiles_ArcherShootsAndHits()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		CMissileManager pMissiles = M<CMissileManager>(CManager.EManagerID.MI_MISSILE_MANAGER);
 		Assert.True(Until(() => pMissiles.GetAllMissile().Count > 0, 600));
 		Assert.True(Until(() => Units.lstUnit.Any(u => u.eUnitType == CUnit.e_UnitType.monster && u.pUnitInfo.iAttackedMissileIndex != 0), 600));
@@ -204,8 +201,7 @@ public class BattleTests : IDisposable
 	[Fact] // B9: a timed effect (a slow) holds from its start time to its end time.
 	public void Trigger_RunsBetweenItsTimes()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
 			u.bUseAuto = false;
 		Assert.True(Until(() => Monsters.Length > 0));
@@ -226,8 +222,7 @@ public class BattleTests : IDisposable
 	[Fact] // B10: the boss's drop (drop table: a ruby, always) falls by it and the heroes pick it up.
 	public void Drops_BossRubyIsPickedUp()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		CItemManager pItems = M<CItemManager>(CManager.EManagerID.MI_ITEM_MANAGER);
 		CUnit pBoss = Units.CreateMonster(0, 0, 1003, Map.GetFirstRegen(), Leader.pMove.vPosition + Vector3.right);
 		pItems.SetDropItem(pBoss, Leader, stDropItem.e_DropCondition.die);
@@ -245,11 +240,10 @@ public class BattleTests : IDisposable
 		Assert.Contains(Units.lstUnit, u => u.eUnitType == CUnit.e_UnitType.monster && u.sCardInfo.iIndex == 1003);
 	}
 
-	[Fact] // Rules: with no drop event (and a new hunter), a slain monster drops nothing.
+	[Fact] // Rules: with no drop event, a slain monster drops nothing.
 	public void Rules_NoDropWithoutADropEvent()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		Assert.True(Until(() => Monsters.Length > 0));
 		Assert.Null(((CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL)).GetCurrentDropEvent());
 		CUnit pBoss = Units.CreateMonster(0, 0, 1003, Map.GetFirstRegen(), Leader.pMove.vPosition + Vector3.right);
@@ -262,8 +256,7 @@ public class BattleTests : IDisposable
 	[Fact] // Rules: an invulnerable unit takes no damage; the stage is won exactly at the kill target.
 	public void Rules_UnbeatableAndDestroyCondition()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
 			u.bUseAuto = false;
 		Assert.True(Until(() => Monsters.Length == 3), "alive " + Monsters.Length);
@@ -279,12 +272,11 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Mode.bWin, 300), "kills " + (Map.GetKillCount(1001) + Map.GetKillCount(1002)));
 	}
 
-	// The play UI's guild panel (hunter rank 3 opens it) makes the player's own guild.
+	// The returned player (hunter rank 10: the guild opens at 3) makes a guild of their own in the lobby's guild panel.
 	static cGuild MakeGuild()
 	{
-		User.sHunterRank = 3;
-		CGamePlayUI.Instance.EH_btn_GoGuild();
-		GameHost.Frames(6);
+		ReturnedSave.Play();
+		GameHost.Run("click Btt_guild_set");
 		GameHost.Run("type input_guild_name_guild Raid" + Guid.NewGuid().ToString("N").Substring(0, 8));
 		GameHost.Run("click Btt_guild_create_guild");
 		Assert.True(Until(() => User.pGuild != null, 300), GameHost.Screen());
@@ -302,7 +294,6 @@ public class BattleTests : IDisposable
 	[Fact] // B13: the co-op raid from the guild's co-op panel in its war days: the boss keeps its HP but every hit counts; the time limit ends it.
 	public void GuildCoop_FromThePanel_BossKeepsItsHpHitsCountAndTimeEndsIt()
 	{
-		Play();
 		// A war day (Thursday noon of this week) on the servers' clock.
 		DateTime dtNow = DateTime.Now;
 		StandInServers.TestClockShift = dtNow.Date.AddDays(-(((int)dtNow.DayOfWeek + 6) % 7)).AddDays(3.5) - dtNow;
@@ -331,7 +322,6 @@ public class BattleTests : IDisposable
 	[Fact] // B13: the new guild raid from its panels: the chosen boss comes at its full HP (new raid table) and the guild hears the raid is open; only hits on it count; at the time limit the team falls; the next entry brings the boss back with the HP it had left.
 	public void NewGuildRaid_BossKeepsItsRestHpOnlyBossHitsCountAndTimeEndsIt()
 	{
-		Play();
 		MakeGuild();
 		// The boss list -> its boss -> the raid panel -> play.
 		CUnit Go()
@@ -367,8 +357,7 @@ public class BattleTests : IDisposable
 	[Fact] // B3/B5: the fury button does nothing while the fury gauge is short; the leader's hits fill it, then a tap starts the fury.
 	public void Fury_HitsFillTheGaugeThenTheButtonStartsIt()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
 			u.bUseAuto = false;
 		Assert.True(Until(() => Monsters.Length > 0));
@@ -393,8 +382,7 @@ public class BattleTests : IDisposable
 	[Fact] // B3: a monster the table marks clickable (클릭) gets a tap marker; a tap hits it four times, and the heroes leave it alone.
 	public void TapMonster_MarkedMonsterIsHitByATapAndLeftToThePlayer()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		Assert.True(Until(() => Monsters.Length > 0));
 		CUnit pEgg = Units.CreateMonster(0, 0, 1004, Map.GetFirstRegen(), Leader.pMove.vPosition + Vector3.right * 2);
 		Assert.Null(GameHost.FindActive("Btt_click_monster" + Monsters.First(u => u != pEgg).iIndex));
@@ -410,8 +398,7 @@ public class BattleTests : IDisposable
 	[Fact] // B16: a lost stage offers to continue; gems pay for it and the team stands again
 	public void LostStage_ContinueForGemsRevivesTheTeam()
 	{
-		Play();
-		Enter(2010);
+		Dungeon();
 		Assert.True(Until(() => Monsters.Length > 0));
 		User.AddCash(20);
 		int iCash = User.GetCash();
@@ -433,5 +420,65 @@ public class BattleTests : IDisposable
 			Units.DamageProcess(Monsters[0], u, u.pMove.vPosition, u.pUnitInfo.biHP * 2);
 		Assert.True(Until(() => Map.GetStage() == Math.Max(1, iStage - 2) && !Leader.pUnitInfo.bDied && Playing), GameHost.Screen());
 		Assert.Equal(Leader.pUnitInfo.biMaxHP, Leader.pUnitInfo.biHP);
+	}
+}
+
+// A player who has come back three times (the dungeon opens at the second return, the arena at the
+// third), with 1000 as the best stage in the save (hunter rank 10 from the third return on: the guild,
+// the time dungeon and chaos open; play would take hours there): the returns are played once, from a
+// new player, through the return panel, and each test starts from a copy of that save.
+static class ReturnedSave
+{
+	static string s_strDir;
+	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
+
+	static bool Until(Func<bool> done, int iFrames) => Wait.Until(done, iFrames, () =>
+	{
+		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily", "Btt_close_offline" })
+			if (GameHost.FindActive(strButton) != null)
+				GameHost.Run("click " + strButton);
+		GameHost.Frames(1);
+	});
+
+	// The returned player starts (Title -> Play) and plays on the main field.
+	public static void Play()
+	{
+		GameHost.Start(Copy());
+		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null, 1800), GameHost.Screen());
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && CManager.Manager(CManager.EManagerID.MI_UNIT_MANAGER) != null
+			&& CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING, 1800), GameHost.Screen());
+	}
+
+	static string Copy()
+	{
+		if (s_strDir == null)
+			s_strDir = Make();
+		string strCopy = Path.Combine(Path.GetTempPath(), "battletests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(strCopy);
+		foreach (string strFile in Directory.GetFiles(s_strDir))
+			File.Copy(strFile, Path.Combine(strCopy, Path.GetFileName(strFile)));
+		return strCopy;
+	}
+
+	static string Make()
+	{
+		GameHost.Start(Path.Combine(Path.GetTempPath(), "battletests", "returned" + Guid.NewGuid().ToString("N")));
+		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null, 1800), GameHost.Screen());
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.FindActive("Btt_opening_skip") != null, 1800), GameHost.Screen());
+		GameHost.Run("click Btt_opening_skip");
+		for (int i = 1; i <= 3; ++i)
+		{
+			if (i == 3)
+				User.iTotalMaxStage = 1000;
+			// The return opens at stage 30.
+			Assert.True(Until(() => User.iNowMaxStage >= 30 && GameHost.FindActive("Btt_tears") != null, 9000), "stage " + User.iNowMaxStage);
+			GameHost.Run("click Btt_tears");
+			GameHost.Run("click Btt_return_return");
+			Assert.True(Until(() => User.iReturnCount == i, 300), GameHost.Screen());
+		}
+		GameHost.Run("quit");
+		return GameHost.RunDir;
 	}
 }
