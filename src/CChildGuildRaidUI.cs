@@ -1,9 +1,54 @@
 using UnityEngine;
 
-/// <summary>Guild raid panel: the raid team being edited.</summary>
+/// <summary>Guild raid panel (opened by the boss list's choice): the chosen boss, the raid team being edited, and the start of the fight.</summary>
 public class CChildGuildRaidUI : CChildUI
 {
+	const string strIndex = "_guildraid";
 	private cTeamInfo m_pTeamInfo = new cTeamInfo();
+
+	public void Start()
+	{
+		if (m_CUI.GetUI("popup_guild_raid_panel(Clone)" + strIndex) == null)
+		{
+			GameObject go = (GameObject)Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_guild_raid_panel"));
+			m_CUI.AddDynamicUI(go.transform, "Anchor", strIndex);
+			m_CUI.AddPopupUI(go.name, EChildID.guildRaid);
+		}
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_close", strIndex), m_CUI);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_close", strIndex), "RemovePopupUI");
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_play_guild_raid", strIndex), this);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_play_guild_raid", strIndex), "EH_btn_GoPlay");
+		stMapInfo sMapInfo = ((CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT)).GetMapInfo(CSingleton<CGlobalUI>.Instance.iSelectMap);
+		m_CUI.EditUILabelText(m_CUI.SbString("label_boss_name", strIndex), sMapInfo.iCodeName);
+		// A raid team not yet set is the team the player plays with.
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		if (pUserInfo.GetTeamCharacterCount(e_TeamType.guild_raid) == 0)
+			pUserInfo.GetTeam(e_TeamType.guild_raid).Copy(pUserInfo.GetTeam(e_TeamType.pve));
+		RecoverTeamInfo();
+	}
+
+	public override bool Escape()
+	{
+		return false;
+	}
+
+	/// <summary>Into the chosen boss's map with the raid team; the raid scene spawns the raid's players (friend type play), the player among them.</summary>
+	void EH_btn_GoPlay(object data)
+	{
+		int iMapIndex = CSingleton<CGlobalUI>.Instance.iSelectMap;
+		stMapInfo tMapInfo = ((CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT)).GetMapInfo(iMapIndex);
+		CUser pUser = CSingleton<CClient>.Instance.pUser;
+		if (tMapInfo.eType != stMapInfo.e_Type.guild_raid || pUser.pUserInfo.pGuild == null)
+			return;
+
+		pUser.eFriendType = CUser.e_FriendType.play;
+		CSingleton<CClient>.Instance.pGameMode.fStartTime = Time.time;
+		pUser.pUserInfo.SetLastSelectMap(tMapInfo);
+		CSingleton<CClient>.Instance.pGameMode.iSelectMap = iMapIndex;
+		CSingleton<CGlobalUI>.Instance.dicHuntMonster.Clear();
+		CSingleton<CGlobalUI>.Instance.SetMainUI(m_CUI);
+		m_CUI.requestNetworkStateLoadScene();
+	}
 
 	/// <summary>Redraws the raid lists.</summary>
 	public void ResetDisplay()

@@ -189,16 +189,22 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => State.EventState == CState.E_EVENT_STATES.ESTATE_RESULT || State.EventState == CState.E_EVENT_STATES.ESTATE_END_GAME, 120));
 	}
 
-	[Fact] // B13
-	public void TimeDungeon_TeamStandsOnItsRegenPointsAndSurvivingTheTimeWins()
+	[Fact] // B13: the time dungeon from the lobby's hell gate button (best stage 500) on its day (zone 6: Saturday on the servers' clock): its panel lists the gate; the team stands on the map's regen points and surviving the time wins
+	public void TimeDungeon_FromTheHellGateButton_TeamStandsOnItsRegenPointsAndSurvivingTheTimeWins()
 	{
-		Play();
-		GameHost.Frames(10);
-		// The hell gate's ready screen has put two hunters in the time team and starts map 6010.
+		DateTime dtNow = DateTime.Now;
+		StandInServers.TestClockShift = dtNow.Date.AddDays((6 - (int)dtNow.DayOfWeek + 7) % 7).AddHours(12) - dtNow;
+		ReturnedSave.Play();
+		Assert.True(Until(() => Shows("Btt_select_hellgate")), GameHost.Screen());
+		GameHost.Run("click Btt_select_hellgate");
+		Assert.True(Until(() => Shows("Btt_dungeon_hellgate0"), 60), GameHost.Screen());
+		GameHost.Run("click Btt_dungeon_hellgate0");
+		Assert.Equal(6010, CSingleton<CGlobalUI>.Instance.iSelectMap);
+		// The gate's ready screen (CChildChallengeReadyUI, which the first commit leaves without a panel) puts two hunters in the time team and starts.
 		cTeamInfo pTeam = User.GetTeam(e_TeamType.time);
 		pTeam.AddTeamCharacter(new cTeamCharacter(0, 0, 0));
 		pTeam.AddTeamCharacter(new cTeamCharacter(1, 1, 0));
-		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap = 6010;
+		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap;
 		CGamePlayUI.Instance.requestNetworkStateLoadScene();
 		PlayAgain();
 		CMapManager pMap = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER);
@@ -212,30 +218,33 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_result_ok_result"), 300), GameHost.Screen());
 	}
 
-	[Fact] // B13
-	public void GuildRaid_MatesFightUnderThePlayerAndTheTimeLimitEndsIt()
+	[Fact] // B13: the guild raid from the guild's boss list: the chosen boss's raid panel starts the fight; the raid's players (the player and a guild mate) fight, the mate under the player; the time limit ends it
+	public void GuildRaid_FromTheBossList_MatesFightUnderThePlayerAndTheTimeLimitEndsIt()
 	{
-		Play();
-		GameHost.Frames(10);
-		// The raid screen has put the player and a guild mate (each with a raid team) in the fight.
+		BattleTests.MakeGuild();
+		// A guild mate of the raid (a player with a raid team, of friend type play): nothing in the game marks the raid's other players yet.
 		CUserControl pUserControl = (CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
-		CSingleton<CClient>.Instance.pUser.eFriendType = CUser.e_FriendType.play;
-		User.GetTeam(e_TeamType.guild_raid).AddTeamCharacter(new cTeamCharacter(0, 0, 0));
 		CUser pMate = new CUser();
 		pMate.lUserSeq = 900002;
 		pMate.eFriendType = CUser.e_FriendType.play;
 		pUserControl.AddUser(pMate);
 		pMate.pUserInfo.NewCharacter(1);
 		pMate.pUserInfo.GetTeam(e_TeamType.guild_raid).AddTeamCharacter(new cTeamCharacter(0, 1, 0));
-		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap = 7010;
-		CGamePlayUI.Instance.requestNetworkStateLoadScene();
+		// The guild panel's raid button opens the boss list (CUI.EH_btn_GoGuildRaidBoss).
+		CGamePlayUI.Instance.EH_btn_GoGuildRaidBoss();
+		Assert.True(Until(() => Shows("Btt_select_boss0"), 60), GameHost.Screen());
+		GameHost.Frames(6);
+		GameHost.Run("click Btt_select_boss0");
+		Assert.True(Until(() => Shows("Btt_play_guild_raid_guildraid"), 60), GameHost.Screen());
+		GameHost.Run("click Btt_play_guild_raid_guildraid");
 		PlayAgain();
 		Assert.Equal("GuildRaid", GameHost.Scene);
+		Assert.Equal(7010, CSingleton<CClient>.Instance.pGameMode.iSelectMap);
 		CUnit pMateUnit = Assert.Single(Units.GetGuildRaidUnit());
 		Assert.Equal(pMate.lUserSeq, pMateUnit.lUserSeq);
 		Assert.Equal(CSingleton<CClient>.Instance.pUser.lUserSeq, pMateUnit.lParentUserSeq);
 		Vector3 v3Regen = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetMapRegen("10").v3Position;
-		Assert.Equal(v3Regen.x, pMateUnit.pMove.v3StartPosition.x, 1);
+		Assert.Equal(v3Regen.x, Units.GetUserUnit().pMove.v3StartPosition.x, 1);
 		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bLose, 900));
 	}
 

@@ -273,7 +273,7 @@ public class BattleTests : IDisposable
 	}
 
 	// The returned player (hunter rank 10: the guild opens at 3) makes a guild of their own in the lobby's guild panel.
-	static cGuild MakeGuild()
+	internal static cGuild MakeGuild()
 	{
 		ReturnedSave.Play();
 		GameHost.Run("click Btt_guild_set");
