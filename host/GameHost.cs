@@ -340,7 +340,7 @@ public static class GameHost
 
 	public static GameObject FindActive(string strName) => AllActive().FirstOrDefault(g => g.name == strName);
 
-	/// <summary>The scene and every active widget: labels with their text, sprites with their sprite, buttons.</summary>
+	/// <summary>The scene and every active widget: labels with their text, sprites with their sprite (and how full a bar is), buttons.</summary>
 	public static string Screen()
 	{
 		var sb = new StringBuilder("scene " + Scene + "\n");
@@ -351,7 +351,7 @@ public static class GameHost
 			if (label != null)
 				sb.Append("  " + go.name + " label \"" + label.text + "\"\n");
 			else if (sprite != null)
-				sb.Append("  " + go.name + " sprite " + sprite.spriteName + "\n");
+				sb.Append("  " + go.name + " sprite " + sprite.spriteName + (sprite.fillAmount < 1f ? " fill " + sprite.fillAmount.ToString("0.00") : string.Empty) + "\n");
 			else if (go.GetComponent<UIButton>() != null || go.GetComponent<UIButtonMessage>() != null)
 				sb.Append("  " + go.name + " button\n");
 		}
