@@ -30,11 +30,11 @@ public class CChildGuildUI : CChildUI
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_mark", strIndex), m_CUI);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_mark", strIndex), "EH_btn_select_guild_mark");
 		m_CUI.SetUIData(m_CUI.SbString("Btt_guild_mark", strIndex), true);
-		// The own guild's panels: its info, skills, war, co-op raid, raid and new raid.
+		// The own guild's panels: its info, skills, war, co-op raid, raid (its boss list, whose choice opens the raid panel) and new raid.
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_guild_info", strIndex), this);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_guild_info", strIndex), "EH_btn_guild_info");
 		string[] arrPanel = { "Btt_guild_skill", "EH_btn_GoGuildSkill", "Btt_guild_war", "EH_btn_GoGuildWar", "Btt_guild_coop", "EH_btn_GoGuildCoop",
-			"Btt_guild_raid", "EH_btn_GoGuildRaid", "Btt_guild_newraid", "EH_btn_GoGuildNewRaid" };
+			"Btt_guild_raid", "EH_btn_GoGuildRaidBoss", "Btt_guild_newraid", "EH_btn_GoGuildNewRaid" };
 		for (int i = 0; i < arrPanel.Length; i += 2)
 		{
 			m_CUI.EditButtonLinkScript(m_CUI.SbString(arrPanel[i], strIndex), m_CUI);

@@ -218,7 +218,7 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_result_ok_result"), 300), GameHost.Screen());
 	}
 
-	[Fact] // B13: the guild raid from the guild's boss list: the chosen boss's raid panel starts the fight; the raid's players (the player and a guild mate) fight, the mate under the player; the time limit ends it
+	[Fact] // B13: the guild raid from the guild panel's raid button (its boss list): the chosen boss's raid panel starts the fight; the raid's players (the player and a guild mate) fight, the mate under the player; the time limit ends it
 	public void GuildRaid_FromTheBossList_MatesFightUnderThePlayerAndTheTimeLimitEndsIt()
 	{
 		BattleTests.MakeGuild();
@@ -230,8 +230,7 @@ public class BattleModesTests : IDisposable
 		pUserControl.AddUser(pMate);
 		pMate.pUserInfo.NewCharacter(1);
 		pMate.pUserInfo.GetTeam(e_TeamType.guild_raid).AddTeamCharacter(new cTeamCharacter(0, 1, 0));
-		// The guild panel's raid button opens the boss list (CUI.EH_btn_GoGuildRaidBoss).
-		CGamePlayUI.Instance.EH_btn_GoGuildRaidBoss();
+		GameHost.Run("click Btt_guild_raid_guild");
 		Assert.True(Until(() => Shows("Btt_select_boss0"), 60), GameHost.Screen());
 		GameHost.Frames(6);
 		GameHost.Run("click Btt_select_boss0");
@@ -307,9 +306,8 @@ public class BattleModesTests : IDisposable
 		lock (Server.Lock)
 			if (Server.dicGuild.Count % 2 == 1) // guilds are paired by creation order: ours, then the rival's
 				Server.CreateGuild(Rival(3), "Filler", "00");
-		User.sHunterRank = 3;
-		pUI.EH_btn_GoGuild();
-		GameHost.Frames(3);
+		User.sHunterRank = 3;	// (a new account of its own: the rank the guild needs, as a save would give it)
+		GameHost.Run("click Btt_guild_set");
 		GameHost.Run("type input_guild_name_guild Warband");
 		GameHost.Run("click Btt_guild_create_guild");
 		Assert.True(Until(() => User.pGuild != null), GameHost.Screen());
@@ -324,7 +322,7 @@ public class BattleModesTests : IDisposable
 			pMine.dicWarTeam[0] = new[] { Seq, 0L, 0L, 0L, 0L };
 			pTheirs.dicWarTeam[0] = new[] { rival.lUserSeq, 0L, 0L, 0L, 0L };
 		}
-		pUI.EH_btn_GoGuildWar();
+		GameHost.Run("click Btt_guild_war_guild");
 		cFriend pFoe = null;
 		Assert.True(Until(() => (pFoe = User.pGuild.pGWar?.GetTeamGWar(User.pGuild.lGuildSeq, (byte)0).pEnemyTeamGWar?.pGuild?.GetFriend(rival.lUserSeq)) != null
 			&& pFoe.pWar.biTeamPower > 0, 600), GameHost.Screen());

@@ -291,14 +291,14 @@ public class BattleTests : IDisposable
 			&& State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
 	}
 
-	[Fact] // B13: the co-op raid from the guild's co-op panel in its war days: the boss keeps its HP but every hit counts; the time limit ends it.
+	[Fact] // B13: the co-op raid from the guild panel's co-op button in its war days: the boss keeps its HP but every hit counts; the time limit ends it.
 	public void GuildCoop_FromThePanel_BossKeepsItsHpHitsCountAndTimeEndsIt()
 	{
 		// A war day (Thursday noon of this week) on the servers' clock.
 		DateTime dtNow = DateTime.Now;
 		StandInServers.TestClockShift = dtNow.Date.AddDays(-(((int)dtNow.DayOfWeek + 6) % 7)).AddDays(3.5) - dtNow;
 		cGuild pGuild = MakeGuild();
-		CGamePlayUI.Instance.EH_btn_GoGuildCoop();
+		GameHost.Run("click Btt_guild_coop_guild");
 		Assert.True(Until(() => GameHost.FindActive("Btt_play_guild_coop_coop")?.GetComponent<UIButton>().isEnabled == true, 300), GameHost.Screen());
 		GameHost.Run("click Btt_play_guild_coop_coop");
 		LoadRaid("GamePlay");
@@ -319,14 +319,19 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => { lock (StandInServers.State.Lock) return guild.dicCoopDamage.TryGetValue(CSingleton<CClient>.Instance.pUser.lUserSeq, out long l) && l >= lDealt; }, 300));
 	}
 
-	[Fact] // B13: the new guild raid from its panels: the chosen boss comes at its full HP (new raid table) and the guild hears the raid is open; only hits on it count; at the time limit the team falls; the next entry brings the boss back with the HP it had left.
+	[Fact] // B13: the new guild raid from the guild panel's new raid button and its panels: the chosen boss comes at its full HP (new raid table) and the guild hears the raid is open; only hits on it count; at the time limit the team falls; the next entry brings the boss back with the HP it had left.
 	public void NewGuildRaid_BossKeepsItsRestHpOnlyBossHitsCountAndTimeEndsIt()
 	{
 		MakeGuild();
-		// The boss list -> its boss -> the raid panel -> play.
+		// The guild panel's new raid -> its boss list -> its boss -> the raid panel -> play.
 		CUnit Go()
 		{
-			CGamePlayUI.Instance.EH_btn_GoGuildNewRaidBoss();
+			if (GameHost.FindActive("Btt_guild_newraid_guild") == null)
+				GameHost.Run("click Btt_guild_set");
+			GameHost.Run("click Btt_guild_newraid_guild");
+			Assert.True(Until(() => GameHost.FindActive("Btt_boss_guild_newraid_guildnewraid") != null, 60), GameHost.Screen());
+			GameHost.Frames(6);
+			GameHost.Run("click Btt_boss_guild_newraid_guildnewraid");
 			Assert.True(Until(() => GameHost.FindActive("Btt_select_newraid_boss0") != null, 300), GameHost.Screen());
 			GameHost.Frames(6);
 			GameHost.Run("click Btt_select_newraid_boss0");
