@@ -30,6 +30,12 @@ public static class GameHost
 		{ "Editor", new[] { "CSoundEditorUI" } },
 	};
 
+	/// <summary>Scene name the code loads -> the scene that stands for it (the Ending's "main_ver2", a main scene not in src: the Loading scene, the game's way to its main map).</summary>
+	public static readonly Dictionary<string, string> SceneAlias = new Dictionary<string, string>
+	{
+		{ "main_ver2", "Loading" },
+	};
+
 	/// <summary>Scene name -> the scene's other objects: each type on its own root named after it.</summary>
 	public static readonly Dictionary<string, string[]> SceneObjects = new Dictionary<string, string[]>
 	{
@@ -72,7 +78,8 @@ public static class GameHost
 		Messages.Clear();
 		DataRoot = Path.Combine(AppContext.BaseDirectory, "data");
 		RunDir = Path.GetFullPath(strRunDir ?? Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? Path.Combine(Directory.GetCurrentDirectory(), "run"));
-		string strStreaming = Path.Combine(RunDir, "StreamingAssets");
+		// Where the Android player reads its tables: the files folder's Assets/StreamingAssets (ResourceSwitcher).
+		string strStreaming = Path.Combine(RunDir, "Assets", "StreamingAssets");
 		PackTables(Path.Combine(DataRoot, "StreamingAssets"), strStreaming);
 		EngineLoop.SetFolders(RunDir, strStreaming, DataRoot);
 		EngineLoop.SceneBuilder = BuildScene;
@@ -84,8 +91,18 @@ public static class GameHost
 			pServers.SelectServerOK(pServers.GetServerList()[0].iIndex);
 		}
 		catch (Exception e) { Say("no server list: " + e.Message); }
+		// Also the patch scene's part: a first scene other than the title finds the client ready, its controls' tables loaded.
+		if (strFirstScene != "Title")
+		{
+			CSingleton<CClient>.Instance.Init();
+			for (int i = 0; i < 300 && !CSingleton<CClient>.Instance.IsControlLoadComplete(); ++i)
+				Frames(1);
+		}
 		SceneManager.LoadScene(strFirstScene);
 		Frames(1);
+		// ... and hands the client the scene's UI, as every scene's Awake does (the Editor's does not).
+		if (strFirstScene != "Title")
+			CSingleton<CClient>.Instance.Init();
 	}
 
 	public static void Stop()
@@ -195,6 +212,7 @@ public static class GameHost
 	static void BuildScene(string strScene)
 	{
 		string strName = strScene.StartsWith("5_") ? strScene.Substring(2) : strScene;
+		strName = SceneAlias.TryGetValue(strName, out string strAlias) ? strAlias : strName;
 		GameObject goView = EngineLoop.BuildView("Scenes/" + strName);
 		string[] arrDriver;
 		if (!SceneTable.TryGetValue(strName, out arrDriver))
@@ -275,6 +293,28 @@ public static class GameHost
 				if (tok[0] != "press") go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 				if (tok[0] == "click") go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 				break;
+			case "drag":
+				// As NGUI's UICamera while a touch held on the widget moves: OnDrag with the move in pixels.
+				if (go == null)
+					return "no active " + (tok.Length > 1 ? tok[1] : "widget") + "\n";
+				string[] arrDelta = (tok.Length > 2 ? tok[2] : "0 0").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				go.SendMessage("OnDrag", new Vector2(float.Parse(arrDelta[0]), float.Parse(arrDelta[1])), SendMessageOptions.DontRequireReceiver);
+				break;
+			case "pad":
+				// A gamepad plugged in under that name; with no name, its slot empties (unplugged).
+				Input.joystickNames = new[] { strLine.Trim().Substring(3).Trim() };
+				break;
+			case "button":
+				// Gamepad button N pushed for a frame, then let go.
+				Input.SetKey("joystick button " + tok[1], true);
+				Frames(1);
+				Input.SetKey("joystick button " + tok[1], false);
+				break;
+			case "tilt":
+				// The gamepad's left stick held at X Y (-1..1; 0 0 lets it go back).
+				Input.SetAxis("X axis", float.Parse(tok[1]));
+				Input.SetAxis("Y axis", float.Parse(tok[2]));
+				break;
 			case "type":
 				UIInput input = go != null ? go.GetComponent<UIInput>() : null;
 				if (input == null)
@@ -293,10 +333,11 @@ public static class GameHost
 				strResult = Screen();
 				break;
 			case "quit":
-				EngineLoop.QuitRequested = true;
+				// As a phone ends the app: the game hears the pause and the quit (and saves), then the program ends.
+				EngineLoop.ApplicationQuit();
 				return string.Empty;
 			default:
-				return "commands: frames N, click NAME, press NAME, release NAME, type NAME TEXT, tap, ui, quit\n";
+				return "commands: frames N, click NAME, press NAME, release NAME, drag NAME DX DY, type NAME TEXT, tap, pad [NAME], button N, tilt X Y, ui, quit\n";
 		}
 		Frames(IdleFrames);
 		return strResult;
@@ -316,7 +357,7 @@ public static class GameHost
 
 	public static GameObject FindActive(string strName) => AllActive().FirstOrDefault(g => g.name == strName);
 
-	/// <summary>The scene and every active widget: labels with their text, sprites with their sprite, buttons.</summary>
+	/// <summary>The scene and every active widget: labels with their text, sprites with their sprite (and how full a bar is), toggles on or off, buttons; each playing sound with its clip.</summary>
 	public static string Screen()
 	{
 		var sb = new StringBuilder("scene " + Scene + "\n");
@@ -327,9 +368,14 @@ public static class GameHost
 			if (label != null)
 				sb.Append("  " + go.name + " label \"" + label.text + "\"\n");
 			else if (sprite != null)
-				sb.Append("  " + go.name + " sprite " + sprite.spriteName + "\n");
+				sb.Append("  " + go.name + " sprite " + sprite.spriteName + (sprite.fillAmount < 1f ? " fill " + sprite.fillAmount.ToString("0.00") : string.Empty) + "\n");
+			else if (go.GetComponent<UIToggle>() != null)
+				sb.Append("  " + go.name + " toggle " + (go.GetComponent<UIToggle>().value ? "on" : "off") + "\n");
 			else if (go.GetComponent<UIButton>() != null || go.GetComponent<UIButtonMessage>() != null)
 				sb.Append("  " + go.name + " button\n");
+			AudioSource audio = go.GetComponent<AudioSource>();
+			if (audio != null && audio.isPlaying)
+				sb.Append("  " + go.name + " plays " + (audio.clip == null ? "nothing" : audio.clip.name) + (audio.mute ? " (muted)" : "") + "\n");
 		}
 		return sb.ToString();
 	}

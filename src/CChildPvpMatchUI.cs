@@ -1,9 +1,9 @@
 using UnityEngine;
 
-/// <summary>PvP match panel: the player's arena state, tickets and opponent; the ready panel opens from it.</summary>
+/// <summary>PvP match panel (the lobby's arena button): the arena tickets and the way on to its ready screen.</summary>
 public class CChildPvpMatchUI : CChildUI
 {
-	const string strIndex = "_pvp";
+	const string strIndex = "_pvpmatch";
 
 	public void Start()
 	{
@@ -17,7 +17,6 @@ public class CChildPvpMatchUI : CChildUI
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_close", strIndex), "RemovePopupUI");
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_PvP_ready", strIndex), m_CUI);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_PvP_ready", strIndex), "EH_btn_GoPvpReady");
-		CSingletonMono<PvpRankManager>.newInstance.RequestPvpInfo(30005);
 		ResetDisplayTicket();
 	}
 
@@ -26,16 +25,11 @@ public class CChildPvpMatchUI : CChildUI
 		return false;
 	}
 
-	/// <summary>Redraws the arena state, the ticket counts and the opponent.</summary>
+	/// <summary>Redraws the ticket counts shown on the panel.</summary>
 	public void ResetDisplayTicket()
 	{
 		cPVPInfo pInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pPVPInfo;
-		CUser pEnemy = ((CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL)).GetUser(pInfo.lEnemySeq);
-		m_CUI.EditUILabelText(m_CUI.SbString("txt_pvp_point", strIndex), pInfo.iPoint.ToString());
-		m_CUI.EditUILabelText(m_CUI.SbString("txt_pvp_rank", strIndex), m_CUI.SbString(pInfo.iRank, "/", pInfo.iUserCount));
-		m_CUI.EditUILabelText(m_CUI.SbString("txt_pvp_win", strIndex), m_CUI.SbString(pInfo.iPvpWin, "/", pInfo.iPvpLose));
 		m_CUI.EditUILabelText(m_CUI.SbString("txt_pvp_ticket", strIndex), m_CUI.SbString(pInfo.iPvpCount, "/", pInfo.iPvpMaxCount));
-		m_CUI.EditUILabelText(m_CUI.SbString("txt_pvp_enemy", strIndex), pEnemy == null || pInfo.lEnemySeq == 0 ? string.Empty : pEnemy.pUserInfo.strName);
 	}
 
 	/// <summary>Drop sets with the higher index (the better reward) first.</summary>

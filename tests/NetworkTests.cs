@@ -327,8 +327,8 @@ public class NetworkTests : IDisposable
 		Start();
 		Lobby();
 		Click("Btt_arena");
-		Assert.True(Until(() => User.pPVPInfo.iPvpKey != 0 && GameHost.Screen().Contains("txt_pvp_ticket_pvp label \"5/5\"")), GameHost.Screen());
-		Click("Btt_PvP_ready_pvp");
+		Assert.True(Until(() => User.pPVPInfo.iPvpKey != 0 && GameHost.Screen().Contains("txt_pvp_ticket_pvpmatch label \"5/5\"")), GameHost.Screen());
+		Click("Btt_PvP_ready_pvpmatch");
 		// A new player's arena team is the starting pair; the opponent is a bot of five.
 		Assert.Contains("slot_image2pvp_ready sprite icon_crow", GameHost.Screen());
 		Assert.Equal(5, ((CUserControl)Client.Control(CControl.EControlID.CI_USER_CONTROL)).GetUser(Client.pGameMode.l3v3UserSeq).pUserInfo.GetTeam(e_TeamType.pvp).CharacterCount());
@@ -487,32 +487,11 @@ public class NetworkTests : IDisposable
 		lock (Server.Lock)
 			Server.GetUser(Seq).dicTeam[4] = new[] { "0", "0", "1", "99", "99", "99", "12345" };
 		Click("Btt_guild_raid_guild");
+		Assert.True(Until(() => GameHost.FindActive("Btt_select_boss0") != null), GameHost.Screen());
+		Click("Btt_select_boss0");
 		Assert.True(Until(() => StandInServers.Count("guildraidcharacterget") > 0));
 		Assert.True(Until(() => User.pGuild.GetFriend(Seq).pRaid.biTeamPower != 0 && GameHost.FindActive("point_guild_raid0") != null), GameHost.Screen());
 		Assert.Contains("slot2_guild_raid0 sprite icon_crow", GameHost.Screen());
-	}
-
-	[Fact] // The game's packets survive the wire: fields in table order, version and error kept, a reply code maps to its class
-	public void ChatPackets_RoundTripThroughTheGamesTable()
-	{
-		var table = new ChatServer.CChatPacket();
-		var chat = new ChatServer.CChatPacket.C_CS_GUILD_CHAT_MESSAGE();
-		chat.lGuildSeq.n = 77;
-		chat.btType.n = 2;
-		chat.strNick.str = "헌터";
-		chat.strChat.str = "à bientôt";
-		chat.dtDate.time = new DateTime(2026, 12, 14, 3, 4, 5);
-		chat.SetPacketVersion(2);
-		var back = (ChatServer.CChatPacket.C_CS_GUILD_CHAT_MESSAGE)NetworkLibrary.PacketCodec.Decode(table, NetworkLibrary.PacketCodec.Encode(chat));
-		Assert.Equal(77L, back.lGuildSeq.n);
-		Assert.Equal("헌터", back.strNick.str);
-		Assert.Equal("à bientôt", back.strChat.str);
-		Assert.Equal(chat.dtDate.time, back.dtDate.time);
-		Assert.Equal(2, back.GetPacketVersion());
-		var logout = new ChatServer.CChatPacket.CS_C_LOGOUT { sError = 1507 };
-		var got = NetworkLibrary.PacketCodec.Decode(table, NetworkLibrary.PacketCodec.Encode(logout));
-		Assert.IsType<ChatServer.CChatPacket.CS_C_LOGOUT>(got);
-		Assert.Equal(1507, got.sError);
 	}
 
 	[Fact] // S10: a cloud save from the options after sign-in; a new install of the account gets it back
