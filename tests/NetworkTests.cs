@@ -23,9 +23,9 @@ public class NetworkTests : IDisposable
 	});
 
 	// A fresh player at the title, logged in to the web server and to chat.
-	static void Start(string strDevice = null)
+	static void Start(string strDevice = null, string strDir = null)
 	{
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "nettests", Guid.NewGuid().ToString("N")));
+		GameHost.Start(strDir ?? Path.Combine(Path.GetTempPath(), "nettests", Guid.NewGuid().ToString("N")));
 		// A device of its own, so that each test is its own account on the shared servers.
 		CSingleton<CGlobalUI>.Instance.m_strDeviceID = strDevice ?? Guid.NewGuid().ToString("N");
 		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null && StandInServers.IsOnline(Seq)), GameHost.Screen());
@@ -346,6 +346,22 @@ public class NetworkTests : IDisposable
 		Assert.NotNull(units().GetUserUnit());
 		CUnit pBot = units().GetOtherUserUnit(Seq);
 		Assert.Equal(pBot.pPlayerInfo.biBotMaxHP, pBot.pPlayerInfo.biMaxHP);	// the bot fights with the stats it was built with
+	}
+
+	[Fact] // N12: a player attacked in the arena is offered a rematch at the lobby; declining answers it on the server
+	public void PvpRematch_OfferedAfterAnAttack_DeclineAnswersIt()
+	{
+		Start();
+		Lobby();	// the opening seen: the next start offers what the server holds
+		ServerState.User rival = Other("Rival");
+		lock (Server.Lock)
+			Server.GetUser(Seq).strOtherNickStart = rival.strNick;	// as Rival's pvpstart against this player left it
+		Start(CSingleton<CGlobalUI>.Instance.m_strDeviceID, GameHost.RunDir);
+		Lobby();
+
+		Assert.True(Until(() => GameHost.Screen().Contains("txt_popup_set_ok_no_contents9999 label \"A hunter attacked you in the arena. Fight back?\"")), GameHost.Screen());
+		Click("Btt_popup_set_ok_no_no9999");
+		Assert.True(Until(() => Server.GetUser(Seq).strOtherNickResult == "Rival"), GameHost.Screen());
 	}
 
 	[Fact] // N13: the chaos ranking lists the players by points; the match's tickets, one bought with ruby

@@ -268,8 +268,8 @@ public partial class HttpStandIn
 				reply.Row("strSection", "ITEMINFO", "iItemIndex", kv.Key, "iItemCount", kv.Value);
 			return reply;
 		};
-		// A fight's start spends a ticket and names its opponent; rematch 1 closes that fight (after it, or
-		// when it is fought again), for no ticket. A fight started and never closed is offered again at login.
+		// A fight's start spends a ticket and tells the opponent who attacked them (their user info offers a
+		// rematch until they answer it); rematch 1 answers the player's own offer, for no ticket.
 		m_dicCommand["pvpstart"] = f =>
 		{
 			ServerState.User user = U(f);
@@ -285,8 +285,8 @@ public partial class HttpStandIn
 				user.pvp.lCountDateKey = long.Parse(DateKey(TicketNow));
 			long lEnemy = L(f, "enemyseq");
 			ServerState.User enemy = m_state.GetUser(lEnemy);
-			user.strOtherNickStart = enemy == null ? lEnemy.ToString() : enemy.strNick;
-			user.strOtherNickResult = string.Empty;
+			if (enemy != null)
+				enemy.strOtherNickStart = string.IsNullOrEmpty(user.strNick) ? "player" + user.lUserSeq : user.strNick;
 			if (lEnemy > 0 && !user.pvp.lstFought.Contains(lEnemy))
 				user.pvp.lstFought.Add(lEnemy);
 			user.dicTeam[1] = new[] { S(f, "formation"), S(f, "slot1"), S(f, "slot2"), S(f, "slot3"), S(f, "slot4"), S(f, "slot5") };

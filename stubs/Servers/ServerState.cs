@@ -24,8 +24,8 @@ public class ServerState
 		public short sHunterRank;
 		public int iUseCash;
 		public int iDiamond;				// bought diamonds, spent by billing_diamond
-		public string strOtherNickStart = string.Empty;		// the opponent of the last arena fight started
-		public string strOtherNickResult = string.Empty;	// ... and of the last one closed (the same unless a fight was cut off)
+		public string strOtherNickStart = string.Empty;		// the last player who attacked this one in the arena
+		public string strOtherNickResult = string.Empty;	// ... whose rematch offer this one answered (the same once answered)
 		public int iCountryCount;
 		public int iGuildCreateCount;
 		public string strSave;				// cloud save (XML)
