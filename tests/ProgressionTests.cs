@@ -256,7 +256,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(("Hunter7", 1), Saved(() => (User.strName, User.iEmblem)));
 	}
 
-	[Fact] // M20: a hero taken out of the team is saved out of it
+	[Fact] // M20: a hero taken out of the team is saved out of it (to the buffer the team in play waits in) and the panel shows it so
 	public void Formation_SavedTeamHasTheHeroOut()
 	{
 		Lobby();
@@ -266,10 +266,11 @@ public class ProgressionTests : IDisposable
 		Click("Btt_Character1formationUI");
 		Assert.False(Shows("slot_image02formationUI"));
 		Click("Btt_save_formationformationUI");
-		// The team in play takes the change at its next round: the save goes to its buffer.
+		Assert.False(Shows("Btt_save_formationformationUI"));
 		Assert.False(User.GetTeam(e_TeamType.pveBuffer, true).CheckTeam(1));
 		Assert.True(User.GetTeam(e_TeamType.pveBuffer, true).CheckTeam(0));
-		Assert.False(Saved(() => User.GetTeam(e_TeamType.pveBuffer, true).CheckTeam(1)));
+		Click("Btt_formation_set");
+		Assert.True(Shows("slot_image01formationUI") && !Shows("slot_image02formationUI"));
 	}
 
 	// The dungeon list of zone 0 (open every day), from the lobby's dungeon button (shown after two returns).
