@@ -1,6 +1,6 @@
 using UnityEngine;
 
-/// <summary>Guild raid panel (opened by the boss list's choice): the chosen boss, the raid team being edited, and the start of the fight.</summary>
+/// <summary>Guild raid panel (opened by the boss list's choice): the chosen boss, the members' raid teams, the raid team being edited, and the start of the fight.</summary>
 public class CChildGuildRaidUI : CChildUI
 {
 	const string strIndex = "_guildraid";
@@ -25,6 +25,8 @@ public class CChildGuildRaidUI : CChildUI
 		if (pUserInfo.GetTeamCharacterCount(e_TeamType.guild_raid) == 0)
 			pUserInfo.GetTeam(e_TeamType.guild_raid).Copy(pUserInfo.GetTeam(e_TeamType.pve));
 		RecoverTeamInfo();
+		CSingletonMono<GuildManager>.newInstance.RequestRaidCharacter();
+		ResetDisplay();
 	}
 
 	public override bool Escape()
@@ -50,12 +52,28 @@ public class CChildGuildRaidUI : CChildUI
 		m_CUI.requestNetworkStateLoadScene();
 	}
 
-	/// <summary>Redraws the raid lists.</summary>
+	/// <summary>The members whose raid team is known, one cell each (CReuseCellUIGuildRaidElement), in SortByOrder.</summary>
 	public void ResetDisplay()
 	{
-		UIReuseGrid[] pGrids = GetComponentsInChildren<UIReuseGrid>(true);
-		for (int i = 0; i < pGrids.Length; i++)
-			pGrids[i].UpdateAllCellData();
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		if (pGuild == null)
+			return;
+		System.Collections.Generic.List<cFriend> lstFriend = pGuild.lstFriend.FindAll(f => !f.bGuildJoin && f.pRaid != null);
+		lstFriend.Sort(SortByOrder);
+		string strGrid = m_CUI.SbString("guild_raid_grid", strIndex);
+		int iCellCount = m_CUI.GetUIReuseGridCellCount(strGrid);
+		m_CUI.UIReuseGridClearItem(strGrid, false);
+		for (int i = 0; i < lstFriend.Count; i++)
+		{
+			m_CUI.UIReuseGridAddItem(strGrid, new CReuseCellData(i, lstFriend[i]), false);
+			if (i < iCellCount && m_CUI.GetUI(m_CUI.SbString("guild_raid_element(Clone)", i)) == null)
+			{
+				UIReuseScrollViewCell pCell = m_CUI.UIReuseGridGetScrollViewCell(strGrid, i);
+				m_CUI.AddDynamicUI(pCell, strGrid, i.ToString());
+				pCell.SetIndex(i.ToString());
+			}
+		}
+		m_CUI.UIReuseGridUpdateAllCellData(strGrid);
 	}
 
 	/// <summary>Takes the edited team back from the user's stored raid team.</summary>
