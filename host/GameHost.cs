@@ -357,7 +357,7 @@ public static class GameHost
 
 	public static GameObject FindActive(string strName) => AllActive().FirstOrDefault(g => g.name == strName);
 
-	/// <summary>The scene and every active widget: labels with their text, sprites with their sprite, toggles on or off, buttons; each playing sound with its clip.</summary>
+	/// <summary>The scene and every active widget: labels with their text, sprites with their sprite (and how full a bar is), toggles on or off, buttons; each playing sound with its clip.</summary>
 	public static string Screen()
 	{
 		var sb = new StringBuilder("scene " + Scene + "\n");
@@ -368,7 +368,7 @@ public static class GameHost
 			if (label != null)
 				sb.Append("  " + go.name + " label \"" + label.text + "\"\n");
 			else if (sprite != null)
-				sb.Append("  " + go.name + " sprite " + sprite.spriteName + "\n");
+				sb.Append("  " + go.name + " sprite " + sprite.spriteName + (sprite.fillAmount < 1f ? " fill " + sprite.fillAmount.ToString("0.00") : string.Empty) + "\n");
 			else if (go.GetComponent<UIToggle>() != null)
 				sb.Append("  " + go.name + " toggle " + (go.GetComponent<UIToggle>().value ? "on" : "off") + "\n");
 			else if (go.GetComponent<UIButton>() != null || go.GetComponent<UIButtonMessage>() != null)
