@@ -72,6 +72,9 @@ public class UIToggle : UIWidgetContainer
 	// Sets the state even when it is already the same, and reports it.
 	public bool valueForce { get { return mValue; } set { Set(value, false); } }
 
+	// A click turns the box over, as NGUI's does; the game's radio rows then clear the others.
+	void OnClick() { value = !value; }
+
 	void Set(bool state, bool onlyOnChange)
 	{
 		if (onlyOnChange && mValue == state) return;
