@@ -174,37 +174,20 @@ public class BattleModesTests : IDisposable
 
 	static CUnitManager Units => Manager<CUnitManager>(CManager.EManagerID.MI_UNIT_MANAGER);
 
-	// The arena's ready screen has matched an opponent (a user with a team, of friend type play)
-	// and starts the fight on the arena map (5010, type pvp), as PvpRankManager.ResponsePvpStart does.
-	static CUser StartArenaFight()
+	[Fact] // B12: the arena from the lobby's arena button (open from the third return): its panel, the ready screen, the fight against the matched opponent; the time limit decides by HP
+	public void Arena_FromTheArenaButton_EnemyTeamSpawnsAndTheTimeLimitDecidesByHp()
 	{
-		CUserControl pUserControl = (CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
-		CUser pEnemy = new CUser();
-		pEnemy.lUserSeq = 900001;
-		pEnemy.eFriendType = CUser.e_FriendType.play;
-		pEnemy.pUserInfo.strName = "Rival";
-		pUserControl.AddUser(pEnemy);
-		pEnemy.pUserInfo.NewCharacter(1);
-		pEnemy.pUserInfo.GetTeam(e_TeamType.pvp).AddTeamCharacter(new cTeamCharacter(0, 1, 0));
-		pEnemy.pUserInfo.GetTeam(e_TeamType.pvpBuffer).AddTeamCharacter(new cTeamCharacter(0, 1, 0));
-		User.GetTeam(e_TeamType.pvpBuffer).AddTeamCharacter(new cTeamCharacter(0, 0, 0));
-		CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq = pEnemy.lUserSeq;
-		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap = 5010;
-		CGamePlayUI.Instance.requestNetworkStateLoadScene();
+		ReturnedSave.Play();
+		Assert.True(Until(() => User.pPVPInfo.iPvpKey != 0 && Shows("Btt_arena")), GameHost.Screen());
+		GameHost.Run("click Btt_arena");
+		GameHost.Run("click Btt_PvP_ready_pvpmatch");
+		Assert.True(Until(() => Shows("Btt_PvP_startpvp_ready"), 60), GameHost.Screen());
+		GameHost.Run("click Btt_PvP_startpvp_ready");
 		PlayAgain();
-		return pEnemy;
-	}
-
-	[Fact] // B12
-	public void Arena_EnemyTeamSpawnsAndTheTimeLimitDecidesByHp()
-	{
-		Play();
-		GameHost.Frames(10);
-		CUser pEnemy = StartArenaFight();
+		Assert.Equal(stMapInfo.e_Type.pvp, Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).sMapInfo.eType);
 		CUnit pMine = Units.GetUserUnit();
 		CUnit pTheirs = Units.GetOtherUserUnit(CSingleton<CClient>.Instance.pUser.lUserSeq);
-		Assert.Equal(pEnemy.lUserSeq, pTheirs.lUserSeq);
-		Assert.Equal(1, pEnemy.pUserInfo.btPVPTeam);
+		Assert.Equal(CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq, pTheirs.lUserSeq);
 		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bEnd, 2400));
 		float fMine = CDefine.CalPercent(pMine.pUnitInfo.biMaxHP, pMine.pUnitInfo.biHP);
 		float fTheirs = CDefine.CalPercent(pTheirs.pUnitInfo.biMaxHP, pTheirs.pUnitInfo.biHP);
@@ -213,16 +196,22 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => State.EventState == CState.E_EVENT_STATES.ESTATE_RESULT || State.EventState == CState.E_EVENT_STATES.ESTATE_END_GAME, 120));
 	}
 
-	[Fact] // B13
-	public void TimeDungeon_TeamStandsOnItsRegenPointsAndSurvivingTheTimeWins()
+	[Fact] // B13: the time dungeon from the lobby's hell gate button (best stage 500) on its day (zone 6: Saturday on the servers' clock): its panel lists the gate; the team stands on the map's regen points and surviving the time wins
+	public void TimeDungeon_FromTheHellGateButton_TeamStandsOnItsRegenPointsAndSurvivingTheTimeWins()
 	{
-		Play();
-		GameHost.Frames(10);
-		// The hell gate's ready screen has put two hunters in the time team and starts map 6010.
+		DateTime dtNow = DateTime.Now;
+		StandInServers.TestClockShift = dtNow.Date.AddDays((6 - (int)dtNow.DayOfWeek + 7) % 7).AddHours(12) - dtNow;
+		ReturnedSave.Play();
+		Assert.True(Until(() => Shows("Btt_select_hellgate")), GameHost.Screen());
+		GameHost.Run("click Btt_select_hellgate");
+		Assert.True(Until(() => Shows("Btt_dungeon_hellgate0"), 60), GameHost.Screen());
+		GameHost.Run("click Btt_dungeon_hellgate0");
+		Assert.Equal(6010, CSingleton<CGlobalUI>.Instance.iSelectMap);
+		// The gate's ready screen (CChildChallengeReadyUI, which the first commit leaves without a panel) puts two hunters in the time team and starts.
 		cTeamInfo pTeam = User.GetTeam(e_TeamType.time);
 		pTeam.AddTeamCharacter(new cTeamCharacter(0, 0, 0));
 		pTeam.AddTeamCharacter(new cTeamCharacter(1, 1, 0));
-		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap = 6010;
+		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap;
 		CGamePlayUI.Instance.requestNetworkStateLoadScene();
 		PlayAgain();
 		CMapManager pMap = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER);
@@ -236,30 +225,32 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_result_ok_result"), 300), GameHost.Screen());
 	}
 
-	[Fact] // B13
-	public void GuildRaid_MatesFightUnderThePlayerAndTheTimeLimitEndsIt()
+	[Fact] // B13: the guild raid from the guild panel's raid button (its boss list): the chosen boss's raid panel starts the fight; the raid's players (the player and a guild mate) fight, the mate under the player; the time limit ends it
+	public void GuildRaid_FromTheBossList_MatesFightUnderThePlayerAndTheTimeLimitEndsIt()
 	{
-		Play();
-		GameHost.Frames(10);
-		// The raid screen has put the player and a guild mate (each with a raid team) in the fight.
+		BattleTests.MakeGuild();
+		// A guild mate of the raid (a player with a raid team, of friend type play): nothing in the game marks the raid's other players yet.
 		CUserControl pUserControl = (CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
-		CSingleton<CClient>.Instance.pUser.eFriendType = CUser.e_FriendType.play;
-		User.GetTeam(e_TeamType.guild_raid).AddTeamCharacter(new cTeamCharacter(0, 0, 0));
 		CUser pMate = new CUser();
 		pMate.lUserSeq = 900002;
 		pMate.eFriendType = CUser.e_FriendType.play;
 		pUserControl.AddUser(pMate);
 		pMate.pUserInfo.NewCharacter(1);
 		pMate.pUserInfo.GetTeam(e_TeamType.guild_raid).AddTeamCharacter(new cTeamCharacter(0, 1, 0));
-		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap = 7010;
-		CGamePlayUI.Instance.requestNetworkStateLoadScene();
+		GameHost.Run("click Btt_guild_raid_guild");
+		Assert.True(Until(() => Shows("Btt_select_boss0"), 60), GameHost.Screen());
+		GameHost.Frames(6);
+		GameHost.Run("click Btt_select_boss0");
+		Assert.True(Until(() => Shows("Btt_play_guild_raid_guildraid"), 60), GameHost.Screen());
+		GameHost.Run("click Btt_play_guild_raid_guildraid");
 		PlayAgain();
 		Assert.Equal("GuildRaid", GameHost.Scene);
+		Assert.Equal(7010, CSingleton<CClient>.Instance.pGameMode.iSelectMap);
 		CUnit pMateUnit = Assert.Single(Units.GetGuildRaidUnit());
 		Assert.Equal(pMate.lUserSeq, pMateUnit.lUserSeq);
 		Assert.Equal(CSingleton<CClient>.Instance.pUser.lUserSeq, pMateUnit.lParentUserSeq);
 		Vector3 v3Regen = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetMapRegen("10").v3Position;
-		Assert.Equal(v3Regen.x, pMateUnit.pMove.v3StartPosition.x, 1);
+		Assert.Equal(v3Regen.x, Units.GetUserUnit().pMove.v3StartPosition.x, 1);
 		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bLose, 900));
 	}
 
@@ -322,9 +313,8 @@ public class BattleModesTests : IDisposable
 		lock (Server.Lock)
 			if (Server.dicGuild.Count % 2 == 1) // guilds are paired by creation order: ours, then the rival's
 				Server.CreateGuild(Rival(3), "Filler", "00");
-		User.sHunterRank = 3;
-		pUI.EH_btn_GoGuild();
-		GameHost.Frames(3);
+		User.sHunterRank = 3;	// (a new account of its own: the rank the guild needs, as a save would give it)
+		GameHost.Run("click Btt_guild_set");
 		GameHost.Run("type input_guild_name_guild Warband");
 		GameHost.Run("click Btt_guild_create_guild");
 		Assert.True(Until(() => User.pGuild != null), GameHost.Screen());
@@ -339,7 +329,7 @@ public class BattleModesTests : IDisposable
 			pMine.dicWarTeam[0] = new[] { Seq, 0L, 0L, 0L, 0L };
 			pTheirs.dicWarTeam[0] = new[] { rival.lUserSeq, 0L, 0L, 0L, 0L };
 		}
-		pUI.EH_btn_GoGuildWar();
+		GameHost.Run("click Btt_guild_war_guild");
 		cFriend pFoe = null;
 		Assert.True(Until(() => (pFoe = User.pGuild.pGWar?.GetTeamGWar(User.pGuild.lGuildSeq, (byte)0).pEnemyTeamGWar?.pGuild?.GetFriend(rival.lUserSeq)) != null
 			&& pFoe.pWar.biTeamPower > 0, 600), GameHost.Screen());

@@ -60,7 +60,7 @@ public partial class HttpStandIn
 	{
 		Func<F, Reply> nothing = f => Result(0);
 		foreach (string strCmd in new[] { "oldspecial", "oldstarterpack", "userapp", "chaosreward", "pvpreward", "recordoffline", "userrecord",
-			"shopartifactrecord", "shopequiprecord", "setleader", "cloudsave" })
+			"shopartifactrecord", "shopequiprecord", "cloudsave" })
 			m_dicCommand[strCmd] = nothing;
 
 		// A hero's stats as the device uploads them for the arenas: the opponents' side reads them back.
@@ -84,7 +84,7 @@ public partial class HttpStandIn
 				"iEmblem", user.iEmblem, "iPrevEmblem", user.iEmblem, "iUseCash", user.iUseCash, "iCountryCount", user.iCountryCount,
 				"iGuildCreateCount", user.iGuildCreateCount, "iDiamond", user.iDiamond, "btFriendMax", 30, "btMaxTrainingExpand", 1, "bRestoreBlock", 0,
 				"bUserBlock", 0, "btItemSell", 0, "iPriceCash", 480, "iPriceUp", 60, "iPriceTicket", 50, "iAutoCloudTime", 30,
-				"strOtherNickStart", user.strOtherNickStart, "strOtherNickResult", user.strOtherNickResult, "iLeaderIndex", 99, "dtMagoReset", user.dtMagoReset);
+				"strOtherNickStart", user.strOtherNickStart, "strOtherNickResult", user.strOtherNickResult, "iLeaderIndex", user.iLeaderIndex, "dtMagoReset", user.dtMagoReset);
 		};
 		// Login log: the count of the account's logins, which the client sends back as "count".
 		m_dicCommand["logger"] = f => Result(1, "lLogger", ++U(f).iLoginCount);
@@ -143,6 +143,12 @@ public partial class HttpStandIn
 				return Result(0);
 			user.strNick = S(f, "nick");
 			return Result(1);
+		};
+		// The hero shown to others as the player's leader, read back at login.
+		m_dicCommand["setleader"] = f =>
+		{
+			U(f).iLeaderIndex = (int)L(f, "leader");
+			return Result(0);
 		};
 		m_dicCommand["setemblem"] = f =>
 		{
@@ -262,8 +268,8 @@ public partial class HttpStandIn
 				reply.Row("strSection", "ITEMINFO", "iItemIndex", kv.Key, "iItemCount", kv.Value);
 			return reply;
 		};
-		// A fight's start spends a ticket and names its opponent; rematch 1 closes that fight (after it, or
-		// when it is fought again), for no ticket. A fight started and never closed is offered again at login.
+		// A fight's start spends a ticket and tells the opponent who attacked them (their user info offers a
+		// rematch until they answer it); rematch 1 answers the player's own offer, for no ticket.
 		m_dicCommand["pvpstart"] = f =>
 		{
 			ServerState.User user = U(f);
@@ -279,8 +285,8 @@ public partial class HttpStandIn
 				user.pvp.lCountDateKey = long.Parse(DateKey(TicketNow));
 			long lEnemy = L(f, "enemyseq");
 			ServerState.User enemy = m_state.GetUser(lEnemy);
-			user.strOtherNickStart = enemy == null ? lEnemy.ToString() : enemy.strNick;
-			user.strOtherNickResult = string.Empty;
+			if (enemy != null)
+				enemy.strOtherNickStart = string.IsNullOrEmpty(user.strNick) ? "player" + user.lUserSeq : user.strNick;
 			if (lEnemy > 0 && !user.pvp.lstFought.Contains(lEnemy))
 				user.pvp.lstFought.Add(lEnemy);
 			user.dicTeam[1] = new[] { S(f, "formation"), S(f, "slot1"), S(f, "slot2"), S(f, "slot3"), S(f, "slot4"), S(f, "slot5") };
