@@ -88,6 +88,10 @@ public class EconomyTests : IDisposable
 		Click("Btt_shop_buy_item_item");
 		Assert.Contains("  Btt_buy_cash_ok", GameHost.Screen());   // the need-cash popup
 		Assert.Equal((100, 1), (User.GetCash(), User.GetItemCount(410003)));
+		foreach (string s in new[] { "Btt_need_cash_cancel", "Btt_close_shop_set", "Btt_skip", "Btt_popup_set_ok" })   // the popups and the shop closed
+			Click(GameHost.Screen().Split('\n').Select(l => l.Trim().Split(' ')[0]).First(n => n.StartsWith(s)));
+		Click("Btt_select_character");   // the character panel's hero slots: Lucy, Crow and now Freyja
+		Assert.Equal(3, GameHost.Screen().Split('\n').Count(l => l.Trim().StartsWith("Pet_slot(Clone)")));
 		Assert.Equal((100, 1, true), Saved(() => (User.GetCash(), User.GetItemCount(410003), User.CheckCharacter(2))));
 	}
 
