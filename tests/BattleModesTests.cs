@@ -302,7 +302,6 @@ public class BattleModesTests : IDisposable
 		StandInServers.TestClockShift = dtNow.Date.AddDays(-(((int)dtNow.DayOfWeek + 6) % 7)).AddDays(3.5) - dtNow;
 		Boot(true);
 		EnterField();
-		CUI pUI = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
 		lock (Server.Lock)
 			if (Server.dicGuild.Count % 2 == 1) // guilds are paired by creation order: ours, then the rival's
 				Server.CreateGuild(Rival(3), "Filler", "00");
@@ -326,9 +325,7 @@ public class BattleModesTests : IDisposable
 		cFriend pFoe = null;
 		Assert.True(Until(() => (pFoe = User.pGuild.pGWar?.GetTeamGWar(User.pGuild.lGuildSeq, (byte)0).pEnemyTeamGWar?.pGuild?.GetFriend(rival.lUserSeq)) != null
 			&& pFoe.pWar.biTeamPower > 0, 600), GameHost.Screen());
-		CSingletonMono<GuildManager>.newInstance.SetGuildWarEnemyFriend(pFoe);
-		pUI.EH_btn_GoGuildWarReady();
-		GameHost.Frames(6);
+		Assert.Empty(GameHost.Run("click guild_war_element(Clone)0"));	// the rival, the one member of their war team
 		Assert.Empty(GameHost.Run("click Btt_PvP_start_ready"));
 		PlayAgain();
 		Assert.Equal(stMapInfo.e_Type.guild_war, Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).sMapInfo.eType);

@@ -479,13 +479,13 @@ namespace ChatServer
 			pC2S.eArenaRank.n						= (byte)pFriend.pWar.eArenaRank;
 			pC2S.eTeamFormation.n					= (byte)pFriend.pWar.eTeamFormation;
 
-			// Always sends five character slots, indices 0 to 4, whatever GetCharacter returns for
-			// each one.
-			pC2S.packPVPChar1.Copy(pFriend.pWar.GetCharacter(0));
-			pC2S.packPVPChar2.Copy(pFriend.pWar.GetCharacter(1));
-			pC2S.packPVPChar3.Copy(pFriend.pWar.GetCharacter(2));
-			pC2S.packPVPChar4.Copy(pFriend.pWar.GetCharacter(3));
-			pC2S.packPVPChar5.Copy(pFriend.pWar.GetCharacter(4));
+			// Always sends the five slots 0 to 4, looked up by slot (the byte overload; an int
+			// would look a character up by its index).
+			pC2S.packPVPChar1.Copy(pFriend.pWar.GetCharacter((byte)0));
+			pC2S.packPVPChar2.Copy(pFriend.pWar.GetCharacter((byte)1));
+			pC2S.packPVPChar3.Copy(pFriend.pWar.GetCharacter((byte)2));
+			pC2S.packPVPChar4.Copy(pFriend.pWar.GetCharacter((byte)3));
+			pC2S.packPVPChar5.Copy(pFriend.pWar.GetCharacter((byte)4));
 
 			// Team power is sent as decimal text, so values larger than a 64-bit field can still
 			// be carried.
