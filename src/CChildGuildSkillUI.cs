@@ -1,9 +1,10 @@
 using UnityEngine;
 
-/// <summary>Guild skill popup: the guild's skill levels and experience, fetched on opening.</summary>
+/// <summary>Guild skill popup: one cell per guild skill (CReuseCellUIGuildSkillElement), fetched on opening.</summary>
 public class CChildGuildSkillUI : CChildUI
 {
-	const string strIndex = "_guildskill";
+	const string strIndex = "_skill";	// as CUI.RemoveChildUI reads its scroll view
+	const int DONATE_CASH = 50;	// a day's contribution, the cash the lobby's guild badge asks for (CGamePlayUI.2)
 
 	public void Start()
 	{
@@ -29,19 +30,49 @@ public class CChildGuildSkillUI : CChildUI
 		return false;
 	}
 
-	/// <summary>One line per guild skill: its level and experience.</summary>
+	/// <summary>The guild's points, and a cell per skill of the skill table.</summary>
 	public void ResetDisplay()
 	{
 		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
 		if (pGuild == null || pGuild.pGSkill == null)
 			return;
-		string strList = string.Empty;
-		for (int i = 0; i < pGuild.pGSkill.lstSkill.Count; i++)
-		{
-			cGuild.cSkill pSkill = pGuild.pGSkill.lstSkill[i];
-			strList += m_CUI.SbString(pSkill.iIndex, " Lv.", pSkill.iLevel, " ", pSkill.iExperience, "\n");
-		}
-		m_CUI.EditUILabelText(m_CUI.SbString("txt_guild_skill_list", strIndex), strList);
 		m_CUI.EditUILabelText(m_CUI.SbString("txt_guild_point", strIndex), pGuild.iPoint.ToString());
+		string strGrid = m_CUI.SbString("select_guild_skill_grid", strIndex);
+		int iCellCount = m_CUI.GetUIReuseGridCellCount(strGrid);
+		m_CUI.UIReuseGridClearItem(strGrid, false);
+		CSkillControl pSkillControl = (CSkillControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SKILL_CONTROL);
+		for (int i = 0; i < pSkillControl.lstGuildSkillInfo.Count; i++)
+		{
+			m_CUI.UIReuseGridAddItem(strGrid, new CReuseCellData(i, pSkillControl.lstGuildSkillInfo[i], null, null), false);
+			if (i < iCellCount && m_CUI.GetUI(m_CUI.SbString("guild_skill_element(Clone)", i)) == null)
+			{
+				UIReuseScrollViewCell pCell = m_CUI.UIReuseGridGetScrollViewCell(strGrid, i);
+				m_CUI.AddDynamicUI(pCell, strGrid, i.ToString());
+				pCell.SetIndex(i.ToString());
+			}
+		}
+		m_CUI.UIReuseGridUpdateAllCellData(strGrid);
+	}
+
+	/// <summary>The day's contribution to the cell's skill, for DONATE_CASH cash.</summary>
+	void EH_btn_SelectGuildSkill(object data)
+	{
+		cGuildSkillInfo pInfo = m_CUI.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnClick) as cGuildSkillInfo;
+		if (pInfo == null || CSingleton<CClient>.Instance.pUser.pUserInfo.GetCash() < DONATE_CASH)
+			return;
+		CSingletonMono<GuildManager>.newInstance.RequestGuildSkillDonate(pInfo.iIndex);
+	}
+
+	/// <summary>The cell's skill turned on now: a master's or sub-master's the guild's while that buff is free, else the member's own.</summary>
+	void EH_btn_ActiveGuildSkill(object data)
+	{
+		cGuildSkillInfo pInfo = m_CUI.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnClick) as cGuildSkillInfo;
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		if (pInfo == null || pUserInfo.pGuild == null)
+			return;
+		cFriend pMe = pUserInfo.pGuild.GetFriend(CSingleton<CClient>.Instance.pUser.lUserSeq);
+		bool bMaster = pMe != null && (pMe.eGuildGrade == cFriend.e_GuildGrade.master || pMe.eGuildGrade == cFriend.e_GuildGrade.subMaster);
+		bool bGuildFree = pUserInfo.GetBoostLiveItem((stLiveItem.e_LiveType)(pInfo.iIndex + 100), false) == null;
+		CSingletonMono<GuildManager>.newInstance.RequestGuildSkillActive(pInfo.iIndex, bMaster && bGuildFree ? 1 : 0);
 	}
 }

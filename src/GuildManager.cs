@@ -769,10 +769,81 @@ public partial class GuildManager : MonoBehaviour
 		return m_lstSendGuildSkillReserve.Exists(r => r.iIndex == iIndex && r.dtTime == dtTime);
 	}
 
-	/// <summary>Activation of a reserved guild skill: the guild's live buff item is refreshed from the reply.</summary>
+	/// <summary>A learned skill's buff turned on now from the skill panel: iType 1 the guild's buff, 0 the member's own.</summary>
+	public void RequestGuildSkillActive(int iIndex, int iType)
+	{
+		WWWForm form = NewGuildForm("guildskillactive");
+		form.AddField("index", iIndex);
+		form.AddField("type", iType);
+		form.AddField("time", CSingletonMono<CWebManager>.newInstance.GetRealServerTime().ToString("yyyy-MM-dd HH:mm:ss"));
+		form.AddField("seq", "0");
+		PostGuild(form, ResponseGuildSkillActive, 800101);
+	}
+
+	/// <summary>Activation of a guild skill (reserved or from the panel): the buff (index + 100 the guild's, + 50 the member's)
+	/// runs from its time for the buff-time skill's minutes, at the skill's level.</summary>
 	void ResponseGuildSkillActive(string data)
 	{
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		SimpleJSON.JSONNode node = SimpleJSON.JSON.Parse(data);
+		for (int i = 0; i < node.Count; i++)
+		{
+			for (int j = 0; j < node[i].Count; j++)
+			{
+				if (pGuild == null || pGuild.pGSkill == null || node[i][j]["iResultCode"] != "1")
+					continue;
+				int iIndex = int.Parse((string)node[i][j]["iIndex"]);
+				cGuild.cSkill pSkill = pGuild.pGSkill.GetGuildSkill(iIndex);
+				cGuild.cSkill pTime = pGuild.pGSkill.GetGuildSkill(cGuildSkillInfo.e_Type.skill_buff_time);
+				CSkillControl pSkillControl = (CSkillControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SKILL_CONTROL);
+				int iMinute = pSkillControl.GetGuildSkillLevelInfo(cGuildSkillInfo.e_Type.skill_buff_time, pTime == null ? 0 : pTime.iLevel).iValue1;
+				DateTime dtTime = DateTime.Parse((string)node[i][j]["dtTime"]);
+				CSingleton<CClient>.Instance.pUser.pUserInfo.AddBoost((byte)(iIndex + (node[i][j]["btType"] == "1" ? 100 : 50)), pSkill == null ? 0 : pSkill.iLevel, dtTime,
+					dtTime.AddMinutes(iMinute), CSingletonMono<CWebManager>.newInstance.GetRealServerTime(), string.Empty, pSkillControl.GetGuildSkillInfo(iIndex).iCodeName);
+			}
+		}
 		RequestGuildSkillGet();
+	}
+
+	/// <summary>The day's contribution to a guild skill (cmd=guildskilldonate): the experience it gives raises the skill
+	/// as far as the contribution table's levels reach, and the guild hears it through the chat server.</summary>
+	public void RequestGuildSkillDonate(int iIndex)
+	{
+		WWWForm form = NewGuildForm("guildskilldonate");
+		form.AddField("index", iIndex);
+		PostGuild(form, ResponseGuildSkillDonate, 80011);
+		CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, m_CUI);
+	}
+
+	void ResponseGuildSkillDonate(string data)
+	{
+		m_CUI.EH_btn_popup_empty();
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		cGuild pGuild = pUserInfo.pGuild;
+		SimpleJSON.JSONNode node = SimpleJSON.JSON.Parse(data);
+		for (int i = 0; i < node.Count; i++)
+		{
+			for (int j = 0; j < node[i].Count; j++)
+			{
+				if (pGuild == null || pGuild.pGSkill == null || node[i][j]["iResultCode"] != "1")
+					continue;
+				int iIndex = int.Parse((string)node[i][j]["iIndex"]);
+				cGuild.cSkill pSkill = pGuild.pGSkill.GetGuildSkill(iIndex);
+				int iLevel = pSkill == null ? 0 : pSkill.iLevel;
+				int iExperience = (pSkill == null ? 0 : pSkill.iExperience) + int.Parse((string)node[i][j]["iExperience"]);
+				// The experience is the skill's total; the relic count skill (6) has its own table.
+				CSkillControl pSkillControl = (CSkillControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SKILL_CONTROL);
+				cGuildSkillInfo.e_Type eNeed = iIndex == 6 ? cGuildSkillInfo.e_Type.need_guildreliccontribute : cGuildSkillInfo.e_Type.need_contribute;
+				cGuildSkillLevelInfo pNext;
+				while ((pNext = pSkillControl.GetGuildSkillLevelInfo(eNeed, iLevel + 1)) != null && iExperience >= pNext.iValue1)
+					iLevel++;
+				pGuild.pGSkill.iUserDateKey = int.Parse((string)node[i][j]["iUserDateKey"]);
+				pUserInfo.iUseCash = int.Parse((string)node[i][j]["iUseCash"]);
+				pUserInfo.setGrowupEventResult("guildskilldonate", 1);
+				CSingleton<CGlobalUI>.Instance.SetMainUI(m_CUI);
+				GetChatClient().SendC_CS_GUILD_SKILL_CONTRIBUTE(iIndex, iLevel, iExperience, pGuild.iLevel);
+			}
+		}
 	}
 
 	public bool ExistSaveGWarMastery()

@@ -417,15 +417,36 @@ public class NetworkTests : IDisposable
 		Assert.Contains("guild_mark_guildinfo sprite guild_mark_07", GameHost.Screen());
 	}
 
-	[Fact] // N8: the guild's skills from its panel, and its day's reservations with the guild's info
-	public void GuildSkills_GetAndReservations()
+	[Fact] // N8: from the guild's skill button: a day's contribution raises a skill, which is turned on and reserved; then the contribution and spirit rankings
+	public void GuildSkills_ContributeActivateReserveRankings()
 	{
 		Start();
 		Lobby();
-		CreateGuild("Crows");
-		Assert.True(Until(() => StandInServers.Count("guildskillreserveget") > 0));
+		cGuild pGuild = CreateGuild("Crows");
+		lock (Server.Lock)
+			Server.GetGuild(pGuild.lGuildSeq).dicSkill[1] = new[] { 0, 950 };	// 50 short of level 1
+		User.AddCash(1000 - User.GetCash());
 		Click("Btt_guild_skill_guild");
-		Assert.True(Until(() => User.pGuild.pGSkill != null && GameHost.FindActive("txt_guild_point_guildskill") != null), GameHost.Screen());
+		Assert.True(Until(() => User.pGuild.pGSkill != null && GameHost.FindActive("Btt_guild_skill_select0") != null), GameHost.Screen());
+		Click("Btt_guild_skill_select0");
+		Assert.True(Until(() => Server.GetGuild(pGuild.lGuildSeq).dicSkill[1][0] == 1 && GameHost.FindActive("Btt_guild_skill_active0") != null), GameHost.Screen());
+		Assert.Equal(950, User.GetCash());
+		Assert.Equal(Server.GetUser(Seq).iUseCash, User.iUseCash);
+		// The leader turns on the guild's buff; the skill can now be reserved.
+		Click("Btt_guild_skill_active0");
+		Assert.True(Until(() => User.GetBoostLiveItem(stLiveItem.e_LiveType.guild_skill_normal, false) != null), GameHost.Screen());
+		Click("Btt_guild_skill_reserve_skill");
+		Click("btt_guild_skill_reserve_add_reserve");
+		Click("btt_guild_skill_reserve_ok_setting");
+		Assert.True(Until(() => Server.GetGuild(pGuild.lGuildSeq).lstReserve.Count == 1), GameHost.Screen());
+		Assert.Equal("1", Server.GetGuild(pGuild.lGuildSeq).lstReserve[0].values[0]);
+		Click("Btt_close_reserve");
+		Click("Btt_guild_skill_help0");
+		Click("tab_guild_skill_contribute_help");
+		Assert.True(Until(() => Cell("txt_guild_skill_contribute_no", "50") >= 0), GameHost.Screen());
+		int iSpirit = StandInServers.Count("guildskillspiritget");
+		Click("tab_guild_skill_spirit_contribute");
+		Assert.True(Until(() => StandInServers.Count("guildskillspiritget") > iSpirit && GameHost.FindActive("Label_tab_guild_skill_level_empty_spirit") != null), GameHost.Screen());
 	}
 
 	[Fact] // N8, N5: a member's next start reads the guild back, and a reservation running now is activated once

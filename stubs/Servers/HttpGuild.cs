@@ -140,7 +140,7 @@ public partial class HttpStandIn
 		m_dicCommand["guildskillget"] = f =>
 		{
 			ServerState.Guild guild = G(f);
-			Reply reply = new Reply().Row("strSection", "DATE", "dtResetDate", DateTime.Now.Date.AddDays(1), "iDateKey", DateTime.Now.ToString("yyyyMMdd"), "iUserDateKey", DateTime.Now.ToString("yyyyMMdd"));
+			Reply reply = new Reply().Row("strSection", "DATE", "dtResetDate", DateTime.Now.Date.AddDays(1), "iDateKey", DateTime.Now.ToString("yyyyMMdd"), "iUserDateKey", U(f).iSkillDateKey);
 			if (guild != null)
 				foreach (KeyValuePair<int, int[]> kv in guild.dicSkill)
 					reply.Row("strSection", "GUILD_SKILL", "iIndex", kv.Key, "iLevel", kv.Value[0], "iExperience", kv.Value[1]);
@@ -180,7 +180,30 @@ public partial class HttpStandIn
 			int iRemoved = guild == null ? 0 : guild.lstReserve.RemoveAll(r => r.lSeq == lSeq);
 			return Result(iRemoved > 0 ? 1 : 0, "lSeq", lSeq);
 		};
-		m_dicCommand["guildskillactive"] = f => Result(G(f) == null ? 0 : 1);
+		// A learned skill's buff from the given time (type 1 the guild's, 0 the member's).
+		m_dicCommand["guildskillactive"] = f =>
+		{
+			ServerState.Guild guild = G(f);
+			int[] skill;
+			bool bOk = guild != null && guild.dicSkill.TryGetValue((int)L(f, "index"), out skill) && skill[0] > 0;
+			return Result(bOk ? 1 : 0, "iIndex", L(f, "index"), "btType", L(f, "type"), "dtTime", S(f, "time"));
+		};
+		// A member's contribution, once a day: 50 cash gives the skill 50 experience (the client raises the level and tells the guild by chat).
+		m_dicCommand["guildskilldonate"] = f =>
+		{
+			ServerState.User user = U(f);
+			ServerState.Guild guild = G(f);
+			int iToday = int.Parse(DateTime.Now.ToString("yyyyMMdd"));
+			if (guild == null || guild.Get(user.lUserSeq) == null || user.iSkillDateKey == iToday)
+				return Result(0, "iIndex", L(f, "index"), "iExperience", 0, "iUserDateKey", user.iSkillDateKey, "iUseCash", user.iUseCash);
+			user.iSkillDateKey = iToday;
+			user.iUseCash += 50;
+			string strKey = guild.lGuildSeq + ":" + L(f, "index") + ":" + user.lUserSeq;
+			long lCount;
+			m_state.dicDonate.TryGetValue(strKey, out lCount);
+			m_state.dicDonate[strKey] = lCount + 1;
+			return Result(1, "iIndex", L(f, "index"), "iExperience", 50, "iUserDateKey", iToday, "iUseCash", user.iUseCash);
+		};
 		m_dicCommand["guildskillcontributeget"] = f =>
 		{
 			ServerState.Guild guild = G(f);
@@ -194,7 +217,9 @@ public partial class HttpStandIn
 				if (!m_state.dicContribute.TryGetValue(guild.lGuildSeq + ":" + iIndex + ":" + m.lUserSeq, out lExp))
 					continue;
 				ServerState.User u = m_state.GetUser(m.lUserSeq);
-				reply.Row("strSection", "RANK", "lUserSeq", u.lUserSeq, "strNick", u.strNick, "iEmblem", u.iEmblem, "iCountTypeA", 0, "iCountTypeB", 0,
+				long lCount;
+				m_state.dicDonate.TryGetValue(guild.lGuildSeq + ":" + iIndex + ":" + m.lUserSeq, out lCount);
+				reply.Row("strSection", "RANK", "lUserSeq", u.lUserSeq, "strNick", u.strNick, "iEmblem", u.iEmblem, "iCountTypeA", lCount, "iCountTypeB", 0,
 					"iCountTypeC", 0, "iExperience", lExp, "dtDate", DateTime.Now);
 			}
 			return reply;

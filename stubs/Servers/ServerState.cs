@@ -45,6 +45,7 @@ public class ServerState
 		public int iReportCount;
 		public int iLoginCount;
 		public DateTime dtMagoReset = DateTime.Now.Date;
+		public int iSkillDateKey;			// the day (yyyyMMdd) of the last guild skill contribution
 	}
 
 	public class Arena
@@ -279,6 +280,7 @@ public class ServerState
 
 	public readonly Dictionary<string, long> dicContribute = new Dictionary<string, long>();	// guild:index:user -> experience
 	public readonly Dictionary<string, long> dicSpirit = new Dictionary<string, long>();		// guild:weekday:user -> points
+	public readonly Dictionary<string, long> dicDonate = new Dictionary<string, long>();		// guild:index:user -> contributions made
 
 	/// <summary>Skill contribution through the chat server: the guild's skill and the member's share.</summary>
 	public void Contribute(long lGuildSeq, long lUserSeq, int iIndex, int iLevel, int iExperience, int iGuildLevel)
