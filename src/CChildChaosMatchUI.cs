@@ -20,6 +20,7 @@ public class CChildChaosMatchUI : CChildUI
 		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_PvP_start", strIndex), this);
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_PvP_start", strIndex), "EH_btn_GoPlay");
 		CSingletonMono<ChaosRankManager>.newInstance.RequestChaosInfo();
+		CSingletonMono<ChaosRankManager>.newInstance.Init();	// the ranking, which the manager hands back to ResetPvpRank
 		ResetDisplay();
 	}
 
@@ -43,9 +44,25 @@ public class CChildChaosMatchUI : CChildUI
 		m_CUI.EditUILabelText(m_CUI.SbString("txt_chaos_ticket", strIndex), m_CUI.SbString(pInfo.iPvpCount, "/", pInfo.iPvpMaxCount));
 	}
 
+	/// <summary>The ranking by rank, one CReuseCellUIChaosRankElement cell per ranker (redrawn as their details come).</summary>
 	public void ResetPvpRank()
 	{
 		ResetDisplay();
+		System.Collections.Generic.Dictionary<int, cPvpRank> dicRank = CSingletonMono<ChaosRankManager>.newInstance.GetPvpRank();
+		string strGrid = m_CUI.SbString("chaos_rank_grid", strIndex);
+		int iCellCount = m_CUI.GetUIReuseGridCellCount(strGrid);
+		m_CUI.UIReuseGridClearItem(strGrid, false);
+		for (int i = 0; dicRank.ContainsKey(i + 1); i++)
+		{
+			m_CUI.UIReuseGridAddItem(strGrid, new CReuseCellData(i, dicRank[i + 1], null, null), false);
+			if (i < iCellCount && m_CUI.GetUI(m_CUI.SbString("chaos_rank_element(Clone)", i)) == null)
+			{
+				UIReuseScrollViewCell pCell = m_CUI.UIReuseGridGetScrollViewCell(strGrid, i);
+				m_CUI.AddDynamicUI(pCell, strGrid, i.ToString());
+				pCell.SetIndex(i.ToString());
+			}
+		}
+		m_CUI.UIReuseGridUpdateAllCellData(strGrid);
 	}
 
 	public void ResetRewardUI()

@@ -364,26 +364,26 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => Server.GetUser(Seq).strOtherNickResult == "Rival"), GameHost.Screen());
 	}
 
-	[Fact] // N13: the chaos ranking lists the players by points; the match's tickets, one bought with ruby
+	[Fact] // N13: from the lobby's chaos button: the ranking lists the players by points; out of tickets, the start offers one for ruby
 	public void ChaosRank_RankingAndATicketForRuby()
 	{
 		Start();
 		ServerState.User top = Other("Top");
-		top.chaos.iPoint = 5000;
-		var pChaos = CSingletonMono<ChaosRankManager>.newInstance;
-		pChaos.Init();
-		Assert.True(Until(() => pChaos.GetPvpRank().Count >= 2));
-		Assert.Equal(top.lUserSeq, pChaos.GetPvpRank()[1].lUserSeq);
-		Assert.Equal(5000, pChaos.GetPvpRank()[1].iPoint);
 		lock (Server.Lock)
-			Server.GetUser(Seq).chaos.iCount = 2;
-		pChaos.RequestChaosInfo();
-		Assert.True(Until(() => User.pChaosInfo.iPvpCount == 2));
+		{
+			top.chaos.iPoint = 5000;
+			Server.GetUser(Seq).chaos.iCount = 0;
+		}
+		User.iTotalMaxStage = 1000;	// chaos opens at stage 1000
+		Lobby();
 		User.AddCash(1000 - User.GetCash());
-		Open<CChildChaosTicketUI>(CChildUI.EChildID.chaosTicket);
+		Click("Btt_chaos");
+		Assert.True(Until(() => Cell("name_chaos_ranker", "Top") == 0 && User.pChaosInfo.iPvpKey != 0), GameHost.Screen());
+		Assert.Contains("point_chaos_ranker0 label \"5,000\"", GameHost.Screen());
+		Click("Btt_PvP_start_chaos");
 		Click("Btt_charge_pvp_pvpCharge");
-		Assert.True(Until(() => User.pChaosInfo.iPvpCount == 3), GameHost.Screen());
-		Assert.Contains("energy_count_pvpCharge label \"3/5\"", GameHost.Screen());
+		Assert.True(Until(() => User.pChaosInfo.iPvpCount == 1), GameHost.Screen());
+		Assert.Contains("energy_count_pvpCharge label \"1/5\"", GameHost.Screen());
 		Assert.Equal(Server.GetUser(Seq).iUseCash, User.iUseCash);
 	}
 

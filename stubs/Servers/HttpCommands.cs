@@ -83,7 +83,7 @@ public partial class HttpStandIn
 			return new Reply().Row("iResultCode", 1).Row("strSection", "USER_INFO", "strNick", user.strNick, "strCountry", user.strCountry,
 				"iEmblem", user.iEmblem, "iPrevEmblem", user.iEmblem, "iUseCash", user.iUseCash, "iCountryCount", user.iCountryCount,
 				"iGuildCreateCount", user.iGuildCreateCount, "iDiamond", user.iDiamond, "btFriendMax", 30, "btMaxTrainingExpand", 1, "bRestoreBlock", 0,
-				"bUserBlock", 0, "btItemSell", 0, "iPriceCash", 480, "iPriceUp", 60, "iPriceTicket", 50, "iAutoCloudTime", 30,
+				"bUserBlock", 0, "btItemSell", m_state.btItemSell, "iPriceCash", 480, "iPriceUp", 60, "iPriceTicket", 50, "iAutoCloudTime", 30,
 				"strOtherNickStart", user.strOtherNickStart, "strOtherNickResult", user.strOtherNickResult, "iLeaderIndex", user.iLeaderIndex, "dtMagoReset", user.dtMagoReset);
 		};
 		// Login log: the count of the account's logins, which the client sends back as "count".
@@ -439,9 +439,12 @@ public partial class HttpStandIn
 				if (u == null)
 					continue;
 				reply.Row("strSection", "RANKER", "lUserSeq", u.lUserSeq, "strNick", u.strNick, "strCountry", u.strCountry, "iEmblem", u.iEmblem, "btArenaRank", 0);
-				string[] team = Team(u, 2) ?? new[] { "0", "99", "99", "99", "99", "99" };
-				reply.Row("strSection", "TEAM", "lUserSeq", u.lUserSeq, "btSlot1", team[1], "btSlot2", team[2], "btSlot3", team[3], "btSlot4", team[4], "btSlot5", team[5],
-					"btSlot6", "99", "btSlot7", "99", "btSlot8", "99", "btSlot9", "99", "btSlot10", "99");
+				// The chaos team (formation, slot1..10), each slot the player has not filled empty (99).
+				string[] team = Team(u, 2) ?? new string[0];
+				List<object> row = new List<object> { "strSection", "TEAM", "lUserSeq", u.lUserSeq, "btArenaRank", 0 };
+				for (int iSlot = 1; iSlot <= 10; iSlot++)
+					row.AddRange(new object[] { "btSlot" + iSlot, iSlot < team.Length ? team[iSlot] : "99" });
+				reply.Row(row.ToArray());
 			}
 			return reply.Count > 0 ? reply : Result(0);
 		};

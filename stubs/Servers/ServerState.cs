@@ -280,6 +280,7 @@ public class ServerState
 
 	public readonly Dictionary<string, long> dicContribute = new Dictionary<string, long>();	// guild:index:user -> experience
 	public readonly Dictionary<string, long> dicSpirit = new Dictionary<string, long>();		// guild:weekday:user -> points
+	public byte btItemSell = 1;		// items on sale (the chaos tickets, shop items 20012 and 20017), as userinfo tells the client
 	public readonly Dictionary<string, long> dicDonate = new Dictionary<string, long>();		// guild:index:user -> contributions made
 
 	/// <summary>Skill contribution through the chat server: the guild's skill and the member's share.</summary>
