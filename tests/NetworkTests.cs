@@ -364,26 +364,26 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => Server.GetUser(Seq).strOtherNickResult == "Rival"), GameHost.Screen());
 	}
 
-	[Fact] // N13: the chaos ranking lists the players by points; the match's tickets, one bought with ruby
+	[Fact] // N13: from the lobby's chaos button: the ranking lists the players by points; out of tickets, the start offers one for ruby
 	public void ChaosRank_RankingAndATicketForRuby()
 	{
 		Start();
 		ServerState.User top = Other("Top");
-		top.chaos.iPoint = 5000;
-		var pChaos = CSingletonMono<ChaosRankManager>.newInstance;
-		pChaos.Init();
-		Assert.True(Until(() => pChaos.GetPvpRank().Count >= 2));
-		Assert.Equal(top.lUserSeq, pChaos.GetPvpRank()[1].lUserSeq);
-		Assert.Equal(5000, pChaos.GetPvpRank()[1].iPoint);
 		lock (Server.Lock)
-			Server.GetUser(Seq).chaos.iCount = 2;
-		pChaos.RequestChaosInfo();
-		Assert.True(Until(() => User.pChaosInfo.iPvpCount == 2));
+		{
+			top.chaos.iPoint = 5000;
+			Server.GetUser(Seq).chaos.iCount = 0;
+		}
+		User.iTotalMaxStage = 1000;	// chaos opens at stage 1000
+		Lobby();
 		User.AddCash(1000 - User.GetCash());
-		Open<CChildChaosTicketUI>(CChildUI.EChildID.chaosTicket);
+		Click("Btt_chaos");
+		Assert.True(Until(() => Cell("name_chaos_ranker", "Top") == 0 && User.pChaosInfo.iPvpKey != 0), GameHost.Screen());
+		Assert.Contains("point_chaos_ranker0 label \"5,000\"", GameHost.Screen());
+		Click("Btt_PvP_start_chaos");
 		Click("Btt_charge_pvp_pvpCharge");
-		Assert.True(Until(() => User.pChaosInfo.iPvpCount == 3), GameHost.Screen());
-		Assert.Contains("energy_count_pvpCharge label \"3/5\"", GameHost.Screen());
+		Assert.True(Until(() => User.pChaosInfo.iPvpCount == 1), GameHost.Screen());
+		Assert.Contains("energy_count_pvpCharge label \"1/5\"", GameHost.Screen());
 		Assert.Equal(Server.GetUser(Seq).iUseCash, User.iUseCash);
 	}
 
@@ -417,15 +417,36 @@ public class NetworkTests : IDisposable
 		Assert.Contains("guild_mark_guildinfo sprite guild_mark_07", GameHost.Screen());
 	}
 
-	[Fact] // N8: the guild's skills from its panel, and its day's reservations with the guild's info
-	public void GuildSkills_GetAndReservations()
+	[Fact] // N8: from the guild's skill button: a day's contribution raises a skill, which is turned on and reserved; then the contribution and spirit rankings
+	public void GuildSkills_ContributeActivateReserveRankings()
 	{
 		Start();
 		Lobby();
-		CreateGuild("Crows");
-		Assert.True(Until(() => StandInServers.Count("guildskillreserveget") > 0));
+		cGuild pGuild = CreateGuild("Crows");
+		lock (Server.Lock)
+			Server.GetGuild(pGuild.lGuildSeq).dicSkill[1] = new[] { 0, 950 };	// 50 short of level 1
+		User.AddCash(1000 - User.GetCash());
 		Click("Btt_guild_skill_guild");
-		Assert.True(Until(() => User.pGuild.pGSkill != null && GameHost.FindActive("txt_guild_point_guildskill") != null), GameHost.Screen());
+		Assert.True(Until(() => User.pGuild.pGSkill != null && GameHost.FindActive("Btt_guild_skill_select0") != null), GameHost.Screen());
+		Click("Btt_guild_skill_select0");
+		Assert.True(Until(() => Server.GetGuild(pGuild.lGuildSeq).dicSkill[1][0] == 1 && GameHost.FindActive("Btt_guild_skill_active0") != null), GameHost.Screen());
+		Assert.Equal(950, User.GetCash());
+		Assert.Equal(Server.GetUser(Seq).iUseCash, User.iUseCash);
+		// The leader turns on the guild's buff; the skill can now be reserved.
+		Click("Btt_guild_skill_active0");
+		Assert.True(Until(() => User.GetBoostLiveItem(stLiveItem.e_LiveType.guild_skill_normal, false) != null), GameHost.Screen());
+		Click("Btt_guild_skill_reserve_skill");
+		Click("btt_guild_skill_reserve_add_reserve");
+		Click("btt_guild_skill_reserve_ok_setting");
+		Assert.True(Until(() => Server.GetGuild(pGuild.lGuildSeq).lstReserve.Count == 1), GameHost.Screen());
+		Assert.Equal("1", Server.GetGuild(pGuild.lGuildSeq).lstReserve[0].values[0]);
+		Click("Btt_close_reserve");
+		Click("Btt_guild_skill_help0");
+		Click("tab_guild_skill_contribute_help");
+		Assert.True(Until(() => Cell("txt_guild_skill_contribute_no", "50") >= 0), GameHost.Screen());
+		int iSpirit = StandInServers.Count("guildskillspiritget");
+		Click("tab_guild_skill_spirit_contribute");
+		Assert.True(Until(() => StandInServers.Count("guildskillspiritget") > iSpirit && GameHost.FindActive("Label_tab_guild_skill_level_empty_spirit") != null), GameHost.Screen());
 	}
 
 	[Fact] // N8, N5: a member's next start reads the guild back, and a reservation running now is activated once
