@@ -526,6 +526,20 @@ public class CMapManager : CManager
             }
         }
         ResetRound(fDelay);
+
+        // The line-up that the formation panel saved (CChildFormationUI.EH_btn_SaveFormation: the
+        // reserved team and its buffer) plays from the next stage: the field is entered again, so
+        // that CreateGame spawns it; the save holds it.
+        CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+        byte btPlayed = pUserInfo.btSelectPveTeam;
+        pUserInfo.btSelectPveTeam = pUserInfo.btReservPveTeam;
+        cTeamInfo pBuffer = pUserInfo.GetTeam(e_TeamType.pveBuffer);
+        if (pBuffer.CharacterCount() > 0 && !pUserInfo.GetTeam(e_TeamType.pve).Equal(pBuffer))
+            pUserInfo.GetTeam(e_TeamType.pve).Copy(pBuffer);
+        else if (btPlayed == pUserInfo.btSelectPveTeam)
+            return;
+        CSingleton<CFileControl>.Instance.SaveFile(false);
+        ((CUIManager)Manager(EManagerID.MI_UI_MANAGER)).pGamePlayUI.EH_btn_PlayGoMain();
     }
 
     void SetStage(int iStage)

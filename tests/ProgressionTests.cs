@@ -273,7 +273,8 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(("Hunter7", 1), Saved(() => (User.strName, User.iEmblem)));
 	}
 
-	[Fact] // M20: a hero taken out of the team is saved out of it (to the buffer the team in play waits in) and the panel shows it so
+	[Fact] // M20: a hero taken out of the team is saved out of it (to the buffer the team in play waits in), the panel shows it so,
+	       // the field plays without it from the next stage, and the save keeps it out
 	public void Formation_SavedTeamHasTheHeroOut()
 	{
 		Lobby();
@@ -288,7 +289,13 @@ public class ProgressionTests : IDisposable
 		Assert.True(User.GetTeam(e_TeamType.pveBuffer, true).CheckTeam(0));
 		Click("Btt_formation_set");
 		Assert.True(Shows("slot_image01formationUI") && !Shows("slot_image02formationUI"));
+		Assert.True(Until(() => Heroes() == "0", 3600), Heroes() + GameHost.Screen());
+		Assert.False(Saved(() => User.GetTeam(e_TeamType.pve, true).CheckTeam(1)));
 	}
+
+	// The heroes on the field, by character.
+	static string Heroes() => string.Join(",", ((CUnitManager)CManager.Manager(CManager.EManagerID.MI_UNIT_MANAGER))?.lstUnit
+		.Where(u => u != null && u.eUnitType == CUnit.e_UnitType.user).Select(u => u.pCharacter.iCharacterIndex) ?? new int[0]);
 
 	// The dungeon list of zone 0 (open every day), from the lobby's dungeon button (shown after two returns).
 	static CMapControl Dungeons()
