@@ -196,7 +196,7 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => State.EventState == CState.E_EVENT_STATES.ESTATE_RESULT || State.EventState == CState.E_EVENT_STATES.ESTATE_END_GAME, 120));
 	}
 
-	[Fact] // B13: the time dungeon from the lobby's hell gate button (best stage 500) on its day (zone 6: Saturday on the servers' clock): its panel lists the gate; the team stands on the map's regen points and surviving the time wins
+	[Fact] // B13: the time dungeon from the lobby's hell gate button (best stage 500) on its day (zone 6: Saturday on the servers' clock): its panel lists the gate, whose ready panel starts it; the team stands on the map's regen points and surviving the time wins
 	public void TimeDungeon_FromTheHellGateButton_TeamStandsOnItsRegenPointsAndSurvivingTheTimeWins()
 	{
 		DateTime dtNow = DateTime.Now;
@@ -206,14 +206,13 @@ public class BattleModesTests : IDisposable
 		GameHost.Run("click Btt_select_hellgate");
 		Assert.True(Until(() => Shows("Btt_dungeon_hellgate0"), 60), GameHost.Screen());
 		GameHost.Run("click Btt_dungeon_hellgate0");
+		// The gate's ready panel shows the gate (map 6010, its name's text); its start goes in with the time team (the player's team at first).
 		Assert.Equal(6010, CSingleton<CGlobalUI>.Instance.iSelectMap);
-		// The gate's ready screen (CChildChallengeReadyUI, which the first commit leaves without a panel) puts two hunters in the time team and starts.
-		cTeamInfo pTeam = User.GetTeam(e_TeamType.time);
-		pTeam.AddTeamCharacter(new cTeamCharacter(0, 0, 0));
-		pTeam.AddTeamCharacter(new cTeamCharacter(1, 1, 0));
-		CSingleton<CClient>.Instance.pGameMode.iSelectMap = CSingleton<CGlobalUI>.Instance.iSelectMap;
-		CGamePlayUI.Instance.requestNetworkStateLoadScene();
+		Assert.Equal("Dungeon 1", GameHost.FindActive("txt_map_name_challengeready").GetComponent<UILabel>().text);
+		GameHost.Run("click Btt_start_challengeready");
 		PlayAgain();
+		cTeamInfo pTeam = User.GetTeam(e_TeamType.time);
+		Assert.Equal(2, pTeam.CharacterCount());
 		CMapManager pMap = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER);
 		Assert.Equal(stMapInfo.e_Type.time, pMap.sMapInfo.eType);
 		for (byte i = 0; i < 2; ++i)
