@@ -15,13 +15,7 @@ public class BattleModesTests : IDisposable
 	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
 
 	// The once-a-session popups of the main field (the notice, the daily check-in, a new player's event rewards, the day's offer) are closed as a player would.
-	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () =>
-	{
-		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily", "Btt_close_total", "Btt_close_event_package_set_ads" })
-			if (Shows(strButton))
-				GameHost.Run("click " + strButton);
-		GameHost.Frames(1);
-	});
+	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () => Popups.FrameClosing());
 
 	// bOwnAccount: a device of its own, so a new account on the shared servers (logged in to chat too).
 	static void Boot(bool bOwnAccount = false)

@@ -21,13 +21,7 @@ public class BattleTests : IDisposable
 
 	// Steps frames until done; the once-a-session popups of the main field (the notice, the daily
 	// check-in, a new player's event rewards) are closed as a player would.
-	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () =>
-	{
-		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily", "Btt_close_total", "Btt_close_offline" })
-			if (GameHost.FindActive(strButton) != null)
-				GameHost.Run("click " + strButton);
-		GameHost.Frames(1);
-	});
+	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () => Popups.FrameClosing("Btt_close_offline"));
 
 	// Title -> Play -> skip the opening -> Loading -> the main field (map 1010), until it plays.
 	static void Play()
@@ -437,13 +431,7 @@ static class ReturnedSave
 	static string s_strDir;
 	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
 
-	static bool Until(Func<bool> done, int iFrames) => Wait.Until(done, iFrames, () =>
-	{
-		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily", "Btt_close_offline", "Btt_close_total", "Btt_close_event_package_set_ads" })
-			if (GameHost.FindActive(strButton) != null)
-				GameHost.Run("click " + strButton);
-		GameHost.Frames(1);
-	});
+	static bool Until(Func<bool> done, int iFrames) => Wait.Until(done, iFrames, () => Popups.FrameClosing("Btt_close_offline"));
 
 	// The returned player starts (Title -> Play) and plays on the main field.
 	public static void Play()

@@ -9,13 +9,7 @@ public class FixupsTests : IDisposable
 	readonly string m_strDir = Path.Combine(Path.GetTempPath(), "fixupstests", Guid.NewGuid().ToString("N"));
 
 	// Steps frames until done, closing the once-a-session popups of the lobby as a player would.
-	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () =>
-	{
-		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily" })
-			if (GameHost.FindActive(strButton) != null)
-				GameHost.Run("click " + strButton);
-		GameHost.Frames(1);
-	});
+	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () => Popups.FrameClosing());
 
 	public void Dispose()
 	{

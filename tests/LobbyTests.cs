@@ -9,13 +9,7 @@ public class LobbyTests : IDisposable
 	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
 	static string Label(string strName) => GameHost.FindActive(strName)?.GetComponent<UILabel>().text;
 	// The once-a-session popups of the main field (the notice, the daily check-in, a new player's event rewards) are closed as a player would.
-	static bool Until(Func<bool> done, int iFrames = 900) => Wait.Until(done, iFrames, () =>
-	{
-		foreach (string strButton in new[] { "Btt_attention_ok", "Btt_close_daily", "Btt_close_total" })
-			if (Shows(strButton))
-				GameHost.Run("click " + strButton);
-		GameHost.Frames(1);
-	});
+	static bool Until(Func<bool> done, int iFrames = 900) => Wait.Until(done, iFrames, () => Popups.FrameClosing());
 
 	public void Dispose()
 	{

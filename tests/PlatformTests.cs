@@ -40,18 +40,7 @@ public class PlatformTests : IDisposable
 		Assert.True(Until(() => GameHost.FindActive("Btt_opening_skip") != null), GameHost.Screen());
 		Click("Btt_opening_skip");
 		Assert.True(Until(() => GameHost.Scene == "GamePlay" && CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING, 3000), GameHost.Screen());
-		// The day's first popups (the notice, the check-in and its reward's effect, a new player's
-		// event rewards, the day's offer), closed as a player would.
-		// The check-in is closed once its reward's effect (a second after it opens) has shown.
-		bool bEffect = false;
-		Assert.True(Wait.Until(() => CSingleton<CGlobalUI>.Instance.bPackageAdsToday && GameHost.FindActive("Btt_close_event_package_set_ads") == null, 3000, () =>
-		{
-			bEffect |= GameHost.FindActive("Btt_skip_core_mix") != null;
-			foreach (string strButton in new[] { "Btt_attention_ok", "Btt_skip_core_mix", bEffect ? "Btt_close_daily" : "-", "Btt_close_total", "Btt_close_event_package_set_ads" })
-				if (GameHost.FindActive(strButton) != null)
-					GameHost.Run("click " + strButton);
-			GameHost.Frames(1);
-		}), GameHost.Screen());
+		Popups.CloseAll();   // the day's first popups
 	}
 
 	static void Click(string strName)

@@ -27,23 +27,8 @@ public class ProgressionTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_opening_skip"), 3000), GameHost.Screen());
 		GameHost.Run("click Btt_opening_skip");
 		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Shows("Btt_tears"), 3000), GameHost.Screen());
-		ClosePopups();
+		Popups.CloseAll();
 		GameHost.Frames(60);   // the lobby's first round starts
-	}
-
-	// The day's first popups (the notice, the check-in and its reward's effect, a new player's event
-	// rewards, the day's offer), closed as a player would.
-	static void ClosePopups()
-	{
-		bool bEffect = false;   // the check-in is closed once its reward's effect (a second after it opens) has shown
-		Assert.True(Wait.Until(() => CSingleton<CGlobalUI>.Instance.bPackageAdsToday && !Shows("Btt_close_event_package_set_ads"), 3000, () =>
-		{
-			bEffect |= Shows("Btt_skip_core_mix");
-			foreach (string strButton in new[] { "Btt_attention_ok", "Btt_skip_core_mix", bEffect ? "Btt_close_daily" : "-", "Btt_close_total", "Btt_close_event_package_set_ads" })
-				if (Shows(strButton))
-					GameHost.Run("click " + strButton);
-			GameHost.Frames(1);
-		}), GameHost.Screen());
 	}
 
 	static void Title()
@@ -59,7 +44,7 @@ public class ProgressionTests : IDisposable
 		Title();
 		GameHost.Run("click Btt_play");
 		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Shows("Btt_tears"), 3000), GameHost.Screen());
-		ClosePopups();
+		Popups.CloseAll();
 		GameHost.Frames(60);   // the lobby's first round starts
 	}
 
