@@ -172,6 +172,7 @@ public class CChildTrainingUI : CChildUI
 		pUserInfo.AddItem(pTrainingItem.iItemIndex, pTrainingItem.biItemCount);
 		pUserInfo.RemoveTrainingItem(pTrainingItem.iItemIndex);
 		CSingleton<CFileControl>.Instance.SaveFile();
+		CSingleton<CGlobalUI>.Instance.SetMainUI(m_CUI);   // the lobby's wallet labels
 		ResetDisplayItem();
 	}
 }

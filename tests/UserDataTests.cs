@@ -111,28 +111,26 @@ public class UserDataTests
 		Assert.True(File.Exists(Path.Combine(Dir, "account.lkt")));
 	}
 
-	[Fact] // M25 training: a hero put into a slot through the hunter picker earns into the sack while the azit runs; received and saved
+	[Fact] // M25 training: a sixth hero bought in the shop shows the lobby's training button (a return made); a hero put into a slot through the hunter picker earns into the sack while the azit runs; received and saved
 	public void Training_HunterEarnsIntoTheSack_ReceivedAndSaved()
 	{
 		string strFolder = NewFolder();
 		PlayAndSave(strFolder);
-		Func<CUI> ui = () => Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
-		Assert.True(Wait.Until(() => GameHost.Scene == "GamePlay" && ui() is CGamePlayUI, 3000, () => GameHost.Frames(1)));
-		foreach (string s in new[] { "Btt_attention_ok", "Btt_skip_core_mix", "Btt_close_daily", "Btt_close_total", "Btt_close_event_package_set_ads" })   // the day's first popups
-		{
-			Assert.True(Wait.Until(() => GameHost.FindActive(s) != null, 300, () => GameHost.Frames(1)));
-			GameHost.Run("click " + s);
-		}
-		User.iNowMaxStage = User.iNowStage = User.iTotalMaxStage = 60;   // the first return brings the azit, whose gold skill runs training
-		ui().AddChildUI(CChildUI.EChildID.goReturn);
-		GameHost.Frames(5);
-		GameHost.Run("click Btt_return_return");
+		Assert.True(Wait.Until(() => GameHost.Scene == "GamePlay", 3000, () => GameHost.Frames(1)));
+		Popups.CloseAll();
+		foreach (int i in new[] { 2, 3, 4 })   // what hours of play bring: three heroes, ruby for a fourth and a stage to return from
+			User.NewCharacter(i);
+		User.AddCash(1000 - User.GetCash());
+		User.iNowMaxStage = User.iNowStage = User.iTotalMaxStage = 60;
+		foreach (string s in new[] { "Btt_tears", "Btt_return_return" })   // the first return brings the azit, whose gold skill runs training
+			Assert.Equal(string.Empty, GameHost.Run("click " + s));
 		Assert.True(Wait.Until(() => User.iReturnCount == 1, 200, () => GameHost.Frames(1)));
-		ui().DestroyChildUI(CChildUI.EChildID.goReturn);
+		Assert.Null(GameHost.FindActive("Btt_training_set"));   // five heroes
+		foreach (string s in new[] { "Btt_shop_gold", "Btt_shop_tab_hero", "Btt_hero_Character3", "Btt_hero_cash01", "Btt_shop_buy_item_item", "Btt_popup_set_ok9999", "Btt_close_shop_set" })   // Irene, the fourth on sale
+			Assert.Equal(string.Empty, GameHost.Run("click " + s));
+		Assert.Equal((0, 6), (User.GetCash(), User.GetCharacterCount()));
 
-		ui().EH_btn_GoTraining();                              // the lobby's training button
-		GameHost.Frames(5);
-		foreach (string s in new[] { "btt_training_hunter_slot_in0", "btt_hunter_select0", "Btt_hunter_select_ok_training_select" })
+		foreach (string s in new[] { "Btt_training_set", "btt_training_hunter_slot_in0", "btt_hunter_select0", "Btt_hunter_select_ok_training_select" })
 			Assert.Equal(string.Empty, GameHost.Run("click " + s));
 		cTrainingHunter pHunter = User.GetTrainingHunterSlot(0);
 		Assert.True(pHunter != null && User.GetTrainingHunterCharacter(pHunter.iCharacterIndex) == pHunter);
@@ -147,7 +145,7 @@ public class UserDataTests
 		int iHero = pHunter.iCharacterIndex;
 
 		Run(strFolder);
-		Assert.Equal(iHero, User.GetTrainingHunterSlot(0)?.iCharacterIndex);
+		Assert.Equal((iHero, true), (User.GetTrainingHunterSlot(0)?.iCharacterIndex, User.CheckCharacter(5)));
 		Assert.True(wallet() >= biBefore + biCount);
 	}
 }
