@@ -102,7 +102,7 @@ public partial class HttpStandIn
 		{
 			ServerState.User user = U(f);
 			user.strSave = S(f, "data");
-			user.dtSave = DateTime.Now;
+			user.dtSave = Now;
 			// The save's own progress counts when it is ahead of what the device last reported.
 			System.Text.RegularExpressions.Match stage = System.Text.RegularExpressions.Regex.Match(user.strSave ?? string.Empty, "iTotalMaxStage=\"(\\d+)\"");
 			user.lSaveStage = Math.Max(user.lReportStage, stage.Success ? long.Parse(stage.Groups[1].Value) : 0);
@@ -173,9 +173,9 @@ public partial class HttpStandIn
 		m_dicCommand["usermagoreset"] = f =>
 		{
 			ServerState.User user = U(f);
-			if (user.dtMagoReset > DateTime.Now)
+			if (user.dtMagoReset > Now)
 				return Result(4, "dtTime", user.dtMagoReset);
-			user.dtMagoReset = DateTime.Now.AddDays(1);
+			user.dtMagoReset = Now.AddDays(1);
 			return Result(1, "dtTime", user.dtMagoReset);
 		};
 		m_dicCommand["mailinfo"] = f =>
@@ -365,7 +365,7 @@ public partial class HttpStandIn
 				.Row("strSection", "PVPINFO", "iPoint", user.chaos.iPoint, "iPvpWin", user.chaos.iWin, "iPvpLose", user.chaos.iLose, "iWinStreak", 0,
 					"iRank", iRank, "iTotalUser", iTotal, "btBotCount", 0, "btBotLevel", 2)
 				.Row("strSection", "PVPTEAM", "iPvpCount", user.chaos.iCount, "iPvpMaxCount", user.chaos.iMaxCount, "lPvpCountDateKey", user.chaos.lCountDateKey,
-					"iPvpBattle", user.chaos.iWin + user.chaos.iLose, "btRefresh", user.chaos.btRefresh, "dtResetDate", DateTime.Now.Date.AddDays(1),
+					"iPvpBattle", user.chaos.iWin + user.chaos.iLose, "btRefresh", user.chaos.btRefresh, "dtResetDate", Now.Date.AddDays(1),
 					"btSlot1", team[1], "btSlot2", team[2], "btSlot3", team[3], "btSlot4", team[4], "btSlot5", team[5],
 					"btSlot6", team[6], "btSlot7", team[7], "btSlot8", team[8], "btSlot9", team[9], "btSlot10", team[10]);
 			if (enemy == null)
@@ -389,7 +389,7 @@ public partial class HttpStandIn
 			ServerState.User user = U(f);
 			Refill(user.chaos);
 			return Result(1, "iPvpCount", user.chaos.iCount, "iPvpMaxCount", user.chaos.iMaxCount, "lPvpCountDateKey", user.chaos.lCountDateKey,
-				"iPvpBattle", user.chaos.iWin + user.chaos.iLose, "btRefresh", user.chaos.btRefresh, "dtResetDate", DateTime.Now.Date.AddDays(1));
+				"iPvpBattle", user.chaos.iWin + user.chaos.iLose, "btRefresh", user.chaos.btRefresh, "dtResetDate", Now.Date.AddDays(1));
 		};
 		// A chaos ticket for iPriceTicket (50) cash.
 		m_dicCommand["chaosticket"] = f =>

@@ -140,7 +140,7 @@ public partial class HttpStandIn
 		m_dicCommand["guildskillget"] = f =>
 		{
 			ServerState.Guild guild = G(f);
-			Reply reply = new Reply().Row("strSection", "DATE", "dtResetDate", DateTime.Now.Date.AddDays(1), "iDateKey", DateTime.Now.ToString("yyyyMMdd"), "iUserDateKey", U(f).iSkillDateKey);
+			Reply reply = new Reply().Row("strSection", "DATE", "dtResetDate", Now.Date.AddDays(1), "iDateKey", Now.ToString("yyyyMMdd"), "iUserDateKey", U(f).iSkillDateKey);
 			if (guild != null)
 				foreach (KeyValuePair<int, int[]> kv in guild.dicSkill)
 					reply.Row("strSection", "GUILD_SKILL", "iIndex", kv.Key, "iLevel", kv.Value[0], "iExperience", kv.Value[1]);
@@ -193,7 +193,7 @@ public partial class HttpStandIn
 		{
 			ServerState.User user = U(f);
 			ServerState.Guild guild = G(f);
-			int iToday = int.Parse(DateTime.Now.ToString("yyyyMMdd"));
+			int iToday = int.Parse(Now.ToString("yyyyMMdd"));
 			if (guild == null || guild.Get(user.lUserSeq) == null || user.iSkillDateKey == iToday)
 				return Result(0, "iIndex", L(f, "index"), "iExperience", 0, "iUserDateKey", user.iSkillDateKey, "iUseCash", user.iUseCash);
 			user.iSkillDateKey = iToday;
@@ -220,7 +220,7 @@ public partial class HttpStandIn
 				long lCount;
 				m_state.dicDonate.TryGetValue(guild.lGuildSeq + ":" + iIndex + ":" + m.lUserSeq, out lCount);
 				reply.Row("strSection", "RANK", "lUserSeq", u.lUserSeq, "strNick", u.strNick, "iEmblem", u.iEmblem, "iCountTypeA", lCount, "iCountTypeB", 0,
-					"iCountTypeC", 0, "iExperience", lExp, "dtDate", DateTime.Now);
+					"iCountTypeC", 0, "iExperience", lExp, "dtDate", Now);
 			}
 			return reply;
 		};
@@ -233,7 +233,7 @@ public partial class HttpStandIn
 				return Result(0, "iPoint", 0, "bRequestMail", 0);
 			int iAdd = (int)Math.Max(1, L(f, "count"));
 			guild.iPoint += iAdd;
-			string strKey = guild.lGuildSeq + ":" + (int)DateTime.Now.DayOfWeek + ":" + user.lUserSeq;
+			string strKey = guild.lGuildSeq + ":" + (int)Now.DayOfWeek + ":" + user.lUserSeq;
 			long lHave;
 			m_state.dicSpirit.TryGetValue(strKey, out lHave);
 			m_state.dicSpirit[strKey] = lHave + iAdd;
@@ -251,7 +251,7 @@ public partial class HttpStandIn
 				if (!m_state.dicSpirit.TryGetValue(guild.lGuildSeq + ":" + L(f, "level") + ":" + m.lUserSeq, out lExp))
 					continue;
 				ServerState.User u = m_state.GetUser(m.lUserSeq);
-				reply.Row("strSection", "RANK", "lUserSeq", u.lUserSeq, "strNick", u.strNick, "iEmblem", u.iEmblem, "iExperience", lExp, "dtDate", DateTime.Now);
+				reply.Row("strSection", "RANK", "lUserSeq", u.lUserSeq, "strNick", u.strNick, "iEmblem", u.iEmblem, "iExperience", lExp, "dtDate", Now);
 			}
 			return reply;
 		};

@@ -126,8 +126,8 @@ public partial class HttpStandIn
 			guild.dicCoopDamage.TryGetValue(user.lUserSeq, out lMine);
 			// Each dtTime is the end of its phase: ready day 0, war days 1-5, result the first 10 minutes of day 6, then totals.
 			return new Reply().Row("strSection", "COOP", "btProcess", dDay < 1 ? 0 : dDay < 6 ? 1 : dDay < 6 + 10 / 1440.0 ? 2 : 3, "iPvpCount", user.coop.iCount, "iPvpMaxCount", user.coop.iMaxCount,
-				"lPvpCountDateKey", user.coop.lCountDateKey, "iChargeTime", 1800, "iChargeCount", user.iCoopChargeCount, "dtResetDate", DateTime.Now.Date.AddDays(1),
-				"iDateKey", DateTime.Now.ToString("yyyyMMdd"), "iUserDateKey", DateTime.Now.ToString("yyyyMMdd"), "biDamageAll", lAll, "biMaxHP", 100000000,
+				"lPvpCountDateKey", user.coop.lCountDateKey, "iChargeTime", 1800, "iChargeCount", user.iCoopChargeCount, "dtResetDate", Now.Date.AddDays(1),
+				"iDateKey", Now.ToString("yyyyMMdd"), "iUserDateKey", Now.ToString("yyyyMMdd"), "biDamageAll", lAll, "biMaxHP", 100000000,
 				"dtTimeDayReady", dtStart.AddDays(1), "dtTimeDayWar", dtStart.AddDays(6), "dtTimeDayTotal", dtStart.AddDays(7), "dtTimeMinuteResult", dtStart.AddDays(6).AddMinutes(10))
 				.Row("strSection", "USER", "btType", 0, "iRank", CoopRank(user.lUserSeq, false), "biDamage", lMine)
 				.Row("strSection", "USER", "btType", 1, "iRank", CoopRank(guild.lGuildSeq, true), "biDamage", guild.dicCoopDamage.Values.Sum());
@@ -160,12 +160,12 @@ public partial class HttpStandIn
 			ServerState.User user = U(f);
 			if (user.coop.iCount >= user.coop.iMaxCount)
 				return Result(0, "iPvpCount", user.coop.iCount, "lPvpCountDateKey", user.coop.lCountDateKey, "iChargeCount", user.iCoopChargeCount,
-					"dtResetDate", DateTime.Now.Date.AddDays(1), "iDateKey", DateTime.Now.ToString("yyyyMMdd"), "iUserDateKey", DateTime.Now.ToString("yyyyMMdd"), "iUseCash", user.iUseCash);
+					"dtResetDate", Now.Date.AddDays(1), "iDateKey", Now.ToString("yyyyMMdd"), "iUserDateKey", Now.ToString("yyyyMMdd"), "iUseCash", user.iUseCash);
 			user.coop.iCount++;
 			if (S(f, "type") != "0")
 				user.iUseCash += 50 * ++user.iCoopChargeCount;
 			return Result(1, "iPvpCount", user.coop.iCount, "lPvpCountDateKey", user.coop.lCountDateKey, "iChargeCount", user.iCoopChargeCount,
-				"dtResetDate", DateTime.Now.Date.AddDays(1), "iDateKey", DateTime.Now.ToString("yyyyMMdd"), "iUserDateKey", DateTime.Now.ToString("yyyyMMdd"), "iUseCash", user.iUseCash);
+				"dtResetDate", Now.Date.AddDays(1), "iDateKey", Now.ToString("yyyyMMdd"), "iUserDateKey", Now.ToString("yyyyMMdd"), "iUseCash", user.iUseCash);
 		};
 		m_dicCommand["guildraidcharacterget"] = f =>
 		{
