@@ -1,3 +1,5 @@
+using System.Xml;
+using SimpleJSON;
 using UnityEngine;
 
 /// <summary>
@@ -114,13 +116,62 @@ public class LoginManager : CSingletonMono<LoginManager>
 		CSingletonMono<CWebManager>.newInstance.ReTimeServerForCloud();
 	}
 
-	/// <summary>After the time sync: uploads the save, or fetches the cloud saves to load one.</summary>
+	/// <summary>
+	/// After the time sync: uploads the save, or asks the server for the copy that the cloud save
+	/// uploaded under the same account id (datacloudsave's "email").
+	/// </summary>
 	public void CloudAfterProcess()
 	{
 		if (m_eCloudType == e_CloudType.save)
+		{
 			CSingleton<CFileControl>.Instance.SaveFile(true, false);
-		else
-			CSingleton<CFileControl>.Instance.StartPreShowCloudData(CFileControl.e_PreShowDataUI.load);
+			return;
+		}
+
+		string strCloudId = CSingleton<CFileControl>.Instance.strCloudGameID;
+		if (string.IsNullOrEmpty(strCloudId))
+			strCloudId = CSingleton<CFileControl>.Instance.strCloudEmail;
+
+		WWWForm form = new WWWForm();
+		form.AddField("cmd", "datacloudload");
+		form.AddField("userseq", CSingleton<CClient>.Instance.pUser.lUserSeq.ToString());
+		form.AddField("email", strCloudId);
+		CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, m_pUI);
+		CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, form.data, ResponseDataCloudLoad, false, 90005));
+	}
+
+	/// <summary>
+	/// Loads the server's copy and, as the title's forced load does, writes it locally and sends
+	/// the player back to the title; with no copy the load error popup shows.
+	/// </summary>
+	void ResponseDataCloudLoad(string data)
+	{
+		CLanguageControl pLanguage = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+		pLanguage.pUI.EH_btn_popup_empty();
+
+		string strData = null;
+		JSONNode node = JSON.Parse(data);
+		for (int i = 0; i < node.Count; i++)
+		{
+			for (int j = 0; j < node[i].Count; j++)
+			{
+				if (node[i][j]["strSection"] == "DATA")
+					strData = node[i][j]["strData"];
+			}
+		}
+
+		if (string.IsNullOrEmpty(strData))
+		{
+			CSingleton<CGlobalUI>.Instance.NGUIPopupSetOk(pLanguage.pUI.SbString(pLanguage.GetText(10006028), "[104]"), null, "RemovePopupUI", pLanguage.pUI);
+			return;
+		}
+
+		XmlDocument xmlDoc = new XmlDocument();
+		xmlDoc.XmlResolver = null;
+		xmlDoc.LoadXml(strData);
+		CSingleton<CFileControl>.Instance.LoadFile(true, null, xmlDoc);
+		CSingleton<CFileControl>.Instance.CompleteCloudLoad();
+		m_bCloudLoadOK = true;
 	}
 
 	/// <summary>

@@ -531,25 +531,6 @@ public class NetworkTests : IDisposable
 		Assert.Contains("slot2_guild_raid0 sprite icon_crow", GameHost.Screen());
 	}
 
-	[Fact] // S10: a cloud save from the options after sign-in; a new install of the account gets it back
-	public void CloudSave_ThenNewInstallLoadsIt()
-	{
-		Start();
-		string strDevice = CSingleton<CGlobalUI>.Instance.m_strDeviceID;
-		long lSeq = Seq;
-		Click("Btt_play");
-		Assert.True(Until(() => GameHost.Scene == "Opening"));
-		User.iTotalMaxStage = 40;
-		AndroidManager.Instance.ResultSetGoogleApiClientLogin("hunter@example.com|g1");	// the sign-in service: signed in
-		Open<CChildOptionUI>(CChildUI.EChildID.option);
-		Click("Btt_cloud_save_menu");
-		Assert.True(Until(() => Server.GetUser(lSeq).strSave != null), GameHost.Screen());
-		Assert.Equal(40, Server.GetUser(lSeq).lSaveStage);
-		Start(strDevice);
-		Assert.Equal(lSeq, Seq);
-		Assert.True(Until(() => User.iTotalMaxStage == 40), GameHost.Screen());
-	}
-
 	[Fact] // CWebManager.Send: no rows is a silent stop; a lost link asks the player, and OK sends the request again
 	public void WebSend_NoRowsStopsSilently_FailureOffersARetry()
 	{

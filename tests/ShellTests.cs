@@ -165,8 +165,8 @@ public class ShellTests : IDisposable
 		Assert.DoesNotContain("plays bgm_title", GameHost.Screen());
 	}
 
-	[Fact] // S10, S16: the options' cloud save signs in and uploads; logout asks OK or No; a new install on this device gets the save back
-	public void Cloud_SaveSignsInAndUploads_LogoutAsks_NewInstallGetsItBack()
+	[Fact] // S10, S16: the options' cloud save signs in and uploads, cloud load brings it back; logout asks OK or No; a new install on this device gets the save back
+	public void Cloud_SaveSignsInAndUploads_LoadBringsItBack_LogoutAsks_NewInstallGetsItBack()
 	{
 		// A device of its own, a new account on the shared servers.
 		string strDevice = Guid.NewGuid().ToString("N");
@@ -184,6 +184,26 @@ public class ShellTests : IDisposable
 		Assert.Contains("iTotalMaxStage=\"40\"", StandInServers.State.GetUser(lSeq).strSave);
 		GameHost.Run("click Btt_popup_set_ok9999");
 		GameHost.Run("click Btt_cloud_close");
+		// Progress made after the save goes; the cloud load brings the saved one back, kept locally.
+		User.iTotalMaxStage = 45;
+		CSingleton<CFileControl>.Instance.SaveFile();
+		GameHost.Run("click Btt_cloud_load_menu");
+		Assert.True(Until(() => Shows("txt_popup_set_ok_contents9999")), GameHost.Screen());
+		Assert.Equal("Cloud load complete.", Label("txt_popup_set_ok_contents9999"));
+		GameHost.Run("click Btt_popup_set_ok9999");
+		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+		Assert.Equal(40, User.iTotalMaxStage);
+		Restart();
+		CSingleton<CGlobalUI>.Instance.m_strDeviceID = strDevice;
+		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+		Lobby();
+		Assert.InRange(User.iTotalMaxStage, 40, 44);
+		GameHost.Frames(300);	// the loaded line-up takes the field at the next stage
+		GameHost.Run("click Btt_option");
+		Assert.True(Until(() => Shows("Label_login_google")), GameHost.Screen());
+		// A new game signs in again: the first click signs in, the next asks.
+		Assert.Equal("Log in", Label("Label_login_google"));
+		GameHost.Run("click Btt_google_logout");
 		Assert.Equal("Log out", Label("Label_login_google"));
 
 		GameHost.Run("click Btt_google_logout");
