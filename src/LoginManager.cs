@@ -117,8 +117,8 @@ public class LoginManager : CSingletonMono<LoginManager>
 	}
 
 	/// <summary>
-	/// After the time sync: uploads the save, or asks the server for the copy that the cloud save
-	/// uploaded under the same account id (datacloudsave's "email").
+	/// After the time sync: uploads the save, or asks the server for its copy (dataforceload, with
+	/// no progress of the device's to weigh it against, as the title's check sends).
 	/// </summary>
 	public void CloudAfterProcess()
 	{
@@ -128,23 +128,20 @@ public class LoginManager : CSingletonMono<LoginManager>
 			return;
 		}
 
-		string strCloudId = CSingleton<CFileControl>.Instance.strCloudGameID;
-		if (string.IsNullOrEmpty(strCloudId))
-			strCloudId = CSingleton<CFileControl>.Instance.strCloudEmail;
-
 		WWWForm form = new WWWForm();
-		form.AddField("cmd", "datacloudload");
+		form.AddField("cmd", "dataforceload");
 		form.AddField("userseq", CSingleton<CClient>.Instance.pUser.lUserSeq.ToString());
-		form.AddField("email", strCloudId);
+		form.AddField("version", ResourceSwitcher.GetCurrentVersionCode());
+		form.AddField("storetype", (int)CDefine.STORETYPE);
 		CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, m_pUI);
-		CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, form.data, ResponseDataCloudLoad, false, 90005));
+		CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, form.data, ResponseForceLoad, false, 90009));
 	}
 
 	/// <summary>
 	/// Loads the server's copy and, as the title's forced load does, writes it locally and sends
 	/// the player back to the title; with no copy the load error popup shows.
 	/// </summary>
-	void ResponseDataCloudLoad(string data)
+	void ResponseForceLoad(string data)
 	{
 		CLanguageControl pLanguage = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 		pLanguage.pUI.EH_btn_popup_empty();

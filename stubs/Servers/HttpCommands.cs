@@ -96,14 +96,13 @@ public partial class HttpStandIn
 		};
 		m_dicCommand["skuinfo"] = f => Result(1);
 
-		// Cloud save (S10): the last upload is kept with its account id and the progress (total max
-		// stage) the device last reported; a device that reports less progress than that gets it
-		// back (dataforceload), and the account's cloud load gets it back (datacloudload).
+		// Cloud save (S10): the last upload is kept with the progress (total max stage) the device
+		// last reported; a device that reports less progress than that gets it back (dataforceload:
+		// the title reports the device's, the options' cloud load none).
 		m_dicCommand["datacloudsave"] = f =>
 		{
 			ServerState.User user = U(f);
 			user.strSave = S(f, "data");
-			user.strSaveEmail = S(f, "email");
 			user.dtSave = Now;
 			// The save's own progress counts when it is ahead of what the device last reported.
 			System.Text.RegularExpressions.Match stage = System.Text.RegularExpressions.Regex.Match(user.strSave ?? string.Empty, "iTotalMaxStage=\"(\\d+)\"");
@@ -115,14 +114,6 @@ public partial class HttpStandIn
 		{
 			U(f).strReturnSave = S(f, "data");
 			return Result(1);
-		};
-		m_dicCommand["datacloudload"] = f =>
-		{
-			ServerState.User user = m_state.dicUser.Values.Where(u => u.strSave != null && u.strSaveEmail == S(f, "email")).OrderBy(u => u.dtSave).LastOrDefault();
-			Reply reply = new Reply().Row("strSection", "RESULT", "iResultCode", user != null);
-			if (user != null)
-				reply.Row("strSection", "DATA", "strData", user.strSave);
-			return reply;
 		};
 		m_dicCommand["dataforceload"] = f =>
 		{

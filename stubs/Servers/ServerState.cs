@@ -29,7 +29,6 @@ public class ServerState
 		public int iCountryCount;
 		public int iGuildCreateCount;
 		public string strSave;				// cloud save (XML)
-		public string strSaveEmail;			// ... its account id (the sign-in's game id or email)
 		public string strReturnSave;
 		public DateTime dtSave;
 		public long lReportStage;			// total max stage the device last reported
