@@ -1317,7 +1317,7 @@ public class CChildMailUI : CChildUI
 
             var langControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
             var systemMessageControl = (CSystemMessageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
-            systemMessageControl.Add(E_SYS_MESSAGE.centerItem, 2f, m_CUI.SbString(langControl.GetText(iCodeInfo), "\n", langControl.GetText(20001628), "\n", langControl.GetText(200001629)));
+            systemMessageControl.Add(E_SYS_MESSAGE.centerItem, 2f, m_CUI.SbString(langControl.GetText(iCodeInfo), "\n", langControl.GetText(20001628), "\n", langControl.GetText(20001629)));
         }
         else
         {
@@ -1998,7 +1998,7 @@ public class CChildMailUI : CChildUI
 
             var langControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
             var systemMessageControl = (CSystemMessageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
-            systemMessageControl.Add(E_SYS_MESSAGE.centerItem, 2f, m_CUI.SbString(langControl.GetText(iCodeInfo), "\n", langControl.GetText(20001628), "\n", langControl.GetText(200001629)));
+            systemMessageControl.Add(E_SYS_MESSAGE.centerItem, 2f, m_CUI.SbString(langControl.GetText(iCodeInfo), "\n", langControl.GetText(20001628), "\n", langControl.GetText(20001629)));
         }
         else
         {
