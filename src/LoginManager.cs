@@ -169,6 +169,9 @@ public class LoginManager : CSingletonMono<LoginManager>
 		CSingleton<CFileControl>.Instance.LoadFile(true, null, xmlDoc);
 		CSingleton<CFileControl>.Instance.CompleteCloudLoad();
 		m_bCloudLoadOK = true;
+		// The field stops behind the popup: its rounds would otherwise go on from the stage and
+		// gold played before the load and write them into the loaded user (the title starts it again).
+		Time.timeScale = 0f;
 	}
 
 	/// <summary>

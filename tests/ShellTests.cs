@@ -175,29 +175,36 @@ public class ShellTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
 		long lSeq = CSingleton<CClient>.Instance.pUser.lUserSeq;
 		Lobby();
-		User.iTotalMaxStage = 40;   // progress the player has made
+		Assert.True(Until(() => User.iNowStage >= 5, 3000), GameHost.Screen());   // progress the player has made
 		GameHost.Run("click Btt_option");
 		Assert.True(Until(() => Shows("Btt_cloud_save_menu")), GameHost.Screen());
 		GameHost.Run("click Btt_cloud_save_menu");
 		Assert.True(Until(() => Shows("txt_popup_set_ok_contents9999")), GameHost.Screen());
 		Assert.Equal("Cloud save complete.", Label("txt_popup_set_ok_contents9999"));
-		Assert.Contains("iTotalMaxStage=\"40\"", StandInServers.State.GetUser(lSeq).strSave);
+		string strStage = Label("txt_stage_number"), strGold = User.biGold.ToString();
+		Assert.Contains("iNowStage=\"" + User.iNowStage + "\"", StandInServers.State.GetUser(lSeq).strSave);
 		GameHost.Run("click Btt_popup_set_ok9999");
-		GameHost.Run("click Btt_cloud_close");
-		// Progress made after the save goes; the cloud load brings the saved one back, kept locally.
-		User.iTotalMaxStage = 45;
-		CSingleton<CFileControl>.Instance.SaveFile();
+		GameHost.Run("click Btt_cloud_close");   // the cloud panel with the save's time
+		GameHost.Run("click Btt_close");   // no wait popup is left on the stack: one click closes the options
+		Assert.False(Shows("Btt_cloud_save_menu"));
+		// Play goes on; the cloud load brings the saved stage and gold back, kept locally, however long the popup stays.
+		Assert.True(Until(() => User.iNowStage >= 12, 3000), GameHost.Screen());
+		GameHost.Run("click Btt_option");
 		GameHost.Run("click Btt_cloud_load_menu");
 		Assert.True(Until(() => Shows("txt_popup_set_ok_contents9999")), GameHost.Screen());
 		Assert.Equal("Cloud load complete.", Label("txt_popup_set_ok_contents9999"));
+		GameHost.Frames(300);
 		GameHost.Run("click Btt_popup_set_ok9999");
 		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
-		Assert.Equal(40, User.iTotalMaxStage);
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Shows("txt_stage_number") && Label("txt_stage_number") != ""), GameHost.Screen());
+		Assert.Equal(strStage, Label("txt_stage_number"));
+		Assert.Equal(strGold, Label("gold_game_count"));
 		Restart();
 		CSingleton<CGlobalUI>.Instance.m_strDeviceID = strDevice;
 		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
 		Lobby();
-		Assert.InRange(User.iTotalMaxStage, 40, 44);
+		Assert.Equal(strStage, Label("txt_stage_number"));
 		GameHost.Frames(300);	// the loaded line-up takes the field at the next stage
 		GameHost.Run("click Btt_option");
 		Assert.True(Until(() => Shows("Label_login_google")), GameHost.Screen());
@@ -223,7 +230,7 @@ public class ShellTests : IDisposable
 
 		Start();
 		CSingleton<CGlobalUI>.Instance.m_strDeviceID = strDevice;
-		Assert.True(Until(() => User.iTotalMaxStage == 40), GameHost.Screen());
+		Assert.True(Until(() => "Stage " + User.iNowStage == strStage), GameHost.Screen());
 		Assert.Equal(lSeq, CSingleton<CClient>.Instance.pUser.lUserSeq);
 	}
 
