@@ -130,7 +130,12 @@ public class ShellTests : IDisposable
 		GameHost.Run("click Btt_option");
 		Assert.True(Until(() => Shows("BGM_Checkbox01") && On("BGM_Checkbox01") && On("control_Checkbox02")), GameHost.Screen());
 		foreach (string strRow in new[] { "BGM_Checkbox02", "event_Checkbox02", "graphic_Checkbox03", "control_Checkbox01", "Vibration_Checkbox01", "text_effect_Checkbox01", "camera_effect_Checkbox01" })
+		{
 			GameHost.Run("click " + strRow);
+			// Each pair (the graphic row: three) shows one box on.
+			foreach (string strPair in new[] { "BGM", "FXS", "event", "graphic", "control", "Vibration", "text_effect", "camera_effect" })
+				Assert.Single(new[] { "1", "2", "3" }, i => Shows(strPair + "_Checkbox0" + i) && On(strPair + "_Checkbox0" + i));
+		}
 		// Music off also turns the effects off.
 		Assert.Equal(COptionControl.E_FX.FX_OFF, Option.eFx);
 		GameHost.Run("click Btt_close");

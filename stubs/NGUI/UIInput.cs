@@ -65,6 +65,8 @@ public class UISlider : UIProgressBar { }
 public class UIToggle : UIWidgetContainer
 {
 	public List<EventDelegate> onChange = new List<EventDelegate>();
+	// Toggles of one group (other than 0) are radio buttons: turning one on turns the others off.
+	public int group = 0;
 	bool mValue = false;
 
 	public bool value { get { return mValue; } set { Set(value, true); } }
@@ -72,13 +74,17 @@ public class UIToggle : UIWidgetContainer
 	// Sets the state even when it is already the same, and reports it.
 	public bool valueForce { get { return mValue; } set { Set(value, false); } }
 
-	// A click turns the box over, as NGUI's does; the game's radio rows then clear the others.
-	void OnClick() { value = !value; }
+	// A click turns the box over, as NGUI's does (a grouped box only on); the game's radio rows then clear the others.
+	void OnClick() { if (group == 0 || !value) value = !value; }
 
 	void Set(bool state, bool onlyOnChange)
 	{
 		if (onlyOnChange && mValue == state) return;
 		mValue = state;
+		if (state && group != 0)
+			foreach (UIToggle pOther in FindObjectsOfType<UIToggle>())
+				if (pOther != this && pOther.group == group)
+					pOther.value = false;
 		EventDelegate.Execute(onChange);
 	}
 }
