@@ -100,9 +100,13 @@ public static class GameHost
 		}
 		SceneManager.LoadScene(strFirstScene);
 		Frames(1);
-		// ... and hands the client the scene's UI, as every scene's Awake does (the Editor's does not).
+		// ... and hands the client the scene's UI, as every scene's Awake does (the Editor's does not); the account and the
+		// player's save are read then, before the scene's Start, as they are at the title.
 		if (strFirstScene != "Title")
+		{
 			CSingleton<CClient>.Instance.Init();
+			CSingleton<CClient>.Instance.Update();
+		}
 	}
 
 	public static void Stop()

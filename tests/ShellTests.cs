@@ -90,9 +90,11 @@ public class ShellTests : IDisposable
 	{
 		Boot();
 		Lobby();
+		Control<CMapControl>(CControl.EControlID.CI_START_INIT).SetClearMap(new stClearMapInfo { iMapIndex = 10490, iClearCount = 1 });
+		GameHost.Run("quit");
 		Restart("Ending");
 		GameHost.Frames(3);
-		Assert.False(Shows("Btt_skip"));
+		Assert.False(Shows("Btt_skip"));   // one clear of the last map: no skip
 		float fStart = GameHost.FindActive("txt_staff").transform.localPosition.y;
 		GameHost.Run("tap");
 		Assert.Equal(4f, Time.timeScale);
@@ -361,17 +363,18 @@ public class ShellTests : IDisposable
 
 	// Rules the jobs rest on.
 
-	[Fact] // CEndingUI.Start: the skip button only for a player who cleared the last map (10490) twice; it goes to the game.
+	[Fact] // CEndingUI.Start: the skip button only for a player whose save (read before the scene starts) has the last map (10490) cleared twice; it goes on to the main map.
 	public void Ending_SkipShownAfterTheSecondClear_AndLeaves()
 	{
 		Boot();
+		Lobby();
 		Control<CMapControl>(CControl.EControlID.CI_START_INIT).SetClearMap(new stClearMapInfo { iMapIndex = 10490, iClearCount = 2 });
-		UI.StartCoroutine(UI.LoadScene(CDefine.strSceneEnding));
-		Assert.True(Until(() => GameHost.Scene == "Ending"));
+		GameHost.Run("quit");
+		Restart("Ending");
 		GameHost.Frames(2);
 		Assert.True(Shows("Btt_skip"));
 		GameHost.Run("click Btt_skip");
-		Assert.True(Until(() => GameHost.Scene == "Loading"), GameHost.Screen());
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Shows("Btt_option"), 3000), GameHost.Screen());
 	}
 
 	[Fact] // CTitleUI.NextScene: the first account is set up once and sees the opening once; later plays go to the game.
