@@ -127,7 +127,7 @@ public class CDefine
 	public static string[] strListOpeningBGM_pursuit = { "bgm_opening_pursuit" };
 
 	// ---- texts ----
-	public static string[] strListAlphabet = { "", "K", "M", "B", "T", "aa", "ab", "ac", "ad", "ae", "af", "ag", "ah", "ai", "aj", "ak", "al", "am", "an", "ao", "ap", "aq", "ar", "as", "at", "au", "av", "aw", "ax", "ay", "az" };
+	public static string[] strListAlphabet = { "K", "M", "B", "T", "aa", "ab", "ac", "ad", "ae", "af", "ag", "ah", "ai", "aj", "ak", "al", "am", "an", "ao", "ap", "aq", "ar", "as", "at", "au", "av", "aw", "ax", "ay", "az" };
 	public static string[] strListAlphabetUpper = { "A", "B", "C", "D", "E", "F", "G", "H", "I", "J" };
 	/// <summary>Language text codes of the mastery difficulties 1, 2, 3, ...</summary>
 	public static int[] iDifficultName = { 20000101, 20000102, 20000103, 20000104, 20000105 };

@@ -345,4 +345,18 @@ public class EconomyTests : IDisposable
 		Assert.False(GameHost.FindActive("btt_event_dice_mission_go_total").GetComponent<UIButton>().isEnabled);   // the one roll is spent
 		Assert.Equal(iSquare, Saved(() => User.GetDiceResultShopTab(dice).iItemIndex));
 	}
+
+	[Fact] // CUI.InsertAlphabet: the lobby's gold (rewritten when the gold panel opens, here in a pause) takes K for the first group of three digits, M for the next
+	public void GoldDisplay_EachGroupTakesItsSuffix()
+	{
+		Lobby();
+		Click("Btt_stop");   // paused: no kill's gold counts over the label
+		User.AddGold(16450 - User.biGold);
+		Click("Btt_gold");
+		Assert.Equal("16.45K", Label("gold_game_count"));
+		Click("Btt_buy_point_close");
+		User.AddGold(1234567 - User.biGold);
+		Click("Btt_gold");
+		Assert.Equal("1.23M", Label("gold_game_count"));
+	}
 }

@@ -76,20 +76,21 @@ public class ProgressionTests : IDisposable
 
 	static long Cost(string strLink, int iLevel) => ((CSkillControl)Client.Control(CControl.EControlID.CI_SKILL_CONTROL)).GetSkillCost(strLink, iLevel);
 
-	[Fact] // M14: a hero skill level is paid in tears at the cost of its current level; two levels bought
+	[Fact] // M14: a hero skill level is paid in tears at the cost of its current level, above level 5 too; one tear short of the next, it is refused
 	public void HeroSkill_UpForTears()
 	{
 		Lobby();
-		User.AddReturn(500);
+		long lCosts = Enumerable.Range(1, 6).Sum(i => Cost("c1", i));   // levels 1 -> 7
+		User.AddReturn(lCosts + Cost("c1", 7) - 1);
 		var biTears = User.biReturn;
 		Click("Btt_select_character");
 		Click("Btt_Skill");
 		Assert.Equal("Lv.1", Label("txt_skill_lv0"));
-		Click("Btt_upgrade_skill0");
-		Click("Btt_upgrade_skill0");
-		Assert.Equal("Lv.3", Label("txt_skill_lv0"));
-		Assert.Equal(biTears - Cost("c1", 1) - Cost("c1", 2), User.biReturn);
-		Assert.Equal(Cost("c1", 3).ToString(), Label("label_upgrade_skill_num0"));
+		for (int i = 0; i < 7; i++)
+			Click("Btt_upgrade_skill0");
+		Assert.Equal("Lv.7", Label("txt_skill_lv0"));
+		Assert.Equal(biTears - lCosts, User.biReturn);
+		Assert.Equal(Cost("c1", 7).ToString(), Label("label_upgrade_skill_num0"));
 	}
 
 	[Fact] // M14: the 40th star of a grade raises the hero's grade (star), shown in its result popup and saved
