@@ -359,4 +359,48 @@ public class EconomyTests : IDisposable
 		Click("Btt_gold");
 		Assert.Equal("1.23M", Label("gold_game_count"));
 	}
+
+	[Fact] // M1: the day's offer (package 775), a ruby pack (ruby tab) and a 30-day pack (30-day tab) each go to the store, which answers unpaid: nothing is granted, nothing throws
+	public void RealMoneyPacks_OfferRubyAndDay_StoreAnswersUnpaid()
+	{
+		TextWriter stderr = Console.Error;
+		var errors = new StringWriter();
+		Console.SetError(errors);
+		try
+		{
+			EnterToCheckIn();
+			Click("Btt_skip_core_mix");
+			Click("Btt_close_daily");
+			Assert.True(Until(() => GameHost.FindActive("Btt_close_total") != null));
+			Click("Btt_close_total");
+			Assert.True(Until(() => GameHost.FindActive("Btt_event_package_ads") != null), GameHost.Screen());
+			Assert.Equal("11,000", Label("txt_event_package_price_num_ads"));
+			Click("Btt_event_package_ads");
+			Assert.Equal("The purchase failed.", StoreAnswer());
+			Click("Btt_close_event_package_set_ads");
+			Click("Btt_shop_gold");
+			Click("Btt_shop_tab_ruby");
+			GameHost.Frames(40);   // (the tab's once-a-second refresh runs)
+			Assert.Equal(("100", "1,100"), (Label("txt_ruby_num0"), Label("txt_item_price_num0")));
+			Click("btt_buy_ruby0");
+			Assert.Equal("The purchase failed.", StoreAnswer());
+			Click("Btt_shop_tab_30day");
+			Assert.Equal(("Sweep pass", "3,300"), (Label("txt_package_30day_name0"), Label("txt_package_30day_price_num0")));
+			Click("btt_buy_package_30day0");
+			Assert.Equal("The purchase failed.", StoreAnswer());
+			Assert.Equal(0, User.GetCash());
+			Assert.False(User.dicBuyPackageDayItem.ContainsKey(810) || User.dicBuyPackageOnlyOneItem.ContainsKey(775));
+		}
+		finally { Console.SetError(stderr); }
+		Assert.DoesNotContain("Exception", errors.ToString());
+	}
+
+	// The store's answer, as its popup shows it; the popup closed.
+	static string StoreAnswer()
+	{
+		Assert.True(Until(() => GameHost.FindActive("txt_popup_set_ok_contents9999") != null), GameHost.Screen());
+		string strAnswer = Label("txt_popup_set_ok_contents9999");
+		Click("Btt_popup_set_ok9999");
+		return strAnswer;
+	}
 }

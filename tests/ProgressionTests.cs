@@ -8,7 +8,12 @@ using Xunit;
 // results read from the screen, the save (a new start on the same folder) or the server stand-in.
 public class ProgressionTests : IDisposable
 {
-	public void Dispose() { StandInServers.TestClockShift = TimeSpan.Zero; }
+	public void Dispose()
+	{
+		StandInServers.TestClockShift = TimeSpan.Zero;
+		AndroidPlatform.Activity.TestPurchaseResult = null;
+		StandInServers.TestBillingPaid = false;
+	}
 
 	static CClient Client => CSingleton<CClient>.Instance;
 	static CUserInfo User => Client.pUser.pUserInfo;
@@ -116,22 +121,35 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(2, Saved(() => (int)User.GetCharacter(0).btGrade));
 	}
 
-	[Fact] // M15: a pet skill level is paid in the pet's currency (ruby for this pet); two levels bought, saved
-	public void PetSkill_UpForRuby()
+	[Fact] // M15, M19: the pet tab sells the pet at its shop price in ruby (one ruby short, its buy button is off); bought, equipped and
+	       // its skill raised for ruby (this pet's currency), all kept after a restart
+	public void Pet_BoughtEquippedAndSkilled()
 	{
 		Lobby();
-		User.NewPet(1);
-		User.AddCash(500 - User.GetCash());
+		User.AddCash(999 - User.GetCash());
 		Click("Btt_select_character");
 		Click("Btt_view_pet_menu");
+		Assert.Equal("1,000", Label("ruby_Btt_buy_hero_num"));
+		Click("Btt_buy_hero");
+		Click("Btt_shop_buy_item_pet");
+		Assert.False(User.CheckPet(1));
+		Click("Btt_close_pet");
+		User.AddCash(501);
+		Click("Btt_buy_hero");
+		Click("Btt_shop_buy_item_pet");
+		Assert.Equal((true, 500), (User.CheckPet(1), User.GetCash()));
+
+		Click("btt_pet_equip_set");
+		Assert.True(User.GetPet(1).bEquip);
 		Click("Btt_Skill");
 		Assert.Equal("Lv.0", Label("txt_skill_lv0"));
 		Click("Btt_upgrade_skill0");
 		Click("Btt_upgrade_skill0");
-		Assert.Equal("Lv.2", Label("txt_skill_lv0"));
-		Assert.Equal("2 / 60", Label("txt_skill_star_count"));
-		Assert.Equal(500 - Cost("c1", 0) - Cost("c1", 1), User.GetCash());
-		Assert.Equal((2, 500 - Cost("c1", 0) - Cost("c1", 1)), Saved(() => (User.GetPet(1).iLevel, (long)User.GetCash())));
+		Assert.Equal(("Lv.2", "2 / 60"), (Label("txt_skill_lv0"), Label("txt_skill_star_count")));
+		long lCash = 500 - Cost("c1", 0) - Cost("c1", 1);
+		Assert.Equal(lCash, User.GetCash());
+		Relaunch();
+		Assert.Equal((true, 2, lCash), (User.GetPet(1).bEquip, User.GetPet(1).iLevel, (long)User.GetCash()));
 	}
 
 	[Fact] // M16: mastery up is paid in tears; the mastery tab and its result popup show the new mastery
@@ -204,12 +222,11 @@ public class ProgressionTests : IDisposable
 		Assert.Equal((5 - iCost) + " / " + (int)items.GetMaterialCost(strCost, 2), Label("txt_equip_material_count_0"));
 	}
 
-	[Fact] // M19: an owned skin is chosen, the second hero becomes the leader (kept by the server), an owned pet is equipped (saved)
-	public void Equip_SkinLeaderAndPet()
+	[Fact] // M19: an owned skin is chosen, the second hero becomes the leader (kept by the server; the pet's equip: Pet_BoughtEquippedAndSkilled)
+	public void Equip_SkinAndLeader()
 	{
 		Lobby();
 		User.AddSkin(0, 1);
-		User.NewPet(1);
 		Click("Btt_select_character");
 		Click("Btt_costume");
 		Click("btt_costume1");
@@ -222,13 +239,8 @@ public class ProgressionTests : IDisposable
 		Click("btt_leader_set");
 		Assert.Equal(1, User.iLeaderIndex);
 		Assert.True(Shows("checkmark_leader_set"));
-
-		Click("Btt_view_pet_menu");
-		Click("btt_pet_equip_set");
-		Assert.True(User.GetPet(1).bEquip);
-		Assert.True(Shows("checkmark_pet_equip_set"));
 		Relaunch();
-		Assert.Equal((1, true), (User.iLeaderIndex, User.GetPet(1).bEquip));
+		Assert.Equal(1, User.iLeaderIndex);
 	}
 
 	[Fact] // M19: the emblem earned by the first return is worn (the server records it); a new nickname is checked, confirmed and saved
@@ -291,7 +303,7 @@ public class ProgressionTests : IDisposable
 		return (CMapControl)Client.Control(CControl.EControlID.CI_START_INIT);
 	}
 
-	[Fact] // M21: a sweep needs the bought repeat ticket (810) and a solo clear; each clear costs energy and pays drops
+	[Fact] // M21: a sweep needs the sweep pass (810, bought in the shop's 30-day tab: the store paid by the test's hook) and a solo clear; each clear costs energy and pays drops
 	public void Sweep_NeedsTheTicketThenClearsForDrops()
 	{
 		Lobby();
@@ -303,7 +315,15 @@ public class ProgressionTests : IDisposable
 		Click("Btt_detail_close_dungeon_detail");
 		Click("Btt_close_dungeon");
 
-		User.dicBuyPackageDayItem[810] = 1;   // the repeat ticket, as its purchase records it
+		AndroidPlatform.Activity.TestPurchaseResult = "{\"orderId\":\"GPA.810-1\",\"packageName\":\"pkg\",\"productId\":\"package_810\",\"purchaseTime\":\"1\",\"purchaseState\":\"0\",\"purchaseToken\":\"t\"}|sig";
+		StandInServers.TestBillingPaid = true;
+		Click("Btt_shop_gold");
+		Click("Btt_shop_tab_30day");
+		Click("btt_buy_package_30day0");
+		Assert.True(Until(() => Shows("Btt_popup_set_ok9999")), GameHost.Screen());
+		Assert.StartsWith("Purchase complete!", Label("txt_popup_set_ok_contents9999"));
+		Click("Btt_popup_set_ok9999");
+		Click("Btt_close_shop_set");
 		CMapControl maps = Dungeons();
 		stMapInfo map = maps.GetMapInfo(2010);
 		int iLife = User.iLife;
