@@ -360,7 +360,7 @@ public class EconomyTests : IDisposable
 		Assert.Equal("1.23M", Label("gold_game_count"));
 	}
 
-	[Fact] // M1: the day's offer (package 775), a ruby pack (ruby tab) and a 30-day pack (30-day tab) each go to the store, which answers unpaid: nothing is granted, nothing throws
+	[Fact] // M1: the day's offer (package 775), a ruby pack (ruby tab) and a 30-day pack (30-day tab) each go to the store, which answers unpaid: nothing is granted, nothing throws; the package tab names its packages
 	public void RealMoneyPacks_OfferRubyAndDay_StoreAnswersUnpaid()
 	{
 		TextWriter stderr = Console.Error;
@@ -379,6 +379,7 @@ public class EconomyTests : IDisposable
 			Assert.Equal("The purchase failed.", StoreAnswer());
 			Click("Btt_close_event_package_set_ads");
 			Click("Btt_shop_gold");
+			Assert.Equal(("Returner package", "Diamond package"), (Label("txt_package_S_name0"), Label("txt_package_S_name1")));   // the package tab
 			Click("Btt_shop_tab_ruby");
 			GameHost.Frames(40);   // (the tab's once-a-second refresh runs)
 			Assert.Equal(("100", "1,100"), (Label("txt_ruby_num0"), Label("txt_item_price_num0")));
@@ -402,5 +403,31 @@ public class EconomyTests : IDisposable
 		string strAnswer = Label("txt_popup_set_ok_contents9999");
 		Click("Btt_popup_set_ok9999");
 		return strAnswer;
+	}
+
+	[Fact] // M12: the Valentine event (February 2030): its tickets drop in play, one at a time; its tab trades one for the first prize, then one for the next; with none the trade is refused
+	public void EventTrade_DroppedTicketsTradedTwice()
+	{
+		StandInServers.TestClockShift = new DateTime(2030, 2, 14, 12, 0, 0) - DateTime.Now;
+		Lobby();
+		Click("Btt_event_item_set");
+		Click("event_tab_valentine_total");
+		Assert.Equal("0", Label("txt_event_valentine_ticket_num_total"));
+		Click("btt_event_valentine_go_total");   // no ticket: the button is off
+		Assert.Null(GameHost.FindActive("Btt_popup_set_ok_no_ok9999"));
+		Click("Btt_close_total");
+
+		Assert.True(Until(() => User.GetItemCount(450020) >= 2, 3000), GameHost.Screen());
+		int iTickets = User.GetItemCount(450020);
+		Click("Btt_event_item_set");
+		Click("event_tab_valentine_total");
+		for (int i = 0; i < 2; i++)
+		{
+			Click("btt_event_valentine_go_total");
+			Click("Btt_popup_set_ok_no_ok9999");
+		}
+		Func<string> prizes = () => string.Join(",", User.GetMail(true).Where(m => m.iTitle == 32101055).Select(m => m.iItemIndex + "x" + m.iItemCount).OrderBy(x => x));
+		Assert.Equal((iTickets - 2, "899998x1000,899999x100"), (User.GetItemCount(450020), prizes()));
+		Assert.Equal("899998x1000,899999x100", Saved(prizes));
 	}
 }

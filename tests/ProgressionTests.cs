@@ -243,7 +243,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(1, User.iLeaderIndex);
 	}
 
-	[Fact] // M19: the emblem earned by the first return is worn (the server records it); a new nickname is checked, confirmed and saved
+	[Fact] // M19: the emblem earned by the first return (its name shown) is worn (the server records it); a new nickname is checked (a refusal tells its reason), confirmed and saved
 	public void EmblemAndNickname_ChangedAndSaved()
 	{
 		Lobby();
@@ -251,6 +251,7 @@ public class ProgressionTests : IDisposable
 		Click("Btt_collection");
 		Click("Tab_team_emblem_collection");
 		Click("Btt_emblem1_collection");
+		Assert.Equal(("Returner", "Return 1 time."), (Label("Label_emblem_name_collection"), Label("Label_emblem_get_ex_collection")));
 		Click("Btt_emblem_change_collection");
 		Assert.True(Until(() => User.iEmblem == 1, 200));
 		Assert.True(Shows("image_emblem_check_collection"));
@@ -263,6 +264,7 @@ public class ProgressionTests : IDisposable
 		Assert.True(Until(confirm, 200));   // the server finds the name free
 		GameHost.Run("type UILabelNick a");
 		Assert.False(confirm());            // too short
+		Assert.Equal("The nickname needs at least 2 characters.", Label("popup_txt_check_help"));
 		GameHost.Run("type UILabelNick Hunter7");
 		Assert.True(Until(confirm, 200));
 		Click("Btt_confirm");
