@@ -8,7 +8,12 @@ using Xunit;
 // results read from the screen, the save (a new start on the same folder) or the server stand-in.
 public class ProgressionTests : IDisposable
 {
-	public void Dispose() { StandInServers.TestClockShift = TimeSpan.Zero; }
+	public void Dispose()
+	{
+		StandInServers.TestClockShift = TimeSpan.Zero;
+		AndroidPlatform.Activity.TestPurchaseResult = null;
+		StandInServers.TestBillingPaid = false;
+	}
 
 	static CClient Client => CSingleton<CClient>.Instance;
 	static CUserInfo User => Client.pUser.pUserInfo;
@@ -76,20 +81,21 @@ public class ProgressionTests : IDisposable
 
 	static long Cost(string strLink, int iLevel) => ((CSkillControl)Client.Control(CControl.EControlID.CI_SKILL_CONTROL)).GetSkillCost(strLink, iLevel);
 
-	[Fact] // M14: a hero skill level is paid in tears at the cost of its current level; two levels bought
+	[Fact] // M14: a hero skill level is paid in tears at the cost of its current level, above level 5 too; one tear short of the next, it is refused
 	public void HeroSkill_UpForTears()
 	{
 		Lobby();
-		User.AddReturn(500);
+		long lCosts = Enumerable.Range(1, 6).Sum(i => Cost("c1", i));   // levels 1 -> 7
+		User.AddReturn(lCosts + Cost("c1", 7) - 1);
 		var biTears = User.biReturn;
 		Click("Btt_select_character");
 		Click("Btt_Skill");
 		Assert.Equal("Lv.1", Label("txt_skill_lv0"));
-		Click("Btt_upgrade_skill0");
-		Click("Btt_upgrade_skill0");
-		Assert.Equal("Lv.3", Label("txt_skill_lv0"));
-		Assert.Equal(biTears - Cost("c1", 1) - Cost("c1", 2), User.biReturn);
-		Assert.Equal(Cost("c1", 3).ToString(), Label("label_upgrade_skill_num0"));
+		for (int i = 0; i < 7; i++)
+			Click("Btt_upgrade_skill0");
+		Assert.Equal("Lv.7", Label("txt_skill_lv0"));
+		Assert.Equal(biTears - lCosts, User.biReturn);
+		Assert.Equal(Cost("c1", 7).ToString(), Label("label_upgrade_skill_num0"));
 	}
 
 	[Fact] // M14: the 40th star of a grade raises the hero's grade (star), shown in its result popup and saved
@@ -115,22 +121,35 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(2, Saved(() => (int)User.GetCharacter(0).btGrade));
 	}
 
-	[Fact] // M15: a pet skill level is paid in the pet's currency (ruby for this pet); two levels bought, saved
-	public void PetSkill_UpForRuby()
+	[Fact] // M15, M19: the pet tab sells the pet at its shop price in ruby (one ruby short, its buy button is off); bought, equipped and
+	       // its skill raised for ruby (this pet's currency), all kept after a restart
+	public void Pet_BoughtEquippedAndSkilled()
 	{
 		Lobby();
-		User.NewPet(1);
-		User.AddCash(500 - User.GetCash());
+		User.AddCash(999 - User.GetCash());
 		Click("Btt_select_character");
 		Click("Btt_view_pet_menu");
+		Assert.Equal("1,000", Label("ruby_Btt_buy_hero_num"));
+		Click("Btt_buy_hero");
+		Click("Btt_shop_buy_item_pet");
+		Assert.False(User.CheckPet(1));
+		Click("Btt_close_pet");
+		User.AddCash(501);
+		Click("Btt_buy_hero");
+		Click("Btt_shop_buy_item_pet");
+		Assert.Equal((true, 500), (User.CheckPet(1), User.GetCash()));
+
+		Click("btt_pet_equip_set");
+		Assert.True(User.GetPet(1).bEquip);
 		Click("Btt_Skill");
 		Assert.Equal("Lv.0", Label("txt_skill_lv0"));
 		Click("Btt_upgrade_skill0");
 		Click("Btt_upgrade_skill0");
-		Assert.Equal("Lv.2", Label("txt_skill_lv0"));
-		Assert.Equal("2 / 60", Label("txt_skill_star_count"));
-		Assert.Equal(500 - Cost("c1", 0) - Cost("c1", 1), User.GetCash());
-		Assert.Equal((2, 500 - Cost("c1", 0) - Cost("c1", 1)), Saved(() => (User.GetPet(1).iLevel, (long)User.GetCash())));
+		Assert.Equal(("Lv.2", "2 / 60"), (Label("txt_skill_lv0"), Label("txt_skill_star_count")));
+		long lCash = 500 - Cost("c1", 0) - Cost("c1", 1);
+		Assert.Equal(lCash, User.GetCash());
+		Relaunch();
+		Assert.Equal((true, 2, lCash), (User.GetPet(1).bEquip, User.GetPet(1).iLevel, (long)User.GetCash()));
 	}
 
 	[Fact] // M16: mastery up is paid in tears; the mastery tab and its result popup show the new mastery
@@ -203,12 +222,11 @@ public class ProgressionTests : IDisposable
 		Assert.Equal((5 - iCost) + " / " + (int)items.GetMaterialCost(strCost, 2), Label("txt_equip_material_count_0"));
 	}
 
-	[Fact] // M19: an owned skin is chosen, the second hero becomes the leader (kept by the server), an owned pet is equipped (saved)
-	public void Equip_SkinLeaderAndPet()
+	[Fact] // M19: an owned skin is chosen, the second hero becomes the leader (kept by the server; the pet's equip: Pet_BoughtEquippedAndSkilled)
+	public void Equip_SkinAndLeader()
 	{
 		Lobby();
 		User.AddSkin(0, 1);
-		User.NewPet(1);
 		Click("Btt_select_character");
 		Click("Btt_costume");
 		Click("btt_costume1");
@@ -221,16 +239,11 @@ public class ProgressionTests : IDisposable
 		Click("btt_leader_set");
 		Assert.Equal(1, User.iLeaderIndex);
 		Assert.True(Shows("checkmark_leader_set"));
-
-		Click("Btt_view_pet_menu");
-		Click("btt_pet_equip_set");
-		Assert.True(User.GetPet(1).bEquip);
-		Assert.True(Shows("checkmark_pet_equip_set"));
 		Relaunch();
-		Assert.Equal((1, true), (User.iLeaderIndex, User.GetPet(1).bEquip));
+		Assert.Equal(1, User.iLeaderIndex);
 	}
 
-	[Fact] // M19: the emblem earned by the first return is worn (the server records it); a new nickname is checked, confirmed and saved
+	[Fact] // M19: the emblem earned by the first return (its name shown) is worn (the server records it); a new nickname is checked (a refusal tells its reason), confirmed and saved
 	public void EmblemAndNickname_ChangedAndSaved()
 	{
 		Lobby();
@@ -238,6 +251,7 @@ public class ProgressionTests : IDisposable
 		Click("Btt_collection");
 		Click("Tab_team_emblem_collection");
 		Click("Btt_emblem1_collection");
+		Assert.Equal(("Returner", "Return 1 time."), (Label("Label_emblem_name_collection"), Label("Label_emblem_get_ex_collection")));
 		Click("Btt_emblem_change_collection");
 		Assert.True(Until(() => User.iEmblem == 1, 200));
 		Assert.True(Shows("image_emblem_check_collection"));
@@ -250,6 +264,7 @@ public class ProgressionTests : IDisposable
 		Assert.True(Until(confirm, 200));   // the server finds the name free
 		GameHost.Run("type UILabelNick a");
 		Assert.False(confirm());            // too short
+		Assert.Equal("The nickname needs at least 2 characters.", Label("popup_txt_check_help"));
 		GameHost.Run("type UILabelNick Hunter7");
 		Assert.True(Until(confirm, 200));
 		Click("Btt_confirm");
@@ -290,7 +305,7 @@ public class ProgressionTests : IDisposable
 		return (CMapControl)Client.Control(CControl.EControlID.CI_START_INIT);
 	}
 
-	[Fact] // M21: a sweep needs the bought repeat ticket (810) and a solo clear; each clear costs energy and pays drops
+	[Fact] // M21: a sweep needs the sweep pass (810, bought in the shop's 30-day tab: the store paid by the test's hook) and a solo clear; each clear costs energy and pays drops
 	public void Sweep_NeedsTheTicketThenClearsForDrops()
 	{
 		Lobby();
@@ -302,7 +317,15 @@ public class ProgressionTests : IDisposable
 		Click("Btt_detail_close_dungeon_detail");
 		Click("Btt_close_dungeon");
 
-		User.dicBuyPackageDayItem[810] = 1;   // the repeat ticket, as its purchase records it
+		AndroidPlatform.Activity.TestPurchaseResult = "{\"orderId\":\"GPA.810-1\",\"packageName\":\"pkg\",\"productId\":\"package_810\",\"purchaseTime\":\"1\",\"purchaseState\":\"0\",\"purchaseToken\":\"t\"}|sig";
+		StandInServers.TestBillingPaid = true;
+		Click("Btt_shop_gold");
+		Click("Btt_shop_tab_30day");
+		Click("btt_buy_package_30day0");
+		Assert.True(Until(() => Shows("Btt_popup_set_ok9999")), GameHost.Screen());
+		Assert.StartsWith("Purchase complete!", Label("txt_popup_set_ok_contents9999"));
+		Click("Btt_popup_set_ok9999");
+		Click("Btt_close_shop_set");
 		CMapControl maps = Dungeons();
 		stMapInfo map = maps.GetMapInfo(2010);
 		int iLife = User.iLife;
