@@ -945,10 +945,11 @@ public partial class CUI : MonoBehaviour
 			UILabel pLabel = pEdit.pComponent as UILabel;
 			if (pLabel != null)
 			{
+				// BigInteger counts are gold, shown with its unit letters as the game shows gold elsewhere
 				string strNumber = pEdit.biStartValue != pEdit.biEndValue ?
-					(pEdit.biStartValue + (pEdit.biEndValue - pEdit.biStartValue) * (int)(t * 1000f) / 1000).ToString() :
-					System.Math.Round(pEdit.dStartValue + (pEdit.dEndValue - pEdit.dStartValue) * t, (int)pEdit.dPointDigits).ToString();
-				pLabel.text = pEdit.strAddHead + InsertComma(strNumber) + pEdit.strAddTail;
+					InsertAlphabet((pEdit.biStartValue + (pEdit.biEndValue - pEdit.biStartValue) * (int)(t * 1000f) / 1000).ToString()) :
+					InsertComma(System.Math.Round(pEdit.dStartValue + (pEdit.dEndValue - pEdit.dStartValue) * t, (int)pEdit.dPointDigits).ToString());
+				pLabel.text = pEdit.strAddHead + strNumber + pEdit.strAddTail;
 			}
 			if (t >= 1f)
 				m_lstDeleteEditUILabelTextNumber.Add(pair.Key);

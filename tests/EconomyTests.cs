@@ -350,7 +350,7 @@ public class EconomyTests : IDisposable
 	public void GoldDisplay_EachGroupTakesItsSuffix()
 	{
 		Lobby();
-		Click("Btt_stop");   // paused: no kill's gold counts over the label
+		Click("Btt_stop");   // paused: no kill's gold changes the sum
 		User.AddGold(16450 - User.biGold);
 		Click("Btt_gold");
 		Assert.Equal("16.45K", Label("gold_game_count"));
