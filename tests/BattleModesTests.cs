@@ -377,13 +377,16 @@ public class BattleModesTests : IDisposable
 		Assert.Equal("AudioSource", GameObject.Find("lucy_start").transform.parent.name);
 	}
 
-	[Fact] // B18: a pad plugged in at the title points at Play and its A button plays; in the field its stick runs the leader, Start pauses and Back opens the give-up
+	[Fact] // B18: a pad plugged in at the title points at a button, its stick moves the point to Play and its A button plays; in the field its stick runs the leader, Start pauses and Back opens the give-up
 	public void Gamepad_PicksAndPressesTheTitleMenu_StartPausesAndBackOpensGiveUp()
 	{
 		Boot();
 		GameHost.Run("pad Controller");
 		Assert.True(Until(() => Shows("demong_joypad_point(Clone)"), 60), GameHost.Screen());
+		Assert.Equal("Btt_cloud", GameHost.FindActive("demong_joypad_point(Clone)").transform.parent.name);   // the top right-most
+		GameHost.Run("tilt 1 0");
 		Assert.Equal("Btt_play", GameHost.FindActive("demong_joypad_point(Clone)").transform.parent.name);
+		GameHost.Run("tilt 0 0");
 		GameHost.Run("button 0");
 		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
 		GameHost.Run("click Btt_opening_skip");

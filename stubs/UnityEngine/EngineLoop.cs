@@ -481,8 +481,8 @@ namespace UnityEngine
                     {
                         // "inactive": the object starts inactive, as saved in the scene or prefab;
                         if (tok[i] == "inactive") { t.gameObject.m_activeSelf = false; continue; }
-                        // "Type" adds the component; "Type.field=value" also sets one of its plain fields or properties;
-                        // "Type.field=@path" links it to the view's object at path (its GameObject, Transform or component of the field's type).
+                        // "Type" adds the component; "Type.field=value" also sets one of its plain fields or properties
+                        // (a Vector3 as x,y,z: "Transform.localPosition=0,-0.5,0"); "Type.field=@path" links it to the view's object at path (its GameObject, Transform or component of the field's type).
                         int eq = tok[i].IndexOf('='), dot = eq < 0 ? -1 : tok[i].LastIndexOf('.', eq);
                         string typeName = dot < 0 ? tok[i] : tok[i].Substring(0, dot);
                         // "Type.member.field=value" sets a field of the component's asset in that member (an AudioSource's clip: its length), made blank and named after the object.
@@ -507,7 +507,8 @@ namespace UnityEngine
                         else
                         {
                             Type vt = MemberType(m);
-                            SetMember(target, m, vt.IsEnum ? Enum.Parse(vt, v) : Convert.ChangeType(v, vt, System.Globalization.CultureInfo.InvariantCulture));
+                            float[] xyz = vt == typeof(Vector3) ? v.Split(',').Select(n => float.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray() : null;
+                            SetMember(target, m, vt.IsEnum ? Enum.Parse(vt, v) : xyz != null ? new Vector3(xyz[0], xyz[1], xyz[2]) : Convert.ChangeType(v, vt, System.Globalization.CultureInfo.InvariantCulture));
                         }
                     }
                 }
