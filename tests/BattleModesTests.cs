@@ -68,8 +68,8 @@ public class BattleModesTests : IDisposable
 		GameHost.Frames(10);
 		// Each monster killed on the main field pays its stage gold.
 		Assert.True(Until(() => User.biTotalGold > 0, 3600), GameHost.Screen());
-		// Gold buys levels for the whole team (a tap asks for one level each).
-		User.AddGold(1000000);
+		// The gold that play brings in buys levels for the whole team (a tap asks for one level each, 10 gold a hero at Lv.1).
+		Assert.True(Until(() => User.biGold >= 20, 3600), GameHost.Screen());
 		int iLevel = User.GetCharacter(0).iLevel;
 		// Kills add to the gold and to the total earned alike; only spending opens a gap between them.
 		ScottGarland.BigInteger biSpent = User.biTotalGold - User.biGold;
