@@ -218,8 +218,8 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_result_ok_result"), 300), GameHost.Screen());
 	}
 
-	[Fact] // B13: the guild raid from the guild panel's raid button (its boss list): the chosen boss's raid panel starts the fight; the raid's players (the player and a guild mate) fight, the mate under the player; the time limit ends it
-	public void GuildRaid_FromTheBossList_MatesFightUnderThePlayerAndTheTimeLimitEndsIt()
+	[Fact] // B13: the guild raid from the guild panel's raid button (its boss list): the chosen boss's raid panel starts the fight; the raid's players (the player and a guild mate) fight, the mate under the player; the boss's bar falls as it is hit, and its fall clears the raid
+	public void GuildRaid_FromTheBossList_MatesFightUnderThePlayerAndTheBossBarFallsToAClear()
 	{
 		BattleTests.MakeGuild();
 		// A guild mate of the raid (a player with a raid team, of friend type play): nothing in the game marks the raid's other players yet.
@@ -244,7 +244,12 @@ public class BattleModesTests : IDisposable
 		Assert.Equal(CSingleton<CClient>.Instance.pUser.lUserSeq, pMateUnit.lParentUserSeq);
 		Vector3 v3Regen = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetMapRegen("10").v3Position;
 		Assert.Equal(v3Regen.x, Units.GetUserUnit().pMove.v3StartPosition.x, 1);
-		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bLose, 900));
+		float Fill() => GameHost.FindActive("hp_bar_fillboss")?.GetComponent<UISprite>().fillAmount ?? 0f;
+		Assert.True(Until(() => Fill() > 0f && Fill() < 1f, 300), GameHost.Screen());
+		float fFill = Fill();
+		Assert.True(Until(() => Fill() < fFill, 300), GameHost.Screen());
+		Assert.True(Until(() => Shows("txt_result_title_result"), 900), GameHost.Screen());
+		Assert.Equal("Guild Raid 1 Clear", GameHost.FindActive("txt_result_title_result").GetComponent<UILabel>().text);
 	}
 
 	// Another player of the servers with a team of that kind (2 chaos: formation, slot1..10; 3 guild
