@@ -68,8 +68,8 @@ public class BattleModesTests : IDisposable
 		GameHost.Frames(10);
 		// Each monster killed on the main field pays its stage gold.
 		Assert.True(Until(() => User.biTotalGold > 0, 3600), GameHost.Screen());
-		// Gold buys levels for the whole team (a tap asks for one level each).
-		User.AddGold(1000000);
+		// The gold that play brings in buys levels for the whole team (a tap asks for one level each, 10 gold a hero at Lv.1).
+		Assert.True(Until(() => User.biGold >= 20, 3600), GameHost.Screen());
 		int iLevel = User.GetCharacter(0).iLevel;
 		// Kills add to the gold and to the total earned alike; only spending opens a gap between them.
 		ScottGarland.BigInteger biSpent = User.biTotalGold - User.biGold;
@@ -218,8 +218,8 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_result_ok_result"), 300), GameHost.Screen());
 	}
 
-	[Fact] // B13: the guild raid from the guild panel's raid button (its boss list): the chosen boss's raid panel starts the fight; the raid's players (the player and a guild mate) fight, the mate under the player; the time limit ends it
-	public void GuildRaid_FromTheBossList_MatesFightUnderThePlayerAndTheTimeLimitEndsIt()
+	[Fact] // B13: the guild raid from the guild panel's raid button (its boss list): the chosen boss's raid panel starts the fight; the raid's players (the player and a guild mate) fight, the mate under the player; the boss's bar falls as it is hit, and its fall clears the raid
+	public void GuildRaid_FromTheBossList_MatesFightUnderThePlayerAndTheBossBarFallsToAClear()
 	{
 		BattleTests.MakeGuild();
 		// A guild mate of the raid (a player with a raid team, of friend type play): nothing in the game marks the raid's other players yet.
@@ -244,7 +244,12 @@ public class BattleModesTests : IDisposable
 		Assert.Equal(CSingleton<CClient>.Instance.pUser.lUserSeq, pMateUnit.lParentUserSeq);
 		Vector3 v3Regen = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetMapRegen("10").v3Position;
 		Assert.Equal(v3Regen.x, Units.GetUserUnit().pMove.v3StartPosition.x, 1);
-		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bLose, 900));
+		float Fill() => GameHost.FindActive("hp_bar_fillboss")?.GetComponent<UISprite>().fillAmount ?? 0f;
+		Assert.True(Until(() => Fill() > 0f && Fill() < 1f, 300), GameHost.Screen());
+		float fFill = Fill();
+		Assert.True(Until(() => Fill() < fFill, 300), GameHost.Screen());
+		Assert.True(Until(() => Shows("txt_result_title_result"), 900), GameHost.Screen());
+		Assert.Equal("Guild Raid 1 Clear", GameHost.FindActive("txt_result_title_result").GetComponent<UILabel>().text);
 	}
 
 	// Another player of the servers with a team of that kind (2 chaos: formation, slot1..10; 3 guild
@@ -377,13 +382,16 @@ public class BattleModesTests : IDisposable
 		Assert.Equal("AudioSource", GameObject.Find("lucy_start").transform.parent.name);
 	}
 
-	[Fact] // B18: a pad plugged in at the title points at Play and its A button plays; in the field its stick runs the leader, Start pauses and Back opens the give-up
+	[Fact] // B18: a pad plugged in at the title points at a button, its stick moves the point to Play and its A button plays; in the field its stick runs the leader, Start pauses and Back opens the give-up
 	public void Gamepad_PicksAndPressesTheTitleMenu_StartPausesAndBackOpensGiveUp()
 	{
 		Boot();
 		GameHost.Run("pad Controller");
 		Assert.True(Until(() => Shows("demong_joypad_point(Clone)"), 60), GameHost.Screen());
+		Assert.Equal("Btt_cloud", GameHost.FindActive("demong_joypad_point(Clone)").transform.parent.name);   // the top right-most
+		GameHost.Run("tilt 1 0");
 		Assert.Equal("Btt_play", GameHost.FindActive("demong_joypad_point(Clone)").transform.parent.name);
+		GameHost.Run("tilt 0 0");
 		GameHost.Run("button 0");
 		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
 		GameHost.Run("click Btt_opening_skip");
