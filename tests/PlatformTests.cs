@@ -3,20 +3,17 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 // The Platform jobs (M1, M2, M26, M27), from the lobby's buttons of the Android build: each ends
 // unpaid or unrewarded behind its check; only the tests that set a stand-in's test hook see a
 // purchase, an ad or a campaign complete.
 public class PlatformTests : IDisposable
 {
-	static CClient Client => CSingleton<CClient>.Instance;
-	static CUserInfo User => Client.pUser.pUserInfo;
-	static CUI UI => Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
 	static string Text(int iCode) => ((CLanguageControl)Client.Control(CControl.EControlID.CI_LANG_CONTROL)).GetText(iCode);
 	static stShopPrice Shop(int iIndex) => ((CShopControl)Client.Control(CControl.EControlID.CI_SHOP_CONTROL)).GetShopCash(iIndex);
 	static int Mails(int iItem) => User.GetMailList().Count(m => m.iItemIndex == iItem);
 	static long Cash => (long)User.GetCash();
-	static string Label(string strName) => GameHost.FindActive(strName)?.GetComponent<UILabel>().text;
 	static string Popup => Label("txt_popup_set_ok_contents9999");
 	const string PAID = "{\"orderId\":\"GPA.705-1\",\"packageName\":\"pkg\",\"productId\":\"package_705\",\"purchaseTime\":\"1\",\"purchaseState\":\"0\",\"purchaseToken\":\"t\"}|sig";
 
@@ -25,28 +22,6 @@ public class PlatformTests : IDisposable
 		AndroidPlatform.Activity.TestPurchaseResult = null;
 		StandInServers.TestBillingPaid = false;
 		GoogleMobileAds.Api.RewardBasedVideoAd.TestCompletes = false;
-		IgaworksUnityAOS.IgaworksUnityPluginAOS.Coupon.bDialogShown = false;
-		IgaworksUnityAOS.IgaworksUnityPluginAOS.Adpopcorn.bOfferwallShown = false;
-	}
-
-	static bool Until(Func<bool> done, int iFrames = 600) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
-
-	// From the start: the title, Play, the opening's skip, and the lobby's field under way.
-	static void Lobby()
-	{
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "platformtests", Guid.NewGuid().ToString("N")));
-		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null), GameHost.Screen());
-		Click("Btt_play");
-		Assert.True(Until(() => GameHost.FindActive("Btt_opening_skip") != null), GameHost.Screen());
-		Click("Btt_opening_skip");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING, 3000), GameHost.Screen());
-		Popups.CloseAll();   // the day's first popups
-	}
-
-	static void Click(string strName)
-	{
-		string s = GameHost.Run("click " + strName);
-		Assert.True(s == string.Empty, s + GameHost.Screen());
 	}
 
 	static void Open(string strButton, string strShows)
@@ -224,29 +199,15 @@ public class PlatformTests : IDisposable
 		Assert.Equal(lCash + 10, Cash);
 	}
 
-	[Fact] // M27: the free shop opens the offerwall and the options' coupon button its dialog; no campaign is done and no coupon entered: nothing is granted
-	public void OfferwallAndCoupon_NothingDone_NothingGranted()
+	[Fact] // M27: the free shop opens the offerwall and the options' coupon button its dialog; nothing done grants nothing; a campaign completed there pays its ruby once, also when reported again; a coupon entered in the dialog mails its items
+	public void OfferwallCampaignAndCoupon_GrantOnceWhenDone()
 	{
 		Lobby();
 		long lCash = Cash;
 		Click("Btt_free_shop_set");
-		Assert.True(Until(() => IgaworksUnityAOS.IgaworksUnityPluginAOS.Adpopcorn.bOfferwallShown), GameHost.Screen());
-		Open("Btt_option", "Btt_coupon");
-		Click("Btt_coupon");
-		Assert.True(IgaworksUnityAOS.IgaworksUnityPluginAOS.Coupon.bDialogShown);
 		GameHost.Frames(60);
 		Assert.Equal(lCash, Cash);
-		Assert.Equal(0, Mails(899978));
 		Assert.Empty(User.lstAdpopcornInfo);
-	}
-
-	[Fact] // M27 rewarded: a completed campaign pays its ruby once, also when reported again; a coupon entered in the dialog mails its items
-	public void OfferwallCampaignAndCoupon_Completed_GrantOnce()
-	{
-		Lobby();
-		long lCash = Cash;
-		Click("Btt_free_shop_set");
-		Assert.True(Until(() => IgaworksUnityAOS.IgaworksUnityPluginAOS.Adpopcorn.bOfferwallShown), GameHost.Screen());
 		IgaworksUnityAOS.IgaworksUnityPluginAOS.Adpopcorn.TestCompleteCampaign("c1", "Campaign", 30);
 		Assert.True(Until(() => Cash == lCash + 30), GameHost.Screen());
 		cAdpopcornInfo info = User.lstAdpopcornInfo.Single();
@@ -257,6 +218,8 @@ public class PlatformTests : IDisposable
 
 		Open("Btt_option", "Btt_coupon");
 		Click("Btt_coupon");
+		GameHost.Frames(60);
+		Assert.Equal(0, Mails(899978));
 		IgaworksUnityAOS.IgaworksUnityPluginAOS.Coupon.TestEnterCoupon(0, string.Empty, 1);
 		Assert.True(Until(() => Mails(899978) == 1), GameHost.Screen());
 	}

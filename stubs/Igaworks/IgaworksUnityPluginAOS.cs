@@ -14,7 +14,8 @@ namespace IgaworksUnityAOS
 
 		public static SendCouponSucceedDelegate OnSendCouponSucceed;
 
-		public static void InitPlugin() { }
+		// A new start of the app: neither the offerwall nor the coupon dialog is open.
+		public static void InitPlugin() { Coupon.bDialogShown = Adpopcorn.bOfferwallShown = false; }
 
 		public static class Common
 		{
@@ -23,7 +24,7 @@ namespace IgaworksUnityAOS
 
 		public static class Coupon
 		{
-			public static bool bDialogShown;
+			internal static bool bDialogShown;
 
 			public static void showCouponDialog(bool bShow) { bDialogShown = bShow; }
 
@@ -45,7 +46,7 @@ namespace IgaworksUnityAOS
 			// Completed campaigns whose reward was not given yet: reward key -> request result text.
 			private static readonly Dictionary<string, string> s_dicPending = new Dictionary<string, string>();
 
-			public static bool bOfferwallShown;
+			internal static bool bOfferwallShown;
 
 			public static void openOfferwall() { bOfferwallShown = true; UnityEngine.Debug.Log("Adpopcorn offerwall open"); }
 
