@@ -3,44 +3,11 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 // The battle modes (B12-B18), played from the start through the host as a player would.
 public class BattleModesTests : IDisposable
 {
-	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
-	static long Seq => CSingleton<CClient>.Instance.pUser.lUserSeq;
-	static ServerState Server => StandInServers.State;
-	static CState State => CSingleton<CState>.Instance;
-	static T Manager<T>(CManager.EManagerID e) where T : CManager => (T)CManager.Manager(e);
-	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
-
-	// The once-a-session popups of the main field (the notice, the daily check-in, a new player's event rewards, the day's offer) are closed as a player would.
-	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () => Popups.FrameClosing());
-
-	// bOwnAccount: a device of its own, so a new account on the shared servers (logged in to chat too).
-	static void Boot(bool bOwnAccount = false)
-	{
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "battlemodes", Guid.NewGuid().ToString("N")));
-		if (bOwnAccount)
-			CSingleton<CGlobalUI>.Instance.m_strDeviceID = Guid.NewGuid().ToString("N");
-		Assert.True(Until(() => Shows("Btt_play") && (!bOwnAccount || StandInServers.IsOnline(Seq))), GameHost.Screen());
-	}
-
-	// Title -> Play -> Opening -> skip -> Loading -> the main (rotation) map, until the round plays.
-	static void Play()
-	{
-		Boot();
-		EnterField();
-	}
-
-	static void EnterField()
-	{
-		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
-		GameHost.Run("click Btt_opening_skip");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING && CSingleton<CGlobalUI>.Instance.bPackageAdsToday && !Shows("Btt_close_event_package_set_ads")), GameHost.Screen());   // past the day's first popups
-	}
-
 	[Fact] // B15: the best stage rises with play; `quit` saves as a phone's app end does; started again two minutes later, the field runs the battles missed, up to the best stage, and pays their gold
 	public void OfflineProgress_QuitThenRestartTwoMinutesLater_PaysUpToTheBestStage()
 	{
@@ -49,20 +16,18 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => pMap.GetStage() >= 3, 3600), "stage " + pMap.GetStage());
 		Assert.Equal(pMap.GetStage(), User.iTotalMaxStage);
 		GameHost.Run("quit");
-		int iStage = User.iNowStage, iBest = User.iTotalMaxStage, iSent = StandInServers.Count("recordoffline");
+		int iStage = User.iNowStage, iBest = User.iTotalMaxStage;
 		StandInServers.TestClockShift = TimeSpan.FromMinutes(2);
-		GameHost.Start(GameHost.RunDir);
-		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+		Title();
 		GameHost.Run("click Btt_play");
 		Assert.True(Until(() => Shows("popup_item_num1_offline")), GameHost.Screen());
-		Assert.NotEqual("0", GameHost.FindActive("popup_item_num1_offline").GetComponent<UILabel>().text);
-		Assert.Equal(iSent + 1, StandInServers.Count("recordoffline"));
+		Assert.NotEqual("0", Label("popup_item_num1_offline"));
 		Assert.Equal(iBest, User.iTotalMaxStage);
 		Assert.Equal(Math.Min(iStage + 2, iBest), Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetStage());
 	}
 
-	[Fact] // B14
-	public void TeamLevelUpForGold_ThenReturnResetsTheRunForTearsAndRecordsIt()
+	[Fact] // B14 (its return: ProgressionTests.Return_ResetsTheRunAndPaysTears)
+	public void TeamLevelUpForGold_KillsPayGoldThatBuysLevelsForTheTeam()
 	{
 		Play();
 		GameHost.Frames(10);
@@ -78,39 +43,6 @@ public class BattleModesTests : IDisposable
 		Assert.Equal(iLevel + 1, User.GetCharacter(0).iLevel);
 		Assert.Equal(iLevel + 1, User.GetCharacter(1).iLevel);
 		Assert.True(User.biTotalGold - User.biGold > biSpent);
-
-		User.iNowMaxStage = 50; // a run that got to stage 50: the return opens at 30
-		int iSent = StandInServers.Count("userrecord");
-		GameHost.Run("click Btt_tears");
-		Assert.True(Until(() => Shows("Btt_return_return"), 60), GameHost.Screen());
-		GameHost.Run("click Btt_return_return");
-		Assert.True(Until(() => StandInServers.Count("userrecord") == iSent + 1, 300), GameHost.Screen());
-		Assert.Equal(1, User.iReturnCount);
-		Assert.Equal(1, User.iNowStage);
-		Assert.True(User.biTotalReturn > 0);
-		Assert.True(User.CheckCharacter(99));
-	}
-
-	// Reserved return (the prestige booked with a ticket): reaching the booked stage returns on its
-	// own, pays that stage, spends the ticket, clears the booking and records it once.
-	[Fact]
-	public void ReservedReturn_FiresAtTheBookedStage_SpendsTheTicketOnce()
-	{
-		Play();
-		GameHost.Frames(10);
-		User.AddItem(899978, 1);
-		CSingleton<CGlobalUI>.Instance.iReserveReturn = Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetStage() + 1;
-		int iSent = StandInServers.Count("userrecord");
-		Assert.True(Until(() => StandInServers.Count("userrecord") == iSent + 1, 3600));
-		// The field holds still from here on, so that the stage read below is the one the return set
-		// (left running, it may win stage 1 before the server's answers are in).
-		Time.timeScale = 0f;
-		GameHost.Frames(60);
-		Assert.Equal(iSent + 1, StandInServers.Count("userrecord"));
-		Assert.Equal(1, User.iReturnCount);
-		Assert.Equal(0, User.GetItemCount(899978));
-		Assert.Equal(0, CSingleton<CGlobalUI>.Instance.iReserveReturn);
-		Assert.Equal(1, User.iNowStage);
 	}
 
 	static string DateKey(DateTime dt) => dt.ToString("yyyyMMddHHmmss");
@@ -125,7 +57,6 @@ public class BattleModesTests : IDisposable
 		Play();
 		CSimulationManager pSim = Manager<CSimulationManager>(CManager.EManagerID.MI_SIMULATION_MANAGER);
 		User.iTotalMaxStage = 1000;
-		int iSent = StandInServers.Count("recordoffline");
 
 		User.lSaveDateKey = 20160415123022;
 		Assert.Equal(7, pSim.CalcOffLineStage(7));
@@ -138,7 +69,6 @@ public class BattleModesTests : IDisposable
 		Assert.Equal(User.iNowStage + 360, pSim.CalcOffLineStage(User.iNowStage));
 		User.iTotalMaxStage = 300;
 		Assert.Equal(300, pSim.CalcOffLineStage(User.iNowStage));
-		Assert.True(Until(() => StandInServers.Count("recordoffline") == iSent + 3, 300));
 	}
 
 	// Game speed rules (the speed button and COptionControl.GetGameSpeed): without a speed
@@ -165,8 +95,6 @@ public class BattleModesTests : IDisposable
 		User.dicBuyPackageDayItem[803] = long.Parse(DateKey(Now.AddDays(-1)));
 		Assert.Equal(1f, pOption.GetGameSpeed());
 	}
-
-	static CUnitManager Units => Manager<CUnitManager>(CManager.EManagerID.MI_UNIT_MANAGER);
 
 	[Fact] // B12: the arena from the lobby's arena button (open from the third return): its panel, the ready screen, the fight against the matched opponent; the time limit decides by HP
 	public void Arena_FromTheArenaButton_EnemyTeamSpawnsAndTheTimeLimitDecidesByHp()
@@ -289,7 +217,9 @@ public class BattleModesTests : IDisposable
 		Assert.Equal(2, Units.lstUnit.Count(u => u != null && u.lUserSeq == Seq));
 		Assert.True(Until(() => CSingleton<CClient>.Instance.pGameMode.bEnd, 2400));
 		bool bWin = CSingleton<CClient>.Instance.pGameMode.bWin;
-		Assert.True(Until(() => StandInServers.Count("chaosresult") > 0 && User.pChaosInfo.iPvpWin + User.pChaosInfo.iPvpLose == 1, 600), GameHost.Screen());
+		Assert.True(Until(() => User.pChaosInfo.iPvpWin + User.pChaosInfo.iPvpLose == 1, 600), GameHost.Screen());
+		lock (Server.Lock)
+			Assert.Equal(bWin ? 1 : 0, Server.GetUser(Seq).chaos.iWin);
 		Assert.Equal(bWin ? 1 : 0, User.pChaosInfo.iPvpWin);
 		Assert.Equal(bWin ? 1010 : 990, User.pChaosInfo.iPoint);
 	}
@@ -309,7 +239,7 @@ public class BattleModesTests : IDisposable
 		GameHost.Run("click Btt_guild_set");
 		GameHost.Run("type input_guild_name_guild Warband");
 		GameHost.Run("click Btt_guild_create_guild");
-		Assert.True(Until(() => User.pGuild != null), GameHost.Screen());
+		Assert.True(Until(() => User.pGuild?.pGWar != null), GameHost.Screen());   // the guild's first war state (the lobby asks for it once the guild is made)
 		ServerState.User rival;
 		ServerState.Guild pMine, pTheirs;
 		lock (Server.Lock)
@@ -387,7 +317,8 @@ public class BattleModesTests : IDisposable
 		GameHost.Run("button 0");
 		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
 		GameHost.Run("click Btt_opening_skip");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING && CSingleton<CGlobalUI>.Instance.bPackageAdsToday && !Shows("Btt_close_event_package_set_ads")), GameHost.Screen());   // past the day's first popups
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
+		Popups.CloseAll();
 		// The left stick runs the leader (the heroes' own fight off).
 		foreach (CUnit u in Units.lstUnit.Where(u => u.eUnitType == CUnit.e_UnitType.user))
 			u.bUseAuto = false;

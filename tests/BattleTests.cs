@@ -4,35 +4,18 @@ using System.Linq;
 using ScottGarland;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 // The battle (B1-B11), played from the start through the host, and the rules it rests on.
 public class BattleTests : IDisposable
 {
-	static CState State => CSingleton<CState>.Instance;
 	static CGameMode Mode => CSingleton<CClient>.Instance.pGameMode;
-	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
 	static T M<T>(CManager.EManagerID e) where T : CManager => (T)CManager.Manager(e);
-	static CUnitManager Units => M<CUnitManager>(CManager.EManagerID.MI_UNIT_MANAGER);
 	static CMapManager Map => M<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER);
 	static CUnit Leader => Units.GetUserUnit();
 	static CUnit[] Monsters => Units.lstUnit.Where(u => u != null && u.eUnitType == CUnit.e_UnitType.monster && !u.pUnitInfo.bDied).ToArray();
 	// The play scene's own game (CGameMain made) has reached PLAYING.
 	static bool Playing => GameHost.Scene == "GamePlay" && CManager.Manager(CManager.EManagerID.MI_UNIT_MANAGER) != null && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING;
-
-	// Steps frames until done; the once-a-session popups of the main field (the notice, the daily
-	// check-in, a new player's event rewards) are closed as a player would.
-	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () => Popups.FrameClosing("Btt_close_offline"));
-
-	// Title -> Play -> skip the opening -> Loading -> the main field (map 1010), until it plays.
-	static void Play()
-	{
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "battletests", Guid.NewGuid().ToString("N")));
-		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null), GameHost.Screen());
-		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => GameHost.FindActive("Btt_opening_skip") != null), GameHost.Screen());
-		GameHost.Run("click Btt_opening_skip");
-		Assert.True(Until(() => Playing && CSingleton<CGlobalUI>.Instance.bPackageAdsToday), GameHost.Screen());   // past the day's first popups
-	}
 
 	// A player who has come back three times (the returned save below) starts, and enters the dungeon
 	// stage as a player does: the lobby's dungeon button, the zone, the stage's entrance.
@@ -429,19 +412,15 @@ public class BattleTests : IDisposable
 static class ReturnedSave
 {
 	static string s_strDir;
-	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
 
-	static bool Until(Func<bool> done, int iFrames) => Wait.Until(done, iFrames, () => Popups.FrameClosing("Btt_close_offline"));
-
-	// The returned player starts (Title -> Play) and plays on the main field.
+	// The returned player starts (Title -> Play) and plays on the main field, its offline reward taken.
 	public static void Play()
 	{
 		GameHost.Start(Copy());
-		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null, 1800), GameHost.Screen());
-		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && CManager.Manager(CManager.EManagerID.MI_UNIT_MANAGER) != null
-			&& CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING
-			&& CSingleton<CGlobalUI>.Instance.bPackageAdsToday && GameHost.FindActive("Btt_close_event_package_set_ads") == null, 1800), GameHost.Screen());   // past the day's first popups
+		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+		EnterField();
+		if (Shows("Btt_close_offline"))
+			Click("Btt_close_offline");
 	}
 
 	static string Copy()
@@ -457,11 +436,7 @@ static class ReturnedSave
 
 	static string Make()
 	{
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "battletests", "returned" + Guid.NewGuid().ToString("N")));
-		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null, 1800), GameHost.Screen());
-		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => GameHost.FindActive("Btt_opening_skip") != null, 1800), GameHost.Screen());
-		GameHost.Run("click Btt_opening_skip");
+		Lobby();
 		for (int i = 1; i <= 3; ++i)
 		{
 			if (i == 3)

@@ -4,6 +4,7 @@ using System.Linq;
 using ScottGarland;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 // The economy jobs (M3-M25) played as a user plays them: from the start to the lobby, then the
 // lobby's button that opens each job's panel, its panel's buttons, and the screen, the save or the
@@ -12,58 +13,14 @@ public class EconomyTests : IDisposable
 {
 	public void Dispose() { StandInServers.TestClockShift = TimeSpan.Zero; }
 
-	static CClient Client => CSingleton<CClient>.Instance;
-	static CUserInfo User => Client.pUser.pUserInfo;
-	static CUI UI => Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
-	static string s_strDir;
-
-	static bool Until(Func<bool> done, int iFrames = 600) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
-
-	// The game from the start: the title loads (tables, save, the title's checks), Play logs in
-	// and leads through the opening to the lobby (the GamePlay scene), whose CUI opens the panels.
-	// The day's first entry shows the notice, the daily check-in (its reward's effect on top), a new
-	// player's event rewards and the day's package offer: the user closes each.
-	static void Lobby()
-	{
-		EnterToCheckIn();
-		Click("Btt_skip_core_mix");
-		Click("Btt_close_daily");
-		Assert.True(Until(() => GameHost.FindActive("Btt_close_total") != null));   // a new player's event rewards
-		Click("Btt_close_total");
-		Assert.True(Until(() => CSingleton<CGlobalUI>.Instance.bPackageAdsToday), GameHost.Screen());
-		if (GameHost.FindActive("Btt_close_event_package_set_ads") != null)
-			Click("Btt_close_event_package_set_ads");
-	}
-
+	// The day's first entry up to its check-in (M8): the notice closed, the check-in's reward effect shows.
 	static void EnterToCheckIn()
 	{
-		s_strDir = Path.Combine(Path.GetTempPath(), "econtests", Guid.NewGuid().ToString("N"));
-		Title();
+		Boot();
 		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => GameHost.FindActive("Btt_attention_ok") != null, 3000), GameHost.Screen());
+		Assert.True(Until(() => Shows("Btt_attention_ok")), GameHost.Screen());
 		Click("Btt_attention_ok");
-		Assert.True(Until(() => GameHost.FindActive("Btt_skip_core_mix") != null), GameHost.Screen());
-	}
-
-	static void Title()
-	{
-		GameHost.Start(s_strDir);
-		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null), GameHost.Screen());
-	}
-
-	// What the next run of the game reads back from the save.
-	static T Saved<T>(Func<T> read)
-	{
-		Title();
-		return read();
-	}
-
-	static string Label(string strName) => GameHost.FindActive(strName).GetComponent<UILabel>().text;
-
-	static void Click(string strName)
-	{
-		string s = GameHost.Run("click " + strName);
-		Assert.True(s == string.Empty, s + GameHost.Screen());
+		Assert.True(Until(() => Shows("Btt_skip_core_mix")), GameHost.Screen());
 	}
 
 	[Fact] // M3: the shop's hero tab sells a hero for ruby and the special tab a life stone; a second stone short of ruby opens the need-cash popup and takes nothing

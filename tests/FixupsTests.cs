@@ -2,14 +2,12 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 // The comic panel, opened from the lobby's options: its page comes from the stand-in server's cdn/ folder.
 public class FixupsTests : IDisposable
 {
 	readonly string m_strDir = Path.Combine(Path.GetTempPath(), "fixupstests", Guid.NewGuid().ToString("N"));
-
-	// Steps frames until done, closing the once-a-session popups of the lobby as a player would.
-	static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () => Popups.FrameClosing());
 
 	public void Dispose()
 	{
@@ -29,12 +27,7 @@ public class FixupsTests : IDisposable
 		}
 		Environment.SetEnvironmentVariable("GAME_CDN_DIR", strCdn);
 
-		GameHost.Start(Path.Combine(m_strDir, "run"));
-		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null), GameHost.Screen());
-		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => GameHost.FindActive("Btt_opening_skip") != null), GameHost.Screen());
-		GameHost.Run("click Btt_opening_skip");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
+		Lobby();
 		CLanguageControl pLang = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 		string strPage = pLang.GetDefaultLang() == COptionControl.E_LANG.LANG_KOR ? "kor" : "eng";
 		int iAsked = StandInServers.Count("/cdn/comic/" + strPage + "/0.png");

@@ -1,16 +1,11 @@
 using System;
 using System.IO;
 using Xunit;
+using static TestSetup;
 
 // The lobby (the GamePlay scene on the main field), reached from the start through the host as a player would.
 public class LobbyTests : IDisposable
 {
-	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
-	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
-	static string Label(string strName) => GameHost.FindActive(strName)?.GetComponent<UILabel>().text;
-	// The once-a-session popups of the main field (the notice, the daily check-in, a new player's event rewards) are closed as a player would.
-	static bool Until(Func<bool> done, int iFrames = 900) => Wait.Until(done, iFrames, () => Popups.FrameClosing());
-
 	public void Dispose()
 	{
 		try { Directory.Delete(GameHost.RunDir, true); } catch (IOException) { }
@@ -19,12 +14,7 @@ public class LobbyTests : IDisposable
 	[Fact] // the wallet, the stage and the team slots follow the play; a lobby button opens its panel and its close button closes it
 	public void Lobby_WalletStageAndLevelsFollowThePlay_OptionOpensAndCloses()
 	{
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "lobbytests", Guid.NewGuid().ToString("N")));
-		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
-		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => Shows("Btt_opening_skip")), GameHost.Screen());
-		GameHost.Run("click Btt_opening_skip");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && !string.IsNullOrEmpty(Label("txt_stage_number")) && CSingleton<CGlobalUI>.Instance.bPackageAdsToday), GameHost.Screen());
+		Lobby();
 		string strGold = Label("gold_game_count"), strStage = Label("txt_stage_number");
 		Assert.Equal(User.GetCash().ToString(), Label("ruby_game_count"));
 		Assert.Equal(User.iLife + "/10", Label("life_count"));

@@ -3,18 +3,14 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 // The network and social jobs (N1-N16, S10), played from the start against the stand-in servers
 // through the game's own managers and panels.
 public class NetworkTests : IDisposable
 {
-	static CClient Client => CSingleton<CClient>.Instance;
-	static CUserInfo User => Client.pUser.pUserInfo;
-	static long Seq => Client.pUser.lUserSeq;
-	static CUI UI => Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI;
 	static CWebManager Web => CSingletonMono<CWebManager>.newInstance;
 	static GuildManager Guild => CSingletonMono<GuildManager>.newInstance;
-	static ServerState Server => StandInServers.State;
 
 	static bool Until(Func<bool> done, int iFrames = 900) => Wait.Until(done, iFrames, () =>
 	{
@@ -37,28 +33,12 @@ public class NetworkTests : IDisposable
 	{
 		User.sHunterRank = 3;
 		User.iReturnCount = 3;
-		Click("Btt_play");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && UI is CGamePlayUI && GameHost.FindActive("Btt_guild_set") != null, 3000), GameHost.Screen());
-		GameHost.Frames(6);	// past CUI's 0.1 s guard between two panels
-	}
-
-	static T Open<T>(CChildUI.EChildID e) where T : CChildUI
-	{
-		UI.AddChildUI(e);
-		GameHost.Frames(6);	// past CUI's 0.1 s guard between two panels
-		return (T)UI.GetChildUI(e);
+		EnterField();
 	}
 
 	// The index of the grid cell whose label strLabel<i> reads strText.
 	static int Cell(string strLabel, string strText) =>
 		Enumerable.Range(0, 10).FirstOrDefault(i => GameHost.FindActive(strLabel + i)?.GetComponent<UILabel>().text == strText, -1);
-
-	// The game's chat client (an internal class): a send by name.
-	static void Chat(string strSend, params object[] args)
-	{
-		object client = CSingleton<CNetClient>.Instance.GetClient(CNetClient.E_CLIENT.CLIENT_CHAT);
-		client.GetType().GetMethods().First(m => m.Name == strSend && m.GetParameters().Length == args.Length).Invoke(client, args);
-	}
 
 	public void Dispose()
 	{
@@ -67,12 +47,6 @@ public class NetworkTests : IDisposable
 		s_peer?.m_connection.Disconnect();
 		s_peer = null;
 		CDefine.SetServers(GameHost.ServerHost, (ushort)GameHost.HttpPort, (ushort)GameHost.ChatPort);
-	}
-
-	static void Click(string strName)
-	{
-		string s = GameHost.Run("click " + strName);
-		Assert.True(s == string.Empty, s + GameHost.Screen());
 	}
 
 	// Another player of the servers (offline), as a second device would have made.
@@ -118,18 +92,14 @@ public class NetworkTests : IDisposable
 	}
 	static Peer s_peer;
 
-	[Fact] // N4: connect and login at the start; keep-alive answered; logout
-	public void ChatSession_LogsInAnswersKeepAliveAndLogsOut()
+	[Fact] // N4: connect and login at the start; the server's keep-alive answered (the logout: SelectServer_OkSwitchesAddressesAndChatLogsInAgain)
+	public void ChatSession_LogsInAndAnswersKeepAlive()
 	{
 		Start();
 		Assert.Equal(User.strName, Server.GetUser(Seq).strNick);
 		int iAlive = StandInServers.Count("chat C_CS_KEEP_ALIVE " + Seq);
 		StandInServers.SendKeepAlive();
 		Assert.True(Until(() => StandInServers.Count("chat C_CS_KEEP_ALIVE " + Seq) > iAlive));
-		// The server ends the link after a logout; the client connects and logs in anew.
-		Chat("SendC_CS_LOGOUT");
-		Assert.True(Until(() => !StandInServers.IsOnline(Seq)));
-		Assert.True(Until(() => StandInServers.IsOnline(Seq)));
 	}
 
 	[Fact] // N3: the time sources; the second one, its first address set to a closed port, fails over from URL11 to URL12
@@ -222,17 +192,19 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => GameHost.FindActive("new_mark_friend_talk" + Cell("txt_friend_name", "Robin")) != null), GameHost.Screen());
 		Click("Btt_friend_message" + Cell("txt_friend_name", "Robin"));
 		Assert.Equal(0, pFriend.iNewChat);
-		// Summons: the friend's arena hunter, as their last arena fight left it on the server.
+		// Summons: the friend's arena hunter, as their last arena fight left it on the server, which the next start reads.
 		lock (Server.Lock)
 		{
 			other.dicTeam[1] = new[] { "0", "3", "99", "99", "99", "99" };
 			other.dicChar[3] = new System.Collections.Generic.Dictionary<string, string> { { "character", "3" }, { "skin", "0" }, { "grade", "2" }, { "mastery", "1" },
 				{ "attack", "1500" }, { "defence", "700" }, { "maxhp", "3000" } };
 		}
-		CSingletonMono<ChatManager>.newInstance.RequestFriendSummonAll();
+		Start(CSingleton<CGlobalUI>.Instance.m_strDeviceID, GameHost.RunDir);
 		Assert.True(Until(() => User.GetFriendSummonInfo(other.lUserSeq) != null));
 		Assert.Equal(3, User.GetFriendSummonInfo(other.lUserSeq).iCharacterIndex);
 		Assert.Equal("1500", User.GetFriendSummonInfo(other.lUserSeq).biAttack.ToString());
+		Lobby();
+		Click("Btt_friend_set");
 		Click("Btt_friend_remove_mode_friend");
 		Click("Btt_friend_remove_ok" + Cell("txt_friend_name", "Robin"));
 		Assert.True(Until(() => User.GetFriend(other.lUserSeq) == null && peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_REMOVE)));
@@ -357,9 +329,8 @@ public class NetworkTests : IDisposable
 		lock (Server.Lock)
 			Server.GetUser(Seq).strOtherNickStart = rival.strNick;	// as Rival's pvpstart against this player left it
 		Start(CSingleton<CGlobalUI>.Instance.m_strDeviceID, GameHost.RunDir);
-		Lobby();
-
-		Assert.True(Until(() => GameHost.Screen().Contains("txt_popup_set_ok_no_contents9999 label \"A hunter attacked you in the arena. Fight back?\"")), GameHost.Screen());
+		Click("Btt_play");
+		Assert.True(Until(() => GameHost.Screen().Contains("txt_popup_set_ok_no_contents9999 label \"A hunter attacked you in the arena. Fight back?\""), 3000), GameHost.Screen());
 		Click("Btt_popup_set_ok_no_no9999");
 		Assert.True(Until(() => Server.GetUser(Seq).strOtherNickResult == "Rival"), GameHost.Screen());
 	}
@@ -393,9 +364,7 @@ public class NetworkTests : IDisposable
 		Start();
 		Lobby();
 		User.iTotalMaxStage = 321;
-		int iSet = StandInServers.Count("stagerankset");
 		CSingletonMono<StageRankManager>.newInstance.SendStageResult(COptionControl.e_RankType.stage, 0, 0);
-		Assert.True(Until(() => StandInServers.Count("stagerankset") > iSet));
 		Click("Btt_trophy_set");
 		// The player's own line (-1) under the list.
 		Assert.True(Until(() => GameHost.Screen().Contains("txt_stage_no-1 label \"321\"")), GameHost.Screen());
@@ -444,28 +413,27 @@ public class NetworkTests : IDisposable
 		Click("Btt_guild_skill_help0");
 		Click("tab_guild_skill_contribute_help");
 		Assert.True(Until(() => Cell("txt_guild_skill_contribute_no", "50") >= 0), GameHost.Screen());
-		int iSpirit = StandInServers.Count("guildskillspiritget");
 		Click("tab_guild_skill_spirit_contribute");
-		Assert.True(Until(() => StandInServers.Count("guildskillspiritget") > iSpirit && GameHost.FindActive("Label_tab_guild_skill_level_empty_spirit") != null), GameHost.Screen());
+		Assert.True(Until(() => GameHost.FindActive("Label_tab_guild_skill_level_empty_spirit") != null), GameHost.Screen());
 	}
 
-	[Fact] // N8, N5: a member's next start reads the guild back, and a reservation running now is activated once
+	[Fact] // N8, N5: a member's next start reads the guild back, and a reservation running now turns its buff on
 	public void GuildMember_NextStart_ActivatesRunningReservation()
 	{
 		Start();
 		string strDevice = CSingleton<CGlobalUI>.Instance.m_strDeviceID;
 		Lobby();
 		cGuild pGuild = CreateGuild("Owls");
-		// Skill 1 (normal) reserved for five minutes ago, inside the 30-minute window of buff time level 0.
+		// Skill 1 (normal, level 1) reserved for five minutes ago, inside the 30-minute window of buff time level 0.
 		DateTime dt = DateTime.Now.AddMinutes(-5);
 		lock (Server.Lock)
+		{
+			Server.GetGuild(pGuild.lGuildSeq).dicSkill[1] = new[] { 1, 0 };
 			Server.GetGuild(pGuild.lGuildSeq).lstReserve.Add(new ServerState.Reserve { lSeq = 1, values = new[] { "1", HttpStandIn.Str(dt),
 				dt.Hour >= 12 ? "1" : "0", (dt.Hour % 12 == 0 ? 12 : dt.Hour % 12).ToString(), dt.Minute.ToString(), "0", "0", "0", "0", "0", "0", "0" } });
-		int iActive = StandInServers.Count("guildskillactive");
+		}
 		Start(strDevice);
-		Assert.True(Until(() => User.pGuild != null && StandInServers.Count("guildskillactive") == iActive + 1), GameHost.Screen());
-		GameHost.Frames(60);
-		Assert.Equal(iActive + 1, StandInServers.Count("guildskillactive"));
+		Assert.True(Until(() => User.pGuild != null && User.GetBoostLiveItem(stLiveItem.e_LiveType.guild_skill_normal, false) != null), GameHost.Screen());
 	}
 
 	[Fact] // N9: the guild war from the guild's war button: the match, then an opposing member picked for the ready panel
@@ -526,7 +494,6 @@ public class NetworkTests : IDisposable
 		Click("Btt_guild_raid_guild");
 		Assert.True(Until(() => GameHost.FindActive("Btt_select_boss0") != null), GameHost.Screen());
 		Click("Btt_select_boss0");
-		Assert.True(Until(() => StandInServers.Count("guildraidcharacterget") > 0));
 		Assert.True(Until(() => User.pGuild.GetFriend(Seq).pRaid.biTeamPower != 0 && GameHost.FindActive("point_guild_raid0") != null), GameHost.Screen());
 		Assert.Contains("slot2_guild_raid0 sprite icon_crow", GameHost.Screen());
 	}

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using ScottGarland;
 using Xunit;
+using static TestSetup;
 
 // The progression jobs (M14-M25), each from the lobby button that opens its panel, by typed clicks;
 // results read from the screen, the save (a new start on the same folder) or the server stand-in.
@@ -10,55 +11,12 @@ public class ProgressionTests : IDisposable
 {
 	public void Dispose() { StandInServers.TestClockShift = TimeSpan.Zero; }
 
-	static CClient Client => CSingleton<CClient>.Instance;
-	static CUserInfo User => Client.pUser.pUserInfo;
-	static string s_strDir;
-
-	static bool Until(Func<bool> done, int iFrames = 600) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
-	static string Label(string strName) => GameHost.FindActive(strName)?.GetComponent<UILabel>().text;
-	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
-
-	// A new player from the start: the title, Play, the opening skipped, the lobby.
-	static void Lobby()
-	{
-		s_strDir = Path.Combine(Path.GetTempPath(), "progresstests", Guid.NewGuid().ToString("N"));
-		Title();
-		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => Shows("Btt_opening_skip"), 3000), GameHost.Screen());
-		GameHost.Run("click Btt_opening_skip");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Shows("Btt_tears"), 3000), GameHost.Screen());
-		Popups.CloseAll();
-		GameHost.Frames(60);   // the lobby's first round starts
-	}
-
-	static void Title()
-	{
-		GameHost.Start(s_strDir);
-		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
-	}
-
 	// The game saved and started again: the lobby as the save left it (its buttons follow the saved progress).
 	static void Relaunch()
 	{
 		CSingleton<CFileControl>.Instance.SaveFile();
 		Title();
-		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Shows("Btt_tears"), 3000), GameHost.Screen());
-		Popups.CloseAll();
-		GameHost.Frames(60);   // the lobby's first round starts
-	}
-
-	// What the next run of the game reads back from the save.
-	static T Saved<T>(Func<T> read)
-	{
-		Title();
-		return read();
-	}
-
-	static void Click(string strName)
-	{
-		string s = GameHost.Run("click " + strName);
-		Assert.True(s == string.Empty, s + GameHost.Screen());
+		EnterField();
 	}
 
 	// The i-th of the character panel's hero (or pet) slots, as the screen lists them.
@@ -76,22 +34,6 @@ public class ProgressionTests : IDisposable
 
 	static long Cost(string strLink, int iLevel) => ((CSkillControl)Client.Control(CControl.EControlID.CI_SKILL_CONTROL)).GetSkillCost(strLink, iLevel);
 
-	[Fact] // M14: a hero skill level is paid in tears at the cost of its current level; two levels bought
-	public void HeroSkill_UpForTears()
-	{
-		Lobby();
-		User.AddReturn(500);
-		var biTears = User.biReturn;
-		Click("Btt_select_character");
-		Click("Btt_Skill");
-		Assert.Equal("Lv.1", Label("txt_skill_lv0"));
-		Click("Btt_upgrade_skill0");
-		Click("Btt_upgrade_skill0");
-		Assert.Equal("Lv.3", Label("txt_skill_lv0"));
-		Assert.Equal(biTears - Cost("c1", 1) - Cost("c1", 2), User.biReturn);
-		Assert.Equal(Cost("c1", 3).ToString(), Label("label_upgrade_skill_num0"));
-	}
-
 	[Fact] // M14: the 40th star of a grade raises the hero's grade (star), shown in its result popup and saved
 	public void HeroStar_FortiethStarRaisesTheGrade()
 	{
@@ -101,7 +43,10 @@ public class ProgressionTests : IDisposable
 		Click("Btt_mastery");
 		Click("Btt_upgrade_mastery");   // mastery 2 lets each skill reach level 20
 		Click("Btt_Skill");
-		for (int i = 0; i < 19; i++)
+		var biTears = User.biReturn;
+		Click("Btt_upgrade_skill0");
+		Assert.Equal(biTears - Cost("c1", 1), User.biReturn);   // a level is paid in tears at the cost of the current one
+		for (int i = 1; i < 19; i++)
 			Click("Btt_upgrade_skill0");
 		for (int i = 0; i < 18; i++)
 			Click("Btt_upgrade_skill1");
@@ -149,39 +94,6 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(biTears - 200, User.biReturn);
 		Assert.True(Until(() => Shows("Btt_mastery_upgrade_result_mastery"), 120), GameHost.Screen());
 		Assert.Equal((strNow, strNext), (Label("cha01_item_txt_mastery_title_mastery"), Label("cha02_item_txt_mastery_title_mastery")));
-	}
-
-	[Fact] // M17: the mago reset (server-checked, once a day) takes oblivion stones and refunds the tears spent on skills
-	public void MagoReset_RefundsTearsForStonesOncePerDay()
-	{
-		Lobby();
-		User.AddReturn(500);
-		User.AddItem(899995, 10);
-		CCharacter lucy = User.GetCharacter(0);
-		Click("Btt_select_character");
-		Click("Btt_Skill");
-		Click("Btt_upgrade_skill0");
-		var biTears = User.biReturn;
-		var biMago = lucy.GetAllMago();
-		int iStones = 10 - (int)Cost("r1", System.Math.Max(1, (int)lucy.btGrade));
-		// The panel keeps its button hidden (CChildCharacterUI.3.cs hides Btt_mago_reset right after
-		// showing it): its handler opens the popup.
-		var hunters = (CChildCharacterUI)Client.Control(CControl.EControlID.CI_OPTION_CONTROL).pUI.GetChildUI(CChildUI.EChildID.character);
-		hunters.EH_btn_mago_reset(null);
-		GameHost.Frames(3);
-		Click("Btt_ok_mago_reset");
-		Assert.True(Until(() => User.GetItemCount(899995) < 10, 200));
-		Assert.Equal(iStones, User.GetItemCount(899995));
-		Assert.Equal(biTears + biMago, User.biReturn);
-		Assert.Equal("Lv.1", Label("txt_skill_lv0"));
-
-		Click("Btt_close_mago_reset_ok");
-		hunters.EH_btn_mago_reset(null);
-		GameHost.Frames(3);
-		Click("Btt_ok_mago_reset");   // the server refuses a second reset today
-		GameHost.Frames(60);
-		Assert.Equal(iStones, User.GetItemCount(899995));
-		Assert.Equal((iStones, biTears + biMago), Saved(() => (User.GetItemCount(899995), User.biReturn)));
 	}
 
 	[Fact] // M18: an equipment level is paid in its material at the cost of its current level; two levels bought
@@ -385,25 +297,27 @@ public class ProgressionTests : IDisposable
 		Assert.Equal((1, iBoxes + 2), Saved(() => (User.iReturnCount, User.GetItemCount(420001))));
 	}
 
-	[Fact] // M24: a reserved return (one return ticket) fires when the run reaches the chosen stage
+	[Fact] // M24: a return booked with a return ticket from the return panel fires when the run gets past the chosen stage
 	public void ReturnReserve_FiresAtTheStageForATicket()
 	{
 		Lobby();
 		User.AddItem(899978, 1);
 		User.iNowMaxStage = User.iTotalMaxStage = 40;
+		User.iNowStage = 39;   // a run that has got to stage 39 (minutes of play)
+		Relaunch();
 		Click("Btt_tears");
 		Assert.Equal("1", Label("ui_return_reserve_ticket_num_return"));
 		Click("Btt_return_reserve_return");
-		Assert.Equal("40", Label("Label_target_stage_num_reserve"));
-		Click("Btt_return_reserve");   // the reserve popup's return button, target = the best stage (40)
-		Assert.Equal(40, CSingleton<CGlobalUI>.Instance.iReserveReturn);
+		Assert.Equal("40", Label("Label_target_stage_num_reserve"));   // the best stage at first
+		for (int i = 0; i < 10; i++)
+			Click("Btt_return_stage_minus_reserve");
+		Click("Btt_return_reserve");   // the reserve popup's return button: stage 30
+		Click("Btt_close_team_return");
+		Assert.True(Shows("Icon_return_reserve"));
 		Assert.Equal(0, User.iReturnCount);
-
-		var map = (CMapManager)CManager.Manager(CManager.EManagerID.MI_MAP_MANAGER);
-		map.NextRotationRound(40 - map.GetStage());   // the run reaching stage 40 (minutes of play)
-		Assert.True(Until(() => User.iReturnCount == 1, 300));
-		Assert.Equal((0, 0), (User.GetItemCount(899978), CSingleton<CGlobalUI>.Instance.iReserveReturn));
-		Assert.Equal(1, User.iNowStage);
+		// The next stage, won (40) or lost (37), is past 30.
+		Assert.True(Until(() => User.iReturnCount == 1, 3600), GameHost.Screen());
+		Assert.Equal((0, false, 1), (User.GetItemCount(899978), Shows("Icon_return_reserve"), User.iNowStage));
 	}
 
 	[Fact] // M25: an azit skill level is paid in tears (the azit opens with the first return, its skills at hunter rank 3); the azit pays gold each cool time

@@ -2,41 +2,12 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 // The shell's jobs (S1-S16), played from the start through the host as a player would.
 public class ShellTests : IDisposable
 {
-	static T Control<T>(CControl.EControlID e) where T : CControl => (T)CSingleton<CClient>.Instance.Control(e);
-	static COptionControl Option => Control<COptionControl>(CControl.EControlID.CI_OPTION_CONTROL);
-	static CUI UI => Option.pUI;
-	static CUserInfo User => CSingleton<CClient>.Instance.pUser.pUserInfo;
-	static bool Shows(string strName) => GameHost.FindActive(strName) != null;
-	static string Label(string strName) => GameHost.FindActive(strName).GetComponent<UILabel>().text;
 	static string SaveDir => CSingleton<CFileControl>.Instance.GetAndroidFilePath();
-
-	static void Start(string strScene = "Title") =>
-		GameHost.Start(Path.Combine(Path.GetTempPath(), "shelltests", Guid.NewGuid().ToString("N")), strScene);
-
-	static bool Until(Func<bool> done, int iFrames = 900) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
-
-	static void Boot()
-	{
-		Start();
-		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
-	}
-
-	// From the title (through the opening, the first time) to the lobby: the field, map 1010.
-	static void Lobby()
-	{
-		GameHost.Run("click Btt_play");
-		Assert.True(Until(() => Shows("Btt_opening_skip") || GameHost.Scene == "Loading" || GameHost.Scene == "GamePlay"), GameHost.Screen());
-		GameHost.Run("click Btt_opening_skip");   // the first play only
-		Assert.True(Until(() => GameHost.Scene == "GamePlay" && CSingleton<CState>.Instance.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
-		Popups.CloseAll();   // the day's first popups
-	}
-
-	// The same install started again (its save folder kept).
-	static void Restart(string strScene = "Title") => GameHost.Start(GameHost.RunDir, strScene);
 
 	static bool On(string strName) => GameHost.FindActive(strName).GetComponent<UIToggle>().value;
 
@@ -88,7 +59,6 @@ public class ShellTests : IDisposable
 	[Fact] // S5: a player's ending credits scroll (a tap toggles 4x speed), then the game goes on to the main map
 	public void Ending_TapTogglesFourTimesSpeed_TheEndLeadsToTheMainMap()
 	{
-		Boot();
 		Lobby();
 		Restart("Ending");
 		GameHost.Frames(3);
@@ -125,7 +95,6 @@ public class ShellTests : IDisposable
 	[Fact] // S7: every row of the lobby's options changes its option, and the next run's options show it
 	public void Options_EveryRowChangesItsOption_TheNextRunKeepsIt()
 	{
-		Boot();
 		Lobby();
 		GameHost.Run("click Btt_option");
 		Assert.True(Until(() => Shows("BGM_Checkbox01") && On("BGM_Checkbox01") && On("control_Checkbox02")), GameHost.Screen());
@@ -136,9 +105,8 @@ public class ShellTests : IDisposable
 		GameHost.Run("click Btt_close");
 		Assert.False(Shows("BGM_Checkbox01"));
 
-		Restart();
-		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
-		Lobby();
+		Title();
+		EnterField();
 		GameHost.Run("click Btt_option");
 		string[] arrOn = { "BGM_Checkbox02", "FXS_Checkbox02", "event_Checkbox02", "graphic_Checkbox03", "control_Checkbox01", "Vibration_Checkbox01", "text_effect_Checkbox02", "camera_effect_Checkbox02" };
 		Assert.True(Until(() => Shows("BGM_Checkbox02") && Array.TrueForAll(arrOn, On)), GameHost.Screen());
@@ -153,13 +121,12 @@ public class ShellTests : IDisposable
 		Boot();
 		GameHost.Run("click Btt_langage");
 		GameHost.Run("click Btt_langage_eng_lang");
-		Lobby();
+		EnterField();
 		GameHost.Run("click Btt_option");
 		Assert.True(Until(() => Shows("BGM_Checkbox02")), GameHost.Screen());
 		GameHost.Run("click BGM_Checkbox02");
 
-		Restart();
-		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+		Title();
 		Assert.Equal("English", Label("Label_flag"));
 		Assert.True(Shows("title_bg_eng") && !Shows("title_bg"));
 		Assert.DoesNotContain("plays bgm_title", GameHost.Screen());
@@ -174,7 +141,7 @@ public class ShellTests : IDisposable
 		CSingleton<CGlobalUI>.Instance.m_strDeviceID = strDevice;
 		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
 		long lSeq = CSingleton<CClient>.Instance.pUser.lUserSeq;
-		Lobby();
+		EnterField();
 		User.iTotalMaxStage = 40;   // progress the player has made
 		GameHost.Run("click Btt_option");
 		Assert.True(Until(() => Shows("Btt_cloud_save_menu")), GameHost.Screen());
@@ -196,7 +163,7 @@ public class ShellTests : IDisposable
 		Restart();
 		CSingleton<CGlobalUI>.Instance.m_strDeviceID = strDevice;
 		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
-		Lobby();
+		EnterField();
 		Assert.InRange(User.iTotalMaxStage, 40, 44);
 		GameHost.Frames(300);	// the loaded line-up takes the field at the next stage
 		GameHost.Run("click Btt_option");
@@ -272,16 +239,16 @@ public class ShellTests : IDisposable
 		Assert.Equal(0, pTutorial.CheckTutorialEvent(true));
 	}
 
-	[Fact] // S12
+	[Fact] // S12: the pause panel's community button opens the notice, its close button closes it
 	public void Notice_OpensAndCloses()
 	{
-		Boot();
-		UI.EH_btn_Notice_Open();
-		GameHost.Frames(1);
+		Lobby();
+		Click("Btt_stop");
+		Click("Btt_stop_Communitystop");
 		Assert.True(Shows("Btt_notice_close"));
-		GameHost.Run("click Btt_notice_close");
+		Click("Btt_notice_close");
 		Assert.False(Shows("Btt_notice_close"));
-		Assert.Equal(0, UI.PopupUICount());
+		Assert.Equal(1, UI.PopupUICount());   // the pause panel
 	}
 
 	[Fact] // S13
@@ -302,7 +269,7 @@ public class ShellTests : IDisposable
 	{
 		Boot();
 		Assert.True(Until(() => GameHost.Screen().Contains(" plays bgm_title_0")), GameHost.Screen());
-		Lobby();
+		EnterField();
 		Assert.True(Until(() => GameHost.Screen().Contains("bgm_stage1 plays bgm_stage1")), GameHost.Screen());
 		Assert.True(Until(() => System.Text.RegularExpressions.Regex.IsMatch(GameHost.Screen(), @"_(shoot|hit|die|attack) plays")), GameHost.Screen());
 	}

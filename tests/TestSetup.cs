@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -47,5 +48,82 @@ static class Popups
 					GameHost.Run("click " + strButton);
 			GameHost.Frames(1);
 		}), GameHost.Screen());
+	}
+}
+
+// The tests' set-up, one copy for every test file (`using static TestSetup;`): the game's objects as
+// the tests read them, and a player's way from the start to the lobby.
+static class TestSetup
+{
+	public static CClient Client => CSingleton<CClient>.Instance;
+	public static CUserInfo User => Client.pUser.pUserInfo;
+	public static long Seq => Client.pUser.lUserSeq;
+	public static CState State => CSingleton<CState>.Instance;
+	public static ServerState Server => StandInServers.State;
+	public static T Control<T>(CControl.EControlID e) where T : CControl => (T)Client.Control(e);
+	public static COptionControl Option => Control<COptionControl>(CControl.EControlID.CI_OPTION_CONTROL);
+	public static CUI UI => Option.pUI;
+	public static T Manager<T>(CManager.EManagerID e) where T : CManager => (T)CManager.Manager(e);
+	public static CUnitManager Units => Manager<CUnitManager>(CManager.EManagerID.MI_UNIT_MANAGER);
+
+	public static bool Shows(string strName) => GameHost.FindActive(strName) != null;
+	public static string Label(string strName) => GameHost.FindActive(strName)?.GetComponent<UILabel>().text;
+
+	public static bool Until(Func<bool> done, int iFrames = 1800) => Wait.Until(done, iFrames, () => GameHost.Frames(1));
+
+	/// <summary>A tap on a widget that must show (the host then prints nothing).</summary>
+	public static void Click(string strName)
+	{
+		string s = GameHost.Run("click " + strName);
+		Assert.True(s == string.Empty, s + GameHost.Screen());
+	}
+
+	/// <summary>A new install started on SCENE (the title by default).</summary>
+	public static void Start(string strScene = "Title") =>
+		GameHost.Start(Path.Combine(Path.GetTempPath(), "gametests", Guid.NewGuid().ToString("N")), strScene);
+
+	/// <summary>The same install started again (its save folder kept).</summary>
+	public static void Restart(string strScene = "Title") => GameHost.Start(GameHost.RunDir, strScene);
+
+	/// <summary>A new install at its title; bOwnAccount: a device of its own, so a new account on the shared servers (logged in to chat too).</summary>
+	public static void Boot(bool bOwnAccount = false)
+	{
+		Start();
+		if (bOwnAccount)
+			CSingleton<CGlobalUI>.Instance.m_strDeviceID = Guid.NewGuid().ToString("N");
+		Assert.True(Until(() => Shows("Btt_play") && (!bOwnAccount || StandInServers.IsOnline(Seq))), GameHost.Screen());
+	}
+
+	/// <summary>The same install started again, at its title.</summary>
+	public static void Title()
+	{
+		Restart();
+		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+	}
+
+	/// <summary>What the next run of the game reads back from the save.</summary>
+	public static T Saved<T>(Func<T> read)
+	{
+		Title();
+		return read();
+	}
+
+	/// <summary>A new install from the start to the lobby (the battle tests' Play).</summary>
+	public static void Lobby()
+	{
+		Boot();
+		EnterField();
+	}
+	public static void Play() => Lobby();
+
+	/// <summary>From the title (through the opening, the first time) to the lobby: the field (map 1010) under way, past the day's first popups.</summary>
+	public static void EnterField()
+	{
+		GameHost.Run("click Btt_play");
+		Assert.True(Until(() => Shows("Btt_opening_skip") || GameHost.Scene == "Loading" || GameHost.Scene == "GamePlay"), GameHost.Screen());
+		GameHost.Run("click Btt_opening_skip");   // the first play only
+		Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
+		Popups.CloseAll();
+		GameHost.Frames(60);   // the lobby's first round starts
 	}
 }

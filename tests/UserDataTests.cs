@@ -5,14 +5,12 @@ using System.Reflection;
 using System.Text;
 using System.Xml;
 using Xunit;
+using static TestSetup;
 
 // Saves (S8) and account settings (S9) across runs of the game: a second GameHost.Start on the same folder is the next run.
 public class UserDataTests
 {
-	static CClient Client => CSingleton<CClient>.Instance;
-	static CUserInfo User => Client.pUser.pUserInfo;
 	static CFileControl Files => CSingleton<CFileControl>.Instance;
-	static COptionControl Option => (COptionControl)Client.Control(CControl.EControlID.CI_OPTION_CONTROL);
 	static string Dir => Files.GetAndroidFilePath();
 	static long[] Saves => Directory.GetFiles(Dir, "link*.lkt").Select(f => long.Parse(Path.GetFileName(f)[4..^4])).OrderBy(n => n).ToArray();
 
