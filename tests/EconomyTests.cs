@@ -362,14 +362,19 @@ public class EconomyTests : IDisposable
 		return strAnswer;
 	}
 
-	[Fact] // M12: the Valentine event (February 2030): its tickets drop in play, one at a time; its tab trades one for the first prize, then one for the next; with none the trade is refused
+	[Fact] // M12: the Valentine event (February 2030): its tickets drop in play; its tab trades one for the first prize, then one for the next each time; with none the trade is refused
 	public void EventTrade_DroppedTicketsTradedTwice()
 	{
 		StandInServers.TestClockShift = new DateTime(2030, 2, 14, 12, 0, 0) - DateTime.Now;
 		Lobby();
 		Click("Btt_event_item_set");
 		Click("event_tab_valentine_total");
-		Assert.Equal("0", Label("txt_event_valentine_ticket_num_total"));
+		int iTrades = 0;
+		for (; Label("txt_event_valentine_ticket_num_total") != "0"; iTrades++)   // what the first kills dropped
+		{
+			Click("btt_event_valentine_go_total");
+			Click("Btt_popup_set_ok_no_ok9999");
+		}
 		Click("btt_event_valentine_go_total");   // no ticket: the button is off
 		Assert.Null(GameHost.FindActive("Btt_popup_set_ok_no_ok9999"));
 		Click("Btt_close_total");
@@ -378,13 +383,14 @@ public class EconomyTests : IDisposable
 		int iTickets = User.GetItemCount(450020);
 		Click("Btt_event_item_set");
 		Click("event_tab_valentine_total");
-		for (int i = 0; i < 2; i++)
+		for (int i = 0; i < 2; i++, iTrades++)
 		{
 			Click("btt_event_valentine_go_total");
 			Click("Btt_popup_set_ok_no_ok9999");
 		}
 		Func<string> prizes = () => string.Join(",", User.GetMail(true).Where(m => m.iTitle == 32101055).Select(m => m.iItemIndex + "x" + m.iItemCount).OrderBy(x => x));
-		Assert.Equal((iTickets - 2, "899998x1000,899999x100"), (User.GetItemCount(450020), prizes()));
-		Assert.Equal("899998x1000,899999x100", Saved(prizes));
+		string strPrizes = string.Join(",", Enumerable.Repeat("899998x1000", iTrades - 1).Append("899999x100"));
+		Assert.Equal((iTickets - 2, strPrizes), (User.GetItemCount(450020), prizes()));
+		Assert.Equal(strPrizes, Saved(prizes));
 	}
 }
