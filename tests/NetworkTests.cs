@@ -319,6 +319,11 @@ public class NetworkTests : IDisposable
 		Assert.Equal(1, User.iCountryCount);
 		Assert.False(GameHost.FindActive("Btt_nation_oknationok") != null);
 		Assert.Contains("image_nations_flag_teamInfo sprite flag_" + strFlag, GameHost.Screen());
+		// Kept at the next start (the chat login there sends the country the title starts with).
+		Start(CSingleton<CGlobalUI>.Instance.m_strDeviceID, GameHost.RunDir);
+		Lobby();
+		Click("Btt_team_name_back");
+		Assert.Contains("image_nations_flag_teamInfo sprite flag_" + strFlag, GameHost.Screen());
 	}
 
 	[Fact] // N12: the arena from the lobby's button: the team the server keeps, a bot opponent, a free refresh, then the start spends a ticket and the fight begins

@@ -323,8 +323,6 @@ public partial class ChatStandIn
 					ServerState.User user = m_state.Touch(session.lUserSeq);
 					if (!string.IsNullOrEmpty(Str(p, 1)))
 						user.strNick = Str(p, 1);
-					if (!string.IsNullOrEmpty(Str(p, 2)))
-						user.strCountry = Str(p, 2);
 					user.iEmblem = I(p, 3);
 					user.sHunterRank = Sh(p, 6);
 					PKS_PACKET res = New(Sub.CS_C_RES_LOGIN);
