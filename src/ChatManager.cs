@@ -179,6 +179,7 @@ public class ChatManager : MonoBehaviour
 				pFriend.strCountry = (string)row["strCountry"];
 				pFriend.iEmblem = int.Parse((string)row["iEmblem"]);
 				pFriend.sHunterRank = short.Parse((string)row["sHunterRank"]);
+				pFriend.dtDate = DateTime.Parse((string)row["dtDate"]);
 				pUserInfo.AddRecommend(pFriend);
 			}
 		}

@@ -243,6 +243,9 @@ public class NetworkTests : IDisposable
 	{
 		Start();
 		Lobby();
+		ServerState.User old = Other("Olaf");
+		lock (Server.Lock)
+			old.dtLogin = DateTime.Now.AddDays(-3);
 		ServerState.User other = Other("Marian");
 		var peer = new Peer(other.lUserSeq);
 		Click("Btt_friend_set");
@@ -250,6 +253,7 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => User.GetRecommend(other.lUserSeq) != null && User.GetRecommend(other.lUserSeq).bConnectFlag), GameHost.Screen());
 		Assert.Null(User.GetRecommend(Seq));
 		Assert.Contains("txt_friend_recommend_name0 label \"Marian\"", GameHost.Screen());
+		Assert.Contains("txt_friend_recommend_num1 label \"Offline (3 days ago)\"", GameHost.Screen());	// Olaf's last login
 		Click("Btt_friend_recommend_search_ok0");
 		Assert.True(Until(() => peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_INVITE)));
 		Assert.Equal(cFriend.e_Type.invite, User.GetFriend(other.lUserSeq).eType);

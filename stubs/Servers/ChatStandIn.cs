@@ -254,7 +254,7 @@ public partial class ChatStandIn
 	{
 		ServerState.User user = m_state.Touch(lUserSeq);
 		Session session = Online(lUserSeq);
-		return new object[] { lUserSeq, user.strNick, user.strCountry, user.iEmblem, session != null, session == null ? (byte)1 : session.btShow, DateTime.Now, user.sHunterRank };
+		return new object[] { lUserSeq, user.strNick, user.strCountry, user.iEmblem, session != null, session == null ? (byte)1 : session.btShow, user.dtLogin, user.sHunterRank };
 	}
 
 	/// <summary>PArray of PackResFriend values: seq, connected, show, date.</summary>
@@ -263,7 +263,7 @@ public partial class ChatStandIn
 		return Arr(lstUserSeq.Select(l =>
 		{
 			Session session = Online(l);
-			return new object[] { l, session != null, session == null ? (byte)1 : session.btShow, DateTime.Now };
+			return new object[] { l, session != null, session == null ? (byte)1 : session.btShow, m_state.Touch(l).dtLogin };
 		}));
 	}
 

@@ -73,6 +73,7 @@ public partial class HttpStandIn
 		{
 			bool bNew;
 			ServerState.User user = m_state.Login(S(f, "id"), S(f, "country"), out bNew);
+			user.dtLogin = Now;
 			return new Reply().Row("strSection", "ACCOUNT", "iResultCode", 1, "lUserSeq", user.lUserSeq, "bUserBlock", 0, "bNewAccount", bNew, "iAdmin", 0);
 		};
 		m_dicCommand["userinfo"] = f =>

@@ -61,7 +61,7 @@ public partial class HttpStandIn
 				&& !m_state.lstFriend.Any(l => l.lFrom == user.lUserSeq && l.lTo == u.lUserSeq || l.lTo == user.lUserSeq && l.lFrom == u.lUserSeq))
 				.OrderByDescending(u => u.lUserSeq).Take(10))
 				reply.Row("strSection", "RECOMMEND", "lUserSeq", other.lUserSeq, "strNick", other.strNick, "strCountry", other.strCountry,
-					"iEmblem", other.iEmblem, "sHunterRank", other.sHunterRank);
+					"iEmblem", other.iEmblem, "sHunterRank", other.sHunterRank, "dtDate", other.dtLogin);
 			return reply;
 		};
 		m_dicCommand["friendsummonall"] = f =>

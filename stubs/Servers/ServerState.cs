@@ -44,6 +44,7 @@ public class ServerState
 		public readonly List<Mail> lstMail = new List<Mail>();
 		public int iReportCount;
 		public int iLoginCount;
+		public DateTime dtLogin = DateTime.Now;	// the last login
 		public DateTime dtMagoReset = DateTime.Now.Date;
 		public int iSkillDateKey;			// the day (yyyyMMdd) of the last guild skill contribution
 	}
