@@ -273,6 +273,7 @@ public class CChildGuildInfoUI : CChildUI
 				if (int.Parse((string)row["iResultCode"]) != 1 || pUserInfo.pGuild == null)
 					return;
 				pUserInfo.pGuild.strMarkFront = (string)row["strMark"];
+				pUserInfo.pGuild.strMarkBack = (string)row["strMarkBack"];
 				pUserInfo.iUseCash = int.Parse((string)row["iUseCash"]);
 			}
 		}
@@ -280,6 +281,9 @@ public class CChildGuildInfoUI : CChildUI
 		m_CUI.RemovePopupUI("popup_guild_setting_mark_Panel(Clone)", true);
 		m_CUI.EditUISprite("Background_guild_set", m_CUI.SbString("guild_mark_", pUserInfo.pGuild.strMarkFront), null);
 		PopupGuild(pUserInfo.pGuild);
+		CChildUI pGuildUI = m_CUI.GetChildUI(CChildUI.EChildID.guild);
+		if (pGuildUI != null)
+			((CChildGuildUI)pGuildUI).ResetDisplay();
 		CSingleton<CFileControl>.Instance.SaveFile(false);
 	}
 }

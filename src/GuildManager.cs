@@ -639,6 +639,7 @@ public partial class GuildManager : MonoBehaviour
 							pGuild.lGuildSeq = lGuildSeq;
 							pGuild.strName = (string)row["strName"];
 							pGuild.strMarkFront = (string)row["strMark"];
+							pGuild.strMarkBack = (string)row["strMarkBack"];
 							pGuild.strMessage = (string)row["strMessage"];
 							pGuild.iLevel = int.Parse((string)row["iLevel"]);
 							pGuild.iPoint = int.Parse((string)row["iPoint"]);

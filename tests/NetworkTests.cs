@@ -424,6 +424,20 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => User.pGuild.strMarkFront == "07"), GameHost.Screen());
 		Assert.Equal("07", Server.GetGuild(pGuild.lGuildSeq).strMark);
 		Assert.Contains("guild_mark_guildinfo sprite guild_mark_07", GameHost.Screen());
+		Assert.Contains("guild_mark_guild sprite guild_mark_07", GameHost.Screen());
+		// The guild has its mark now: the next change takes 10000 ruby, and with less its confirm is refused.
+		User.AddCash(10000 - User.GetCash());
+		Click("guild_mark_guildinfo");
+		Click("Btt_guild_mark_temp_set_03_guildmark");
+		Click("Btt_guild_confirm_setting_mark_guildmark");
+		Assert.True(Until(() => User.pGuild.strMarkFront == "03"), GameHost.Screen());
+		Assert.Equal(0, User.GetCash());
+		Click("guild_mark_guildinfo");
+		Click("Btt_guild_mark_temp_set_05_guildmark");
+		Click("Btt_guild_confirm_setting_mark_guildmark");
+		GameHost.Frames(30);
+		Assert.Equal("03", Server.GetGuild(pGuild.lGuildSeq).strMark);
+		Assert.Equal(10000, Server.GetUser(Seq).iUseCash);
 	}
 
 	[Fact] // N8: from the guild's skill button: a day's contribution raises a skill, which is turned on and reserved; then the contribution and spirit rankings

@@ -16,7 +16,7 @@ public partial class HttpStandIn
 
 	object[] GuildRow(string strSection, ServerState.Guild guild, params object[] extra)
 	{
-		List<object> row = new List<object> { "strSection", strSection, "lGuildSeq", guild.lGuildSeq, "strName", guild.strName, "strMark", guild.strMark,
+		List<object> row = new List<object> { "strSection", strSection, "lGuildSeq", guild.lGuildSeq, "strName", guild.strName, "strMark", guild.strMark, "strMarkBack", guild.strMarkBack,
 			"strMessage", guild.strMessage, "iLevel", guild.iLevel, "iPoint", guild.iPoint, "btCount", guild.Count(), "btMaxCount", guild.btMaxCount,
 			"btType", guild.btType, "dtCreateDate", guild.dtCreate };
 		row.AddRange(extra);
@@ -131,10 +131,10 @@ public partial class HttpStandIn
 			ServerState.Guild guild = G(f);
 			if (guild == null || guild.Get(user.lUserSeq) == null || guild.Get(user.lUserSeq).btGrade < 2)
 				return Result(0, "strMark", string.Empty, "iUseCash", user.iUseCash);
-			if (S(f, "first") != "1")
+			if (guild.strMarkBack.Length > 0)
 				user.iUseCash += 10000;
-			guild.strMark = S(f, "mark");
-			return Result(1, "strMark", guild.strMark, "iUseCash", user.iUseCash);
+			guild.strMark = guild.strMarkBack = S(f, "mark");
+			return Result(1, "strMark", guild.strMark, "strMarkBack", guild.strMarkBack, "iUseCash", user.iUseCash);
 		};
 
 		m_dicCommand["guildskillget"] = f =>

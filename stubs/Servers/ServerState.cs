@@ -91,6 +91,7 @@ public class ServerState
 		public long lGuildSeq;
 		public string strName;
 		public string strMark = "00";
+		public string strMarkBack = string.Empty;	// the mark last set with guildmark (none yet: the next change is free)
 		public string strMessage = string.Empty;
 		public int iLevel = 1;
 		public int iPoint;
