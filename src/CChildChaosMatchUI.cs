@@ -70,20 +70,69 @@ public class CChildChaosMatchUI : CChildUI
 		ResetDisplayTicket();
 	}
 
-	/// <summary>Start: a ticket and a team are needed; the fight starts after the clock refresh (ResponseGoChaos).</summary>
+	/// <summary>
+	/// Start: a ticket and a team are needed, and an opponent: the one matched, or with none (btBotCount under 5,
+	/// as the arena's) a bot; the fight starts after the clock refresh (ResponseGoChaos).
+	/// </summary>
 	void EH_btn_GoPlay()
 	{
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 		if (pUserInfo.pChaosInfo.iPvpCount <= 0)
 			m_CUI.EH_btn_GoChaosTicketUI();
-		else if (pUserInfo.GetTeamCharacterCount(e_TeamType.chaos) > 0 && pUserInfo.pChaosInfo.lEnemySeq > 0)
-			CSingletonMono<CWebManager>.newInstance.ReTimeServerForChaos();
+		else if (pUserInfo.GetTeamCharacterCount(e_TeamType.chaos) > 0)
+		{
+			CreateBot(pUserInfo.pChaosInfo.btBotCount < 5);
+			if (CSingleton<CClient>.Instance.pGameMode.lChaos3v3UserSeq > 0 || pUserInfo.pChaosInfo.lEnemySeq > 0)
+				CSingletonMono<CWebManager>.newInstance.ReTimeServerForChaos();
+		}
 	}
 
-	/// <summary>After the clock refresh: spends a ticket on the matched opponent (cmd=chaosstart) and loads the fight.</summary>
+	/// <summary>The fight's bot (pGameMode.lChaos3v3UserSeq, read before the matched opponent): the player's own chaos heroes at their own attack, defence and HP.</summary>
+	void CreateBot(bool bBot)
+	{
+		CUserControl pUserControl = (CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
+		CGameMode pGameMode = CSingleton<CClient>.Instance.pGameMode;
+		pUserControl.RemoveUser(pGameMode.lChaos3v3UserSeq);
+		pGameMode.lChaos3v3UserSeq = 0;
+		if (!bBot)
+			return;
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		CUser pBot = new CUser();
+		pBot.lUserSeq = long.MaxValue - 2;	// beside the arena's bot (long.MaxValue - 1)
+		pBot.pUserInfo.strName = CSingleton<Table.CTableForbiddenNames>.Instance.GetPVPName();
+		pBot.pUserInfo.btPVPTeam = 1;
+		pUserControl.AddUser(pBot);
+		cTeamInfo pTeam = pUserInfo.GetTeam(e_TeamType.chaos);
+		pUserInfo.ResetStatsPoint(false, false, e_TeamType.chaos, false, false);
+		foreach (byte btSlot in pTeam.dicTeamCharacter.Keys)
+		{
+			CCharacter pMine = pUserInfo.GetCharacter(pTeam.dicTeamCharacter[btSlot].iCharacterIndex);
+			if (pMine == null)
+				continue;
+			CCharacter pChar = new CCharacter();
+			pChar.iCharacterIndex = pMine.iCharacterIndex;
+			pChar.iSkin = pMine.iSkin;
+			pChar.btGrade = pMine.btGrade;
+			pChar.btMastery = pMine.btMastery;
+			pChar.btMasterRank = pMine.btMasterRank;
+			pChar.pPlayerInfo.bBot = true;
+			pChar.pPlayerInfo.biBotAttack = pMine.pPlayerInfo.biAttack;
+			pChar.pPlayerInfo.biBotDefence = pMine.pPlayerInfo.biDeffence;
+			pChar.pPlayerInfo.biBotMaxHP = pMine.pPlayerInfo.biMaxHP;
+			foreach (int iSlot in new[] { 1, 2, 5, 11, 21, 25 })
+				pChar.SetSkillPowerAtSlot(iSlot, pMine.GetSkillPowerAtSlot(iSlot));
+			pBot.pUserInfo.AddCharacter(pChar);
+			pBot.pUserInfo.GetTeam(e_TeamType.chaos).AddTeamCharacter(new cTeamCharacter(btSlot, pChar.iCharacterIndex, 0));
+		}
+		pUserInfo.ResetStatsPoint(true, true, e_TeamType.none, false, false);
+		pGameMode.lChaos3v3UserSeq = pBot.lUserSeq;
+	}
+
+	/// <summary>After the clock refresh: spends a ticket on the opponent (cmd=chaosstart) and loads the fight.</summary>
 	public void ResponseGoChaos()
 	{
 		cPVPInfo pInfo = CSingleton<CClient>.Instance.pUser.pUserInfo.pChaosInfo;
+		CSingleton<CClient>.Instance.pUser.pUserInfo.RequestPvpChar(CSingleton<CClient>.Instance.pUser.pUserInfo.GetTeam(e_TeamType.chaos));	// the heroes' stats, for the players matched against this one
 		WWWForm form = new WWWForm();
 		form.AddField("cmd", "chaosstart");
 		form.AddField("userseq", CSingleton<CClient>.Instance.pUser.lUserSeq.ToString());
@@ -113,7 +162,8 @@ public class CChildChaosMatchUI : CChildUI
 		if (iResultCode != 1)
 			return;
 		// The fight's sides: both chaos teams as the map's team (chaosBuffer), the opponent playing.
-		CUser pEnemy = ((CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL)).GetUser(pInfo.lEnemySeq);
+		CUserControl pUserControl = (CUserControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
+		CUser pEnemy = pUserControl.GetUser(CSingleton<CClient>.Instance.pGameMode.lChaos3v3UserSeq) ?? pUserControl.GetUser(pInfo.lEnemySeq);
 		pEnemy.eFriendType = CUser.e_FriendType.play;
 		pEnemy.pUserInfo.GetTeam(e_TeamType.chaosBuffer).Copy(pEnemy.pUserInfo.GetTeam(e_TeamType.chaos));
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;

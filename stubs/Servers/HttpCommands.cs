@@ -359,20 +359,24 @@ public partial class HttpStandIn
 			int iKey = WeekKey(out dtStart);
 			int iTotal;
 			int iRank = ArenaRank(user, true, out iTotal);
-			string[] team = Team(user, 2) ?? new[] { "0", "99", "99", "99", "99", "99", "99", "99", "99", "99", "99" };
-			ServerState.User enemy = m_state.dicUser.Values.Where(u => u != user && !string.IsNullOrEmpty(u.strNick) && Team(u, 2) != null)
+			// The chaos team kept, else the heroes of the last arena fight (before any, the starting pair) in its first slots.
+			string[] team = user.dicTeam[2] = Team(user, 2) ?? (Team(user, 1) ?? new[] { "0", "0", "1", "99", "99", "99" }).Concat(Enumerable.Repeat("99", 5)).ToArray();
+			// The opponent: nearest in points among the players whose chaos heroes' stats their device uploaded; with none,
+			// the client's bot (btBotCount 0, as the arena answers).
+			ServerState.User enemy = m_state.dicUser.Values.Where(u => u != user && !string.IsNullOrEmpty(u.strNick) && Team(u, 2) != null
+				&& Team(u, 2).Skip(1).All(x => x == "99" || u.dicChar.ContainsKey(int.Parse(x))))
 				.OrderBy(u => Math.Abs(u.chaos.iPoint - user.chaos.iPoint)).FirstOrDefault();
 			Reply reply = new Reply()
 				.Row("strSection", "PVPDATE", "iPvpKey", iKey, "dtPvpDate", dtStart)
 				.Row("strSection", "PVPINFO", "iPoint", user.chaos.iPoint, "iPvpWin", user.chaos.iWin, "iPvpLose", user.chaos.iLose, "iWinStreak", 0,
-					"iRank", iRank, "iTotalUser", iTotal, "btBotCount", 0, "btBotLevel", 2)
+					"iRank", iRank, "iTotalUser", iTotal, "btBotCount", enemy == null ? 0 : 5, "btBotLevel", 2)
 				.Row("strSection", "PVPTEAM", "iPvpCount", user.chaos.iCount, "iPvpMaxCount", user.chaos.iMaxCount, "lPvpCountDateKey", user.chaos.lCountDateKey,
 					"iPvpBattle", user.chaos.iWin + user.chaos.iLose, "btRefresh", user.chaos.btRefresh, "dtResetDate", Now.Date.AddDays(1),
 					"btSlot1", team[1], "btSlot2", team[2], "btSlot3", team[3], "btSlot4", team[4], "btSlot5", team[5],
 					"btSlot6", team[6], "btSlot7", team[7], "btSlot8", team[8], "btSlot9", team[9], "btSlot10", team[10]);
 			if (enemy == null)
 				return reply;
-			// The opponent: nearest in points among the players with a chaos team, with the heroes' uploaded stats.
+			// The opponent's team, with its heroes' uploaded stats.
 			user.chaos.lEnemySeq = enemy.lUserSeq;
 			string[] et = Team(enemy, 2);
 			reply.Row("strSection", "ENEMYINFO", "lUserSeq", enemy.lUserSeq, "strNick", enemy.strNick, "iEmblem", enemy.iEmblem)
