@@ -42,7 +42,8 @@ public static class GameHost
 		{ "Title", new[] { "JoypadManager" } },
 	};
 
-	public const string ServerHost = "127.0.0.1";
+	/// <summary>The servers' address (setting GAME_SERVER_HOST, an address of this machine; default the loopback).</summary>
+	public static readonly string ServerHost = CDefine.Setting("GAME_SERVER_HOST", "127.0.0.1");
 	public static string DataRoot { get; private set; }
 	public static string RunDir { get; private set; }
 	public static int HttpPort { get; private set; }
@@ -116,6 +117,15 @@ public static class GameHost
 	{
 		HttpPort = Port("GAME_HTTP_PORT");
 		ChatPort = Port("GAME_CHAT_PORT");
+		// Another host's servers already there (its ports given): this game joins them as another player.
+		if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_HTTP_PORT")))
+			try
+			{
+				new TcpClient(ServerHost, HttpPort).Dispose();
+				Say("joining the servers at " + ServerHost + ":" + HttpPort + " and :" + ChatPort);
+				return;
+			}
+			catch (SocketException) { }
 		Type tServers = null;
 		try { tServers = Assembly.Load("Servers").GetTypes().FirstOrDefault(t => t.Name == "StandInServers"); } catch (Exception) { }
 		if (tServers == null)

@@ -194,6 +194,9 @@ public class ChatManager : MonoBehaviour
 		CChildUI pChild = m_CUI.GetChildUI(CChildUI.EChildID.friend);
 		if (pChild != null)
 			((CChildFriendUI)pChild).ResetDisplay();
+		pChild = m_CUI.GetChildUI(CChildUI.EChildID.friendChat);
+		if (pChild != null)
+			((CChildFriendChatUI)pChild).ResetDisplay();
 	}
 
 	cFriend SetFriend(CChatPacket.PackInviteFriend pack, cFriend.e_Type eType)

@@ -573,4 +573,80 @@ public class NetworkTests : IDisposable
 		Assert.False(GameHost.Screen().Contains("[12345]"));
 		Assert.True(Until(() => GameHost.Screen().Contains("[12345]")), GameHost.Screen());
 	}
+
+	[Fact] // N7, N14: host B (its own process, folder and phone) started on this host's ports joins its servers: B's guild line shows in this player's chat, this player's message reaches B
+	public void SecondHost_JoinsTheServers_GuildLineAndMessagePass()
+	{
+		// B's phone and its save, made here first and moved on as play would (hunter rank 3 opens the guild).
+		string strPhoneB = "phone-" + Guid.NewGuid().ToString("N"), strDirB = Path.Combine(Path.GetTempPath(), "nettests", strPhoneB);
+		Environment.SetEnvironmentVariable("GAME_DEVICE_ID", strPhoneB);
+		GameHost.Start(strDirB);
+		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null && StandInServers.IsOnline(Seq)), GameHost.Screen());
+		long lSeqB = Seq;
+		User.iTotalMaxStage = 300;
+		Lobby();
+		GameHost.Run("quit");
+		Environment.SetEnvironmentVariable("GAME_DEVICE_ID", null);
+		Start();
+		Lobby();
+		cGuild pGuild = CreateGuild("Herons");
+
+		var start = new System.Diagnostics.ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+		start.Environment["GAME_DATA_DIR"] = strDirB;
+		start.Environment["GAME_DEVICE_ID"] = strPhoneB;
+		start.Environment["GAME_HTTP_PORT"] = GameHost.HttpPort.ToString();
+		start.Environment["GAME_CHAT_PORT"] = GameHost.ChatPort.ToString();
+		var sbB = new System.Text.StringBuilder();
+		using var b = System.Diagnostics.Process.Start(start);
+		b.OutputDataReceived += (o, e) => { lock (sbB) sbB.AppendLine(e.Data); };
+		b.ErrorDataReceived += (o, e) => { lock (sbB) sbB.AppendLine(e.Data); };
+		b.BeginOutputReadLine();
+		b.BeginErrorReadLine();
+		int iAsk = 0;
+		// B's screen (its `ui`, asked now and then while this game runs) until it shows strText.
+		bool BShows(string strText) => Until(() =>
+		{
+			lock (sbB)
+				if (sbB.ToString().Contains(strText))
+					return true;
+			if (iAsk++ % 20 == 0)
+				b.StandardInput.WriteLine("ui");
+			return false;
+		}, 3000);
+		try
+		{
+			Assert.True(BShows("Btt_play"), sbB.ToString());
+			Assert.Contains("joining the servers", sbB.ToString());
+			b.StandardInput.WriteLine("click Btt_play");
+			Assert.True(BShows("Btt_guild_set") && Until(() => StandInServers.IsOnline(lSeqB)), sbB.ToString());
+			foreach (string strLine in new[] { "click Btt_guild_set", "type input_guild_search_guild Herons", "click Btt_guild_search_guild" })
+				b.StandardInput.WriteLine(strLine);
+			Assert.True(BShows(" Herons 1/30"), sbB.ToString());
+			b.StandardInput.WriteLine("type input_guild_join_guild " + pGuild.lGuildSeq);
+			b.StandardInput.WriteLine("click Btt_guild_join_guild");
+			Assert.True(BShows("Btt_guild_info_guild"), sbB.ToString());
+			foreach (string strLine in new[] { "click Btt_guild_info_guild", "type input_guild_chat_guildinfo hello from B", "click Btt_guild_chat_guildinfo" })
+				b.StandardInput.WriteLine(strLine);
+			Assert.True(Until(() => GameHost.FindActive("Label_guild_chat").GetComponent<UILabel>().text.Contains("hello from B"), 3000), sbB.ToString());
+			// Friends: this player invites B from the recommend list, B accepts; then a message to B.
+			Click("Btt_friend_set");
+			Click("Btt_friend_recommend_friend");
+			Assert.True(Until(() => User.GetRecommend(lSeqB) != null), GameHost.Screen());
+			Click("Btt_friend_recommend_search_ok" + User.lstRecommend.IndexOf(User.GetRecommend(lSeqB)));
+			b.StandardInput.WriteLine("click Btt_friend_set");
+			Assert.True(BShows("Btt_friend_invite_ok0"), sbB.ToString());
+			b.StandardInput.WriteLine("click Btt_friend_invite_ok0");
+			Assert.True(Until(() => User.GetFriend(lSeqB).eType == cFriend.e_Type.friend, 3000), GameHost.Screen());
+			Click("Btt_friend_message" + User.lstFriend.IndexOf(User.GetFriend(lSeqB)));
+			GameHost.Run("type input_friend_chat_friendchat hi B");
+			Click("Btt_friend_chat_send_friendchat");
+			Assert.True(BShows("new_mark_friend_talk0"), sbB.ToString());
+			b.StandardInput.WriteLine("click Btt_friend_message0");
+			Assert.True(BShows(": hi B\""), sbB.ToString());
+		}
+		finally
+		{
+			b.Kill();
+		}
+	}
 }

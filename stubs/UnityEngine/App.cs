@@ -53,12 +53,14 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static string deviceName => Environment.MachineName;
-        // Same on every run on one machine: a SHA-1 of the machine id (else the machine name), in hex.
+        // Same on every run on one machine: a SHA-1 of the machine id (else the machine name), in hex; setting
+        // GAME_DEVICE_ID names another phone (a second player's host on this machine).
         public static string deviceUniqueIdentifier
         {
             get
             {
-                string id = File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
+                string id = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DEVICE_ID")) ? Environment.GetEnvironmentVariable("GAME_DEVICE_ID")
+                    : File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
                 return Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(id))).ToLowerInvariant();
             }
         }
