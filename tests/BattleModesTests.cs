@@ -420,34 +420,4 @@ public class BattleModesTests : IDisposable
 		GameHost.IdleFrames = 5;
 	}
 
-	[Fact] // B12, N13: a lone player (the servers started anew): the chaos start fights a bot of the player's own heroes to its result, twice, points and tickets moving; out of tickets, the start offers one
-	public void Chaos_LonePlayer_FightsABotTwiceThenTheStartOffersATicket()
-	{
-		GameHost.Stop();
-		Boot(true);
-		User.iTotalMaxStage = 1000;
-		lock (Server.Lock)
-			Server.GetUser(Seq).chaos.iCount = 2;
-		EnterField();
-		for (int i = 1; i <= 2; i++)
-		{
-			Assert.Empty(GameHost.Run("click Btt_chaos"));
-			Assert.True(Until(() => User.pChaosInfo.iPvpKey != 0 && User.GetTeamCharacterCount(e_TeamType.chaos) == 2, 300), GameHost.Screen());
-			int iPoint = User.pChaosInfo.iPoint;
-			Assert.Empty(GameHost.Run("click Btt_PvP_start_chaos"));
-			PlayAgain();
-			Assert.Equal("Chaos", GameHost.Scene);
-			Assert.Equal(2, Units.lstUnit.Count(u => u != null && u.lUserSeq == CSingleton<CClient>.Instance.pGameMode.lChaos3v3UserSeq));
-			Assert.True(Until(() => StandInServers.Count("chaosresult") == i && User.pChaosInfo.iPvpWin + User.pChaosInfo.iPvpLose == i, 2400), GameHost.Screen());
-			Assert.Equal(10, Math.Abs(User.pChaosInfo.iPoint - iPoint));
-			lock (Server.Lock)
-				Assert.Equal(2 - i, Server.GetUser(Seq).chaos.iCount);
-			Assert.True(Until(() => GameHost.Scene == "GamePlay" && State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING && Shows("Btt_chaos")), GameHost.Screen());
-			GameHost.Frames(6);
-		}
-		GameHost.Run("click Btt_chaos");
-		Assert.True(Until(() => User.pChaosInfo.iPvpKey != 0, 300), GameHost.Screen());
-		GameHost.Run("click Btt_PvP_start_chaos");
-		Assert.True(Shows("Btt_charge_pvp_pvpCharge"), GameHost.Screen());
-	}
 }

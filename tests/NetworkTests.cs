@@ -574,79 +574,122 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => GameHost.Screen().Contains("[12345]")), GameHost.Screen());
 	}
 
-	[Fact] // N7, N14: host B (its own process, folder and phone) started on this host's ports joins its servers: B's guild line shows in this player's chat, this player's message reaches B
-	public void SecondHost_JoinsTheServers_GuildLineAndMessagePass()
+	// A save made here on a phone of its own (setting GAME_DEVICE_ID, as another host reads it), moved on as play
+	// would to that best stage; it ends as a phone's app does. Returns the player's number.
+	static long SaveOnPhone(string strPhone, string strDir, int iTotalMaxStage)
 	{
-		// B's phone and its save, made here first and moved on as play would (hunter rank 3 opens the guild).
-		string strPhoneB = "phone-" + Guid.NewGuid().ToString("N"), strDirB = Path.Combine(Path.GetTempPath(), "nettests", strPhoneB);
-		Environment.SetEnvironmentVariable("GAME_DEVICE_ID", strPhoneB);
-		GameHost.Start(strDirB);
+		Environment.SetEnvironmentVariable("GAME_DEVICE_ID", strPhone);
+		GameHost.Start(strDir);
 		Assert.True(Until(() => GameHost.FindActive("Btt_play") != null && StandInServers.IsOnline(Seq)), GameHost.Screen());
-		long lSeqB = Seq;
-		User.iTotalMaxStage = 300;
+		long lSeq = Seq;
+		User.iTotalMaxStage = iTotalMaxStage;
 		Lobby();
 		GameHost.Run("quit");
 		Environment.SetEnvironmentVariable("GAME_DEVICE_ID", null);
+		return lSeq;
+	}
+
+	// Another host program (its own process) on a folder and phone of its own; with bJoin, on this host's ports.
+	class OtherHost : IDisposable
+	{
+		readonly System.Diagnostics.Process m_process;
+		readonly System.Text.StringBuilder m_sbOut = new System.Text.StringBuilder();
+		int m_iFrom;
+		public OtherHost(string strDir, string strPhone, bool bJoin)
+		{
+			var start = new System.Diagnostics.ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+			start.Environment["GAME_DATA_DIR"] = strDir;
+			start.Environment["GAME_DEVICE_ID"] = strPhone;
+			if (bJoin)
+			{
+				start.Environment["GAME_HTTP_PORT"] = GameHost.HttpPort.ToString();
+				start.Environment["GAME_CHAT_PORT"] = GameHost.ChatPort.ToString();
+			}
+			m_process = System.Diagnostics.Process.Start(start);
+			m_process.OutputDataReceived += (o, e) => { lock (m_sbOut) m_sbOut.AppendLine(e.Data); };
+			m_process.ErrorDataReceived += (o, e) => { lock (m_sbOut) m_sbOut.AppendLine(e.Data); };
+			m_process.BeginOutputReadLine();
+			m_process.BeginErrorReadLine();
+		}
+		public void Type(params string[] arrLine) { foreach (string strLine in arrLine) m_process.StandardInput.WriteLine(strLine); }
+		/// <summary>What it printed since the last Forget.</summary>
+		public string Out { get { lock (m_sbOut) return m_sbOut.ToString(m_iFrom, m_sbOut.Length - m_iFrom); } }
+		public void Forget() { lock (m_sbOut) m_iFrom = m_sbOut.Length; }
+		/// <summary>Runs it on (30 frames, then `ui`) until what it printed shows strText.</summary>
+		public bool Shows(string strText)
+		{
+			for (var sw = System.Diagnostics.Stopwatch.StartNew(); sw.ElapsedMilliseconds < 40000; System.Threading.Thread.Sleep(200))
+			{
+				if (Out.Contains(strText))
+					return true;
+				Type("frames 30", "ui");
+			}
+			return false;
+		}
+		public void Dispose() { m_process.Kill(); m_process.Dispose(); }
+	}
+
+	[Fact] // N7, N14: host B (its own process, folder and phone) started on this host's ports joins its servers: B's guild line shows in this player's chat, this player's message reaches B
+	public void SecondHost_JoinsTheServers_GuildLineAndMessagePass()
+	{
+		string strPhoneB = "phone-" + Guid.NewGuid().ToString("N"), strDirB = Path.Combine(Path.GetTempPath(), "nettests", strPhoneB);
+		long lSeqB = SaveOnPhone(strPhoneB, strDirB, 300);	// hunter rank 3 opens the guild
 		Start();
 		Lobby();
 		cGuild pGuild = CreateGuild("Herons");
+		using var b = new OtherHost(strDirB, strPhoneB, true);
+		Assert.True(b.Shows("Btt_play"), b.Out);
+		Assert.Contains("joining the servers", b.Out);
+		b.Type("click Btt_play");
+		Assert.True(b.Shows("Btt_guild_set") && Until(() => StandInServers.IsOnline(lSeqB)), b.Out);
+		b.Type("click Btt_guild_set", "type input_guild_search_guild Herons", "click Btt_guild_search_guild");
+		Assert.True(b.Shows(" Herons 1/30"), b.Out);
+		b.Type("type input_guild_join_guild " + pGuild.lGuildSeq, "click Btt_guild_join_guild");
+		Assert.True(b.Shows("Btt_guild_info_guild"), b.Out);
+		b.Type("click Btt_guild_info_guild", "type input_guild_chat_guildinfo hello from B", "click Btt_guild_chat_guildinfo");
+		Assert.True(Until(() => GameHost.FindActive("Label_guild_chat").GetComponent<UILabel>().text.Contains("hello from B"), 3000), b.Out);
+		// Friends: this player invites B from the recommend list, B accepts; then a message to B.
+		Click("Btt_friend_set");
+		Click("Btt_friend_recommend_friend");
+		Assert.True(Until(() => User.GetRecommend(lSeqB) != null), GameHost.Screen());
+		Click("Btt_friend_recommend_search_ok" + User.lstRecommend.IndexOf(User.GetRecommend(lSeqB)));
+		b.Type("click Btt_friend_set");
+		Assert.True(b.Shows("Btt_friend_invite_ok0"), b.Out);
+		b.Type("click Btt_friend_invite_ok0");
+		Assert.True(Until(() => User.GetFriend(lSeqB).eType == cFriend.e_Type.friend, 3000), GameHost.Screen());
+		Click("Btt_friend_message" + User.lstFriend.IndexOf(User.GetFriend(lSeqB)));
+		GameHost.Run("type input_friend_chat_friendchat hi B");
+		Click("Btt_friend_chat_send_friendchat");
+		Assert.True(b.Shows("new_mark_friend_talk0"), b.Out);
+		b.Type("click Btt_friend_message0");
+		Assert.True(b.Shows(": hi B\""), b.Out);
+	}
 
-		var start = new System.Diagnostics.ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
-		start.Environment["GAME_DATA_DIR"] = strDirB;
-		start.Environment["GAME_DEVICE_ID"] = strPhoneB;
-		start.Environment["GAME_HTTP_PORT"] = GameHost.HttpPort.ToString();
-		start.Environment["GAME_CHAT_PORT"] = GameHost.ChatPort.ToString();
-		var sbB = new System.Text.StringBuilder();
-		using var b = System.Diagnostics.Process.Start(start);
-		b.OutputDataReceived += (o, e) => { lock (sbB) sbB.AppendLine(e.Data); };
-		b.ErrorDataReceived += (o, e) => { lock (sbB) sbB.AppendLine(e.Data); };
-		b.BeginOutputReadLine();
-		b.BeginErrorReadLine();
-		int iAsk = 0;
-		// B's screen (its `ui`, asked now and then while this game runs) until it shows strText.
-		bool BShows(string strText) => Until(() =>
+	[Fact] // N13, B12: a lone player (a host of its own, whose servers know no other): the chaos start fights a bot of the player's own heroes to its result, each fight moving points and spending a ticket; out of tickets the start offers one
+	public void Chaos_LonePlayer_FightsABotUntilTheTicketsAreSpent()
+	{
+		string strPhone = "phone-" + Guid.NewGuid().ToString("N"), strDir = Path.Combine(Path.GetTempPath(), "nettests", strPhone);
+		SaveOnPhone(strPhone, strDir, 1000);	// chaos opens at stage 1000
+		using var host = new OtherHost(strDir, strPhone, false);
+		Assert.True(host.Shows("Btt_play"), host.Out);
+		host.Type("click Btt_play");
+		Assert.True(host.Shows("Btt_chaos"), host.Out);
+		for (int i = 0; i <= 5; i++)
 		{
-			lock (sbB)
-				if (sbB.ToString().Contains(strText))
-					return true;
-			if (iAsk++ % 20 == 0)
-				b.StandardInput.WriteLine("ui");
-			return false;
-		}, 3000);
-		try
-		{
-			Assert.True(BShows("Btt_play"), sbB.ToString());
-			Assert.Contains("joining the servers", sbB.ToString());
-			b.StandardInput.WriteLine("click Btt_play");
-			Assert.True(BShows("Btt_guild_set") && Until(() => StandInServers.IsOnline(lSeqB)), sbB.ToString());
-			foreach (string strLine in new[] { "click Btt_guild_set", "type input_guild_search_guild Herons", "click Btt_guild_search_guild" })
-				b.StandardInput.WriteLine(strLine);
-			Assert.True(BShows(" Herons 1/30"), sbB.ToString());
-			b.StandardInput.WriteLine("type input_guild_join_guild " + pGuild.lGuildSeq);
-			b.StandardInput.WriteLine("click Btt_guild_join_guild");
-			Assert.True(BShows("Btt_guild_info_guild"), sbB.ToString());
-			foreach (string strLine in new[] { "click Btt_guild_info_guild", "type input_guild_chat_guildinfo hello from B", "click Btt_guild_chat_guildinfo" })
-				b.StandardInput.WriteLine(strLine);
-			Assert.True(Until(() => GameHost.FindActive("Label_guild_chat").GetComponent<UILabel>().text.Contains("hello from B"), 3000), sbB.ToString());
-			// Friends: this player invites B from the recommend list, B accepts; then a message to B.
-			Click("Btt_friend_set");
-			Click("Btt_friend_recommend_friend");
-			Assert.True(Until(() => User.GetRecommend(lSeqB) != null), GameHost.Screen());
-			Click("Btt_friend_recommend_search_ok" + User.lstRecommend.IndexOf(User.GetRecommend(lSeqB)));
-			b.StandardInput.WriteLine("click Btt_friend_set");
-			Assert.True(BShows("Btt_friend_invite_ok0"), sbB.ToString());
-			b.StandardInput.WriteLine("click Btt_friend_invite_ok0");
-			Assert.True(Until(() => User.GetFriend(lSeqB).eType == cFriend.e_Type.friend, 3000), GameHost.Screen());
-			Click("Btt_friend_message" + User.lstFriend.IndexOf(User.GetFriend(lSeqB)));
-			GameHost.Run("type input_friend_chat_friendchat hi B");
-			Click("Btt_friend_chat_send_friendchat");
-			Assert.True(BShows("new_mark_friend_talk0"), sbB.ToString());
-			b.StandardInput.WriteLine("click Btt_friend_message0");
-			Assert.True(BShows(": hi B\""), sbB.ToString());
+			host.Forget();
+			host.Type("click Btt_chaos");
+			Assert.True(host.Shows("txt_chaos_ticket_chaos label \"" + (5 - i) + "/5\""), host.Out);
+			var win = System.Text.RegularExpressions.Regex.Matches(host.Out, "txt_chaos_win_chaos label \"(\\d+)/(\\d+)\"").Last().Groups;
+			int iWin = int.Parse(win[1].Value), iLose = int.Parse(win[2].Value);
+			Assert.Equal(i, iWin + iLose);
+			Assert.Contains("txt_chaos_point_chaos label \"" + (1000 + 10 * (iWin - iLose)) + "\"", host.Out);
+			host.Type("click Btt_PvP_start_chaos");
+			if (i == 5)
+				break;
+			Assert.True(host.Shows("scene Chaos"), host.Out);
+			host.Forget();
+			Assert.True(host.Shows("scene GamePlay"), host.Out);
 		}
-		finally
-		{
-			b.Kill();
-		}
+		Assert.True(host.Shows("Btt_charge_pvp_pvpCharge"), host.Out);
 	}
 }
