@@ -179,6 +179,7 @@ public class ChatManager : MonoBehaviour
 				pFriend.strCountry = (string)row["strCountry"];
 				pFriend.iEmblem = int.Parse((string)row["iEmblem"]);
 				pFriend.sHunterRank = short.Parse((string)row["sHunterRank"]);
+				pFriend.dtDate = DateTime.Parse((string)row["dtDate"]);
 				pUserInfo.AddRecommend(pFriend);
 			}
 		}
@@ -193,6 +194,9 @@ public class ChatManager : MonoBehaviour
 		CChildUI pChild = m_CUI.GetChildUI(CChildUI.EChildID.friend);
 		if (pChild != null)
 			((CChildFriendUI)pChild).ResetDisplay();
+		pChild = m_CUI.GetChildUI(CChildUI.EChildID.friendChat);
+		if (pChild != null)
+			((CChildFriendChatUI)pChild).ResetDisplay();
 	}
 
 	cFriend SetFriend(CChatPacket.PackInviteFriend pack, cFriend.e_Type eType)

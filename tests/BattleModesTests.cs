@@ -205,8 +205,6 @@ public class BattleModesTests : IDisposable
 		lock (Server.Lock)
 		{
 			rival = Rival(2, "0", "0", "1", "99", "99", "99", "99", "99", "99", "99", "99");
-			// Nothing in the game saves a chaos team to the server yet: the team as a save would leave it.
-			Server.GetUser(Seq).dicTeam[2] = new[] { "0", "0", "1", "99", "99", "99", "99", "99", "99", "99", "99" };
 		}
 		EnterField();
 		Assert.Empty(GameHost.Run("click Btt_chaos"));
@@ -360,4 +358,5 @@ public class BattleModesTests : IDisposable
 		StandInServers.TestClockShift = TimeSpan.Zero;
 		GameHost.IdleFrames = 5;
 	}
+
 }

@@ -44,6 +44,7 @@ public class ServerState
 		public readonly List<Mail> lstMail = new List<Mail>();
 		public int iReportCount;
 		public int iLoginCount;
+		public DateTime dtLogin = DateTime.Now;	// the last login
 		public DateTime dtMagoReset = DateTime.Now.Date;
 		public int iSkillDateKey;			// the day (yyyyMMdd) of the last guild skill contribution
 	}
@@ -90,6 +91,7 @@ public class ServerState
 		public long lGuildSeq;
 		public string strName;
 		public string strMark = "00";
+		public string strMarkBack = string.Empty;	// the mark last set with guildmark (none yet: the next change is free)
 		public string strMessage = string.Empty;
 		public int iLevel = 1;
 		public int iPoint;
