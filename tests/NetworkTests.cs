@@ -367,13 +367,16 @@ public class NetworkTests : IDisposable
 		Assert.Equal(Server.GetUser(Seq).iUseCash, User.iUseCash);
 	}
 
-	[Fact] // N16: a stage record sent, then the stage ranking from the lobby's trophy button shows it
+	[Fact] // N16: a return sends the best stage as the player's record; the stage ranking from the lobby's trophy button shows it
 	public void StageRank_RecordThenRanking()
 	{
 		Start();
 		Lobby();
-		User.iTotalMaxStage = 321;
-		CSingletonMono<StageRankManager>.newInstance.SendStageResult(COptionControl.e_RankType.stage, 0, 0);
+		User.iTotalMaxStage = 321;   // the best of earlier runs
+		User.iNowMaxStage = User.iNowStage = 60;
+		Click("Btt_tears");
+		Click("Btt_return_return");
+		Assert.True(Until(() => User.iReturnCount == 4), GameHost.Screen());
 		Click("Btt_trophy_set");
 		// The player's own line (-1) under the list.
 		Assert.True(Until(() => GameHost.Screen().Contains("txt_stage_no-1 label \"321\"")), GameHost.Screen());

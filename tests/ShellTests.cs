@@ -156,6 +156,7 @@ public class ShellTests : IDisposable
 		Assert.True(Until(() => Shows("txt_popup_set_ok_contents9999")), GameHost.Screen());
 		Assert.Equal("Cloud save complete.", Label("txt_popup_set_ok_contents9999"));
 		string strStage = Label("txt_stage_number"), strGold = User.biGold.ToString();
+		int iStage = User.iNowStage;
 		Assert.Contains("iNowStage=\"" + User.iNowStage + "\"", StandInServers.State.GetUser(lSeq).strSave);
 		GameHost.Run("click Btt_popup_set_ok9999");
 		GameHost.Run("click Btt_cloud_close");   // the cloud panel with the save's time
@@ -177,8 +178,8 @@ public class ShellTests : IDisposable
 		Restart();
 		CSingleton<CGlobalUI>.Instance.m_strDeviceID = strDevice;
 		Assert.True(Until(() => Shows("Btt_play")), GameHost.Screen());
+		Assert.Equal(iStage, User.iNowStage);   // the save the load wrote, read again at the title
 		EnterField();
-		Assert.Equal(strStage, Label("txt_stage_number"));
 		GameHost.Frames(300);	// the loaded line-up takes the field at the next stage
 		GameHost.Run("click Btt_option");
 		Assert.True(Until(() => Shows("Label_login_google")), GameHost.Screen());
