@@ -120,7 +120,7 @@ public static class GameHost
 	static void StartServers()
 	{
 		HttpPort = Port("GAME_HTTP_PORT");
-		ChatPort = Port("GAME_CHAT_PORT");
+		ChatPort = Port("GAME_CHAT_PORT", HttpPort);
 		// Another host's servers already there (its ports given): this game joins them as another player.
 		if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_HTTP_PORT")))
 			try
@@ -169,15 +169,20 @@ public static class GameHost
 			}
 	}
 
-	static int Port(string strSetting)
+	// The setting's port, else a free one other than iTaken (a port freed again may be handed out twice).
+	static int Port(string strSetting, int iTaken = 0)
 	{
 		string strValue = Environment.GetEnvironmentVariable(strSetting);
 		if (!string.IsNullOrEmpty(strValue))
 			return int.Parse(strValue);
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
+		int iPort;
+		do
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			iPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+		} while (iPort == iTaken);
 		return iPort;
 	}
 
