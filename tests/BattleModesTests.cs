@@ -205,6 +205,7 @@ public class BattleModesTests : IDisposable
 		lock (Server.Lock)
 		{
 			rival = Rival(2, "0", "0", "1", "99", "99", "99", "99", "99", "99", "99", "99");
+			rival.chaos.iPoint = Server.GetUser(Seq).chaos.iPoint = 1234;   // the nearest in points of the players the other tests made
 		}
 		EnterField();
 		Assert.Empty(GameHost.Run("click Btt_chaos"));
@@ -224,7 +225,7 @@ public class BattleModesTests : IDisposable
 		lock (Server.Lock)
 			Assert.Equal(bWin ? 1 : 0, Server.GetUser(Seq).chaos.iWin);
 		Assert.Equal(bWin ? 1 : 0, User.pChaosInfo.iPvpWin);
-		Assert.Equal(bWin ? 1010 : 990, User.pChaosInfo.iPoint);
+		Assert.Equal(bWin ? 1244 : 1224, User.pChaosInfo.iPoint);
 	}
 
 	[Fact] // B12
