@@ -26,11 +26,6 @@ public class CChildFriendChatUI : CChildUI
 		ResetDisplay();
 	}
 
-	public override bool Escape()
-	{
-		return false;
-	}
-
 	/// <summary>The friend's name and the lines, the newest last; all read now.</summary>
 	public void ResetDisplay()
 	{
