@@ -20,12 +20,16 @@ public class CChildGuildRaidUI : CChildUI
 		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_play_guild_raid", strIndex), "EH_btn_GoPlay");
 		stMapInfo sMapInfo = ((CMapControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_START_INIT)).GetMapInfo(CSingleton<CGlobalUI>.Instance.iSelectMap);
 		m_CUI.EditUILabelText(m_CUI.SbString("label_boss_name", strIndex), sMapInfo.iCodeName);
-		// A raid team not yet set is the team the player plays with.
+		// A raid team not yet set is the team the player plays with, kept by the server before the members' teams are asked for.
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
-		if (pUserInfo.GetTeamCharacterCount(e_TeamType.guild_raid) == 0)
+		bool bNewTeam = pUserInfo.GetTeamCharacterCount(e_TeamType.guild_raid) == 0;
+		if (bNewTeam)
 			pUserInfo.GetTeam(e_TeamType.guild_raid).Copy(pUserInfo.GetTeam(e_TeamType.pve));
 		RecoverTeamInfo();
-		CSingletonMono<GuildManager>.newInstance.RequestRaidCharacter();
+		if (bNewTeam)
+			EH_btn_SaveTeam(null);
+		else
+			CSingletonMono<GuildManager>.newInstance.RequestRaidCharacter();
 		ResetDisplay();
 	}
 
@@ -82,12 +86,11 @@ public class CChildGuildRaidUI : CChildUI
 		m_pTeamInfo.Copy(CSingleton<CClient>.Instance.pUser.pUserInfo.GetTeam(e_TeamType.guild_raid));
 	}
 
-	/// <summary>Stores the edited team as the user's raid team and recomputes its stats.</summary>
+	/// <summary>Stores the edited team as the user's raid team and sends it with its power to the server.</summary>
 	public void EH_btn_SaveTeam(object data)
 	{
-		CUserInfo pInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
-		pInfo.GetTeam(e_TeamType.guild_raid).Copy(m_pTeamInfo);
-		pInfo.ResetStatsPoint(false, false, e_TeamType.guild_raid);
+		CSingleton<CClient>.Instance.pUser.pUserInfo.GetTeam(e_TeamType.guild_raid).Copy(m_pTeamInfo);
+		CSingletonMono<GuildManager>.newInstance.RequestRaidTeamUpdate();
 		ResetDisplay();
 	}
 

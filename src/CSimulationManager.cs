@@ -608,7 +608,8 @@ public class CSimulationManager : CManager
 					foreach( byte btKey in teamInfo.dicTeamCharacter.Keys )
 					{
 						byte btSlot = 0;
-						if( pMapManager.sMapInfo.eType == stMapInfo.e_Type.guild_raid )
+						// A raid mate's heroes stand at their raid slots; the player's own are the player's heroes (slot 0).
+						if( pMapManager.sMapInfo.eType == stMapInfo.e_Type.guild_raid && pUser.lUserSeq != CSingleton<CClient>.Instance.pUser.lUserSeq )
 						{
 							btSlot = btKey;
 						}

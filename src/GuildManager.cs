@@ -765,6 +765,47 @@ public partial class GuildManager : MonoBehaviour
 			CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, m_CUI);
 	}
 
+	/// <summary>The player's raid team and its power to the server (cmd=guildraidteamupdate), which answers it in the members' raid teams from then on.</summary>
+	public void RequestRaidTeamUpdate()
+	{
+		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
+		cTeamInfo pTeam = pUserInfo.GetTeam(e_TeamType.guild_raid);
+		pUserInfo.ResetStatsPoint(false, false, e_TeamType.guild_raid, false, false);
+		BigInteger biTeamPower = pTeam.CalcTeamPower(pUserInfo);
+		pUserInfo.ResetStatsPoint(true, true);
+		WWWForm form = new WWWForm();
+		form.AddField("cmd", "guildraidteamupdate");
+		form.AddField("userseq", CSingleton<CClient>.Instance.pUser.lUserSeq.ToString());
+		form.AddField("formation", ((byte)pTeam.eTeamFormation).ToString());
+		for (byte i = 0; i < 5; ++i)
+			form.AddField("slot" + (i + 1), pTeam.GetCharacterIndex(i));
+		form.AddField("teampower", biTeamPower.ToString());
+		PostGuild(form, ResponseRaidTeamUpdate, 70009);
+	}
+
+	/// <summary>The player's row in the raid panel takes the kept team; the members' teams are asked for again.</summary>
+	void ResponseRaidTeamUpdate(string data)
+	{
+		SimpleJSON.JSONNode node = SimpleJSON.JSON.Parse(data);
+		cGuild pGuild = CSingleton<CClient>.Instance.pUser.pUserInfo.pGuild;
+		cFriend pFriend = pGuild == null ? null : pGuild.GetFriend(CSingleton<CClient>.Instance.pUser.lUserSeq);
+		for (int i = 0; i < node.Count; i++)
+		{
+			for (int j = 0; j < node[i].Count; j++)
+			{
+				if (pFriend == null || node[i][j]["iResultCode"] != "1")
+					continue;
+				for (byte b = 0; b < 5; b++)
+					pFriend.pRaid.AddCharacter(b, int.Parse((string)node[i][j]["btSlot" + (b + 1)]));
+				pFriend.pRaid.biTeamPower = new BigInteger((string)node[i][j]["biTeamPower"]);
+			}
+		}
+		CChildUI pChildUI = m_CUI == null ? null : m_CUI.GetChildUI(CChildUI.EChildID.guildRaid);
+		if (pChildUI != null)
+			((CChildGuildRaidUI)pChildUI).ResetDisplay();
+		RequestRaidCharacter();
+	}
+
 	bool ExistSendGuildSkillReserve(int iIndex, DateTime dtTime)
 	{
 		return m_lstSendGuildSkillReserve.Exists(r => r.iIndex == iIndex && r.dtTime == dtTime);

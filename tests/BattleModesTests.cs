@@ -146,7 +146,7 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_result_ok_result"), 300), GameHost.Screen());
 	}
 
-	[Fact] // B13: the guild raid from the guild panel's raid button (its boss list): the chosen boss's raid panel starts the fight; the raid's players (the player and a guild mate) fight, the mate under the player; the boss's bar falls as it is hit, and its fall clears the raid
+	[Fact] // B13: the guild raid from the guild panel's raid button (its boss list): the chosen boss's raid panel starts the fight; the player's row shows the player's raid team and each of its heroes fights beside a guild mate, the mate under the player; the boss's bar falls as it is hit, and its fall clears the raid
 	public void GuildRaid_FromTheBossList_MatesFightUnderThePlayerAndTheBossBarFallsToAClear()
 	{
 		BattleTests.MakeGuild();
@@ -163,9 +163,14 @@ public class BattleModesTests : IDisposable
 		GameHost.Frames(6);
 		GameHost.Run("click Btt_select_boss0");
 		Assert.True(Until(() => Shows("Btt_play_guild_raid_guildraid"), 60), GameHost.Screen());
+		// The player's own row (the first: the master) shows the raid team, the team the player plays with (Lucy, Crow), and no other hero.
+		string Icon(string strName) => GameHost.FindActive(strName)?.GetComponent<UISprite>().spriteName;
+		Assert.True(Until(() => Icon("slot2_guild_raid0") == "icon_crow", 300), GameHost.Screen());
+		Assert.Equal(("icon_lucy", false), (Icon("slot1_guild_raid0"), Shows("slot3_guild_raid0")));
 		GameHost.Run("click Btt_play_guild_raid_guildraid");
 		PlayAgain();
 		Assert.Equal("GuildRaid", GameHost.Scene);
+		Assert.All(new[] { "uilabel_hp0", "uilabel_hp1" }, s => Assert.NotEqual(string.Empty, Label(s)));   // both of the player's heroes fight
 		Assert.Equal(7010, CSingleton<CClient>.Instance.pGameMode.iSelectMap);
 		CUnit pMateUnit = Assert.Single(Units.GetGuildRaidUnit());
 		Assert.Equal(pMate.lUserSeq, pMateUnit.lUserSeq);

@@ -167,6 +167,12 @@ public partial class HttpStandIn
 			return Result(1, "iPvpCount", user.coop.iCount, "lPvpCountDateKey", user.coop.lCountDateKey, "iChargeCount", user.iCoopChargeCount,
 				"dtResetDate", Now.Date.AddDays(1), "iDateKey", Now.ToString("yyyyMMdd"), "iUserDateKey", Now.ToString("yyyyMMdd"), "iUseCash", user.iUseCash);
 		};
+		// The player's raid team (kind 4: formation, slot1..5, power), which the members' raid teams answer.
+		m_dicCommand["guildraidteamupdate"] = f =>
+		{
+			string[] team = U(f).dicTeam[4] = new[] { S(f, "formation"), S(f, "slot1"), S(f, "slot2"), S(f, "slot3"), S(f, "slot4"), S(f, "slot5"), S(f, "teampower") };
+			return new Reply().Row("iResultCode", 1, "btTeamFormation", team[0], "btSlot1", team[1], "btSlot2", team[2], "btSlot3", team[3], "btSlot4", team[4], "btSlot5", team[5], "biTeamPower", team[6]);
+		};
 		m_dicCommand["guildraidcharacterget"] = f =>
 		{
 			Reply reply = Result(1);
