@@ -508,20 +508,18 @@ public class NetworkTests : IDisposable
 		Assert.Contains("coop_ticket_count_ticket label \"2/3\"", GameHost.Screen());
 	}
 
-	[Fact] // N11: the members' raid teams, in the guild's raid panel
+	[Fact] // N11: the raid panel's first opening gives the server the team the player plays with, and the player's row shows it as the members' raid teams answer it
 	public void GuildRaid_MembersTeams()
 	{
 		Start();
 		Lobby();
 		CreateGuild("Swans");
-		// Nothing in the game saves a raid team to the server yet: the team as a save would leave it.
-		lock (Server.Lock)
-			Server.GetUser(Seq).dicTeam[4] = new[] { "0", "0", "1", "99", "99", "99", "12345" };
 		Click("Btt_guild_raid_guild");
 		Assert.True(Until(() => GameHost.FindActive("Btt_select_boss0") != null), GameHost.Screen());
 		Click("Btt_select_boss0");
-		Assert.True(Until(() => User.pGuild.GetFriend(Seq).pRaid.biTeamPower != 0 && GameHost.FindActive("point_guild_raid0") != null), GameHost.Screen());
-		Assert.Contains("slot2_guild_raid0 sprite icon_crow", GameHost.Screen());
+		string[] team = null;
+		Assert.True(Until(() => Server.GetUser(Seq).dicTeam.TryGetValue(4, out team) && Label("point_guild_raid0") == team[6]), GameHost.Screen());
+		Assert.Equal("0,0,1,99,99,99", string.Join(",", team.Take(6)));   // formation, Lucy, Crow, three empty slots
 	}
 
 	[Fact] // CWebManager.Send: no rows is a silent stop; a lost link asks the player, and OK sends the request again
