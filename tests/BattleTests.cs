@@ -220,6 +220,8 @@ public class BattleTests : IDisposable
 	[Fact] // Rules: with no drop event, a slain monster drops nothing.
 	public void Rules_NoDropWithoutADropEvent()
 	{
+		// The drop event's last day (an event counts as running until a day before its end).
+		StandInServers.TestClockShift = new DateTime(2999, 12, 31, 12, 0, 0) - DateTime.Now;
 		Dungeon();
 		Assert.True(Until(() => Monsters.Length > 0));
 		Assert.Null(((CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL)).GetCurrentDropEvent());

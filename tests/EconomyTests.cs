@@ -362,10 +362,9 @@ public class EconomyTests : IDisposable
 		return strAnswer;
 	}
 
-	[Fact] // M12: the Valentine event (February 2030): its tickets drop in play; its tab trades one for the first prize, then one for the next each time; with none the trade is refused
+	[Fact] // M12: the Valentine event (running today): its tickets drop in play; its tab trades one for the first prize, then one for the next each time; with none the trade is refused
 	public void EventTrade_DroppedTicketsTradedTwice()
 	{
-		StandInServers.TestClockShift = new DateTime(2030, 2, 14, 12, 0, 0) - DateTime.Now;
 		Lobby();
 		Click("Btt_event_item_set");
 		Click("event_tab_valentine_total");

@@ -296,7 +296,7 @@ public class ProgressionTests : IDisposable
 		Assert.EndsWith(" 20", Label("popup_offline_stage_offline"));   // from stage 20 to the best stage 40
 		long lOffline = long.Parse(Label("popup_item_num1_offline").Replace(",", ""));
 		int iPrice = int.Parse(Label("txt_get_X3_num_offline"));
-		int iItems = int.Parse(Label("popup_item_num2_offline"));
+		int iItems = int.Parse(Label("popup_item_num2_offline")) + int.Parse(Label("popup_event_item_num_offline"));   // and the drop event's tickets
 		Assert.True(lOffline > 0 && iPrice > 0);
 		var biGold = User.biGold;
 		long lItems = User.lstItem.Sum(i => (long)i.iItemCount);
