@@ -171,7 +171,7 @@ public partial class HttpStandIn
 		m_dicCommand["guildraidteamupdate"] = f =>
 		{
 			string[] team = U(f).dicTeam[4] = new[] { S(f, "formation"), S(f, "slot1"), S(f, "slot2"), S(f, "slot3"), S(f, "slot4"), S(f, "slot5"), S(f, "teampower") };
-			return new Reply().Row("iResultCode", 1, "btTeamFormation", team[0], "btSlot1", team[1], "btSlot2", team[2], "btSlot3", team[3], "btSlot4", team[4], "btSlot5", team[5], "biTeamPower", team[6]);
+			return new Reply().Row("iResultCode", 1, "btSlot1", team[1], "btSlot2", team[2], "btSlot3", team[3], "btSlot4", team[4], "btSlot5", team[5], "biTeamPower", team[6]);
 		};
 		m_dicCommand["guildraidcharacterget"] = f =>
 		{
