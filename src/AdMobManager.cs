@@ -9,6 +9,8 @@ using GoogleMobileAds.Api;
 public class AdMobManager : MonoBehaviour
 {
     private bool m_bRewardComplate = false;
+    private bool m_bVideoPopupEmpty = false;
+    private bool m_bRewardVideoFailed = false;
 
     private bool m_bBannerViewHandle = false;
     private bool m_bBannerViewHandle2 = false;
@@ -76,6 +78,14 @@ public class AdMobManager : MonoBehaviour
 
     void Update()
     {
+        if (m_bVideoPopupEmpty)
+        {
+            m_bVideoPopupEmpty = false;
+
+            COptionControl pPopupControl = (COptionControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
+            pPopupControl.pUI.EH_btn_popup_empty();
+        }
+
         if (m_bRewardComplate)
         {
             // Clearing the flag before granting keeps one reward from being paid twice if
@@ -354,6 +364,12 @@ public class AdMobManager : MonoBehaviour
 
     public bool IsReadyVideo()
     {
+        if (rewardBasedVideo != null && m_bRewardVideoFailed)
+        {
+            m_bRewardVideoFailed = false;
+            this.RequestRewardBasedVideo();
+        }
+
         if (rewardBasedVideo != null && rewardBasedVideo.IsLoaded())
         {
             return true;
@@ -364,6 +380,12 @@ public class AdMobManager : MonoBehaviour
 
     public void UserOptToWatchAd()
     {
+        if (rewardBasedVideo != null && m_bRewardVideoFailed)
+        {
+            m_bRewardVideoFailed = false;
+            this.RequestRewardBasedVideo();
+        }
+
         if (rewardBasedVideo != null && rewardBasedVideo.IsLoaded())
         {
             rewardBasedVideo.Show();
@@ -377,26 +399,24 @@ public class AdMobManager : MonoBehaviour
     public void HandleRewardBasedVideoFailedToLoad(
         object sender, AdFailedToLoadEventArgs args)
     {
+        m_bRewardVideoFailed = true;
     }
 
     public void HandleRewardBasedVideoOpened(object sender, EventArgs args)
     {
-        COptionControl pPlayerControl = (COptionControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
-        pPlayerControl.pUI.EH_btn_popup_empty();
+        m_bVideoPopupEmpty = true;
     }
 
     public void HandleRewardBasedVideoStarted(object sender, EventArgs args)
     {
-        COptionControl pPlayerControl = (COptionControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
-        pPlayerControl.pUI.EH_btn_popup_empty();
+        m_bVideoPopupEmpty = true;
     }
 
     public void HandleRewardBasedVideoClosed(object sender, EventArgs args)
     {
-        COptionControl pPlayerControl = (COptionControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
-        pPlayerControl.pUI.EH_btn_popup_empty();
+        m_bVideoPopupEmpty = true;
 
-        // Loads the next video as soon as one closes; no other code reloads after a failed load.
+        // Loads the next video as soon as one closes; after a failed load, the next IsReadyVideo or UserOptToWatchAd call reloads.
         this.RequestRewardBasedVideo();
     }
 
