@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using ScottGarland;
 using System.IO;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 using UnityEngine;
@@ -179,7 +180,7 @@ public class CCameraManager : CManager
                                         stData.strName = argAttribute.Value;
                                         break;
                                     case "delayTime":
-                                        stData.fDelayTime = float.Parse(argAttribute.Value);
+                                        stData.fDelayTime = float.Parse(argAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "startTable":
                                         stData.iStartTable = int.Parse(argAttribute.Value);
@@ -231,7 +232,7 @@ public class CCameraManager : CManager
                                         stData.iIndex = int.Parse(argAttribute.Value);
                                         break;
                                     case "duration":
-                                        stData.fDuration = float.Parse(argAttribute.Value);
+                                        stData.fDuration = float.Parse(argAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "userMotion":
                                         stData.iUserMotion = int.Parse(argAttribute.Value);
@@ -240,34 +241,34 @@ public class CCameraManager : CManager
                                         stData.iBossMotion = int.Parse(argAttribute.Value);
                                         break;
                                     case "distance":
-                                        stData.fCameraDistance = float.Parse(argAttribute.Value);
+                                        stData.fCameraDistance = float.Parse(argAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "startTarget":
                                         stData.strStartTarget = argAttribute.Value;
                                         break;
                                     case "startX":
-                                        stData.v3StartPosition.x = float.Parse(argAttribute.Value);
+                                        stData.v3StartPosition.x = float.Parse(argAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "startY":
-                                        stData.v3StartPosition.y = float.Parse(argAttribute.Value);
+                                        stData.v3StartPosition.y = float.Parse(argAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "startZ":
-                                        stData.v3StartPosition.z = float.Parse(argAttribute.Value);
+                                        stData.v3StartPosition.z = float.Parse(argAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "endTarget":
                                         stData.strEndTarget = argAttribute.Value;
                                         break;
                                     case "endX":
-                                        stData.v3EndPosition.x = float.Parse(argAttribute.Value);
+                                        stData.v3EndPosition.x = float.Parse(argAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "endY":
-                                        stData.v3EndPosition.y = float.Parse(argAttribute.Value);
+                                        stData.v3EndPosition.y = float.Parse(argAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "endZ":
-                                        stData.v3EndPosition.z = float.Parse(argAttribute.Value);
+                                        stData.v3EndPosition.z = float.Parse(argAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "cameraSpeed":
-                                        stData.fCameraSpeed = float.Parse(argAttribute.Value);
+                                        stData.fCameraSpeed = float.Parse(argAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "inverse":
                                         stData.bInverse = byte.Parse(argAttribute.Value) == 1;
@@ -1371,7 +1372,7 @@ public Camera camMain
                     // Units with card index 0 are stopped in place before the entrance starts.
                     for (int i = 0; i < pUnitManager.lstUnit.Count; i++)
                     {
-                        if (pUnitManager.lstUnit[i].sCardInfo.iIndex != 0)
+                        if (pUnitManager.lstUnit[i] == null || pUnitManager.lstUnit[i].sCardInfo.iIndex != 0)
                             continue;
 
                         pUnitManager.lstUnit[i].SetAnimState(0);
