@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 
 public class CAdvanceControl : CControl
@@ -193,7 +194,7 @@ public class CAdvanceControl : CControl
                             case "index": sTemp.iIndex = int.Parse(tmpAttr.Value); break; 
                             case "unit": sTemp.eSetType = (stTeamBuff.e_SetBuff)byte.Parse(tmpAttr.Value); break; 
                             case "buff": sTemp.eBuffType = (stTeamBuff.e_TypeBuff)byte.Parse(tmpAttr.Value); break; 
-                            case "value": sTemp.fValue = float.Parse(tmpAttr.Value); break;
+                            case "value": sTemp.fValue = float.Parse(tmpAttr.Value, CultureInfo.InvariantCulture); break;
                             case "codename": sTemp.iCodeName = int.Parse(tmpAttr.Value); break;
                             case "codebuff": sTemp.iCodeBuff = int.Parse(tmpAttr.Value); break;
                         }
@@ -246,7 +247,7 @@ public class CAdvanceControl : CControl
                             case "need_material": sTemp.iNeedMaterial = int.Parse(tmpAttr.Value); break;
                             case "need_gold": sTemp.iNeedGold = int.Parse(tmpAttr.Value); break;
                             case "type": sTemp.eType = (CItem.e_OptionType)byte.Parse(tmpAttr.Value); break;
-                            case "value": sTemp.fValue = float.Parse(tmpAttr.Value); break;
+                            case "value": sTemp.fValue = float.Parse(tmpAttr.Value, CultureInfo.InvariantCulture); break;
                         }
                     }
 
@@ -257,7 +258,7 @@ public class CAdvanceControl : CControl
                     {
                         while (tmpList.Attribute(tmpStr) != null)
                         {
-                            sTemp.lstPercent.Add(float.Parse(tmpList.Attribute(tmpStr).Value));
+                            sTemp.lstPercent.Add(float.Parse(tmpList.Attribute(tmpStr).Value, CultureInfo.InvariantCulture));
 
                             tmpStr = "percent" + ++i;
                         }
@@ -323,7 +324,7 @@ public class CAdvanceControl : CControl
                             case "eTeamFormation": sTemp.eTeamFormation = (e_TeamFormation)byte.Parse(tmpAttr.Value); break;
                             case "btSlot": sTemp.btSlot = byte.Parse(tmpAttr.Value); break;
                             case "eOptionType": sTemp.eOptionType = (CItem.e_OptionType)byte.Parse(tmpAttr.Value); break;
-                            case "fValue": sTemp.fValue = float.Parse(tmpAttr.Value); break;
+                            case "fValue": sTemp.fValue = float.Parse(tmpAttr.Value, CultureInfo.InvariantCulture); break;
                             // Only the value 1 counts as true; every other number is false.
                             case "bServer": sTemp.bServer = (byte.Parse(tmpAttr.Value) == 1) ? true : false; break;
                             case "iCodeName": sTemp.iCodeName = int.Parse(tmpAttr.Value); break;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 using ScottGarland;
 
 //--------------------------------------------------------------
@@ -198,7 +199,7 @@ public class CCardControl : CControl
 								sCardInfo.ePreAttack = (stCardInfo.e_PreAttack)byte.Parse(attribute.Value);
 								break;
 							case "골증" :
-								sCardInfo.fGoldUp = float.Parse(attribute.Value);
+								sCardInfo.fGoldUp = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "Ob타입" :
 								sCardInfo.eObType = (stCardInfo.e_ObType)byte.Parse(attribute.Value);
@@ -231,25 +232,25 @@ public class CCardControl : CControl
 								sCardInfo.btDirectionCheck = byte.Parse(attribute.Value);
 								break;
 							case "모델Size" :
-								sCardInfo.fModelSize = float.Parse(attribute.Value);
+								sCardInfo.fModelSize = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "shadowScale" :
-								sCardInfo.fShadowScale = float.Parse(attribute.Value);
+								sCardInfo.fShadowScale = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "애니No" :
 								sCardInfo.iAniNo = int.Parse(attribute.Value);
 								break;
 							case "약점uiSize" :
-								sCardInfo.fWeekUISize = float.Parse(attribute.Value);
+								sCardInfo.fWeekUISize = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "사망이펙트" :
 								sCardInfo.strDieEffect = attribute.Value;
 								break;
 							case "이동속도m_s" :
-								sCardInfo.fSpeedMS = float.Parse(attribute.Value);
+								sCardInfo.fSpeedMS = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "뛰기속도m_s" :
-								sCardInfo.fRunSpeedMS = float.Parse(attribute.Value);
+								sCardInfo.fRunSpeedMS = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "장애물" :
 								sCardInfo.eObstacle = (stCardInfo.e_Obstacle)byte.Parse(attribute.Value);
@@ -264,19 +265,19 @@ public class CCardControl : CControl
 								sCardInfo.biAttack = new BigInteger(attribute.Value);
 								break;
 							case "방증" :
-								sCardInfo.fDefenceUp = float.Parse(attribute.Value);
+								sCardInfo.fDefenceUp = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "체증" :
-								sCardInfo.fHPUp = float.Parse(attribute.Value);
+								sCardInfo.fHPUp = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "공증" :
-								sCardInfo.fAttackUp = float.Parse(attribute.Value);
+								sCardInfo.fAttackUp = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "공격속도s" :
-								sCardInfo.fAttackSpeed = float.Parse(attribute.Value);
+								sCardInfo.fAttackSpeed = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "AI체크타임s" :
-								sCardInfo.fAICheckTime = float.Parse(attribute.Value);
+								sCardInfo.fAICheckTime = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "공격AI" :
 								sCardInfo.eAttackAI = (stCardInfo.e_AttackAI)byte.Parse(attribute.Value);
@@ -288,22 +289,22 @@ public class CCardControl : CControl
 								sCardInfo.eQTE = (stCardInfo.e_QTE)byte.Parse(attribute.Value);
 								break;
 							case "사정거리m" :
-								sCardInfo.fAttackRange = float.Parse(attribute.Value);
+								sCardInfo.fAttackRange = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "탐색범위m" :
-								sCardInfo.fSearchRange = float.Parse(attribute.Value);
+								sCardInfo.fSearchRange = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "피격시간" :
-								sCardInfo.fHittedMotionSpeed = float.Parse(attribute.Value);
+								sCardInfo.fHittedMotionSpeed = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "링크" :
 								sCardInfo.usLink = ushort.Parse(attribute.Value);
 								break;
 							case "공격판정시작" :
-								sCardInfo.fAttackStartDecisionTime = float.Parse(attribute.Value);
+								sCardInfo.fAttackStartDecisionTime = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "공격판정끝" :
-								sCardInfo.fAttackEndDecisionTime = float.Parse(attribute.Value);
+								sCardInfo.fAttackEndDecisionTime = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "골드확률" :
 								sCardInfo.btGoldPer = byte.Parse(attribute.Value);
@@ -427,13 +428,13 @@ public class CCardControl : CControl
 								sMonsterSkill.strValue = attribute.Value;
 								break;
 							case "time" :
-								sMonsterSkill.fTime = float.Parse(attribute.Value);
+								sMonsterSkill.fTime = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "jump_height" :
-								sMonsterSkill.fJumpHeight = float.Parse(attribute.Value);
+								sMonsterSkill.fJumpHeight = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "jump_distance" :
-								sMonsterSkill.fJumpDistance = float.Parse(attribute.Value);
+								sMonsterSkill.fJumpDistance = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "jump_count" :
 								sMonsterSkill.iJumpCount = int.Parse(attribute.Value);
@@ -445,7 +446,7 @@ public class CCardControl : CControl
 								sMonsterSkill.btJumpAttack = byte.Parse(attribute.Value);
 								break;
 							case "damage_per" :
-								sMonsterSkill.fDamagePercent = float.Parse(attribute.Value);
+								sMonsterSkill.fDamagePercent = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "hit_count" :
 								sMonsterSkill.iHitCount = int.Parse(attribute.Value);
@@ -457,22 +458,22 @@ public class CCardControl : CControl
 								sMonsterSkill.btMissileCount = byte.Parse(attribute.Value);
 								break;
 							case "스킬후딜레이" :
-								sMonsterSkill.fLastDelay = float.Parse(attribute.Value);
+								sMonsterSkill.fLastDelay = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "사운드" :
 								sMonsterSkill.strSound = attribute.Value;
 								break;
 							case "사운드선딜" :
-								sMonsterSkill.fSoundFirstDelay = float.Parse(attribute.Value);
+								sMonsterSkill.fSoundFirstDelay = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "애니메이션" :
 								sMonsterSkill.strAnimation = attribute.Value;
 								break;
 							case "애니_속도" :
-								sMonsterSkill.fMotionSpeed = float.Parse(attribute.Value);
+								sMonsterSkill.fMotionSpeed = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "사정거리m" :
-								sMonsterSkill.fAttackRange = float.Parse(attribute.Value);
+								sMonsterSkill.fAttackRange = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "사정거리on" :
 								sMonsterSkill.btRangeOn = byte.Parse(attribute.Value);
@@ -487,7 +488,7 @@ public class CCardControl : CControl
 								sMonsterSkill.btRushType = byte.Parse(attribute.Value);
 								break;
 							case "돌진m" :
-								sMonsterSkill.fRushDistance = float.Parse(attribute.Value);
+								sMonsterSkill.fRushDistance = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "슈퍼아머" :
 								sMonsterSkill.btSuperArmor = byte.Parse(attribute.Value);
@@ -499,16 +500,16 @@ public class CCardControl : CControl
 								sMonsterSkill.eLinkType = (stMonsterSkill.e_LinkType)byte.Parse(attribute.Value);
 								break;
 							case "link_range" :
-								sMonsterSkill.fLinkRange = float.Parse(attribute.Value);
+								sMonsterSkill.fLinkRange = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "link_delay" :
-								sMonsterSkill.fLinkDelay = float.Parse(attribute.Value);
+								sMonsterSkill.fLinkDelay = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "이동AI" :
 								sMonsterSkill.eMoveAI = (stMapRegen.e_MoveAI)byte.Parse(attribute.Value);
 								break;
 							case "배회범위" :
-								sMonsterSkill.fRoamingRange = float.Parse(attribute.Value);
+								sMonsterSkill.fRoamingRange = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "변신모델인덱스" :
 								sMonsterSkill.iMetamorIndex = int.Parse(attribute.Value);
@@ -559,7 +560,7 @@ public class CCardControl : CControl
 						sMonsterSkill.lstSwimHeight = new List<float>();
 						while(childElement.Attribute(strName) != null )
 						{
-							sMonsterSkill.lstSwimHeight.Add(float.Parse(childElement.Attribute(strName).Value));
+							sMonsterSkill.lstSwimHeight.Add(float.Parse(childElement.Attribute(strName).Value, CultureInfo.InvariantCulture));
 							strName = "헤엄y" + ++bCount;
 						}
 					}
@@ -621,7 +622,7 @@ public class CCardControl : CControl
 						sMonsterSkill.lstOptionTime = new List<float>();
 						while(childElement.Attribute(strName) != null )
 						{
-							sMonsterSkill.lstOptionTime.Add(float.Parse(childElement.Attribute(strName).Value));
+							sMonsterSkill.lstOptionTime.Add(float.Parse(childElement.Attribute(strName).Value, CultureInfo.InvariantCulture));
 							strName = "효과시간" + ++bCount;
 						}
 					}
@@ -634,7 +635,7 @@ public class CCardControl : CControl
 						sMonsterSkill.lstOptionValue = new List<float>();
 						while(childElement.Attribute(strName) != null )
 						{
-							sMonsterSkill.lstOptionValue.Add(float.Parse(childElement.Attribute(strName).Value));
+							sMonsterSkill.lstOptionValue.Add(float.Parse(childElement.Attribute(strName).Value, CultureInfo.InvariantCulture));
 							strName = "효과값" + ++bCount;
 						}
 					}
@@ -660,7 +661,7 @@ public class CCardControl : CControl
 						sMonsterSkill.lstAttackStartDecisionTime = new List<float>();
 						while(childElement.Attribute(strName) != null )
 						{
-							sMonsterSkill.lstAttackStartDecisionTime.Add(float.Parse(childElement.Attribute(strName).Value));
+							sMonsterSkill.lstAttackStartDecisionTime.Add(float.Parse(childElement.Attribute(strName).Value, CultureInfo.InvariantCulture));
 							strName = "공격판정시작" + ++bCount;
 						}
 					}
@@ -673,7 +674,7 @@ public class CCardControl : CControl
 						sMonsterSkill.lstAttackEndDecisionTime = new List<float>();
 						while(childElement.Attribute(strName) != null )
 						{
-							sMonsterSkill.lstAttackEndDecisionTime.Add(float.Parse(childElement.Attribute(strName).Value));
+							sMonsterSkill.lstAttackEndDecisionTime.Add(float.Parse(childElement.Attribute(strName).Value, CultureInfo.InvariantCulture));
 							strName = "공격판정끝" + ++bCount;
 						}
 					}
@@ -758,7 +759,7 @@ public class CCardControl : CControl
 								sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_Type.normal_att].iAttackCount = int.Parse(attribute.Value);
 								break;
 							case "normal_att_per" :
-								sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_Type.normal_att].fAttackPercent = float.Parse(attribute.Value);
+								sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_Type.normal_att].fAttackPercent = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "skill_att_use_skill" :
 								sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_Type.skill_att].iAttackUseSkill = int.Parse(attribute.Value);
@@ -767,7 +768,7 @@ public class CCardControl : CControl
 								sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_Type.skill_att].iAttackCount = int.Parse(attribute.Value);
 								break;
 							case "skill_att_per" :
-								sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_Type.skill_att].fAttackPercent = float.Parse(attribute.Value);
+								sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_Type.skill_att].fAttackPercent = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "weak_att_use_skill" :
 								sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_Type.weak_att].iAttackUseSkill = int.Parse(attribute.Value);
@@ -776,7 +777,7 @@ public class CCardControl : CControl
 								sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_Type.weak_att].iAttackCount = int.Parse(attribute.Value);
 								break;
 							case "weak_att_per" :
-								sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_Type.weak_att].fAttackPercent = float.Parse(attribute.Value);
+								sMonsterSkillSet.sHittedSkill[(int)stHittedSkill.e_Type.weak_att].fAttackPercent = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
 								break;
 							case "link_skill" :
 								sMonsterSkillSet.iLinkSkill = int.Parse(attribute.Value);
@@ -811,7 +812,7 @@ public class CCardControl : CControl
 							// attribute, which keep an HP value of 0.
 							if ( childElement.Attribute("time" + bCount) != null )
                             {
-                                fTime = float.Parse(childElement.Attribute("time" + bCount).Value);
+                                fTime = float.Parse(childElement.Attribute("time" + bCount).Value, CultureInfo.InvariantCulture);
                             }
 							sMonsterSkillSet.lstTimeSkill.Add(new stMonsterSkillSet.stTimeSkill(int.Parse(childElement.Attribute(strName).Value), fTime));
 							
@@ -844,7 +845,7 @@ public class CCardControl : CControl
 					{
 						stMonsterSkillSet.stActive		sSet	= new stMonsterSkillSet.stActive();
 						sSet.lstSkill		= new List<int>();
-						sSet.fCycle		= float.Parse(childElement.Attribute(strName).Value);
+						sSet.fCycle		= float.Parse(childElement.Attribute(strName).Value, CultureInfo.InvariantCulture);
 						
 						byte bCount2 = 1;
 						
@@ -876,7 +877,7 @@ public class CCardControl : CControl
 							
 							if ( childElement.Attribute("hp" + bCount) != null )
                             {
-                                fHP = float.Parse(childElement.Attribute("hp" + bCount).Value);
+                                fHP = float.Parse(childElement.Attribute("hp" + bCount).Value, CultureInfo.InvariantCulture);
                             }
 							sMonsterSkillSet.lstHPSkill.Add(new stMonsterSkillSet.stHPSkill(int.Parse(childElement.Attribute(strName).Value), fHP));
 							strName = "hp_skill" + ++bCount;

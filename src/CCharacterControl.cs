@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
@@ -209,7 +210,7 @@ public class CCharacterControl : CControl
 						}
 						case "후딜" : 
 						{
-							sCharacterInfo.fAttackAfterDelay = float.Parse(att.Value);
+							sCharacterInfo.fAttackAfterDelay = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "icon" : 
@@ -229,12 +230,12 @@ public class CCharacterControl : CControl
 						}
 						case "scale" : 
 						{
-							sCharacterInfo.fScale = float.Parse(att.Value);
+							sCharacterInfo.fScale = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "shadowScale" : 
 						{
-							sCharacterInfo.fShadowScale = float.Parse(att.Value);
+							sCharacterInfo.fShadowScale = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "dashAttack" : 
@@ -244,7 +245,7 @@ public class CCharacterControl : CControl
 						}
 						case "dashRange" : 
 						{
-							sCharacterInfo.fDashRange = float.Parse(att.Value);
+							sCharacterInfo.fDashRange = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "comboCount" : 
@@ -267,7 +268,7 @@ public class CCharacterControl : CControl
 						//차지 쿨타임
 						case "chargecool" : 
 						{
-							sCharacterInfo.fChargeCoolTime = float.Parse(att.Value);
+							sCharacterInfo.fChargeCoolTime = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						
@@ -345,9 +346,9 @@ public class CCharacterControl : CControl
 							break;
 						}
 						
-						case "분노공격" : {sCharacterInfo.fChargeFuryAttack = float.Parse(att.Value);break;}
-						case "분노피격" : {sCharacterInfo.fChargeFuryHit = float.Parse(att.Value);break;}
-						case "분노스킬" : {sCharacterInfo.fChargeFurySkill = float.Parse(att.Value);break;}
+						case "분노공격" : {sCharacterInfo.fChargeFuryAttack = float.Parse(att.Value, CultureInfo.InvariantCulture);break;}
+						case "분노피격" : {sCharacterInfo.fChargeFuryHit = float.Parse(att.Value, CultureInfo.InvariantCulture);break;}
+						case "분노스킬" : {sCharacterInfo.fChargeFurySkill = float.Parse(att.Value, CultureInfo.InvariantCulture);break;}
 						}
 					}
 
@@ -374,7 +375,7 @@ public class CCharacterControl : CControl
 						sCharacterInfo.lstAttackStartDecisionTime = new List<float>();
 						while( null != child4.Attribute(strTemp))
 						{
-							sCharacterInfo.lstAttackStartDecisionTime.Add(float.Parse(child4.Attribute(strTemp).Value));
+							sCharacterInfo.lstAttackStartDecisionTime.Add(float.Parse(child4.Attribute(strTemp).Value, CultureInfo.InvariantCulture));
 							strTemp = "공격판정시작" + (btIndex+=1);
 						}
 					}
@@ -387,7 +388,7 @@ public class CCharacterControl : CControl
 						sCharacterInfo.lstAttackEndDecisionTime = new List<float>();
 						while( null != child4.Attribute(strTemp))
 						{
-							sCharacterInfo.lstAttackEndDecisionTime.Add(float.Parse(child4.Attribute(strTemp).Value));
+							sCharacterInfo.lstAttackEndDecisionTime.Add(float.Parse(child4.Attribute(strTemp).Value, CultureInfo.InvariantCulture));
 							strTemp = "공격판정끝" + (btIndex+=1);
 						}
 					}
@@ -534,93 +535,93 @@ public class CCharacterControl : CControl
 						}
 						case "체력" : 
 						{
-							sStatus.fBaseHP = float.Parse(att.Value);
+							sStatus.fBaseHP = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "체증" : 
 						{
-							sStatus.fBaseHPUp = float.Parse(att.Value);
+							sStatus.fBaseHPUp = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "공격력" : 
 						{
-							sStatus.fBaseAttack = float.Parse(att.Value);
+							sStatus.fBaseAttack = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "공증" : 
 						{
-							sStatus.fBaseAttackUp = float.Parse(att.Value);
+							sStatus.fBaseAttackUp = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "방어력" : 
 						{
-							sStatus.fBaseDeffence = float.Parse(att.Value);
+							sStatus.fBaseDeffence = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "방증" : 
 						{
-							sStatus.fBaseDeffenceUp = float.Parse(att.Value);
+							sStatus.fBaseDeffenceUp = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "공퍼" :
 						{
-							sStatus.fBaseAttackPer = float.Parse(att.Value);
+							sStatus.fBaseAttackPer = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "공격속도" : 
 						{
-							sStatus.fAttackSpeed = float.Parse(att.Value);
+							sStatus.fAttackSpeed = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "이동속도" : 
 						{
-							sStatus.fMoveSpeed = float.Parse(att.Value);
+							sStatus.fMoveSpeed = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						
 						case "공속증가": 
 						{
-							sStatus.fAttackSpeedIncrease = float.Parse(att.Value);
+							sStatus.fAttackSpeedIncrease = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "이속증가": 
 						{
-							sStatus.fMoveSpeedIncrease = float.Parse(att.Value);
+							sStatus.fMoveSpeedIncrease = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "치명타율": 
 						{
-							sStatus.fCritical = float.Parse(att.Value);
+							sStatus.fCritical = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "치명타피해량": 
 						{
-							sStatus.fCriticalDamage = float.Parse(att.Value);
+							sStatus.fCriticalDamage = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "피하기거리": 
 						{
-							sStatus.fAvoidDistance = float.Parse(att.Value);
+							sStatus.fAvoidDistance = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "피하기쿨타임": 
 						{
-							sStatus.fAvoidCoolTime = float.Parse(att.Value);
+							sStatus.fAvoidCoolTime = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "회피율": 
 						{
-							sStatus.fAvoidPercent = float.Parse(att.Value);
+							sStatus.fAvoidPercent = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "탐색범위": 
 						{
-							sStatus.fSearchRange = float.Parse(att.Value);
+							sStatus.fSearchRange = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						case "오토범위":
 						{
-							sStatus.fAutoRange = float.Parse(att.Value);
+							sStatus.fAutoRange = float.Parse(att.Value, CultureInfo.InvariantCulture);
 							break;
 						}
 						}

@@ -771,9 +771,8 @@ public class CMonsterSkillRecovery : CMonsterSkill
         float fValue = 0f;
         if(string.IsNullOrEmpty(sMonsterSkill.strValue) == false)
         {
-            // float.Parse throws on text that is not a number and uses the current culture's
-            // decimal separator.
-            fValue = float.Parse(sMonsterSkill.strValue);
+            // float.Parse throws on text that is not a number.
+            fValue = float.Parse(sMonsterSkill.strValue, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         // No healing happens when linkImmune is present or when the value is not positive.
@@ -826,7 +825,7 @@ public class CMonsterSkillRevival : CMonsterSkill
             float fValue = 0f;
             if (string.IsNullOrEmpty(sMonsterSkill.strValue) == false)
             {
-                fValue = float.Parse(sMonsterSkill.strValue);
+                fValue = float.Parse(sMonsterSkill.strValue, System.Globalization.CultureInfo.InvariantCulture);
             }
             pTriggerManager.CreateTrigger(new CTriggerRevival(UnityEngine.Time.time, sMonsterSkill.fTime, m_pUnit.iIndex, fValue, sMonsterSkill.strAnimation));
         }

@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using SimpleJSON;
+using System.Globalization;
 
 
 /// <summary>
@@ -289,7 +290,7 @@ public class CDailyControl : CControl
 						case "subtype":			sData.btSubType			= byte.Parse(Attrib.Value);				break;
 						case "condition1":		sData.iCondition1		= int.Parse(Attrib.Value);				break;
 						case "condition2":		sData.iCondition2		= int.Parse(Attrib.Value);				break;
-						case "value":			sData.fValue			= float.Parse(Attrib.Value);			break;
+						case "value":			sData.fValue			= float.Parse(Attrib.Value, CultureInfo.InvariantCulture);			break;
 						case "rewardindex1":	sData.iRewardIndex1		= int.Parse(Attrib.Value);				break;
 						case "rewardcount1":	sData.iRewardCount1		= int.Parse(Attrib.Value);				break;
 						case "rewardindex2":	sData.iRewardIndex2		= int.Parse(Attrib.Value);				break;

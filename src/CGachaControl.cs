@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -122,7 +123,7 @@ public class CGachaControl : CControl
                                         stData.btGrade = byte.Parse(itemAttr.Value);
                                         break;
                                     case "등업시도율":
-                                        stData.fPercent = float.Parse(itemAttr.Value);
+                                        stData.fPercent = float.Parse(itemAttr.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "룬합성비용골드":
                                         stData.iPrice = int.Parse(itemAttr.Value);

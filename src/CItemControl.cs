@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 using UnityEngine;
@@ -232,11 +233,11 @@ public class CItemControl : CControl
                                     break;
 
                                 case "모델Size":
-                                    sDropItem.fModelSize = float.Parse(attribute.Value);
+                                    sDropItem.fModelSize = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "shadowScale":
-                                    sDropItem.fShadowSize = float.Parse(attribute.Value);
+                                    sDropItem.fShadowSize = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "장비번호":
@@ -244,15 +245,15 @@ public class CItemControl : CControl
                                     break;
 
                                 case "피버타임":
-                                    sDropItem.fFeverTime = float.Parse(attribute.Value);
+                                    sDropItem.fFeverTime = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "회복량":
-                                    sDropItem.fRecoverHp = float.Parse(attribute.Value);
+                                    sDropItem.fRecoverHp = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "회복시간":
-                                    sDropItem.fRecoverTime = float.Parse(attribute.Value);
+                                    sDropItem.fRecoverTime = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "eventindex":
@@ -263,7 +264,7 @@ public class CItemControl : CControl
 
                                 case "확률":
                                     {
-                                        float fPercent = float.Parse(attribute.Value);
+                                        float fPercent = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                         // The percent is kept in tenths to match the 0..999 roll
                                         // in GetRandDropItem, so 12.5 becomes 125. FloorToInt
                                         // drops any further digits.
@@ -337,19 +338,19 @@ public class CItemControl : CControl
                                     break;
 
                                 case "value1":
-                                    relicInfo.fOptionValue1 = float.Parse(attribute.Value);
+                                    relicInfo.fOptionValue1 = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "value2":
-                                    relicInfo.fOptionValue2 = float.Parse(attribute.Value);
+                                    relicInfo.fOptionValue2 = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "value3":
-                                    relicInfo.fOptionValue3 = float.Parse(attribute.Value);
+                                    relicInfo.fOptionValue3 = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "cooltime":
-                                    relicInfo.fCoolTime = float.Parse(attribute.Value);
+                                    relicInfo.fCoolTime = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "grade":
@@ -460,19 +461,19 @@ public class CItemControl : CControl
                                     break;
 
                                 case "value1":
-                                    guildRelicInfo.fOptionValue1 = float.Parse(attribute.Value);
+                                    guildRelicInfo.fOptionValue1 = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "value2":
-                                    guildRelicInfo.fOptionValue2 = float.Parse(attribute.Value);
+                                    guildRelicInfo.fOptionValue2 = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "value3":
-                                    guildRelicInfo.fOptionValue3 = float.Parse(attribute.Value);
+                                    guildRelicInfo.fOptionValue3 = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "cooltime":
-                                    guildRelicInfo.fCoolTime = float.Parse(attribute.Value);
+                                    guildRelicInfo.fCoolTime = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "grade":
@@ -567,7 +568,7 @@ public class CItemControl : CControl
                                     break;
 
                                 case "강화_증가치":
-                                    runeInfo.fUpgradeState = float.Parse(attribute.Value);
+                                    runeInfo.fUpgradeState = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "강화_레벨_경험치":
@@ -602,7 +603,7 @@ public class CItemControl : CControl
                             {
                                 stRuneOption sTemp = new stRuneOption();
                                 sTemp.eType = (CItem.e_OptionType)byte.Parse(level2Element.Attribute("type" + btType).Value);
-                                sTemp.fValue = float.Parse(level2Element.Attribute("value" + btType).Value);
+                                sTemp.fValue = float.Parse(level2Element.Attribute("value" + btType).Value, CultureInfo.InvariantCulture);
                                 runeInfo.lstRuneOption.Add(sTemp);
 
                                 strValue = "type" + (++btType);
@@ -686,7 +687,7 @@ public class CItemControl : CControl
                                     break;
 
                                 case "function_value":
-                                    etcInfo.fEtcValue = float.Parse(attribute.Value);
+                                    etcInfo.fEtcValue = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "function_time":
@@ -944,7 +945,7 @@ public class CItemControl : CControl
                                     {
                                         m_dicEquipMaterial.Add(strKey, new List<ANTI_FLOAT>());
                                     }
-                                    m_dicEquipMaterial[strKey].Add(new ANTI_FLOAT(float.Parse(attribute.Value)));
+                                    m_dicEquipMaterial[strKey].Add(new ANTI_FLOAT(float.Parse(attribute.Value, CultureInfo.InvariantCulture)));
 
                                     // Columns whose name contains "value" store running totals
                                     // across rows, while other columns stay per level. For
@@ -1522,7 +1523,7 @@ public class CItemControl : CControl
                                     break;
 
                                 case "fValue":
-                                    stTemp.fValue = float.Parse(attribute.Value);
+                                    stTemp.fValue = float.Parse(attribute.Value, CultureInfo.InvariantCulture);
                                     break;
 
                                 case "iCodeStats":

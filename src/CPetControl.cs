@@ -5,6 +5,7 @@ using System;
 using LitJson;
 using System.Xml.Linq;
 using System.IO;
+using System.Globalization;
 using System.Xml;
 
 
@@ -146,22 +147,22 @@ public class CPetControl : CControl
                                     sPetInfo.iPassiveType = int.Parse(xAttriElement.Value);
                                     break;
                                 case "passive1lv":
-                                    sPetInfo.fPassive1lv = float.Parse(xAttriElement.Value);
+                                    sPetInfo.fPassive1lv = float.Parse(xAttriElement.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "passive2lv":
-                                    sPetInfo.fPassive2lv = float.Parse(xAttriElement.Value);
+                                    sPetInfo.fPassive2lv = float.Parse(xAttriElement.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "passive3lv":
-                                    sPetInfo.fPassive3lv = float.Parse(xAttriElement.Value);
+                                    sPetInfo.fPassive3lv = float.Parse(xAttriElement.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "passive4lv":
-                                    sPetInfo.fPassive4lv = float.Parse(xAttriElement.Value);
+                                    sPetInfo.fPassive4lv = float.Parse(xAttriElement.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "passive5lv":
-                                    sPetInfo.fPassive5lv = float.Parse(xAttriElement.Value);
+                                    sPetInfo.fPassive5lv = float.Parse(xAttriElement.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "passive6lv":
-                                    sPetInfo.fPassive6lv = float.Parse(xAttriElement.Value);
+                                    sPetInfo.fPassive6lv = float.Parse(xAttriElement.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "활성_retail":
                                     // Only the value 1 marks a pet active. Any other number leaves
@@ -178,10 +179,10 @@ public class CPetControl : CControl
                                     sPetInfo.iNameCode = int.Parse(xAttriElement.Value);
                                     break;
                                 case "scale":
-                                    sPetInfo.fScale = float.Parse(xAttriElement.Value);
+                                    sPetInfo.fScale = float.Parse(xAttriElement.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "shadowScale":
-                                    sPetInfo.fShadowScale = float.Parse(xAttriElement.Value);
+                                    sPetInfo.fShadowScale = float.Parse(xAttriElement.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "minimun_rank":
                                     sPetInfo.iMinimum_rank = int.Parse(xAttriElement.Value);
@@ -199,7 +200,7 @@ public class CPetControl : CControl
                                     sPetInfo.sModel = xAttriElement.Value;
                                     break;
                                 case "flypoint":
-                                    sPetInfo.fFlypoint = float.Parse(xAttriElement.Value);
+                                    sPetInfo.fFlypoint = float.Parse(xAttriElement.Value, CultureInfo.InvariantCulture);
                                     break;
 
                             }

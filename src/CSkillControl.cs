@@ -3,6 +3,7 @@ using System.Xml.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// 스킬 정보를 보관하고 
@@ -187,43 +188,43 @@ public class CSkillControl : CControl
                                     info.bDirectUse = (byte.Parse(XAtt.Value) == 1);
                                     break;
                                 case "발동쿨타임":
-                                    info.fCoolTime = float.Parse(XAtt.Value);
+                                    info.fCoolTime = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "발동확률":
-                                    info.fInvokePercent = float.Parse(XAtt.Value);
+                                    info.fInvokePercent = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "확률증가":
-                                    info.fInvokePercentIncrease = float.Parse(XAtt.Value);
+                                    info.fInvokePercentIncrease = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "마스터리확률증가":
-                                    info.fInvokePercentIncreaseMastery = float.Parse(XAtt.Value);
+                                    info.fInvokePercentIncreaseMastery = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "발동스킬":
                                     info.iInvokeSkill = int.Parse(XAtt.Value);
                                     break;
                                 case "필요분노":
-                                    info.fNeedFury = float.Parse(XAtt.Value);
+                                    info.fNeedFury = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "필요특성":
-                                    info.fNeedAttribute = float.Parse(XAtt.Value);
+                                    info.fNeedAttribute = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "충전특성":
-                                    info.fChargeAttribute = float.Parse(XAtt.Value);
+                                    info.fChargeAttribute = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "무기퍼":
-                                    info.fWeaponPer = float.Parse(XAtt.Value);
+                                    info.fWeaponPer = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "LC_비용":
                                     info.strLinkCost = XAtt.Value;
                                     break;
                                 case "기본수치":
-                                    info.fBaseValue = float.Parse(XAtt.Value);
+                                    info.fBaseValue = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "증가수치":
-                                    info.fIncreaseValue = float.Parse(XAtt.Value);
+                                    info.fIncreaseValue = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "마스터리증가수치":
-                                    info.fIncreaseValueMastery = float.Parse(XAtt.Value);
+                                    info.fIncreaseValueMastery = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "maxLevel":
                                     info.btMaxLevel = byte.Parse(XAtt.Value);
@@ -241,10 +242,10 @@ public class CSkillControl : CControl
                                     info.strStartEffectPosition = XAtt.Value;
                                     break;
                                 case "startEffectDuration":
-                                    info.fStartEffectDuration = float.Parse(XAtt.Value);
+                                    info.fStartEffectDuration = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "startSDelay":
-                                    info.fStartSoundDelay = float.Parse(XAtt.Value);
+                                    info.fStartSoundDelay = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "startSound":
                                     info.strStartSound = XAtt.Value;
@@ -315,7 +316,7 @@ public class CSkillControl : CControl
                                     skillLevel.btLevel = byte.Parse(XAtt.Value);
                                     break;
                                 case "animSpeed":
-                                    skillLevel.fAnimSpeed = float.Parse(XAtt.Value);
+                                    skillLevel.fAnimSpeed = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "missileIndex":
                                     skillLevel.iMissileIndex = int.Parse(XAtt.Value);
@@ -348,40 +349,40 @@ public class CSkillControl : CControl
                                     skillLevel.btMissileCount = byte.Parse(XAtt.Value);
                                     break;
                                 case "missileDelay":
-                                    skillLevel.fMissileDelay = float.Parse(XAtt.Value);
+                                    skillLevel.fMissileDelay = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "missileDistance":
-                                    skillLevel.fMissileDistance = float.Parse(XAtt.Value);
+                                    skillLevel.fMissileDistance = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "searchDistance":
-                                    skillLevel.fSearchDistance = float.Parse(XAtt.Value);
+                                    skillLevel.fSearchDistance = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "motionDelay":
-                                    skillLevel.fMotionDelay = float.Parse(XAtt.Value);
+                                    skillLevel.fMotionDelay = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "motionCount":
                                     skillLevel.btMotionCount = byte.Parse(XAtt.Value);
                                     break;
                                 case "attackInterval":
-                                    skillLevel.fAttackInterval = float.Parse(XAtt.Value);
+                                    skillLevel.fAttackInterval = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "attackDistance":
-                                    skillLevel.fAttackDistance = float.Parse(XAtt.Value);
+                                    skillLevel.fAttackDistance = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "attackCount":
                                     skillLevel.btAttackCount = byte.Parse(XAtt.Value);
                                     break;
                                 case "attackDelay":
-                                    skillLevel.fAttackDelay = float.Parse(XAtt.Value);
+                                    skillLevel.fAttackDelay = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "attackAngle":
-                                    skillLevel.fAttackAngle = float.Parse(XAtt.Value);
+                                    skillLevel.fAttackAngle = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "attackAddDamage":
-                                    skillLevel.fAttackAddDamage = float.Parse(XAtt.Value);
+                                    skillLevel.fAttackAddDamage = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "effectScale":
-                                    skillLevel.fEffectScale = float.Parse(XAtt.Value);
+                                    skillLevel.fEffectScale = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "maxcharge":
                                     skillLevel.btChargeMax = byte.Parse(XAtt.Value);
@@ -441,7 +442,7 @@ public class CSkillControl : CControl
                         {
                             while (XEle2.Attribute(strValueName) != null)
                             {
-                                skillLevel.lstOptionTime.Add(float.Parse(XEle2.Attribute(strValueName).Value));
+                                skillLevel.lstOptionTime.Add(float.Parse(XEle2.Attribute(strValueName).Value, CultureInfo.InvariantCulture));
 
                                 strValueName = "효과시간" + (++btIndex);
                             }
@@ -453,7 +454,7 @@ public class CSkillControl : CControl
                         {
                             while (XEle2.Attribute(strValueName) != null)
                             {
-                                skillLevel.lstOptionValue.Add(float.Parse(XEle2.Attribute(strValueName).Value));
+                                skillLevel.lstOptionValue.Add(float.Parse(XEle2.Attribute(strValueName).Value, CultureInfo.InvariantCulture));
 
                                 strValueName = "속성효과" + (++btIndex);
                             }
@@ -472,7 +473,7 @@ public class CSkillControl : CControl
 
                             while (XEle2.Attribute(strValueName) != null)
                             {
-                                skillLevel.lstAttackTime.Add(float.Parse(XEle2.Attribute(strValueName).Value));
+                                skillLevel.lstAttackTime.Add(float.Parse(XEle2.Attribute(strValueName).Value, CultureInfo.InvariantCulture));
 
                                 strValueName = "attack" + (++btIndex);
                             }
@@ -526,13 +527,13 @@ public class CSkillControl : CControl
                                     skillPassive.strLinkCost = XAtt.Value;
                                     break;
                                 case "기본수치":
-                                    skillPassive.fBaseValue = float.Parse(XAtt.Value);
+                                    skillPassive.fBaseValue = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "증가수치":
-                                    skillPassive.fIncreaseValue = float.Parse(XAtt.Value);
+                                    skillPassive.fIncreaseValue = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "마스터리증가수치":
-                                    skillPassive.fIncreaseValueMastery = float.Parse(XAtt.Value);
+                                    skillPassive.fIncreaseValueMastery = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "maxLevel":
                                     skillPassive.btMaxLevel = byte.Parse(XAtt.Value);
@@ -686,13 +687,13 @@ public class CSkillControl : CControl
                                     info.btMasterRank = byte.Parse(XAtt.Value);
                                     break;
                                 case "fTime":
-                                    info.fTime = float.Parse(XAtt.Value);
+                                    info.fTime = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "fGoldPercent":
-                                    info.fGoldPercent = float.Parse(XAtt.Value);
+                                    info.fGoldPercent = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                                 case "fTearPercent":
-                                    info.fTearPercent = float.Parse(XAtt.Value);
+                                    info.fTearPercent = float.Parse(XAtt.Value, CultureInfo.InvariantCulture);
                                     break;
                             }
                         }

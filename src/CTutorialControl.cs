@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
@@ -249,7 +250,7 @@ public class CTutorialControl : CControl {
                                         sDataTable.strTalkBox = attr1.Value;
                                         break;
                                     case "delay":
-                                        sDataTable.fDelay = float.Parse(attr1.Value);
+                                        sDataTable.fDelay = float.Parse(attr1.Value, CultureInfo.InvariantCulture);
                                         break;
                                 }
                             }
@@ -282,7 +283,7 @@ public class CTutorialControl : CControl {
                                         sDataTable.strUI = attr1.Value;
                                         break;
                                     case "time":
-                                        sDataTable.fTime = float.Parse(attr1.Value);
+                                        sDataTable.fTime = float.Parse(attr1.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "processButton":
                                         sDataTable.strProcessButton = attr1.Value;

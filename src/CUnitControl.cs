@@ -357,31 +357,31 @@ public class CUnitControl : CControl {
                                     break; 
 								// 공격
 							    case "attack":
-                                    BotStats.fAttack = float.Parse(attribute.Value);
+                                    BotStats.fAttack = float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
                                     break; 
 								// 방어
 							    case "defence":
-                                    BotStats.fDefence = float.Parse(attribute.Value);
+                                    BotStats.fDefence = float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
                                     break; 
 								// 체력
 							    case "hp":
-                                    BotStats.fHP = float.Parse(attribute.Value);
+                                    BotStats.fHP = float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
                                     break; 
 								// 치명타 확률
 							    case "cri_percent":
-                                    BotStats.fCriticalPercent = float.Parse(attribute.Value);
+                                    BotStats.fCriticalPercent = float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
                                     break; 
 								// 치명타 공격력
 							    case "cri_attack":
-                                    BotStats.fCriticalAttack = float.Parse(attribute.Value);
+                                    BotStats.fCriticalAttack = float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
                                     break; 
 								// 공격 속도
 							    case "attack_speed":
-                                    BotStats.fAttackSpeed = float.Parse(attribute.Value);
+                                    BotStats.fAttackSpeed = float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
                                     break; 
 								// 이동 속도
 							    case "move_speed":
-                                    BotStats.fMoveSpeed = float.Parse(attribute.Value);
+                                    BotStats.fMoveSpeed = float.Parse(attribute.Value, System.Globalization.CultureInfo.InvariantCulture);
                                     break; 
 						    }
                         }

@@ -1185,7 +1185,7 @@ public partial class CUnitManager : CManager
 				if(pSkill != null)
 				{
 					//0.0부터 1.0까지의 값
-					BigInteger biHeal = (biDamage * (int)CDefine.ToHalfAdjust( float.Parse(pSkill.sMonsterSkill.strValue) * 100.0f, 0)) / 10000;
+					BigInteger biHeal = (biDamage * (int)CDefine.ToHalfAdjust( float.Parse(pSkill.sMonsterSkill.strValue, System.Globalization.CultureInfo.InvariantCulture) * 100.0f, 0)) / 10000;
 					if(biHeal > 0)
 					{
 						pTriggerManager.CreateTrigger(new CTriggerVampiric(Time.time, 2.0f, pAttack.iIndex, biHeal, pOther.pVisual.pTransform.position, 0.5f));

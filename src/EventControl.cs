@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using System.Xml.Linq;
+using System.Globalization;
 using UnityEngine;
 using CResourceSwitcher = ResourceSwitcher;
 
@@ -234,16 +235,16 @@ public class CEventControl : CControl
                                         sCommentInfo.strPrefab = xmlAttributeCommentInfo.Value;
                                         break;
                                     case "width":
-                                        sCommentInfo.fWidth = float.Parse(xmlAttributeCommentInfo.Value);
+                                        sCommentInfo.fWidth = float.Parse(xmlAttributeCommentInfo.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "height":
-                                        sCommentInfo.fHeight = float.Parse(xmlAttributeCommentInfo.Value);
+                                        sCommentInfo.fHeight = float.Parse(xmlAttributeCommentInfo.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "line":
                                         sCommentInfo.btLine = byte.Parse(xmlAttributeCommentInfo.Value);
                                         break;
                                     case "time":
-                                        sCommentInfo.fTime = float.Parse(xmlAttributeCommentInfo.Value);
+                                        sCommentInfo.fTime = float.Parse(xmlAttributeCommentInfo.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "type":
                                         sCommentInfo.eType = (stCommentInfo.e_Type)byte.Parse(xmlAttributeCommentInfo.Value);

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// MonoBehaviour: 이코노믹스 매니저
@@ -466,7 +467,7 @@ public class IgaworksManager : MonoBehaviour
 	private IEnumerator onDidGiveRewardItemResultPopUp(object data)
 	{
 		string strValue = (string)data;
-		float fDelay = float.Parse(strValue);
+		float fDelay = float.Parse(strValue, CultureInfo.InvariantCulture);
 		
 		yield return new WaitForSeconds (fDelay);
 		

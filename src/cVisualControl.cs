@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using System.IO;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -285,7 +286,7 @@ public class CVisualControl : CControl {
                   {
                     if (!animInfo.dicAnimSpeed[(CAnimatorController.e_State)j].ContainsKey(strMotion))
                     {
-                      float fAnimationSpeed = float.Parse(rowdata.Attribute(strMotion).Value);
+                      float fAnimationSpeed = float.Parse(rowdata.Attribute(strMotion).Value, CultureInfo.InvariantCulture);
                       animInfo.dicAnimSpeed[(CAnimatorController.e_State)j].Add(strMotion, fAnimationSpeed);
                     }
                   }
@@ -321,7 +322,7 @@ public class CVisualControl : CControl {
                   sLobbyMotion.strName = realdata.Value;
                   break;
                 case "delayTime":
-                  sLobbyMotion.fDelayTime = float.Parse(realdata.Value);
+                  sLobbyMotion.fDelayTime = float.Parse(realdata.Value, CultureInfo.InvariantCulture);
                   break;
                 case "startTable":
                   sLobbyMotion.iStartTable = int.Parse(realdata.Value);
@@ -357,13 +358,13 @@ public class CVisualControl : CControl {
                   sLobbyMotion.iIndex = int.Parse(realdata.Value);
                   break;
                 case "duration":
-                  sLobbyMotion.fDuration = float.Parse(realdata.Value);
+                  sLobbyMotion.fDuration = float.Parse(realdata.Value, CultureInfo.InvariantCulture);
                   break;
                 case "userMotion":
                   sLobbyMotion.iUserMotion = int.Parse(realdata.Value);
                   break;
                 case "subState":
-                  sLobbyMotion.fSubState = float.Parse(realdata.Value);
+                  sLobbyMotion.fSubState = float.Parse(realdata.Value, CultureInfo.InvariantCulture);
                   break;
               }
             }
