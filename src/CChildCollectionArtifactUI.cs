@@ -442,6 +442,7 @@ public class CChildCollectionArtifactUI : CChildUI
 			btGachaCount = (byte)(++btGachaCount % 10);
 			int iRandomValue = 0;
 			byte btCellCount = 0;
+			bool bRelicExhausted = false;
 
 			iRandomValue = pShopSaveInfo.GetRandom(sShopItem.iIndex);
 
@@ -467,6 +468,7 @@ public class CChildCollectionArtifactUI : CChildUI
 				stRelicInfo sRelicInfo = pItemControl.GetRelicInfo( sGachaItem.iItemIndex );
 
 				int iTempCount = 0;
+				int iRetry = 0;
 
 				if (lstGachaItemIndex.Count > 0)
 				{
@@ -481,6 +483,11 @@ public class CChildCollectionArtifactUI : CChildUI
 
 				while (sRelicInfo.iMaxCount != 0 && sRelicInfo.iMaxCount <= pUserInfo.GetItemCount( sGachaItem.iItemIndex ) + iTempCount )
 				{
+					if (++iRetry > 1000)
+					{
+						bRelicExhausted = true;
+						break;
+					}
 					iRandomValue = pShopSaveInfo.GetRandom( sShopItem.iIndex );
 					sGachaItem = pShopControl.GetGachaItem( btCellCount, iRandomValue );
 					sRelicInfo = pItemControl.GetRelicInfo( sGachaItem.iItemIndex );
@@ -497,6 +504,9 @@ public class CChildCollectionArtifactUI : CChildUI
 				}
 			}
 			
+			if (bRelicExhausted)
+				break;
+
 			lstGachaItemIndex.Add( sGachaItem );
 		}
 

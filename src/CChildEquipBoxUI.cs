@@ -676,6 +676,7 @@ public class CChildEquipBoxUI : CChildUI
 					{
 						stRelicInfo sRelic = Item.GetRelicInfo(sGachaItem.iItemIndex);
 						int iMileageRelicCount = 0;
+						int iRetry = 0;
 						for(int k = 0; k < m_lsMileage.Count; ++k)
 						{
 							if(m_lsMileage[k].iItemIndex == sGachaItem.iItemIndex)
@@ -685,6 +686,8 @@ public class CChildEquipBoxUI : CChildUI
 						}
 						while(sRelic.iMaxCount != 0 && sRelic.iMaxCount <= (User.GetItemCount(sGachaItem.iItemIndex) + iMileageRelicCount))
 						{
+							if(++iRetry > 1000)
+								break;
 							iRand = cSaveInfo.GetRandom(400010); // 출전 부품
 							sGachaItem = Shop.GetGachaItem(btType, iRand);
 							sRelic = Item.GetRelicInfo(sGachaItem.iItemIndex);
@@ -698,6 +701,8 @@ public class CChildEquipBoxUI : CChildUI
 								}
 							}
 						}
+						if(iRetry > 1000)
+							break;
 					}
 					
 					m_lsMileage.Add(sGachaItem);

@@ -1011,8 +1011,11 @@ public class CChildMailUI : CChildUI
 
                 // A relic is redrawn while what the player owns plus this batch's copies would
                 // reach its iMaxCount. An iMaxCount of 0 means no limit.
+                int iRetry = 0;
                 while (sRelicInfo.iMaxCount != 0 && sRelicInfo.iMaxCount <= pUserInfo.GetItemCount(sGachaItem.iItemIndex) + listCount)
                 {
+                    if (++iRetry > 1000)
+                        break;
                     iRandom = shopSaveInfo.GetRandom(CDefine.ART_400010_ULTRAPACK);
                     sGachaItem = shopControl.GetGachaItem(btGachaLevel, iRandom);
                     sRelicInfo = pItemControl.GetRelicInfo(sGachaItem.iItemIndex);
@@ -1026,6 +1029,8 @@ public class CChildMailUI : CChildUI
                         }
                     }
                 }
+                if (iRetry > 1000)
+                    break;
             }
 
             lstCheckImport.Add(sGachaItem);
