@@ -200,11 +200,11 @@ public class CChildEventComebackUI : CChildUI
                 m_CUI.SetUIData3(m_CUI.SbString("Btt_item_element", i, strIndex), stInfo.iItemCount, UIButtonMessage.Trigger.OnRelease);
             }
 
-            // pTab is read without a null check, so every comeback entry needs a save slot with
-            // the same btSlot value under shop tab 2.
-            m_CUI.EditUILabelText(m_CUI.SbString("event_item_element_name", i, strIndex), pTab.btSlot.ToString());
+            // An entry with no save slot of the same btSlot value under shop tab 2 is shown as
+            // neither ready nor claimed.
+            m_CUI.EditUILabelText(m_CUI.SbString("event_item_element_name", i, strIndex), stInfo.btDaily.ToString());
             m_CUI.ActiveUI(
-                m_CUI.SbString("event_item_element_check", i, strIndex), pTab.iItemIndex == 2, false);
+                m_CUI.SbString("event_item_element_check", i, strIndex), pTab != null && pTab.iItemIndex == 2, false);
 
             int iItemCount = stInfo.iItemCount;
             // Day packs show their day count on the pack overlay, so the quantity label shows x 1
@@ -220,7 +220,7 @@ public class CChildEventComebackUI : CChildUI
             else
                 m_CUI.EditUILabelText(m_CUI.SbString("event_item_element_num", i, strIndex), m_CUI.SbString("x ", m_CUI.InsertComma(iItemCount.ToString())));
 
-            m_CUI.ActiveUI(m_CUI.SbString("Btt_item_ok", i, strIndex), pTab.iItemIndex == 1, false);
+            m_CUI.ActiveUI(m_CUI.SbString("Btt_item_ok", i, strIndex), pTab != null && pTab.iItemIndex == 1, false);
             m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_item_ok", i, strIndex), this, UIButtonMessage.Trigger.OnClick);
             m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_item_ok", i, strIndex), "EH_btn_Reward", UIButtonMessage.Trigger.OnClick);
             // The whole event entry is attached to the claim button so EH_btn_Reward can match it
