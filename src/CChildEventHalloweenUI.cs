@@ -127,10 +127,22 @@ public class CChildEventHalloweenUI : CChildUI
         // Group 1 is the first reward; once it has been taken at least once, later rewards come at
         // random from groups 2 and up.
         cEvent.cEventItem eventItem = newEvent.GetEventItem(iGroup);
+        bool bAvailable = true;
         if (userInfo.GetEntryCount(eventItem.iGroup, eventItem.iIndex) > 0)
         {
+            bAvailable = false;
+            for (int g = 2; g <= newEvent.lstEventItem.Count; g++)
+            {
+                cEvent.cEventItem checkItem = newEvent.GetEventItem(g);
+                int iCheckCnt = userInfo.GetEntryCount(checkItem.iGroup, checkItem.iIndex);
+                if (checkItem.iMaxCount == 0 || (checkItem.iMaxCount > 0 && iCheckCnt < checkItem.iMaxCount))
+                {
+                    bAvailable = true;
+                    break;
+                }
+            }
             int iCnt = 0;
-            while (true)
+            while (bAvailable)
             {
                 // The modulo maps into 0..Count-2, so +2 gives groups 2..Count, e.g. 5 items give
                 // groups 2 to 5.
@@ -139,7 +151,7 @@ public class CChildEventHalloweenUI : CChildUI
                 eventItem = newEvent.GetEventItem(iGroup);
                 int iEntryCnt = userInfo.GetEntryCount(eventItem.iGroup, eventItem.iIndex);
                 // A maximum count of 0 means unlimited; otherwise a group is usable only while
-                // below its maximum. If every group is capped this loop never ends.
+                // below its maximum. If every group is capped this loop is skipped.
                 if (eventItem.iMaxCount == 0 || eventItem.iMaxCount == 0 || (eventItem.iMaxCount > 0 && iEntryCnt < eventItem.iMaxCount))
                     break;
             }
@@ -150,8 +162,8 @@ public class CChildEventHalloweenUI : CChildUI
 
         string goButton = m_CUI.SbString("btt_event_halloween_go", totalUICotainer);
         // The go button shows the chosen reward's price and is enabled only when the tickets cover
-        // it.
-        m_CUI.SetUIButtonEnabled(goButton, iTicketNum >= eventItem.iPrice, false);
+        // it and a reward remains.
+        m_CUI.SetUIButtonEnabled(goButton, bAvailable && iTicketNum >= eventItem.iPrice, false);
         m_CUI.EditButtonLinkScript(goButton, this, UIButtonMessage.Trigger.OnClick);
         m_CUI.EditButtonLinkFunction(goButton, "EH_btn_TradeItem", UIButtonMessage.Trigger.OnClick);
         m_CUI.SetUIData(goButton, eventItem, UIButtonMessage.Trigger.OnClick);
