@@ -213,7 +213,7 @@ public class CChildEventItemUI : CChildUI {
 
 				int				iNecktieCnt			= UserInfo.GetItemCount(410004),		  // 클로버 넥타이 갯수
 								iHalloweenSkinCnt	= UserInfo.GetSkinCount();			  //  할로윈 코스튬 갯수
-				float			iGiantEqChest100	= UserInfo.GetOptionStats(CItem.e_OptionType.rebirthPointIncrease);
+				float			iGiantEqChest100	= UserInfo.GetOptionStats(CItem.e_OptionType.rebirthPointPetIncrease);
 				if ((iNecktieCnt > 0) || (iHalloweenSkinCnt > 0) || (iGiantEqChest100 > 0f)) {
 					stEtcInfo		NecktieInfo			= ItemControl.GetEtcInfo(410004);				
 					float		iNecktieEffect		= ((iNecktieCnt * NecktieInfo.fEtcValue) + iHalloweenSkinCnt + iGiantEqChest100);
@@ -352,13 +352,12 @@ public class CChildEventItemUI : CChildUI {
 
 			int				iNecktieCnt			= UserInfo.GetItemCount(410004),		  // 클로버 넥타이 갯수
 							iHalloweenSkinCnt	= UserInfo.GetSkinCount();			  //  할로윈 코스튬 갯수
-			float			iGiantEqChest100	= UserInfo.GetOptionStats(CItem.e_OptionType.rebirthPointIncrease);
-			// This stat is also applied at 319, so when it is above zero it counts in both bonus
-			// steps, and the second step compounds on the first.
+			float			iGiantEqChest100	= UserInfo.GetOptionStats(CItem.e_OptionType.rebirthPointPetIncrease);
+			// The pet option stat is added to the necktie and skin counts in the second step.
 			if ((iNecktieCnt > 0) || (iHalloweenSkinCnt > 0) || (iGiantEqChest100 > 0f)) {
 				stEtcInfo		NecktieInfo			= ItemControl.GetEtcInfo(410004);				
 				// Each necktie adds fEtcValue percent and each owned skin adds one percent.
-				// Together with the option stat, the sum goes through the same *100 / 10000 step
+				// Together with the pet option stat, the sum goes through the same *100 / 10000 step
 				// as above.
 				float		iNecktieEffect		= ((iNecktieCnt * NecktieInfo.fEtcValue) + iHalloweenSkinCnt + iGiantEqChest100);
 				iReturnPoint					= iReturnPoint + (iReturnPoint * (BigInteger)(int)CDefine.ToHalfAdjust(iNecktieEffect * 100.0f, 0.0f) / (BigInteger)10000);
@@ -393,10 +392,10 @@ public class CChildEventItemUI : CChildUI {
 		// bReset false.
 		bool	bReset					= true;
 		for (int i = 0; i < EventData.lstEventItem.Count; i++) {
-			EventItem					= EventData.lstEventItem[i];
-			if (EventItem == null) {
+			if (EventData.lstEventItem[i] == null) {
 				continue;
 			}
+			EventItem					= EventData.lstEventItem[i];
 
 			if ((EventItem.iMaxCount == 0) || (UserInfo.GetEntryCount(EventItem.iGroup, EventItem.iIndex) < EventItem.iMaxCount)) {
 				bReset					= false;			// 이벤트 아이템을 하나라도 구입 가능하면 리셋하지 않는다.
