@@ -286,10 +286,10 @@ public class CChildEventNewbieUI : CChildUI {
             }
 
             // 스프라이트 이미지
-            m_CUI.EditUILabelText(m_CUI.SbString("event_item_element_name", btContainer, strIndex), pEventTab.btSlot.ToString());
-            // pEventTab must be non-null here. It is dereferenced without a check, so every event
-            // needs a matching tab entry. Claim state 2 shows the check mark.
-            m_CUI.ActiveUI(m_CUI.SbString("event_item_element_check", btContainer, strIndex), pEventTab.iItemIndex == 2, false);
+            m_CUI.EditUILabelText(m_CUI.SbString("event_item_element_name", btContainer, strIndex), pNormalEvent.btIndex.ToString());
+            // pEventTab may be null when no tab entry matches; the slot then shows no claim state.
+            // Claim state 2 shows the check mark.
+            m_CUI.ActiveUI(m_CUI.SbString("event_item_element_check", btContainer, strIndex), pEventTab != null && pEventTab.iItemIndex == 2, false);
 
             // 스프라이트 수량 
             // 0 은 아무것도 없음 1은 받을수 있음 2는 굿!
@@ -316,7 +316,7 @@ public class CChildEventNewbieUI : CChildUI {
 
             // The claim button is shown only in state 1, meaning claimable. The whole event struct
             // is attached so the handler knows what to mail.
-            m_CUI.ActiveUI(m_CUI.SbString("Btt_item_ok", btContainer, strIndex), pEventTab.iItemIndex == 1, false);
+            m_CUI.ActiveUI(m_CUI.SbString("Btt_item_ok", btContainer, strIndex), pEventTab != null && pEventTab.iItemIndex == 1, false);
             m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_item_ok", btContainer, strIndex), this, UIButtonMessage.Trigger.OnClick);
             m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_item_ok", btContainer, strIndex), "EH_btn_Reward", UIButtonMessage.Trigger.OnClick);
             m_CUI.SetUIData(m_CUI.SbString("Btt_item_ok", btContainer, strIndex), pNormalEvent, UIButtonMessage.Trigger.OnClick);
