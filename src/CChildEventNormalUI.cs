@@ -253,8 +253,8 @@ public class CChildEventNormalUI : CChildUI {
             m_CUI.SetUIData(m_CUI.SbString("Btt_item_element", btContainer, strIndex), pNormalEvent.iItemIndex, UIButtonMessage.Trigger.OnRelease);
 
             // 스프라이트 이미지
-            m_CUI.EditUILabelText(m_CUI.SbString("event_item_element_name", btContainer, strIndex), pEventTab.btSlot.ToString());
-            m_CUI.ActiveUI(m_CUI.SbString("event_item_element_check", btContainer, strIndex), pEventTab.iItemIndex == 2, false);
+            m_CUI.EditUILabelText(m_CUI.SbString("event_item_element_name", btContainer, strIndex), pNormalEvent.btDaily.ToString());
+            m_CUI.ActiveUI(m_CUI.SbString("event_item_element_check", btContainer, strIndex), pEventTab != null && pEventTab.iItemIndex == 2, false);
 
             // 스프라이트 수량 
             // 0 은 아무것도 없음 1은 받을수 있음 2는 굿!
@@ -269,7 +269,7 @@ public class CChildEventNormalUI : CChildUI {
                 + iItemCount);
 
             // The claim button appears only in state 1.
-            m_CUI.ActiveUI(m_CUI.SbString("Btt_item_ok", btContainer, strIndex), pEventTab.iItemIndex == 1, true);
+            m_CUI.ActiveUI(m_CUI.SbString("Btt_item_ok", btContainer, strIndex), pEventTab != null && pEventTab.iItemIndex == 1, true);
             m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_item_ok", btContainer, strIndex), this, UIButtonMessage.Trigger.OnClick);
             m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_item_ok", btContainer, strIndex), "EH_btn_Reward", UIButtonMessage.Trigger.OnClick);
             m_CUI.SetUIData(m_CUI.SbString("Btt_item_ok", btContainer, strIndex), pNormalEvent, UIButtonMessage.Trigger.OnClick);
