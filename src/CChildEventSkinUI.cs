@@ -270,7 +270,7 @@ public class CChildEventSkinUI : CChildUI
 					text
 				}), cEventItem, UIButtonMessage.Trigger.OnClick);
 				// The skin frame covers both character and skin items, and the etc frame covers
-				// etc items. The skin icon itself is drawn into the etc frame's sprite.
+				// etc items. The skin icon itself is drawn into the skin frame's sprite.
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_skin_element_skin",
@@ -418,7 +418,7 @@ public class CChildEventSkinUI : CChildUI
 					stSkinInfo skinInfo = cItemControl.GetSkinInfo(cEventItem.iItemIndex);
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
-						"popup_skin_element_etc",
+						"popup_skin_element_skin",
 						b,
 						text
 					}), skinInfo.strIcon, null);
