@@ -74,6 +74,21 @@ public class CChildEventValentineUI : CChildUI
         this.InitScroll();
     }
 
+    // True when at least one prize from 2 up has no cap or is still below its cap.
+    private bool HasOpenPrize(cEvent @event, CUserInfo pUserInfo)
+    {
+        for (int i = 2; i <= @event.lstEventItem.Count; i++)
+        {
+            cEvent.cEventItem item = @event.GetEventItem(i);
+            int entryCount = pUserInfo.GetEntryCount(item.iGroup, item.iIndex);
+            if (item.iMaxCount == 0 || (item.iMaxCount > 0 && entryCount < item.iMaxCount))
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     /// <summary>
     /// Fills the ticket count, the date range, the ticket icon and the trade button for the current
     /// valentine event. If the event is gone, it closes the panel, but only while this tab is
@@ -139,14 +154,15 @@ public class CChildEventValentineUI : CChildUI
         // Prize 1 is offered until the player has an entry for it. After that, only prizes from 2
         // up are rolled.
         cEvent.cEventItem eventItem = @event.GetEventItem(num2);
-        if (pUserInfo.GetEntryCount(eventItem.iGroup, eventItem.iIndex) > 0)
+        bool bOpen = pUserInfo.GetEntryCount(eventItem.iGroup, eventItem.iIndex) == 0 || this.HasOpenPrize(@event, pUserInfo);
+        if (bOpen && pUserInfo.GetEntryCount(eventItem.iGroup, eventItem.iIndex) > 0)
         {
             int num3 = 0;
             while (true)
             {
                 // Modulo Count-1 plus 2 gives a prize number from 2 to Count. For example, with
-                // Count = 5 the result is 2 to 5. This needs at least 2 prizes, and the loop never
-                // ends if every prize 2..Count has reached its cap.
+                // Count = 5 the result is 2 to 5. This needs at least 2 prizes, and the loop is
+                // entered only when some prize 2..Count is below its cap.
                 num2 = CSingleton<CRandomTable>.Instance.GetRandomNumber(shopSafeInfo.GetRandom((int)@event.iIndex)) % (@event.lstEventItem.Count - 1) + 2;
                 num3++;
                 eventItem = @event.GetEventItem(num2);
@@ -164,7 +180,7 @@ public class CChildEventValentineUI : CChildUI
         }
         // The trade button is enabled only when the ticket count covers the previewed prize's
         // price.
-        this.m_CUI.SetUIButtonEnabled(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", text }), itemCount >= eventItem.iPrice, false);
+        this.m_CUI.SetUIButtonEnabled(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", text }), bOpen && itemCount >= eventItem.iPrice, false);
         this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", text }), this, UIButtonMessage.Trigger.OnClick);
         this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", text }), "EH_btn_TradeItem", UIButtonMessage.Trigger.OnClick);
         this.m_CUI.SetUIData(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", text }), eventItem, UIButtonMessage.Trigger.OnClick);
