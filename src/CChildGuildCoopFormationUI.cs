@@ -297,14 +297,14 @@ public class CChildGuildCoopFormationUI : CChildUI
                 }
             }
         }
-        // An empty stored team gets a default of four characters in slots 0 to 3. It is placed in
-        // the stored team, not just in the edited copy.
+        // An empty stored team gets a default of up to four owned characters in slots 0 to 3. It
+        // is placed in the stored team, not just in the edited copy.
         if (team.CharacterCount() == 0)
         {
-            team.AddTeamCharacter(new cTeamCharacter(0, 0, 0));
-            team.AddTeamCharacter(new cTeamCharacter(1, 3, 0));
-            team.AddTeamCharacter(new cTeamCharacter(2, 1, 0));
-            team.AddTeamCharacter(new cTeamCharacter(3, 5, 0));
+            if (pUserInfo.CheckCharacter(0)) team.AddTeamCharacter(new cTeamCharacter(0, 0, 0));
+            if (pUserInfo.CheckCharacter(3)) team.AddTeamCharacter(new cTeamCharacter(1, 3, 0));
+            if (pUserInfo.CheckCharacter(1)) team.AddTeamCharacter(new cTeamCharacter(2, 1, 0));
+            if (pUserInfo.CheckCharacter(5)) team.AddTeamCharacter(new cTeamCharacter(3, 5, 0));
         }
         this.m_pTempTeamInfo.eTeamType = e_TeamType.guild_coop;
         this.m_pTeamInfo.eTeamType = e_TeamType.guild_coop;
