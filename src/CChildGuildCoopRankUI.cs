@@ -32,7 +32,7 @@ public class CChildGuildCoopRankUI : CChildUI {
             m_CUI.AddDynamicUI(objElement.transform, "Anchor", strIdx);
             m_CUI.AddPopupUI(objElement.name, EChildID.guildCoopRank);
         } else {
-            m_CUI.SetPopupChildID("popup_guild_coop_rank_panel(Clone)" + strIdx, EChildID.stageRank);
+            m_CUI.SetPopupChildID("popup_guild_coop_rank_panel(Clone)" + strIdx, EChildID.guildCoopRank);
         }
 
         m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_close", strIdx), m_CUI, UIButtonMessage.Trigger.OnClick);
