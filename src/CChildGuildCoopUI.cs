@@ -681,6 +681,12 @@ public class CChildGuildCoopUI : CChildUI
         DateTime dateNow = CSingletonMono<CWebManager>.newInstance.GetServerTime();
         TimeSpan timeDifference = pGuildCoop.dtTimeDayWar - dateNow;
 
+        // Outside the war phase, or after the war end time, the raid is not started.
+        if (pGuildCoop.eProcess != cGuild.cGCoop.e_Process.war || timeDifference.TotalSeconds <= 0)
+        {
+            return;
+        }
+
         // With no tickets left, a message is shown and the raid is not started.
         if (pGuildCoop.iPvpCount <= 0)
         {
