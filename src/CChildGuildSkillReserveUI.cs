@@ -288,6 +288,9 @@ public class CChildGuildSkillReserveUI : CChildUI
 			m_CUI.EditButtonLinkScript(m_CUI.SbString("btt_guild_skill_time_",i,strIndex), this, UIButtonMessage.Trigger.OnClick);
 			m_CUI.EditButtonLinkFunction(m_CUI.SbString("btt_guild_skill_time_",i,strIndex), "EH_btn_Reserve_Time", UIButtonMessage.Trigger.OnClick);
 			m_CUI.SetUIData(m_CUI.SbString("btt_guild_skill_time_",i,strIndex), i, UIButtonMessage.Trigger.OnClick);
+			m_CUI.EditButtonLinkScript(m_CUI.SbString("btt_guild_skill_type_",i,strIndex), this, UIButtonMessage.Trigger.OnClick);
+			m_CUI.EditButtonLinkFunction(m_CUI.SbString("btt_guild_skill_type_",i,strIndex), "EH_btn_Reserve_Type", UIButtonMessage.Trigger.OnClick);
+			m_CUI.SetUIData(m_CUI.SbString("btt_guild_skill_type_",i,strIndex), i, UIButtonMessage.Trigger.OnClick);
 		}
 
 		for(int i=0;i<7;i++)
