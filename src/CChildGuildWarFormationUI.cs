@@ -470,7 +470,7 @@ public class CChildGuildWarFormationUI : CChildUI
 		CCharacter pCharacter = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(_CharacterIndex);
 		stCharacterInfo pCharacterInfo = pCharacterControl.GetCharacterInfo(_CharacterIndex);
 
-		CUnit pUnit = CGlobalUI.MakeUserUnit(m_CUI, CSingleton<CClient>.Instance.pUser, Vector3.zero, pCharacterInfo.dicSkin[pCharacter.iSkin].strModel, pCharacterInfo.iIndex, 110);
+		CUnit pUnit = CGlobalUI.MakeUserUnit(m_CUI, CSingleton<CClient>.Instance.pUser, Vector3.zero, pCharacterInfo.dicSkin[pCharacter != null ? pCharacter.iSkin : 0].strModel, pCharacterInfo.iIndex, 110);
 			
 		m_DicUnit[pCharacterInfo.iIndex] = pUnit;
 			
