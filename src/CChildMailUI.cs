@@ -693,6 +693,7 @@ public class CChildMailUI : CChildUI
         }
 
         Dictionary<int, int> dicGachaItem = null;
+        BigInteger biRubyAdded = 0;
         var dicRelic = GoArtifact(ref lstGachaRewardItem, ref dicGachaItem);
         Dictionary<int, BigInteger> dicInvenItem = new Dictionary<int, BigInteger>();
 
@@ -708,6 +709,7 @@ public class CChildMailUI : CChildUI
             if (lstGachaRewardItem[i].iItemIndex == ITEMINDEX_RUBY)
             {
                 pUserInfo.AddItem(lstGachaRewardItem[i].iItemIndex, lstGachaRewardItem[i].iItemCount);
+                biRubyAdded += lstGachaRewardItem[i].iItemCount;
             }
         }
 
@@ -770,11 +772,15 @@ public class CChildMailUI : CChildUI
                 continue;
             }
 
-            // Rubies are left out because they were already added above. AddServerItem still
-            // receives the total ruby count.
+            // Rubies already added above are left out; only the rest of the ruby total is added
+            // here. AddServerItem still receives the total ruby count.
             if (iIndex != ITEMINDEX_RUBY)
             {
                 pUserInfo.AddItem(iIndex, dicInvenItem[iIndex]);
+            }
+            else if (dicInvenItem[iIndex] > biRubyAdded)
+            {
+                pUserInfo.AddItem(iIndex, dicInvenItem[iIndex] - biRubyAdded);
             }
             AddServerItem(iIndex, dicInvenItem[iIndex]);
         }
