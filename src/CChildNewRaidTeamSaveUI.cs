@@ -533,7 +533,7 @@ public class CChildNewRaidTeamSaveUI : CChildUI
         CUnit pHolder = CGlobalUI.MakeUserUnit(m_CUI,
                 CSingleton<CClient>.Instance.pUser,
                 Vector3.zero,
-                sInfo.dicSkin[pChar.iSkin].strModel,
+                sInfo.dicSkin[null != pChar ? pChar.iSkin : 0].strModel,
                 sInfo.iIndex,
                 110f);
 
