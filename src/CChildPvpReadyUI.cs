@@ -494,10 +494,10 @@ public class CChildPvpReadyUI : CChildUI
         userCtrl.RemoveUser(CSingleton<CClient>.Instance.pUser.pUserInfo.pPVPInfo.lEnemySeq);
         CSingleton<CClient>.Instance.pUser.pUserInfo.pPVPInfo.lEnemySeq = 0;
 
-        // If a bot already exists under the stored seq, it is kept as is. Only the real enemy is
-        // cleared, so reopening the screen does not reroll the bot.
+        // If a bot with characters already exists under the stored seq, it is kept as is. Only the
+        // real enemy is cleared, so reopening the screen does not reroll the bot.
         CUser pBotUser = userCtrl.GetUser(CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq);
-        if (pBotUser != null)
+        if (pBotUser != null && pBotUser.pUserInfo.lstCharacter.Count > 0)
             return;
 
         userCtrl.RemoveUser(CSingleton<CClient>.Instance.pGameMode.l3v3UserSeq);
@@ -594,7 +594,7 @@ public class CChildPvpReadyUI : CChildUI
         
         byte btFirstPos = 0;
         // Takes the first key that the dictionary enumerates. The stat-source cursor starts and
-        // wraps here. With an empty team this stays 0, and GetCharacter may return null for sMe.
+        // wraps here. With an empty team this stays 0, and no bot characters are built.
         foreach (byte btPos in pTeamInfo.dicTeamCharacter.Keys)
         {
             btFirstPos = btPos;
@@ -624,7 +624,7 @@ public class CChildPvpReadyUI : CChildUI
         // three give 250 and five give 450, so a fuller team grows every bot stat roughly in
         // proportion.
         int iSumNumber = (pTeamInfo.dicTeamCharacter.Count * 100) - 50;
-        for (byte i = 0; i < 5; i++)
+        for (byte i = 0; i < 5 && pTeamInfo.dicTeamCharacter.Count > 0; i++)
         {
             CCharacter sMe = null;
             int iCharacterIndex = pTeamInfo.GetCharacterIndex(btCurTeamPos);
