@@ -213,8 +213,8 @@ public class CChildReturnReserveUI : CChildUI
 		{
 			CUserInfo userinfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 
-			// The plus and minus buttons change the target without bounds and without moving the
-			// slider.
+			// The plus and minus buttons change the target without moving the slider; only plus is
+			// capped, at the highest stage reached.
 			m_iTargetStage--;
 
 			m_CUI.EditUILabelText(m_CUI.SbString("Label_target_stage_num", sPopupName), m_CUI.InsertComma(m_iTargetStage.ToString()));
@@ -232,7 +232,7 @@ public class CChildReturnReserveUI : CChildUI
 		{
 			CUserInfo userinfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 
-			m_iTargetStage++;
+			m_iTargetStage = Mathf.Min(m_iTargetStage + 1, userinfo.iTotalMaxStage);
 
 			m_CUI.EditUILabelText(m_CUI.SbString("Label_target_stage_num", sPopupName), m_CUI.InsertComma(m_iTargetStage.ToString()));
 
