@@ -642,6 +642,7 @@ public class CChildShopEquipUI : CChildUI
 
         int iMileageCallCount = 0;
         int iAddMileageItem = 0;
+        Dictionary<int, int> dicAddMileageItem = new Dictionary<int, int>();
 
 
         List<stGachaItem> lstGachaItem = pItemControl.GetGachaItemListAtParent(431006);
@@ -667,13 +668,17 @@ public class CChildShopEquipUI : CChildUI
 
                 m_dicMileageItem[iKey] += dicMileageItemData[iKey];
                 iAddMileageItem += dicMileageItemData[iKey];
+
+                if (!dicAddMileageItem.ContainsKey(iKey))
+                    dicAddMileageItem.Add(iKey, 0);
+                dicAddMileageItem[iKey] += dicMileageItemData[iKey];
             }
         }
 
         // Mileage rewards are added to the inventory here. They are shown later, in
         // CallMileageItem.
-        if (m_dicMileageItem != null && m_dicMileageItem.Count > 0)
-            pUserInfo.AddDicItem(m_dicMileageItem);
+        if (dicAddMileageItem.Count > 0)
+            pUserInfo.AddDicItem(dicAddMileageItem);
 
 
         m_CUI.m_lstGachaIndex.Add(sShopItem.iItemIndex);
