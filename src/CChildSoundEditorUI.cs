@@ -7,6 +7,7 @@ public class CChildSoundEditorUI : CChildUI
 {
     private float m_fUpdateTime = 0f;
     private float m_fVolume = 0;
+    private bool m_bSyncSlider = false;
 
     UISlider m_slider;
     UIInput m_input;
@@ -128,10 +129,10 @@ public class CChildSoundEditorUI : CChildUI
                             UIReuseScrollViewCell uiReuseScrollViewCell = m_CUI.UIReuseGridGetScrollViewCell(strUIGrid, iFile);
                             m_CUI.AddDynamicUI(uiReuseScrollViewCell, strUIGrid, "" + iFile);
                             uiReuseScrollViewCell.SetIndex("" + iFile);
-
-                            iFile++;
                         }
                     }
+
+                    iFile++;
                 }
             }
             string strLastPosName = "select_sound_panel" + strIndex;
@@ -377,9 +378,11 @@ public class CChildSoundEditorUI : CChildUI
             m_fVolume = 0f;
         }
 
-        // Setting the slider here can raise its onChange, which runs SetChangeValue and writes
-        // this averaged value back to every selected source.
+        // Setting the slider here can raise its onChange, which runs SetChangeValue; the flag
+        // keeps it from writing this averaged value back to the selected sources.
+        m_bSyncSlider = true;
         m_slider.value = m_fVolume;
+        m_bSyncSlider = false;
     }
 
     public void OnSubmit()
@@ -412,7 +415,7 @@ public class CChildSoundEditorUI : CChildUI
         {
             foreach (string strName in m_dicControl.Keys)
             {
-                if (m_dicControl[strName].bSelected)
+                if (m_dicControl[strName].bSelected && !m_bSyncSlider)
                 {
                     m_dicControl[strName].asSource.volume = m_slider.value;
                 }
