@@ -213,7 +213,7 @@ public class CChildSweepUI : CChildUI
             // Remaining tries are the daily try count plus held 410010 stones, minus tries already
             // used today. Example: 3 tries + 2 stones - 1 used = 4 clears.
             iLoopCount = iPositionStone + pMapInfo.btTryCount - pMap.GetDayTypeTryCount(pMapInfo.eType);
-            if (iLoopCount == 0)
+            if (iLoopCount <= 0)
                 return;
         }
         else if (pMapInfo.eType == stMapInfo.e_Type.guild_raid)
@@ -231,7 +231,7 @@ public class CChildSweepUI : CChildUI
             // Same remaining-tries formula as the time dungeon, but the bonus comes from the daily
             // special event value (floored) instead of an item count.
             iLoopCount = iGuildPoint + pMapInfo.btTryCount - pMap.GetDayTypeTryCount(pMapInfo.eType);
-            if (iLoopCount == 0)
+            if (iLoopCount <= 0)
                 return;
         }
 
