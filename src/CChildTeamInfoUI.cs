@@ -94,9 +94,9 @@ public class CChildTeamInfoUI : CChildUI
 		string text = "_teamInfo";
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 		object[] strList = new object[2] { "Btt_nick_change", text };
-		// The change button shows only for an empty name. A missing name shows "player" plus the
+		// The change button shows only for a missing name. A missing name shows "player" plus the
 		// user sequence number.
-		base.m_CUI.ActiveUI(base.m_CUI.SbString(strList), string.IsNullOrEmpty(pUserInfo.strName), false);
+		base.m_CUI.ActiveUI(base.m_CUI.SbString(strList), string.IsNullOrEmpty(pUserInfo.strName) || pUserInfo.strName == "null", false);
 		if (string.IsNullOrEmpty(pUserInfo.strName) || pUserInfo.strName == "null")
 		{
 			object[] strList2 = new object[2] { "Btt_nick_change", text };
