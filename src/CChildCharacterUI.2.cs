@@ -411,7 +411,7 @@ public partial class CChildCharacterUI:CChildUI
 
         // Starting value for ruby and magotear costs; the other item costs replace it with their
         // item count.
-        long lHave = long.Parse(userInfo.biReturn.ToString());
+        long lHave = ReturnToLong(userInfo.biReturn.ToString());
         string szItemIconname = "cash02";
         switch (echarcostType)
         {

@@ -289,7 +289,7 @@ public partial class CChildCharacterUI : CChildUI
 
         CPetControl.e_PetCostType eCostType = sPetInfo.iBuytype;
         // This is the default balance for cost types the switch below does not list.
-        long lCurrentCost = long.Parse(cUserInfo.biReturn.ToString());
+        long lCurrentCost = ReturnToLong(cUserInfo.biReturn.ToString());
         long lItemCostLimit = cSkillControl.GetSkillCost(szSkillInfo, iCurrentSkillPower);
 
         switch( eCostType )
@@ -297,7 +297,7 @@ public partial class CChildCharacterUI : CChildUI
         case CPetControl.e_PetCostType.guildmedal:        lCurrentCost = cUserInfo.GetItemCount(899988);            break;
         case CPetControl.e_PetCostType.honorstone:        lCurrentCost = cUserInfo.GetItemCount(899992);            break;
         case CPetControl.e_PetCostType.magomarble:        lCurrentCost = cUserInfo.GetItemCount(899993);            break;
-        case CPetControl.e_PetCostType.magotear:        lCurrentCost = long.Parse(cUserInfo.biReturn.ToString());break;
+        case CPetControl.e_PetCostType.magotear:        lCurrentCost = ReturnToLong(cUserInfo.biReturn.ToString());break;
         case CPetControl.e_PetCostType.ruby:            lCurrentCost = cUserInfo.GetCash();                        break;
         }
 

@@ -403,7 +403,7 @@ public class CChildUI : MonoBehaviour
         m_CUI.EditUILabelText(m_CUI.SbString("popup_txt_cost_buy_item_num", strIndex), m_CUI.InsertComma(lCost.ToString()));
 
         long lPriceValue = lCost;
-        long lUserOwnPetCost = long.Parse(CSingleton<CClient>.Instance.pUser.pUserInfo.biReturn.ToString());
+        long lUserOwnPetCost = ReturnToLong(CSingleton<CClient>.Instance.pUser.pUserInfo.biReturn.ToString());
         switch (stPetInfo.iBuytype)
         {
             case CPetControl.e_PetCostType.magomarble: //"Marble"
@@ -421,7 +421,7 @@ public class CChildUI : MonoBehaviour
             case CPetControl.e_PetCostType.magotear: //"Artifact"
                 m_CUI.EditUISprite(m_CUI.SbString("popup_image_gold", strIndex), "material_image103");
                 m_CUI.EditUILabelText(m_CUI.SbString("popup_txt_cost_buy_item_num", strIndex), m_CUI.InsertAlphabet(lCost.ToString(),0,false));
-                lUserOwnPetCost = long.Parse(CSingleton<CClient>.Instance.pUser.pUserInfo.biReturn.ToString());
+                lUserOwnPetCost = ReturnToLong(CSingleton<CClient>.Instance.pUser.pUserInfo.biReturn.ToString());
                 break;
             case CPetControl.e_PetCostType.ruby: //"Ruby"
                 m_CUI.EditUISprite(m_CUI.SbString("popup_image_gold", strIndex), "cash02");
@@ -487,6 +487,13 @@ public class CChildUI : MonoBehaviour
     //* EH_btn_BuyPetOK *//
     //* ============================================================================== *//
     #region EH_btn_BuyPetOK
+    protected long ReturnToLong(string strValue)
+    {
+        long lValue;
+        if (long.TryParse(strValue, out lValue)) return lValue;
+        return strValue.StartsWith("-") ? long.MinValue : long.MaxValue;
+    }
+
     private void EH_btn_BuyPetOK(object data)
     {
         if (m_CUI.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnClick) == null) return;
@@ -510,7 +517,7 @@ public class CChildUI : MonoBehaviour
 
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 
-        long lUserCost = long.Parse(pUserInfo.biReturn.ToString());
+        long lUserCost = ReturnToLong(pUserInfo.biReturn.ToString());
         int iItemIndex = 899993;
         int iClientItemIndex = 0;
         bool bUseItem = false;
@@ -538,7 +545,7 @@ public class CChildUI : MonoBehaviour
                 bUseItem = true;
                 break;
             case CPetControl.e_PetCostType.magotear:
-                lUserCost = long.Parse(pUserInfo.biReturn.ToString());
+                lUserCost = ReturnToLong(pUserInfo.biReturn.ToString());
                 break;
             case CPetControl.e_PetCostType.ruby:
 

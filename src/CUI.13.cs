@@ -181,7 +181,7 @@ public void SetPetSkillInfomation(string strIndex, string strSkill,
 
     // Default count shown against the cost; guildmedal, honorstone, magomarble and ruby replace it
     // with their own count, while magotear keeps biReturn.
-    long iCash = long.Parse(rInfo.biReturn.ToString());
+    long iCash = rInfo.biReturn > long.MaxValue ? long.MaxValue : long.Parse(rInfo.biReturn.ToString());
     long rNeed = ctrSkill.GetSkillCost(sSkill.strLinkCost, rLv);
     // Default check against biReturn; each cost-type case below overwrites it, and a type with no
     // case keeps this one. Every check also needs the slot unlocked and rLv below iMax.
