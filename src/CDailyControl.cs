@@ -336,10 +336,10 @@ public class CDailyControl : CControl
 						}
 					}
 
-					// When the end comes before the start, 10000000 is added to the end, which
-					// keeps the window ordered so that start is no greater than end.
+					// When the end comes before the start, one year (10000) is added to the end,
+					// which keeps the window ordered so that start is no greater than end.
 					if (sData.iDateKeyStart > sData.iDateKeyEnd) {
-						sData.iDateKeyEnd += 10000000;
+						sData.iDateKeyEnd += 10000;
 					}
 
 					// Event groups are read from event1 to event10 and stop at the first gap. When
@@ -1620,12 +1620,13 @@ public class CDailyControl : CControl
 				}
 
 				// The double-buy tab is shown while at least one of the two package items is
-				// unbought. Add throws if a second current event also qualifies.
+				// unbought. It is added once even if several current events qualify.
 				if ((pEventTemp.iShopItem > 0) && (pEventTemp.iShopItem2 > 0))
 				{
 					if (pUser.dicBuyPackageOnlyOneItem.ContainsKey(pEventTemp.iShopItem) == false || pUser.dicBuyPackageOnlyOneItem.ContainsKey(pEventTemp.iShopItem2) == false)
 					{
-						m_dicTotalEventList.Add(CGlobalUI.e_EventTab.buy_double, GetTotalEvent(CGlobalUI.e_EventTab.buy_double));
+						if (m_dicTotalEventList.ContainsKey(CGlobalUI.e_EventTab.buy_double) == false)
+							m_dicTotalEventList.Add(CGlobalUI.e_EventTab.buy_double, GetTotalEvent(CGlobalUI.e_EventTab.buy_double));
 					}
 				}
 			}
