@@ -66,7 +66,8 @@ public partial class CFileControl
                     }
                     catch
                     {
-
+                        Debug.LogError("Cloud save data could not be read.");
+                        return;
                     }
                 }
             }
