@@ -52,8 +52,8 @@ public partial class CFileControl
 
                 try
                 {
-                    // The Bitcryptor format is tried first, then the Encryptor format. A save
-                    // written in either format therefore still loads.
+                    // The Bitcryptor format is tried first, then the Encryptor format, then plain
+                    // XML as the cloud migration uploads it. A save in any of these loads.
                     Stream str = new MemoryStream(CBitcryptor.DecryptByteToByte(data, SAVE_CRYPT_PREFIX + Path.GetFileName(strNewSaveFile)));
                     xmlDoc.Load(str);
                 }
@@ -66,8 +66,15 @@ public partial class CFileControl
                     }
                     catch
                     {
-                        Debug.LogError("Cloud save data could not be read.");
-                        return;
+                        try
+                        {
+                            xmlDoc.Load(new MemoryStream(data));
+                        }
+                        catch
+                        {
+                            Debug.LogError("Cloud save data could not be read.");
+                            return;
+                        }
                     }
                 }
             }

@@ -926,7 +926,7 @@ public partial class CFileControl
    }
 
    /// <summary>
-   /// Conflict resolver for the cloud API. Both sides are decrypted and their dtSaveTime values are
+   /// Conflict resolver for the cloud API. Both sides are parsed, as plain XML or after decryption, and their dtSaveTime values are
    /// compared. The newer copy is loaded into the game immediately and returned as the resolved
    /// data.
    /// </summary>
@@ -945,8 +945,16 @@ public partial class CFileControl
          string path = "save" + (byte)(1) + ".lkt";
          XmlDocument XD = new XmlDocument();
          XD.XmlResolver = null;
-         Stream xmlfile = new MemoryStream(CEncryptor.DecryptByteToByte(local, "linktown" + Path.GetFileName(path)));
-         XD.Load(xmlfile);
+         try
+         {
+            XD.Load(new MemoryStream(local));
+         }
+         catch (Exception)
+         {
+            Stream xmlfile = new MemoryStream(CEncryptor.DecryptByteToByte(local, "linktown" + Path.GetFileName(path)));
+            XD.RemoveAll();
+            XD.Load(xmlfile);
+         }
 
          string strInner = string.Empty;
 
@@ -977,8 +985,16 @@ public partial class CFileControl
          string path = "save" + (byte)(1) + ".lkt";
          XmlDocument XD = new XmlDocument();
          XD.XmlResolver = null;
-         Stream xmlfile = new MemoryStream(CEncryptor.DecryptByteToByte(server, "linktown" + Path.GetFileName(path)));
-         XD.Load(xmlfile);
+         try
+         {
+            XD.Load(new MemoryStream(server));
+         }
+         catch (Exception)
+         {
+            Stream xmlfile = new MemoryStream(CEncryptor.DecryptByteToByte(server, "linktown" + Path.GetFileName(path)));
+            XD.RemoveAll();
+            XD.Load(xmlfile);
+         }
 
          string strInner = string.Empty;
 
