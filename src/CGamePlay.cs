@@ -308,6 +308,7 @@ e_BackColorMode m_eBackColorMode;
 			bgColors[i] = color;
 		}
 		textureBlack.SetPixels(0, 0, textureBlack.width, textureBlack.height, bgColors);
+		textureBlack.Apply();
 
 		m_eBackColorMode	= eBackColorMode;
 		m_fAccelerator	= fAccelerator;
