@@ -1851,8 +1851,8 @@ public class CItemControl : CControl
             stTemp.btSmelt = 0;
             stTemp.iCharacterIndex = sTemp.iCharacter;
 
-            // Add throws if two equipment rows share a material index, or if an upgrade index
-            // equals a smelt index.
+            // This Add throws if two equipment rows share an upgrade index, or if an upgrade index
+            // equals an earlier smelt index. A smelt index already present is not added again.
             m_dicMaterialInfo.Add(stTemp.iIndex, stTemp);
 
             stTemp = new stMaterialInfo();
@@ -1867,7 +1867,10 @@ public class CItemControl : CControl
             stTemp.btSmelt = 1;
             stTemp.iCharacterIndex = sTemp.iCharacter;
 
-            m_dicMaterialInfo.Add(stTemp.iIndex, stTemp);
+            if (m_dicMaterialInfo.ContainsKey(stTemp.iIndex) == false)
+            {
+                m_dicMaterialInfo.Add(stTemp.iIndex, stTemp);
+            }
         }
 
         // Box items that receive grade 1 and 2 upgrade materials. The 42000N entries take grade 1
