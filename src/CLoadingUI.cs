@@ -269,8 +269,11 @@ public class CLoadingUI : CUI
 				break;
 
 		}
-		// pUser is used here without a null check, so a guild war opponent that GetUser cannot
-		// find stops the method at this line.
+		// If no opponent was found, the enemy side is left as the prefab shows it.
+		if (pUser == null)
+		{
+			return;
+		}
 		cTeamInfo teaminfo = pUser.pUserInfo.GetTeam(eTeamType);
 
 
