@@ -73,7 +73,7 @@ public class CMapActSkillMonster : CMapAction
 			}
 		}
 
-		if( m_fSaveRegenTime + m_fRegenTime <= pGameMain.GameTime() )
+		if( m_bFirstRegen && m_fSaveRegenTime + m_fRegenTime <= pGameMain.GameTime() )
 		{
 			m_fSaveRegenTime = pGameMain.GameTime();
 			bGo = true;
