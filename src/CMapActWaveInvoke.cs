@@ -280,7 +280,7 @@ public class CMapActWaveInvoke : CMapAction
 										if( iMonsterCheck == ( iJudge - 1 ) )
 										{
 											m_bUseMonsterIndex[j] = true;
-											iMonsterIndex = pMapManager.GetMonsterSetIndex( info.lstMonsterIndex[j], 0 );
+											iMonsterIndex = pMapManager.GetMonsterSetIndex( info.lstMonsterIndex[j < info.lstMonsterIndex.Count ? j : 0], 0 );
 											break;
 										}
 									}
@@ -303,7 +303,7 @@ public class CMapActWaveInvoke : CMapAction
 											if( iMonsterCheck == ( iJudge - 1 ) )
 											{
 												m_bUseMonsterIndex[j] = true;
-												iMonsterIndex = pMapManager.GetMonsterSetIndex( info.lstMonsterIndex[j], 0 );
+												iMonsterIndex = pMapManager.GetMonsterSetIndex( info.lstMonsterIndex[j < info.lstMonsterIndex.Count ? j : 0], 0 );
 												break;
 											}
 										}
