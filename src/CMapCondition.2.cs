@@ -177,7 +177,7 @@ public class        CMapConPlace : CMapCondition
 
         CMapManager pMapManager = (CMapManager)(pGameMain.Manager( CManager.EManagerID.MI_MAP_MANAGER ));
 
-        if(m_lstMonsterIndex.Count > 0 && m_lstMonsterIndex[0] == "player")
+        if(null != m_lstMonsterIndex && m_lstMonsterIndex.Count > 0 && m_lstMonsterIndex[0] == "player")
         {
             stMapRegen  stRegen = pMapManager.GetMapRegen(m_strRegenPoint, null);
             if(stRegen.strIndex == null || stRegen.strIndex == string.Empty)
