@@ -513,7 +513,7 @@ public class CMessageProcess
             Vector3 v3Position = this.m_v3BackSpritePosition;
             Vector2 v2Scale = this.m_v2BackSpriteSize;
             byte btInterval = this.MAX_LINE_COUNT;
-            btInterval -= m_btProgresLine;      // 미출력된 라인 합산
+            btInterval -= Math.Min(btInterval, m_btProgresLine);      // 미출력된 라인 합산
 
             v3Position.y += this.VERTICAL_INTERVAL / 2.0f * btInterval;
             v2Scale.y -= this.VERTICAL_INTERVAL * btInterval;
