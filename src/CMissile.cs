@@ -362,7 +362,7 @@ public abstract class CMissile
             return  false;
         }
         CDefine.DebugLog(m_pMove.vPosition.y + "  :  " + hit.point.y + " : " + hit.transform.name);
-        if( null != hit.collider )
+        if( null == hit.collider )
         {
             return  false;
         }
