@@ -15,12 +15,12 @@ public class CMissileBezierXZ : CMissile {
 	public override void Update()
 	{
 		// Half of the scaled time, so a scaled time of 1 gives t = 0.5. At t = 0.5 the weights are
-		// 0.75 start, 0.5 end and 0.25 offset.
+		// 0.25 start, 0.5 end and 0.25 offset.
 		float t = (m_fScaledTime) * 0.5f;
-		m_pMove.vPosition.x = ( ( m_v3StartPos.x * ( 1-2*t*t*t) ) 
+		m_pMove.vPosition.x = ( ( m_v3StartPos.x * ( 1-2*t+t*t) ) 
 							  + ( m_v3EndPos.x   * ( 2*t-2*t*t) )
 							  + ( m_v3OffSet.x * (t*t) ) ); 
-		m_pMove.vPosition.z = ( ( m_v3StartPos.z * ( 1-2*t*t*t) ) 
+		m_pMove.vPosition.z = ( ( m_v3StartPos.z * ( 1-2*t+t*t) ) 
 							  + ( m_v3EndPos.z   * ( 2*t-2*t*t) )
 							  + ( m_v3OffSet.z * (t*t) ) );
 	}
