@@ -29,10 +29,9 @@ public class CMissileLaser : CMissile {
         {
             m_v3StartPos = m_pUnit.pVisual.dicBipSocket[m_sMissileInfo.strStartBipPosition].position;
             float fOffset = m_fOffset;
-            // Without targeting, the aim point is the socket's forward vector scaled by the
-            // offset. That is a direction, not a world point, so subtracting the start below takes
-            // it from the socket position.
-            UnityEngine.Vector3 v3Target = m_pUnit.pVisual.dicBipSocket[m_sMissileInfo.strStartBipPosition].forward * fOffset;
+            // Without targeting, the aim point is the socket's position plus its forward vector
+            // scaled by the offset.
+            UnityEngine.Vector3 v3Target = m_v3StartPos + m_pUnit.pVisual.dicBipSocket[m_sMissileInfo.strStartBipPosition].forward * fOffset;
 
             if(m_sMissileInfo.eDirection == stMissileInfo.e_Direction.target)
             {
@@ -95,9 +94,11 @@ public class CMissileLaser : CMissile {
         m_pMove.vPosition = v3Position;
 
         // The scale is reset to base × model size before lengthening. With a model size of zero,
-        // the stretch is added on top of last frame's scale and keeps compounding.
+        // it is reset to the base scale alone.
         if ( 0 != m_sMissileInfo.fModelSize )
             m_pVisual.pTransform.localScale = m_pVisual.v3Scale * m_sMissileInfo.fModelSize;
+        else
+            m_pVisual.pTransform.localScale = m_pVisual.v3Scale;
         // The z scale grows by twice the beam length. For example, a 3-unit beam adds 6 to z.
         float fDistance = Vector3.Distance(m_v3StartPos, m_pMove.vPosition) * 2f;
         Vector3 v3Scale = m_pVisual.pTransform.localScale;
