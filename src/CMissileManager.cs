@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -230,16 +231,16 @@ public class CMissileManager : CManager
                                         pInfo.eKeepType = (stMissileInfo.e_KeepType)byte.Parse(pAttribute.Value);
                                         break;
                                     case "땅볼":
-                                        pInfo.fGroundPosition = float.Parse(pAttribute.Value);
+                                        pInfo.fGroundPosition = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "유도":
                                         pInfo.bGuid = byte.Parse(pAttribute.Value) == 1 ? true : false;
                                         break;
                                     case "선가속":
-                                        pInfo.fFirstAccel = float.Parse(pAttribute.Value);
+                                        pInfo.fFirstAccel = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "선감속":
-                                        pInfo.fFirstUnAccel = float.Parse(pAttribute.Value);
+                                        pInfo.fFirstUnAccel = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "이름":
                                         pInfo.strName = pAttribute.Value;
@@ -248,7 +249,7 @@ public class CMissileManager : CManager
                                         pInfo.strModelFile = pAttribute.Value;
                                         break;
                                     case "모델Size":
-                                        pInfo.fModelSize = float.Parse(pAttribute.Value);
+                                        pInfo.fModelSize = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "텍스쳐No":
                                         pInfo.strTextureFile = pAttribute.Value;
@@ -257,82 +258,82 @@ public class CMissileManager : CManager
                                         pInfo.btCount = byte.Parse(pAttribute.Value);
                                         break;
                                     case "거리":
-                                        pInfo.fDistance = float.Parse(pAttribute.Value);
+                                        pInfo.fDistance = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "간격타입":
                                         pInfo.btIntervalType = byte.Parse(pAttribute.Value);
                                         break;
                                     case "간격딜레이":
-                                        pInfo.fDiffDelayTime = float.Parse(pAttribute.Value);
+                                        pInfo.fDiffDelayTime = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "간격x":
-                                        pInfo.v3Interval.x = float.Parse(pAttribute.Value);
+                                        pInfo.v3Interval.x = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "간격y":
-                                        pInfo.v3Interval.y = float.Parse(pAttribute.Value);
+                                        pInfo.v3Interval.y = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "간격z":
-                                        pInfo.v3Interval.z = float.Parse(pAttribute.Value);
+                                        pInfo.v3Interval.z = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "목표x":
-                                        pInfo.v3Target.x = float.Parse(pAttribute.Value);
+                                        pInfo.v3Target.x = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "목표y":
-                                        pInfo.v3Target.y = float.Parse(pAttribute.Value);
+                                        pInfo.v3Target.y = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "목표z":
-                                        pInfo.v3Target.z = float.Parse(pAttribute.Value);
+                                        pInfo.v3Target.z = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "공격력계수":
-                                        pInfo.fAttackFactor = float.Parse(pAttribute.Value);
+                                        pInfo.fAttackFactor = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "타격범위m":
-                                        pInfo.fHitRange = float.Parse(pAttribute.Value);
+                                        pInfo.fHitRange = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "오차범위":
-                                        pInfo.fRandPos = float.Parse(pAttribute.Value);
+                                        pInfo.fRandPos = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "투사체속도s":
-                                        pInfo.fSpeedS = float.Parse(pAttribute.Value);
+                                        pInfo.fSpeedS = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "투사체속도m_s":
-                                        pInfo.fSpeedMS = float.Parse(pAttribute.Value);
+                                        pInfo.fSpeedMS = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "공격간격":
-                                        pInfo.fHitTime = float.Parse(pAttribute.Value);
+                                        pInfo.fHitTime = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "예고이름":
                                         pInfo.strWarningFile = pAttribute.Value;
                                         break;
                                     case "예고":
-                                        pInfo.fWarningTime = float.Parse(pAttribute.Value);
+                                        pInfo.fWarningTime = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "예고Scale":
-                                        pInfo.fWarningScale = float.Parse(pAttribute.Value);
+                                        pInfo.fWarningScale = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "Degree":
-                                        pInfo.fDegree = float.Parse(pAttribute.Value);
+                                        pInfo.fDegree = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "OffSet":
-                                        pInfo.fOffSet = float.Parse(pAttribute.Value);
+                                        pInfo.fOffSet = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "rotationX":
-                                        pInfo.v3AddRotation.x = float.Parse(pAttribute.Value);
+                                        pInfo.v3AddRotation.x = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "rotationY":
-                                        pInfo.v3AddRotation.y = float.Parse(pAttribute.Value);
+                                        pInfo.v3AddRotation.y = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "rotationZ":
-                                        pInfo.v3AddRotation.z = float.Parse(pAttribute.Value);
+                                        pInfo.v3AddRotation.z = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "이펙트이름":
                                         pInfo.strExplosionFile = pAttribute.Value;
                                         break;
                                     case "이펙트시간":
-                                        pInfo.fExplosionTime = float.Parse(pAttribute.Value);
+                                        pInfo.fExplosionTime = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "이펙트Size":
-                                        pInfo.fExplosionScale = float.Parse(pAttribute.Value);
+                                        pInfo.fExplosionScale = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "발사사운드":
                                         pInfo.strLaunchSound = pAttribute.Value;
@@ -344,25 +345,25 @@ public class CMissileManager : CManager
                                         pInfo.strStartBipPosition = pAttribute.Value;
                                         break;
                                     case "선딜레이":
-                                        pInfo.fFirstDelayTime = float.Parse(pAttribute.Value);
+                                        pInfo.fFirstDelayTime = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "선딜후위치":
                                         pInfo.btFirstDelayPos = byte.Parse(pAttribute.Value);
                                         break;
                                     case "후딜레이":
-                                        pInfo.fEndDelayTime = float.Parse(pAttribute.Value);
+                                        pInfo.fEndDelayTime = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "startX":
-                                        pInfo.v3StartPosition.x = float.Parse(pAttribute.Value);
+                                        pInfo.v3StartPosition.x = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "startY":
-                                        pInfo.v3StartPosition.y = float.Parse(pAttribute.Value);
+                                        pInfo.v3StartPosition.y = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "startZ":
-                                        pInfo.v3StartPosition.z = float.Parse(pAttribute.Value);
+                                        pInfo.v3StartPosition.z = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "shadowScale":
-                                        pInfo.fShadowScale = float.Parse(pAttribute.Value);
+                                        pInfo.fShadowScale = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "데미지타입":
                                         pInfo.eDamageType = (stMissileInfo.e_damageType)int.Parse(pAttribute.Value);
@@ -377,7 +378,7 @@ public class CMissileManager : CManager
                                         pInfo.eSpecialInvoke = (stMissileInfo.e_SpecialInvoke)byte.Parse(pAttribute.Value);
                                         break;
                                     case "특수간격":
-                                        pInfo.fSpecialInterval = float.Parse(pAttribute.Value);
+                                        pInfo.fSpecialInterval = float.Parse(pAttribute.Value, CultureInfo.InvariantCulture);
                                         break;
                                     case "특수이펙트":
                                         pInfo.strSpecialEffect = pAttribute.Value;
@@ -419,7 +420,7 @@ public class CMissileManager : CManager
                                 pInfo.lstExplosionTime = new List<float>();
                                 while (pMissileTableElement.Attribute(strFindAttribute) != null)
                                 {
-                                    pInfo.lstExplosionTime.Add(float.Parse(pMissileTableElement.Attribute(strFindAttribute).Value));
+                                    pInfo.lstExplosionTime.Add(float.Parse(pMissileTableElement.Attribute(strFindAttribute).Value, CultureInfo.InvariantCulture));
                                     strFindAttribute = "폭발시간" + (++btLoop);
                                 }
                             }
@@ -430,7 +431,7 @@ public class CMissileManager : CManager
                                 pInfo.lstSpecialValue = new List<float>();
                                 while (pMissileTableElement.Attribute(strFindAttribute) != null)
                                 {
-                                    pInfo.lstSpecialValue.Add(float.Parse(pMissileTableElement.Attribute(strFindAttribute).Value));
+                                    pInfo.lstSpecialValue.Add(float.Parse(pMissileTableElement.Attribute(strFindAttribute).Value, CultureInfo.InvariantCulture));
                                     strFindAttribute = "특수수치" + (++btLoop);
                                 }
                             }
@@ -997,7 +998,7 @@ public class CMissileManager : CManager
                 }
 
                 //소환사 미사일
-                if (pMissile.fWarningTime + pMissile.fDurationTime + pMissile.sMissileInfo.fWarningTime <= Time.time)
+                if (pMissile.fStartTime + pMissile.fDurationTime <= Time.time)
                 {
                     SummonWaveMonster(pMissile, stMissileInfo.e_SpecialInvoke.summonWave_parabolicGround);
                     SummonWaveMonster(pMissile, stMissileInfo.e_SpecialInvoke.summonWave_parabolicGroundAndHit);
@@ -1585,11 +1586,11 @@ public class CMissileManager : CManager
         {
             for (int i = 0; i < pMissile.sMissileInfo.lstExplosionTime.Count; ++i)
             {
-                // fEndTime is pushed out to cover the latest explosion time, counted from now.
+                // fEndTime is pushed out to cover the latest explosion time, counted from the start time.
                 // With times 0.5 and 2.0 and a duration of 1.0, the missile lives 2.0 s instead of
                 // 1.0 s, so every explosion can fire before removal.
-                if (pMissile.fEndTime < Time.time + pMissile.sMissileInfo.lstExplosionTime[i])
-                    pMissile.fEndTime = Time.time + pMissile.sMissileInfo.lstExplosionTime[i];
+                if (pMissile.fEndTime < pMissile.fStartTime + pMissile.sMissileInfo.lstExplosionTime[i])
+                    pMissile.fEndTime = pMissile.fStartTime + pMissile.sMissileInfo.lstExplosionTime[i];
 
                 if (pMissile.lstLaunchExplosion != null)
                 {
@@ -1789,7 +1790,11 @@ public class CMissileManager : CManager
             CVisualManager pManager = (CVisualManager)Manager(CManager.EManagerID.MI_START_INIT);
             pMissile.pVisual = pManager.AddNotUseVisual(pMissile.sMissileInfo.strModelFile, false);
             if (pMissile.pVisual == null)
+            {
                 Debug.Log("미사일 없음 : " + pMissile.sMissileInfo.iIndex + " : " + pMissile.sMissileInfo.strModelFile);
+                m_lstMissile.Remove(pMissile);
+                return 0;
+            }
 
             //강체 추가
             if (pMissile.pVisual.pRigidbody == null)
