@@ -712,7 +712,7 @@ public abstract class CMonsterSkill
 				float fProcessTime = fFirstDelayTime + i * sMissileInfo.fDiffDelayTime;
 
 				// pMonsterSkill의 MotionSpeed가 0이 아닐 시 딜레이 타임 줄여줌
-				if(m_pUnit.pMonsterInfo.sAddSkillMotionSpeed.bProcess = true && m_pUnit.pMonsterInfo.sAddSkillMotionSpeed.fSpeed != 0)
+				if(m_pUnit.pMonsterInfo.sAddSkillMotionSpeed.bProcess == true && m_pUnit.pMonsterInfo.sAddSkillMotionSpeed.fSpeed != 0)
 				{
 					// A faster motion shortens the wait. Speed 2 turns 0.4 into 0.2.
 					fProcessTime /= m_pUnit.pMonsterInfo.sAddSkillMotionSpeed.fSpeed;
