@@ -458,6 +458,7 @@ public abstract class CPlayerSkill
 		byte									btSlot;
 		byte									btLoop;
 		bool									bUseSlot;
+		List<byte>								lstCallSlot = new List<byte>();
 		CCharacter								pSlaveCharacter;
 		for (btLoop = 0; btLoop < m_sSkillLevel.btMotionCount; ++btLoop)
 		{
@@ -479,12 +480,13 @@ public abstract class CPlayerSkill
 						}
 					}
 
-					if (bUseSlot == false)
+					if (bUseSlot == false && lstCallSlot.Contains(p) == false)
 					{
 						btSlot = p;
 						break;
 					}
 				}
+				lstCallSlot.Add(btSlot);
 			}
 
 			// ginger7 and ginger8 shift the slot by 50 and 100, so their copies fall in 50-99 and
