@@ -1,4 +1,5 @@
 using ScottGarland;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,7 @@ using UnityEngine;
 public class CPlayerSkill_Crow7_Attribute : CPlayerSkill
 {
     float m_fEndTime;
+    List<CUnit> m_listBuffUnit = new List<CUnit>();
 
     public override void Start()
     {
@@ -42,6 +44,7 @@ public class CPlayerSkill_Crow7_Attribute : CPlayerSkill
         pUIManager.AddBuffUnit(pUnit, m_sSkillInfo.iIndex, m_sSkillInfo.strIcon, Time.time + m_sSkillLevel.fAttackDelay, 0, string.Empty);
         // Same value is subtracted in OffBuff, so buff and removal must use the same amount.
         pUnit.pCharacter.AddOptionStatsBySkill(CItem.e_OptionType.lastAttackIncrease, m_sSkillLevel.fAttackAddDamage);
+        m_listBuffUnit.Add(pUnit);
     }
 
     void OffBuff(CUnit pUnit)
@@ -53,14 +56,15 @@ public class CPlayerSkill_Crow7_Attribute : CPlayerSkill
     public override void OnDestroy()
     {
         CUnitManager pUnitManager = (CUnitManager)Manager(CManager.EManagerID.MI_UNIT_MANAGER);
-        // Team is walked again at the end; a member who died during the buff is skipped here.
+        // Team is walked again at the end; only members that received the buff and are alive now
+        // lose it, as a death already cleared it.
         if (m_sSkillInfo.bTeamValue)
         {
             cTeamInfo pTeamInfo = m_pUnit.pUser.pUserInfo.GetTeam(0);
             foreach (byte key in pTeamInfo.dicTeamCharacter.Keys)
             {
                 CUnit pUnit = pUnitManager.GetUnit(pTeamInfo.GetUnitIndex(key));
-                if (pUnit != null && pUnit.pUnitInfo.bDied == false)
+                if (pUnit != null && pUnit.pUnitInfo.bDied == false && m_listBuffUnit.Contains(pUnit))
                     OffBuff(pUnit);
             }
         }
