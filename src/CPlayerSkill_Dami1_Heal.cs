@@ -89,7 +89,7 @@ public class CPlayerSkill_Dami1_Heal : CPlayerSkill
 				// Heal is biMaxHP times the base value given as a percentage, rounded to two
 				// decimals: a 12.5 value gives 1250, and a 20000 max HP heals 20000*1250/10000 =
 				// 2500. The BigInteger division drops any remainder.
-				ScottGarland.BigInteger	fMissHPBase     = m_pUnit.pUnitInfo.biMaxHP * (ScottGarland.BigInteger)(int)CDefine.ToHalfAdjust(fBaseResult * 100.0f, 0.0) / (ScottGarland.BigInteger)10000; // CALCULATE!!
+				ScottGarland.BigInteger	fMissHPBase     = m_pTargetUnit.pUnitInfo.biMaxHP * (ScottGarland.BigInteger)(int)CDefine.ToHalfAdjust(fBaseResult * 100.0f, 0.0) / (ScottGarland.BigInteger)10000; // CALCULATE!!
 
 				pTriggerManager.CreateTrigger(new CTriggerVampiric(Time.time, m_sSkillLevel.fAttackDelay, m_pTargetUnit.iIndex, fMissHPBase,
 				                                                   m_pUnit.pMove.vPosition, 0.0f));
