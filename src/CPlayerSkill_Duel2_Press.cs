@@ -134,13 +134,14 @@ public class CPlayerSkill_Duel2_Press : CPlayerSkill
                 CUnit pOtherUnit = null;
                 for (int i = 0; i < m_lstTargetUnit.Count; i++)
                 {
-					// Only x comes from the target; y and z stay 0, so the missile lands at the
-					// target's x on the z = 0 line.
+					// x and z come from the target; y stays 0, so the missile lands at the
+					// target's ground position.
 					Vector3 v3Target = Vector3.zero;
 
                     pOtherUnit = m_lstTargetUnit[i];
 
 					v3Target.x = m_lstTargetUnit[i].pMove.vPosition.x;
+					v3Target.z = m_lstTargetUnit[i].pMove.vPosition.z;
 					
                     // Each target gets its own start time: target 0 now, target 2 after 0.2
                     // seconds.
