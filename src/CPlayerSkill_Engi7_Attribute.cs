@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,6 +10,7 @@ public class CPlayerSkill_Engi7_Attribute : CPlayerSkill
 {
 	private float	m_fDelayTime;	
 	private float m_fEndTime;
+	private List<CUnit>	m_listBuffed	= new List<CUnit>();
 	private bool	m_bMotion;
 	private CAnimatorController.e_State	m_eState;
 	public CPlayerSkill_Engi7_Attribute()
@@ -23,6 +25,7 @@ public class CPlayerSkill_Engi7_Attribute : CPlayerSkill
 		// it.
 		m_fDelayTime	= m_sSkillInfo.fBaseValue + m_sSkillInfo.GetIncrease(m_pUnit.sCharacterInfo.eCharacter, m_pUnit.pCharacter.GetSkillPower(CCharacter.cSkillInfo.e_Active.active, m_sSkillInfo.iIndex));
 		m_fEndTime	= Time.time + m_fDelayTime;
+		m_listBuffed.Clear();
 
 		CUnitManager	pUnitManager	= (CUnitManager)Manager(EManagerID.MI_UNIT_MANAGER);
 
@@ -57,6 +60,7 @@ public class CPlayerSkill_Engi7_Attribute : CPlayerSkill
 		// fAttackDelay is not used here; fAttackAddDamage is the attack speed bonus, and OffBuff
 		// subtracts the same value.
 		pUnit.pCharacter.AddOptionStatsBySkill(CItem.e_OptionType.attackSpeedIncrease, m_sSkillLevel.fAttackAddDamage);
+		m_listBuffed.Add(pUnit);
 	}
 
 	private void	OffBuff(CUnit pUnit)
@@ -68,8 +72,8 @@ public class CPlayerSkill_Engi7_Attribute : CPlayerSkill
 	{
 		CUnitManager	pUnitManager	= (CUnitManager)Manager(EManagerID.MI_UNIT_MANAGER);
 		
-		// Only units alive at expiry lose the bonus, so a death or revive during the buff leaves
-		// the add and remove unbalanced.
+		// Only units that received the bonus at cast and are alive at expiry lose it; a death
+		// already cleared it.
 		if(true == m_sSkillInfo.bTeamValue)
 		{
 			cTeamInfo	teamInfo	= m_pUnit.pUser.pUserInfo.GetTeam(0);
@@ -81,6 +85,9 @@ public class CPlayerSkill_Engi7_Attribute : CPlayerSkill
 					continue;
 				
 				if(true == pUnit.pUnitInfo.bDied)
+					continue;
+				
+				if(false == m_listBuffed.Contains(pUnit))
 					continue;
 				
 				OffBuff(pUnit);
