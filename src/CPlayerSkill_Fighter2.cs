@@ -62,6 +62,7 @@ public class CPlayerSkill_Fighter2 : CPlayerSkill
                 else
                 {
                     this.m_pUnit.pCharacter.AddOptionStatsBySkill(CItem.e_OptionType.stateTimeReduce, -this.m_fReduceUp);
+                    this.m_fReduceUp = 0f;
                 }
             }
         }
