@@ -128,7 +128,7 @@ public class CPlayerSkill_Freyja1_WrathOfGod : CPlayerSkill
             m_btMissileCount++;
 			
             // 발사체 연사확인
-            if( m_sSkillLevel.btMissileCount > m_btMissileCount + 1 )
+            if( m_sSkillLevel.btMissileCount > m_btMissileCount )
             {
                 // Each further shot reuses the same ray, so a burst flies along the first aimed
                 // direction even if the target moves.
