@@ -81,9 +81,21 @@ public class CPlayerSkill_Hammer6 : CPlayerSkill
             SturnProcess();
         }
 
-        // Set by SturnOff once any unit has landed.
-        if (m_bAttack2)
+        // Set by SturnOff once any unit has landed. The skill also ends when no gripped unit is
+        // left alive in the air.
+        if (m_bAttack2 || (m_bAttack && AnyUnitGripped() == false))
             OnDestroy();
+    }
+
+    private bool AnyUnitGripped()
+    {
+        for (int i = 0; i < m_lstTargetUnit.Count; i++)
+        {
+            CUnit pUnit = m_lstTargetUnit[i];
+            if (pUnit != null && pUnit.pUnitInfo != null && pUnit.pUnitInfo.bDied == false && pUnit.pVisual != null && m_dicSturnUnit.ContainsKey(pUnit.iIndex))
+                return true;
+        }
+        return false;
     }
 
     // 사이온 그립
