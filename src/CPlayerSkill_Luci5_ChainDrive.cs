@@ -246,9 +246,8 @@ public class CPlayerSkill_Luci5_ChainDrive : CPlayerSkill
                 }
             }
 
-            // Only a btLevel of exactly 0 or 1 can end the skill here. For any other level this
-            // test is never true.
-            if ( ( 0 == m_sSkillLevel.btLevel && m_bMotion4 ) || ( 1 == m_sSkillLevel.btLevel && m_bMotion5 ) )
+            // Level 0 ends after the fourth stage; any higher level ends after the fifth.
+            if ( ( 0 == m_sSkillLevel.btLevel && m_bMotion4 ) || ( 0 < m_sSkillLevel.btLevel && m_bMotion5 ) )
             {
                 // Ends only after the animator has left every state of this combo, both the
                 // current and the queued one, so the last swing plays out.
