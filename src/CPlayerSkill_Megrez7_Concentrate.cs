@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,7 @@ using UnityEngine;
 public class CPlayerSkill_Megrez7_Concentrate : CPlayerSkill
 {
 	private float m_fEndTime;
+	private List<CUnit> m_listBuffUnit = new List<CUnit>();
 
     public CPlayerSkill_Megrez7_Concentrate()
     {
@@ -51,6 +53,7 @@ public class CPlayerSkill_Megrez7_Concentrate : CPlayerSkill
 		pUIManager.AddHeadFx(pUnit, m_sSkillLevel.strEffect1, String.Empty, 1.0f, true, false, m_sSkillLevel.fAttackDelay);
 		pUIManager.AddBuffUnit(pUnit, m_sSkillInfo.iIndex, m_sSkillInfo.strIcon, Time.time + m_sSkillLevel.fAttackDelay, 0.0f, String.Empty);
 		pUnit.pCharacter.AddOptionStatsBySkill(CItem.e_OptionType.lastCriticalPercentIncrease, m_sSkillLevel.fAttackAddDamage);
+		m_listBuffUnit.Add(pUnit);
 	}
 
 	private void	OffBuff(CUnit pUnit)
@@ -59,8 +62,7 @@ public class CPlayerSkill_Megrez7_Concentrate : CPlayerSkill
 	}
 
 	/// <summary>
-	/// Only units alive now lose the bonus, so a unit that died or was revived during the buff, or
-	/// whose death state changed, is not matched one for one with the units that gained it.
+	/// Only the units that gained the bonus and are alive now lose it; a death already cleared it.
 	/// </summary>
 	public override void	OnDestroy()
 	{
@@ -77,6 +79,9 @@ public class CPlayerSkill_Megrez7_Concentrate : CPlayerSkill
 					continue;
 
 				if(true == pUnit.pUnitInfo.bDied)
+					continue;
+
+				if(false == m_listBuffUnit.Contains(pUnit))
 					continue;
 
 				OffBuff(pUnit);
