@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,6 +9,7 @@ using UnityEngine;
 public class CPlayerSkill_Mike7_DefenceIncrease : CPlayerSkill
 {
 	private float m_fEndTime;
+	private List<CUnit> m_listBuffUnit = new List<CUnit>();
 
     public CPlayerSkill_Mike7_DefenceIncrease()
     {
@@ -31,6 +33,7 @@ public class CPlayerSkill_Mike7_DefenceIncrease : CPlayerSkill
 					continue;
 
 				OnBuff(pUnit);
+				m_listBuffUnit.Add(pUnit);
 			}
 		}
 		else
@@ -59,8 +62,8 @@ public class CPlayerSkill_Mike7_DefenceIncrease : CPlayerSkill
 	}
 
 	/// <summary>
-	/// Removal walks only the units alive at expiry, so a unit whose death state changed during the
-	/// buff can keep or miss the reversal.
+	/// Removal walks only the units that received the buff in Start and are alive at expiry; a
+	/// death already cleared it.
 	/// </summary>
 	public override void	OnDestroy()
 	{
@@ -79,6 +82,9 @@ public class CPlayerSkill_Mike7_DefenceIncrease : CPlayerSkill
 				if(true == pUnit.pUnitInfo.bDied)
 					continue;
 
+				if(false == m_listBuffUnit.Contains(pUnit))
+					continue;
+
 				OffBuff(pUnit);
 			}
 		}
@@ -86,6 +92,7 @@ public class CPlayerSkill_Mike7_DefenceIncrease : CPlayerSkill
 		{
 			OffBuff(m_pUnit);
 		}
+		m_listBuffUnit.Clear();
 		CommonOnDestroy();
 	}
 
