@@ -55,7 +55,7 @@ public class CPlayerSkill_Luci7_Attribute : CPlayerSkill
 		
 		CVisual pVisual = pVisualManager.AddNotUseVisual(m_sSkillLevel.strEffect1, false, pUnit.pMove.vPosition, new Quaternion());
 
-		short sVisualIndex = pVisual.sVisualIndex;
+		short sVisualIndex = null != pVisual ? pVisual.sVisualIndex : (short)0;
 
 		if ( null != pVisual )
 		{

@@ -76,7 +76,7 @@ public class CPlayerSkill_Sparta3_Drive : CPlayerSkill
 		}
 
 		CVisual pVisual = pVisualManager.AddNotUseVisual(m_sSkillLevel.strEffect1, false, pUnit.pMove.vPosition, new Quaternion(), false);
-		short sVisualIndex = pVisual.sVisualIndex;
+		short sVisualIndex = pVisual != null ? pVisual.sVisualIndex : (short)0;
 		if (pVisual != null)
 		{
 			pVisualManager.Attach( pUnit.pVisual.sVisualIndex, sVisualIndex, pUnit.pVisual.pGameObject.name );

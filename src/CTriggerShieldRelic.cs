@@ -26,9 +26,7 @@ public class CTriggerShieldRelic : CTrigger
 		CVisualManager pVisualManager = (CVisualManager)Manager(CManager.EManagerID.MI_START_INIT);
 		CVisual pVisual = pVisualManager.AddNotUseVisual("Prefabs/FX/FX_UnbeatAbleOn2", false, pUnit.pMove.vPosition, new Quaternion(), false);
 
-		// The visual index is read before the null check, so a null result from AddNotUseVisual
-		// throws here.
-		short iVisualIndex = pVisual.sVisualIndex;
+		short iVisualIndex = pVisual != null ? pVisual.sVisualIndex : (short)0;
 		if (pVisual != null)
 		{
 			pVisualManager.Attach(pUnit.pVisual.sVisualIndex, iVisualIndex, pUnit.pVisual.pGameObject.name);
