@@ -31,11 +31,11 @@ public class CReuseCellUIComebackGrowupElement : UIReuseScrollViewCell {
 		cShopTab TimeEvtST = null;
 		System.Collections.Generic.List<cShopTab> listevt = null;
 		// The quest progress is read from shop tab 5; listevt stays null when that tab is absent,
-		// and the loop below dereferences it.
+		// and the loop below is then skipped.
 		if (UserInfo.pShopSaveInfo.dicShopTab.ContainsKey(5) == true)
 			listevt = UserInfo.pShopSaveInfo.dicShopTab[5];
 
-		for (int i = 0; i < listevt.Count; ++i)
+		for (int i = 0; listevt != null && i < listevt.Count; ++i)
 		{
 			TimeEvtST = listevt[i]; if (TimeEvtST == null)
 				continue;
@@ -55,87 +55,87 @@ public class CReuseCellUIComebackGrowupElement : UIReuseScrollViewCell {
 		{
 		case 1 :
 			comeback_growup_Quest_name = cLang.GetText(32202037).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 2 :
 			comeback_growup_Quest_name = cLang.GetText(32202038).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 3 :
 			comeback_growup_Quest_name = cLang.GetText(32202039);
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 4 :
 			comeback_growup_Quest_name = cLang.GetText(32202040);
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 5 :
 			comeback_growup_Quest_name = cLang.GetText(32202041).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 6 :
 			comeback_growup_Quest_name = cLang.GetText(32202042).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 7 :
 			comeback_growup_Quest_name = cLang.GetText(32202043);
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 8 :
 			comeback_growup_Quest_name = cLang.GetText(32202044).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 9 :
 			comeback_growup_Quest_name = cLang.GetText(32202045).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 10 :
 			comeback_growup_Quest_name = cLang.GetText(32202046).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 11 :
 			comeback_growup_Quest_name = cLang.GetText(32202047);
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 12 :
 			comeback_growup_Quest_name = cLang.GetText(32202048).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 13 :
 			comeback_growup_Quest_name = cLang.GetText(32202049).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 14 :
 			comeback_growup_Quest_name = cLang.GetText(32202050).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 15 :
 			comeback_growup_Quest_name = cLang.GetText(32202051).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 16 :
 			comeback_growup_Quest_name = cLang.GetText(32202052).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 17 :
 			comeback_growup_Quest_name = cLang.GetText(32202053).Replace("[value]", num.ToString());
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 		}
 
@@ -143,7 +143,7 @@ public class CReuseCellUIComebackGrowupElement : UIReuseScrollViewCell {
 		if (cInfo.btType == 1)
 		{
 			comeback_growup_Quest_name = cLang.GetText(32202054);
-			comeback_growup_Quest_num_01 = TimeEvtTab.iPrice;
+			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 		}
 
 		// Progress is capped at the target, e.g. 12 of 10 shows "10 / 10" and a full bar.
