@@ -113,8 +113,8 @@ public class CReuseCellUIGuildSkillReserveElement : UIReuseScrollViewCell
         pCUI.EditButtonLinkScript(pCUI.SbString("btt_guild_skill_reserve_edit", GetIndex()), CSingletonMono<CChildGuildSkillReserveUI>.Instance, UIButtonMessage.Trigger.OnClick);
         pCUI.EditButtonLinkFunction(pCUI.SbString("btt_guild_skill_reserve_edit", GetIndex()), "EH_btn_Reserve_Edit", UIButtonMessage.Trigger.OnClick);
         pCUI.SetUIData(pCUI.SbString("btt_guild_skill_reserve_edit", GetIndex()), pPair, UIButtonMessage.Trigger.OnClick);
-        // Edit is only clickable in remove mode, while the remove button is shown only then too.
-        pCUI.SetUIButtonEnabled(pCUI.SbString("btt_guild_skill_reserve_edit", GetIndex()), bMode);
+        // Edit is only clickable outside remove mode, while the remove button is shown only in remove mode.
+        pCUI.SetUIButtonEnabled(pCUI.SbString("btt_guild_skill_reserve_edit", GetIndex()), !bMode);
 
         pCUI.EditButtonLinkScript(pCUI.SbString("btt_guild_skill_reserve_remove", GetIndex()), CSingletonMono<CChildGuildSkillReserveUI>.Instance, UIButtonMessage.Trigger.OnClick);
         pCUI.EditButtonLinkFunction(pCUI.SbString("btt_guild_skill_reserve_remove", GetIndex()), "EH_btn_Reserve_Remove", UIButtonMessage.Trigger.OnClick);
