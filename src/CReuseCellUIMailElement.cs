@@ -42,6 +42,8 @@ public class CReuseCellUIMailElement : UIReuseScrollViewCell
 		
 		int nCodeName = 0;
 		
+		uiClass.ActiveUI(uiClass.SbString("reward_etc_equip_parts_set", GetIndex()), false);
+		
 		// Item type 0 means an item reward; any other value is a cash reward looked up in the shop
 		// table.
 		if(mailInfo.btItemType == 0)
