@@ -32,10 +32,10 @@ public class CReuseCellUIQuestElement : UIReuseScrollViewCell
         else
             pUI.EditUILabelText(pUI.SbString("Quest_name", GetIndex()), stQueest.iCodeName);
 
-        // This block writes Quest_explain except in the "[condition]" case, where it writes
-        // Quest_name again with the same text and Quest_explain is left unchanged.
+        // This block writes Quest_explain; in the "[condition]" case the target count is filled
+        // into the description text.
         if (pCLC.GetText(stQueest.iCodeName).Contains("[condition]"))
-            pUI.EditUILabelText(pUI.SbString("Quest_name", GetIndex()), pCLC.GetText(stQueest.iCodeName).Replace("[condition]", stQueest.iConditionCount.ToString()));
+            pUI.EditUILabelText(pUI.SbString("Quest_explain", GetIndex()), pCLC.GetText(stQueest.iCodeExplain1).Replace("[condition]", stQueest.iConditionCount.ToString()));
         else if (pCLC.GetText(stQueest.iCodeName).Contains("[value1]") && pCLC.GetText(stQueest.iCodeExplain1).Contains("[value2]"))
         {
             CCharacterControl pCTC = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL) as CCharacterControl;
