@@ -64,9 +64,8 @@ public class CReuserCellUINewbieGrowupElement : UIReuseScrollViewCell
         cShopTab stShopTab = null;
         cShopTab shoptab = null;
 
-        // If tab 6 is absent listtabValue stays null and this loop throws, so tab 6 must exist
-        // before any row is drawn.
-        for (int i = 0; i < listtabValue.Count; ++i)
+        // If tab 6 is absent listtabValue stays null and no record is matched.
+        for (int i = 0; listtabValue != null && i < listtabValue.Count; ++i)
         {
             shoptab = listtabValue[i];
 
@@ -93,89 +92,88 @@ public class CReuserCellUINewbieGrowupElement : UIReuseScrollViewCell
         {
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.DOUGEON_CLEAR:
                 strQuset = pLanguageControl.GetText(32202037).Replace("[value]", iDATA.ToString());
-                // stShopTab is dereferenced here without a null check, so each known quest needs a
-                // matching slot record.
-                iReward = stShopTab.iPrice;
+                // A quest with no matching slot record shows progress 0.
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.ARENA_COUNT:
                 strQuset = pLanguageControl.GetText(32202038).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.PC_CREATE:
                 strQuset = pLanguageControl.GetText(32202039);
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.PC_EQUIP:
                 strQuset = pLanguageControl.GetText(32202040);
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.PC_GET:
                 strQuset = pLanguageControl.GetText(32202041).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.LEVELUP:
                 strQuset = pLanguageControl.GetText(32202042).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.MARKET:
                 strQuset = pLanguageControl.GetText(32202043);
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.TOWER_CLEAR:
                 strQuset = pLanguageControl.GetText(32202044).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.TOWER_PLUS:
                 strQuset = pLanguageControl.GetText(32202045).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.TRAINING_CHECK:
                 strQuset = pLanguageControl.GetText(32202046).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.TRAINING_IN:
                 strQuset = pLanguageControl.GetText(32202047);
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.TRAINING_OUT:
                 strQuset = pLanguageControl.GetText(32202048).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.MAILBOX_CHECK:
                 strQuset = pLanguageControl.GetText(32202049).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.RECOVERY_CHECK:
                 strQuset = pLanguageControl.GetText(32202050).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.RECOVERY_STONE:
                 strQuset = pLanguageControl.GetText(32202051).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.RECOVERY_TRAINING:
                 strQuset = pLanguageControl.GetText(32202052).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             case (int) cNewbieGrowupEvent.E_TYPE_EVENT.GUILD:
                 strQuset = pLanguageControl.GetText(32202053).Replace("[value]", iDATA.ToString());
-                iReward = stShopTab.iPrice;
+                iReward = stShopTab != null ? stShopTab.iPrice : 0;
             break;
 
             default:
@@ -186,7 +184,7 @@ public class CReuserCellUINewbieGrowupElement : UIReuseScrollViewCell
         if (stData.btType == (int) cNewbieGrowupEvent.E_TYPE.GROWTH)
         {
             strQuset = pLanguageControl.GetText(32202054);
-            iReward = stShopTab.iPrice;
+            iReward = stShopTab != null ? stShopTab.iPrice : 0;
         }
 
         // Progress is capped at the target so the counter never reads beyond it, e.g. 7 of 5 shows
