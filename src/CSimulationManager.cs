@@ -1293,6 +1293,7 @@ public class CSimulationManager : CManager
 		CUser a_pUser = CSingleton<CClient>.Instance.pUser;
 		cTeamInfo a_pTeamInfo = a_pUser.pUserInfo.GetTeam( 0 );
 		Vector3 v3RunawayPosition = Vector3.zero;
+		m_dicResultTeam.Clear();
 		foreach( byte btKey in a_pTeamInfo.dicTeamCharacter.Keys )
 		{
 			CUnit pUnit = pUnitManager.GetUnit( a_pTeamInfo.GetUnitIndex( btKey ) );
@@ -1308,8 +1309,8 @@ public class CSimulationManager : CManager
 				continue;
 			}
 			
-			// The result team is keyed by arrival order. The dictionary is never cleared here, so
-			// a second call in the same session adds keys that already exist.
+			// The result team is keyed by arrival order. The dictionary is cleared at the start of
+			// each call, so keys start again from 0.
 			m_dicResultTeam.Add( (byte)m_dicResultTeam.Count , pUnit.iIndex);
 		}
 		
