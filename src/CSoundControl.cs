@@ -773,9 +773,9 @@ public class CSoundControl : CControl
 
     public void StopBcast()
     {
-		// Stop does not add or remove dictionary entries for keys that are already present, so
-		// this loop can iterate m_dicSound directly.
-		foreach (string strKey in m_dicSound.Keys)
+		// Stop can remove and re-add the entry of a destroyed source, so this loop iterates a
+		// copy of the keys.
+		foreach (string strKey in new List<string>(m_dicSound.Keys))
         {
             if (strKey.Contains("bcast") == true || strKey.Contains("bcomm") == true)
             {
@@ -786,7 +786,7 @@ public class CSoundControl : CControl
 
     public bool IsBcastPlaying()
     {
-        foreach (string strKey in m_dicSound.Keys)
+        foreach (string strKey in new List<string>(m_dicSound.Keys))
         {
             if (strKey.Contains("bcast") == true || strKey.Contains("bcomm") == true)
             {
@@ -1135,7 +1135,7 @@ public class CSoundControl : CControl
         string strBGM = string.Empty;
         string [] strListString = null;
         // The value 1 and any value not listed fall back to the mago list. Each of the other cases
-        // keeps its own cursor field, but only the local copy is advanced here.
+        // keeps its own cursor field, and the advanced value is written back to it.
         switch (CSingleton<CGlobalUI>.Instance.iOpeningBGM)
         {
             case 2:
@@ -1155,8 +1155,7 @@ public class CSoundControl : CControl
                 strListString = CDefine.strListOpeningBGM_mago;
                 break;
         }
-        // strBGM is a local copy, so the stored opening cursor never moves. After one track ends,
-        // the same next track is chosen again on every later cycle.
+        // strBGM is a local copy, so the advanced value is stored back into the opening cursor.
         if (IsPlaying(strBGM) == false)
         {
             
@@ -1173,6 +1172,13 @@ public class CSoundControl : CControl
                         strBGM = strListString[i + 1];
                     }
                     PlayBGM(strBGM);
+                    switch (CSingleton<CGlobalUI>.Instance.iOpeningBGM)
+                    {
+                        case 2: m_strOpeningBGM_cave = strBGM; break;
+                        case 3: m_strOpeningBGM_final_battle = strBGM; break;
+                        case 4: m_strOpeningBGM_pursuit = strBGM; break;
+                        default: m_strOpeningBGM_mago = strBGM; break;
+                    }
                     break;
                 }
             }
@@ -1297,6 +1303,9 @@ public class CSoundControl : CControl
     {
         foreach(AudioSource pAudioSource in m_dicSound.Values)
 	    {
+		    if (pAudioSource == null)
+		        continue;
+
 		    // Case-sensitive: sources named with a lower-case "bgm" are not stopped here.
 		    if(pAudioSource.name.Contains("BGM") == true || pAudioSource.name.Contains("ENV") == true || pAudioSource.name.Contains("fan") == true)
                 pAudioSource.Stop();
