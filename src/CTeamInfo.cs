@@ -248,8 +248,8 @@ public class cTeamInfo
 		CalcUISlot();
 	}
 	/// <summary>
-	/// The new entry is added under its default btSlot of 0 before btSlot is set to the team count.
-	/// CalcUISlot then re-keys every entry by its own btSlot.
+	/// The entry takes the team count (itself included) as btSlot, or the next free slot above it,
+	/// and is keyed by that slot. CalcUISlot then re-keys every entry by its own btSlot.
 	/// </summary>
 	public void AddTeamCharacter(int iCharacterIndex, int iUnitIndex, int iSkinIndex)
 	{
@@ -257,10 +257,19 @@ public class cTeamInfo
 		if (pTeamCha == null)
 		{
 			pTeamCha	= new cTeamCharacter();
-			dicTeamCharacter.Add(pTeamCha.btSlot, pTeamCha);
 		}
+		else
+		{
+			dicTeamCharacter.Remove(pTeamCha.btSlot);
+		}
+		byte btNewSlot = (byte)(dicTeamCharacter.Count + 1);
+		while (dicTeamCharacter.ContainsKey(btNewSlot) == true)
+		{
+			btNewSlot++;
+		}
+		dicTeamCharacter.Add(btNewSlot, pTeamCha);
 		pTeamCha.iCharacterIndex	= iCharacterIndex;
-		pTeamCha.btSlot				= (byte)dicTeamCharacter.Count;
+		pTeamCha.btSlot				= btNewSlot;
 		pTeamCha.iUnitIndex			= iUnitIndex;
 		pTeamCha.iSkinIndex     	= iSkinIndex;
 		CalcUISlot();
