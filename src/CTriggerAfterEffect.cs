@@ -97,7 +97,7 @@ public class CTriggerAfterEffect : CTrigger
             for (int i = 0; i < m_iShadowCount; ++i)
             {
                 // 일정시간이 지나면 사용시간 초기화
-                if (m_lstUseTime[i] != 0 && m_lstUseTime[i] + m_fDelay < Time.time)
+                if (m_lstUseTime[i] != 0 && m_lstUseTime[i] + m_fEraseTime < Time.time)
                 {
                     m_lstUseTime[i] = 0;
                     m_lstNameHash[i] = 0;
