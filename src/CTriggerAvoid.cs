@@ -25,11 +25,11 @@ public class CTriggerAvoid : CTrigger
 		CVisualManager pVisualManager = (CVisualManager)Manager(CManager.EManagerID.MI_START_INIT);
 		CVisual pVisual = pVisualManager.AddNotUseVisual("Prefabs/FX/FX_multi_shoot", false, pUnit.pMove.vPosition, new Quaternion(), false);
 
-		// The visual index is read before the null check, so a null result from AddNotUseVisual
-		// throws here.
-		short iVisualIndex = pVisual.sVisualIndex;
+		// The visual index is read only when AddNotUseVisual returns a visual.
+		short iVisualIndex = 0;
 		if (pVisual != null)
 		{
+			iVisualIndex = pVisual.sVisualIndex;
 			pVisualManager.Attach(pUnit.pVisual.sVisualIndex, pVisual.sVisualIndex, pUnit.pVisual.pGameObject.name);
 		}
 		CTriggerManager pTriggerManager = (CTriggerManager)Manager(CManager.EManagerID.MI_TRIGGER_MANAGER);
@@ -38,7 +38,8 @@ public class CTriggerAvoid : CTrigger
 		v3Position.y++;
 		CLanguageControl pLanguageControl = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL) as CLanguageControl;
 		pTriggerManager.CreateTrigger(new CTriggerAdd3DText(Time.time, 0f, "Prefabs/UI/UISprite_txt_set", v3Position, pLanguageControl.GetText(30100006), Color.magenta));
-		pTriggerManager.CreateTrigger(new CTriggerSetUseVisual(Time.time + m_fDurationTime, 0f, iVisualIndex, false));
+		if (pVisual != null)
+			pTriggerManager.CreateTrigger(new CTriggerSetUseVisual(Time.time + m_fDurationTime, 0f, iVisualIndex, false));
 	}
 	public override void OnDestroy() { }
 	public override void Update() { }

@@ -29,11 +29,11 @@ public class CTriggerBuffStatus : CTrigger
 		CVisualManager pVisualManager = (CVisualManager)Manager(CManager.EManagerID.MI_START_INIT);
 		CVisual pVisual = pVisualManager.AddNotUseVisual("Prefabs/FX/FX_buff_sample", false, pUnit.pMove.vPosition, new Quaternion(), false);
 
-		// The visual index is read before the null check, so a null result from AddNotUseVisual
-		// throws here.
-		short iVisualIndex = pVisual.sVisualIndex;
+		// The visual index is read only when AddNotUseVisual returns a visual.
+		short iVisualIndex = 0;
 		if (pVisual != null)
 		{
+			iVisualIndex = pVisual.sVisualIndex;
 			pVisualManager.Attach(pUnit.pVisual.sVisualIndex, pVisual.sVisualIndex, pUnit.pVisual.pGameObject.name);
 		}
 
@@ -63,13 +63,15 @@ public class CTriggerBuffStatus : CTrigger
 		// shown and removed.
 		if (m_eType == CItem.e_BuffType.AttackUp || m_eType ==  CItem.e_BuffType.DeffenceUp)
 		{
-			pVisualManager.SetParticleColor(iVisualIndex, cType);
+			if (pVisual != null)
+				pVisualManager.SetParticleColor(iVisualIndex, cType);
 			CUIManager pUIManager = (CUIManager)Manager(CManager.EManagerID.MI_UI_MANAGER);
 			pUIManager.AddItem2DUI("Prefabs/UI/txt_item_object", pUnit, m_iItemIndex, strType);
 		}
 
 		CTriggerManager pTriggerManager = (CTriggerManager)Manager(CManager.EManagerID.MI_TRIGGER_MANAGER);
-		pTriggerManager.CreateTrigger(new CTriggerSetUseVisual(Time.time + m_fDurationTime, 0f, iVisualIndex, false));
+		if (pVisual != null)
+			pTriggerManager.CreateTrigger(new CTriggerSetUseVisual(Time.time + m_fDurationTime, 0f, iVisualIndex, false));
 	}
 	public override void OnDestroy() 
 	{
