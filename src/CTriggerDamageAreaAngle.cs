@@ -28,8 +28,7 @@ public class CTriggerDamageAreaAngle : CTrigger
     int m_iDamageUnitCount;
 
     /// <summary>
-    /// m_lstUnit is never cleared, so targets from earlier ticks stay in the list and are hit again
-    /// on later ticks.
+    /// m_lstUnit is cleared at the start of each tick, so only targets found in that tick are hit.
     /// </summary>
     List<CUnit> m_lstUnit = new List<CUnit>();
     /// <summary>
@@ -116,6 +115,7 @@ public class CTriggerDamageAreaAngle : CTrigger
             }
         }
 
+        m_lstUnit.Clear();
         CUnit pTarget = null;
         float fDistance = 0f;
         for (int i = 0; i < pUnitMgr.lstUnit.Count; ++i)
