@@ -104,6 +104,7 @@ public class CTriggerMove : CTrigger
                 // instead of competing.
                 if (pUnit.pUnitInfo.bNet)
                 {
+                    m_bNet = false;
                     CTriggerManager pTriggerManager = (CTriggerManager)Manager(CManager.EManagerID.MI_TRIGGER_MANAGER);
                     pTriggerManager.RemoveTriggerIndex(iTriggerIndex);
                 }
