@@ -179,7 +179,7 @@ public partial class CUI : MonoBehaviour
 
         if (false == isMax)
         {
-            if (null != pCCharacter)
+            if (null != pCCharacter && null != pItemUpgrade)
             {
                 if (CGlobalUI.e_EquipUpgradeTab.upgrade == CSingleton<CGlobalUI>.Instance.eEquipUpgradeTab)
                 {
@@ -187,8 +187,8 @@ public partial class CUI : MonoBehaviour
                     // character's stat recalculation yields next-level values, then lowered again
                     // below. Any early return or exception between here and the matching
                     // AddUpgrade(-1)/AddSmelt(-1) leaves the record one level too high.
-                    // pItemUpgrade is dereferenced without a null check here, while the
-                    // current-state block allows it to be null.
+                    // pItemUpgrade is known to exist here, since this branch is taken only when
+                    // the record is present.
                     pItemUpgrade.AddUpgrade(1);
                 }
                 else
@@ -249,7 +249,7 @@ public partial class CUI : MonoBehaviour
             }
             else
             {
-                // With no character object the record cannot be used for the preview, so both
+                // With no character object or no upgrade record, the record cannot be used for the preview, so both
                 // local counters are bumped and the stats are computed directly. Both move
                 // together, but only the one matching the active tab affects the labels.
                 ++sLevel;
