@@ -419,8 +419,7 @@ public partial class CUI : MonoBehaviour
             m_dicUIDragObject.Remove(strUIName);
 
         // Children are registered under their own names, so each one is removed from every
-        // dictionary as well. The cached pointer is compared so that the entry currently held is
-        // kept.
+        // dictionary as well. The root is skipped for m_dicUI because its entry was removed above.
         Component[] pComponents = m_pComponent.GetComponentsInChildren<Component>(true);
 
         for (int i = 0; i < pComponents.Length; i++)
@@ -435,25 +434,25 @@ public partial class CUI : MonoBehaviour
                 m_dicOriginalUIInfo.Remove(pComponents[i].name);
             }
 
-            if (m_pAudioSource != pComponents[i] && m_dicAudioSource.ContainsKey(pComponents[i].name))
+            if (m_dicAudioSource.ContainsKey(pComponents[i].name))
                 m_dicAudioSource.Remove(pComponents[i].name);
 
-            if (m_pUIButton != pComponents[i] && m_dicUIButton.ContainsKey(pComponents[i].name))
+            if (m_dicUIButton.ContainsKey(pComponents[i].name))
                 m_dicUIButton.Remove(pComponents[i].name);
 
-            if (m_pUIJoystick != pComponents[i] && m_dicUIJoystick.ContainsKey(pComponents[i].name))
+            if (m_dicUIJoystick.ContainsKey(pComponents[i].name))
                 m_dicUIJoystick.Remove(pComponents[i].name);
 
-            if (m_pUIScrollView != pComponents[i] && m_dicUIScrollView.ContainsKey(pComponents[i].name))
+            if (m_dicUIScrollView.ContainsKey(pComponents[i].name))
                 m_dicUIScrollView.Remove(pComponents[i].name);
 
-            if (m_pUIReuseScrollView != pComponents[i] && m_dicUIReuseScrollView.ContainsKey(pComponents[i].name))
+            if (m_dicUIReuseScrollView.ContainsKey(pComponents[i].name))
                 m_dicUIReuseScrollView.Remove(pComponents[i].name);
 
-            if (m_pUIButtonMessage != pComponents[i] && m_dicUIButtonMessage.ContainsKey(pComponents[i].name))
+            if (m_dicUIButtonMessage.ContainsKey(pComponents[i].name))
                 m_dicUIButtonMessage.Remove(pComponents[i].name);
 
-            if (m_pUIDragObject != pComponents[i] && m_dicUIDragObject.ContainsKey(pComponents[i].name))
+            if (m_dicUIDragObject.ContainsKey(pComponents[i].name))
                 m_dicUIDragObject.Remove(pComponents[i].name);
         }
 		
