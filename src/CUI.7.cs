@@ -180,8 +180,7 @@ public partial class CUI : MonoBehaviour
         }
         else
         {
-            // New entries record their stack position at creation; RemovePopupUI(string) later
-            // starts re-layering from this index.
+            // New entries record their stack position at creation.
             cTemp = new cPopupUI(strUI, eChildID, m_lstPopupUI.Count);
 
             // SetActive를 해도 현재 위치를 갖고 있기때문에 z값을 변경해서 위치시킨다.
@@ -475,13 +474,14 @@ public partial class CUI : MonoBehaviour
                 }
                 ActiveUI(cRemovePopupUI.strName, false);
                 RemoveDynamicUI(cRemovePopupUI.strName, true);
+                int iRemoveIndex = m_lstPopupUI.IndexOf(cRemovePopupUI);
                 m_lstPopupUI.Remove(cRemovePopupUI);
                 m_fRemovePopupUITime = Time.unscaledTime;
 
-                // Re-layering starts at the removed entry's creation index, not its current index,
-                // so popups that shifted down get offsets recomputed from their original depths.
+                // Re-layering starts at the removed entry's current index, so popups that shifted
+                // down get offsets recomputed from their original depths.
                 // Example: removing the entry at index 1 re-bases index 1 as (1+1)*10 = 20.
-                for (int i = cRemovePopupUI.iCount; i < m_lstPopupUI.Count; ++i)
+                for (int i = iRemoveIndex; i < m_lstPopupUI.Count; ++i)
                 {
                     cPopupUI cTemp = m_lstPopupUI[i];
                     Component cComponent = GetUI(cTemp.strName);
