@@ -918,8 +918,8 @@ public class CUIManager : CManager
             }
         }
 
-        // pUnit must not be null here, because the check dereferences it first.
-        if (pUnit.pVisual.dicBipSocket != null && pUnit.pVisual != null && pUnit.pVisual.dicBipSocket.ContainsKey("Bip01"))
+        // pUnit may be null here, so it is checked before any dereference.
+        if (pUnit != null && pUnit.pVisual != null && pUnit.pVisual.dicBipSocket != null && pUnit.pVisual.dicBipSocket.ContainsKey("Bip01"))
         {
             pDamageUI.v3Position = pUnit.pVisual.dicBipSocket["Bip01"].position;
             pDamageUI.v3Position.y += 1.5f;
@@ -1034,7 +1034,7 @@ public class CUIManager : CManager
                 }
             }
 
-            if (pUnit.pVisual.dicBipSocket != null && pUnit.pVisual != null && pUnit.pVisual.dicBipSocket.ContainsKey("Bip01"))
+            if (pUnit != null && pUnit.pVisual != null && pUnit.pVisual.dicBipSocket != null && pUnit.pVisual.dicBipSocket.ContainsKey("Bip01"))
             {
                 pDamageUI.v3Position = pUnit.pVisual.dicBipSocket["Bip01"].position;
 
@@ -1714,7 +1714,7 @@ public class CUIManager : CManager
                 {
                     if (pDamage.pUnit != null && pDamage.pUnit.pUnitInfo != null)
                     {
-                        if (pDamage.pUnit.pVisual.dicBipSocket != null && pDamage.pUnit.pVisual != null)
+                        if (pDamage.pUnit.pVisual != null && pDamage.pUnit.pVisual.dicBipSocket != null)
                         {
                             if (pDamage.pUnit.pVisual.dicBipSocket.ContainsKey("Bip01"))
                             {
