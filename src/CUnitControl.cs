@@ -565,7 +565,7 @@ public class CUnitControl : CControl {
             return iTotalLevelDiff + (fTarget - fSource);
         }
         else {
-            return iTotalLevelDiff - 1 + (1f - fTarget + fSource);
+            return iTotalLevelDiff - 1 + (1f - fSource + fTarget);
         }
     }
     #endregion
