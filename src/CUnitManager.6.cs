@@ -211,7 +211,7 @@ public partial class CUnitManager : CManager
 					else
 					{
 						CVisual pVisual = pVisualManager.AddNotUseVisual(pPlayerSkill.sSkillLevel.strEffect3, false, pOther.pMove.vPosition, new Quaternion(), false);
-						short sIndex = pVisual.sVisualIndex;
+						short sIndex = (pVisual != null) ? pVisual.sVisualIndex : (short)0;
 						if(pVisual != null)
 						{
 							// 피격자 비주얼을 부모로 설정
@@ -308,7 +308,7 @@ public partial class CUnitManager : CManager
 							{
 								// 일정 시간 지나면 지워주는 트리거 사용
 								CVisual pVisual = pVisualManager.AddNotUseVisual(sSkillLevel.strEffect1, false, pOther.pMove.vPosition, new Quaternion(), false);
-								short sIndex = pVisual.sVisualIndex;
+								short sIndex = (pVisual != null) ? pVisual.sVisualIndex : (short)0;
 								if(pVisual != null)
 								{
 									// 피격자 비주얼을 부모로 설정
