@@ -689,7 +689,7 @@ public partial class CUserInfo
 	public void CheckDiceBug()
 	{
 		//2020.01.18 version 1.23.0
-		DateTime dtCheck = new DateTime(2019, 1, 18);
+		DateTime dtCheck = new DateTime(2020, 1, 18);
 		Dictionary<int, BigInteger> dicMailAddItem = null;
 		for (int i = 0; i < m_lstMail.Count; ++i)
 		{
