@@ -301,13 +301,13 @@ public partial class CUserInfo
                                 ++cTemp.iItemIndex;
                                 if(cTemp.iItemIndex < cItem.iMaxCount)
                                 {
+                                    int iResult = cTemp.iItemCount - cItem.iItemCount;
                                     cTemp.iItemCount = 0;
 
                                     // A count that overshoots the step cost is fed back through
                                     // this method, so one large report can advance several steps;
                                     // the recursive call rereads the list and redraws, so this
                                     // call returns at once.
-                                    int iResult = iCount - cItem.iMaxCount;
                                     if (iResult > 0)
                                     {
                                         SetDiceEventResult(strType, iResult);
