@@ -360,7 +360,7 @@ public class CVisualManager : CManager
 	/// </summary>
 	public bool DestroyVisual(short sVisualIndex)
 	{
-		if (!this.SetVisual(sVisualIndex))
+		if (!this.SetVisual(sVisualIndex) && this.m_pVisual == null)
 		{
 			return false;
 		}
