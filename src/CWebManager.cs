@@ -317,11 +317,11 @@ public class CWebManager : MonoBehaviour
             }
             if (www.responseHeaders.ContainsKey("PDO-ERRORCODE"))
             {
-                // A server error code other than "00000" resends immediately. This path bypasses
-                // FailProcess, so it is never counted or capped.
+                // A server error code other than "00000" goes to failure handling after the same
+                // 2 second wait as a transport error, so it is counted like any other failure.
                 if (www.responseHeaders["PDO-ERRORCODE"] != "00000")
                 {
-                    StartCoroutine(Send(url, data, callback, bDecode, iProcessNum));
+                    StartCoroutine(FailProcess(2.0f, url, data, callback, bDecode, iProcessNum));
                     yield break;
                 }
             }
