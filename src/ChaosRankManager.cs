@@ -785,6 +785,7 @@ public class ChaosRankManager : MonoBehaviour
 			if (dicPvpRank[iTKey].bDataLoad == false)
 			{
 				lstUserSeq.Add(dicPvpRank[iTKey].lUserSeq);
+				dicPvpRank[iTKey].bDataLoad = true;
 				iUserCount++;
 			}
 			if (iUserCount == 10)
@@ -854,9 +855,9 @@ public class ChaosRankManager : MonoBehaviour
 							dicPvpRank[iRankTeam].AddCharacter(7, int.Parse(njson[a][idx]["btSlot8"]));
 							dicPvpRank[iRankTeam].AddCharacter(8, int.Parse(njson[a][idx]["btSlot9"]));
 							dicPvpRank[iRankTeam].AddCharacter(9, int.Parse(njson[a][idx]["btSlot10"]));
-							// The load flag is set once a TEAM or GRADE row is applied; a ranker
-							// with neither row stays unloaded and is requested again in the next
-							// round.
+							// The load flag is set once a TEAM or GRADE row is applied, and also
+							// when the ranker is requested, so a ranker with neither row is not
+							// requested again.
 							dicPvpRank[iRankTeam].bDataLoad = true;
 						}
 						break;
@@ -950,7 +951,7 @@ public class ChaosRankManager : MonoBehaviour
 						pPvpUser.iRank = int.Parse(njson[a][idx]["iRank"]);
 						pPvpUser.iTotalUser = int.Parse(njson[a][idx]["iTotalUser"]);
 						
-						m_dicPvpRankUser[m_ePvpRankWeek][e_ArenaRank.none] = pPvpUser;
+						m_dicPvpRankUser[COptionControl.e_PvpRankWeek.this_week][e_ArenaRank.none] = pPvpUser;
 						break;
 				}
 			}
