@@ -30,6 +30,9 @@ internal class CEtc {
 
 	public static object ByteToStructure(byte[] data, Type type)
 	{
+		if (Marshal.SizeOf(type) != data.Length)
+			return null;
+
 		IntPtr buff = Marshal.AllocHGlobal(data.Length);
 		Marshal.Copy(data, 0, buff, data.Length);
 		object obj = Marshal.PtrToStructure(buff, type);
