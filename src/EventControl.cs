@@ -664,7 +664,7 @@ public class CEventControl : CControl
 
         // Bubbles without a unit use the suffix "0", so they share a single UI name and are found
         // again by prefab name.
-        string strName = "0";
+        string strName = (null != pUnit) ? pUnit.iIndex.ToString() : "0";
         string name = Path.GetFileName(sCommentInfo.strPrefab) + "(Clone)" + strName;
 
 
