@@ -241,21 +241,22 @@ public class JoypadManager : MonoBehaviour {
 		// Outside the main scene, a request that arrives while an earlier delay is still pending
 		// is dropped. In the main scene, every request runs, so several coroutines may overlap.
 		if(m_CUI.strThisScene != CDefine.strSceneMain) {
-			if((m_fInputJoyPadUpdate != 0f) && (Time.time < m_fInputJoyPadUpdate)) {
+			if((m_fInputJoyPadUpdate != 0f) && (Time.realtimeSinceStartup < m_fInputJoyPadUpdate)) {
 				yield break;
 			}
 		}
-		m_fInputJoyPadUpdate = Time.time + fDelay;
-		// WaitForSeconds uses scaled time. With Time.timeScale at 0 it does not finish, which
+		m_fInputJoyPadUpdate = Time.realtimeSinceStartup + fDelay;
+		// The wait uses unscaled time, so it still finishes with Time.timeScale at 0, which
 		// matters because this method sets timeScale to 0 further down.
-		yield return new WaitForSeconds(fDelay);
+		while(Time.realtimeSinceStartup < m_fInputJoyPadUpdate) {
+			yield return null;
+		}
 
 		InputJoyPadUpdateDone(strUI);
 
 		if(m_CUI.strThisScene == CDefine.strSceneGamePlay) {
 			if(eTryType == e_TryType.add) {
-				// These popups pause the game only after the pointer has been placed. The order
-				// matters: pausing first would stall the wait above.
+				// These popups pause the game only after the pointer has been placed.
 				if((strUI.Contains("popup_ScreenShot") == true) || (strUI.Contains("popup_stop_Panel") == true) ||
 					(strUI.Contains("popup_giveup_Panel") == true)) {
 					Time.timeScale = 0f;
@@ -758,7 +759,7 @@ public class JoypadManager : MonoBehaviour {
 					} else if(pResult.name == "Btt_community_menu") {
 						strNextItem = "Btt_shop_gold";
 					} else if(pResult.name == "Btt_equip_Upgrade_ruby" && m_CUI.GetUIButtonEnable("Btt_equip_Upgrade")) {
-						strNextItem = "Btt_equip_Upgrade_ruby";
+						strNextItem = "Btt_equip_Upgrade";
 					}
 					break;
 				}
