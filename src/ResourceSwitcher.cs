@@ -372,6 +372,7 @@ public static class ResourceSwitcher
 		{
 			AssetBundle assetBundle = m_dicAssetBundle[path];
 			assetBundle.Unload(bAllObjects);
+			m_dicAssetBundle.Remove(path);
 
 			Resources.UnloadUnusedAssets();
 			System.GC.Collect();
@@ -1370,6 +1371,10 @@ public static class ResourceSwitcher
 		}
 
 		string[] strTemp = strPrefab.Split(new char[]{'/'});
+		if (strTemp.Length < 2)
+		{
+			return m_sUpdateInfo;
+		}
 		
 		string strKey = string.Empty;
 		for(int i=0; i < strTemp.Length - 1; ++i)
