@@ -181,6 +181,7 @@ public class CUserControl : CControl {
         m_dicUser[lstDelete[i]] = null;
         m_dicUser.Remove(lstDelete[i]);
       }
+      m_pUser = null;
     }
   }
 
