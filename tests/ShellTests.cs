@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static TestSetup;
@@ -24,6 +26,22 @@ public class ShellTests : IDisposable
 		Assert.Equal("Title", GameHost.Scene);
 		Assert.True(Shows("Btt_langage") && Shows("Btt_cloud"));
 		Assert.NotEqual(0L, CSingleton<CClient>.Instance.pUser.lUserSeq);
+	}
+
+	[Fact] // S1 on a phone whose language writes decimal commas (de-DE): the tables' decimals read as on any other phone
+	public void Boot_CommaDecimalPhone_ReadsTheTablesAlike()
+	{
+		Func<float[]> cards = () => Control<CCardControl>(CControl.EControlID.CI_CARD_CONTROL).dicCardInfo.Values.SelectMany(c => new[] { c.fGoldUp, c.fModelSize, c.fSpeedMS, c.fAttackRange }).ToArray();
+		Boot();
+		float[] arrCards = cards();
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Boot();
+			Assert.Equal(arrCards, cards());
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact] // S2
