@@ -110,6 +110,19 @@ public class ProgressionTests : IDisposable
 		Assert.Equal((true, 2, lCash), (User.GetPet(1).bEquip, User.GetPet(1).iLevel, (long)User.GetCash()));
 	}
 
+	[Fact] // M15: tears grown past the long range (a late player's) do not stop the pet's purchase for ruby
+	public void Pet_BoughtWithTearsPastLongRange()
+	{
+		Lobby();
+		User.AddReturn(new BigInteger("100000000000000000000"));
+		User.AddCash(1000 - User.GetCash());
+		Click("Btt_select_character");
+		Click("Btt_view_pet_menu");
+		Click("Btt_buy_hero");
+		Click("Btt_shop_buy_item_pet");
+		Assert.Equal((true, 0), (User.CheckPet(1), User.GetCash()));
+	}
+
 	[Fact] // M16: mastery up is paid in tears; the mastery tab and its result popup show the new mastery
 	public void Mastery_UpForTears()
 	{
