@@ -70,6 +70,24 @@ public class EconomyTests : IDisposable
 		Assert.Equal((400, 1), Saved(() => (User.GetCash(), User.GetItemCount(431007))));
 	}
 
+	[Fact] // M4: after the free pull, ruby pulls in a row, the results left open: each full mileage bar pays its 100 gold once
+	public void EquipGacha_MileageBarsPaidOnceEach()
+	{
+		Lobby();
+		User.AddCash(300 - User.GetCash());
+		var biGold = User.biGold;
+		Click("Btt_shop_gold");
+		Click("Btt_shop_tab_equip");
+		Click("Btt_equip_cash_free");
+		for (int i = 0; i < 3; i++)
+		{
+			Click("Btt_equip_cash01");
+			Click("Btt_shop_buy_item_item");
+		}
+		Assert.Equal((0, 1), (User.GetCash(), User.GetItemCount(431007)));
+		Assert.InRange(BigInteger.ToInt32(User.biGold - biGold), 200, 299);   // two bars (kills may add a little)
+	}
+
 	[Fact] // M5: the lobby's collection opens the relic draw: the free pull, then ten for ruby
 	public void RelicGacha_FreePullThenTenForRuby()
 	{
