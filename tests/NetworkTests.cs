@@ -435,6 +435,9 @@ public class NetworkTests : IDisposable
 		Click("btt_guild_skill_reserve_ok_setting");
 		Assert.True(Until(() => Server.GetGuild(pGuild.lGuildSeq).lstReserve.Count == 1), GameHost.Screen());
 		Assert.Equal("1", Server.GetGuild(pGuild.lGuildSeq).lstReserve[0].values[0]);
+		Click("btt_guild_skill_reserve_edit0");	// its row opens it again, to edit
+		Assert.Equal("Edit reservation", Label("txt_guild_skill_reserve_setting_setting"));
+		Click("Btt_close_setting");
 		Click("Btt_close_reserve");
 		Click("Btt_guild_skill_help0");
 		Click("tab_guild_skill_contribute_help");
