@@ -101,8 +101,8 @@ public class CTriggerCreateDropItem : CTrigger
         pDropItem.eSection = stDropItem.e_ItemSection.dropitem;
         pDropItem.eItemType = m_sDropItem.eType;
         pDropItem.fFeverTime = m_sDropItem.fFeverTime;
-        // Heal is a fraction of the main character's max HP, rounded to 0.01 percent. For example,
-        // fRecoverHp 0.05 becomes 5 (out of 100), 5 * 100 gives 500, and max HP 20000 heals 20000
+        // Heal is a whole percent of the main character's max HP, rounded to 0.01 percent. For example,
+        // fRecoverHp 5 (5 percent) times 100 gives 500, and max HP 20000 heals 20000
         // * 500 / 10000 = 1000.
         pDropItem.biRecoverHp = biMaxHp * (int)CDefine.ToHalfAdjust(m_sDropItem.fRecoverHp * 100, 0) / 10000;
         pDropItem.iItemIndex = m_sDropItem.iItemIndex;
