@@ -8,13 +8,13 @@ public partial class CGamePlayUI : CUI
     public void ResponseReserveReturn(bool bReserveReturn, CChildReturnUI.e_return eReturn)
     {
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
-        int num = pUserInfo.iNowMaxStage;
+        int iReturnStage = pUserInfo.iNowMaxStage;
         if (bReserveReturn)
         {
             // A reserved return pays out for the reserved stage and not the current max stage.
             // This value feeds the reward formula, the item count, the stage skip and the server
             // record.
-            num = CSingleton<CGlobalUI>.Instance.iReserveReturn;
+            iReturnStage = CSingleton<CGlobalUI>.Instance.iReserveReturn;
         }
         if (eReturn == CChildReturnUI.e_return.normal)
         {
@@ -48,7 +48,7 @@ public partial class CGamePlayUI : CUI
         pUserInfo.QuestProcess(CQuestControl.e_Action.returnCount, 1, 0, 0, 0, 0, 0, 0, 0, 0, false);
         CItemControl cItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
         CUnitControl cUnitControl = (CUnitControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_UNIT_CONTROL);
-        BigInteger formulaValue = cUnitControl.GetFormulaValue(e_FormulaType.stageReturnPoint, num, null);
+        BigInteger formulaValue = cUnitControl.GetFormulaValue(e_FormulaType.stageReturnPoint, iReturnStage, null);
         // The option stat is a percent: rounded to hundredths (x100) and divided by 10000. 12.5%
         // becomes 1250, so 1000 points gain 1000*1250/10000 = 125. The multiply comes before the
         // divide so small bonuses are not truncated to zero.
@@ -58,19 +58,19 @@ public partial class CGamePlayUI : CUI
         if (itemCount > 0 || skinCount > 0 || optionStats > 0f)
         {
             stEtcInfo etcInfo = cItemControl.GetEtcInfo(410004);
-            float num2 = (float)itemCount * etcInfo.fEtcValue + (float)skinCount + optionStats;
+            float fBonusRate = (float)itemCount * etcInfo.fEtcValue + (float)skinCount + optionStats;
             // Item 410004 count times its value, plus one per skin, plus the pet option, all as
             // percents on top of the already boosted amount: two items at 5.0 with three skins
             // gives 13% → 1300/10000.
-            formulaValue += formulaValue * (BigInteger)((int)CDefine.ToHalfAdjust((double)(num2 * 100f), 0.0)) / (BigInteger)10000;
+            formulaValue += formulaValue * (BigInteger)((int)CDefine.ToHalfAdjust((double)(fBonusRate * 100f), 0.0)) / (BigInteger)10000;
         }
-        float num3 = pUserInfo.GetBoost(stLiveItem.e_LiveType.tearsup, false);
-        num3 += pUserInfo.GetBoost(stLiveItem.e_LiveType.ultra_pack, false);
-        if (num3 > 0f)
+        float fBoost = pUserInfo.GetBoost(stLiveItem.e_LiveType.tearsup, false);
+        fBoost += pUserInfo.GetBoost(stLiveItem.e_LiveType.ultra_pack, false);
+        if (fBoost > 0f)
         {
             // Boost percents are divided by 100 here, not 10000, so the live boosts read as whole
             // percents; this step compounds on the bonuses above.
-            formulaValue += formulaValue * (BigInteger)((int)CDefine.ToHalfAdjust((double)(num3 * 100f), 2.0)) / (BigInteger)100;
+            formulaValue += formulaValue * (BigInteger)((int)CDefine.ToHalfAdjust((double)(fBoost * 100f), 2.0)) / (BigInteger)100;
         }
         if (eReturn == CChildReturnUI.e_return.cash)
         {
@@ -78,7 +78,7 @@ public partial class CGamePlayUI : CUI
             // cost is worked out from the same stage and taken as a negative add, which assumes
             // the cost fits in an Int32.
             formulaValue *= 2;
-            BigInteger formulaValue2 = cUnitControl.GetFormulaValue(e_FormulaType.stageReturn2xRuby, num, null);
+            BigInteger formulaValue2 = cUnitControl.GetFormulaValue(e_FormulaType.stageReturn2xRuby, iReturnStage, null);
             pUserInfo.AddCash(-BigInteger.ToInt32(formulaValue2));
         }
         CSingleton<CGlobalUI>.Instance.b2xReturn = false;
@@ -91,36 +91,36 @@ public partial class CGamePlayUI : CUI
         // Reward item count grows by one per 50 stages past 30, from a base of 2 and capped at 20.
         // Stage 230 gives 2 + 200/50 = 6. Below stage 30, integer division truncates toward zero,
         // so stages 1 to 29 still give 2.
-        int num4 = 2 + (num - 30) / 50;
-        if (num4 > 20)
+        int iRewardCount = 2 + (iReturnStage - 30) / 50;
+        if (iRewardCount > 20)
         {
-            num4 = 20;
+            iRewardCount = 20;
         }
-        Dictionary<int, int> dictionary = new Dictionary<int, int>();
-        dictionary.Add(420001, num4);
-        pUserInfo.AddDicItem(dictionary);
-        int num5 = 0;
+        Dictionary<int, int> dicReward = new Dictionary<int, int>();
+        dicReward.Add(420001, iRewardCount);
+        pUserInfo.AddDicItem(dicReward);
+        int iStageGo = 0;
         // Cleared first so a return without the stage-go option does not carry over the last skip.
-        pUserInfo.iReturnStageGo = num5;
+        pUserInfo.iReturnStageGo = iStageGo;
         if (pUserInfo.bReturnStageGo && pUserInfo.GetOptionStats(CItem.e_OptionType.returnStageGo) > 0f)
         {
             // Stage skip keeps this share of the returned-from stage, in basis points:
             // returnStageGo 0.2 gives 20 → 2000, so stage 300 skips 300*2000/10000 = 60 stages and
             // the new run starts at 61.
-            num5 = num * (int)CDefine.ToHalfAdjust((double)(pUserInfo.GetOptionStats(CItem.e_OptionType.returnStageGo) * 100f), 0.0) / 10000;
-            pUserInfo.iReturnStageGo = num5;
-            CSingleton<CGlobalUI>.Instance.iReturnStageGo = num5;
+            iStageGo = iReturnStage * (int)CDefine.ToHalfAdjust((double)(pUserInfo.GetOptionStats(CItem.e_OptionType.returnStageGo) * 100f), 0.0) / 10000;
+            pUserInfo.iReturnStageGo = iStageGo;
+            CSingleton<CGlobalUI>.Instance.iReturnStageGo = iStageGo;
         }
-        pUserInfo.iNowStage = 1 + num5;
+        pUserInfo.iNowStage = 1 + iStageGo;
         CMapManager cMapManager = (CMapManager)base.Manager(CManager.EManagerID.MI_MAP_MANAGER);
         cMapManager.bTopPassUI = false;
         pUserInfo.SetGold(0);
         pUserInfo.iNowMaxStage = 0;
         pUserInfo.iReceiveStageItem = 0;
         // Moves the map back by its current stage offset, then forward by the skip, so it lands on
-        // stage 1 + num5 to match iNowStage.
-        int num6 = cMapManager.GetStage() - 1;
-        cMapManager.NextRotationRound(-num6 + num5, 1f, true);
+        // stage 1 + iStageGo to match iNowStage.
+        int iStageOffset = cMapManager.GetStage() - 1;
+        cMapManager.NextRotationRound(-iStageOffset + iStageGo, 1f, true);
         // Hunter rank is recomputed from the new total, so the return must be added first. The
         // guild copy and chat server are only told when the rank goes up.
         pUserInfo.AddReturn(formulaValue);
@@ -162,14 +162,14 @@ public partial class CGamePlayUI : CUI
             CCharacter character2 = pUserInfo.GetCharacter(stCharacterInfo.e_Character.azit);
             if (character2 != null)
             {
-                int num7 = character2.iLevel;
-                BigInteger bigInteger = 0;
-                for (int i = 1; i < num7; i++)
+                int iAzitLevel = character2.iLevel;
+                BigInteger biRefundGold = 0;
+                for (int i = 1; i < iAzitLevel; i++)
                 {
-                    bigInteger += cUnitControl.GetFormulaValue(e_FormulaType.azitNeedUpgradeGold, i, null);
+                    biRefundGold += cUnitControl.GetFormulaValue(e_FormulaType.azitNeedUpgradeGold, i, null);
                 }
                 // /= also halves the local; only the halved value is used.
-                pUserInfo.SetGold(bigInteger /= 2);
+                pUserInfo.SetGold(biRefundGold /= 2);
             }
         }
         if (pUserInfo.iReturnCount == 1)
@@ -185,25 +185,25 @@ public partial class CGamePlayUI : CUI
             CSingleton<CClient>.Instance.AdjustTrackEvent("flow_06_return_third");
         }
         CSingleton<CClient>.Instance.AdjustTrackEvent("repeat_return");
-        BigInteger bigInteger2 = 0;
+        BigInteger biSkipGold = 0;
         // Gold for each skipped stage is paid as offline gold, so skipping does not lose the gold
-        // of stages 1..num5.
-        for (int j = 1; j <= num5; j++)
+        // of stages 1..iStageGo.
+        for (int j = 1; j <= iStageGo; j++)
         {
-            bigInteger2 += cMapManager.OffLineGold(j);
+            biSkipGold += cMapManager.OffLineGold(j);
         }
         CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
         CSystemMessageControl cSystemMessageControl = (CSystemMessageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
-        string value = string.Empty;
-        if (bigInteger2 > 0)
+        string strMessage = string.Empty;
+        if (biSkipGold > 0)
         {
-            value = cLanguageControl.GetText(20001322);
-            value = value.Replace("[value]", base.InsertAlphabet(bigInteger2.ToString()));
+            strMessage = cLanguageControl.GetText(20001322);
+            strMessage = strMessage.Replace("[value]", base.InsertAlphabet(biSkipGold.ToString()));
             stEtcInfo etcInfo2 = cItemControl.GetEtcInfo(899998);
-            value = value.Replace("[condition]", cLanguageControl.GetText(etcInfo2.iCodeName));
-            cSystemMessageControl.Add(E_SYS_MESSAGE.dropitem, 2f, value, 1.5f);
-            CSingleton<CClient>.Instance.pUser.pUserInfo.AddGold(bigInteger2);
-            CSingleton<CClient>.Instance.pUser.pUserInfo.biTotalGold += bigInteger2;
+            strMessage = strMessage.Replace("[condition]", cLanguageControl.GetText(etcInfo2.iCodeName));
+            cSystemMessageControl.Add(E_SYS_MESSAGE.dropitem, 2f, strMessage, 1.5f);
+            CSingleton<CClient>.Instance.pUser.pUserInfo.AddGold(biSkipGold);
+            CSingleton<CClient>.Instance.pUser.pUserInfo.biTotalGold += biSkipGold;
         }
         // Levels are set to 1 before the second ResetStatsPoint so stats rebuild from level 1.
         for (int k = 0; k < pUserInfo.lstCharacter.Count; k++)
@@ -239,12 +239,12 @@ public partial class CGamePlayUI : CUI
             }
         }
         CItemManager cItemManager = (CItemManager)base.Manager(CManager.EManagerID.MI_ITEM_MANAGER);
-        cItemManager.DicItemSystemMessage(dictionary, 1.5f);
-        value = cLanguageControl.GetText(20001322);
-        value = value.Replace("[value]", base.InsertAlphabet(formulaValue.ToString()));
+        cItemManager.DicItemSystemMessage(dicReward, 1.5f);
+        strMessage = cLanguageControl.GetText(20001322);
+        strMessage = strMessage.Replace("[value]", base.InsertAlphabet(formulaValue.ToString()));
         stEtcInfo etcInfo3 = cItemControl.GetEtcInfo(899994);
-        value = value.Replace("[condition]", cLanguageControl.GetText(etcInfo3.iCodeName));
-        cSystemMessageControl.Add(E_SYS_MESSAGE.dropitem, 2f, value, 1.5f);
+        strMessage = strMessage.Replace("[condition]", cLanguageControl.GetText(etcInfo3.iCodeName));
+        cSystemMessageControl.Add(E_SYS_MESSAGE.dropitem, 2f, strMessage, 1.5f);
         // Menu unlocks are keyed to return count and rank: city after 1, dungeon after 2, arena
         // after 3, and guild coloured only at rank 3 or more.
         base.ActiveUI("Btt_city", pUserInfo.iReturnCount > 0, false);
@@ -298,13 +298,13 @@ public partial class CGamePlayUI : CUI
             }
         }
         // Sent after the count and rewards are updated, so the record holds post-return values;
-        // num is the stage paid for, not the now-zero max stage.
-        this.RequestUserRecord(pUserInfo, formulaValue, num, bReserveReturn, eReturn);
+        // iReturnStage is the stage paid for, not the now-zero max stage.
+        this.RequestUserRecord(pUserInfo, formulaValue, iReturnStage, bReserveReturn, eReturn);
         CSingletonMono<StageRankManager>.newInstance.SendStageResult(COptionControl.e_RankType.stage, 0, 1L);
-        string text = "_return";
-        base.RemovePopupUI("demong_return_set(Clone)" + text, true);
-        text = "_teamInfo";
-        base.RemovePopupUI("demong_team_set(Clone)" + text, true);
+        string strPopupSuffix = "_return";
+        base.RemovePopupUI("demong_return_set(Clone)" + strPopupSuffix, true);
+        strPopupSuffix = "_teamInfo";
+        base.RemovePopupUI("demong_team_set(Clone)" + strPopupSuffix, true);
         CSingletonMono<GuildManager>.newInstance.RequestGuildSpirit("SpiritStageReturn", true, 1);
         pUserInfo.SetQuestEventResult("return", 1);
         pUserInfo.SetDiceEventResult("return", 1);
@@ -323,67 +323,67 @@ public partial class CGamePlayUI : CUI
     {
         // Play time in seconds turned into 100 ns ticks for TimeSpan; the fraction is dropped by
         // the cast.
-        long num = (long)CSingleton<CGlobalUI>.Instance.dPlayTime * 10000000L;
-        TimeSpan timeSpan = new TimeSpan(num);
-        string text = timeSpan.Hours.ToString();
-        if (text.Length == 1)
+        long lTicks = (long)CSingleton<CGlobalUI>.Instance.dPlayTime * 10000000L;
+        TimeSpan timeSpan = new TimeSpan(lTicks);
+        string strHours = timeSpan.Hours.ToString();
+        if (strHours.Length == 1)
         {
-            text = "0" + text;
+            strHours = "0" + strHours;
         }
-        string text2 = timeSpan.Minutes.ToString();
-        if (text2.Length == 1)
+        string strMinutes = timeSpan.Minutes.ToString();
+        if (strMinutes.Length == 1)
         {
-            text2 = "0" + text2;
+            strMinutes = "0" + strMinutes;
         }
-        string text3 = timeSpan.Seconds.ToString();
-        if (text3.Length == 1)
+        string strSeconds = timeSpan.Seconds.ToString();
+        if (strSeconds.Length == 1)
         {
-            text3 = "0" + text3;
+            strSeconds = "0" + strSeconds;
         }
-        string str = string.Empty;
+        string strPlayTime = string.Empty;
         // Shows d hh:mm:ss, hh:mm:ss or mm:ss, choosing the shortest form that keeps the largest
         // non-zero unit.
         if (timeSpan.Days != 0)
         {
-            str = base.SbString(new object[]
+            strPlayTime = base.SbString(new object[]
             {
                 timeSpan.Days,
                 "d ",
-                text,
+                strHours,
                 ":",
-                text2,
+                strMinutes,
                 ":",
-                text3
+                strSeconds
             });
         }
         else if (timeSpan.Hours != 0)
         {
-            str = base.SbString(new object[]
+            strPlayTime = base.SbString(new object[]
             {
-                text,
+                strHours,
                 ":",
-                text2,
+                strMinutes,
                 ":",
-                text3
+                strSeconds
             });
         }
         else
         {
-            str = base.SbString(new object[]
+            strPlayTime = base.SbString(new object[]
             {
-                text2,
+                strMinutes,
                 ":",
-                text3
+                strSeconds
             });
         }
         List<CItem> itemList = pUserInfo.GetItemList(CItem.e_Type.relic);
-        int num2 = 0;
+        int iRelicCount = 0;
         for (int i = 0; i < itemList.Count; i++)
         {
             CItem cItem = itemList[i];
             if (cItem != null)
             {
-                num2 += cItem.iItemCount;
+                iRelicCount += cItem.iItemCount;
             }
         }
         int itemCount = pUserInfo.GetItemCount(410003);
@@ -396,8 +396,8 @@ public partial class CGamePlayUI : CUI
         int itemCount7 = pUserInfo.GetItemCount(899978);
         int skinCount = pUserInfo.GetSkinCount();
         cTeamInfo team = pUserInfo.GetTeam(0);
-        int num3 = pUserInfo.QuestProcessCount(CQuestControl.e_QuestType.achievement, CQuestControl.e_Action.admovie);
-        string text4 = string.Concat(new object[]
+        int iAdMovieCount = pUserInfo.QuestProcessCount(CQuestControl.e_QuestType.achievement, CQuestControl.e_Action.admovie);
+        string strRecord = string.Concat(new object[]
         {
             DateTime.Now.ToString(),
             " : ",
@@ -419,15 +419,15 @@ public partial class CGamePlayUI : CUI
             " 캐릭터:",
             pUserInfo.GetCharacterCount(),
             " 유물:",
-            num2,
+            iRelicCount,
             " 광고:",
-            num3,
+            iAdMovieCount,
             " 시간:",
-            str
+            strPlayTime
         });
-        text4 = string.Concat(new object[]
+        strRecord = string.Concat(new object[]
         {
-            text4,
+            strRecord,
             " 던티:",
             itemCount,
             " 마출:",
@@ -450,9 +450,9 @@ public partial class CGamePlayUI : CUI
         {
             if (team.CheckTeam(cCharacter.iCharacterIndex) || cCharacter.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.azit)
             {
-                text4 = string.Concat(new object[]
+                strRecord = string.Concat(new object[]
                 {
-                    text4,
+                    strRecord,
                     ", ",
                     cCharacter.sCharacterInfo.eCharacter,
                     " 성급",
@@ -498,7 +498,7 @@ public partial class CGamePlayUI : CUI
         WWWForm wWWForm = new WWWForm();
         wWWForm.AddField("cmd", "userrecord");
         wWWForm.AddField("userseq", CSingleton<CClient>.Instance.pUser.lUserSeq.ToString());
-        wWWForm.AddField("record", text4);
+        wWWForm.AddField("record", strRecord);
         CSingletonMono<CWebManager>.newInstance.StartCoroutine(CSingletonMono<CWebManager>.newInstance.Send(CDefine.ACCOUNT_URL, wWWForm.data, new Action<string>(this.ResponseUserRecord), false, 110000, 0f));
     }
 
