@@ -82,36 +82,36 @@ public partial class CUserInfo
 		AddOptionStats(CItem.e_OptionType.timeGoldIncrease, (sHunterRank - 1) * 5);
 		AddOptionStats(CItem.e_OptionType.rebirthPointIncrease, (sHunterRank - 1) * 3);
 		// 10 per return, capped at 1000, so 100 returns reach the cap.
-		int num = iReturnCount * 10;
-		if (num > 1000)
+		int iMonsterGoldUp = iReturnCount * 10;
+		if (iMonsterGoldUp > 1000)
 		{
-			num = 1000;
+			iMonsterGoldUp = 1000;
 		}
-		AddOptionStats(CItem.e_OptionType.monsterGoldUp, num);
+		AddOptionStats(CItem.e_OptionType.monsterGoldUp, iMonsterGoldUp);
 		AddOptionStats(CItem.e_OptionType.attackIncrease, sHunterRank - 1);
 		AddOptionStats(CItem.e_OptionType.defenceIncrease, sHunterRank - 1);
 		AddOptionStats(CItem.e_OptionType.hpIncrease, sHunterRank - 1);
 		int characterCount = GetCharacterCount();
-		int num2 = GetTotalCharacterGrade() - characterCount;
-		int num3 = GetTotalCharacterMastery() - characterCount;
+		int iExtraGrade = GetTotalCharacterGrade() - characterCount;
+		int iExtraMastery = GetTotalCharacterMastery() - characterCount;
 		// Gives 5 per character beyond four plus 3 per extra grade and mastery step. For example,
 		// 10 characters with grade total 25 and mastery total 15 give 6*5 + 15*3 + 5*3 = 90. With
 		// fewer than four characters the sum can go negative, so it is clamped to 0.
-		int num4 = (characterCount - 4) * 5 + num2 * 3 + num3 * 3;
-		if (num4 < 0)
+		int iMultiCharBonus = (characterCount - 4) * 5 + iExtraGrade * 3 + iExtraMastery * 3;
+		if (iMultiCharBonus < 0)
 		{
-			num4 = 0;
+			iMultiCharBonus = 0;
 		}
-		int num5 = 0;
+		int iTeamExtraGrade = 0;
 		cTeamInfo team = GetTeam(eTeamType, false);
 		if (team != null)
 		{
-			num5 = team.GetTotalCharacterGrade(this) - team.CharacterCount();
+			iTeamExtraGrade = team.GetTotalCharacterGrade(this) - team.CharacterCount();
 			team.SetSkinIndex(this);
 		}
-		AddOptionStats(CItem.e_OptionType.multiCharCountAttackIncrease, num4);
-		AddOptionStats(CItem.e_OptionType.multiCharCountDefenceIncrease, num4);
-		AddOptionStats(CItem.e_OptionType.multiCharCountHPIncrease, num4);
+		AddOptionStats(CItem.e_OptionType.multiCharCountAttackIncrease, iMultiCharBonus);
+		AddOptionStats(CItem.e_OptionType.multiCharCountDefenceIncrease, iMultiCharBonus);
+		AddOptionStats(CItem.e_OptionType.multiCharCountHPIncrease, iMultiCharBonus);
 		CItemControl cItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 		int itemCount = GetItemCount(410007);
 		if (itemCount > 0)
@@ -207,32 +207,32 @@ public partial class CUserInfo
 						// Each full 10 pet levels unlocks one more passive tier. Levels 0-9 give
 						// only tier 1, and level 50 or more gives all six. Integer division
 						// already floors the value, so the FloorToInt call leaves it unchanged.
-						int num6 = UnityEngine.Mathf.FloorToInt(cPet.iLevel / 10);
+						int iPetTier = UnityEngine.Mathf.FloorToInt(cPet.iLevel / 10);
 						stSkillPassive skillPassive = cSkillControl2.GetSkillPassive(petInfo.iPassiveType);
 						if (skillPassive.eParty == stSkillPassive.e_Party.party)
 						{
-							float num7 = petInfo.fPassive1lv;
-							if (num6 >= 1)
+							float fPassiveValue = petInfo.fPassive1lv;
+							if (iPetTier >= 1)
 							{
-								num7 += petInfo.fPassive2lv;
+								fPassiveValue += petInfo.fPassive2lv;
 							}
-							if (num6 >= 2)
+							if (iPetTier >= 2)
 							{
-								num7 += petInfo.fPassive3lv;
+								fPassiveValue += petInfo.fPassive3lv;
 							}
-							if (num6 >= 3)
+							if (iPetTier >= 3)
 							{
-								num7 += petInfo.fPassive4lv;
+								fPassiveValue += petInfo.fPassive4lv;
 							}
-							if (num6 >= 4)
+							if (iPetTier >= 4)
 							{
-								num7 += petInfo.fPassive5lv;
+								fPassiveValue += petInfo.fPassive5lv;
 							}
-							if (num6 >= 5)
+							if (iPetTier >= 5)
 							{
-								num7 += petInfo.fPassive6lv;
+								fPassiveValue += petInfo.fPassive6lv;
 							}
-							AddOptionStats(skillPassive.eOptionType, num7);
+							AddOptionStats(skillPassive.eOptionType, fPassiveValue);
 						}
 					}
 				}
@@ -285,8 +285,8 @@ public partial class CUserInfo
 				{
 					// Team passives add 0.6 for each grade above 1 across the current team. For
 					// example, 5 members with grade total 12 give (12 - 5) * 0.6 = 4.2 on top of
-					// the table value. num5 stays 0 when no team exists for the team type.
-					AddOptionStats(skillPassive2.eOptionType, (float)num5 * 0.6f + skillPassive2.fBaseValue + skillPassive2.GetIncrease(cCharacter.sCharacterInfo.eCharacter, cSkillInfo.iSkillPower - 1));
+					// the table value. iTeamExtraGrade stays 0 when no team exists for the team type.
+					AddOptionStats(skillPassive2.eOptionType, (float)iTeamExtraGrade * 0.6f + skillPassive2.fBaseValue + skillPassive2.GetIncrease(cCharacter.sCharacterInfo.eCharacter, cSkillInfo.iSkillPower - 1));
 				}
 				else
 				{
@@ -317,14 +317,14 @@ public partial class CUserInfo
 						break;
 					case CItem.e_OptionType.charCoreHitMe:
 					{
-						byte b = 0;
+						byte btDieState = 0;
 						CUnitManager cUnitManager2 = (CUnitManager)Manager(CManager.EManagerID.MI_UNIT_MANAGER);
 						if (cUnitManager2 != null)
 						{
 							CUnit unit = cUnitManager2.GetUnit(team.GetUnitIndexAtCharacter(cCharacter.iCharacterIndex), false);
 							if (unit != null && unit.pUnitInfo.bDied)
 							{
-								b = 1;
+								btDieState = 1;
 								// State 0 means the unit is alive or not found. State 1 means it
 								// died more than 2 seconds ago, and state 2 means it died within
 								// the last 2 seconds. The recent-death bonus is 1.5 times the
@@ -332,27 +332,27 @@ public partial class CUserInfo
 								// from now.
 								if (UnityEngine.Time.time <= unit.pUnitInfo.fDieTime + 2f)
 								{
-									b = 2;
+									btDieState = 2;
 								}
 							}
 						}
-						float num8 = skillPassive2.fBaseValue + skillPassive2.GetIncrease(cCharacter.sCharacterInfo.eCharacter, cSkillInfo.iSkillPower - 1);
-						if (b == 1)
+						float fPassiveValue = skillPassive2.fBaseValue + skillPassive2.GetIncrease(cCharacter.sCharacterInfo.eCharacter, cSkillInfo.iSkillPower - 1);
+						if (btDieState == 1)
 						{
-							num8 = 0f;
+							fPassiveValue = 0f;
 						}
-						else if (b == 2)
+						else if (btDieState == 2)
 						{
-							num8 *= 1.5f;
+							fPassiveValue *= 1.5f;
 							CTriggerManager cTriggerManager = (CTriggerManager)Manager(CManager.EManagerID.MI_TRIGGER_MANAGER);
 							if (cTriggerManager != null)
 							{
 								cTriggerManager.CreateTrigger(new CTriggerUserInfoRemoveOptionStats(UnityEngine.Time.time + 2f, 0f, skillPassive2.eOptionType));
 							}
 						}
-						if (num8 > 0f)
+						if (fPassiveValue > 0f)
 						{
-							AddOptionStats(skillPassive2.eOptionType, num8);
+							AddOptionStats(skillPassive2.eOptionType, fPassiveValue);
 						}
 						break;
 					}
@@ -374,18 +374,18 @@ public partial class CUserInfo
 					case CItem.e_OptionType.charCoreNarcist:
 					case CItem.e_OptionType.charCoreHallucination:
 					{
-						bool flag = false;
+						bool bUnitDied = false;
 						CUnitManager cUnitManager = (CUnitManager)Manager(CManager.EManagerID.MI_UNIT_MANAGER);
 						if (cUnitManager != null)
 						{
 							CUnit unit2 = cUnitManager.GetUnit(team.GetUnitIndexAtCharacter(cCharacter.iCharacterIndex), false);
 							if (unit2 != null && unit2.pUnitInfo.bDied)
 							{
-								flag = true;
+								bUnitDied = true;
 							}
 						}
 						// Dropped while this character's unit is dead.
-						if (!flag)
+						if (!bUnitDied)
 						{
 							AddOptionStats(skillPassive2.eOptionType, skillPassive2.fBaseValue + skillPassive2.GetIncrease(cCharacter.sCharacterInfo.eCharacter, cSkillInfo.iSkillPower - 1));
 						}
@@ -399,10 +399,10 @@ public partial class CUserInfo
 				}
 			}
 		}
-		float num9 = 0f;
-		for (int num10 = 0; num10 < lstCharacter.Count; num10++)
+		float fUpgradeBonus = 0f;
+		for (int iChar = 0; iChar < lstCharacter.Count; iChar++)
 		{
-			cCharacter = lstCharacter[num10];
+			cCharacter = lstCharacter[iChar];
 			if (cCharacter == null || cCharacter.lstItemUpgrade.Count <= 0)
 			{
 				continue;
@@ -411,24 +411,24 @@ public partial class CUserInfo
 			{
 				// The cost is looked up at the upgrade level plus the smelt level minus one. A
 				// smelt level of 1 therefore uses the plain upgrade level.
-				float num11 = cItemControl.GetMaterialCost(item.sEquipInfo.strValueSpirit, (short)(item.sLevel + (item.sSmeltLevel - 1)));
+				float fUpgradeCost = cItemControl.GetMaterialCost(item.sEquipInfo.strValueSpirit, (short)(item.sLevel + (item.sSmeltLevel - 1)));
 				// The equipment grade picks option type 132 + grade - 1, so grade 1 reads 132 and
 				// grade 3 reads 134. That option's value is multiplied by 100, rounded, then
 				// divided by 10000. For example, a cost of 200 and an option of 0.25 gives 200 *
 				// 25 / 10000 = 0.5. The value is read from stats already added above, so this loop
 				// has to stay after every earlier AddOptionStats call.
-				num11 = num11 * (float)CDefine.ToHalfAdjust(GetOptionStats((CItem.e_OptionType)(132 + item.sEquipInfo.btGrade - 1)) * 100f, 0.0) / 10000f;
-				num9 += num11;
+				fUpgradeCost = fUpgradeCost * (float)CDefine.ToHalfAdjust(GetOptionStats((CItem.e_OptionType)(132 + item.sEquipInfo.btGrade - 1)) * 100f, 0.0) / 10000f;
+				fUpgradeBonus += fUpgradeCost;
 			}
 		}
-		AddOptionStats(CItem.e_OptionType.multiCharCountAttackIncrease, num9);
-		AddOptionStats(CItem.e_OptionType.multiCharCountDefenceIncrease, num9);
-		AddOptionStats(CItem.e_OptionType.multiCharCountHPIncrease, num9);
+		AddOptionStats(CItem.e_OptionType.multiCharCountAttackIncrease, fUpgradeBonus);
+		AddOptionStats(CItem.e_OptionType.multiCharCountDefenceIncrease, fUpgradeBonus);
+		AddOptionStats(CItem.e_OptionType.multiCharCountHPIncrease, fUpgradeBonus);
 		// Characters recompute only after all user-wide option stats are in place, since their
 		// stats read these values.
-		for (int num12 = 0; num12 < lstCharacter.Count; num12++)
+		for (int iChar = 0; iChar < lstCharacter.Count; iChar++)
 		{
-			cCharacter = lstCharacter[num12];
+			cCharacter = lstCharacter[iChar];
 			cCharacter.ResetStatsPoint(bFillHP, bIncludeSkillStats, bIncludeLevel, eTeamType);
 		}
 	}
@@ -718,14 +718,14 @@ public partial class CUserInfo
 
 	public int GetSkinCount()
 	{
-		int num = 0;
+		int iSkinCount = 0;
 		foreach (int key in dicSkin.Keys)
 		{
 			// One is subtracted per character for the default skin 0 that NewCharacter adds. For
 			// example, three owned skins for one character count as 2.
-			num += dicSkin[key].Count - 1;
+			iSkinCount += dicSkin[key].Count - 1;
 		}
-		return num;
+		return iSkinCount;
 	}
 
 	public void AddSkin(int iCharacterIndex, int iSkinIndex)
