@@ -94,19 +94,19 @@ public class CReuseCellUIGuildSkillElement : UIReuseScrollViewCell
 		}
 		cGuild.cSkill guildSkill2 = guildSkill.GetGuildSkill(cGuildSkillInfo.iIndex);
 		// A skill the guild has not learned counts as level 0 with 0 experience.
-		int num = 0;
-		int num2 = 0;
+		int iLevel = 0;
+		int iExperience = 0;
 		if (guildSkill2 != null)
 		{
-			num = guildSkill2.iLevel;
-			num2 = guildSkill2.iExperience;
+			iLevel = guildSkill2.iLevel;
+			iExperience = guildSkill2.iExperience;
 		}
 		// Looks up the requirement for the next level; skill index 6 uses the relic contribution
 		// table instead.
-		cGuildSkillLevelInfo cGuildSkillLevelInfo = cSkillControl.GetGuildSkillLevelInfo(cGuildSkillInfo.e_Type.need_contribute, num + 1);
+		cGuildSkillLevelInfo cGuildSkillLevelInfo = cSkillControl.GetGuildSkillLevelInfo(cGuildSkillInfo.e_Type.need_contribute, iLevel + 1);
 		if (cGuildSkillInfo.iIndex == 6)
 		{
-			cGuildSkillLevelInfo = cSkillControl.GetGuildSkillLevelInfo(cGuildSkillInfo.e_Type.need_guildreliccontribute, num + 1);
+			cGuildSkillLevelInfo = cSkillControl.GetGuildSkillLevelInfo(cGuildSkillInfo.e_Type.need_guildreliccontribute, iLevel + 1);
 		}
 		// The grade defaults to normal when the player is not found among guild members.
 		cFriend.e_GuildGrade e_GuildGrade = cFriend.e_GuildGrade.normal;
@@ -119,17 +119,17 @@ public class CReuseCellUIGuildSkillElement : UIReuseScrollViewCell
 		{
 			"guild_skill_lock_set",
 			GetIndex()
-		}), num == 0, false);
+		}), iLevel == 0, false);
 		pUI.ActiveUI(pUI.SbString(new object[]
 		{
 			"guild_skill_image_set",
 			GetIndex()
-		}), num > 0, false);
+		}), iLevel > 0, false);
 		pUI.ActiveUI(pUI.SbString(new object[]
 		{
 			"guild_skill_active_set",
 			GetIndex()
-		}), num > 0, false);
+		}), iLevel > 0, false);
 		pUI.EditButtonLinkScript(pUI.SbString(new object[]
 		{
 			"Btt_guild_skill_active",
@@ -145,7 +145,7 @@ public class CReuseCellUIGuildSkillElement : UIReuseScrollViewCell
 			"Btt_guild_skill_active",
 			GetIndex()
 		}), cGuildSkillInfo, UIButtonMessage.Trigger.OnClick);
-		if (num == 0)
+		if (iLevel == 0)
 		{
 			pUI.ActiveUI(pUI.SbString(new object[]
 			{
@@ -163,7 +163,7 @@ public class CReuseCellUIGuildSkillElement : UIReuseScrollViewCell
 			{
 				"txt_guild_skill_lock",
 				GetIndex()
-			}), cLanguageControl.GetText(32100504).Replace("[value]", pUI.InsertComma((cGuildSkillLevelInfo.iValue1 - num2).ToString())));
+			}), cLanguageControl.GetText(32100504).Replace("[value]", pUI.InsertComma((cGuildSkillLevelInfo.iValue1 - iExperience).ToString())));
 		}
 		else
 		{
@@ -171,12 +171,12 @@ public class CReuseCellUIGuildSkillElement : UIReuseScrollViewCell
 			{
 				"label_guild_skill_level_left",
 				GetIndex()
-			}), cLanguageControl.GetText(32100506).Replace("[value]", pUI.InsertComma(num.ToString())));
+			}), cLanguageControl.GetText(32100506).Replace("[value]", pUI.InsertComma(iLevel.ToString())));
 			pUI.EditUILabelText(pUI.SbString(new object[]
 			{
 				"label_guild_skill_level_center",
 				GetIndex()
-			}), cLanguageControl.GetText(32100506).Replace("[value]", pUI.InsertComma(num.ToString())));
+			}), cLanguageControl.GetText(32100506).Replace("[value]", pUI.InsertComma(iLevel.ToString())));
 			// With no next level the progress shows " - ".
 			if (cGuildSkillLevelInfo != null)
 			{
@@ -186,7 +186,7 @@ public class CReuseCellUIGuildSkillElement : UIReuseScrollViewCell
 					GetIndex()
 				}), pUI.SbString(new object[]
 				{
-					pUI.InsertComma(num2.ToString()),
+					pUI.InsertComma(iExperience.ToString()),
 					" / ",
 					pUI.InsertComma(cGuildSkillLevelInfo.iValue1.ToString())
 				}));
@@ -196,7 +196,7 @@ public class CReuseCellUIGuildSkillElement : UIReuseScrollViewCell
 					GetIndex()
 				}), pUI.SbString(new object[]
 				{
-					pUI.InsertComma(num2.ToString()),
+					pUI.InsertComma(iExperience.ToString()),
 					" / ",
 					pUI.InsertComma(cGuildSkillLevelInfo.iValue1.ToString())
 				}));
@@ -231,41 +231,41 @@ public class CReuseCellUIGuildSkillElement : UIReuseScrollViewCell
 			if (boostLiveItem != null)
 			{
 				// Shown as minutes:seconds without zero padding, e.g. 125 seconds shows as "2:5".
-				int num3 = boostLiveItem.iSecond / 60;
-				int num4 = boostLiveItem.iSecond % 60;
+				int iMinutes = boostLiveItem.iSecond / 60;
+				int iSeconds = boostLiveItem.iSecond % 60;
 				pUI.EditUILabelText(pUI.SbString(new object[]
 				{
 					"label_guild_skill_time_left",
 					GetIndex()
 				}), pUI.SbString(new object[]
 				{
-					num3,
+					iMinutes,
 					":",
-					num4
+					iSeconds
 				}));
 			}
 			else if (boostLiveItem2 != null)
 			{
-				int num5 = boostLiveItem2.iSecond / 60;
-				int num6 = boostLiveItem2.iSecond % 60;
+				int iMinutes = boostLiveItem2.iSecond / 60;
+				int iSeconds = boostLiveItem2.iSecond % 60;
 				pUI.EditUILabelText(pUI.SbString(new object[]
 				{
 					"label_guild_skill_time_left",
 					GetIndex()
 				}), pUI.SbString(new object[]
 				{
-					num5,
+					iMinutes,
 					":",
-					num6
+					iSeconds
 				}));
 			}
 			// Only skill types 0 and 1 can be activated from the list.
-			bool flag = num > 0 && (int)cGuildSkillInfo.eType <= 1;
+			bool bActivatable = iLevel > 0 && (int)cGuildSkillInfo.eType <= 1;
 			pUI.ActiveUI(pUI.SbString(new object[]
 			{
 				"Btt_guild_skill_active",
 				GetIndex()
-			}), flag, false);
+			}), bActivatable, false);
 			bool bEnabled = false;
 			// Masters and sub-masters can activate while either boost is free; other members only
 			// while the +50 boost is free.
@@ -287,32 +287,32 @@ public class CReuseCellUIGuildSkillElement : UIReuseScrollViewCell
 			{
 				"label_guild_skill_level_left",
 				GetIndex()
-			}), flag, false);
+			}), bActivatable, false);
 			pUI.ActiveUI(pUI.SbString(new object[]
 			{
 				"label_guild_skill_contribute_left",
 				GetIndex()
-			}), flag, false);
+			}), bActivatable, false);
 			pUI.ActiveUI(pUI.SbString(new object[]
 			{
 				"label_guild_skill_level_center",
 				GetIndex()
-			}), !flag, false);
+			}), !bActivatable, false);
 			pUI.ActiveUI(pUI.SbString(new object[]
 			{
 				"label_guild_skill_contribute_center",
 				GetIndex()
-			}), !flag, false);
+			}), !bActivatable, false);
 		}
 		// Selection is open again once the day key has advanced past the user's or the reset time
 		// has passed.
 		TimeSpan t = guildSkill.dtResetDate - CSingletonMono<CWebManager>.newInstance.GetServerTime();
-		bool flag2 = guildSkill.iDateKey > guildSkill.iUserDateKey || t.TotalSeconds < 0.0;
+		bool bSelectable = guildSkill.iDateKey > guildSkill.iUserDateKey || t.TotalSeconds < 0.0;
 		pUI.ActiveUI(pUI.SbString(new object[]
 		{
 			"txt_charge_guild_skill",
 			GetIndex()
-		}), !flag2, false);
+		}), !bSelectable, false);
 		// The countdown shows hours and minutes only; days beyond 24 hours are not included.
 		pUI.EditUILabelText(pUI.SbString(new object[]
 		{
@@ -333,7 +333,7 @@ public class CReuseCellUIGuildSkillElement : UIReuseScrollViewCell
 		{
 			"Btt_guild_skill_select",
 			GetIndex()
-		}), flag2 && cGuildSkillLevelInfo != null, false);
+		}), bSelectable && cGuildSkillLevelInfo != null, false);
 		pUI.EditButtonLinkScript(pUI.SbString(new object[]
 		{
 			"Btt_guild_skill_select",
