@@ -20,16 +20,16 @@ public class CChildEventBuyUI : CChildUI
 
     private void Start()
     {
-        string text = "_total";
-        if (m_CUI.GetUI("popup_total_event_Panel(Clone)" + text) == null)
+        string strIndex = "_total";
+        if (m_CUI.GetUI("popup_total_event_Panel(Clone)" + strIndex) == null)
         {
             GameObject gameObject = (GameObject) UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/popup_total_event_Panel"));
-            m_CUI.AddDynamicUI(gameObject.transform, "Anchor", text);
+            m_CUI.AddDynamicUI(gameObject.transform, "Anchor", strIndex);
             m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.eventBuy);
         }
         else
         {
-            m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + text, CChildUI.EChildID.eventBuy);
+            m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + strIndex, CChildUI.EChildID.eventBuy);
         }
         CSingleton<CGlobalUI>.Instance.eEventTab = CGlobalUI.e_EventTab.buy;
         CSingleton<CFileControl>.Instance.SaveAccount();
@@ -96,8 +96,8 @@ public class CChildEventBuyUI : CChildUI
         // The buy button is disabled once the package appears in the one-time purchase record.
         // This is decided before the shop lookup, so it still holds when the price entry is
         // missing.
-        bool flag = pUserInfo.dicBuyPackageOnlyOneItem.ContainsKey(eventBuyOne.iShopItem) && pUserInfo.dicBuyPackageOnlyOneItem[eventBuyOne.iShopItem] > 0L;
-        m_CUI.SetUIButtonEnabled(m_CUI.SbString("btn_start_event_element", prefix), !flag);
+        bool bBought = pUserInfo.dicBuyPackageOnlyOneItem.ContainsKey(eventBuyOne.iShopItem) && pUserInfo.dicBuyPackageOnlyOneItem[eventBuyOne.iShopItem] > 0L;
+        m_CUI.SetUIButtonEnabled(m_CUI.SbString("btn_start_event_element", prefix), !bBought);
         CShopControl cShopControl = (CShopControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SHOP_CONTROL);
         stShopPrice cash = cShopControl.GetShopCash(eventBuyOne.iShopItem);
         if (cash.iIndex == 0)
@@ -106,40 +106,40 @@ public class CChildEventBuyUI : CChildUI
         }
         // Packages with five or more rewards use the "start_event" layout; smaller ones use
         // "first_event".
-        string text = "first_event";
+        string strLayout = "first_event";
         if (cash.lstItem != null && cash.lstItem.Count >= 5)
         {
-            text = "start_event";
+            strLayout = "start_event";
         }
         string m_strCountry = CSingleton<CGlobalUI>.Instance.m_strCountry;
         if (m_strCountry.Contains("ko") || m_strCountry.Contains("kr") || m_strCountry.Contains("KO") || m_strCountry.Contains("KR"))
         {
-            m_CUI.EditUILabelText(m_CUI.SbString(text, "_element_USD", prefix), cash.strPriceCodeKor);
-            m_CUI.EditUILabelText(m_CUI.SbString(text, "_element_cash", prefix), cash.strPriceMoneyKor);
+            m_CUI.EditUILabelText(m_CUI.SbString(strLayout, "_element_USD", prefix), cash.strPriceCodeKor);
+            m_CUI.EditUILabelText(m_CUI.SbString(strLayout, "_element_cash", prefix), cash.strPriceMoneyKor);
         }
         else
         {
-            m_CUI.EditUILabelText(m_CUI.SbString(text, "_element_USD", prefix), cash.strPriceCode);
-            m_CUI.EditUILabelText(m_CUI.SbString(text, "_element_cash", prefix), cash.strPriceMoney);
+            m_CUI.EditUILabelText(m_CUI.SbString(strLayout, "_element_USD", prefix), cash.strPriceCode);
+            m_CUI.EditUILabelText(m_CUI.SbString(strLayout, "_element_cash", prefix), cash.strPriceMoney);
         }
         // The layout has exactly five reward slots. Slots past the reward count are hidden, and
         // rewards after the fifth are never shown.
         for (int i = 0; i < 5; i++)
         {
-            int num = i + 1;
-            if (num > cash.lstItem.Count)
+            int iSlot = i + 1;
+            if (iSlot > cash.lstItem.Count)
             {
-                m_CUI.ActiveUI(m_CUI.SbString(text, "_reward", num, prefix), false);
+                m_CUI.ActiveUI(m_CUI.SbString(strLayout, "_reward", iSlot, prefix), false);
             }
             else
             {
                 int iItemIndex = cash.lstItem[i].iItemIndex;
                 BigInteger iItemCount = cash.lstItem[i].iItemCount;
-                m_CUI.EditButtonLinkScript(m_CUI.SbString(text, "_reward", num, prefix), m_CUI, UIButtonMessage.Trigger.OnPress);
-                m_CUI.EditButtonLinkFunction(m_CUI.SbString(text, "_reward", num, prefix), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-                m_CUI.SetUIData(m_CUI.SbString(text, "_reward", num, prefix), iItemIndex, UIButtonMessage.Trigger.OnPress);
-                m_CUI.EditButtonLinkScript(m_CUI.SbString(text, "_reward", num, prefix), m_CUI, UIButtonMessage.Trigger.OnRelease);
-                m_CUI.EditButtonLinkFunction(m_CUI.SbString(text, "_reward", num, prefix), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
+                m_CUI.EditButtonLinkScript(m_CUI.SbString(strLayout, "_reward", iSlot, prefix), m_CUI, UIButtonMessage.Trigger.OnPress);
+                m_CUI.EditButtonLinkFunction(m_CUI.SbString(strLayout, "_reward", iSlot, prefix), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
+                m_CUI.SetUIData(m_CUI.SbString(strLayout, "_reward", iSlot, prefix), iItemIndex, UIButtonMessage.Trigger.OnPress);
+                m_CUI.EditButtonLinkScript(m_CUI.SbString(strLayout, "_reward", iSlot, prefix), m_CUI, UIButtonMessage.Trigger.OnRelease);
+                m_CUI.EditButtonLinkFunction(m_CUI.SbString(strLayout, "_reward", iSlot, prefix), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
                 // Only etc and group items are drawn. A slot holding any other item type keeps its
                 // tooltip binding but keeps whatever icon and text it had before.
                 switch (cItemControl.GetItemType(iItemIndex))
@@ -147,36 +147,36 @@ public class CChildEventBuyUI : CChildUI
                     case CItem.e_Type.etc:
                     {
                         stEtcInfo etcInfo = cItemControl.GetEtcInfo(iItemIndex);
-                        m_CUI.EditUISprite(m_CUI.SbString("slot_sprite_etc", num, prefix), etcInfo.strIcon, null);
-                        m_CUI.EditUILabelText(m_CUI.SbString(text, "_reward_name", num, prefix), etcInfo.iCodeName);
-                        m_CUI.EditUILabelText(m_CUI.SbString(text, "_reward_count", num, prefix), m_CUI.SbString("x ", m_CUI.InsertComma(iItemCount.ToString())));
+                        m_CUI.EditUISprite(m_CUI.SbString("slot_sprite_etc", iSlot, prefix), etcInfo.strIcon, null);
+                        m_CUI.EditUILabelText(m_CUI.SbString(strLayout, "_reward_name", iSlot, prefix), etcInfo.iCodeName);
+                        m_CUI.EditUILabelText(m_CUI.SbString(strLayout, "_reward_count", iSlot, prefix), m_CUI.SbString("x ", m_CUI.InsertComma(iItemCount.ToString())));
                         // The parts overlay is shown only when the item has a second icon.
-                        m_CUI.ActiveUI(m_CUI.SbString("etc_equip_parts_set", num, prefix), !string.IsNullOrEmpty(etcInfo.strIcon2));
+                        m_CUI.ActiveUI(m_CUI.SbString("etc_equip_parts_set", iSlot, prefix), !string.IsNullOrEmpty(etcInfo.strIcon2));
                         if (!string.IsNullOrEmpty(etcInfo.strIcon2))
                         {
-                            m_CUI.EditUISprite(m_CUI.SbString("etc_equip_parts", num, prefix), etcInfo.strIcon2, null);
+                            m_CUI.EditUISprite(m_CUI.SbString("etc_equip_parts", iSlot, prefix), etcInfo.strIcon2, null);
                         }
                         break;
                     }
                     case CItem.e_Type.group:
                     {
                         stGroupInfo groupInfo = cItemControl.GetGroupInfo(iItemIndex);
-                        m_CUI.EditUISprite(m_CUI.SbString("slot_sprite_etc", num, prefix), groupInfo.strIcon, null);
-                        m_CUI.EditUILabelText(m_CUI.SbString(text, "_reward_name", num, prefix), groupInfo.iCodeName);
-                        m_CUI.EditUILabelText(m_CUI.SbString(text, "_reward_count", num, prefix), m_CUI.SbString("x ", m_CUI.InsertComma(iItemCount.ToString())));
-                        m_CUI.ActiveUI(m_CUI.SbString("etc_equip_parts_set", num, prefix), !string.IsNullOrEmpty(groupInfo.strIcon2));
+                        m_CUI.EditUISprite(m_CUI.SbString("slot_sprite_etc", iSlot, prefix), groupInfo.strIcon, null);
+                        m_CUI.EditUILabelText(m_CUI.SbString(strLayout, "_reward_name", iSlot, prefix), groupInfo.iCodeName);
+                        m_CUI.EditUILabelText(m_CUI.SbString(strLayout, "_reward_count", iSlot, prefix), m_CUI.SbString("x ", m_CUI.InsertComma(iItemCount.ToString())));
+                        m_CUI.ActiveUI(m_CUI.SbString("etc_equip_parts_set", iSlot, prefix), !string.IsNullOrEmpty(groupInfo.strIcon2));
                         if (!string.IsNullOrEmpty(groupInfo.strIcon2))
                         {
-                            m_CUI.EditUISprite(m_CUI.SbString("etc_equip_parts", num, prefix), groupInfo.strIcon2, null);
+                            m_CUI.EditUISprite(m_CUI.SbString("etc_equip_parts", iSlot, prefix), groupInfo.strIcon2, null);
                         }
                         break;
                     }
                 }
             }
         }
-        m_CUI.EditButtonLinkScript(m_CUI.SbString("btn_", text, "_element", prefix), this, UIButtonMessage.Trigger.OnClick);
-        m_CUI.EditButtonLinkFunction(m_CUI.SbString("btn_", text, "_element", prefix), "EH_btn_Buy", UIButtonMessage.Trigger.OnClick);
-        m_CUI.SetUIData(m_CUI.SbString("btn_", text, "_element", prefix), cash.iIndex, UIButtonMessage.Trigger.OnClick);
+        m_CUI.EditButtonLinkScript(m_CUI.SbString("btn_", strLayout, "_element", prefix), this, UIButtonMessage.Trigger.OnClick);
+        m_CUI.EditButtonLinkFunction(m_CUI.SbString("btn_", strLayout, "_element", prefix), "EH_btn_Buy", UIButtonMessage.Trigger.OnClick);
+        m_CUI.SetUIData(m_CUI.SbString("btn_", strLayout, "_element", prefix), cash.iIndex, UIButtonMessage.Trigger.OnClick);
         cShopControl.UpdateShopBanner(true);
         // Banner 0 is read after UpdateShopBanner(true), so the background shows the refreshed
         // banner list.
