@@ -21,18 +21,18 @@ public class CChildEventQuestUI : CChildUI
 
 	private void Start()
 	{
-		string text = "_total";
+		string strIndex = "_total";
 		// Reuse the shared panel if another event tab already created it, and only retag which
 		// child owns it. Otherwise this would instantiate a duplicate panel.
-		if (this.m_CUI.GetUI("popup_total_event_Panel(Clone)" + text) == null)
+		if (this.m_CUI.GetUI("popup_total_event_Panel(Clone)" + strIndex) == null)
 		{
 			GameObject gameObject = UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/popup_total_event_Panel", null)) as GameObject;
-			this.m_CUI.AddDynamicUI(gameObject.transform, "Anchor", text);
+			this.m_CUI.AddDynamicUI(gameObject.transform, "Anchor", strIndex);
 			this.m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.eventQuest);
 		}
 		else
 		{
-			this.m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + text, CChildUI.EChildID.eventQuest);
+			this.m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + strIndex, CChildUI.EChildID.eventQuest);
 		}
 		// Recording the active tab before InitScroll matters: InitScroll closes the shared panel
 		// only when this tab is the active one.
@@ -89,14 +89,14 @@ public class CChildEventQuestUI : CChildUI
 			}
 			return;
 		}
-		string text = "_total";
+		string strIndex = "_total";
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 		// The start time is a yyyyMMddHHmmss number. Its first eight digits are shown as a date,
 		// so 20240105120000 becomes "2024.01.05".
-		string text2 = @event.lStartTime.ToString();
-		text2 = text2.Substring(0, 8);
-		text2 = text2.Insert(6, ".");
-		text2 = text2.Insert(4, ".");
+		string strStartDate = @event.lStartTime.ToString();
+		strStartDate = strStartDate.Substring(0, 8);
+		strStartDate = strStartDate.Insert(6, ".");
+		strStartDate = strStartDate.Insert(4, ".");
 		// Server time is the fallback if the end time does not parse. In that case the shown end
 		// date is yesterday's server date.
 		DateTime now = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
@@ -110,31 +110,31 @@ public class CChildEventQuestUI : CChildUI
 		// The shown end date is one day before the stored end time. An end of 20240110000000
 		// displays as "2024.01.09", the last full day.
 		now = now.AddDays(-1.0);
-		long num = long.Parse(now.ToString("yyyyMMddHHmmss"));
-		string text3 = num.ToString();
-		text3 = text3.Substring(0, 8);
-		text3 = text3.Insert(6, ".");
-		text3 = text3.Insert(4, ".");
+		long lEndDate = long.Parse(now.ToString("yyyyMMddHHmmss"));
+		string strEndDate = lEndDate.ToString();
+		strEndDate = strEndDate.Substring(0, 8);
+		strEndDate = strEndDate.Insert(6, ".");
+		strEndDate = strEndDate.Insert(4, ".");
 		this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 		{
 			"txt_popup_event_quest_time_limit",
-			text
+			strIndex
 		}), this.m_CUI.SbString(new object[]
 		{
-			text2,
+			strStartDate,
 			" ~ ",
-			text3
+			strEndDate
 		}));
 		CAdvanceControl cAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
-		List<cShopTab> list = null;
+		List<cShopTab> lstShopTab = null;
 		if (pUserInfo.pShopSaveInfo.dicShopTab.ContainsKey(@event.iItemIndex))
 		{
-			list = pUserInfo.pShopSaveInfo.dicShopTab[@event.iItemIndex];
+			lstShopTab = pUserInfo.pShopSaveInfo.dicShopTab[@event.iItemIndex];
 		}
 		DateTime now2 = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
 		// Today's server date as yyyyMMdd, for example 20240105. Progress records store the day
 		// they belong to in iPrice, so only today's records count.
-		int num2 = int.Parse(now2.ToString("yyyyMMdd"));
+		int iToday = int.Parse(now2.ToString("yyyyMMdd"));
 		// The byte counter supplies the 1-based slot number. Lists longer than 255 entries would
 		// wrap the counter.
 		for (byte b = 1; b <= @event.lstEventItem.Count; b += 1)
@@ -144,17 +144,17 @@ public class CChildEventQuestUI : CChildUI
 			{
 				cShopTab cShopTab = null;
 				cShopTab cShopTab2 = null;
-				if (list != null)
+				if (lstShopTab != null)
 				{
-					for (int i = 0; i < list.Count; i++)
+					for (int i = 0; i < lstShopTab.Count; i++)
 					{
-						cShopTab2 = list[i];
+						cShopTab2 = lstShopTab[i];
 						if (cShopTab2 != null)
 						{
 							// A record matches only when both its day equals today and its slot
 							// equals the item's iIndex. Records from earlier days are ignored, so
 							// the quests reset daily.
-							if (cShopTab2.iPrice == num2)
+							if (cShopTab2.iPrice == iToday)
 							{
 								if (cEventItem.iIndex == cShopTab2.btSlot)
 								{
@@ -172,43 +172,43 @@ public class CChildEventQuestUI : CChildUI
 				{
 					"popup_item_rune",
 					b,
-					text
+					strIndex
 				}), itemType == CItem.e_Type.rune, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_material",
 					b,
-					text
+					strIndex
 				}), itemType == CItem.e_Type.material, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_etc",
 					b,
-					text
+					strIndex
 				}), itemType == CItem.e_Type.etc, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_part",
 					b,
-					text
+					strIndex
 				}), itemType == CItem.e_Type.part, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_relic",
 					b,
-					text
+					strIndex
 				}), itemType == CItem.e_Type.relic, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_cha",
 					b,
-					text
+					strIndex
 				}), itemType == CItem.e_Type.character, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_core_grade",
 					b,
-					text
+					strIndex
 				}), itemType == CItem.e_Type.rune, false);
 				// A record's iItemIndex works as a state flag here: 1 means claimable, 2 means
 				// claimed. With no record, neither the check mark nor the claim button shows.
@@ -216,7 +216,7 @@ public class CChildEventQuestUI : CChildUI
 				{
 					"popup_quest_check",
 					b,
-					text
+					strIndex
 				}), cShopTab != null && cShopTab.iItemIndex == 2, false);
 				// Press and release on the element are routed to the shared UI's detail handlers,
 				// which receive the item index as data.
@@ -224,55 +224,55 @@ public class CChildEventQuestUI : CChildUI
 				{
 					"Btt_quest_element",
 					b,
-					text
+					strIndex
 				}), this.m_CUI, UIButtonMessage.Trigger.OnPress);
 				this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 				{
 					"Btt_quest_element",
 					b,
-					text
+					strIndex
 				}), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
 				this.m_CUI.SetUIData(this.m_CUI.SbString(new object[]
 				{
 					"Btt_quest_element",
 					b,
-					text
+					strIndex
 				}), cEventItem.iItemIndex, UIButtonMessage.Trigger.OnPress);
 				this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
 				{
 					"Btt_quest_element",
 					b,
-					text
+					strIndex
 				}), this.m_CUI, UIButtonMessage.Trigger.OnRelease);
 				this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 				{
 					"Btt_quest_element",
 					b,
-					text
+					strIndex
 				}), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
 				this.m_CUI.SetUIData(this.m_CUI.SbString(new object[]
 				{
 					"Btt_quest_element",
 					b,
-					text
+					strIndex
 				}), cEventItem.iItemIndex, UIButtonMessage.Trigger.OnRelease);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"Btt_quest_ok",
 					b,
-					text
+					strIndex
 				}), cShopTab != null && cShopTab.iItemIndex == 1, false);
 				this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
 				{
 					"Btt_quest_ok",
 					b,
-					text
+					strIndex
 				}), this, UIButtonMessage.Trigger.OnClick);
 				this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 				{
 					"Btt_quest_ok",
 					b,
-					text
+					strIndex
 				}), "EH_btn_Reward", UIButtonMessage.Trigger.OnClick);
 				// The claim button carries the event as data and the event item as data2.
 				// EH_btn_Reward reads both back by the button's name.
@@ -280,13 +280,13 @@ public class CChildEventQuestUI : CChildUI
 				{
 					"Btt_quest_ok",
 					b,
-					text
+					strIndex
 				}), @event, UIButtonMessage.Trigger.OnClick);
 				this.m_CUI.SetUIData2(this.m_CUI.SbString(new object[]
 				{
 					"Btt_quest_ok",
 					b,
-					text
+					strIndex
 				}), cEventItem, UIButtonMessage.Trigger.OnClick);
 				// Item types without a case keep the sprite and rarity colour set on an earlier
 				// build.
@@ -299,13 +299,13 @@ public class CChildEventQuestUI : CChildUI
 					{
 						"popup_item_rune",
 						b,
-						text
+						strIndex
 					}), runeInfo.strIcon, null);
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_core_grade",
 						b,
-						text
+						strIndex
 					}), this.m_CUI.SbString(new object[]
 					{
 						"rarity_",
@@ -315,7 +315,7 @@ public class CChildEventQuestUI : CChildUI
 					{
 						"popup_item_rarity",
 						b,
-						text
+						strIndex
 					}), cAdvanceControl.GetMasteryColor((byte)runeInfo.eGrade), false);
 					break;
 				}
@@ -326,13 +326,13 @@ public class CChildEventQuestUI : CChildUI
 					{
 						"popup_item_material",
 						b,
-						text
+						strIndex
 					}), materialInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
 						b,
-						text
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(materialInfo.btGrade), false);
 					break;
 				}
@@ -343,13 +343,13 @@ public class CChildEventQuestUI : CChildUI
 					{
 						"popup_item_etc",
 						b,
-						text
+						strIndex
 					}), etcInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
 						b,
-						text
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(etcInfo.btGrade), false);
 					break;
 				}
@@ -360,13 +360,13 @@ public class CChildEventQuestUI : CChildUI
 					{
 						"popup_item_part",
 						b,
-						text
+						strIndex
 					}), partInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
 						b,
-						text
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(partInfo.btGrade), false);
 					break;
 				}
@@ -377,13 +377,13 @@ public class CChildEventQuestUI : CChildUI
 					{
 						"popup_item_relic",
 						b,
-						text
+						strIndex
 					}), relicInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
 						b,
-						text
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(relicInfo.btGrade), false);
 					break;
 				}
@@ -394,13 +394,13 @@ public class CChildEventQuestUI : CChildUI
 					{
 						"popup_item_cha",
 						b,
-						text
+						strIndex
 					}), itemChaInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
 						b,
-						text
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(itemChaInfo.btGrade), false);
 					break;
 				}
@@ -409,7 +409,7 @@ public class CChildEventQuestUI : CChildUI
 				{
 					"popup_quest_num",
 					b,
-					text
+					strIndex
 				}), this.m_CUI.SbString(new object[]
 				{
 					"x",
@@ -421,7 +421,7 @@ public class CChildEventQuestUI : CChildUI
 				{
 					"popup_quest_name_count_",
 					b,
-					text
+					strIndex
 				}), this.m_CUI.SbString(new object[]
 				{
 					(cShopTab != null) ? cShopTab.iItemCount : 0,
@@ -458,22 +458,22 @@ public class CChildEventQuestUI : CChildUI
 		}
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 		DateTime now = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
-		int num = int.Parse(now.ToString("yyyyMMdd"));
-		List<cShopTab> list = null;
+		int iToday = int.Parse(now.ToString("yyyyMMdd"));
+		List<cShopTab> lstShopTab = null;
 		if (pUserInfo.pShopSaveInfo.dicShopTab.ContainsKey(cEvent.iItemIndex))
 		{
-			list = pUserInfo.pShopSaveInfo.dicShopTab[cEvent.iItemIndex];
+			lstShopTab = pUserInfo.pShopSaveInfo.dicShopTab[cEvent.iItemIndex];
 		}
 		cShopTab cShopTab = null;
 		cShopTab cShopTab2 = null;
-		if (list != null)
+		if (lstShopTab != null)
 		{
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < lstShopTab.Count; i++)
 			{
-				cShopTab2 = list[i];
+				cShopTab2 = lstShopTab[i];
 				if (cShopTab2 != null)
 				{
-					if (cShopTab2.iPrice == num && cEventItem.iIndex == cShopTab2.btSlot)
+					if (cShopTab2.iPrice == iToday && cEventItem.iIndex == cShopTab2.btSlot)
 					{
 						cShopTab = cShopTab2;
 						break;
