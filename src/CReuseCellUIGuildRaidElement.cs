@@ -19,27 +19,27 @@ public class CReuseCellUIGuildRaidElement : UIReuseScrollViewCell
 		CUI pUI = cLanguageControl.pUI;
 		CAdvanceControl cAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 		// Team power is shown as is, unlike the new raid row, which divides its score by 100.
-		string text = pUI.InsertAlphabet(cFriend.pRaid.biTeamPower.ToString(), 0, true);
+		string strTeamPower = pUI.InsertAlphabet(cFriend.pRaid.biTeamPower.ToString(), 0, true);
 		pUI.EditUILabelText(pUI.SbString(new object[]
 		{
 			"point_guild_raid",
 			GetIndex()
-		}), text);
+		}), strTeamPower);
 		pUI.SetColor(pUI.SbString(new object[]
 		{
 			"point_guild_raid",
 			GetIndex()
-		}), cAdvanceControl.GetMasteryColor(text), false);
-		string text2 = cFriend.strNick;
+		}), cAdvanceControl.GetMasteryColor(strTeamPower), false);
+		string strNick = cFriend.strNick;
 		int emblemIndex = cFriend.iEmblem;
 		// The local player's name and emblem come from live user info, so edits show at once.
 		if (cFriend.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq)
 		{
-			text2 = CSingleton<CClient>.Instance.pUser.pUserInfo.strName;
+			strNick = CSingleton<CClient>.Instance.pUser.pUserInfo.strName;
 			emblemIndex = CSingleton<CClient>.Instance.pUser.pUserInfo.iEmblem;
 		}
 		// An empty nick or the literal "null" falls back to "player" plus the user sequence.
-		if (string.IsNullOrEmpty(text2) || text2 == "null")
+		if (string.IsNullOrEmpty(strNick) || strNick == "null")
 		{
 			pUI.EditUILabelText(pUI.SbString(new object[]
 			{
@@ -53,7 +53,7 @@ public class CReuseCellUIGuildRaidElement : UIReuseScrollViewCell
 			{
 				"name_guild_raid",
 				GetIndex()
-			}), text2);
+			}), strNick);
 		}
 		CItemControl cItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 		cEmblem emblem = cItemControl.GetEmblem(emblemIndex);
@@ -63,50 +63,50 @@ public class CReuseCellUIGuildRaidElement : UIReuseScrollViewCell
 			GetIndex()
 		}), emblem.strIcon, null);
 		// Five slots keyed 0 to 4; a missing key shows the slot as empty.
-		for (byte b = 0; b < 5; b += 1)
+		for (byte btSlot = 0; btSlot < 5; btSlot += 1)
 		{
 			cPVPChar cPVPChar = null;
-			if (cFriend.pRaid.dicCharacter.ContainsKey(b))
+			if (cFriend.pRaid.dicCharacter.ContainsKey(btSlot))
 			{
-				cPVPChar = cFriend.pRaid.dicCharacter[b];
+				cPVPChar = cFriend.pRaid.dicCharacter[btSlot];
 			}
 			// 99 marks an empty slot; visibility and icon both depend on it.
-			int num = 99;
-			int num2 = 0;
+			int iCharacterIndex = 99;
+			int iSkin = 0;
 			if (cPVPChar != null)
 			{
-				num = cFriend.pRaid.dicCharacter[b].iCharacterIndex;
-				num2 = cFriend.pRaid.dicCharacter[b].iSkinIndex;
+				iCharacterIndex = cFriend.pRaid.dicCharacter[btSlot].iCharacterIndex;
+				iSkin = cFriend.pRaid.dicCharacter[btSlot].iSkinIndex;
 			}
 			CCharacter cCharacter = null;
 			// Only for the local player is the owned character looked up, which also replaces the
 			// stored skin.
-			if (cFriend.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq && num != 99)
+			if (cFriend.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq && iCharacterIndex != 99)
 			{
-				cCharacter = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(num, 0);
+				cCharacter = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(iCharacterIndex, 0);
 				if (cCharacter != null)
 				{
-					num2 = cCharacter.iSkin;
+					iSkin = cCharacter.iSkin;
 				}
 			}
 			pUI.ActiveUI(pUI.SbString(new object[]
 			{
 				"slot",
-				(int)(b + 1),
+				(int)(btSlot + 1),
 				"_guild_raid",
 				GetIndex()
-			}), num != 99, false);
-			if (num != 99)
+			}), iCharacterIndex != 99, false);
+			if (iCharacterIndex != 99)
 			{
-				stCharacterInfo characterInfo = cCharacterControl.GetCharacterInfo(num);
+				stCharacterInfo characterInfo = cCharacterControl.GetCharacterInfo(iCharacterIndex);
 				// Skin 0 falls back to the base character icon.
-				if (num2 != 0)
+				if (iSkin != 0)
 				{
-					stSkin skinInfo = cCharacterControl.GetSkinInfo(num, num2);
+					stSkin skinInfo = cCharacterControl.GetSkinInfo(iCharacterIndex, iSkin);
 					pUI.EditUISprite(pUI.SbString(new object[]
 					{
 						"slot",
-						(int)(b + 1),
+						(int)(btSlot + 1),
 						"_guild_raid",
 						GetIndex()
 					}), skinInfo.strIcon, null);
@@ -116,7 +116,7 @@ public class CReuseCellUIGuildRaidElement : UIReuseScrollViewCell
 					pUI.EditUISprite(pUI.SbString(new object[]
 					{
 						"slot",
-						(int)(b + 1),
+						(int)(btSlot + 1),
 						"_guild_raid",
 						GetIndex()
 					}), characterInfo.strIcon, null);
@@ -127,28 +127,28 @@ public class CReuseCellUIGuildRaidElement : UIReuseScrollViewCell
 			pUI.EditButtonLinkScript(pUI.SbString(new object[]
 			{
 				"Btt_slot",
-				(int)(b + 1),
+				(int)(btSlot + 1),
 				"_guild_raid",
 				GetIndex()
 			}), pUI, UIButtonMessage.Trigger.OnPress);
 			pUI.EditButtonLinkFunction(pUI.SbString(new object[]
 			{
 				"Btt_slot",
-				(int)(b + 1),
+				(int)(btSlot + 1),
 				"_guild_raid",
 				GetIndex()
 			}), "EH_btn_PressPvpRankDetail", UIButtonMessage.Trigger.OnPress);
 			pUI.EditButtonLinkScript(pUI.SbString(new object[]
 			{
 				"Btt_slot",
-				(int)(b + 1),
+				(int)(btSlot + 1),
 				"_guild_raid",
 				GetIndex()
 			}), pUI, UIButtonMessage.Trigger.OnRelease);
 			pUI.EditButtonLinkFunction(pUI.SbString(new object[]
 			{
 				"Btt_slot",
-				(int)(b + 1),
+				(int)(btSlot + 1),
 				"_guild_raid",
 				GetIndex()
 			}), "EH_btn_ReleasePvpRankDetail", UIButtonMessage.Trigger.OnRelease);
@@ -160,28 +160,28 @@ public class CReuseCellUIGuildRaidElement : UIReuseScrollViewCell
 				pUI.SetUIData2(pUI.SbString(new object[]
 				{
 					"Btt_slot",
-					(int)(b + 1),
+					(int)(btSlot + 1),
 					"_guild_raid",
 					GetIndex()
 				}), cCharacter, UIButtonMessage.Trigger.OnPress);
 				pUI.SetUIData2(pUI.SbString(new object[]
 				{
 					"Btt_slot",
-					(int)(b + 1),
+					(int)(btSlot + 1),
 					"_guild_raid",
 					GetIndex()
 				}), cCharacter, UIButtonMessage.Trigger.OnRelease);
 				pUI.SetUIData3(pUI.SbString(new object[]
 				{
 					"Btt_slot",
-					(int)(b + 1),
+					(int)(btSlot + 1),
 					"_guild_raid",
 					GetIndex()
 				}), null, UIButtonMessage.Trigger.OnPress);
 				pUI.SetUIData3(pUI.SbString(new object[]
 				{
 					"Btt_slot",
-					(int)(b + 1),
+					(int)(btSlot + 1),
 					"_guild_raid",
 					GetIndex()
 				}), null, UIButtonMessage.Trigger.OnRelease);
@@ -191,28 +191,28 @@ public class CReuseCellUIGuildRaidElement : UIReuseScrollViewCell
 				pUI.SetUIData2(pUI.SbString(new object[]
 				{
 					"Btt_slot",
-					(int)(b + 1),
+					(int)(btSlot + 1),
 					"_guild_raid",
 					GetIndex()
 				}), null, UIButtonMessage.Trigger.OnPress);
 				pUI.SetUIData2(pUI.SbString(new object[]
 				{
 					"Btt_slot",
-					(int)(b + 1),
+					(int)(btSlot + 1),
 					"_guild_raid",
 					GetIndex()
 				}), null, UIButtonMessage.Trigger.OnRelease);
 				pUI.SetUIData3(pUI.SbString(new object[]
 				{
 					"Btt_slot",
-					(int)(b + 1),
+					(int)(btSlot + 1),
 					"_guild_raid",
 					GetIndex()
 				}), cPVPChar, UIButtonMessage.Trigger.OnPress);
 				pUI.SetUIData3(pUI.SbString(new object[]
 				{
 					"Btt_slot",
-					(int)(b + 1),
+					(int)(btSlot + 1),
 					"_guild_raid",
 					GetIndex()
 				}), cPVPChar, UIButtonMessage.Trigger.OnRelease);
