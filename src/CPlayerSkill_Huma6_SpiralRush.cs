@@ -112,8 +112,8 @@ public class CPlayerSkill_Huma6_SpiralRush : CPlayerSkill
 				Vector3 vector = this.m_pUnit.pMove.vPosition + this.m_pUnit.pVisual.pTransform.forward * this.m_sSkillLevel.fSearchDistance;
 				if (cUnit != null)
 				{
-					float num = Vector3.Distance(this.m_pUnit.pMove.vPosition, cUnit.pMove.vPosition);
-					if (num < this.m_sSkillLevel.fSearchDistance + this.m_pUnit.pPlayerInfo.fPlusRange)
+					float fDistance = Vector3.Distance(this.m_pUnit.pMove.vPosition, cUnit.pMove.vPosition);
+					if (fDistance < this.m_sSkillLevel.fSearchDistance + this.m_pUnit.pPlayerInfo.fPlusRange)
 					{
 						vector = cUnit.pMove.vPosition;
 						if (cUnit.eUnitType != CUnit.e_UnitType.user && cUnit.pMonsterInfo.GetHaveMonsterSkill(stMonsterSkill.e_Type.knuckbackImmune) != null)
@@ -136,8 +136,8 @@ public class CPlayerSkill_Huma6_SpiralRush : CPlayerSkill
 				// Converts the facing into a heading angle in radians. PullRush drags by -cos on x
 				// and +sin on z, matching this 360-minus convention; changing one without the
 				// other sends enemies the wrong way.
-				float num2 = 360f - CDefine.CalDegree(this.m_pUnit.pMove.vPosition.x, this.m_pUnit.pMove.vPosition.z, vector.x, vector.z);
-				this.m_fDirection = num2 * 0.017453292f;
+				float fDegree = 360f - CDefine.CalDegree(this.m_pUnit.pMove.vPosition.x, this.m_pUnit.pMove.vPosition.z, vector.x, vector.z);
+				this.m_fDirection = fDegree * 0.017453292f;
 				this.m_fAttackTime = Time.time;
 				this.m_v3TargetPosition = vector;
 				CMapManager cMapManager = (CMapManager)base.Manager(CManager.EManagerID.MI_MAP_MANAGER);
@@ -260,8 +260,8 @@ public class CPlayerSkill_Huma6_SpiralRush : CPlayerSkill
 			// m_fDestroyTime is what keeps it from firing again.
 			if (this.m_iMaxRepeatCount <= this.m_iRepeatCount && animState != CAnimatorController.e_State.S_Third6 && nextAnimState != CAnimatorController.e_State.S_Third6 && animState != CAnimatorController.e_State.S_Fourth6 && nextAnimState != CAnimatorController.e_State.S_Fourth6 && animState != CAnimatorController.e_State.S_Fifth6 && nextAnimState != CAnimatorController.e_State.S_Fifth6 && this.m_fDestroyTime == 0f)
 			{
-				float num3 = 0.3f;
-				this.m_fDestroyTime = Time.time + num3;
+				float fMoveTime = 0.3f;
+				this.m_fDestroyTime = Time.time + fMoveTime;
 				this.m_eState = CAnimatorController.e_State.S_Second3;
 				this.m_pUnit.SetAnimState((int)this.m_eState, false);
 				// The hop-back is a fixed 3 units along world -x, not relative to facing.
@@ -270,7 +270,7 @@ public class CPlayerSkill_Huma6_SpiralRush : CPlayerSkill
 				// Any move trigger still running for the hero is removed first so the hop-back is
 				// not fighting the dash.
 				cTriggerManager3.RemoveTrigger(this.m_pUnit.iIndex, typeof(CTriggerMove));
-				cTriggerManager3.CreateTrigger(new CTriggerMove(Time.time, num3, this.m_pUnit.iIndex, pTargetMovePosition, true, 0f, false));
+				cTriggerManager3.CreateTrigger(new CTriggerMove(Time.time, fMoveTime, this.m_pUnit.iIndex, pTargetMovePosition, true, 0f, false));
 				// Damage is deferred to this point: every enemy recorded by DamageAfterProcess is
 				// hit once here.
 				this.KnuckBack();
@@ -320,16 +320,15 @@ public class CPlayerSkill_Huma6_SpiralRush : CPlayerSkill
 					{
 						continue;
 					}
-					bool flag = cUnitManager.PossibleKnockBack(pOther);
-					if (flag)
+					if (cUnitManager.PossibleKnockBack(pOther))
 					{
 						Vector3 vPosition = pOther.pMove.vPosition;
 						// Pushes the enemy the remaining distance to the dash end plus half the
 						// attack distance, so it lands just ahead of the hero. E.g. 4 units from
 						// the end with fAttackDistance 2 gives a 5-unit drag.
-						float num = Vector3.Distance(vPosition, this.m_v3TargetPosition) + this.m_sSkillLevel.fAttackDistance * 0.5f;
-						vPosition.x -= num * Mathf.Cos(this.m_fDirection);
-						vPosition.z += num * Mathf.Sin(this.m_fDirection);
+						float fPullDistance = Vector3.Distance(vPosition, this.m_v3TargetPosition) + this.m_sSkillLevel.fAttackDistance * 0.5f;
+						vPosition.x -= fPullDistance * Mathf.Cos(this.m_fDirection);
+						vPosition.z += fPullDistance * Mathf.Sin(this.m_fDirection);
 						// Duration is what is left of the hero's dash, so the dragged enemy
 						// arrives at the same moment. It can reach zero or go negative if the
 						// enemy is caught late.
@@ -361,8 +360,7 @@ public class CPlayerSkill_Huma6_SpiralRush : CPlayerSkill
 				{
 					if (distance2D < this.m_sSkillLevel.fSearchDistance)
 					{
-						bool flag = cUnitManager.PossibleKnockBack(cUnit);
-						if (flag)
+						if (cUnitManager.PossibleKnockBack(cUnit))
 						{
 							// Moves each enemy a fraction deltaTime of the way toward the hero
 							// every frame, so the pull is frame-rate scaled rather than instant.
