@@ -722,19 +722,19 @@ public class CShopControl : CControl
     {
         // Matches are collected first because the dictionary cannot be modified while its keys are
         // being enumerated.
-        List<stShopPrice> list = new List<stShopPrice>();
+        List<stShopPrice> lstChanged = new List<stShopPrice>();
         foreach (int current in this.m_dicShopCash.Keys)
         {
             if (this.m_dicShopCash.ContainsKey(current) && this.m_dicShopCash[current].strSkuCode == strIndex)
             {
-                list.Add(this.m_dicShopCash[current]);
+                lstChanged.Add(this.m_dicShopCash[current]);
             }
         }
-        if (list.Count > 0)
+        if (lstChanged.Count > 0)
         {
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < lstChanged.Count; i++)
             {
-                stShopPrice sChanged = list[i];
+                stShopPrice sChanged = lstChanged[i];
                 if (this.m_dicShopCash.ContainsKey(sChanged.iIndex))
                 {
                     this.m_dicShopCash.Remove(sChanged.iIndex);
@@ -790,10 +790,10 @@ public class CShopControl : CControl
     /// </summary>
     public stIgaworksCoupon GetIgaworksCouponAtQuantity(int iQuantity)
     {
-        int num = iQuantity * 10;
-        if (this.m_dicIgaworksCoupon.ContainsKey(num))
+        int iCouponKey = iQuantity * 10;
+        if (this.m_dicIgaworksCoupon.ContainsKey(iCouponKey))
         {
-            return this.m_dicIgaworksCoupon[num];
+            return this.m_dicIgaworksCoupon[iCouponKey];
         }
         return default(stIgaworksCoupon);
     }
@@ -853,7 +853,7 @@ public class CShopControl : CControl
     public List<stShopPrice> GetShopPriceList(stShopPrice.e_EtcType eEtcType)
     {
         CCharacterControl cCharacterControl = (CCharacterControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
-        List<stShopPrice> list = new List<stShopPrice>();
+        List<stShopPrice> lstShopPrice = new List<stShopPrice>();
         foreach (int current in this.m_dicShopCash.Keys)
         {
             stShopPrice sShopPrice = this.m_dicShopCash[current];
@@ -865,25 +865,25 @@ public class CShopControl : CControl
             }
             if (sShopPrice.eEtcType == eEtcType && sShopPrice.bSellItem && bActive)
             {
-                list.Add(sShopPrice);
+                lstShopPrice.Add(sShopPrice);
             }
         }
-        list.Sort(new Comparison<stShopPrice>(CShopControl.SortByOrder));
-        return list;
+        lstShopPrice.Sort(new Comparison<stShopPrice>(CShopControl.SortByOrder));
+        return lstShopPrice;
     }
 
     public List<stShopItem> GetShopItemList(stShopItem.e_Type eType)
     {
-        List<stShopItem> list = new List<stShopItem>();
+        List<stShopItem> lstShopItem = new List<stShopItem>();
         foreach (int current in this.m_dicShopItem.Keys)
         {
             stShopItem sShopItem = this.m_dicShopItem[current];
             if (sShopItem.eType == eType)
             {
-                list.Add(sShopItem);
+                lstShopItem.Add(sShopItem);
             }
         }
-        return list;
+        return lstShopItem;
     }
 
     public static int SortByOrder(stShopPrice a, stShopPrice b)
@@ -909,25 +909,25 @@ public class CShopControl : CControl
             // Draws a value from the shared random table keyed by iKey, scales it by about 3.33
             // and rounds it to an int. The result is reduced into 0..9999. For example, a raw 1500
             // becomes 5000.
-            int x = (int)CDefine.ToHalfAdjust((float)CSingleton<CRandomTable>.Instance.GetRandomNumber(iKey) * 3.33333325f, 0.0);
+            int iRandom = (int)CDefine.ToHalfAdjust((float)CSingleton<CRandomTable>.Instance.GetRandomNumber(iKey) * 3.33333325f, 0.0);
             // This is the roll that the running sum of weights is compared against. Rows of a type
             // are expected to have iPercent values that total 10000, so each weight reads as
             // hundredths of a percent.
-            int i = x % 10000;
-            int num = 0;
+            int iRoll = iRandom % 10000;
+            int iPercentSum = 0;
             // The outer loop keeps re-walking the list while the running sum stays below 10000. If
-            // every iPercent in the type is zero, num never grows and this loop never exits.
-            while (num < 10000)
+            // every iPercent in the type is zero, iPercentSum never grows and this loop never exits.
+            while (iPercentSum < 10000)
             {
                 for (int j = 0; j < this.m_dicGachaItem[iType].Count; j++)
                 {
                     // This accumulates weights in table order. A row is picked once the running
                     // total reaches the roll. With weights 3000, 5000, 2000 and a roll of 6000,
                     // the second row is returned, because 3000 + 5000 = 8000 ≥ 6000.
-                    num += this.m_dicGachaItem[iType][j].iPercent;
+                    iPercentSum += this.m_dicGachaItem[iType][j].iPercent;
                     // The comparison is >= rather than >, so a roll of 0 returns the first row
                     // even when its weight is 0.
-                    if (num >= i)
+                    if (iPercentSum >= iRoll)
                     {
                         return this.m_dicGachaItem[iType][j];
                     }
@@ -945,11 +945,11 @@ public class CShopControl : CControl
         // This builds a key of the form yyyyMMddHH, where the hour is floored to a three-hour
         // slot. At server time 14:20 on a given date the slot is 12, so the key ends in "12". The
         // key changes every three hours.
-        long num = long.Parse(serverTime.ToString("yyyyMMdd")) * 100L;
+        long lDateKey = long.Parse(serverTime.ToString("yyyyMMdd")) * 100L;
         // serverTime.Hour / 3 is integer division already, so the float floor does not change the
         // result. The slot is always 0, 3, …, 21.
-        int num2 = (int)(Mathf.FloorToInt((float)(serverTime.Hour / 3)) * 3);
-        return num + (long)num2;
+        int iHourSlot = Mathf.FloorToInt((float)(serverTime.Hour / 3)) * 3;
+        return lDateKey + (long)iHourSlot;
     }
 
     public bool GetActiveDiamond()
