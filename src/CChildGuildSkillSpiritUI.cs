@@ -45,33 +45,33 @@ public class CChildGuildSkillSpiritUI : CChildUI
 		// the spirit popup is shown.
 		StartCoroutine(m_CUI.RemovePopupUI(0f, "popup_guild_skill_help_panel"));
 		StartCoroutine(m_CUI.RemovePopupUI(0f, "popup_guild_skill_contribute_panel"));
-		string text = "_spirit";
+		string strIndex = "_spirit";
 		// The popup is reused if it is still loaded; only its child ID is rebound so the close
 		// button and tabs target this script.
-		if (m_CUI.GetUI(m_CUI.SbString("popup_guild_skill_spirit_panel(Clone)", text)) == null)
+		if (m_CUI.GetUI(m_CUI.SbString("popup_guild_skill_spirit_panel(Clone)", strIndex)) == null)
 		{
 			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_guild_skill_spirit_panel"));
-			m_CUI.AddDynamicUI(gameObject.transform, "Anchor", text);
+			m_CUI.AddDynamicUI(gameObject.transform, "Anchor", strIndex);
 			m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.guildSkillSpirit);
 		}
 		else
 		{
-			m_CUI.SetPopupChildID("popup_guild_skill_spirit_panel(Clone)" + text, CChildUI.EChildID.guildSkillSpirit);
+			m_CUI.SetPopupChildID("popup_guild_skill_spirit_panel(Clone)" + strIndex, CChildUI.EChildID.guildSkillSpirit);
 		}
-		m_CUI.SetTweenerEnable(m_CUI.SbString("popup_guild_skill_help_set", text), CSingleton<CGlobalUI>.Instance.bGuildSkillHelpTween);
-		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_close", text), m_CUI);
-		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_close", text), "RemovePopupUI");
-		m_CUI.EditButtonLinkScript(m_CUI.SbString("tab_guild_skill_help", text), this);
-		m_CUI.EditButtonLinkFunction(m_CUI.SbString("tab_guild_skill_help", text), "EH_btn_SelectTab");
+		m_CUI.SetTweenerEnable(m_CUI.SbString("popup_guild_skill_help_set", strIndex), CSingleton<CGlobalUI>.Instance.bGuildSkillHelpTween);
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_close", strIndex), m_CUI);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_close", strIndex), "RemovePopupUI");
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("tab_guild_skill_help", strIndex), this);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("tab_guild_skill_help", strIndex), "EH_btn_SelectTab");
 		// Each tab carries its enum value as UI data; EH_btn_SelectTab reads it back to know which
 		// page was picked.
-		m_CUI.SetUIData(m_CUI.SbString("tab_guild_skill_help", text), CGlobalUI.e_GuildSkillHelpTab.help);
-		m_CUI.EditButtonLinkScript(m_CUI.SbString("tab_guild_skill_contribute", text), this);
-		m_CUI.EditButtonLinkFunction(m_CUI.SbString("tab_guild_skill_contribute", text), "EH_btn_SelectTab");
-		m_CUI.SetUIData(m_CUI.SbString("tab_guild_skill_contribute", text), CGlobalUI.e_GuildSkillHelpTab.contribute);
-		m_CUI.EditButtonLinkScript(m_CUI.SbString("tab_guild_skill_spirit", text), this);
-		m_CUI.EditButtonLinkFunction(m_CUI.SbString("tab_guild_skill_spirit", text), "EH_btn_SelectTab");
-		m_CUI.SetUIData(m_CUI.SbString("tab_guild_skill_spirit", text), CGlobalUI.e_GuildSkillHelpTab.spirit);
+		m_CUI.SetUIData(m_CUI.SbString("tab_guild_skill_help", strIndex), CGlobalUI.e_GuildSkillHelpTab.help);
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("tab_guild_skill_contribute", strIndex), this);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("tab_guild_skill_contribute", strIndex), "EH_btn_SelectTab");
+		m_CUI.SetUIData(m_CUI.SbString("tab_guild_skill_contribute", strIndex), CGlobalUI.e_GuildSkillHelpTab.contribute);
+		m_CUI.EditButtonLinkScript(m_CUI.SbString("tab_guild_skill_spirit", strIndex), this);
+		m_CUI.EditButtonLinkFunction(m_CUI.SbString("tab_guild_skill_spirit", strIndex), "EH_btn_SelectTab");
+		m_CUI.SetUIData(m_CUI.SbString("tab_guild_skill_spirit", strIndex), CGlobalUI.e_GuildSkillHelpTab.spirit);
 		ResetSelectTab();
 		ResetLevelTab();
 	}
@@ -148,11 +148,11 @@ public class CChildGuildSkillSpiritUI : CChildUI
 	private void ResponseGuildSkillSpiritGet(string data)
 	{
 		m_CUI.EH_btn_popup_empty();
-		int num = 0;
+		int iResultCode = 0;
 		// The list is rebuilt from scratch on every response, so switching days never mixes
 		// rankings.
 		m_lstSpiritRank.Clear();
-		int num2 = 1;
+		int iRank = 1;
 		JSONNode jSONNode = JSON.Parse(data);
 		for (int i = 0; i < jSONNode.Count; i++)
 		{
@@ -164,7 +164,7 @@ public class CChildGuildSkillSpiritUI : CChildUI
 				{
 				case "RESULT":
 					// The result code is parsed but the rows are shown whatever it is.
-					num = int.Parse((string)jSONNode[i][j]["iResultCode"]);
+					iResultCode = int.Parse((string)jSONNode[i][j]["iResultCode"]);
 					break;
 				case "RANK":
 				{
@@ -176,14 +176,14 @@ public class CChildGuildSkillSpiritUI : CChildUI
 					cSpiritRank.dtDate = DateTime.Parse((string)jSONNode[i][j]["dtDate"]);
 					// Ranks count up from 1 in the order RANK rows appear, so the server's order
 					// defines the ranking.
-					cSpiritRank.iRank = num2;
+					cSpiritRank.iRank = iRank;
 					if (string.IsNullOrEmpty(cSpiritRank.strNick))
 					{
 						// A missing nickname falls back to "player" plus the user number, e.g.
 						// "player1234".
 						cSpiritRank.strNick = "player" + cSpiritRank.lUserSeq;
 					}
-					num2++;
+					iRank++;
 					m_lstSpiritRank.Add(cSpiritRank);
 					break;
 				}
@@ -198,11 +198,11 @@ public class CChildGuildSkillSpiritUI : CChildUI
 	{
 		if (m_CUI.GetUIData(((GameObject)data).name) != null)
 		{
-			int num = (int)m_CUI.GetUIData(((GameObject)data).name);
+			int iLevel = (int)m_CUI.GetUIData(((GameObject)data).name);
 			// Re-selecting the current day does not save or resend the request.
-			if (CSingleton<CGlobalUI>.Instance.iGuildSkillSpiritLevel != num)
+			if (CSingleton<CGlobalUI>.Instance.iGuildSkillSpiritLevel != iLevel)
 			{
-				CSingleton<CGlobalUI>.Instance.iGuildSkillSpiritLevel = num;
+				CSingleton<CGlobalUI>.Instance.iGuildSkillSpiritLevel = iLevel;
 				CSingleton<CFileControl>.Instance.SaveAccount();
 				ResetLevelTab();
 			}
