@@ -271,8 +271,8 @@ public class CChildShopCostumeUI : CChildUI
 
 				if (m_CUI.GetUI(m_CUI.SbString("demong_costume_cha_slot(Clone)", iRecordCount)) == null)
 				{
-					GameObject obj2 = Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/demong_costume_cha_slot")) as GameObject;
-					m_CUI.AddDynamicUI(obj2.transform, "shop_costume_set_grid", iRecordCount.ToString());
+					GameObject goRow = Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/demong_costume_cha_slot")) as GameObject;
+					m_CUI.AddDynamicUI(goRow.transform, "shop_costume_set_grid", iRecordCount.ToString());
 				}
 			}
 
@@ -631,8 +631,8 @@ public class CChildShopCostumeUI : CChildUI
 
 				if (m_CUI.GetUI(m_CUI.SbString("element_costume_sort_slot(Clone)", iRecordCount, strIndex)) == null)
 				{
-					GameObject obj2 = Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/element_costume_sort_slot")) as GameObject;
-					m_CUI.AddDynamicUI(obj2.transform, m_CUI.SbString("select_costume_sort_grid", strIndex), m_CUI.SbString(iRecordCount, strIndex));
+					GameObject goRow = Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/element_costume_sort_slot")) as GameObject;
+					m_CUI.AddDynamicUI(goRow.transform, m_CUI.SbString("select_costume_sort_grid", strIndex), m_CUI.SbString(iRecordCount, strIndex));
 				}
 			}
 
