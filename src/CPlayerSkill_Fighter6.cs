@@ -17,11 +17,11 @@ public class CPlayerSkill_Fighter6 : CPlayerSkill
     {
         // Duration in seconds is base value plus the skill-power increase; the same value drives
         // the head effect and the buff icon expiry.
-        float num = this.m_sSkillInfo.fBaseValue + this.m_sSkillInfo.GetIncrease(this.m_pUnit.sCharacterInfo.eCharacter, this.m_pUnit.pCharacter.GetSkillPower(CCharacter.cSkillInfo.e_Active.active, this.m_sSkillInfo.iIndex));
-        this.m_fEndTime = Time.time + num;
+        float fDuration = this.m_sSkillInfo.fBaseValue + this.m_sSkillInfo.GetIncrease(this.m_pUnit.sCharacterInfo.eCharacter, this.m_pUnit.pCharacter.GetSkillPower(CCharacter.cSkillInfo.e_Active.active, this.m_sSkillInfo.iIndex));
+        this.m_fEndTime = Time.time + fDuration;
         CUIManager cUIManager = (CUIManager)base.Manager(CManager.EManagerID.MI_UI_MANAGER);
-        cUIManager.AddHeadFx(this.m_pUnit, this.m_sSkillLevel.strEffect1, string.Empty, 1f, true, false, num);
-        cUIManager.AddBuffUnit(this.m_pUnit, this.m_sSkillInfo.iIndex, this.m_sSkillInfo.strIcon, Time.time + num, 0f, string.Empty);
+        cUIManager.AddHeadFx(this.m_pUnit, this.m_sSkillLevel.strEffect1, string.Empty, 1f, true, false, fDuration);
+        cUIManager.AddBuffUnit(this.m_pUnit, this.m_sSkillInfo.iIndex, this.m_sSkillInfo.strIcon, Time.time + fDuration, 0f, string.Empty);
         // Pins the navigation stop point at the current position when the buff starts.
         this.m_pUnit.SetNavStopPosition(this.m_pUnit.pVisual.pTransform.position);
     }

@@ -33,11 +33,11 @@ public class CReuseCellUIGuildRaidBossElement : UIReuseScrollViewCell
 				GetIndex()
 			}), stMapInfo.lstMonsterBoss[i], null);
 		}
-		bool flag = true;
+		bool bUnlocked = true;
 		// Condition 0 means no prerequisite and the boss starts unlocked.
 		if (stMapInfo.iCondition != 0)
 		{
-			flag = cMapControl.CheckStageClear(stMapInfo.iCondition);
+			bUnlocked = cMapControl.CheckStageClear(stMapInfo.iCondition);
 		}
 		// The select button is linked even when locked, so the handler receives the map info
 		// either way.
@@ -60,15 +60,15 @@ public class CReuseCellUIGuildRaidBossElement : UIReuseScrollViewCell
 		{
 			"txt_monster_clear",
 			GetIndex()
-		}), !flag, false);
+		}), !bUnlocked, false);
 		pUI.ActiveUI(pUI.SbString(new object[]
 		{
 			"image_boss_lock",
 			GetIndex()
-		}), !flag, false);
+		}), !bUnlocked, false);
 		// Colour is set on both branches because rows are reused; a recycled row would otherwise
 		// keep the grey tint of a locked boss.
-		if (flag)
+		if (bUnlocked)
 		{
 			pUI.RevertOriginalColor(pUI.SbString(new object[]
 			{
@@ -84,12 +84,12 @@ public class CReuseCellUIGuildRaidBossElement : UIReuseScrollViewCell
 				GetIndex()
 			}), Color.gray, false);
 		}
-		if (!flag)
+		if (!bUnlocked)
 		{
 			// The lock text names the stage that must be cleared as "name (area)", followed by a
 			// fixed hint on a new line.
 			stMapInfo mapInfo = cMapControl.GetMapInfo(stMapInfo.iCondition);
-			string text = pUI.SbString(new object[]
+			string strStage = pUI.SbString(new object[]
 			{
 				cLanguageControl.GetText(mapInfo.iCodeName),
 				" (",
@@ -102,7 +102,7 @@ public class CReuseCellUIGuildRaidBossElement : UIReuseScrollViewCell
 				GetIndex()
 			}), pUI.SbString(new object[]
 			{
-				text,
+				strStage,
 				"\n",
 				cLanguageControl.GetText(32100311)
 			}));
