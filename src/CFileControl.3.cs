@@ -558,17 +558,17 @@ public partial class CFileControl
 			// file whose name contains "bk" is never listed and never pruned.
 			if( f.Name.Contains(strFile) && f.Name.Contains("bk")==false &&f.Name.Contains(m_strExtention))
 			{
-				string str = f.Name;
+				string strFileName = f.Name;
 				if(eFileType==e_FileType.chat)
 				{
 					// The name is cut up to and including m_strChat so the sequence number's
 					// digits do not join the file number.
-					str = str.Remove(0,str.IndexOf(m_strChat)+m_strChat.Length);
+					strFileName = strFileName.Remove(0,strFileName.IndexOf(m_strChat)+m_strChat.Length);
 				}					
 				// All non-digit characters are stripped and the rest is parsed. A matching name
 				// with no digits makes long.Parse throw, and one with more than 19 digits
 				// overflows.
-				string strNumber = System.Text.RegularExpressions.Regex.Replace(str,@"\D",string.Empty);					
+				string strNumber = System.Text.RegularExpressions.Regex.Replace(strFileName,@"\D",string.Empty);					
 				long lNumber = long.Parse(strNumber);
 				m_lstFilePath.Add( new cFilePath(lNumber,f) );
 			}

@@ -69,8 +69,8 @@ public class CPlayerSkill_Assassin2_PoisonSand : CPlayerSkill
                 Vector3 vector = this.m_pUnit.pMove.vPosition + this.m_pUnit.pVisual.pTransform.forward * this.m_sSkillLevel.fSearchDistance;
                 if (cUnit != null)
                 {
-                    float num = Vector3.Distance(this.m_pUnit.pMove.vPosition, cUnit.pMove.vPosition);
-                    if (num < this.m_sSkillLevel.fSearchDistance + this.m_pUnit.pPlayerInfo.fPlusRange)
+                    float fDistance = Vector3.Distance(this.m_pUnit.pMove.vPosition, cUnit.pMove.vPosition);
+                    if (fDistance < this.m_sSkillLevel.fSearchDistance + this.m_pUnit.pPlayerInfo.fPlusRange)
                     {
                         vector = cUnit.pMove.vPosition;
                     }

@@ -171,18 +171,18 @@ public class CReuseCellUIEventWorldCupElement : UIReuseScrollViewCell
         // The tail dots grow by one on each refresh and wrap from four back to one, giving a
         // waiting animation.
         string uiLabelText = pUi.GetUILabelText(pUi.SbString((object) "txt_worldcup_tail", (object) this.GetIndex()));
-        string str;
+        string strTail;
         if (uiLabelText.Contains("...."))
-          str = ".";
+          strTail = ".";
         else if (uiLabelText.Contains("..."))
-          str = "....";
+          strTail = "....";
         else if (uiLabelText.Contains(".."))
-          str = "...";
+          strTail = "...";
         else if (uiLabelText.Contains("."))
-          str = "..";
+          strTail = "..";
         else
-          str = ".";
-        pUi.EditUILabelText(pUi.SbString((object) "txt_worldcup_tail", (object) this.GetIndex()), str);
+          strTail = ".";
+        pUi.EditUILabelText(pUi.SbString((object) "txt_worldcup_tail", (object) this.GetIndex()), strTail);
         break;
       // Progress 2: the result is in; btScore1 and btScore2 are the real scores, compared with the
       // guess.
