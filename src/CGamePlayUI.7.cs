@@ -146,9 +146,9 @@ public partial class CGamePlayUI : CUI
         // half the gold spent on azit levels 1 to level-1, which overwrites the SetGold(0) above.
         if (pUserInfo.iReturnCount == 1)
         {
-            if (!pUserInfo.CheckCharacter(99))
+            if (!pUserInfo.CheckCharacter((int)stCharacterInfo.e_Character.azit))
             {
-                pUserInfo.NewCharacter(99, false, 1.5f);
+                pUserInfo.NewCharacter((int)stCharacterInfo.e_Character.azit, false, 1.5f);
                 CCharacter character = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(stCharacterInfo.e_Character.azit);
                 if (character != null)
                 {
