@@ -55,11 +55,11 @@ public class CReuseCellUIPVPRankElement : UIReuseScrollViewCell
 
             // 99 marks an empty slot: it hides the portrait and skips the character lookup.
             int iCharacterIndex = 99;
-            var iopara = 0;
+            var iSkin = 0;
             if (null != iter)
             {
                 iCharacterIndex = RankInfo.dicCharacter[i].iCharacter;
-                iopara = RankInfo.dicCharacter[i].iSkin;
+                iSkin = RankInfo.dicCharacter[i].iSkin;
             }
             pUI.ActiveUI(pUI.SbString("slot", i + 1, "_pvp_ranker", GetIndex()), iCharacterIndex != 99);
             if (iCharacterIndex != 99)
@@ -67,9 +67,9 @@ public class CReuseCellUIPVPRankElement : UIReuseScrollViewCell
                 var info = CI_CHARACTER_CONTROL.GetCharacterInfo(iCharacterIndex);
 
                 // A skin value of 0 means no skin, so the base character icon is used.
-                if (iopara != 0)
+                if (iSkin != 0)
                 {
-                    var stskin = CI_CHARACTER_CONTROL.GetSkinInfo(iCharacterIndex, iopara);
+                    var stskin = CI_CHARACTER_CONTROL.GetSkinInfo(iCharacterIndex, iSkin);
                     pUI.EditUISprite(pUI.SbString("slot", i + 1, "_pvp_ranker", GetIndex()), stskin.strIcon);
                 }
                 else
