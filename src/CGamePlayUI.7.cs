@@ -78,8 +78,8 @@ public partial class CGamePlayUI : CUI
             // cost is worked out from the same stage and taken as a negative add, which assumes
             // the cost fits in an Int32.
             formulaValue *= 2;
-            BigInteger formulaValue2 = cUnitControl.GetFormulaValue(e_FormulaType.stageReturn2xRuby, iReturnStage, null);
-            pUserInfo.AddCash(-BigInteger.ToInt32(formulaValue2));
+            BigInteger biRubyCost = cUnitControl.GetFormulaValue(e_FormulaType.stageReturn2xRuby, iReturnStage, null);
+            pUserInfo.AddCash(-BigInteger.ToInt32(biRubyCost));
         }
         CSingleton<CGlobalUI>.Instance.b2xReturn = false;
         CSingleton<CGlobalUI>.Instance.iReserveReturn = 0;
@@ -159,10 +159,10 @@ public partial class CGamePlayUI : CUI
         }
         else
         {
-            CCharacter character2 = pUserInfo.GetCharacter(stCharacterInfo.e_Character.azit);
-            if (character2 != null)
+            CCharacter character = pUserInfo.GetCharacter(stCharacterInfo.e_Character.azit);
+            if (character != null)
             {
-                int iAzitLevel = character2.iLevel;
+                int iAzitLevel = character.iLevel;
                 BigInteger biRefundGold = 0;
                 for (int i = 1; i < iAzitLevel; i++)
                 {
@@ -287,14 +287,14 @@ public partial class CGamePlayUI : CUI
         }
         if (CSingleton<CFileControl>.Instance.eLoginType == CFileControl.e_LoginType.google)
         {
-            CAchieveControl cAchieveControl2 = (CAchieveControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ACHIEVE_CONTROL);
+            CAchieveControl cAchieveControl = (CAchieveControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ACHIEVE_CONTROL);
             // Total return is cut to Int64 for the achievement lookup.
-            string achieveID2 = cAchieveControl2.GetAchieveID(stAchieve.e_Type.tears, (byte)pUserInfo.iCharacterIndex, BigInteger.ToInt64(pUserInfo.biTotalReturn));
-            if (!string.IsNullOrEmpty(achieveID2))
+            string achieveID = cAchieveControl.GetAchieveID(stAchieve.e_Type.tears, (byte)pUserInfo.iCharacterIndex, BigInteger.ToInt64(pUserInfo.biTotalReturn));
+            if (!string.IsNullOrEmpty(achieveID))
             {
                 CSingleton<CGlobalUI>.Instance.bOnAlarmGoogle = true;
                 CSingleton<CGlobalUI>.Instance.bOnAlarmAchieve = true;
-                CSingleton<CClient>.Instance.SocialReportProgress(achieveID2, 100.0);
+                CSingleton<CClient>.Instance.SocialReportProgress(achieveID, 100.0);
             }
         }
         // Sent after the count and rewards are updated, so the record holds post-return values;
