@@ -117,15 +117,15 @@ public partial class CUserInfo
 		if (itemCount > 0)
 		{
 			stEtcInfo etcInfo = cItemControl.GetEtcInfo(410007);
-			float value = (float)itemCount * etcInfo.fEtcValue;
-			AddOptionStats(CItem.e_OptionType.moveSpeedIncrease, value);
+			float fMoveSpeed = (float)itemCount * etcInfo.fEtcValue;
+			AddOptionStats(CItem.e_OptionType.moveSpeedIncrease, fMoveSpeed);
 		}
 		itemCount = GetItemCount(410008);
 		if (itemCount > 0)
 		{
 			stEtcInfo etcInfo2 = cItemControl.GetEtcInfo(410008);
-			float value2 = (float)itemCount * etcInfo2.fEtcValue;
-			AddOptionStats(CItem.e_OptionType.returnStageGo, value2);
+			float fReturnStageGo = (float)itemCount * etcInfo2.fEtcValue;
+			AddOptionStats(CItem.e_OptionType.returnStageGo, fReturnStageGo);
 		}
 		CSkillControl cSkillControl2 = (CSkillControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SKILL_CONTROL);
 		// This condition reduces to a rotation map plus either both include flags or
