@@ -17,8 +17,8 @@ public partial class CUnitManager : CManager
 		}
 		// The sign is removed here so length and digit counts apply to the digits only. It is
 		// added back just before each return.
-		bool flag = strInput[0] == '-';
-		if (flag)
+		bool bNegative = strInput[0] == '-';
+		if (bNegative)
 		{
 			strInput = strInput.Remove(0, 1);
 		}
@@ -29,19 +29,19 @@ public partial class CUnitManager : CManager
 			{
 				strInput = strInput.Insert(0, "0");
 			}
-			if (flag)
+			if (bNegative)
 			{
 				strInput = strInput.Insert(0, "-");
 			}
 			return strInput;
 		}
-		int num = 0;
+		int iPadCount = 0;
 		// If the input is shorter than iFloor, zeros are padded on the left so a decimal point can
 		// go at position 0. Example: "5" with iFloor 3 becomes "005".
 		if (strInput.Length - iFloor < 0)
 		{
-			num = iFloor - strInput.Length;
-			for (int i = 0; i < num; i++)
+			iPadCount = iFloor - strInput.Length;
+			for (int i = 0; i < iPadCount; i++)
 			{
 				strInput = strInput.Insert(0, "0");
 			}
@@ -51,10 +51,9 @@ public partial class CUnitManager : CManager
 		if (strInput.Length >= iFloor && strInput.Length - iFloor <= 3 && iFloor != 0)
 		{
 			strInput = strInput.Insert(strInput.Length - iFloor, ".");
-			num = strInput.Length;
 			// A decimal point was always inserted above, so this trim stops at the point at the
 			// latest and never removes zeros from the whole part.
-			for (int j = num - 1; j >= 0; j--)
+			for (int j = strInput.Length - 1; j >= 0; j--)
 			{
 				if (strInput[j] == '0')
 				{
@@ -73,7 +72,7 @@ public partial class CUnitManager : CManager
 			{
 				strInput = strInput.Insert(0, "0");
 			}
-			if (flag)
+			if (bNegative)
 			{
 				strInput = strInput.Insert(0, "-");
 			}
@@ -81,13 +80,12 @@ public partial class CUnitManager : CManager
 		}
 		// This is the number of three-digit groups above the fraction. Example: 7 whole digits
 		// give (7-1)/3 = 2.
-		int num2 = (strInput.Length - 1 - iFloor) / 3;
-		strInput = strInput.Insert(strInput.Length - iFloor - num2 * 3, ".");
+		int iGroupCount = (strInput.Length - 1 - iFloor) / 3;
+		strInput = strInput.Insert(strInput.Length - iFloor - iGroupCount * 3, ".");
 		// Keeps the whole part, the point and one fractional digit. Everything to the right is
 		// truncated, not rounded.
-		strInput = strInput.Substring(0, strInput.Length - iFloor - num2 * 3 + 2);
-		num = strInput.Length;
-		for (int k = num - 1; k >= 0; k--)
+		strInput = strInput.Substring(0, strInput.Length - iFloor - iGroupCount * 3 + 2);
+		for (int k = strInput.Length - 1; k >= 0; k--)
 		{
 			if (strInput[k] == '0')
 			{
@@ -102,33 +100,33 @@ public partial class CUnitManager : CManager
 		}
 		// The group count is lowered by one, so the first suffix goes with the first group of
 		// three digits. The guard keeps it from going negative.
-		if (num2 > 0)
+		if (iGroupCount > 0)
 		{
-			num2--;
+			iGroupCount--;
 		}
-		// num3 counts full passes through the alphabet and num4 is the position within it. When
-		// num3 is above 0, a second letter taken from strListAlphabet[num3 - 1] is appended before
+		// iPassCount counts full passes through the alphabet and iAlphabetIndex is the position within it. When
+		// iPassCount is above 0, a second letter taken from strListAlphabet[iPassCount - 1] is appended before
 		// the main letter.
-		int num3 = num2 / CDefine.strListAlphabet.Length;
-		int num4 = num2 % CDefine.strListAlphabet.Length;
-		if (num3 > 0 && CDefine.strListAlphabet.Length > num3 - 1)
+		int iPassCount = iGroupCount / CDefine.strListAlphabet.Length;
+		int iAlphabetIndex = iGroupCount % CDefine.strListAlphabet.Length;
+		if (iPassCount > 0 && CDefine.strListAlphabet.Length > iPassCount - 1)
 		{
-			strInput = strInput.Insert(strInput.Length, CDefine.strListAlphabet[num3 - 1]);
+			strInput = strInput.Insert(strInput.Length, CDefine.strListAlphabet[iPassCount - 1]);
 		}
 		// PVP output puts a space before the suffix and shows it in upper case.
 		if (bPVP)
 		{
-			strInput = strInput.Insert(strInput.Length, " " + CDefine.strListAlphabet[num4].ToUpper());
+			strInput = strInput.Insert(strInput.Length, " " + CDefine.strListAlphabet[iAlphabetIndex].ToUpper());
 		}
 		else
 		{
-			strInput = strInput.Insert(strInput.Length, CDefine.strListAlphabet[num4]);
+			strInput = strInput.Insert(strInput.Length, CDefine.strListAlphabet[iAlphabetIndex]);
 		}
 		if (strInput[0] == '.')
 		{
 			strInput = strInput.Insert(0, "0");
 		}
-		if (flag)
+		if (bNegative)
 		{
 			strInput = strInput.Insert(0, "-");
 		}
@@ -149,9 +147,9 @@ public partial class CUnitManager : CManager
 			// The chance is stored as a fraction and scaled to 1000. Random.Range(int, int)
 			// excludes its upper bound, so the roll is 1..999. A 0.25 chance succeeds on rolls
 			// 1..249, and 1.0 or more always succeeds.
-			int num = Mathf.RoundToInt(pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerFever) * 1000f);
-			int num2 = UnityEngine.Random.Range(1, 1000);
-			if (num > num2 && !cTriggerManager.IsExistTrigger(pAttack.iIndex, typeof(CTriggerFever)) && pAttack.pPlayerInfo.fAttPerFeverProc < Time.time)
+			int iFeverChance = Mathf.RoundToInt(pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerFever) * 1000f);
+			int iFeverRoll = UnityEngine.Random.Range(1, 1000);
+			if (iFeverChance > iFeverRoll && !cTriggerManager.IsExistTrigger(pAttack.iIndex, typeof(CTriggerFever)) && pAttack.pPlayerInfo.fAttPerFeverProc < Time.time)
 			{
 				int relicOptionToIndex = cItemControl.GetRelicOptionToIndex(CItem.e_OptionType.attackPerFever);
 				cTriggerManager.CreateTrigger(new CTriggerFever(Time.time, pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerFeverValue), pAttack.iIndex, relicOptionToIndex));
@@ -162,11 +160,11 @@ public partial class CUnitManager : CManager
 		}
 		if (pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerAttackUp) > 0f)
 		{
-			int num3 = Mathf.RoundToInt(pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerAttackUp) * 1000f);
-			int num4 = UnityEngine.Random.Range(1, 1000);
+			int iAttackUpChance = Mathf.RoundToInt(pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerAttackUp) * 1000f);
+			int iAttackUpRoll = UnityEngine.Random.Range(1, 1000);
 			// Attack-up and defence-up both check CTriggerBuffStatus. An active buff of either
 			// kind blocks the other.
-			if (num3 > num4 && !cTriggerManager.IsExistTrigger(pAttack.iIndex, typeof(CTriggerBuffStatus)) && pAttack.pPlayerInfo.fAttPerAttProc < Time.time)
+			if (iAttackUpChance > iAttackUpRoll && !cTriggerManager.IsExistTrigger(pAttack.iIndex, typeof(CTriggerBuffStatus)) && pAttack.pPlayerInfo.fAttPerAttProc < Time.time)
 			{
 				int relicOptionToIndex2 = cItemControl.GetRelicOptionToIndex(CItem.e_OptionType.attackPerAttackUp);
 				// Buff triggers last a fixed 10 seconds, and the timestamp on the next line adds
@@ -177,9 +175,9 @@ public partial class CUnitManager : CManager
 		}
 		if (pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDeffenceUp) > 0f)
 		{
-			int num5 = Mathf.RoundToInt(pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDeffenceUp) * 1000f);
-			int num6 = UnityEngine.Random.Range(1, 1000);
-			if (num5 > num6 && !cTriggerManager.IsExistTrigger(pAttack.iIndex, typeof(CTriggerBuffStatus)) && pAttack.pPlayerInfo.fAttPerDefProc < Time.time)
+			int iDefenceUpChance = Mathf.RoundToInt(pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDeffenceUp) * 1000f);
+			int iDefenceUpRoll = UnityEngine.Random.Range(1, 1000);
+			if (iDefenceUpChance > iDefenceUpRoll && !cTriggerManager.IsExistTrigger(pAttack.iIndex, typeof(CTriggerBuffStatus)) && pAttack.pPlayerInfo.fAttPerDefProc < Time.time)
 			{
 				int relicOptionToIndex3 = cItemControl.GetRelicOptionToIndex(CItem.e_OptionType.attackPerDeffenceUp);
 				cTriggerManager.CreateTrigger(new CTriggerBuffStatus(Time.time, 10f, pAttack.iIndex, CItem.e_BuffType.DeffenceUp, pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDeffenceUpValue), relicOptionToIndex3));
@@ -188,9 +186,9 @@ public partial class CUnitManager : CManager
 		}
 		if (pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerShield) > 0f)
 		{
-			int num7 = Mathf.RoundToInt(pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerShield) * 1000f);
-			int num8 = UnityEngine.Random.Range(1, 1000);
-			if (num7 > num8 && !cTriggerManager.IsExistTrigger(pAttack.iIndex, typeof(CTriggerShieldRelic)) && pAttack.pPlayerInfo.fAttPerShieldProc < Time.time)
+			int iShieldChance = Mathf.RoundToInt(pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerShield) * 1000f);
+			int iShieldRoll = UnityEngine.Random.Range(1, 1000);
+			if (iShieldChance > iShieldRoll && !cTriggerManager.IsExistTrigger(pAttack.iIndex, typeof(CTriggerShieldRelic)) && pAttack.pPlayerInfo.fAttPerShieldProc < Time.time)
 			{
 				int relicOptionToIndex4 = cItemControl.GetRelicOptionToIndex(CItem.e_OptionType.attackPerShield);
 				cTriggerManager.CreateTrigger(new CTriggerShieldRelic(Time.time, pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerShieldTime), pAttack.iIndex, pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerShieldValue), relicOptionToIndex4));
@@ -203,9 +201,9 @@ public partial class CUnitManager : CManager
 		{
 			return;
 		}
-		int num9 = Mathf.RoundToInt(pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDotDamage) * 1000f);
-		int num10 = UnityEngine.Random.Range(1, 1000);
-		if (num9 > num10 && !cTriggerManager.IsExistTrigger(pAttack.iIndex, typeof(CTriggerDotDamage)) && pAttack.pPlayerInfo.fAttPerDotProc < Time.time)
+		int iDotChance = Mathf.RoundToInt(pAttack.pCharacter.GetOptionStats(CItem.e_OptionType.attackPerDotDamage) * 1000f);
+		int iDotRoll = UnityEngine.Random.Range(1, 1000);
+		if (iDotChance > iDotRoll && !cTriggerManager.IsExistTrigger(pAttack.iIndex, typeof(CTriggerDotDamage)) && pAttack.pPlayerInfo.fAttPerDotProc < Time.time)
 		{
 			int relicOptionToIndex5 = cItemControl.GetRelicOptionToIndex(CItem.e_OptionType.attackPerDotDamage);
 			// The damage value is cast to int, so any fraction is dropped before it becomes a
@@ -225,9 +223,9 @@ public partial class CUnitManager : CManager
 		CItemControl cItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 		if (pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerFever) > 0f)
 		{
-			int num = Mathf.RoundToInt(pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerFever) * 1000f);
-			int num2 = UnityEngine.Random.Range(1, 1000);
-			if (num > num2 && !cTriggerManager.IsExistTrigger(pOther.iIndex, typeof(CTriggerFever)) && pOther.pPlayerInfo.fHitPerFeverProc < Time.time)
+			int iFeverChance = Mathf.RoundToInt(pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerFever) * 1000f);
+			int iFeverRoll = UnityEngine.Random.Range(1, 1000);
+			if (iFeverChance > iFeverRoll && !cTriggerManager.IsExistTrigger(pOther.iIndex, typeof(CTriggerFever)) && pOther.pPlayerInfo.fHitPerFeverProc < Time.time)
 			{
 				int relicOptionToIndex = cItemControl.GetRelicOptionToIndex(CItem.e_OptionType.hitPerFever);
 				cTriggerManager.CreateTrigger(new CTriggerFever(Time.time, pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerFeverValue), pOther.iIndex, relicOptionToIndex));
@@ -236,9 +234,9 @@ public partial class CUnitManager : CManager
 		}
 		if (pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerAttackUp) > 0f)
 		{
-			int num3 = Mathf.RoundToInt(pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerAttackUp) * 1000f);
-			int num4 = UnityEngine.Random.Range(1, 1000);
-			if (num3 > num4 && !cTriggerManager.IsExistTrigger(pOther.iIndex, typeof(CTriggerBuffStatus)) && pOther.pPlayerInfo.fHitPerAttProc < Time.time)
+			int iAttackUpChance = Mathf.RoundToInt(pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerAttackUp) * 1000f);
+			int iAttackUpRoll = UnityEngine.Random.Range(1, 1000);
+			if (iAttackUpChance > iAttackUpRoll && !cTriggerManager.IsExistTrigger(pOther.iIndex, typeof(CTriggerBuffStatus)) && pOther.pPlayerInfo.fHitPerAttProc < Time.time)
 			{
 				int relicOptionToIndex2 = cItemControl.GetRelicOptionToIndex(CItem.e_OptionType.hitPerAttackUp);
 				cTriggerManager.CreateTrigger(new CTriggerBuffStatus(Time.time, 10f, pOther.iIndex, CItem.e_BuffType.AttackUp, pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerAttackUpValue), relicOptionToIndex2));
@@ -247,9 +245,9 @@ public partial class CUnitManager : CManager
 		}
 		if (pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerDeffenceUp) > 0f)
 		{
-			int num5 = Mathf.RoundToInt(pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerDeffenceUp) * 1000f);
-			int num6 = UnityEngine.Random.Range(1, 1000);
-			if (num5 > num6 && !cTriggerManager.IsExistTrigger(pOther.iIndex, typeof(CTriggerBuffStatus)) && pOther.pPlayerInfo.fHitPerDefProc < Time.time)
+			int iDefenceUpChance = Mathf.RoundToInt(pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerDeffenceUp) * 1000f);
+			int iDefenceUpRoll = UnityEngine.Random.Range(1, 1000);
+			if (iDefenceUpChance > iDefenceUpRoll && !cTriggerManager.IsExistTrigger(pOther.iIndex, typeof(CTriggerBuffStatus)) && pOther.pPlayerInfo.fHitPerDefProc < Time.time)
 			{
 				int relicOptionToIndex3 = cItemControl.GetRelicOptionToIndex(CItem.e_OptionType.hitPerDeffenceUp);
 				cTriggerManager.CreateTrigger(new CTriggerBuffStatus(Time.time, 10f, pOther.iIndex, CItem.e_BuffType.DeffenceUp, pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerDeffenceUpValue), relicOptionToIndex3));
@@ -262,9 +260,9 @@ public partial class CUnitManager : CManager
 		{
 			return;
 		}
-		int num7 = Mathf.RoundToInt(pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerShield) * 1000f);
-		int num8 = UnityEngine.Random.Range(1, 1000);
-		if (num7 > num8 && !cTriggerManager.IsExistTrigger(pOther.iIndex, typeof(CTriggerShieldRelic)) && pOther.pPlayerInfo.fHitPerShieldProc < Time.time)
+		int iShieldChance = Mathf.RoundToInt(pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerShield) * 1000f);
+		int iShieldRoll = UnityEngine.Random.Range(1, 1000);
+		if (iShieldChance > iShieldRoll && !cTriggerManager.IsExistTrigger(pOther.iIndex, typeof(CTriggerShieldRelic)) && pOther.pPlayerInfo.fHitPerShieldProc < Time.time)
 		{
 			int relicOptionToIndex4 = cItemControl.GetRelicOptionToIndex(CItem.e_OptionType.hitPerShield);
 			cTriggerManager.CreateTrigger(new CTriggerShieldRelic(Time.time, pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerShieldTime), pOther.iIndex, pOther.pCharacter.GetOptionStats(CItem.e_OptionType.hitPerShieldValue), relicOptionToIndex4));
