@@ -29,29 +29,29 @@ public partial class CUI : MonoBehaviour
 			{
 			case CUserInfo.e_AdsType.gold:
 			{
-				string text = "adpop";
+				string strIndex = "adpop";
 				// The popup is instantiated and wired only once; a later reward reuses the
 				// existing clone and just rewrites its labels.
 				if (this.GetUI(this.SbString(new object[]
 				{
 					"popup_Adpop(Clone)",
-					text
+					strIndex
 				})) == null)
 				{
-					GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_Adpop"));
-					this.AddDynamicUI(gameObject.transform, "Anchor", text);
-					this.AddPopupUI(gameObject.name, CChildUI.EChildID.none);
+					GameObject goPopup = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_Adpop"));
+					this.AddDynamicUI(goPopup.transform, "Anchor", strIndex);
+					this.AddPopupUI(goPopup.name, CChildUI.EChildID.none);
 					// The close button sends its click back to this CUI, and RemovePopupUI handles
 					// it.
 					this.EditButtonLinkScript(this.SbString(new object[]
 					{
 						"Btt_popup_Adpop",
-						text
+						strIndex
 					}), this, UIButtonMessage.Trigger.OnClick);
 					this.EditButtonLinkFunction(this.SbString(new object[]
 					{
 						"Btt_popup_Adpop",
-						text
+						strIndex
 					}), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
 				}
 				CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
@@ -65,49 +65,49 @@ public partial class CUI : MonoBehaviour
 				BigInteger bigInteger = cMapManager.GetStageGold(cUnitManager.GetUserUnit(), cCardControl.GetCardInfo(1), 0) * (BigInteger)shopItemInfo.iValue;
 				// Bonus added on top of the base amount. It stays at 0 here, so the label is
 				// always white and the amount is the base alone.
-				int num = 0;
+				int iBonus = 0;
 				this.EditUILabelText(this.SbString(new object[]
 				{
 					"txt_popup_title_Adpop",
-					text
+					strIndex
 				}), cLanguageControl.GetText(10006048));
 				this.EditUILabelText(this.SbString(new object[]
 				{
 					"txt_popup_Adpop_contents",
-					text
+					strIndex
 				}), cLanguageControl.GetText(10006049));
 				// The gold total is shown in abbreviated letter form through InsertAlphabet, since
 				// BigInteger amounts can exceed the range of int.
 				this.EditUILabelText(this.SbString(new object[]
 				{
 					"ruby_num",
-					text
+					strIndex
 				}), this.SbString(new object[]
 				{
-					this.InsertAlphabet((bigInteger + (BigInteger)num).ToString(), 0, false),
+					this.InsertAlphabet((bigInteger + (BigInteger)iBonus).ToString(), 0, false),
 					" ",
 					cLanguageControl.GetText(10006050)
 				}));
 				this.ActiveUI(this.SbString(new object[]
 				{
 					"life_image",
-					text
+					strIndex
 				}), false, false);
 				this.ActiveUI(this.SbString(new object[]
 				{
 					"ruby_image",
-					text
+					strIndex
 				}), false, false);
 				// The same amount goes to both the spendable balance and the lifetime total, so
 				// both lines must stay in step.
-				CSingleton<CClient>.Instance.pUser.pUserInfo.AddGold(bigInteger + (BigInteger)num);
-				CSingleton<CClient>.Instance.pUser.pUserInfo.biTotalGold += bigInteger + (BigInteger)num;
-				if (num > 0)
+				CSingleton<CClient>.Instance.pUser.pUserInfo.AddGold(bigInteger + (BigInteger)iBonus);
+				CSingleton<CClient>.Instance.pUser.pUserInfo.biTotalGold += bigInteger + (BigInteger)iBonus;
+				if (iBonus > 0)
 				{
 					this.SetColor(this.SbString(new object[]
 					{
 						"ruby_num",
-						text
+						strIndex
 					}), Color.green, false);
 				}
 				else
@@ -115,7 +115,7 @@ public partial class CUI : MonoBehaviour
 					this.SetColor(this.SbString(new object[]
 					{
 						"ruby_num",
-						text
+						strIndex
 					}), Color.white, false);
 				}
 				// Restarts the cooldown for the gold and cash ad rewards; the game-speed ad uses
@@ -125,71 +125,71 @@ public partial class CUI : MonoBehaviour
 			}
 			case CUserInfo.e_AdsType.cash:
 			{
-				string text2 = "adpop";
+				string strIndex = "adpop";
 				if (this.GetUI(this.SbString(new object[]
 				{
 					"popup_Adpop(Clone)",
-					text2
+					strIndex
 				})) == null)
 				{
-					GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_Adpop"));
-					this.AddDynamicUI(gameObject2.transform, "Anchor", text2);
-					this.AddPopupUI(gameObject2.name, CChildUI.EChildID.none);
+					GameObject goPopup = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_Adpop"));
+					this.AddDynamicUI(goPopup.transform, "Anchor", strIndex);
+					this.AddPopupUI(goPopup.name, CChildUI.EChildID.none);
 					this.EditButtonLinkScript(this.SbString(new object[]
 					{
 						"Btt_popup_Adpop",
-						text2
+						strIndex
 					}), this, UIButtonMessage.Trigger.OnClick);
 					this.EditButtonLinkFunction(this.SbString(new object[]
 					{
 						"Btt_popup_Adpop",
-						text2
+						strIndex
 					}), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
 				}
-				CLanguageControl cLanguageControl2 = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+				CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 				// Bonus on top of the fixed 10 premium currency. It stays at 0, so the grant is
 				// always 10.
-				int num2 = 0;
+				int iBonus = 0;
 				this.EditUILabelText(this.SbString(new object[]
 				{
 					"txt_popup_title_Adpop",
-					text2
-				}), cLanguageControl2.GetText(10008564));
+					strIndex
+				}), cLanguageControl.GetText(10008564));
 				this.EditUILabelText(this.SbString(new object[]
 				{
 					"txt_popup_Adpop_contents",
-					text2
-				}), cLanguageControl2.GetText(10008565));
-				// The label text and the AddCash amount are both built from 10 + num2; change them
+					strIndex
+				}), cLanguageControl.GetText(10008565));
+				// The label text and the AddCash amount are both built from 10 + iBonus; change them
 				// together.
 				this.EditUILabelText(this.SbString(new object[]
 				{
 					"ruby_num",
-					text2
+					strIndex
 				}), this.SbString(new object[]
 				{
-					this.InsertComma((10 + num2).ToString()),
+					this.InsertComma((10 + iBonus).ToString()),
 					" ",
-					cLanguageControl2.GetText(10008566)
+					cLanguageControl.GetText(10008566)
 				}));
 				this.ActiveUI(this.SbString(new object[]
 				{
 					"life_image",
-					text2
+					strIndex
 				}), false, false);
 				this.ActiveUI(this.SbString(new object[]
 				{
 					"gold_image",
-					text2
+					strIndex
 				}), false, false);
-				CSingleton<CClient>.Instance.pUser.pUserInfo.AddCash((BigInteger)(10 + num2));
+				CSingleton<CClient>.Instance.pUser.pUserInfo.AddCash((BigInteger)(10 + iBonus));
 				this.AddImpactUI("Icon_game_ruby", 0f, 0.5f, true, false, false);
-				if (num2 > 0)
+				if (iBonus > 0)
 				{
 					this.SetColor(this.SbString(new object[]
 					{
 						"ruby_num",
-						text2
+						strIndex
 					}), Color.green, false);
 				}
 				else
@@ -197,7 +197,7 @@ public partial class CUI : MonoBehaviour
 					this.SetColor(this.SbString(new object[]
 					{
 						"ruby_num",
-						text2
+						strIndex
 					}), Color.white, false);
 				}
 				CSingleton<CClient>.Instance.pUser.pUserInfo.InitAdTime();
@@ -224,18 +224,18 @@ public partial class CUI : MonoBehaviour
 				CChildUI childUI = this.GetChildUI(CChildUI.EChildID.offline);
 				if (childUI != null)
 				{
-					string text3 = "_offline";
+					string strIndex = "_offline";
 					// Tags the X2 button with "ads" before invoking its handler, so the offline
 					// popup applies the ad-based doubling, not another path.
 					this.SetUIData(this.SbString(new object[]
 					{
 						"Btt_get_X2",
-						text3
+						strIndex
 					}), "ads", UIButtonMessage.Trigger.OnClick);
 					((CChildOffLineUI)childUI).EH_btn_OfflineGold(this.GetUI(this.SbString(new object[]
 					{
 						"Btt_get_X2",
-						text3
+						strIndex
 					})).gameObject);
 				}
 				break;
@@ -244,10 +244,10 @@ public partial class CUI : MonoBehaviour
 			{
 				// Without an open co-op ticket popup, no ticket is charged, yet the sound, quest
 				// and analytics below still run.
-				CChildUI childUI2 = this.GetChildUI(CChildUI.EChildID.guildCoopTicket);
-				if (childUI2 != null)
+				CChildUI childUI = this.GetChildUI(CChildUI.EChildID.guildCoopTicket);
+				if (childUI != null)
 				{
-					((CChildGuildCoopTicketUI)childUI2).GoChargeCoop("ads");
+					((CChildGuildCoopTicketUI)childUI).GoChargeCoop("ads");
 				}
 				break;
 			}
@@ -286,8 +286,8 @@ public partial class CUI : MonoBehaviour
 			// refreshes the ad buttons.
 			CSingleton<CFileControl>.Instance.SaveFile(false, false);
 			CSingleton<CGlobalUI>.Instance.AdTimeUpdate(this, true);
-			CChildUI childUI3 = this.GetChildUI(CChildUI.EChildID.result);
-			if (childUI3 != null)
+			CChildUI childUIResult = this.GetChildUI(CChildUI.EChildID.result);
+			if (childUIResult != null)
 			{
 				// Hides the result screen's ad button, since this ad has already been used.
 				this.ActiveUI("Btt_result_movie_ad", false, false);
@@ -301,10 +301,10 @@ public partial class CUI : MonoBehaviour
 	/// </summary>
 	public string TimeSpanToString(TimeSpan ts)
 	{
-		string text = string.Empty;
+		string strTime = string.Empty;
 		if (ts.Hours < 10)
 		{
-			text = this.SbString(new object[]
+			strTime = this.SbString(new object[]
 			{
 				"0",
 				ts.Hours
@@ -312,45 +312,45 @@ public partial class CUI : MonoBehaviour
 		}
 		else
 		{
-			text = ts.Hours.ToString();
+			strTime = ts.Hours.ToString();
 		}
 		if (ts.Minutes < 10)
 		{
-			text = this.SbString(new object[]
+			strTime = this.SbString(new object[]
 			{
-				text,
+				strTime,
 				":0",
 				ts.Minutes
 			});
 		}
 		else
 		{
-			text = this.SbString(new object[]
+			strTime = this.SbString(new object[]
 			{
-				text,
+				strTime,
 				":",
 				ts.Minutes
 			});
 		}
 		if (ts.Seconds < 10)
 		{
-			text = this.SbString(new object[]
+			strTime = this.SbString(new object[]
 			{
-				text,
+				strTime,
 				":0",
 				ts.Seconds
 			});
 		}
 		else
 		{
-			text = this.SbString(new object[]
+			strTime = this.SbString(new object[]
 			{
-				text,
+				strTime,
 				":",
 				ts.Seconds
 			});
 		}
-		return text;
+		return strTime;
 	}
 
 	public void ReleaseItemDetailQuestReward()
@@ -375,14 +375,14 @@ public partial class CUI : MonoBehaviour
 			return;
 		}
 		e_EventSpecial e_EventSpecial = (e_EventSpecial)this.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnPress);
-		byte b = 0;
+		byte btSubType = 0;
 		if (this.GetUIData2(((GameObject)data).name, UIButtonMessage.Trigger.OnPress) != null)
 		{
-			b = (byte)this.GetUIData2(((GameObject)data).name, UIButtonMessage.Trigger.OnPress);
+			btSubType = (byte)this.GetUIData2(((GameObject)data).name, UIButtonMessage.Trigger.OnPress);
 		}
 		CDailyControl cDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
 		// An index of 0 means no event matches this type and byte.
-		int specialEventIndex = cDailyControl.GetSpecialEventIndex(e_EventSpecial, b);
+		int specialEventIndex = cDailyControl.GetSpecialEventIndex(e_EventSpecial, btSubType);
 		if (specialEventIndex == 0)
 		{
 			return;
@@ -397,22 +397,22 @@ public partial class CUI : MonoBehaviour
 		}
 		// Only the first group of the event is shown.
 		stSpecialEventGroup stSpecialEventGroup = cDailyControl.dicSpecialEvent[specialEventIndex][0];
-		string text = "_ev";
+		string strIndex = "_ev";
 		if (this.GetUI(this.SbString(new object[]
 		{
 			"popup_event_simple_info(Clone)",
-			text
+			strIndex
 		})) == null)
 		{
 			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/popup_event_simple_info"));
-			this.AddDynamicUI(gameObject.transform, "Anchor", text);
+			this.AddDynamicUI(gameObject.transform, "Anchor", strIndex);
 			this.AddPopupUI(gameObject.name, CChildUI.EChildID.none);
 			Vector3 globalPosition = this.GetGlobalPosition(((GameObject)data).name);
 			this.SetGlobalPosition(gameObject.name, globalPosition);
 			Vector2 uIWidgetSize = this.GetUIWidgetSize(this.SbString(new object[]
 			{
 				"event_simple_info_back",
-				text
+				strIndex
 			}));
 			globalPosition = this.GetLocalPosition(gameObject.name, false);
 			// Lifts the popup by half its own height plus half the button sprite height, so it
@@ -446,29 +446,29 @@ public partial class CUI : MonoBehaviour
 		this.EditUILabelText(this.SbString(new object[]
 		{
 			"txt_event_simple_name",
-			text
+			strIndex
 		}), stSpecialEventGroup.iCodeName);
 		this.EditUILabelText(this.SbString(new object[]
 		{
 			"txt_event_simple_content",
-			text
+			strIndex
 		}), stSpecialEventGroup.iCodeContent);
 		if (groupEventEndDate > 0)
 		{
 			CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 			// The end date is stored as yyyyMMdd and read as the last second of that day.
 			// ParseExact throws if the int is not in that form.
-			string text2 = groupEventEndDate.ToString() + "235959";
-			DateTime dateTime = DateTime.ParseExact(text2, "yyyyMMddHHmmss", null);
+			string strEndDate = groupEventEndDate.ToString() + "235959";
+			DateTime dateTime = DateTime.ParseExact(strEndDate, "yyyyMMddHHmmss", null);
 			this.ActiveUI(this.SbString(new object[]
 			{
 				"txt_event_simple_date",
-				text
+				strIndex
 			}), true, false);
 			this.EditUILabelText(this.SbString(new object[]
 			{
 				"txt_event_simple_date",
-				text
+				strIndex
 			}), this.SbString(new object[]
 			{
 				dateTime.ToString("yyyy-MM-dd"),
@@ -481,7 +481,7 @@ public partial class CUI : MonoBehaviour
 			this.ActiveUI(this.SbString(new object[]
 			{
 				"txt_event_simple_date",
-				text
+				strIndex
 			}), false, false);
 		}
 	}
@@ -499,32 +499,32 @@ public partial class CUI : MonoBehaviour
 		}
 		// The shop package id selects which prefab to show; any id other than the two listed falls
 		// back to the first prefab.
-		int num = (int)this.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnPress);
-		string text = "popup_limited_event_item_info";
-		if (num == CSingleton<CGlobalUI>.Instance.SHOP_PACKAGE_ITEM_ULTRA_2)
+		int iShopItemIndex = (int)this.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnPress);
+		string strPrefab = "popup_limited_event_item_info";
+		if (iShopItemIndex == CSingleton<CGlobalUI>.Instance.SHOP_PACKAGE_ITEM_ULTRA_2)
 		{
-			text = "popup_limited_event_item_info";
+			strPrefab = "popup_limited_event_item_info";
 		}
-		else if (num == CSingleton<CGlobalUI>.Instance.SHOP_PACKAGE_ITEM_SUPER_2)
+		else if (iShopItemIndex == CSingleton<CGlobalUI>.Instance.SHOP_PACKAGE_ITEM_SUPER_2)
 		{
-			text = "popup_limited_event_item_info02";
+			strPrefab = "popup_limited_event_item_info02";
 		}
-		string text2 = "ItemDetail";
+		string strIndex = "ItemDetail";
 		if (this.GetUI(this.SbString(new object[]
 		{
-			text + "(Clone)",
-			text2
+			strPrefab + "(Clone)",
+			strIndex
 		})) == null)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/" + text));
-			this.AddDynamicUI(gameObject.transform, "Anchor", text2);
+			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/UI/" + strPrefab));
+			this.AddDynamicUI(gameObject.transform, "Anchor", strIndex);
 			this.AddPopupUI(gameObject.name, CChildUI.EChildID.none);
 			Vector3 globalPosition = this.GetGlobalPosition(((GameObject)data).name);
 			this.SetGlobalPosition(gameObject.name, globalPosition);
 			Vector2 uIWidgetSize = this.GetUIWidgetSize(this.SbString(new object[]
 			{
 				"event_item_info_num_back",
-				text2
+				strIndex
 			}));
 			globalPosition = this.GetLocalPosition(gameObject.name, false);
 			// Lifts the popup by 30% of the button height only; it does not add half of its own
@@ -554,13 +554,13 @@ public partial class CUI : MonoBehaviour
 			this.SetLocalPosition(gameObject.name, globalPosition, null);
 		}
 		// Only the first prefab gets a runtime label with the "+10%" suffix.
-		if (text == "popup_limited_event_item_info")
+		if (strPrefab == "popup_limited_event_item_info")
 		{
 			CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 			this.EditUILabelText(this.SbString(new object[]
 			{
 				"item_buy_double_name_0_1",
-				text2
+				strIndex
 			}), this.SbString(new object[]
 			{
 				cLanguageControl.GetText(30009007),
