@@ -92,12 +92,12 @@ public partial class CUnitManager : CManager
 			}
 		}
 		CMapManager cMapManager = (CMapManager)this.Manager(CManager.EManagerID.MI_MAP_MANAGER);
-		bool flag = false;
+		bool bHideText = false;
 		// In a guild raid, floating status text is suppressed for characters with card index 0.
 		// The effect itself still applies.
 		if (cMapManager.sMapInfo.eType == stMapInfo.e_Type.guild_raid && pOtherUnit.eUnitType == CUnit.e_UnitType.user && pOtherUnit.sCardInfo.iIndex == 0)
 		{
-			flag = true;
+			bHideText = true;
 		}
 		CVisualControl cVisualControl = (CVisualControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_VISUAL_CONTROL);
 		CUIManager cUIManager = (CUIManager)this.Manager(CManager.EManagerID.MI_UI_MANAGER);
@@ -119,7 +119,7 @@ public partial class CUnitManager : CManager
 				{
 					Vector3 newPoint = v3Point;
 					newPoint.y += 1f;
-					if (!flag)
+					if (!bHideText)
 					{
 						cUIManager.Add3DText("Prefabs/UI/UISprite_txt_set", newPoint, cLanguageControl.GetText(30100003), Color.magenta, false);
 					}
@@ -196,7 +196,7 @@ public partial class CUnitManager : CManager
 				{
 					Vector3 newPoint2 = v3Point;
 					newPoint2.y += 1f;
-					if (!flag)
+					if (!bHideText)
 					{
 						cUIManager.Add3DText("Prefabs/UI/UISprite_txt_set", newPoint2, cLanguageControl.GetText(30100003), Color.magenta, false);
 					}
@@ -317,7 +317,7 @@ public partial class CUnitManager : CManager
 			{
 				Vector3 slowPoint = v3Point;
 				slowPoint.y += 1f;
-				if (!flag)
+				if (!bHideText)
 				{
 					cUIManager.Add3DText("Prefabs/UI/UISprite_txt_set", slowPoint, cLanguageControl.GetText(30100001), Color.cyan, false);
 				}
@@ -326,7 +326,7 @@ public partial class CUnitManager : CManager
 			{
 				Vector3 slowPoint2 = v3Point;
 				slowPoint2.y += 1f;
-				if (!flag)
+				if (!bHideText)
 				{
 					cUIManager.Add3DText("Prefabs/UI/UISprite_txt_set", slowPoint2, cLanguageControl.GetText(30100001), Color.yellow, false);
 				}
@@ -335,7 +335,7 @@ public partial class CUnitManager : CManager
 			{
 				Vector3 slowPoint3 = v3Point;
 				slowPoint3.y += 1f;
-				if (!flag)
+				if (!bHideText)
 				{
 					cUIManager.Add3DText("Prefabs/UI/UISprite_txt_set", slowPoint3, cLanguageControl.GetText(30100001), Color.white, false);
 				}
@@ -384,22 +384,22 @@ public partial class CUnitManager : CManager
 			CUnit unit2 = this.GetUnit(iAttackUnitIndex, false);
 			// Hits from keres always create a new dot even if one is running, so these can stack.
 			// For other attackers the existing dot is refreshed.
-			bool flag2 = unit2 != null && unit2.eUnitType == CUnit.e_UnitType.user && unit2.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.keres;
-			if (!flag2 && cTriggerManager.IsExistTrigger(pOtherUnit.iIndex, typeof(CTriggerDotDamage)))
+			bool bKeresAttacker = unit2 != null && unit2.eUnitType == CUnit.e_UnitType.user && unit2.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.keres;
+			if (!bKeresAttacker && cTriggerManager.IsExistTrigger(pOtherUnit.iIndex, typeof(CTriggerDotDamage)))
 			{
 				cTriggerManager.ResetTimeTrigger(pOtherUnit.iIndex, typeof(CTriggerDotDamage));
 			}
 			else
 			{
-				int num = 0;
+				int iMissileIndex = 0;
 				if (unit2 != null && unit2.eUnitType == CUnit.e_UnitType.user)
 				{
 					stSkillLevel skillLevel = unit2.pCharacter.GetSkillLevel(iSkillindex);
-					num = skillLevel.iMissileIndex;
+					iMissileIndex = skillLevel.iMissileIndex;
 				}
 				// The dot is a percent of a full non-critical hit. For a character attacker it
 				// uses the missile of the skill's current level; otherwise the missile index is 0.
-				BigInteger ignoreMission = this.CalcDamage(this.GetUnit(iAttackUnitIndex, false), pOtherUnit, 0, CUnitManager.e_CriticalType.none, 1f, num, iSkillindex, 1f, 1f);
+				BigInteger ignoreMission = this.CalcDamage(this.GetUnit(iAttackUnitIndex, false), pOtherUnit, 0, CUnitManager.e_CriticalType.none, 1f, iMissileIndex, iSkillindex, 1f, 1f);
 				// fTypeValue is a fraction rounded to whole percent, so 0.255 becomes 26% and a
 				// 1000 hit gives 260. BigInteger division truncates.
 				ignoreMission = ignoreMission * (int)CDefine.ToHalfAdjust((double)(fTypeValue * 100f), 0.0) / 100;
@@ -453,14 +453,14 @@ public partial class CUnitManager : CManager
 			}
 			else
 			{
-				int num2 = 0;
+				int iMissileIndex = 0;
 				CUnit unit4 = this.GetUnit(iAttackUnitIndex, false);
 				if (unit4 != null && unit4.eUnitType == CUnit.e_UnitType.user)
 				{
 					stSkillLevel skillLevel2 = unit4.pCharacter.GetSkillLevel(iSkillindex);
-					num2 = skillLevel2.iMissileIndex;
+					iMissileIndex = skillLevel2.iMissileIndex;
 				}
-				BigInteger ignoreMission2 = this.CalcDamage(this.GetUnit(iAttackUnitIndex, false), pOtherUnit, 0, CUnitManager.e_CriticalType.none, 1f, num2, iSkillindex, 1f, 1f);
+				BigInteger ignoreMission2 = this.CalcDamage(this.GetUnit(iAttackUnitIndex, false), pOtherUnit, 0, CUnitManager.e_CriticalType.none, 1f, iMissileIndex, iSkillindex, 1f, 1f);
 				ignoreMission2 = ignoreMission2 * (int)CDefine.ToHalfAdjust((double)(fTypeValue * 100f), 0.0) / 100;
 				cTriggerManager.CreateTrigger(new CTriggerDotDamage(Time.time, fTime, iAttackUnitIndex, pOtherUnit.iIndex, ignoreMission2, v3Point, Color.white, 1f, true, stMissileInfo.e_damageType.DOT, 0));
 				CSoundManager cSoundManager2 = (CSoundManager)this.Manager(CManager.EManagerID.MI_SOUND_MANAGER);
@@ -491,7 +491,7 @@ public partial class CUnitManager : CManager
 				{
 					Vector3 newPoint3 = v3Point;
 					newPoint3.y += 1f;
-					if (!flag)
+					if (!bHideText)
 					{
 						cUIManager.Add3DText("Prefabs/UI/UISprite_txt_set", newPoint3, cLanguageControl.GetText(30100003), Color.magenta, false);
 					}
@@ -515,7 +515,7 @@ public partial class CUnitManager : CManager
 				{
 					Vector3 newPoint4 = v3Point;
 					newPoint4.y += 1f;
-					if (!flag)
+					if (!bHideText)
 					{
 						cUIManager.Add3DText("Prefabs/UI/UISprite_txt_set", newPoint4, cLanguageControl.GetText(30100004), Color.magenta, false);
 					}
@@ -558,41 +558,40 @@ public partial class CUnitManager : CManager
 		case stMonsterSkill.e_Option.knockBack:
 		{
 			// Units that cannot be knocked back are left unchanged.
-			bool flag3 = this.PossibleKnockBack(pOtherUnit);
-			if (!flag3)
+			if (!this.PossibleKnockBack(pOtherUnit))
 			{
 				return;
 			}
 			// The push is away from the attacker's position when it has one; otherwise from the
 			// hit point.
-			Vector3 vector = v3Point;
+			Vector3 v3From = v3Point;
 			CUnit unit5 = this.GetUnit(iAttackUnitIndex, false);
 			if (unit5 != null && unit5.pMove != null)
 			{
-				vector = unit5.pMove.vPosition;
+				v3From = unit5.pMove.vPosition;
 			}
-			float num3 = 0f;
+			float fSideAngle = 0f;
 			// Skill 411 pushes sideways: ±90° depending on whether the attacker's z is behind or
 			// ahead of the target.
 			if (iSkillindex == 411)
 			{
-				if (vector.z <= pOtherUnit.pMove.vPosition.z)
+				if (v3From.z <= pOtherUnit.pMove.vPosition.z)
 				{
-					num3 = 90f;
+					fSideAngle = 90f;
 				}
 				else
 				{
-					num3 = -90f;
+					fSideAngle = -90f;
 				}
 			}
-			float degree = 360f - CDefine.CalDegree(vector.x, vector.z, pOtherUnit.pMove.vPosition.x, pOtherUnit.pMove.vPosition.z) + num3;
-			float num4 = degree * 0.017453292f;
+			float degree = 360f - CDefine.CalDegree(v3From.x, v3From.z, pOtherUnit.pMove.vPosition.x, pOtherUnit.pMove.vPosition.z) + fSideAngle;
+			float fRadian = degree * 0.017453292f;
 			Vector3 vPosition = pOtherUnit.pMove.vPosition;
 			// A normal knock-back changes only x. z moves only for the sideways skill 411 push.
-			vPosition.x = pOtherUnit.pMove.vPosition.x - fTypeValue * Mathf.Cos(num4);
-			if (num3 != 0f)
+			vPosition.x = pOtherUnit.pMove.vPosition.x - fTypeValue * Mathf.Cos(fRadian);
+			if (fSideAngle != 0f)
 			{
-				vPosition.z = pOtherUnit.pMove.vPosition.z + fTypeValue * Mathf.Sin(num4);
+				vPosition.z = pOtherUnit.pMove.vPosition.z + fTypeValue * Mathf.Sin(fRadian);
 			}
 			cTriggerManager.RemoveTrigger(pOtherUnit.iIndex, typeof(CTriggerMove));
 			// fTypeValue is the distance and fTime the travel time. The current move is removed
@@ -644,7 +643,7 @@ public partial class CUnitManager : CManager
 				{
 					Vector3 newPoint5 = v3Point;
 					newPoint5.y += 1f;
-					if (!flag)
+					if (!bHideText)
 					{
 						cUIManager.Add3DText("Prefabs/UI/UISprite_txt_set", newPoint5, cLanguageControl.GetText(30100004), Color.magenta, false);
 					}
