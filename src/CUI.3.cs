@@ -656,20 +656,20 @@ public partial class CUI : MonoBehaviour
 
     private void SetAnchorScale()
 	{
-        float num = CDefine.v2Resolution.y / CDefine.v2Resolution.x;
-		float num2 = (float)Screen.height / (float)Screen.width;
-		if (num < num2)
+        float fDesignAspect = CDefine.v2Resolution.y / CDefine.v2Resolution.x;
+		float fScreenAspect = (float)Screen.height / (float)Screen.width;
+		if (fDesignAspect < fScreenAspect)
 		{
-			float num3 = num / num2;
-			this.SetLocalScale("Anchor_BottomLeft", num3, null);
-			this.SetLocalScale("Anchor_Left", num3, null);
-			this.SetLocalScale("Anchor_TopLeft", num3, null);
-			this.SetLocalScale("Anchor_Top", num3, null);
-			this.SetLocalScale("Anchor_TopRight", num3, null);
-			this.SetLocalScale("Anchor_Right", num3, null);
-			this.SetLocalScale("Anchor_BottomRight", num3, null);
-			this.SetLocalScale("Anchor_Bottom", num3, null);
-			this.SetLocalScale("Anchor", num3, null);
+			float fScale = fDesignAspect / fScreenAspect;
+			this.SetLocalScale("Anchor_BottomLeft", fScale, null);
+			this.SetLocalScale("Anchor_Left", fScale, null);
+			this.SetLocalScale("Anchor_TopLeft", fScale, null);
+			this.SetLocalScale("Anchor_Top", fScale, null);
+			this.SetLocalScale("Anchor_TopRight", fScale, null);
+			this.SetLocalScale("Anchor_Right", fScale, null);
+			this.SetLocalScale("Anchor_BottomRight", fScale, null);
+			this.SetLocalScale("Anchor_Bottom", fScale, null);
+			this.SetLocalScale("Anchor", fScale, null);
 		}
     }
 
@@ -677,20 +677,19 @@ public partial class CUI : MonoBehaviour
 	{
 		int width = Screen.width;
 		int height = Screen.height;
-		float num = (float)width / 16f;
-		float num2 = (float)height / 9f;
-		if (num > num2)
+		float fWidthUnit = (float)width / 16f;
+		float fHeightUnit = (float)height / 9f;
+		if (fWidthUnit > fHeightUnit)
 		{
 			Camera[] allCameras = Camera.allCameras;
-			float num3 = (num - num2) * 0.5f;
-			num3 /= num;
-			Camera[] array = allCameras;
-			for (int i = 0; i < array.Length; i++)
+			float fSideMargin = (fWidthUnit - fHeightUnit) * 0.5f;
+			fSideMargin /= fWidthUnit;
+			for (int i = 0; i < allCameras.Length; i++)
 			{
-				Camera camera = array[i];
+				Camera camera = allCameras[i];
 				if (!(Camera.main != camera))
 				{
-					camera.rect = new Rect((float)Screen.width * num3 / (float)Screen.width + camera.rect.x * (1f - 2f * num3), camera.rect.y, camera.rect.width * (1f - 2f * num3), camera.rect.height);
+					camera.rect = new Rect((float)Screen.width * fSideMargin / (float)Screen.width + camera.rect.x * (1f - 2f * fSideMargin), camera.rect.y, camera.rect.width * (1f - 2f * fSideMargin), camera.rect.height);
 				}
 			}
 			GameObject go = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("GlobalPrefabs/UI_resolution"));
