@@ -25,29 +25,29 @@ public class CReuseCellUIGuildNewRaidElement : UIReuseScrollViewCell
 		CAdvanceControl cAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
 		// The score is divided by 100 with integer division before formatting, so a stored 12345
 		// is shown from 123.
-		string text = pUI.InsertAlphabet((temp / new ScottGarland.BigInteger(100)).ToString(), 0, true);
+		string strScore = pUI.InsertAlphabet((temp / new ScottGarland.BigInteger(100)).ToString(), 0, true);
 		pUI.EditUILabelText(pUI.SbString(new object[]
 		{
 			"point_guild_raid",
 			GetIndex()
-		}), text);
+		}), strScore);
 		pUI.SetColor(pUI.SbString(new object[]
 		{
 			"point_guild_raid",
 			GetIndex()
-		}), cAdvanceControl.GetMasteryColor(text), false);
-		string text2 = cFriend.strNick;
+		}), cAdvanceControl.GetMasteryColor(strScore), false);
+		string strNick = cFriend.strNick;
 		int emblemIndex = cFriend.iEmblem;
 		// For the local player the name and emblem come from the live user info, so a rename shows
 		// without waiting for a refreshed ranking entry.
 		if (cFriend.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq)
 		{
-			text2 = CSingleton<CClient>.Instance.pUser.pUserInfo.strName;
+			strNick = CSingleton<CClient>.Instance.pUser.pUserInfo.strName;
 			emblemIndex = CSingleton<CClient>.Instance.pUser.pUserInfo.iEmblem;
 		}
 		// A missing nick, or the literal text "null", falls back to "player" plus the user
 		// sequence, e.g. "player1024".
-		if (string.IsNullOrEmpty(text2) || text2 == "null")
+		if (string.IsNullOrEmpty(strNick) || strNick == "null")
 		{
 			pUI.EditUILabelText(pUI.SbString(new object[]
 			{
@@ -61,7 +61,7 @@ public class CReuseCellUIGuildNewRaidElement : UIReuseScrollViewCell
 			{
 				"name_guild_raid",
 				GetIndex()
-			}), text2);
+			}), strNick);
 		}
 		CItemControl cItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 		cEmblem emblem = cItemControl.GetEmblem(emblemIndex);
@@ -71,51 +71,51 @@ public class CReuseCellUIGuildNewRaidElement : UIReuseScrollViewCell
 			GetIndex()
 		}), emblem.strIcon, null);
 		// Five team slots keyed 0 to 4; a key absent from the dictionary leaves the slot empty.
-		for (byte b = 0; b < 5; b += 1)
+		for (byte btSlot = 0; btSlot < 5; btSlot += 1)
 		{
 			cPVPChar cPVPChar = null;
-			if (cFriend.pRaid.dicCharacter.ContainsKey(b))
+			if (cFriend.pRaid.dicCharacter.ContainsKey(btSlot))
 			{
-				cPVPChar = cFriend.pRaid.dicCharacter[b];
+				cPVPChar = cFriend.pRaid.dicCharacter[btSlot];
 			}
 			// 99 is the "no character" marker; every later check on the slot compares against it.
-			int num = 99;
-			int num2 = 0;
+			int iCharacterIndex = 99;
+			int iSkinIndex = 0;
 			if (cPVPChar != null)
 			{
-				num = cFriend.pRaid.dicCharacter[b].iCharacterIndex;
-				num2 = cFriend.pRaid.dicCharacter[b].iSkinIndex;
+				iCharacterIndex = cFriend.pRaid.dicCharacter[btSlot].iCharacterIndex;
+				iSkinIndex = cFriend.pRaid.dicCharacter[btSlot].iSkinIndex;
 			}
 			CCharacter cCharacter = null;
 			// For the local player the skin comes from the owned character, overriding the skin
 			// stored in the raid entry.
-			if (cFriend.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq && num != 99)
+			if (cFriend.lUserSeq == CSingleton<CClient>.Instance.pUser.lUserSeq && iCharacterIndex != 99)
 			{
-				cCharacter = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(num, 0);
+				cCharacter = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(iCharacterIndex, 0);
 				if (cCharacter != null)
 				{
-					num2 = cCharacter.iSkin;
+					iSkinIndex = cCharacter.iSkin;
 				}
 			}
 			pUI.ActiveUI(pUI.SbString(new object[]
 			{
 				"slot",
-				(int)(b + 1),
+				btSlot + 1,
 				"_guild_raid",
 				GetIndex()
-			}), num != 99, false);
-			if (num != 99)
+			}), iCharacterIndex != 99, false);
+			if (iCharacterIndex != 99)
 			{
-				stCharacterInfo characterInfo = cCharacterControl.GetCharacterInfo(num);
+				stCharacterInfo characterInfo = cCharacterControl.GetCharacterInfo(iCharacterIndex);
 				// Skin 0 means the default look, so the base character icon is used instead of a
 				// skin icon.
-				if (num2 != 0)
+				if (iSkinIndex != 0)
 				{
-					stSkin skinInfo = cCharacterControl.GetSkinInfo(num, num2);
+					stSkin skinInfo = cCharacterControl.GetSkinInfo(iCharacterIndex, iSkinIndex);
 					pUI.EditUISprite(pUI.SbString(new object[]
 					{
 						"slot",
-						(int)(b + 1),
+						btSlot + 1,
 						"_guild_raid",
 						GetIndex()
 					}), skinInfo.strIcon, null);
@@ -125,7 +125,7 @@ public class CReuseCellUIGuildNewRaidElement : UIReuseScrollViewCell
 					pUI.EditUISprite(pUI.SbString(new object[]
 					{
 						"slot",
-						(int)(b + 1),
+						btSlot + 1,
 						"_guild_raid",
 						GetIndex()
 					}), characterInfo.strIcon, null);
@@ -133,11 +133,11 @@ public class CReuseCellUIGuildNewRaidElement : UIReuseScrollViewCell
 			}
 		}
 		// Displayed rank is one-based: index 0 shows as "1".
-		int num3 = index + 1;
+		int iRank = index + 1;
 		pUI.EditUILabelText(pUI.SbString(new object[]
 		{
 			"guild_newraid_rank_num",
 			GetIndex()
-		}), num3.ToString());
+		}), iRank.ToString());
 	}
 }
