@@ -20,18 +20,18 @@ public class CChildEventBuyDoubleUI : CChildUI
 
     private void Start()
     {
-        string text = "_total";
+        string strIndex = "_total";
         // The shared panel is created once; if another event tab already opened it, only the
         // owning child ID is changed, so the panel never exists twice.
-        if (m_CUI.GetUI("popup_total_event_Panel(Clone)" + text) == null)
+        if (m_CUI.GetUI("popup_total_event_Panel(Clone)" + strIndex) == null)
         {
             GameObject gameObject = (GameObject) UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/popup_total_event_Panel"));
-            m_CUI.AddDynamicUI(gameObject.transform, "Anchor", text);
+            m_CUI.AddDynamicUI(gameObject.transform, "Anchor", strIndex);
             m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.eventBuyDouble);
         }
         else
         {
-            m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + text, CChildUI.EChildID.eventBuyDouble);
+            m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + strIndex, CChildUI.EChildID.eventBuyDouble);
         }
         // The tab is saved to the account before CommonEventUI so the saved state and the drawn
         // tab agree.
@@ -92,50 +92,50 @@ public class CChildEventBuyDoubleUI : CChildUI
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
         // Start and end fall back to server time when the stored value does not parse as
         // yyyyMMddHHmmss, so a bad value gives a zero-day span instead of an exception.
-        DateTime now = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
+        DateTime dtStart = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
         try
         {
-            now = DateTime.ParseExact(eventBuyDouble.lStartTime.ToString(), "yyyyMMddHHmmss", null);
+            dtStart = DateTime.ParseExact(eventBuyDouble.lStartTime.ToString(), "yyyyMMddHHmmss", null);
         }
         catch
         {
         }
-        DateTime now2 = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
+        DateTime dtEnd = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
         try
         {
-            now2 = DateTime.ParseExact(eventBuyDouble.lEndTime.ToString(), "yyyyMMddHHmmss", null);
+            dtEnd = DateTime.ParseExact(eventBuyDouble.lEndTime.ToString(), "yyyyMMddHHmmss", null);
         }
         catch
         {
         }
         CLanguageControl cLanguageControl = (CLanguageControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
-        string text = cLanguageControl.GetText(32202087);
+        string strText = cLanguageControl.GetText(32202087);
         // Some language texts put month and day side by side; they are then zero-padded and joined
         // with a slash, e.g. March 5 becomes "03/05". Otherwise each is filled in without padding.
-        if (text.Contains("[value1][value2]"))
+        if (strText.Contains("[value1][value2]"))
         {
-            string text2 = now.Month.ToString();
-            string text3 = now.Day.ToString();
-            if (text2.Length == 1)
+            string strMonth = dtStart.Month.ToString();
+            string strDay = dtStart.Day.ToString();
+            if (strMonth.Length == 1)
             {
-                text2 = "0" + text2;
+                strMonth = "0" + strMonth;
             }
-            if (text3.Length == 1)
+            if (strDay.Length == 1)
             {
-                text3 = "0" + text3;
+                strDay = "0" + strDay;
             }
-            text = text.Replace("[value1][value2]", m_CUI.SbString(text2, "/", text3));
+            strText = strText.Replace("[value1][value2]", m_CUI.SbString(strMonth, "/", strDay));
         }
         else
         {
-            text = text.Replace("[value1]", now.Month.ToString());
-            text = text.Replace("[value2]", now.Day.ToString());
+            strText = strText.Replace("[value1]", dtStart.Month.ToString());
+            strText = strText.Replace("[value2]", dtStart.Day.ToString());
         }
         // Duration in days, rounded through ToHalfAdjust; for example, a start of the 1st at 00:00
         // and an end of the 8th at 12:00 gives 7.5 days before rounding.
-        TimeSpan timeSpan = now2 - now;
-        text = text.Replace("[value3]", CDefine.ToHalfAdjust(timeSpan.TotalDays, 1.0).ToString());
-        m_CUI.EditUILabelText(m_CUI.SbString("buy_double_name", prefix), text);
+        TimeSpan timeSpan = dtEnd - dtStart;
+        strText = strText.Replace("[value3]", CDefine.ToHalfAdjust(timeSpan.TotalDays, 1.0).ToString());
+        m_CUI.EditUILabelText(m_CUI.SbString("buy_double_name", prefix), strText);
         COptionControl cOptionControl = (COptionControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
         // Both banner sprites are hidden first so that only the one chosen below stays visible
         // after a redraw.
@@ -193,11 +193,11 @@ public class CChildEventBuyDoubleUI : CChildUI
             // An offer counts as bought once it has a positive count in the one-time purchase
             // record. The buy button is then disabled and the price labels give way to the
             // completed mark.
-            bool flag = pUserInfo.dicBuyPackageOnlyOneItem.ContainsKey(cash.iIndex) && pUserInfo.dicBuyPackageOnlyOneItem[cash.iIndex] > 0L;
-            m_CUI.SetUIButtonEnabled(m_CUI.SbString("btn_item_buy_double_element_0", prefix), !flag);
-            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_USD_0", prefix), !flag);
-            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_cash_0", prefix), !flag);
-            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_complete_0", prefix), flag);
+            bool bBought = pUserInfo.dicBuyPackageOnlyOneItem.ContainsKey(cash.iIndex) && pUserInfo.dicBuyPackageOnlyOneItem[cash.iIndex] > 0L;
+            m_CUI.SetUIButtonEnabled(m_CUI.SbString("btn_item_buy_double_element_0", prefix), !bBought);
+            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_USD_0", prefix), !bBought);
+            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_cash_0", prefix), !bBought);
+            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_complete_0", prefix), bBought);
         }
         // Second offer, set up the same way as the first but in the "_1" widgets.
         cash = cShopControl.GetShopCash(eventBuyDouble.iShopItem2);
@@ -222,11 +222,11 @@ public class CChildEventBuyDoubleUI : CChildUI
                 m_CUI.EditUILabelText(m_CUI.SbString("item_buy_double_element_USD_1", prefix), cash.strPriceCode);
                 m_CUI.EditUILabelText(m_CUI.SbString("item_buy_double_element_cash_1", prefix), cash.strPriceMoney);
             }
-            bool flag2 = pUserInfo.dicBuyPackageOnlyOneItem.ContainsKey(cash.iIndex) && pUserInfo.dicBuyPackageOnlyOneItem[cash.iIndex] > 0L;
-            m_CUI.SetUIButtonEnabled(m_CUI.SbString("btn_item_buy_double_element_1", prefix), !flag2);
-            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_USD_1", prefix), !flag2);
-            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_cash_1", prefix), !flag2);
-            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_complete_1", prefix), flag2);
+            bool bBought = pUserInfo.dicBuyPackageOnlyOneItem.ContainsKey(cash.iIndex) && pUserInfo.dicBuyPackageOnlyOneItem[cash.iIndex] > 0L;
+            m_CUI.SetUIButtonEnabled(m_CUI.SbString("btn_item_buy_double_element_1", prefix), !bBought);
+            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_USD_1", prefix), !bBought);
+            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_cash_1", prefix), !bBought);
+            m_CUI.ActiveUI(m_CUI.SbString("item_buy_double_element_complete_1", prefix), bBought);
         }
         cShopControl.UpdateShopBanner(true);
         cShopControl.GetShopBanner(0);
