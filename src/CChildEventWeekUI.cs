@@ -26,16 +26,16 @@ public class CChildEventWeekUI : CChildUI
 	{
 		// Suffix that is added to every widget name on the shared event panel. It must match the
 		// suffix used in InitScroll and in the RemovePopupUI calls.
-		string text = "_total";
-		if (this.m_CUI.GetUI("popup_total_event_Panel(Clone)" + text) == null)
+		string strIndex = "_total";
+		if (this.m_CUI.GetUI("popup_total_event_Panel(Clone)" + strIndex) == null)
 		{
             GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/popup_total_event_Panel"));
-			this.m_CUI.AddDynamicUI(gameObject.transform, "Anchor", text);
+			this.m_CUI.AddDynamicUI(gameObject.transform, "Anchor", strIndex);
 			this.m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.eventWeek);
 		}
 		else
 		{
-			this.m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + text, CChildUI.EChildID.eventWeek);
+			this.m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + strIndex, CChildUI.EChildID.eventWeek);
 		}
 		// The tab is stored and the account saved before the common UI is built, because
 		// CommonEventUI and InitScroll both read eEventTab.
@@ -89,54 +89,53 @@ public class CChildEventWeekUI : CChildUI
             }
             return;
         }
-        string text = "_total";
+        string strIndex = "_total";
         COptionControl cOptionControl = (COptionControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_OPTION_CONTROL);
         // The banner follows the language setting: Korean and Japanese have their own sprites, and
         // every other language uses the English one.
         if (cOptionControl.eLang == COptionControl.E_LANG.LANG_KOR)
         {
-            this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[] { "sprite_event_banner01_goldenweek", text }), @event.strBannerUI_1, null);
+            this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[] { "sprite_event_banner01_goldenweek", strIndex }), @event.strBannerUI_1, null);
         }
         else if (cOptionControl.eLang == COptionControl.E_LANG.LANG_JAP)
         {
-            this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[] { "sprite_event_banner01_goldenweek", text }), @event.strBannerUI_1_jp, null);
+            this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[] { "sprite_event_banner01_goldenweek", strIndex }), @event.strBannerUI_1_jp, null);
         }
         else
         {
-            this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[] { "sprite_event_banner01_goldenweek", text }), @event.strBannerUI_1_en, null);
+            this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[] { "sprite_event_banner01_goldenweek", strIndex }), @event.strBannerUI_1_en, null);
         }
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
         // lStartTime is a yyyyMMddHHmmss number. Keeping the first 8 digits and inserting dots
         // gives, for example, 20240503000000 becoming "2024.05.03".
-        string text2 = @event.lStartTime.ToString();
-        text2 = text2.Substring(0, 8);
-        text2 = text2.Insert(6, ".");
-        text2 = text2.Insert(4, ".");
-        DateTime t = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
+        string strStart = @event.lStartTime.ToString();
+        strStart = strStart.Substring(0, 8);
+        strStart = strStart.Insert(6, ".");
+        strStart = strStart.Insert(4, ".");
+        DateTime dtEnd = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
         try
         {
-            t = DateTime.ParseExact(@event.lEndTime.ToString(), "yyyyMMddHHmmss", null);
+            dtEnd = DateTime.ParseExact(@event.lEndTime.ToString(), "yyyyMMddHHmmss", null);
         }
         catch
         {
         }
         // If lEndTime does not parse, server time is used as the fallback. One day is subtracted
         // before display, so the label shows the last full day of the event.
-        t = t.AddDays(-1.0);
-        long num = long.Parse(t.ToString("yyyyMMddHHmmss"));
-        string text3 = num.ToString();
-        text3 = text3.Substring(0, 8);
-        text3 = text3.Insert(6, ".");
-        text3 = text3.Insert(4, ".");
+        dtEnd = dtEnd.AddDays(-1.0);
+        string strEnd = long.Parse(dtEnd.ToString("yyyyMMddHHmmss")).ToString();
+        strEnd = strEnd.Substring(0, 8);
+        strEnd = strEnd.Insert(6, ".");
+        strEnd = strEnd.Insert(4, ".");
         this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 		{
 			"txt_popup_event_goldenweek_time_limit",
-			text
+			strIndex
 		}), this.m_CUI.SbString(new object[]
 		{
-			text2,
+			strStart,
 			" ~ ",
-			text3
+			strEnd
 		}));
         CAdvanceControl cAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
         List<cShopTab> list = null;
@@ -146,19 +145,19 @@ public class CChildEventWeekUI : CChildUI
         {
             list = pUserInfo.pShopSaveInfo.dicShopTab[@event.iItemIndex];
         }
-        // The counter b is a byte and runs from 1 to Count inclusive. This means at most 255 items
+        // The counter btRow is a byte and runs from 1 to Count inclusive. This means at most 255 items
         // can be shown before the counter wraps.
-        for (byte b = 1; b <= @event.lstEventItem.Count; b += 1)
+        for (byte btRow = 1; btRow <= @event.lstEventItem.Count; btRow += 1)
         {
-            cEvent.cEventItem cEventItem = @event.lstEventItem[(int)(b - 1)];
+            cEvent.cEventItem cEventItem = @event.lstEventItem[btRow - 1];
             if (cEventItem != null)
             {
                 // Rows whose btType is above 1 are hidden.
                 this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"goldenweek_element",
-					b,
-					text
+					btRow,
+					strIndex
 				}), cEventItem.btType <= 1, false);
                 cShopTab cShopTab = null;
                 cShopTab cShopTab2 = null;                
@@ -181,120 +180,120 @@ public class CChildEventWeekUI : CChildUI
                 this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_rune",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.rune, false);
                 this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_material",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.material, false);
                 this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_etc",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.etc, false);
                 this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_part",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.part, false);
                 this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_relic",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.relic, false);
                 this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_cha",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.character, false);
                 this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_core_grade",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.rune, false);
                 // The check mark appears only when the slot state is 2, meaning the reward has
                 // been claimed.
                 this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_goldenweek_check",
-					b,
-					text
+					btRow,
+					strIndex
 				}), cShopTab != null && cShopTab.iItemIndex == 2u, false);
                 this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
 				{
 					"Btt_goldenweek_element",
-					b,
-					text
+					btRow,
+					strIndex
 				}), this.m_CUI, UIButtonMessage.Trigger.OnPress);
                 this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 				{
 					"Btt_goldenweek_element",
-					b,
-					text
+					btRow,
+					strIndex
 				}), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
                 this.m_CUI.SetUIData(this.m_CUI.SbString(new object[]
 				{
 					"Btt_goldenweek_element",
-					b,
-					text
+					btRow,
+					strIndex
 				}), cEventItem.iItemIndex, UIButtonMessage.Trigger.OnPress);
                 this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
 				{
 					"Btt_goldenweek_element",
-					b,
-					text
+					btRow,
+					strIndex
 				}), this.m_CUI, UIButtonMessage.Trigger.OnRelease);
                 this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 				{
 					"Btt_goldenweek_element",
-					b,
-					text
+					btRow,
+					strIndex
 				}), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
                 this.m_CUI.SetUIData(this.m_CUI.SbString(new object[]
 				{
 					"Btt_goldenweek_element",
-					b,
-					text
+					btRow,
+					strIndex
 				}), cEventItem.iItemIndex, UIButtonMessage.Trigger.OnRelease);
                 // The claim button is shown only when the slot state is 1, meaning the reward is
                 // unlocked but not yet claimed.
                 this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"Btt_goldenweek_ok",
-					b,
-					text
+					btRow,
+					strIndex
 				}), cShopTab != null && cShopTab.iItemIndex == 1u, false);
 				this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
 				{
 					"Btt_goldenweek_ok",
-					b,
-					text
+					btRow,
+					strIndex
 				}), this, UIButtonMessage.Trigger.OnClick);
 				this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 				{
 					"Btt_goldenweek_ok",
-					b,
-					text
+					btRow,
+					strIndex
 				}), "EH_btn_Reward", UIButtonMessage.Trigger.OnClick);
 				this.m_CUI.SetUIData(this.m_CUI.SbString(new object[]
 				{
 					"Btt_goldenweek_ok",
-					b,
-					text
+					btRow,
+					strIndex
 				}), @event, UIButtonMessage.Trigger.OnClick);
 				this.m_CUI.SetUIData2(this.m_CUI.SbString(new object[]
 				{
 					"Btt_goldenweek_ok",
-					b,
-					text
+					btRow,
+					strIndex
 				}), cEventItem, UIButtonMessage.Trigger.OnClick);
 				// For btType 1, the click is rerouted to EH_btn_RewardOK. The item is also stored
 				// as data3, because that handler reads the reward from there.
@@ -303,14 +302,14 @@ public class CChildEventWeekUI : CChildUI
 					this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 					{
 						"Btt_goldenweek_ok",
-						b,
-						text
+						btRow,
+						strIndex
 					}), "EH_btn_RewardOK", UIButtonMessage.Trigger.OnClick);
 					this.m_CUI.SetUIData3(this.m_CUI.SbString(new object[]
 					{
 						"Btt_goldenweek_ok",
-						b,
-						text
+						btRow,
+						strIndex
 					}), cEventItem, UIButtonMessage.Trigger.OnClick);
 				}
 				switch (itemType)
@@ -321,14 +320,14 @@ public class CChildEventWeekUI : CChildUI
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_material",
-						b,
-						text
+						btRow,
+						strIndex
 					}), materialInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
-						b,
-						text
+						btRow,
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(materialInfo.btGrade), false);
 					break;
 				}
@@ -338,14 +337,14 @@ public class CChildEventWeekUI : CChildUI
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_etc",
-						b,
-						text
+						btRow,
+						strIndex
 					}), etcInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rarity",
-						b,
-						text
+						btRow,
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(etcInfo.btGrade), false);
 					break;				
                 }
@@ -355,14 +354,14 @@ public class CChildEventWeekUI : CChildUI
                     this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
                     {
                         "popup_item_part",
-                        b,
-                        text
+                        btRow,
+                        strIndex
                     }), partInfo.strIcon, null);
                     this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
                     {
                         "popup_item_rarity",
-                        b,
-                        text
+                        btRow,
+                        strIndex
                     }), cAdvanceControl.GetMasteryColor(partInfo.btGrade), false);
                     break;
                 }
@@ -372,14 +371,14 @@ public class CChildEventWeekUI : CChildUI
                     this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
                     {
                         "popup_item_relic",
-                        b,
-                        text
+                        btRow,
+                        strIndex
                     }), relicInfo.strIcon, null);
                     this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
                     {
                         "popup_item_rarity",
-                        b,
-                        text
+                        btRow,
+                        strIndex
                     }), cAdvanceControl.GetMasteryColor(relicInfo.btGrade), false);
                     break;
                 }
@@ -389,14 +388,14 @@ public class CChildEventWeekUI : CChildUI
                     this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
                     {
                         "popup_item_cha",
-                        b,
-                        text
+                        btRow,
+                        strIndex
                     }), itemChaInfo.strIcon, null);
                     this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
                     {
                         "popup_item_rarity",
-                        b,
-                        text
+                        btRow,
+                        strIndex
                     }), cAdvanceControl.GetMasteryColor(itemChaInfo.btGrade), false);
                     break;
                 }
@@ -406,16 +405,16 @@ public class CChildEventWeekUI : CChildUI
                     this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
                     {
                         "popup_item_rune",
-                        b,
-                        text
+                        btRow,
+                        strIndex
                     }), runeInfo.strIcon, null);
                     // The grade sprite name is "rarity_" followed by the numeric grade, for
                     // example "rarity_3" for grade 3.
                     this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
                     {
                         "popup_core_grade",
-                        b,
-                        text
+                        btRow,
+                        strIndex
                     }), this.m_CUI.SbString(new object[]
                     {
                         "rarity_",
@@ -424,8 +423,8 @@ public class CChildEventWeekUI : CChildUI
                     this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
                     {
                         "popup_item_rarity",
-                        b,
-                        text
+                        btRow,
+                        strIndex
                     }), cAdvanceControl.GetMasteryColor((byte)runeInfo.eGrade), false);
                     break;
                 }
@@ -433,8 +432,8 @@ public class CChildEventWeekUI : CChildUI
 				this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 				{
 					"popup_goldenweek_num",
-					b,
-					text
+					btRow,
+					strIndex
 				}), this.m_CUI.SbString(new object[]
 				{
 					"x",
@@ -494,7 +493,7 @@ public class CChildEventWeekUI : CChildUI
             }
         }
         // A missing tab, or any state other than 1, means the reward is locked or already claimed.
-        if (cShopTab == null || (int)cShopTab.iItemIndex != 1)
+        if (cShopTab == null || cShopTab.iItemIndex != 1)
         {
             return;
         }
@@ -504,9 +503,9 @@ public class CChildEventWeekUI : CChildUI
         // plus its index; for example, iPrice 7 with 3 items gives the tags 70, 71 and 72.
         if (goldenweekItem.iItemIndex == 410001u)
         {
-            for (int num2 = 0; num2 < goldenweekItem.iItemCount; num2 += 1)
+            for (int i = 0; i < goldenweekItem.iItemCount; i += 1)
             {
-                pUserInfo.SendMail(0, string.Empty, goldenweekItem.iItemIndex, 1, now, 32100200, 0, true, (cShopTab.iPrice * 10) + num2, 5);
+                pUserInfo.SendMail(0, string.Empty, goldenweekItem.iItemIndex, 1, now, 32100200, 0, true, (cShopTab.iPrice * 10) + i, 5);
             }
         }
         else
@@ -590,7 +589,7 @@ public class CChildEventWeekUI : CChildUI
             }
         }
         // A missing tab, or any state other than 1, means the reward is locked or already claimed.
-        if (cShopTab == null || (int)cShopTab.iItemIndex != 1)
+        if (cShopTab == null || cShopTab.iItemIndex != 1)
         {
             return;
         }
@@ -601,9 +600,9 @@ public class CChildEventWeekUI : CChildUI
         // plus its index; for example, iPrice 7 with 3 items gives the tags 70, 71 and 72.
         if (goldenweekItem2.iItemIndex == 410001u)
         {
-            for (int num3 = 0; num3 < goldenweekItem2.iItemCount; num3 += 1)
+            for (int i = 0; i < goldenweekItem2.iItemCount; i += 1)
             {
-                pUserInfo.SendMail(0, string.Empty, goldenweekItem2.iItemIndex, 1, Dt_time.AddDays(10.0), 32100200, 0, true, cShopTab.iPrice * 10 + num3, 4);
+                pUserInfo.SendMail(0, string.Empty, goldenweekItem2.iItemIndex, 1, Dt_time.AddDays(10.0), 32100200, 0, true, cShopTab.iPrice * 10 + i, 4);
             }
         }
         else
