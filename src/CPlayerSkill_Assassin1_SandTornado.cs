@@ -76,31 +76,31 @@ public class CPlayerSkill_Assassin1_SandTornado : CPlayerSkill
                     CMapManager cMapManager = (CMapManager)base.Manager(CManager.EManagerID.MI_MAP_MANAGER);
                     if (cMapManager.sMapInfo.IsPVP())
                     {
-                        float num = Vector3.Distance(this.m_pUnit.pMove.vPosition, cUnit.pMove.vPosition);
-                        if (num < this.m_sSkillLevel.fSearchDistance + this.m_pUnit.pPlayerInfo.fPlusRange)
+                        float fDistance = Vector3.Distance(this.m_pUnit.pMove.vPosition, cUnit.pMove.vPosition);
+                        if (fDistance < this.m_sSkillLevel.fSearchDistance + this.m_pUnit.pPlayerInfo.fPlusRange)
                         {
                             this.m_v3TargetPosition = cUnit.pMove.vPosition;
                         }
                     }
                     else
                     {
-                        int num2 = cUnitManager.AttackAbleCount(cUnit.pMove.vPosition, 1f, this.m_pUnit, true, true);
-                        int num3 = cUnitManager.AttackAbleCount(cUnit.pMove.vPosition + new Vector3(1f, 0f, 0f), 1f, this.m_pUnit, true, true);
-                        int num4 = cUnitManager.AttackAbleCount(cUnit.pMove.vPosition + new Vector3(2f, 0f, 0f), 1f, this.m_pUnit, true, true);
-                        int num5 = num2;
-                        if (num5 < num3)
+                        int iCountAt0 = cUnitManager.AttackAbleCount(cUnit.pMove.vPosition, 1f, this.m_pUnit, true, true);
+                        int iCountAt1 = cUnitManager.AttackAbleCount(cUnit.pMove.vPosition + new Vector3(1f, 0f, 0f), 1f, this.m_pUnit, true, true);
+                        int iCountAt2 = cUnitManager.AttackAbleCount(cUnit.pMove.vPosition + new Vector3(2f, 0f, 0f), 1f, this.m_pUnit, true, true);
+                        int iMaxCount = iCountAt0;
+                        if (iMaxCount < iCountAt1)
                         {
-                            num5 = num3;
+                            iMaxCount = iCountAt1;
                         }
-                        if (num5 < num4)
+                        if (iMaxCount < iCountAt2)
                         {
-                            num5 = num4;
+                            iMaxCount = iCountAt2;
                         }
                         // Ties go to the earlier probe; the target is shifted one unit past the
                         // winning probe, except a lone enemy at the first probe.
-                        if (num5 == num2)
+                        if (iMaxCount == iCountAt0)
                         {
-                            if (num5 == 1)
+                            if (iMaxCount == 1)
                             {
                                 this.m_v3TargetPosition = cUnit.pMove.vPosition;
                             }
@@ -109,11 +109,11 @@ public class CPlayerSkill_Assassin1_SandTornado : CPlayerSkill
                                 this.m_v3TargetPosition = cUnit.pMove.vPosition + new Vector3(1f, 0f, 0f);
                             }
                         }
-                        else if (num5 == num3)
+                        else if (iMaxCount == iCountAt1)
                         {
                             this.m_v3TargetPosition = cUnit.pMove.vPosition + new Vector3(2f, 0f, 0f);
                         }
-                        else if (num5 == num4)
+                        else if (iMaxCount == iCountAt2)
                         {
                             this.m_v3TargetPosition = cUnit.pMove.vPosition + new Vector3(3f, 0f, 0f);
                         }
@@ -137,14 +137,14 @@ public class CPlayerSkill_Assassin1_SandTornado : CPlayerSkill
                 // Pull end fires 0.5 s after the pull duration finishes.
                 cTriggerManager.CreateTrigger(new CTriggerPullEnd(Time.time + missileInfo.fSpeedS + 0.5f, 0f, this.m_pUnit.iIndex));
                 // Only the first of btCount missiles is created.
-                for (byte b = 0; b < missileInfo.btCount; b++)
+                for (byte btMissile = 0; btMissile < missileInfo.btCount; btMissile++)
                 {
-                    if (b == 0)
+                    if (btMissile == 0)
                     {
                         this.m_pPull1 = new CPlayerSkill_Assassin1_SandTornado.cPull();
                         // Launch waits for fMotionDelay scaled by animation speed, e.g. 0.6 / 1.2
                         // = 0.5 s.
-                        this.m_pPull1.iMissileIndex = cMissileManager.CreateMissile(this.m_pUnit, null, this.m_v3TargetPosition, (int)missileInfo.iIndex, missileInfo.strLaunchSound, this.m_sSkillInfo.iIndex, Time.time + this.m_sSkillLevel.fMotionDelay / this.m_sSkillLevel.fAnimSpeed, string.Empty, default(Vector3), default(Vector3), CUnit.e_UnitType.user, default(Vector3), false, 0);
+                        this.m_pPull1.iMissileIndex = cMissileManager.CreateMissile(this.m_pUnit, null, this.m_v3TargetPosition, missileInfo.iIndex, missileInfo.strLaunchSound, this.m_sSkillInfo.iIndex, Time.time + this.m_sSkillLevel.fMotionDelay / this.m_sSkillLevel.fAnimSpeed, string.Empty, default(Vector3), default(Vector3), CUnit.e_UnitType.user, default(Vector3), false, 0);
                         CMissile missile = cMissileManager.GetMissile(this.m_pPull1.iMissileIndex);
                         if (missile != null)
                         {
