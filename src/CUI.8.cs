@@ -25,19 +25,19 @@ public partial class CUI : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
+		bool bReceived = false;
 		if (CSingleton<CClient>.Instance.pUser.pUserInfo.lstFirstBuyEvent.Count > 0)
 		{
 			for (int i = 0; i < CSingleton<CClient>.Instance.pUser.pUserInfo.lstFirstBuyEvent.Count; i++)
 			{
 				if (CSingleton<CClient>.Instance.pUser.pUserInfo.lstFirstBuyEvent[i] == stShopPrice.iIndex)
 				{
-					flag = true;
+					bReceived = true;
 					break;
 				}
 			}
 		}
-		if (flag)
+		if (bReceived)
 		{
 			return;
 		}
@@ -218,37 +218,37 @@ public partial class CUI : MonoBehaviour
 			this.AddPopupUI(obj.name, CChildUI.EChildID.none);
 			CLanguageControl clanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 			string arg = string.Empty;
-			string text = string.Empty;
+			string strExplain = string.Empty;
 			switch (stLiveItem.eLiveType)
 			{
 			case stLiveItem.e_LiveType.goldup:
 				arg = "Gold_image";
-				text = clanguageControl.GetText(10010734);
+				strExplain = clanguageControl.GetText(10010734);
 				break;
 			case stLiveItem.e_LiveType.dropup:
 				arg = "gacha_box_high";
-				text = clanguageControl.GetText(10010735);
+				strExplain = clanguageControl.GetText(10010735);
 				break;
 			case stLiveItem.e_LiveType.arenaup:
 				arg = "material_image300";
-				text = clanguageControl.GetText(10010736);
+				strExplain = clanguageControl.GetText(10010736);
 				break;
 			case stLiveItem.e_LiveType.tearsup:
 				arg = "material_image103";
-				text = clanguageControl.GetText(32100788);
+				strExplain = clanguageControl.GetText(32100788);
 				break;
 			case stLiveItem.e_LiveType.chaosup:
 				arg = "material_image00";
-				text = clanguageControl.GetText(10010740);
+				strExplain = clanguageControl.GetText(10010740);
 				break;
 			case stLiveItem.e_LiveType.potion_damageup:
 				arg = stLiveItem.strIcon;
-				text = clanguageControl.GetText(stLiveItem.iCodeExplain);
+				strExplain = clanguageControl.GetText(stLiveItem.iCodeExplain);
 				break;
 			case stLiveItem.e_LiveType.guild_skill_normal_user:
 			case stLiveItem.e_LiveType.guild_skill_normal:
 				arg = "buff_adventure";
-				text = this.SbString(new object[]
+				strExplain = this.SbString(new object[]
 				{
 					clanguageControl.GetText(32100513),
 					" - ",
@@ -260,7 +260,7 @@ public partial class CUI : MonoBehaviour
 			case stLiveItem.e_LiveType.guild_skill_dungeon_user:
 			case stLiveItem.e_LiveType.guild_skill_dungeon:
 				arg = "fight001";
-				text = this.SbString(new object[]
+				strExplain = this.SbString(new object[]
 				{
 					clanguageControl.GetText(32100513),
 					" - ",
@@ -272,7 +272,7 @@ public partial class CUI : MonoBehaviour
 			case stLiveItem.e_LiveType.guild_skill_hellgate_user:
 			case stLiveItem.e_LiveType.guild_skill_hellgate:
 				arg = "buff_hellgate";
-				text = this.SbString(new object[]
+				strExplain = this.SbString(new object[]
 				{
 					clanguageControl.GetText(32100513),
 					" - ",
@@ -285,18 +285,18 @@ public partial class CUI : MonoBehaviour
 			// This applies only where the localized text still holds a "[value]" placeholder,
 			// because the guild cases have already filled theirs. tearsup stores a fraction, which
 			// is shown as a whole percent, so 0.15 becomes 15.
-			if (text.Contains("[value]"))
+			if (strExplain.Contains("[value]"))
 			{
 				if (stLiveItem.eLiveType == stLiveItem.e_LiveType.tearsup)
 				{
-					text = text.Replace("[value]", CDefine.ToHalfAdjust((double)(stLiveItem.fItemValue * 100f), 0.0).ToString());
+					strExplain = strExplain.Replace("[value]", CDefine.ToHalfAdjust((double)(stLiveItem.fItemValue * 100f), 0.0).ToString());
 				}
 				else
 				{
-					text = text.Replace("[value]", CDefine.ToHalfAdjust((double)stLiveItem.fItemValue, 2.0).ToString());
+					strExplain = strExplain.Replace("[value]", CDefine.ToHalfAdjust((double)stLiveItem.fItemValue, 2.0).ToString());
 				}
 			}
-			this.EditUILabelText("txt_item_name_ex", text);
+			this.EditUILabelText("txt_item_name_ex", strExplain);
 			this.EditUISprite("sprite_liveitem", arg, null);
 			if (stLiveItem.iCodeName > 0)
 			{
@@ -397,14 +397,14 @@ public partial class CUI : MonoBehaviour
 							stLiveItem2.iSaveSecond = 1;
 						}
 					}
-					int num = stLiveItem2.iSaveSecond;
+					int iSaveSecond = stLiveItem2.iSaveSecond;
 					// Above 60 seconds, whole minutes are shown using integer division, so 150
 					// gives 2. Exactly 60 is still shown in seconds.
-					if (num > 60)
+					if (iSaveSecond > 60)
 					{
 						arg2 = this.SbString(new object[]
 						{
-							Mathf.FloorToInt((float)(num / 60)),
+							Mathf.FloorToInt((float)(iSaveSecond / 60)),
 							clanguageControl.GetText(10010733)
 						});
 					}
@@ -412,7 +412,7 @@ public partial class CUI : MonoBehaviour
 					{
 						arg2 = this.SbString(new object[]
 						{
-							num,
+							iSaveSecond,
 							clanguageControl.GetText(10010730)
 						});
 					}
@@ -425,7 +425,7 @@ public partial class CUI : MonoBehaviour
 					switch (stLiveItem2.eLiveType)
 					{
 					case stLiveItem.e_LiveType.guild_skill_normal_user:
-						text = this.SbString(new object[]
+						strExplain = this.SbString(new object[]
 						{
 							clanguageControl.GetText(32100513),
 							" - ",
@@ -435,7 +435,7 @@ public partial class CUI : MonoBehaviour
 						});
 						break;
 					case stLiveItem.e_LiveType.guild_skill_dungeon_user:
-						text = this.SbString(new object[]
+						strExplain = this.SbString(new object[]
 						{
 							clanguageControl.GetText(32100513),
 							" - ",
@@ -445,7 +445,7 @@ public partial class CUI : MonoBehaviour
 						});
 						break;
 					case stLiveItem.e_LiveType.guild_skill_hellgate_user:
-						text = this.SbString(new object[]
+						strExplain = this.SbString(new object[]
 						{
 							clanguageControl.GetText(32100513),
 							" - ",
@@ -455,7 +455,7 @@ public partial class CUI : MonoBehaviour
 						});
 						break;
 					}
-					this.EditUILabelText("txt_item_name_ex2", text);
+					this.EditUILabelText("txt_item_name_ex2", strExplain);
 					// The second row reuses the icon chosen for the first row's type.
 					this.EditUISprite("sprite_liveitem2", arg, null);
 					this.ActiveUI("liveitem_set2", true, false);
@@ -595,11 +595,11 @@ public partial class CUI : MonoBehaviour
 		// keeps its earlier text.
 		uilabel.languageCode = iCodeString;
 		CLanguageControl clanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
-		string text = clanguageControl.GetText(iCodeString);
-		if (!string.IsNullOrEmpty(text))
+		string strText = clanguageControl.GetText(iCodeString);
+		if (!string.IsNullOrEmpty(strText))
 		{
 			clanguageControl.SetLanFont(uilabel.bitmapFont);
-			uilabel.text = text;
+			uilabel.text = strText;
 		}
 	}
 
@@ -854,20 +854,20 @@ public partial class CUI : MonoBehaviour
 		// different atlas name. Otherwise the current atlas is kept.
 		if ((this.m_pComponent as UISprite).atlas != null)
 		{
-			string[] array = null;
+			string[] strListAtlas = null;
 			if ((this.m_pComponent as UISprite).atlas.name.Contains("popup_friend_cha_set"))
 			{
-				array = CDefine.strListCharIconAtlas;
+				strListAtlas = CDefine.strListCharIconAtlas;
 			}
 			else if ((this.m_pComponent as UISprite).atlas.name.Contains("event_banner"))
 			{
-				array = CDefine.strListEventBannerAtlas;
+				strListAtlas = CDefine.strListEventBannerAtlas;
 			}
-			if (array != null)
+			if (strListAtlas != null)
 			{
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < strListAtlas.Length; i++)
 				{
-					GameObject gameObject = ResourceSwitcher.Load("Prefabs/Atlas/" + array[i], typeof(GameObject)) as GameObject;
+					GameObject gameObject = ResourceSwitcher.Load("Prefabs/Atlas/" + strListAtlas[i], typeof(GameObject)) as GameObject;
 					if (!(gameObject == null))
 					{
 						UIAtlas uiatlas = gameObject.GetComponent(typeof(UIAtlas)) as UIAtlas;
