@@ -20,16 +20,16 @@ public class CChildEventComebackGrowupUI : CChildUI
 
     private void Start()
     {
-        string text = "_total";
-        if (m_CUI.GetUI(m_CUI.SbString("popup_total_event_Panel(Clone)", text)) == null)
+        string strIndex = "_total";
+        if (m_CUI.GetUI(m_CUI.SbString("popup_total_event_Panel(Clone)", strIndex)) == null)
         {
             GameObject gameObject = (GameObject) UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/popup_total_event_Panel"));
-            m_CUI.AddDynamicUI(gameObject.transform, "Anchor", text);
+            m_CUI.AddDynamicUI(gameObject.transform, "Anchor", strIndex);
             m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.eventComebackGrowup);
         }
         else
         {
-            m_CUI.SetPopupChildID(m_CUI.SbString("popup_total_event_Panel(Clone)", text), CChildUI.EChildID.eventComebackGrowup);
+            m_CUI.SetPopupChildID(m_CUI.SbString("popup_total_event_Panel(Clone)", strIndex), CChildUI.EChildID.eventComebackGrowup);
         }
         CSingleton<CGlobalUI>.Instance.eEventTab = CGlobalUI.e_EventTab.comebackgrowup;
         CSingleton<CFileControl>.Instance.SaveAccount();
@@ -85,17 +85,17 @@ public class CChildEventComebackGrowupUI : CChildUI
         int iCellCount = m_CUI.GetUIReuseGridCellCount(strUIGrid);
         m_CUI.UIReuseGridClearItem(strUIGrid, false);
         // The counter is a byte, so the loop cannot end if the list ever holds 255 or more
-        // entries. Each cell's data index is num - 1.
-        for (byte num = 1; num <= pDailyControl.lstCombackGrowupEvent.Count; num = (byte) (num + 1))
+        // entries. Each cell's data index is btRow - 1.
+        for (byte btRow = 1; btRow <= pDailyControl.lstCombackGrowupEvent.Count; btRow = (byte) (btRow + 1))
         {
-            m_CUI.UIReuseGridAddItem(strUIGrid, new CReuseCellData(num - 1, pDailyControl.lstCombackGrowupEvent[num - 1], null, null), false);
+            m_CUI.UIReuseGridAddItem(strUIGrid, new CReuseCellData(btRow - 1, pDailyControl.lstCombackGrowupEvent[btRow - 1], null, null), false);
             // Only cells that are visible, below iCellCount, get a UI object, and only if none
             // exists yet; the rest reuse cells as the grid scrolls.
-            if (num - 1 < iCellCount && m_CUI.GetUI(m_CUI.SbString("comeback_growup_element(Clone)", num - 1)) == null)
+            if (btRow - 1 < iCellCount && m_CUI.GetUI(m_CUI.SbString("comeback_growup_element(Clone)", btRow - 1)) == null)
             {
-                UIReuseScrollViewCell uIReuseScrollViewCell = m_CUI.UIReuseGridGetScrollViewCell(strUIGrid, num - 1);
-                m_CUI.AddDynamicUI(uIReuseScrollViewCell, strUIGrid, (num - 1).ToString());
-                uIReuseScrollViewCell.SetIndex((num - 1).ToString());
+                UIReuseScrollViewCell uIReuseScrollViewCell = m_CUI.UIReuseGridGetScrollViewCell(strUIGrid, btRow - 1);
+                m_CUI.AddDynamicUI(uIReuseScrollViewCell, strUIGrid, (btRow - 1).ToString());
+                uIReuseScrollViewCell.SetIndex((btRow - 1).ToString());
             }
         }
         m_CUI.UIReuseGridUpdateAllCellData(strUIGrid);
@@ -148,16 +148,16 @@ public class CChildEventComebackGrowupUI : CChildUI
                 {
                     for (int j = 0; j < stComebackGrowupEvent.iItemCount; j++)
                     {
-                        int num = Convert.ToInt32(6.ToString() + stComebackGrowupEvent.btIndex.ToString());
-                        pUserInfo.SendMail(0L, string.Empty, stComebackGrowupEvent.iItemIndex, 1, now.AddDays(30.0), 32202059, 0, true, num + j, 9);
+                        int iMailId = Convert.ToInt32(6.ToString() + stComebackGrowupEvent.btIndex.ToString());
+                        pUserInfo.SendMail(0L, string.Empty, stComebackGrowupEvent.iItemIndex, 1, now.AddDays(30.0), 32202059, 0, true, iMailId + j, 9);
                     }
                 }
                 else
                 {
                     // Every other item is sent as a single mail carrying the full count, with id
                     // "6" + "0010" + btIndex; for btIndex 3 that is 600103.
-                    int num2 = Convert.ToInt32(6.ToString() + "0010" + stComebackGrowupEvent.btIndex.ToString());
-                    pUserInfo.SendMail(0L, string.Empty, stComebackGrowupEvent.iItemIndex, stComebackGrowupEvent.iItemCount, now.AddDays(30.0), 32202059, 0, true, num2, 9);
+                    int iMailId = Convert.ToInt32(6.ToString() + "0010" + stComebackGrowupEvent.btIndex.ToString());
+                    pUserInfo.SendMail(0L, string.Empty, stComebackGrowupEvent.iItemIndex, stComebackGrowupEvent.iItemCount, now.AddDays(30.0), 32202059, 0, true, iMailId, 9);
                 }
                 CLanguageControl cLanguageControl = (CLanguageControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
                 CSystemMessageControl cSystemMessageControl = (CSystemMessageControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
