@@ -22,20 +22,20 @@ public class CReuseCellUIGuildSkillContributeElement : UIReuseScrollViewCell
 		CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 		CUI pUI = cLanguageControl.pUI;
 		// Ranks 1, 2 and 3 get their own suffix text; every other rank shares one.
-		int num = 10011088;
+		int iSuffixCode = 10011088;
 		switch (cContributeRank.iRank)
 		{
 		case 1:
-			num = 10011088;
+			iSuffixCode = 10011088;
 			break;
 		case 2:
-			num = 10011089;
+			iSuffixCode = 10011089;
 			break;
 		case 3:
-			num = 10011090;
+			iSuffixCode = 10011090;
 			break;
 		default:
-			num = 10011091;
+			iSuffixCode = 10011091;
 			break;
 		}
 		// The number and suffix are joined with no space, e.g. rank 2 shows as "2" plus the rank-2
@@ -47,7 +47,7 @@ public class CReuseCellUIGuildSkillContributeElement : UIReuseScrollViewCell
 		}), pUI.SbString(new object[]
 		{
 			pUI.InsertComma(cContributeRank.iRank.ToString()),
-			cLanguageControl.GetText(num)
+			cLanguageControl.GetText(iSuffixCode)
 		}));
 		pUI.EditUILabelText(pUI.SbString(new object[]
 		{
