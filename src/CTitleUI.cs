@@ -111,23 +111,23 @@ public class CTitleUI : CUI
         // int.Parse throws if any part is not a plain number.
         if (strSVersion.Length == 3 && strCVersion.Length == 3)
         {
-            var major = int.Parse(strSVersion[0]);
-            var minor = int.Parse(strSVersion[1]);
-            var build = int.Parse(strSVersion[2]);
+            var iServerMajor = int.Parse(strSVersion[0]);
+            var iServerMinor = int.Parse(strSVersion[1]);
+            var iServerBuild = int.Parse(strSVersion[2]);
 
-            var major2 = int.Parse(strCVersion[0]);
-            var minor2 = int.Parse(strCVersion[1]);
-            var build2 = int.Parse(strCVersion[2]);
+            var iClientMajor = int.Parse(strCVersion[0]);
+            var iClientMinor = int.Parse(strCVersion[1]);
+            var iClientBuild = int.Parse(strCVersion[2]);
 
             // Packs the three parts into one comparable number, e.g. server "1.2.10" gives 10210
             // and client "1.2.3" gives 10203, so the update button shows. This only orders
             // correctly while minor and build stay below 100; 1.100.0 would give 20000, the same
             // as 2.0.0.
-            int fnum = major * 10000 + minor * 100 + build;
-            int fnum2 = major2 * 10000 + minor2 * 100 + build2;
+            int iServerVersion = iServerMajor * 10000 + iServerMinor * 100 + iServerBuild;
+            int iClientVersion = iClientMajor * 10000 + iClientMinor * 100 + iClientBuild;
 
             EditUILabelText("txt_s_Version", SbString("Ver. ", ResourceSwitcher.GetServerVersionName()));
-            ActiveUI("Btt_Update", fnum > fnum2);
+            ActiveUI("Btt_Update", iServerVersion > iClientVersion);
             EditButtonLinkScript("Btt_Update", this, UIButtonMessage.Trigger.OnClick);
             EditButtonLinkFunction("Btt_Update", "OpenStore", UIButtonMessage.Trigger.OnClick);
         }
