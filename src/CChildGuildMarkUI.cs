@@ -167,9 +167,7 @@ public class CChildGuildMarkUI : CChildUI
         if (m_CUI.GetUIData((data as GameObject).name, UIButtonMessage.Trigger.OnClick) == null)
             return;
 
-        int num = (int)m_CUI.GetUIData((data as GameObject).name, UIButtonMessage.Trigger.OnClick);
-
-        m_iSelectedMark = num;
+        m_iSelectedMark = (int)m_CUI.GetUIData((data as GameObject).name, UIButtonMessage.Trigger.OnClick);
         ResetDisplay();
     }
 }

@@ -69,19 +69,19 @@ public class CPlayerSkill_Fighter7 : CPlayerSkill
                 CUnit cUnit = cUnitManager.SearchToNearestEnemy(this.m_pUnit, false, true);
                 // Fallback aim is straight ahead at fSearchDistance when no enemy is found or it
                 // is out of reach.
-                Vector3 vector = this.m_pUnit.pMove.vPosition + this.m_pUnit.pVisual.pTransform.forward * this.m_sSkillLevel.fSearchDistance;
+                Vector3 v3Target = this.m_pUnit.pMove.vPosition + this.m_pUnit.pVisual.pTransform.forward * this.m_sSkillLevel.fSearchDistance;
                 if (cUnit != null)
                 {
-                    float num = Vector3.Distance(this.m_pUnit.pMove.vPosition, cUnit.pMove.vPosition);
+                    float fDistance = Vector3.Distance(this.m_pUnit.pMove.vPosition, cUnit.pMove.vPosition);
                     // Reach is fSearchDistance plus fPlusRange, e.g. 5 + 1.5 means an enemy at 6
                     // is targeted and one at 7 is not.
-                    if (num < this.m_sSkillLevel.fSearchDistance + this.m_pUnit.pPlayerInfo.fPlusRange)
+                    if (fDistance < this.m_sSkillLevel.fSearchDistance + this.m_pUnit.pPlayerInfo.fPlusRange)
                     {
-                        vector = cUnit.pMove.vPosition;
+                        v3Target = cUnit.pMove.vPosition;
                     }
                 }
-                vector.y = 0f;
-                this.m_pUnit.SetTargetRotation(this.m_pUnit.pMove.vPosition, vector, true);
+                v3Target.y = 0f;
+                this.m_pUnit.SetTargetRotation(this.m_pUnit.pMove.vPosition, v3Target, true);
                 this.m_pUnit.pMove.v2UIPosition = Vector2.zero;
                 // A null list schedules no damage at all; each entry is a delay in seconds after
                 // this frame.
@@ -90,7 +90,7 @@ public class CPlayerSkill_Fighter7 : CPlayerSkill
                     CTriggerManager cTriggerManager = (CTriggerManager)base.Manager(CManager.EManagerID.MI_TRIGGER_MANAGER);
                     for (int i = 0; i < this.m_sSkillLevel.lstAttackTime.Count; i++)
                     {
-                        cTriggerManager.CreateTrigger(new CTriggerDamageAreaCircle(Time.time + this.m_sSkillLevel.lstAttackTime[i], 0f, this.m_pUnit.iIndex, vector, this.m_sSkillInfo.iIndex, this.m_sSkillLevel.fMissileDistance, 0.5f, false));
+                        cTriggerManager.CreateTrigger(new CTriggerDamageAreaCircle(Time.time + this.m_sSkillLevel.lstAttackTime[i], 0f, this.m_pUnit.iIndex, v3Target, this.m_sSkillInfo.iIndex, this.m_sSkillLevel.fMissileDistance, 0.5f, false));
                     }
                 }
             }

@@ -63,20 +63,20 @@ public class CPlayerSkill_Fighter8 : CPlayerSkill
                 CUnitManager cUnitManager = (CUnitManager)base.Manager(CManager.EManagerID.MI_UNIT_MANAGER);
                 // Whatever the result, the target is fAttackDistance along +X or -X, never the
                 // facing direction.
-                bool flag = cUnitManager.SearchToRightEnemy(this.m_pUnit, true);
-                Vector3 vector = this.m_pUnit.pMove.vPosition + this.m_pUnit.pVisual.pTransform.forward * this.m_sSkillLevel.fSearchDistance;
-                if (flag)
+                bool bEnemyRight = cUnitManager.SearchToRightEnemy(this.m_pUnit, true);
+                Vector3 v3Target = this.m_pUnit.pMove.vPosition + this.m_pUnit.pVisual.pTransform.forward * this.m_sSkillLevel.fSearchDistance;
+                if (bEnemyRight)
                 {
-                    vector = this.m_pUnit.pMove.vPosition + new Vector3(this.m_sSkillLevel.fAttackDistance, 0f, 0f);
+                    v3Target = this.m_pUnit.pMove.vPosition + new Vector3(this.m_sSkillLevel.fAttackDistance, 0f, 0f);
                 }
                 else
                 {
-                    vector = this.m_pUnit.pMove.vPosition + new Vector3(-this.m_sSkillLevel.fAttackDistance, 0f, 0f);
+                    v3Target = this.m_pUnit.pMove.vPosition + new Vector3(-this.m_sSkillLevel.fAttackDistance, 0f, 0f);
                 }
-                vector.y = 0f;
-                this.m_pUnit.SetTargetRotation(this.m_pUnit.pMove.vPosition, vector, true);
+                v3Target.y = 0f;
+                this.m_pUnit.SetTargetRotation(this.m_pUnit.pMove.vPosition, v3Target, true);
                 this.m_pUnit.pMove.v2UIPosition = Vector2.zero;
-                this.BaseLaunchMissile(vector, this.m_sSkillLevel.iMissileIndex);
+                this.BaseLaunchMissile(v3Target, this.m_sSkillLevel.iMissileIndex);
             }
             if (animState != this.m_eState)
             {
