@@ -169,7 +169,7 @@ public class ProgressionTests : IDisposable
 		Click("Btt_costume");
 		Click("btt_costume1");
 		Click("Btt_costume_ok");
-		Assert.Equal(1, User.GetCharacter(0).iReservSkin);   // Lucy fights: the skin waits for her (CChildCharacterUI.8.cs)
+		Assert.Equal(1, User.GetCharacter(0).iReservSkin);   // Lucy fights: the skin waits for her (CChildCharacterUI.Costume.cs)
 		Assert.False(Shows("Btt_costume_ok"));   // the chosen skin needs no button
 
 		Click(Slot(1));                          // Crow
