@@ -5,10 +5,10 @@ using UnityEngine;
 using Xunit;
 using static TestSetup;
 
-// The battle modes (B12-B18), played from the start through the host as a player would.
+// The battle modes, played from the start through the host as a player would.
 public class BattleModesTests : IDisposable
 {
-	[Fact] // B15: the best stage rises with play; `quit` saves as a phone's app end does; started again two minutes later, the field runs the battles missed, up to the best stage, and pays their gold
+	[Fact] // the best stage rises with play; `quit` saves as a phone's app end does; started again two minutes later, the field runs the battles missed, up to the best stage, and pays their gold
 	public void OfflineProgress_QuitThenRestartTwoMinutesLater_PaysUpToTheBestStage()
 	{
 		Play();
@@ -26,7 +26,7 @@ public class BattleModesTests : IDisposable
 		Assert.Equal(Math.Min(iStage + 2, iBest), Manager<CMapManager>(CManager.EManagerID.MI_MAP_MANAGER).GetStage());
 	}
 
-	[Fact] // B14 (its return: ProgressionTests.Return_ResetsTheRunAndPaysTears)
+	[Fact] // its return: ProgressionTests.Return_ResetsTheRunAndPaysTears
 	public void TeamLevelUpForGold_KillsPayGoldThatBuysLevelsForTheTeam()
 	{
 		Play();
@@ -96,7 +96,7 @@ public class BattleModesTests : IDisposable
 		Assert.Equal(1f, pOption.GetGameSpeed());
 	}
 
-	[Fact] // B12: the arena from the lobby's arena button (open from the third return): its panel, the ready screen, the fight against the matched opponent; the time limit decides by HP
+	[Fact] // the arena from the lobby's arena button (open from the third return): its panel, the ready screen, the fight against the matched opponent; the time limit decides by HP
 	public void Arena_FromTheArenaButton_EnemyTeamSpawnsAndTheTimeLimitDecidesByHp()
 	{
 		ReturnedSave.Play();
@@ -118,7 +118,7 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => State.EventState == CState.E_EVENT_STATES.ESTATE_RESULT || State.EventState == CState.E_EVENT_STATES.ESTATE_END_GAME, 120));
 	}
 
-	[Fact] // B13: the time dungeon from the lobby's hell gate button (best stage 500) on its day (zone 6: Saturday on the servers' clock): its panel lists the gate, whose ready panel starts it; the team stands on the map's regen points and surviving the time wins
+	[Fact] // the time dungeon from the lobby's hell gate button (best stage 500) on its day (zone 6: Saturday on the servers' clock): its panel lists the gate, whose ready panel starts it; the team stands on the map's regen points and surviving the time wins
 	public void TimeDungeon_FromTheHellGateButton_TeamStandsOnItsRegenPointsAndSurvivingTheTimeWins()
 	{
 		DateTime dtNow = DateTime.Now;
@@ -146,7 +146,7 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_result_ok_result"), 300), GameHost.Screen());
 	}
 
-	[Fact] // B13: the guild raid from the guild panel's raid button (its boss list): the chosen boss's raid panel starts the fight; the player's row shows the player's raid team and each of its heroes fights beside a guild mate, the mate under the player; the boss's bar falls as it is hit, and its fall clears the raid
+	[Fact] // the guild raid from the guild panel's raid button (its boss list): the chosen boss's raid panel starts the fight; the player's row shows the player's raid team and each of its heroes fights beside a guild mate, the mate under the player; the boss's bar falls as it is hit, and its fall clears the raid
 	public void GuildRaid_FromTheBossList_MatesFightUnderThePlayerAndTheBossBarFallsToAClear()
 	{
 		BattleTests.MakeGuild();
@@ -201,7 +201,7 @@ public class BattleModesTests : IDisposable
 		return rival;
 	}
 
-	[Fact] // B12
+	[Fact]
 	public void Chaos_FromTheLobby_RivalTeamSpawnsAndTheResultGoesToTheServer()
 	{
 		Boot(true);
@@ -233,7 +233,7 @@ public class BattleModesTests : IDisposable
 		Assert.Equal(bWin ? 1244 : 1224, User.pChaosInfo.iPoint);
 	}
 
-	[Fact] // B12
+	[Fact]
 	public void GuildWar_FromTheWarPanel_RivalTeamSpawnsAndTheResultGoesToBothGuilds()
 	{
 		// A war day (Thursday noon of this week) on the servers' clock.
@@ -278,7 +278,7 @@ public class BattleModesTests : IDisposable
 		Assert.True(Until(() => User.pGuild.pGWar.GetTeamGWar(User.pGuild.lGuildSeq, Seq).lstRankGWar.Count == 1, 300));
 	}
 
-	[Fact] // B16
+	[Fact]
 	public void Pause_Speed_GiveUp()
 	{
 		Play();
@@ -304,7 +304,7 @@ public class BattleModesTests : IDisposable
 		PlayAgain();
 	}
 
-	[Fact] // B17
+	[Fact]
 	public void Sound_IntroVoiceAndStageBgmPlay()
 	{
 		Play();
@@ -316,7 +316,7 @@ public class BattleModesTests : IDisposable
 		Assert.Equal("AudioSource", GameObject.Find("lucy_start").transform.parent.name);
 	}
 
-	[Fact] // B18: a pad plugged in at the title points at a button, its stick moves the point to Play and its A button plays; in the field its stick runs the leader, Start pauses and Back opens the give-up
+	[Fact] // a pad plugged in at the title points at a button, its stick moves the point to Play and its A button plays; in the field its stick runs the leader, Start pauses and Back opens the give-up
 	public void Gamepad_PicksAndPressesTheTitleMenu_StartPausesAndBackOpensGiveUp()
 	{
 		Boot();

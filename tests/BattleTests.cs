@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static TestSetup;
 
-// The battle (B1-B11), played from the start through the host, and the rules it rests on.
+// The battle, played from the start through the host, and the rules it rests on.
 public class BattleTests : IDisposable
 {
 	static CGameMode Mode => CSingleton<CClient>.Instance.pGameMode;
@@ -46,7 +46,7 @@ public class BattleTests : IDisposable
 		try { Directory.Delete(GameHost.RunDir, true); } catch (IOException) { }
 	}
 
-	[Fact] // B1: a stage is won, its result screen pays the clear gold and leads back to the main field.
+	[Fact] // a stage is won, its result screen pays the clear gold and leads back to the main field.
 	public void Stage_IsWonAndTheResultLeadsBack()
 	{
 		Dungeon();
@@ -74,7 +74,7 @@ public class BattleTests : IDisposable
 		Assert.Equal(biGold, User.biGold);
 	}
 
-	[Fact] // B2: the main field's wave spawns, and killing it moves on to the next stage.
+	[Fact] // the main field's wave spawns, and killing it moves on to the next stage.
 	public void MainField_WaveKilledMovesToTheNextStage()
 	{
 		Play();
@@ -83,7 +83,7 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Map.GetStage() > iStage, 3600), "stage " + Map.GetStage());
 	}
 
-	[Fact] // B3: the roll button rolls the leader, the attack button swings it.
+	[Fact] // the roll button rolls the leader, the attack button swings it.
 	public void Controls_RollAndAttackButtonsDriveTheLeader()
 	{
 		Dungeon();
@@ -99,7 +99,7 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Leader.GetAnimState().ToString().StartsWith("Attack"), 30), Leader.GetAnimState().ToString());
 	}
 
-	[Fact] // B3: the move stick, dragged, runs the leader the way it is pushed.
+	[Fact] // the move stick, dragged, runs the leader the way it is pushed.
 	public void Controls_MoveStickRunsTheLeader()
 	{
 		Dungeon();
@@ -119,7 +119,7 @@ public class BattleTests : IDisposable
 		Assert.True(Vector3.Distance(v3Stop, Leader.pMove.vPosition) < 0.01f, v3Stop + " -> " + Leader.pMove.vPosition);
 	}
 
-	[Fact] // B4: with no input the heroes find the monsters, close in and hurt them.
+	[Fact] // with no input the heroes find the monsters, close in and hurt them.
 	public void AutoPlay_HeroesGoForTheMonsters()
 	{
 		Dungeon();
@@ -130,7 +130,7 @@ public class BattleTests : IDisposable
 		Assert.Contains(Units.lstUnit, u => u.eUnitType == CUnit.e_UnitType.user && u.pTargetUnit != null);
 	}
 
-	[Fact] // B5: the leader's skill starts when its gauge is full, and not again while it runs.
+	[Fact] // the leader's skill starts when its gauge is full, and not again while it runs.
 	public void PlayerSkill_CastsWhenTheGaugeIsFull()
 	{
 		Dungeon();
@@ -142,7 +142,7 @@ public class BattleTests : IDisposable
 		Assert.False(M<CAIManager>(CManager.EManagerID.MI_AI_MANAGER).CreatePlayerSkill(Leader, pSkill.btSlot));
 	}
 
-	[Fact] // B6: the boss of the main field casts its timed skill.
+	[Fact] // the boss of the main field casts its timed skill.
 	public void MonsterSkill_BossCastsItsTimedSkill()
 	{
 		Play();
@@ -151,7 +151,7 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => pBoss.pMonsterInfo.lstMonsterSkill.Any(s => s is CMonsterSkillWalkRunChange), 120));
 	}
 
-	[Fact] // B7: a hit takes HP off, the last hit kills and counts the kill.
+	[Fact] // a hit takes HP off, the last hit kills and counts the kill.
 	public void Damage_HitThenKillCounts()
 	{
 		Dungeon();
@@ -166,7 +166,7 @@ public class BattleTests : IDisposable
 		Assert.Equal(iKills + 1, Map.GetKillCount(pMonster.sCardInfo.iIndex));
 	}
 
-	[Fact] // B8: the archer's arrows fly as missiles and hit.
+	[Fact] // the archer's arrows fly as missiles and hit.
 	public void Missiles_ArcherShootsAndHits()
 	{
 		Dungeon();
@@ -175,7 +175,7 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Units.lstUnit.Any(u => u.eUnitType == CUnit.e_UnitType.monster && u.pUnitInfo.iAttackedMissileIndex != 0), 600));
 	}
 
-	[Fact] // B9: a timed effect (a slow) holds from its start time to its end time.
+	[Fact] // a timed effect (a slow) holds from its start time to its end time.
 	public void Trigger_RunsBetweenItsTimes()
 	{
 		Dungeon();
@@ -196,7 +196,7 @@ public class BattleTests : IDisposable
 		Assert.NotEqual(0.25f, pMonster.GetAnimSpeed());
 	}
 
-	[Fact] // B10: the boss's drop (drop table: a ruby, always) falls by it and the heroes pick it up.
+	[Fact] // the boss's drop (drop table: a ruby, always) falls by it and the heroes pick it up.
 	public void Drops_BossRubyIsPickedUp()
 	{
 		Dungeon();
@@ -208,7 +208,7 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => !pItems.GetDropItem().Contains(pRuby), 600));
 	}
 
-	[Fact] // B11: the boss's entrance holds the battle, then play goes on.
+	[Fact] // the boss's entrance holds the battle, then play goes on.
 	public void Boss_EntranceThenPlay()
 	{
 		Play();
@@ -270,7 +270,7 @@ public class BattleTests : IDisposable
 			&& State.EventState == CState.E_EVENT_STATES.ESTATE_PLAYING), GameHost.Screen());
 	}
 
-	[Fact] // B13: the co-op raid from the guild panel's co-op button in its war days: the boss keeps its HP but every hit counts; the time limit ends it.
+	[Fact] // the co-op raid from the guild panel's co-op button in its war days: the boss keeps its HP but every hit counts; the time limit ends it.
 	public void GuildCoop_FromThePanel_BossKeepsItsHpHitsCountAndTimeEndsIt()
 	{
 		// A war day (Thursday noon of this week) on the servers' clock.
@@ -298,7 +298,7 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => { lock (StandInServers.State.Lock) return guild.dicCoopDamage.TryGetValue(CSingleton<CClient>.Instance.pUser.lUserSeq, out long l) && l >= lDealt; }, 300));
 	}
 
-	[Fact] // B13: the new guild raid from the guild panel's new raid button and its panels: the chosen boss comes at its full HP (new raid table) and the guild hears the raid is open; only hits on it count; at the time limit the team falls; the next entry brings the boss back with the HP it had left.
+	[Fact] // the new guild raid from the guild panel's new raid button and its panels: the chosen boss comes at its full HP (new raid table) and the guild hears the raid is open; only hits on it count; at the time limit the team falls; the next entry brings the boss back with the HP it had left.
 	public void NewGuildRaid_BossKeepsItsRestHpOnlyBossHitsCountAndTimeEndsIt()
 	{
 		MakeGuild();
@@ -338,7 +338,7 @@ public class BattleTests : IDisposable
 		Assert.Equal(biRest, Go().pUnitInfo.biHP);
 	}
 
-	[Fact] // B3/B5: the fury button does nothing while the fury gauge is short; the leader's hits fill it, then a tap starts the fury.
+	[Fact] // the fury button does nothing while the fury gauge is short; the leader's hits fill it, then a tap starts the fury.
 	public void Fury_HitsFillTheGaugeThenTheButtonStartsIt()
 	{
 		Dungeon();
@@ -363,7 +363,7 @@ public class BattleTests : IDisposable
 		Assert.True(Leader.pPlayerInfo.lstEquipSkill.Where(e => e.sSkillInfo.eInvokeType == stSkillInfo.e_InvokeType.cooltime).All(e => e.fSkillGage >= e.fMaxSkillGage));
 	}
 
-	[Fact] // B3: a monster the table marks clickable (클릭) gets a tap marker; a tap hits it four times, and the heroes leave it alone.
+	[Fact] // a monster the table marks clickable (클릭) gets a tap marker; a tap hits it four times, and the heroes leave it alone.
 	public void TapMonster_MarkedMonsterIsHitByATapAndLeftToThePlayer()
 	{
 		Dungeon();
@@ -379,7 +379,7 @@ public class BattleTests : IDisposable
 		Assert.True(pEgg.pUnitInfo.biHP <= biHP - 400, biHP.ToString() + " -> " + pEgg.pUnitInfo.biHP.ToString());
 	}
 
-	[Fact] // B16: a lost stage offers to continue; gems pay for it and the team stands again
+	[Fact] // a lost stage offers to continue; gems pay for it and the team stands again
 	public void LostStage_ContinueForGemsRevivesTheTeam()
 	{
 		Dungeon();
@@ -394,7 +394,7 @@ public class BattleTests : IDisposable
 		Assert.True(Until(() => Playing && !Leader.pUnitInfo.bDied && !Mode.bLose), GameHost.Screen());
 	}
 
-	[Fact] // B2: a wipe on the main field sends the run two stages back, and the team stands again for it
+	[Fact] // a wipe on the main field sends the run two stages back, and the team stands again for it
 	public void MainField_WipeGoesTwoStagesBackWithTheTeamStanding()
 	{
 		Play();

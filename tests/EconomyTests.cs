@@ -6,14 +6,14 @@ using UnityEngine;
 using Xunit;
 using static TestSetup;
 
-// The economy jobs (M3-M25) played as a user plays them: from the start to the lobby, then the
+// The economy jobs played as a user plays them: from the start to the lobby, then the
 // lobby's button that opens each job's panel, its panel's buttons, and the screen, the save or the
 // server read back.
 public class EconomyTests : IDisposable
 {
 	public void Dispose() { StandInServers.TestClockShift = TimeSpan.Zero; }
 
-	// The day's first entry up to its check-in (M8): the notice closed, the check-in's reward effect shows.
+	// The day's first entry up to its check-in: the notice closed, the check-in's reward effect shows.
 	static void EnterToCheckIn()
 	{
 		Boot();
@@ -23,7 +23,7 @@ public class EconomyTests : IDisposable
 		Assert.True(Until(() => Shows("Btt_skip_core_mix")), GameHost.Screen());
 	}
 
-	[Fact] // M3: the shop's hero tab sells a hero for ruby and the special tab a life stone; a second stone short of ruby opens the need-cash popup and takes nothing
+	[Fact] // the shop's hero tab sells a hero for ruby and the special tab a life stone; a second stone short of ruby opens the need-cash popup and takes nothing
 	public void BuyWithRuby_HeroAndStone_ThenShortOfRuby()
 	{
 		Lobby();
@@ -52,7 +52,7 @@ public class EconomyTests : IDisposable
 		Assert.Equal((100, 1, true), Saved(() => (User.GetCash(), User.GetItemCount(410003), User.CheckCharacter(2))));
 	}
 
-	[Fact] // M4: the shop's equipment tab: the free pull, then one for ruby with its mileage
+	[Fact] // the shop's equipment tab: the free pull, then one for ruby with its mileage
 	public void EquipGacha_FreePullThenRuby()
 	{
 		Lobby();
@@ -70,7 +70,7 @@ public class EconomyTests : IDisposable
 		Assert.Equal((400, 1), Saved(() => (User.GetCash(), User.GetItemCount(431007))));
 	}
 
-	[Fact] // M4: after the free pull, ruby pulls in a row, the results left open: each full mileage bar pays its 100 gold once
+	[Fact] // after the free pull, ruby pulls in a row, the results left open: each full mileage bar pays its 100 gold once
 	public void EquipGacha_MileageBarsPaidOnceEach()
 	{
 		Lobby();
@@ -88,7 +88,7 @@ public class EconomyTests : IDisposable
 		Assert.InRange(BigInteger.ToInt32(User.biGold - biGold), 200, 299);   // two bars (kills may add a little)
 	}
 
-	[Fact] // M5: the lobby's collection opens the relic draw: the free pull, then ten for ruby
+	[Fact] // the lobby's collection opens the relic draw: the free pull, then ten for ruby
 	public void RelicGacha_FreePullThenTenForRuby()
 	{
 		Lobby();
@@ -104,7 +104,7 @@ public class EconomyTests : IDisposable
 		Assert.Equal((100, 11), Saved(() => (User.GetCash(), relics())));
 	}
 
-	[Fact] // M6: boxes held show the lobby's box button; its popup opens them all and shows the items they held
+	[Fact] // boxes held show the lobby's box button; its popup opens them all and shows the items they held
 	public void EquipBox_LobbyButtonOpensTheBoxes()
 	{
 		Lobby();
@@ -123,7 +123,7 @@ public class EconomyTests : IDisposable
 		Click("Btt_receive_item_invenGacha");
 	}
 
-	[Fact] // M7: the lobby's mail: one mail claimed from its row, then "receive all" takes the rest (the check-in's gold among them) but the hero chooser, whose pick grants the hero
+	[Fact] // the lobby's mail: one mail claimed from its row, then "receive all" takes the rest (the check-in's gold among them) but the hero chooser, whose pick grants the hero
 	public void Mail_ReceiveOneThenAll()
 	{
 		Lobby();
@@ -151,7 +151,7 @@ public class EconomyTests : IDisposable
 		Assert.Equal((iStones + 2, iCash + 30, true), Saved(() => (User.GetItemCount(410003), User.GetCash(), User.CheckCharacter(2))));
 	}
 
-	[Fact] // M8: a fresh player's first entry shows the check-in with slot 1 checked; its reward waits in the mail; the next entry that day shows none
+	[Fact] // a fresh player's first entry shows the check-in with slot 1 checked; its reward waits in the mail; the next entry that day shows none
 	public void DailyCheck_FirstEntryChecksSlotOneAndMailsItsReward()
 	{
 		EnterToCheckIn();
@@ -174,7 +174,7 @@ public class EconomyTests : IDisposable
 		Assert.Null(GameHost.FindActive("Btt_close_daily"));
 	}
 
-	[Fact] // M9: a relic pull clears its quest; the lobby's quest button lists it and its row pays the reward once
+	[Fact] // a relic pull clears its quest; the lobby's quest button lists it and its row pays the reward once
 	public void QuestReward_ClearedQuestPaidFromItsRow()
 	{
 		Lobby();
@@ -191,7 +191,7 @@ public class EconomyTests : IDisposable
 		Assert.Equal(iCash + 20, Saved(() => User.GetCash()));
 	}
 
-	[Fact] // M10: the lobby's Google Play button asks to sign in; once signed in, the refresh unlocks the hunter-rank achievement that is reached
+	[Fact] // the lobby's Google Play button asks to sign in; once signed in, the refresh unlocks the hunter-rank achievement that is reached
 	public void Achievements_SignedInReportsTheReachedRank()
 	{
 		Lobby();
@@ -200,7 +200,7 @@ public class EconomyTests : IDisposable
 		Assert.True(Until(() => AndroidPlatform.Activity.Achievements.Contains("achieve_hunter_rank_10")));
 	}
 
-	[Fact] // M11: the lobby's event button, newbie tab: today's reward is mailed once and its slot marked claimed
+	[Fact] // the lobby's event button, newbie tab: today's reward is mailed once and its slot marked claimed
 	public void EventClaim_NewbieRewardMailedOnce()
 	{
 		Lobby();
@@ -214,7 +214,7 @@ public class EconomyTests : IDisposable
 		Assert.Equal((2, iMails + 1), Saved(() => (User.pShopSaveInfo.dicShopTab[3].Find(t => t.btSlot == 1).iItemIndex, rewards())));
 	}
 
-	[Fact] // M12: the event button's Xiao tab (open past hunter rank 10): 3000 pieces traded for the hero mail, once
+	[Fact] // the event button's Xiao tab (open past hunter rank 10): 3000 pieces traded for the hero mail, once
 	public void EventTrade_XiaoPiecesForTheHero()
 	{
 		Lobby();
@@ -251,7 +251,7 @@ public class EconomyTests : IDisposable
 
 	static int Mails(int iItem, string strCount) => User.GetMail(true).FindAll(m => m.iItemIndex == iItem && m.iItemCount.ToString() == strCount).Count;
 
-	[Fact] // M13: rock-paper-scissors (replayed on a draw), the roulette and the select box each mail their preset prize, once a day
+	[Fact] // rock-paper-scissors (replayed on a draw), the roulette and the select box each mail their preset prize, once a day
 	public void ChanceEvents_PayThePresetPrizeOnceADay()
 	{
 		LobbyAt(5);   // before the games open
@@ -292,7 +292,7 @@ public class EconomyTests : IDisposable
 		Assert.Equal(1, Saved(() => Mails(899999, "10")));
 	}
 
-	[Fact] // M13: a return earns a dice roll; the roll moves the token and mails the reward of the square it lands on
+	[Fact] // a return earns a dice roll; the roll moves the token and mails the reward of the square it lands on
 	public void Dice_ReturnEarnsARollThatPaysTheSquare()
 	{
 		Lobby();
@@ -335,7 +335,7 @@ public class EconomyTests : IDisposable
 		Assert.Equal("1.23M", Label("gold_game_count"));
 	}
 
-	[Fact] // M1: the day's offer (package 775), a ruby pack (ruby tab) and a 30-day pack (30-day tab) each go to the store, which answers unpaid: nothing is granted, nothing throws; the package tab names its packages
+	[Fact] // the day's offer (package 775), a ruby pack (ruby tab) and a 30-day pack (30-day tab) each go to the store, which answers unpaid: nothing is granted, nothing throws; the package tab names its packages
 	public void RealMoneyPacks_OfferRubyAndDay_StoreAnswersUnpaid()
 	{
 		TextWriter stderr = Console.Error;
@@ -380,7 +380,7 @@ public class EconomyTests : IDisposable
 		return strAnswer;
 	}
 
-	[Fact] // M12: the Valentine event (running today): its tickets drop in play; its tab trades one for the first prize, then one for the next each time; with none the trade is refused
+	[Fact] // the Valentine event (running today): its tickets drop in play; its tab trades one for the first prize, then one for the next each time; with none the trade is refused
 	public void EventTrade_DroppedTicketsTradedTwice()
 	{
 		Lobby();

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static TestSetup;
 
-// The network and social jobs (N1-N16, S10), played from the start against the stand-in servers
+// The network and social jobs, played from the start against the stand-in servers
 // through the game's own managers and panels.
 public class NetworkTests : IDisposable
 {
@@ -92,7 +92,7 @@ public class NetworkTests : IDisposable
 	}
 	static Peer s_peer;
 
-	[Fact] // N4: connect and login at the start; the server's keep-alive answered (the logout: SelectServer_OkSwitchesAddressesAndChatLogsInAgain)
+	[Fact] // connect and login at the start; the server's keep-alive answered (the logout: SelectServer_OkSwitchesAddressesAndChatLogsInAgain)
 	public void ChatSession_LogsInAndAnswersKeepAlive()
 	{
 		Start();
@@ -102,7 +102,7 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => StandInServers.Count("chat C_CS_KEEP_ALIVE " + Seq) > iAlive));
 	}
 
-	[Fact] // N3: the time sources; the second one, its first address set to a closed port, fails over from URL11 to URL12
+	[Fact] // the time sources; the second one, its first address set to a closed port, fails over from URL11 to URL12
 	public void ServerTime_SyncsAndFailsOver()
 	{
 		Environment.SetEnvironmentVariable("GAME_TIME_URL11", "http://127.0.0.1:1/time1");
@@ -118,7 +118,7 @@ public class NetworkTests : IDisposable
 		Assert.True(Math.Abs((Web.GetServerTime2() - DateTime.Now).TotalSeconds) < 5);
 	}
 
-	[Fact] // N5: from the lobby's guild button: create, settings, an applicant accepted, graded and kicked, then leave
+	[Fact] // from the lobby's guild button: create, settings, an applicant accepted, graded and kicked, then leave
 	public void GuildMembership_CreateAcceptGradeKickLeave()
 	{
 		Start();
@@ -151,7 +151,7 @@ public class NetworkTests : IDisposable
 		Assert.Equal(0L, Server.GetUser(Seq).lGuildSeq);
 	}
 
-	[Fact] // N5: from the guild button: search and join an open guild of another player
+	[Fact] // from the guild button: search and join an open guild of another player
 	public void GuildMembership_SearchAndJoinOpenGuild()
 	{
 		Start();
@@ -169,7 +169,7 @@ public class NetworkTests : IDisposable
 		Assert.False(guild.Get(Seq).bJoin);
 	}
 
-	[Fact] // N14: from the lobby's friend button: another player's invite accepted, a message from them read, their hunter for summons, then removed
+	[Fact] // from the lobby's friend button: another player's invite accepted, a message from them read, their hunter for summons, then removed
 	public void Friends_AcceptMessageRemove()
 	{
 		Start();
@@ -210,7 +210,7 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => User.GetFriend(other.lUserSeq) == null && peer.Got(ChatServer.CChatPacket.SUB.CS_C_FRIEND_REMOVE)));
 	}
 
-	[Fact] // N14: the recommend list fills from other players the servers know, online state included; one is invited from its row
+	[Fact] // the recommend list fills from other players the servers know, online state included; one is invited from its row
 	public void Friends_RecommendThenInvite()
 	{
 		Start();
@@ -233,7 +233,7 @@ public class NetworkTests : IDisposable
 		Assert.Contains("txt_friend_name0 label \"Marian\"", GameHost.Screen());
 	}
 
-	[Fact] // N15: the lobby's chat window: closed, a guild line counted unread, opened on the guild tab to show it, then the notice tab
+	[Fact] // the lobby's chat window: closed, a guild line counted unread, opened on the guild tab to show it, then the notice tab
 	public void ChatWindow_CloseOpenAndTabs()
 	{
 		Start();
@@ -255,7 +255,7 @@ public class NetworkTests : IDisposable
 		Assert.Contains("[GM] Maintenance at six", GameHost.FindActive("ChatArea_window").GetComponent<UILabel>().text);
 	}
 
-	[Fact] // N1: from the lobby's options, another server of the list picked and confirmed; the chat logs out, and in again after the restart
+	[Fact] // from the lobby's options, another server of the list picked and confirmed; the chat logs out, and in again after the restart
 	public void SelectServer_OkSwitchesAddressesAndChatLogsInAgain()
 	{
 		Start();
@@ -280,7 +280,7 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => StandInServers.IsOnline(lSeq)), GameHost.Screen());
 	}
 
-	[Fact] // N2: from the lobby's team info, a flag picked and confirmed: setnation, free the first time
+	[Fact] // from the lobby's team info, a flag picked and confirmed: setnation, free the first time
 	public void SelectNation_FirstChangeIsFree()
 	{
 		Start();
@@ -302,7 +302,7 @@ public class NetworkTests : IDisposable
 		Assert.Contains("image_nations_flag_teamInfo sprite flag_" + strFlag, GameHost.Screen());
 	}
 
-	[Fact] // N12: the arena from the lobby's button: the team the server keeps, a bot opponent, a free refresh, then the start spends a ticket and the fight begins
+	[Fact] // the arena from the lobby's button: the team the server keeps, a bot opponent, a free refresh, then the start spends a ticket and the fight begins
 	public void PvpArena_ReadyRefreshStart()
 	{
 		Start();
@@ -329,7 +329,7 @@ public class NetworkTests : IDisposable
 		Assert.Equal(pBot.pPlayerInfo.biBotMaxHP, pBot.pPlayerInfo.biMaxHP);	// the bot fights with the stats it was built with
 	}
 
-	[Fact] // N12: a player attacked in the arena is offered a rematch at the lobby; declining answers it on the server
+	[Fact] // a player attacked in the arena is offered a rematch at the lobby; declining answers it on the server
 	public void PvpRematch_OfferedAfterAnAttack_DeclineAnswersIt()
 	{
 		Start();
@@ -344,7 +344,7 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => Server.GetUser(Seq).strOtherNickResult == "Rival"), GameHost.Screen());
 	}
 
-	[Fact] // N13: from the lobby's chaos button: the ranking lists the players by points; out of tickets, the start offers one for ruby
+	[Fact] // from the lobby's chaos button: the ranking lists the players by points; out of tickets, the start offers one for ruby
 	public void ChaosRank_RankingAndATicketForRuby()
 	{
 		Start();
@@ -367,7 +367,7 @@ public class NetworkTests : IDisposable
 		Assert.Equal(Server.GetUser(Seq).iUseCash, User.iUseCash);
 	}
 
-	[Fact] // N16: a return sends the best stage as the player's record; the stage ranking from the lobby's trophy button shows it
+	[Fact] // a return sends the best stage as the player's record; the stage ranking from the lobby's trophy button shows it
 	public void StageRank_RecordThenRanking()
 	{
 		Start();
@@ -383,7 +383,7 @@ public class NetworkTests : IDisposable
 		Assert.True(Cell("txt_stage_no", "321") >= 0);
 	}
 
-	[Fact] // N6: a new mark for the own guild from its info panel (the first one free), kept by the server
+	[Fact] // a new mark for the own guild from its info panel (the first one free), kept by the server
 	public void GuildMark_ChangesOnServerAndGuild()
 	{
 		Start();
@@ -412,7 +412,7 @@ public class NetworkTests : IDisposable
 		Assert.Equal(10000, Server.GetUser(Seq).iUseCash);
 	}
 
-	[Fact] // N8: from the guild's skill button: a day's contribution raises a skill, which is turned on and reserved; then the contribution and spirit rankings
+	[Fact] // from the guild's skill button: a day's contribution raises a skill, which is turned on and reserved; then the contribution and spirit rankings
 	public void GuildSkills_ContributeActivateReserveRankings()
 	{
 		Start();
@@ -446,7 +446,7 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => GameHost.FindActive("Label_tab_guild_skill_level_empty_spirit") != null), GameHost.Screen());
 	}
 
-	[Fact] // N8, N5: a member's next start reads the guild back, and a reservation running now turns its buff on
+	[Fact] // a member's next start reads the guild back, and a reservation running now turns its buff on
 	public void GuildMember_NextStart_ActivatesRunningReservation()
 	{
 		Start();
@@ -465,7 +465,7 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => User.pGuild != null && User.GetBoostLiveItem(stLiveItem.e_LiveType.guild_skill_normal, false) != null), GameHost.Screen());
 	}
 
-	[Fact] // N9: the guild war from the guild's war button: the match, then an opposing member picked for the ready panel
+	[Fact] // the guild war from the guild's war button: the match, then an opposing member picked for the ready panel
 	public void GuildWar_InfoThenOpponentPicked()
 	{
 		// A war day (Thursday noon of this week) on the servers' clock.
@@ -492,7 +492,7 @@ public class NetworkTests : IDisposable
 		Assert.Equal(rival.lUserSeq, Guild.GetGuildWarEnemyFriend().lUserSeq);
 	}
 
-	[Fact] // N10: the co-op raid's state from the guild's co-op button, then a ticket bought with ruby
+	[Fact] // the co-op raid's state from the guild's co-op button, then a ticket bought with ruby
 	public void GuildCoop_InfoThenTicketForRuby()
 	{
 		Start();
@@ -511,7 +511,7 @@ public class NetworkTests : IDisposable
 		Assert.Contains("coop_ticket_count_ticket label \"2/3\"", GameHost.Screen());
 	}
 
-	[Fact] // N11: the raid panel's first opening gives the server the team the player plays with, and the player's row shows it as the members' raid teams answer it
+	[Fact] // the raid panel's first opening gives the server the team the player plays with, and the player's row shows it as the members' raid teams answer it
 	public void GuildRaid_MembersTeams()
 	{
 		Start();
@@ -600,7 +600,7 @@ public class NetworkTests : IDisposable
 		public void Dispose() { m_process.Kill(); m_process.Dispose(); }
 	}
 
-	[Fact] // N7, N14: host B (its own process, folder and phone) started on this host's ports joins its servers: B's guild line shows in this player's chat, this player's message reaches B
+	[Fact] // host B (its own process, folder and phone) started on this host's ports joins its servers: B's guild line shows in this player's chat, this player's message reaches B
 	public void SecondHost_JoinsTheServers_GuildLineAndMessagePass()
 	{
 		string strPhoneB = "phone-" + Guid.NewGuid().ToString("N"), strDirB = Path.Combine(Path.GetTempPath(), "nettests", strPhoneB);
@@ -636,7 +636,7 @@ public class NetworkTests : IDisposable
 		Assert.True(b.Shows(": hi B\""), b.Out);
 	}
 
-	[Fact] // N13, B12: a lone player (a host of its own, whose servers know no other): the chaos start fights a bot of the player's own heroes to its result, each fight moving points and spending a ticket; out of tickets the start offers one
+	[Fact] // a lone player (a host of its own, whose servers know no other): the chaos start fights a bot of the player's own heroes to its result, each fight moving points and spending a ticket; out of tickets the start offers one
 	public void Chaos_LonePlayer_FightsABotUntilTheTicketsAreSpent()
 	{
 		string strPhone = "phone-" + Guid.NewGuid().ToString("N"), strDir = Path.Combine(Path.GetTempPath(), "nettests", strPhone);

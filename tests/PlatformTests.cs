@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static TestSetup;
 
-// The Platform jobs (M1, M2, M26, M27), from the lobby's buttons of the Android build: each ends
+// The Platform jobs, from the lobby's buttons of the Android build: each ends
 // unpaid or unrewarded behind its check; only the tests that set a stand-in's test hook see a
 // purchase, an ad or a campaign complete.
 public class PlatformTests : IDisposable
@@ -46,7 +46,7 @@ public class PlatformTests : IDisposable
 		return Popup;
 	}
 
-	[Fact] // M1: the package's buy button goes to the store, which answers unpaid
+	[Fact] // the package's buy button goes to the store, which answers unpaid
 	public void BuyPackage_StoreAnswersUnpaid_NothingGranted()
 	{
 		PackageTab();
@@ -55,7 +55,7 @@ public class PlatformTests : IDisposable
 		Assert.False(User.dicBuyPackageOnlyOneItem.ContainsKey(705));
 	}
 
-	[Fact] // M1 paid: the store and the server's receipt check both say paid; the package is mailed once
+	[Fact] // paid: the store and the server's receipt check both say paid; the package is mailed once
 	public void BuyPackage_Paid_MailsTheContents()
 	{
 		PackageTab();
@@ -93,7 +93,7 @@ public class PlatformTests : IDisposable
 		Open("btn_first_event_element_first", "Btt_buy_item_Q_ok_item");
 	}
 
-	[Fact] // M2: the diamond package's OK asks billing_diamond, which answers unpaid: the diamonds stay
+	[Fact] // the diamond package's OK asks billing_diamond, which answers unpaid: the diamonds stay
 	public void DiamondPackage_ServerAnswersUnpaid_DiamondsKept()
 	{
 		OfferDiamondPackage(0);
@@ -104,7 +104,7 @@ public class PlatformTests : IDisposable
 		Assert.Equal(0, Mails(899978));
 	}
 
-	[Fact] // M2 paid: the server takes the diamonds; its balance is the one kept, and the package is mailed
+	[Fact] // paid: the server takes the diamonds; its balance is the one kept, and the package is mailed
 	public void DiamondPackage_Paid_TakesTheServersBalance()
 	{
 		OfferDiamondPackage(5);
@@ -146,7 +146,7 @@ public class PlatformTests : IDisposable
 
 	static bool NoAdSaid() => GameHost.Screen().Contains("\"" + Text(10010920) + "\"");
 
-	[Fact] // M26: the cash ad (lobby Btt_ruby) and the offline panel's X2 ask the ad networks, which have no video: none plays, nothing is paid
+	[Fact] // the cash ad (lobby Btt_ruby) and the offline panel's X2 ask the ad networks, which have no video: none plays, nothing is paid
 	public void WatchAd_NoAdPlays_NoReward()
 	{
 		OpenBuyCash();
@@ -181,7 +181,7 @@ public class PlatformTests : IDisposable
 		GameHost.Frames(30);
 	}
 
-	[Fact] // M26 rewarded (CUI.MovieSuccess): a completed AdMob video pays the cash ad's 10 ruby once, and nothing when it is reported within 5 s of its start
+	[Fact] // rewarded (CUI.MovieSuccess): a completed AdMob video pays the cash ad's 10 ruby once, and nothing when it is reported within 5 s of its start
 	public void WatchAd_Completed_PaysOnceAfterFiveSeconds()
 	{
 		OpenBuyCash();
@@ -199,7 +199,7 @@ public class PlatformTests : IDisposable
 		Assert.Equal(lCash + 10, Cash);
 	}
 
-	[Fact] // M27: the free shop opens the offerwall and the options' coupon button its dialog; nothing done grants nothing; a campaign completed there pays its ruby once, also when reported again; a coupon entered in the dialog mails its items
+	[Fact] // the free shop opens the offerwall and the options' coupon button its dialog; nothing done grants nothing; a campaign completed there pays its ruby once, also when reported again; a coupon entered in the dialog mails its items
 	public void OfferwallCampaignAndCoupon_GrantOnceWhenDone()
 	{
 		Lobby();

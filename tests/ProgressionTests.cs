@@ -5,7 +5,7 @@ using ScottGarland;
 using Xunit;
 using static TestSetup;
 
-// The progression jobs (M14-M25), each from the lobby button that opens its panel, by typed clicks;
+// The progression jobs, each from the lobby button that opens its panel, by typed clicks;
 // results read from the screen, the save (a new start on the same folder) or the server stand-in.
 public class ProgressionTests : IDisposable
 {
@@ -39,7 +39,7 @@ public class ProgressionTests : IDisposable
 
 	static long Cost(string strLink, int iLevel) => ((CSkillControl)Client.Control(CControl.EControlID.CI_SKILL_CONTROL)).GetSkillCost(strLink, iLevel);
 
-	[Fact] // M14: a hero skill level is paid in tears at the cost of its current level, above level 5 too; one tear short of the next, it is refused
+	[Fact] // a hero skill level is paid in tears at the cost of its current level, above level 5 too; one tear short of the next, it is refused
 	public void HeroSkill_UpForTears_RefusedOneShort()
 	{
 		Lobby();
@@ -56,7 +56,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(Cost("c1", 7).ToString(), Label("label_upgrade_skill_num0"));
 	}
 
-	[Fact] // M14: the 40th star of a grade raises the hero's grade (star), shown in its result popup and saved
+	[Fact] // the 40th star of a grade raises the hero's grade (star), shown in its result popup and saved
 	public void HeroStar_FortiethStarRaisesTheGrade()
 	{
 		Lobby();
@@ -79,7 +79,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(2, Saved(() => (int)User.GetCharacter(0).btGrade));
 	}
 
-	[Fact] // M15, M19: the pet tab sells the pet at its shop price in ruby (one ruby short, its buy button is off); bought, equipped and
+	[Fact] // the pet tab sells the pet at its shop price in ruby (one ruby short, its buy button is off); bought, equipped and
 	       // its skill raised for ruby (this pet's currency), all kept after a restart
 	public void Pet_BoughtEquippedAndSkilled()
 	{
@@ -110,7 +110,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal((true, 2, lCash), (User.GetPet(1).bEquip, User.GetPet(1).iLevel, (long)User.GetCash()));
 	}
 
-	[Fact] // M15: tears grown past the long range (a late player's) do not stop the pet's purchase for ruby
+	[Fact] // tears grown past the long range (a late player's) do not stop the pet's purchase for ruby
 	public void Pet_BoughtWithTearsPastLongRange()
 	{
 		Lobby();
@@ -123,7 +123,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal((true, 0), (User.CheckPet(1), User.GetCash()));
 	}
 
-	[Fact] // M16: mastery up is paid in tears; the mastery tab and its result popup show the new mastery
+	[Fact] // mastery up is paid in tears; the mastery tab and its result popup show the new mastery
 	public void Mastery_UpForTears()
 	{
 		Lobby();
@@ -141,7 +141,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal((strNow, strNext), (Label("cha01_item_txt_mastery_title_mastery"), Label("cha02_item_txt_mastery_title_mastery")));
 	}
 
-	[Fact] // M18: an equipment level is paid in its material at the cost of its current level; two levels bought
+	[Fact] // an equipment level is paid in its material at the cost of its current level; two levels bought
 	public void EquipUpgrade_SpendsMaterial()
 	{
 		Lobby();
@@ -160,7 +160,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal((5 - iCost) + " / " + (int)items.GetMaterialCost(strCost, 2), Label("txt_equip_material_count_0"));
 	}
 
-	[Fact] // M19: an owned skin is chosen, the second hero becomes the leader (kept by the server; the pet's equip: Pet_BoughtEquippedAndSkilled)
+	[Fact] // an owned skin is chosen, the second hero becomes the leader (kept by the server; the pet's equip: Pet_BoughtEquippedAndSkilled)
 	public void Equip_SkinAndLeader()
 	{
 		Lobby();
@@ -181,7 +181,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(1, User.iLeaderIndex);
 	}
 
-	[Fact] // M19: the emblem earned by the first return (its name shown) is worn (the server records it); a new nickname is checked (a refusal tells its reason), confirmed and saved
+	[Fact] // the emblem earned by the first return (its name shown) is worn (the server records it); a new nickname is checked (a refusal tells its reason), confirmed and saved
 	public void EmblemAndNickname_ChangedAndSaved()
 	{
 		Lobby();
@@ -211,7 +211,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(("Hunter7", 1), Saved(() => (User.strName, User.iEmblem)));
 	}
 
-	[Fact] // M20: a hero taken out of the team is saved out of it (to the buffer the team in play waits in), the panel shows it so,
+	[Fact] // a hero taken out of the team is saved out of it (to the buffer the team in play waits in), the panel shows it so,
 	       // the field plays without it from the next stage, and the save keeps it out
 	public void Formation_SavedTeamHasTheHeroOut()
 	{
@@ -243,7 +243,7 @@ public class ProgressionTests : IDisposable
 		return (CMapControl)Client.Control(CControl.EControlID.CI_START_INIT);
 	}
 
-	[Fact] // M21: a sweep needs the sweep pass (810, bought in the shop's 30-day tab: the store paid by the test's hook) and a solo clear; each clear costs energy and pays drops
+	[Fact] // a sweep needs the sweep pass (810, bought in the shop's 30-day tab: the store paid by the test's hook) and a solo clear; each clear costs energy and pays drops
 	public void Sweep_NeedsTheTicketThenClearsForDrops()
 	{
 		Lobby();
@@ -277,7 +277,7 @@ public class ProgressionTests : IDisposable
 		Assert.StartsWith("x ", Label("txt_reward_item_slot_sweep0"));
 	}
 
-	[Fact] // M22: entering a dungeon needs its energy; with it the map is chosen and the dungeon loads
+	[Fact] // entering a dungeon needs its energy; with it the map is chosen and the dungeon loads
 	public void Dungeon_EntersWithEnergyOnly()
 	{
 		Lobby();
@@ -296,7 +296,7 @@ public class ProgressionTests : IDisposable
 		Assert.True(Until(() => GameHost.Scene == "GamePlay" && Label("txt_stage_number") == "Dungeon 1", 900), GameHost.Screen());
 	}
 
-	[Fact] // M23: back after an hour away the offline reward shows: gold x3 for ruby, items x1; closing it pays gold x1
+	[Fact] // back after an hour away the offline reward shows: gold x3 for ruby, items x1; closing it pays gold x1
 	public void OfflineReward_RubyTriplesTheGoldNotTheItems()
 	{
 		Lobby();
@@ -329,7 +329,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal(1000 - iPrice, Saved(() => User.GetCash()));
 	}
 
-	[Fact] // M24: a return from stage 30+ resets the stage and gold and pays tears and boxes; saved
+	[Fact] // a return from stage 30+ resets the stage and gold and pays tears and boxes; saved
 	public void Return_ResetsTheRunAndPaysTears()
 	{
 		Lobby();
@@ -346,7 +346,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal((1, iBoxes + 2), Saved(() => (User.iReturnCount, User.GetItemCount(420001))));
 	}
 
-	[Fact] // M24: a return booked with a return ticket from the return panel fires when the run gets past the chosen stage
+	[Fact] // a return booked with a return ticket from the return panel fires when the run gets past the chosen stage
 	public void ReturnReserve_FiresAtTheStageForATicket()
 	{
 		Lobby();
@@ -369,7 +369,7 @@ public class ProgressionTests : IDisposable
 		Assert.Equal((0, false, 1), (User.GetItemCount(899978), Shows("Icon_return_reserve"), User.iNowStage));
 	}
 
-	[Fact] // M25: an azit skill level is paid in tears (the azit opens with the first return, its skills at hunter rank 3); the azit pays gold each cool time
+	[Fact] // an azit skill level is paid in tears (the azit opens with the first return, its skills at hunter rank 3); the azit pays gold each cool time
 	public void Azit_SkillForTearsAndAutoGold()
 	{
 		Lobby();

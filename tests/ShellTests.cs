@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static TestSetup;
 
-// The shell's jobs (S1-S16), played from the start through the host as a player would.
+// The shell's jobs, played from the start through the host as a player would.
 public class ShellTests : IDisposable
 {
 	static string SaveDir => CSingleton<CFileControl>.Instance.GetAndroidFilePath();
@@ -19,7 +19,7 @@ public class ShellTests : IDisposable
 		try { Directory.Delete(GameHost.RunDir, true); } catch (IOException) { }
 	}
 
-	[Fact] // S1
+	[Fact]
 	public void Boot_ShowsPlayOnTheTitle()
 	{
 		Boot();
@@ -28,7 +28,7 @@ public class ShellTests : IDisposable
 		Assert.NotEqual(0L, CSingleton<CClient>.Instance.pUser.lUserSeq);
 	}
 
-	[Fact] // S1 on a phone whose language writes decimal commas (de-DE): the tables' decimals read as on any other phone
+	[Fact] // on a phone whose language writes decimal commas (de-DE): the tables' decimals read as on any other phone
 	public void Boot_CommaDecimalPhone_ReadsTheTablesAlike()
 	{
 		Func<float[]> cards = () => Control<CCardControl>(CControl.EControlID.CI_CARD_CONTROL).dicCardInfo.Values.SelectMany(c => new[] { c.fGoldUp, c.fModelSize, c.fSpeedMS, c.fAttackRange }).ToArray();
@@ -44,7 +44,7 @@ public class ShellTests : IDisposable
 		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
-	[Fact] // S2
+	[Fact]
 	public void Play_FirstAccountGetsHeroesAndSeesTheOpening()
 	{
 		Boot();
@@ -56,7 +56,7 @@ public class ShellTests : IDisposable
 		Assert.NotEmpty(Directory.GetFiles(SaveDir, "link*.lkt"));
 	}
 
-	[Fact] // S3, S4
+	[Fact]
 	public void Opening_TapFlushesThenAdvances_SkipLoadsTheGame()
 	{
 		Boot();	// the tables are read (with WWW, as on the phone) at the title
@@ -74,7 +74,7 @@ public class ShellTests : IDisposable
 		Assert.True(Until(() => GameHost.Scene == "GamePlay"), GameHost.Screen());
 	}
 
-	[Fact] // S5: a player's ending credits scroll (a tap toggles 4x speed), then the game goes on to the main map
+	[Fact] // a player's ending credits scroll (a tap toggles 4x speed), then the game goes on to the main map
 	public void Ending_TapTogglesFourTimesSpeed_TheEndLeadsToTheMainMap()
 	{
 		Lobby();
@@ -93,7 +93,7 @@ public class ShellTests : IDisposable
 		Assert.Equal(1010, CSingleton<CClient>.Instance.pGameMode.iSelectMap);
 	}
 
-	[Fact] // S6: a pick of the language in use keeps it but still saves; another pick relabels.
+	[Fact] // a pick of the language in use keeps it but still saves; another pick relabels.
 	public void Language_PickRelabelsAndSaves()
 	{
 		Boot();
@@ -112,7 +112,7 @@ public class ShellTests : IDisposable
 		Assert.Equal("English", Label("Label_flag"));
 	}
 
-	[Fact] // S7: every row of the lobby's options changes its option, and the next run's options show it
+	[Fact] // every row of the lobby's options changes its option, and the next run's options show it
 	public void Options_EveryRowChangesItsOption_TheNextRunKeepsIt()
 	{
 		Lobby();
@@ -140,7 +140,7 @@ public class ShellTests : IDisposable
 		Assert.Equal(COptionControl.E_CAMERA_SHAKE.CAMERA_SHAKE_OFF, Option.eCameraShake);
 	}
 
-	[Fact] // S9: a language and the music chosen in one run show on the next run's title (its flag label, its art, no title music)
+	[Fact] // a language and the music chosen in one run show on the next run's title (its flag label, its art, no title music)
 	public void Account_LanguageAndMusicChosenShowOnTheNextTitle()
 	{
 		Boot();
@@ -157,7 +157,7 @@ public class ShellTests : IDisposable
 		Assert.DoesNotContain("plays bgm_title", GameHost.Screen());
 	}
 
-	[Fact] // S10, S16: the options' cloud save signs in and uploads, cloud load brings it back; logout asks OK or No; a new install on this device gets the save back
+	[Fact] // the options' cloud save signs in and uploads, cloud load brings it back; logout asks OK or No; a new install on this device gets the save back
 	public void Cloud_SaveSignsInAndUploads_LoadBringsItBack_LogoutAsks_NewInstallGetsItBack()
 	{
 		// A device of its own, a new account on the shared servers.
@@ -227,7 +227,7 @@ public class ShellTests : IDisposable
 		Assert.Equal(lSeq, CSingleton<CClient>.Instance.pUser.lUserSeq);
 	}
 
-	[Fact] // S11
+	[Fact]
 	public void Tutorial_HintShowsOnceSavedWithTheUserThenExpires()
 	{
 		Boot();
@@ -245,7 +245,7 @@ public class ShellTests : IDisposable
 		Assert.False(pTutorial.CheckSimpleTutorialProcess(eHint));
 	}
 
-	[Fact] // S11: a talk tutorial starts on a screen once its condition holds (a hero at level 10), taps advance it, the end saves it with the user
+	[Fact] // a talk tutorial starts on a screen once its condition holds (a hero at level 10), taps advance it, the end saves it with the user
 	public void Tutorial_TalkStartsWhenDue_TapsAdvance_EndSavesIt()
 	{
 		Boot();
@@ -272,7 +272,7 @@ public class ShellTests : IDisposable
 		Assert.Equal(0, pTutorial.CheckTutorialEvent(true));
 	}
 
-	[Fact] // S12: the pause panel's community button opens the notice, its close button closes it
+	[Fact] // the pause panel's community button opens the notice, its close button closes it
 	public void Notice_OpensAndCloses()
 	{
 		Lobby();
@@ -284,7 +284,7 @@ public class ShellTests : IDisposable
 		Assert.Equal(1, UI.PopupUICount());   // the pause panel
 	}
 
-	[Fact] // S13
+	[Fact]
 	public void SystemMessages_ShowThenGo_MaintenanceCountdownStopsTheGame()
 	{
 		Boot();
@@ -297,7 +297,7 @@ public class ShellTests : IDisposable
 		Assert.Equal("Maintenance now", Label("txt_popup_set_ok_contents9999"));
 	}
 
-	[Fact] // S14, B17: `ui` lists what plays: the title's music, then the field's music and its fight's effects
+	[Fact] // `ui` lists what plays: the title's music, then the field's music and its fight's effects
 	public void Sound_UiShowsEachScenesMusicAndTheFightsEffects()
 	{
 		Boot();
@@ -307,7 +307,7 @@ public class ShellTests : IDisposable
 		Assert.True(Until(() => System.Text.RegularExpressions.Regex.IsMatch(GameHost.Screen(), @"_(shoot|hit|die|attack) plays")), GameHost.Screen());
 	}
 
-	[Fact] // S15: the host starts the Editor scene with the client ready; its sound files load, play, stop and go
+	[Fact] // the host starts the Editor scene with the client ready; its sound files load, play, stop and go
 	public void SoundEditor_LoadPlayStopDelete()
 	{
 		Start("Editor");
@@ -325,7 +325,7 @@ public class ShellTests : IDisposable
 		Assert.True(Until(() => !Shows("txt_control_sound_file0")));
 	}
 
-	[Fact] // S16
+	[Fact]
 	public void Popups_StackAndClose()
 	{
 		Boot();

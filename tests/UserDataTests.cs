@@ -7,7 +7,7 @@ using System.Xml;
 using Xunit;
 using static TestSetup;
 
-// Saves (S8) and account settings (S9) across runs of the game: a second GameHost.Start on the same folder is the next run.
+// Saves and account settings across runs of the game: a second GameHost.Start on the same folder is the next run.
 public class UserDataTests
 {
 	static CFileControl Files => CSingleton<CFileControl>.Instance;
@@ -25,7 +25,7 @@ public class UserDataTests
 		Assert.True(Client.IsFileLoadComplete(), GameHost.Screen());
 	}
 
-	// A first account (S2: made and saved by the play button) that then gains 777 gold and is saved again (on another device if given).
+	// A first account (made and saved by the play button) that then gains 777 gold and is saved again (on another device if given).
 	static void PlayAndSave(string strFolder, string strDeviceID = null)
 	{
 		Run(strFolder);
@@ -39,7 +39,7 @@ public class UserDataTests
 		Files.SaveFile();
 	}
 
-	[Fact] // S8
+	[Fact]
 	public void SaveFile_IsReadBackInTheNextRun()
 	{
 		string strFolder = NewFolder();
@@ -49,7 +49,7 @@ public class UserDataTests
 		Assert.Equal((lUserSeq, "777", true, true), (Client.pUser.lUserSeq, User.biGold.ToString(), User.CheckCharacter(0), User.CheckCharacter(1)));
 	}
 
-	[Fact] // S9
+	[Fact]
 	public void AccountSettings_AreKeptInTheNextRun()
 	{
 		string strFolder = NewFolder();
@@ -109,7 +109,7 @@ public class UserDataTests
 		Assert.True(File.Exists(Path.Combine(Dir, "account.lkt")));
 	}
 
-	[Fact] // M25 training: a sixth hero bought in the shop shows the lobby's training button (a return made); a hero put into a slot through the hunter picker earns into the sack while the azit runs; received and saved
+	[Fact] // training: a sixth hero bought in the shop shows the lobby's training button (a return made); a hero put into a slot through the hunter picker earns into the sack while the azit runs; received and saved
 	public void Training_HunterEarnsIntoTheSack_ReceivedAndSaved()
 	{
 		string strFolder = NewFolder();

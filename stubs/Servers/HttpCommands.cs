@@ -97,7 +97,7 @@ public partial class HttpStandIn
 		};
 		m_dicCommand["skuinfo"] = f => Result(1);
 
-		// Cloud save (S10): the last upload is kept with the progress (total max stage) the device
+		// Cloud save: the last upload is kept with the progress (total max stage) the device
 		// last reported; a device that reports less progress than that gets it back (dataforceload:
 		// the title reports the device's, the options' cloud load none).
 		m_dicCommand["datacloudsave"] = f =>
