@@ -55,21 +55,21 @@ public class CVisualManager : CManager
 	/// </summary>
 	private void ClearVisual()
 	{
-		List<short> list = new List<short>();
+		List<short> lstKey = new List<short>();
 		foreach (short item in this.m_dicVisual.Keys)
 		{
-			list.Add(item);
+			lstKey.Add(item);
 		}
-		for (short num = 0; num < (short)list.Count; num += 1)
+		for (short sLoop = 0; sLoop < (short)lstKey.Count; sLoop += 1)
 		{
-			UnityEngine.Object.Destroy(this.m_dicVisual[list[(int)num]].pGameObject);
-			this.m_dicVisual[list[(int)num]].OnDestroy();
-			this.m_dicVisual[list[(int)num]] = null;
-			this.m_dicVisual.Remove(list[(int)num]);
+			UnityEngine.Object.Destroy(this.m_dicVisual[lstKey[(int)sLoop]].pGameObject);
+			this.m_dicVisual[lstKey[(int)sLoop]].OnDestroy();
+			this.m_dicVisual[lstKey[(int)sLoop]] = null;
+			this.m_dicVisual.Remove(lstKey[(int)sLoop]);
 		}
 		this.m_dicVisual.Clear();
-		list.Clear();
-		list = null;
+		lstKey.Clear();
+		lstKey = null;
 		this.m_pVisual = null;
 	}
 
@@ -180,7 +180,7 @@ public class CVisualManager : CManager
 	public void UpdateNotUseTimeRemoveVisual(float fTime)
 	{
 		CUIManager cUIManager = (CUIManager)this.Manager(CManager.EManagerID.MI_UI_MANAGER);
-		List<short> list = new List<short>();
+		List<short> lstKey = new List<short>();
 		CVisual cVisual = null;
 		foreach (short item in this.m_dicVisual.Keys)
 		{
@@ -193,22 +193,22 @@ public class CVisualManager : CManager
 					// removal without the UI call.
 					if (cVisual.pGameObject == null)
 					{
-						list.Add(item);
+						lstKey.Add(item);
 						continue;
 					}
 					cUIManager.pGamePlayUI.RemoveDynamicUI(cVisual.pGameObject.name, true);
 				}
-				list.Add(item);
+				lstKey.Add(item);
 			}
 		}
 		// Removal happens after enumeration because DestroyVisual changes the dictionary. A short
 		// counter is enough only while fewer than 32768 visuals are queued.
-		for (short num = 0; num < (short)list.Count; num += 1)
+		for (short sLoop = 0; sLoop < (short)lstKey.Count; sLoop += 1)
 		{
-			this.DestroyVisual(list[(int)num]);
+			this.DestroyVisual(lstKey[(int)sLoop]);
 		}
-		list.Clear();
-		list = null;
+		lstKey.Clear();
+		lstKey = null;
 	}
 
 	/// <summary>
@@ -271,7 +271,7 @@ public class CVisualManager : CManager
 		{
 			return null;
 		}
-		short num = 0;
+		short sDestroyIndex = 0;
 		CVisual cVisual = null;
 		foreach (short item in this.m_dicVisual.Keys)
 		{
@@ -288,7 +288,7 @@ public class CVisualManager : CManager
 				// enumeration would throw.
 				if (cVisual.pTransform == null)
 				{
-					num = cVisual.sVisualIndex;
+					sDestroyIndex = cVisual.sVisualIndex;
 					break;
 				}
 				cVisual.pTransform.position = v3Position;
@@ -296,9 +296,9 @@ public class CVisualManager : CManager
 				return cVisual;
 			}
 		}
-		if (num != 0)
+		if (sDestroyIndex != 0)
 		{
-			this.DestroyVisual(num);
+			this.DestroyVisual(sDestroyIndex);
 		}
 		cVisual = this.AddVisual(strPath, v3Position, qRotation);
 		if (cVisual != null)
@@ -396,11 +396,11 @@ public class CVisualManager : CManager
 	public void ClearUseUnitBody()
 	{
 		CVisual cVisual = null;
-		foreach (short num in this.m_dicVisual.Keys)
+		foreach (short sVisualIndex in this.m_dicVisual.Keys)
 		{
-			if (this.m_dicVisual.ContainsKey(num))
+			if (this.m_dicVisual.ContainsKey(sVisualIndex))
 			{
-				cVisual = this.m_dicVisual[num];
+				cVisual = this.m_dicVisual[sVisualIndex];
 				if (cVisual.bUnit)
 				{
 					cVisual.SetUse(false);
@@ -416,11 +416,11 @@ public class CVisualManager : CManager
 	public void NoneUnitRenderer(bool bValue)
 	{
 		CVisual cVisual = null;
-		foreach (short num in this.m_dicVisual.Keys)
+		foreach (short sVisualIndex in this.m_dicVisual.Keys)
 		{
-			if (this.m_dicVisual.ContainsKey(num))
+			if (this.m_dicVisual.ContainsKey(sVisualIndex))
 			{
-				cVisual = this.m_dicVisual[num];
+				cVisual = this.m_dicVisual[sVisualIndex];
 				if (cVisual.bUnit && !cVisual.GetUse())
 				{
 					this.RendererEnable(cVisual.sVisualIndex, false, false);
@@ -436,7 +436,7 @@ public class CVisualManager : CManager
 	/// </summary>
 	public void NoneUnitDestroy(bool bValue)
 	{
-		List<short> list = new List<short>();
+		List<short> lstKey = new List<short>();
 		CVisual cVisual = null;
 		foreach (short item in this.m_dicVisual.Keys)
 		{
@@ -445,16 +445,16 @@ public class CVisualManager : CManager
 				cVisual = this.m_dicVisual[item];
 				if (cVisual.bUnit && !cVisual.GetUse())
 				{
-					list.Add(item);
+					lstKey.Add(item);
 				}
 			}
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < lstKey.Count; i++)
 		{
-			this.DestroyVisual(list[i]);
+			this.DestroyVisual(lstKey[i]);
 		}
-		list.Clear();
-		list = null;
+		lstKey.Clear();
+		lstKey = null;
 	}
 
 	public CVisual GetVisual(short sVisualIndex)
@@ -948,7 +948,7 @@ public class CVisualManager : CManager
 		{
 			return 0f;
 		}
-		float num = 0f;
+		float fDuration = 0f;
 		if (this.m_pVisual.lstParticleSystem != null)
 		{
 			for (int i = 0; i < this.m_pVisual.lstParticleSystem.Count; i++)
@@ -958,14 +958,14 @@ public class CVisualManager : CManager
 				{
 					// Returns the longest startDelay + duration. For example, systems of 0.2+1.0
 					// and 0+1.5 give 1.5.
-					if (num < particleSystem.startDelay + particleSystem.duration)
+					if (fDuration < particleSystem.startDelay + particleSystem.duration)
 					{
-						num = particleSystem.startDelay + particleSystem.duration;
+						fDuration = particleSystem.startDelay + particleSystem.duration;
 					}
 				}
 			}
 		}
-		return num;
+		return fDuration;
 	}
 
 	public void SetScale(short sVisualIndex, Vector3 v3Scale)
@@ -1238,14 +1238,14 @@ public class CVisualManager : CManager
 							{
 								for (int j = 0; j < renderer.materials.Length; j++)
 								{
-									string text = string.Empty;
+									string strTexture = string.Empty;
 									if (j < dicTexturePart[name].Count)
 									{
-										text = dicTexturePart[name][j];
+										strTexture = dicTexturePart[name][j];
 									}
-									if (!(text == string.Empty))
+									if (!(strTexture == string.Empty))
 									{
-										Texture2D texture2D = ResourceSwitcher.Load(text, typeof(Texture2D)) as Texture2D;
+										Texture2D texture2D = ResourceSwitcher.Load(strTexture, typeof(Texture2D)) as Texture2D;
 										if (texture2D != null)
 										{
 											if (!this.m_pVisual.dicTexturePart.ContainsKey(name))
