@@ -24,7 +24,7 @@ public class CReuseCellUIComebackGrowupElement : UIReuseScrollViewCell {
 		CUserInfo UserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 
 		string comeback_growup_Quest_name = string.Empty;
-		int num = cInfo.btDataCount;
+		int iTargetCount = cInfo.btDataCount;
 		int comeback_growup_Quest_num_01 = 0;
 
 		cShopTab TimeEvtTab = null;
@@ -54,12 +54,12 @@ public class CReuseCellUIComebackGrowupElement : UIReuseScrollViewCell {
 		switch(cInfo.btDataType)
 		{
 		case 1 :
-			comeback_growup_Quest_name = cLang.GetText(32202037).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202037).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 2 :
-			comeback_growup_Quest_name = cLang.GetText(32202038).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202038).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
@@ -74,12 +74,12 @@ public class CReuseCellUIComebackGrowupElement : UIReuseScrollViewCell {
 			break;
 
 		case 5 :
-			comeback_growup_Quest_name = cLang.GetText(32202041).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202041).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 6 :
-			comeback_growup_Quest_name = cLang.GetText(32202042).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202042).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
@@ -89,17 +89,17 @@ public class CReuseCellUIComebackGrowupElement : UIReuseScrollViewCell {
 			break;
 
 		case 8 :
-			comeback_growup_Quest_name = cLang.GetText(32202044).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202044).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 9 :
-			comeback_growup_Quest_name = cLang.GetText(32202045).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202045).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 10 :
-			comeback_growup_Quest_name = cLang.GetText(32202046).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202046).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
@@ -109,32 +109,32 @@ public class CReuseCellUIComebackGrowupElement : UIReuseScrollViewCell {
 			break;
 
 		case 12 :
-			comeback_growup_Quest_name = cLang.GetText(32202048).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202048).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 13 :
-			comeback_growup_Quest_name = cLang.GetText(32202049).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202049).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 14 :
-			comeback_growup_Quest_name = cLang.GetText(32202050).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202050).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 15 :
-			comeback_growup_Quest_name = cLang.GetText(32202051).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202051).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 16 :
-			comeback_growup_Quest_name = cLang.GetText(32202052).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202052).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 
 		case 17 :
-			comeback_growup_Quest_name = cLang.GetText(32202053).Replace("[value]", num.ToString());
+			comeback_growup_Quest_name = cLang.GetText(32202053).Replace("[value]", iTargetCount.ToString());
 			comeback_growup_Quest_num_01 = (TimeEvtTab != null) ? TimeEvtTab.iPrice : 0;
 			break;
 		}
@@ -147,12 +147,12 @@ public class CReuseCellUIComebackGrowupElement : UIReuseScrollViewCell {
 		}
 
 		// Progress is capped at the target, e.g. 12 of 10 shows "10 / 10" and a full bar.
-		if(comeback_growup_Quest_num_01 > num)
-			comeback_growup_Quest_num_01 = num;
+		if(comeback_growup_Quest_num_01 > iTargetCount)
+			comeback_growup_Quest_num_01 = iTargetCount;
 
 		cUI.EditUILabelText(cUI.SbString("comeback_growup_Quest_name", GetIndex()), comeback_growup_Quest_name);
-		cUI.EditUILabelText(cUI.SbString("comeback_growup_Quest_num_01", GetIndex()), cUI.SbString(cUI.InsertComma(comeback_growup_Quest_num_01.ToString()), " / ", cUI.InsertComma(num.ToString())));
-		float backhp = CDefine.CalPercent(num, comeback_growup_Quest_num_01);
+		cUI.EditUILabelText(cUI.SbString("comeback_growup_Quest_num_01", GetIndex()), cUI.SbString(cUI.InsertComma(comeback_growup_Quest_num_01.ToString()), " / ", cUI.InsertComma(iTargetCount.ToString())));
+		float backhp = CDefine.CalPercent(iTargetCount, comeback_growup_Quest_num_01);
 		cUI.EditUISpriteFillAmount(cUI.SbString("comeback_growup_sprite_play_monsterHP", GetIndex()), backhp);
 
 		CItem.e_Type eType = cItemControl.GetItemType(cInfo.iItemIndex);
