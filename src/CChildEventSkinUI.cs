@@ -21,18 +21,18 @@ public class CChildEventSkinUI : CChildUI
 
 	private void Start()
 	{
-		string text = "_total";
+		string strIndex = "_total";
 		// Reuses the shared panel if it already exists and only retags its owning child, so no
 		// second panel is instantiated.
-		if (this.m_CUI.GetUI("popup_total_event_Panel(Clone)" + text) == null)
+		if (this.m_CUI.GetUI("popup_total_event_Panel(Clone)" + strIndex) == null)
 		{
 			GameObject gameObject = UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/popup_total_event_Panel", null)) as GameObject;
-			this.m_CUI.AddDynamicUI(gameObject.transform, "Anchor", text);
+			this.m_CUI.AddDynamicUI(gameObject.transform, "Anchor", strIndex);
 			this.m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.eventSkin);
 		}
 		else
 		{
-			this.m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + text, CChildUI.EChildID.eventSkin);
+			this.m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + strIndex, CChildUI.EChildID.eventSkin);
 		}
 		// Sets the active tab before InitScroll, which closes the shared panel only while the skin
 		// tab is active.
@@ -84,14 +84,14 @@ public class CChildEventSkinUI : CChildUI
 			}
 			return;
 		}
-		string text = "_total";
+		string strIndex = "_total";
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 		// The first eight digits of the yyyyMMddHHmmss start time show as a date, so
 		// 20240105120000 becomes "2024.01.05".
-		string text2 = @event.lStartTime.ToString();
-		text2 = text2.Substring(0, 8);
-		text2 = text2.Insert(6, ".");
-		text2 = text2.Insert(4, ".");
+		string strStartDate = @event.lStartTime.ToString();
+		strStartDate = strStartDate.Substring(0, 8);
+		strStartDate = strStartDate.Insert(6, ".");
+		strStartDate = strStartDate.Insert(4, ".");
 		// Server time is used if the end time fails to parse. Either way, one day is subtracted
 		// before display.
 		DateTime now = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
@@ -103,41 +103,41 @@ public class CChildEventSkinUI : CChildUI
 		{
 		}
 		now = now.AddDays(-1.0);
-		long num = long.Parse(now.ToString("yyyyMMddHHmmss"));
-		string text3 = num.ToString();
-		text3 = text3.Substring(0, 8);
-		text3 = text3.Insert(6, ".");
-		text3 = text3.Insert(4, ".");
+		long lEndDate = long.Parse(now.ToString("yyyyMMddHHmmss"));
+		string strEndDate = lEndDate.ToString();
+		strEndDate = strEndDate.Substring(0, 8);
+		strEndDate = strEndDate.Insert(6, ".");
+		strEndDate = strEndDate.Insert(4, ".");
 		this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 		{
 			"txt_popup_event_skin_time_limit",
-			text
+			strIndex
 		}), this.m_CUI.SbString(new object[]
 		{
-			text2,
+			strStartDate,
 			" ~ ",
-			text3
+			strEndDate
 		}));
 		CAdvanceControl cAdvanceControl = (CAdvanceControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
-		List<cShopTab> list = null;
+		List<cShopTab> lstShopTab = null;
 		if (pUserInfo.pShopSaveInfo.dicShopTab.ContainsKey(@event.iItemIndex))
 		{
-			list = pUserInfo.pShopSaveInfo.dicShopTab[@event.iItemIndex];
+			lstShopTab = pUserInfo.pShopSaveInfo.dicShopTab[@event.iItemIndex];
 		}
 		// Unlike the quest tab, records are matched by slot alone, with no day check. Skin rewards
 		// therefore do not reset daily.
-		for (byte b = 1; b <= @event.lstEventItem.Count; b += 1)
+		for (byte btRow = 1; btRow <= @event.lstEventItem.Count; btRow += 1)
 		{
-			cEvent.cEventItem cEventItem = @event.lstEventItem[(int)(b - 1)];
+			cEvent.cEventItem cEventItem = @event.lstEventItem[btRow - 1];
 			if (cEventItem != null)
 			{
 				cShopTab cShopTab = null;
 				cShopTab cShopTab2 = null;
-				if (list != null)
+				if (lstShopTab != null)
 				{
-					for (int i = 0; i < list.Count; i++)
+					for (int i = 0; i < lstShopTab.Count; i++)
 					{
-						cShopTab2 = list[i];
+						cShopTab2 = lstShopTab[i];
 						if (cShopTab2 != null)
 						{
 							if (cEventItem.iIndex == cShopTab2.btSlot)
@@ -152,52 +152,52 @@ public class CChildEventSkinUI : CChildUI
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_rune",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.rune, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_material",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.material, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_etc",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.etc, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_part",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.part, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_relic",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.relic, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_item_cha",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.character, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_core_grade",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.rune, false);
 				// Record state works as for quests: 1 is claimable and shows the button, 2 is
 				// claimed and shows the check mark.
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_skin_check",
-					b,
-					text
+					btRow,
+					strIndex
 				}), cShopTab != null && cShopTab.iItemIndex == 2, false);
 				// Only slots with a positive item index get the press and release detail handlers.
 				if (cEventItem.iItemIndex > 0)
@@ -205,83 +205,83 @@ public class CChildEventSkinUI : CChildUI
 					this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
 					{
 						"Btt_skin_element",
-						b,
-						text
+						btRow,
+						strIndex
 					}), this.m_CUI, UIButtonMessage.Trigger.OnPress);
 					this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 					{
 						"Btt_skin_element",
-						b,
-						text
+						btRow,
+						strIndex
 					}), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
 					this.m_CUI.SetUIData(this.m_CUI.SbString(new object[]
 					{
 						"Btt_skin_element",
-						b,
-						text
+						btRow,
+						strIndex
 					}), cEventItem.iItemIndex, UIButtonMessage.Trigger.OnPress);
 					this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
 					{
 						"Btt_skin_element",
-						b,
-						text
+						btRow,
+						strIndex
 					}), this.m_CUI, UIButtonMessage.Trigger.OnRelease);
 					this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 					{
 						"Btt_skin_element",
-						b,
-						text
+						btRow,
+						strIndex
 					}), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
 					this.m_CUI.SetUIData(this.m_CUI.SbString(new object[]
 					{
 						"Btt_skin_element",
-						b,
-						text
+						btRow,
+						strIndex
 					}), cEventItem.iItemIndex, UIButtonMessage.Trigger.OnRelease);
 				}
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"Btt_skin_ok",
-					b,
-					text
+					btRow,
+					strIndex
 				}), cShopTab != null && cShopTab.iItemIndex == 1, false);
 				this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[]
 				{
 					"Btt_skin_ok",
-					b,
-					text
+					btRow,
+					strIndex
 				}), this, UIButtonMessage.Trigger.OnClick);
 				this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[]
 				{
 					"Btt_skin_ok",
-					b,
-					text
+					btRow,
+					strIndex
 				}), "EH_btn_Reward", UIButtonMessage.Trigger.OnClick);
 				this.m_CUI.SetUIData(this.m_CUI.SbString(new object[]
 				{
 					"Btt_skin_ok",
-					b,
-					text
+					btRow,
+					strIndex
 				}), @event, UIButtonMessage.Trigger.OnClick);
 				this.m_CUI.SetUIData2(this.m_CUI.SbString(new object[]
 				{
 					"Btt_skin_ok",
-					b,
-					text
+					btRow,
+					strIndex
 				}), cEventItem, UIButtonMessage.Trigger.OnClick);
 				// The skin frame covers both character and skin items, and the etc frame covers
 				// etc items. The skin icon itself is drawn into the skin frame's sprite.
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_skin_element_skin",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.character || itemType == CItem.e_Type.skin, false);
 				this.m_CUI.ActiveUI(this.m_CUI.SbString(new object[]
 				{
 					"popup_skin_element_etc",
-					b,
-					text
+					btRow,
+					strIndex
 				}), itemType == CItem.e_Type.etc, false);
 				switch (itemType)
 				{
@@ -291,14 +291,14 @@ public class CChildEventSkinUI : CChildUI
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_rune",
-						b,
-						text
+						btRow,
+						strIndex
 					}), runeInfo.strIcon, null);
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_core_grade",
-						b,
-						text
+						btRow,
+						strIndex
 					}), this.m_CUI.SbString(new object[]
 					{
 						"rarity_",
@@ -307,8 +307,8 @@ public class CChildEventSkinUI : CChildUI
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
-						b,
-						text
+						btRow,
+						strIndex
 					}), cAdvanceControl.GetMasteryColor((byte)runeInfo.eGrade), false);
 					break;
 				}
@@ -318,14 +318,14 @@ public class CChildEventSkinUI : CChildUI
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_material",
-						b,
-						text
+						btRow,
+						strIndex
 					}), materialInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
-						b,
-						text
+						btRow,
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(materialInfo.btGrade), false);
 					break;
 				}
@@ -335,22 +335,22 @@ public class CChildEventSkinUI : CChildUI
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_etc",
-						b,
-						text
+						btRow,
+						strIndex
 					}), etcInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
-						b,
-						text
+						btRow,
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(etcInfo.btGrade), false);
 					// Etc, character and skin items also write their code name into the coupon
 					// label. Other types leave it unchanged.
 					this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_coupon",
-						b,
-						text
+						btRow,
+						strIndex
 					}), etcInfo.iCodeName);
 					break;
 				}
@@ -360,14 +360,14 @@ public class CChildEventSkinUI : CChildUI
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_part",
-						b,
-						text
+						btRow,
+						strIndex
 					}), partInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
-						b,
-						text
+						btRow,
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(partInfo.btGrade), false);
 					break;
 				}
@@ -377,14 +377,14 @@ public class CChildEventSkinUI : CChildUI
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_relic",
-						b,
-						text
+						btRow,
+						strIndex
 					}), relicInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
-						b,
-						text
+						btRow,
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(relicInfo.btGrade), false);
 					break;
 				}
@@ -394,20 +394,20 @@ public class CChildEventSkinUI : CChildUI
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_item_cha",
-						b,
-						text
+						btRow,
+						strIndex
 					}), itemChaInfo.strIcon, null);
 					this.m_CUI.SetColor(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_line",
-						b,
-						text
+						btRow,
+						strIndex
 					}), cAdvanceControl.GetMasteryColor(itemChaInfo.btGrade), false);
 					this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_coupon",
-						b,
-						text
+						btRow,
+						strIndex
 					}), itemChaInfo.iCodeName);
 					break;
 				}
@@ -419,14 +419,14 @@ public class CChildEventSkinUI : CChildUI
 					this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_element_skin",
-						b,
-						text
+						btRow,
+						strIndex
 					}), skinInfo.strIcon, null);
 					this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 					{
 						"popup_skin_coupon",
-						b,
-						text
+						btRow,
+						strIndex
 					}), skinInfo.iCodeName);
 					break;
 				}
@@ -434,8 +434,8 @@ public class CChildEventSkinUI : CChildUI
 				this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[]
 				{
 					"popup_skin_num",
-					b,
-					text
+					btRow,
+					strIndex
 				}), this.m_CUI.SbString(new object[]
 				{
 					"x",
@@ -471,18 +471,18 @@ public class CChildEventSkinUI : CChildUI
 		}
 		CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
 		DateTime now = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
-		List<cShopTab> list = null;
+		List<cShopTab> lstShopTab = null;
 		if (pUserInfo.pShopSaveInfo.dicShopTab.ContainsKey(cEvent.iItemIndex))
 		{
-			list = pUserInfo.pShopSaveInfo.dicShopTab[cEvent.iItemIndex];
+			lstShopTab = pUserInfo.pShopSaveInfo.dicShopTab[cEvent.iItemIndex];
 		}
 		cShopTab cShopTab = null;
 		cShopTab cShopTab2 = null;
-		if (list != null)
+		if (lstShopTab != null)
 		{
-			for (int i = 0; i < list.Count; i++)
+			for (int i = 0; i < lstShopTab.Count; i++)
 			{
-				cShopTab2 = list[i];
+				cShopTab2 = lstShopTab[i];
 				if (cShopTab2 != null)
 				{
 					if (cEventItem.iIndex == cShopTab2.btSlot)
@@ -501,10 +501,10 @@ public class CChildEventSkinUI : CChildUI
 		// returns.
 		cShopTab.iItemIndex = 2;
 		// Mail expiry defaults to 10 days. The single item index 470005 gets 180 days instead.
-		DateTime now2 = now.AddDays(10.0);
+		DateTime dtExpire = now.AddDays(10.0);
 		if (cEventItem.iItemIndex == 470005)
 		{
-			now2 = now.AddDays(180.0);
+			dtExpire = now.AddDays(180.0);
 		}
 		if (cEventItem.iItemIndex == 410001)
 		{
@@ -513,13 +513,13 @@ public class CChildEventSkinUI : CChildUI
 				// The ninth argument is derived from the record's iPrice: iPrice*10 plus the unit
 				// number. For example, iPrice 7 and 3 units give 70, 71, 72, a different value for
 				// each mail.
-				pUserInfo.SendMail(0L, string.Empty, cEventItem.iItemIndex, new BigInteger(1L), now2, 32202266, 0, true, cShopTab.iPrice * 10 + j, 5);
+				pUserInfo.SendMail(0L, string.Empty, cEventItem.iItemIndex, new BigInteger(1L), dtExpire, 32202266, 0, true, cShopTab.iPrice * 10 + j, 5);
 			}
 		}
 		else
 		{
 			// The single-mail path uses iPrice*10 with no offset.
-			pUserInfo.SendMail(0L, string.Empty, cEventItem.iItemIndex, cEventItem.iItemCount, now2, 32202266, 0, true, cShopTab.iPrice * 10, 5);
+			pUserInfo.SendMail(0L, string.Empty, cEventItem.iItemIndex, cEventItem.iItemCount, dtExpire, 32202266, 0, true, cShopTab.iPrice * 10, 5);
 		}
 		CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
 		CSystemMessageControl cSystemMessageControl = (CSystemMessageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
