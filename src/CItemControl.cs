@@ -2551,10 +2551,10 @@ public class CItemControl : CControl
                     // guild war filtering below, so entries that are then skipped have still made
                     // them.
                     int iRandIndex = pShopSaveInfo.GetRandom(iMapIndex);
-                    int result = CSingleton<CRandomTable>.Instance.GetRandomNumber(iRandIndex);
+                    int iTableValue = CSingleton<CRandomTable>.Instance.GetRandomNumber(iRandIndex);
                     // Maps the table value to 1..100 when it is non-negative. An entry drops when
                     // its percent is at least this roll.
-                    iRandom = result % 100 + 1;
+                    iRandom = iTableValue % 100 + 1;
 
                     if (m_dicDropStage[iMapIndex].lstDropItemSet[i].iDropPercent >= iRandom)
                     {
@@ -2570,11 +2570,11 @@ public class CItemControl : CControl
                     else
                     {
                         int iRandIndex = pShopSaveInfo.GetRandom(iMapIndex);
-                        int result = CSingleton<CRandomTable>.Instance.GetRandomNumber(iRandIndex);
+                        int iTableValue = CSingleton<CRandomTable>.Instance.GetRandomNumber(iRandIndex);
                         // Spreads the table value over the drop range. With min 2, max 5 and a
                         // table value of 1499: (1499 + 1) * (5 + 1 - 2) / 3000 = 2 in integer
                         // division, giving 2 + 2 = 4.
-                        iResultItemCount = ((result + 1) * ((m_dicDropStage[iMapIndex].lstDropItemSet[i].iDropMax + 1) - m_dicDropStage[iMapIndex].lstDropItemSet[i].iDropMin) / 3000) + m_dicDropStage[iMapIndex].lstDropItemSet[i].iDropMin;
+                        iResultItemCount = ((iTableValue + 1) * ((m_dicDropStage[iMapIndex].lstDropItemSet[i].iDropMax + 1) - m_dicDropStage[iMapIndex].lstDropItemSet[i].iDropMin) / 3000) + m_dicDropStage[iMapIndex].lstDropItemSet[i].iDropMin;
                         // Keeps the count at or above the minimum when the product comes out
                         // negative.
                         if (iResultItemCount < m_dicDropStage[iMapIndex].lstDropItemSet[i].iDropMin)
@@ -2965,10 +2965,10 @@ public class CItemControl : CControl
     {
         if (m_dicEtcPercentItem.ContainsKey(iType))
         {
-            int result = CSingleton<CRandomTable>.Instance.GetRandomNumber(iKey);
+            int iTableValue = CSingleton<CRandomTable>.Instance.GetRandomNumber(iKey);
             // Scales the table value by 10000 / 3000 and rounds it through CDefine.ToHalfAdjust.
             // For non-negative values, the modulo keeps the check within 0..9999.
-            int iRandom = (int)CDefine.ToHalfAdjust(result * (10000 / 3000f), 0);
+            int iRandom = (int)CDefine.ToHalfAdjust(iTableValue * (10000 / 3000f), 0);
 
             int iCheck = iRandom % 10000;
 
@@ -3470,8 +3470,8 @@ public class CItemControl : CControl
         if (pUserInfo.sHunterRank > 20 && lstShopTab != null && lstShopTab[0].iItemIndex < 1)
         {
             int iRandIndex = pShopSaveInfo.GetRandom(8);
-            int result = CSingleton<CRandomTable>.Instance.GetRandomNumber(iRandIndex);
-            int iRandom = result % 100 + 1;
+            int iTableValue = CSingleton<CRandomTable>.Instance.GetRandomNumber(iRandIndex);
+            int iRandom = iTableValue % 100 + 1;
             m_bAppearDubhe = (20 >= iRandom) ? true : false;
 
             return m_bAppearDubhe;
@@ -3504,12 +3504,12 @@ public class CItemControl : CControl
         if (pUserInfo.sHunterRank > 20 && lstShopTab != null && lstShopTab[0].iItemIndex < 1)
         {
             int iRand = pShopSaveInfo.GetRandom(8);
-            int result = CSingleton<CRandomTable>.Instance.GetRandomNumber(iRand);
+            int iTableValue = CSingleton<CRandomTable>.Instance.GetRandomNumber(iRand);
             int iMin = 30;
             int iMax = 100;
             // Spreads the table value over 30..100. For a table value of 1499, 1500 * 71 / 3000 =
             // 35 in integer division, giving 65.
-            int iOutput = ((result + 1) * ((iMax + 1) - iMin) / 3000) + iMin;
+            int iOutput = ((iTableValue + 1) * ((iMax + 1) - iMin) / 3000) + iMin;
             if (iOutput < iMin)
             {
                 iOutput = iMin;
