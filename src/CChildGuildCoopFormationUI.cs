@@ -27,14 +27,14 @@ public class CChildGuildCoopFormationUI : CChildUI
 
     private void DisplaySelectTeamFormation()
     {
-        string str = "_pvp";
+        string strIndex = "_pvp";
         for (byte i = 0; i < 5; i++)
         {
-            base.m_CUI.AddMovingUI($"team_slot{i}{str}", 0f, 0.1f, CUI.E_MOVING_UI_POSITION.E_TARGET, base.m_CUI.GetLocalPosition($"pos_{(byte) this.m_pTeamInfo.eTeamFormation}_{i + 1}{str}", false));
+            base.m_CUI.AddMovingUI($"team_slot{i}{strIndex}", 0f, 0.1f, CUI.E_MOVING_UI_POSITION.E_TARGET, base.m_CUI.GetLocalPosition($"pos_{(byte) this.m_pTeamInfo.eTeamFormation}_{i + 1}{strIndex}", false));
         }
-        base.m_CUI.ActiveUI($"formation_set_select01{str}", this.m_pTeamInfo.eTeamFormation == e_TeamFormation.basic, false);
-        base.m_CUI.ActiveUI($"formation_set_select02{str}", this.m_pTeamInfo.eTeamFormation == e_TeamFormation.battle, false);
-        base.m_CUI.ActiveUI($"formation_set_select03{str}", this.m_pTeamInfo.eTeamFormation == e_TeamFormation.defense, false);
+        base.m_CUI.ActiveUI($"formation_set_select01{strIndex}", this.m_pTeamInfo.eTeamFormation == e_TeamFormation.basic, false);
+        base.m_CUI.ActiveUI($"formation_set_select02{strIndex}", this.m_pTeamInfo.eTeamFormation == e_TeamFormation.battle, false);
+        base.m_CUI.ActiveUI($"formation_set_select03{strIndex}", this.m_pTeamInfo.eTeamFormation == e_TeamFormation.defense, false);
         this.ResetDisplay();
     }
 
@@ -50,13 +50,13 @@ public class CChildGuildCoopFormationUI : CChildUI
         // Pressing a formation selects it for the edited team as well as showing its help.
         this.m_pTeamInfo.eTeamFormation = teamFormation;
         this.DisplaySelectTeamFormation();
-        string str = "_pvp";
-        base.m_CUI.ActiveUI($"formation_help_{(byte) teamFormation}{str}", true, false);
+        string strIndex = "_pvp";
+        base.m_CUI.ActiveUI($"formation_help_{(byte) teamFormation}{strIndex}", true, false);
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
-        CSkillControl local1 = (CSkillControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SKILL_CONTROL);
-        CAdvanceControl local2 = (CAdvanceControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
-        CLanguageControl local3 = (CLanguageControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
-        float num2 = 0f;
+        CSkillControl pSkillControl = (CSkillControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SKILL_CONTROL);
+        CAdvanceControl pAdvanceControl = (CAdvanceControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
+        CLanguageControl pLangControl = (CLanguageControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
+        float fSkillPower = 0f;
         foreach (byte key in this.m_pTeamInfo.dicTeamCharacter.Keys)
         {
             CCharacter character = pUserInfo.GetCharacter(this.m_pTeamInfo.dicTeamCharacter[key].iCharacterIndex, 0);
@@ -65,52 +65,52 @@ public class CChildGuildCoopFormationUI : CChildUI
                 continue;
             }
             // A boost is found only when the team holds the character matched to the chosen
-            // formation. The first match found sets num2 and ends the scan.
+            // formation. The first match found sets fSkillPower and ends the scan.
             if ((((this.m_pTeamInfo.eTeamFormation == e_TeamFormation.basic) && (character.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.megrez)) || ((this.m_pTeamInfo.eTeamFormation == e_TeamFormation.defense) && (character.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.alcarid))) || ((this.m_pTeamInfo.eTeamFormation == e_TeamFormation.battle) && (character.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.irene)))
             {
                 // Skill power of that character's slot 0x15. It scales the formation's passive
                 // below.
-                num2 = character.GetSkillPowerAtSlot(0x15);
+                fSkillPower = character.GetSkillPowerAtSlot(0x15);
                 break;
             }
         }
         for (byte i = 0; i < 5; i++)
         {
-            cFormation formation = local2.GetFormation(teamFormation, i);
+            cFormation formation = pAdvanceControl.GetFormation(teamFormation, i);
             if (formation != null)
             {
-                float val = formation.fValue;
+                float fValue = formation.fValue;
                 // With no matched character, the help text shows only the formation's base fValue.
-                if (num2 > 0f)
+                if (fSkillPower > 0f)
                 {
-                    stSkillPassive passive = local1.GetSkillPassive(formation.iCharCoreSkillIndex);
+                    stSkillPassive passive = pSkillControl.GetSkillPassive(formation.iCharCoreSkillIndex);
                     // btCharCoreSlot picks which passive field is scaled. Any value other than 0
                     // to 2 adds nothing.
                     switch (formation.btCharCoreSlot)
                     {
                         case 0:
-                            val += passive.fBaseValue * num2;
+                            fValue += passive.fBaseValue * fSkillPower;
                             break;
 
                         case 1:
-                            val += passive.fIncreaseValue * num2;
+                            fValue += passive.fIncreaseValue * fSkillPower;
                             break;
 
                         case 2:
-                            val += passive.fIncreaseValueMastery * num2;
+                            fValue += passive.fIncreaseValueMastery * fSkillPower;
                             break;
                     }
                 }
-                string text = local3.GetText(formation.iCodeName);
+                string strHelp = pLangControl.GetText(formation.iCodeName);
                 // Rounded to two decimals before the comma is inserted, so fValue 1.2345 is shown
                 // as 1.23.
-                text = text.Replace("[value1]", base.m_CUI.InsertComma(CDefine.ToHalfAdjust((double) val, 2).ToString()));
+                strHelp = strHelp.Replace("[value1]", base.m_CUI.InsertComma(CDefine.ToHalfAdjust((double) fValue, 2).ToString()));
                 // Text from "->" onward is cut off, so only the part before the arrow is shown.
-                if (text.Contains("->"))
+                if (strHelp.Contains("->"))
                 {
-                    text = text.Substring(0, text.IndexOf("->"));
+                    strHelp = strHelp.Substring(0, strHelp.IndexOf("->"));
                 }
-                base.m_CUI.EditUILabelText($"txt_formation_help_set_{(byte) teamFormation}_{i}{str}", text);
+                base.m_CUI.EditUILabelText($"txt_formation_help_set_{(byte) teamFormation}_{i}{strIndex}", strHelp);
             }
         }
     }
@@ -122,13 +122,13 @@ public class CChildGuildCoopFormationUI : CChildUI
             return;
         }
         e_TeamFormation teamFormation = (e_TeamFormation) base.m_CUI.GetUIData(((GameObject) data).name, UIButtonMessage.Trigger.OnRelease);
-        string str = "_pvp";
-        base.m_CUI.ActiveUI($"formation_help_{(byte) teamFormation}{str}", false, false);
+        string strIndex = "_pvp";
+        base.m_CUI.ActiveUI($"formation_help_{(byte) teamFormation}{strIndex}", false, false);
     }
 
     public void EH_btn_SaveTeam(object data)
     {
-        CUserControl local1 = (CUserControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
+        CUserControl pUserControl = (CUserControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_USER_CONTROL);
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
         cTeamInfo team = pUserInfo.GetTeam(e_TeamType.guild_coop, false);
         // The edited team is written into the user's stored team before stats are reset. Nothing
@@ -137,7 +137,7 @@ public class CChildGuildCoopFormationUI : CChildUI
         pUserInfo.ResetStatsPoint(false, false, e_TeamType.guild_coop, false, false);
         CSingleton<CGlobalUI>.Instance.NGUIPopupSetEmpty(string.Empty, base.m_CUI);
         // The empty popup is closed after a random 0.1 to 0.2 s delay in ResponseSaveTeam.
-        base.StartCoroutine(this.ResponseSaveTeam(UnityEngine.Random.Range((float) 0.1f, (float) 0.2f)));
+        base.StartCoroutine(this.ResponseSaveTeam(UnityEngine.Random.Range(0.1f, 0.2f)));
     }
 
     private System.Collections.IEnumerator InitScroll(float fDelay)
@@ -223,15 +223,15 @@ public class CChildGuildCoopFormationUI : CChildUI
 
     private void LoadCharacter(string strParent, int _CharacterIndex)
     {
-        string str = "_pvp";
+        string strIndex = "_pvp";
         // If the formation popup is gone when a delayed load runs, nothing is created.
-        if (base.m_CUI.GetUI(base.m_CUI.SbString(new object[] { "demong_guild_war_formation_set(Clone)" + str })) == null)
+        if (base.m_CUI.GetUI(base.m_CUI.SbString(new object[] { "demong_guild_war_formation_set(Clone)" + strIndex })) == null)
         {
             return;
         }
-        CCharacterControl local1 = (CCharacterControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
+        CCharacterControl pCharacterControl = (CCharacterControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
         CCharacter character = CSingleton<CClient>.Instance.pUser.pUserInfo.GetCharacter(_CharacterIndex, 0);
-        stCharacterInfo characterInfo = local1.GetCharacterInfo(_CharacterIndex);
+        stCharacterInfo characterInfo = pCharacterControl.GetCharacterInfo(_CharacterIndex);
         // Assumes the user owns the character. A null character or a missing skin key would throw
         // here.
         CUnit unit = CGlobalUI.MakeUserUnit(base.m_CUI, CSingleton<CClient>.Instance.pUser, Vector3.zero, characterInfo.dicSkin[character.iSkin].strModel, characterInfo.iIndex, 110f);
@@ -251,38 +251,38 @@ public class CChildGuildCoopFormationUI : CChildUI
 
     private void Start()
     {
-        string str = "_pvp";
+        string strIndex = "_pvp";
         // Reuses an existing popup and only rebinds its child ID, so there is never a second copy.
-        if(base.m_CUI.GetUI("demong_guild_war_formation_set(Clone)" + str) == null)
+        if(base.m_CUI.GetUI("demong_guild_war_formation_set(Clone)" + strIndex) == null)
         {
             GameObject popupUI = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load($"Prefabs/demong_ui/demong_guild_war_formation_set"));
-            this.m_CUI.AddDynamicUI(popupUI.transform, "Anchor", str);
+            this.m_CUI.AddDynamicUI(popupUI.transform, "Anchor", strIndex);
             this.m_CUI.AddPopupUI(popupUI.name, global::CChildUI.EChildID.guildCoopFormation);
         }
         else
         {
-            this.m_CUI.SetPopupChildID("demong_guild_war_formation_set(Clone)" + str, global::CChildUI.EChildID.guildCoopFormation);
+            this.m_CUI.SetPopupChildID("demong_guild_war_formation_set(Clone)" + strIndex, global::CChildUI.EChildID.guildCoopFormation);
         }
 
-        base.m_CUI.EditButtonLinkScript(base.m_CUI.SbString(new object[] { "Btt_close_PvP_setting_set", str }), this.m_CUI, UIButtonMessage.Trigger.OnClick);
-        base.m_CUI.EditButtonLinkFunction(base.m_CUI.SbString(new object[] { "Btt_close_PvP_setting_set", str }), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
-        base.m_CUI.EditButtonLinkScript(base.m_CUI.SbString(new object[] { "Btt_ok", str }), this, UIButtonMessage.Trigger.OnClick);
-        base.m_CUI.EditButtonLinkFunction(base.m_CUI.SbString(new object[] { "Btt_ok", str }), "EH_btn_SaveTeam", UIButtonMessage.Trigger.OnClick);
-        base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "txt_guild_war_formation_name", str }), 32100800);
+        base.m_CUI.EditButtonLinkScript(base.m_CUI.SbString(new object[] { "Btt_close_PvP_setting_set", strIndex }), this.m_CUI, UIButtonMessage.Trigger.OnClick);
+        base.m_CUI.EditButtonLinkFunction(base.m_CUI.SbString(new object[] { "Btt_close_PvP_setting_set", strIndex }), "RemovePopupUI", UIButtonMessage.Trigger.OnClick);
+        base.m_CUI.EditButtonLinkScript(base.m_CUI.SbString(new object[] { "Btt_ok", strIndex }), this, UIButtonMessage.Trigger.OnClick);
+        base.m_CUI.EditButtonLinkFunction(base.m_CUI.SbString(new object[] { "Btt_ok", strIndex }), "EH_btn_SaveTeam", UIButtonMessage.Trigger.OnClick);
+        base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "txt_guild_war_formation_name", strIndex }), 32100800);
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
-        CItemControl local6 = (CItemControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
-        cEmblem emblem = local6.GetEmblem(pUserInfo.iEmblem);
-        base.m_CUI.EditUISprite(base.m_CUI.SbString(new object[] { "image_PvP_emblem", str }), emblem.strIcon, null);
+        CItemControl pItemControl = (CItemControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
+        cEmblem emblem = pItemControl.GetEmblem(pUserInfo.iEmblem);
+        base.m_CUI.EditUISprite(base.m_CUI.SbString(new object[] { "image_PvP_emblem", strIndex }), emblem.strIcon, null);
         // The formation enum is walked from basic up to value 3 inclusive, with one press/release
         // binding each.
         for (e_TeamFormation eTeamFormation = e_TeamFormation.basic; (int) eTeamFormation <= 3; eTeamFormation += 1)
         {
-            base.m_CUI.EditButtonLinkScript(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, str }), this, UIButtonMessage.Trigger.OnPress);
-            base.m_CUI.EditButtonLinkFunction(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, str }), "EH_btn_PressFormationInfo", UIButtonMessage.Trigger.OnPress);
-            base.m_CUI.SetUIData(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, str }), eTeamFormation, UIButtonMessage.Trigger.OnPress);
-            base.m_CUI.EditButtonLinkScript(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, str }), this, UIButtonMessage.Trigger.OnRelease);
-            base.m_CUI.EditButtonLinkFunction(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, str }), "EH_btn_ReleaseFormationInfo", UIButtonMessage.Trigger.OnRelease);
-            base.m_CUI.SetUIData(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, str }), eTeamFormation, UIButtonMessage.Trigger.OnRelease);
+            base.m_CUI.EditButtonLinkScript(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, strIndex }), this, UIButtonMessage.Trigger.OnPress);
+            base.m_CUI.EditButtonLinkFunction(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, strIndex }), "EH_btn_PressFormationInfo", UIButtonMessage.Trigger.OnPress);
+            base.m_CUI.SetUIData(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, strIndex }), eTeamFormation, UIButtonMessage.Trigger.OnPress);
+            base.m_CUI.EditButtonLinkScript(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, strIndex }), this, UIButtonMessage.Trigger.OnRelease);
+            base.m_CUI.EditButtonLinkFunction(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, strIndex }), "EH_btn_ReleaseFormationInfo", UIButtonMessage.Trigger.OnRelease);
+            base.m_CUI.SetUIData(base.m_CUI.SbString(new object[] { "formation_set", (byte) eTeamFormation, strIndex }), eTeamFormation, UIButtonMessage.Trigger.OnRelease);
         }
         cTeamInfo team = pUserInfo.GetTeam(e_TeamType.guild_coop, false);
         // Slots whose character the user no longer owns are dropped before display.
@@ -320,7 +320,7 @@ public class CChildGuildCoopFormationUI : CChildUI
 
     private void EventTouchScreen()
     {
-        bool flag = false;
+        bool bSlotTouched = false;
         byte slot = 0;
         int characterIndex = 0;
         if (CSingleton<CInput>.Instance.GetTouchClick(CInput.e_Touch.screen))
@@ -333,31 +333,31 @@ public class CChildGuildCoopFormationUI : CChildUI
                 // Tapping a slot's rotate collider removes that slot's character.
                 if (hit.transform.name.Contains("character_rotate_set0"))
                 {
-                    flag = true;
+                    bSlotTouched = true;
                     slot = 0;
                 }
                 else if (hit.transform.name.Contains("character_rotate_set1"))
                 {
-                    flag = true;
+                    bSlotTouched = true;
                     slot = 1;
                 }
                 else if (hit.transform.name.Contains("character_rotate_set2"))
                 {
-                    flag = true;
+                    bSlotTouched = true;
                     slot = 2;
                 }
                 else if (hit.transform.name.Contains("character_rotate_set3"))
                 {
-                    flag = true;
+                    bSlotTouched = true;
                     slot = 3;
                 }
                 else if (hit.transform.name.Contains("character_rotate_set4"))
                 {
-                    flag = true;
+                    bSlotTouched = true;
                     slot = 4;
                 }
             }
-            if (flag)
+            if (bSlotTouched)
             {
                 characterIndex = this.m_pTeamInfo.GetCharacterIndex(slot);
                 // An empty slot or an unloaded unit makes RemovePvpMember return early.
@@ -368,9 +368,9 @@ public class CChildGuildCoopFormationUI : CChildUI
 
     private void OnDestroy()
     {
-        CVisualManager local1 = CSingleton<CVisualManager>.Instance;
+        CVisualManager pVisualManager = CSingleton<CVisualManager>.Instance;
         // Releases the visual-use state when the screen is destroyed.
-        local1.OffSetUseVisual();
+        pVisualManager.OffSetUseVisual();
     }
 
     public static int SortByOrder(cPvpRank a, cPvpRank b) =>
@@ -391,25 +391,25 @@ public class CChildGuildCoopFormationUI : CChildUI
     private void PvpCharacterDisp()
     {
         bool flag = true;
-        string str = "_pvp";
-        if (base.m_CUI.GetUI(base.m_CUI.SbString(new object[] { "demong_guild_war_formation_set(Clone)" + str })) == null)
+        string strIndex = "_pvp";
+        if (base.m_CUI.GetUI(base.m_CUI.SbString(new object[] { "demong_guild_war_formation_set(Clone)" + strIndex })) == null)
         {
             return;
         }
-        CCharacterControl local1 = (CCharacterControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
-        CAdvanceControl local2 = (CAdvanceControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
+        CCharacterControl pCharacterControl = (CCharacterControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
+        CAdvanceControl pAdvanceControl = (CAdvanceControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
         int a = 0;
         for (byte i = 0; i < 5; i++)
         {
             // flag is always true, so this is just CheckTeamSlot(i).
-            bool flag1 = this.m_pTeamInfo.CheckTeamSlot(i) == flag;
-            base.m_CUI.ActiveUI(base.m_CUI.SbString(new object[] { "character_set", i, str }), flag1, false);
-            if (flag1)
+            bool bSlotFilled = this.m_pTeamInfo.CheckTeamSlot(i) == flag;
+            base.m_CUI.ActiveUI(base.m_CUI.SbString(new object[] { "character_set", i, strIndex }), bSlotFilled, false);
+            if (bSlotFilled)
             {
                 int characterIndex = this.m_pTeamInfo.GetCharacterIndex(i);
-                stCharacterInfo characterInfo = local1.GetCharacterInfo(characterIndex);
-                base.m_CUI.EditUISprite(base.m_CUI.SbString(new object[] { "sprite_hero_job_", i, str }), base.m_CUI.SbString(new object[] { "job_mark0", (byte) characterInfo.eTankDeal }), null);
+                stCharacterInfo characterInfo = pCharacterControl.GetCharacterInfo(characterIndex);
+                base.m_CUI.EditUISprite(base.m_CUI.SbString(new object[] { "sprite_hero_job_", i, strIndex }), base.m_CUI.SbString(new object[] { "job_mark0", (byte) characterInfo.eTankDeal }), null);
                 if (!this.m_DicUnit.ContainsKey(characterInfo.iIndex))
                 {
                     if (!this.m_bLoadCharacter)
@@ -417,11 +417,11 @@ public class CChildGuildCoopFormationUI : CChildUI
                         // On the first display, models load through a coroutine staggered by 0.15
                         // s per new unit (0, 0.15, 0.30 ...) so they do not all spawn in one
                         // frame. Later displays load at once.
-                        base.StartCoroutine(this.LoadCharacter(((float) a) * 0.15f, base.m_CUI.SbString(new object[] { "character_set", i, str }), characterInfo.iIndex));
+                        base.StartCoroutine(this.LoadCharacter(((float) a) * 0.15f, base.m_CUI.SbString(new object[] { "character_set", i, strIndex }), characterInfo.iIndex));
                     }
                     else
                     {
-                        this.LoadCharacter(base.m_CUI.SbString(new object[] { "character_set", i, str }), characterInfo.iIndex);
+                        this.LoadCharacter(base.m_CUI.SbString(new object[] { "character_set", i, strIndex }), characterInfo.iIndex);
                     }
                     // Counts only units that still need loading, so units already in m_DicUnit do
                     // not widen the stagger.
@@ -430,22 +430,22 @@ public class CChildGuildCoopFormationUI : CChildUI
                 CCharacter character = pUserInfo.GetCharacter(characterInfo.iIndex, 0);
                 if (character != null)
                 {
-                    base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "txt_character_set_star_num", i, str }), base.m_CUI.InsertComma(character.btGrade.ToString()));
-                    stSkin skinInfo = local1.GetSkinInfo(character.iCharacterIndex, character.iSkin);
-                    base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "team_cha_", i, str }), skinInfo.iNameCode);
+                    base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "txt_character_set_star_num", i, strIndex }), base.m_CUI.InsertComma(character.btGrade.ToString()));
+                    stSkin skinInfo = pCharacterControl.GetSkinInfo(character.iCharacterIndex, character.iSkin);
+                    base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "team_cha_", i, strIndex }), skinInfo.iNameCode);
                 }
                 else
                 {
-                    base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "txt_character_set_star_num", i, str }), "1");
-                    base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "team_cha_", i, str }), characterInfo.iCodeName);
+                    base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "txt_character_set_star_num", i, strIndex }), "1");
+                    base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "team_cha_", i, strIndex }), characterInfo.iCodeName);
                 }
             }
         }
         // Set only after the first pass, so only the initial set of models is staggered.
         this.m_bLoadCharacter = true;
-        base.m_CUI.EditUISprite(base.m_CUI.SbString(new object[] { "image_PvP_class", str }), pUserInfo.bNewArena ? CDefine.GetArenaRank((byte) pUserInfo.GetArenaRank()) : this.m_pTeamInfo.GetTeamGradeImage(pUserInfo), null);
-        base.m_CUI.ActiveUI(base.m_CUI.SbString(new object[] { "image_PvP_league", str }), pUserInfo.bNewArena, false);
-        base.m_CUI.EditUISprite(base.m_CUI.SbString(new object[] { "image_PvP_league", str }), pUserInfo.GetLeagueMark(), null);
+        base.m_CUI.EditUISprite(base.m_CUI.SbString(new object[] { "image_PvP_class", strIndex }), pUserInfo.bNewArena ? CDefine.GetArenaRank((byte) pUserInfo.GetArenaRank()) : this.m_pTeamInfo.GetTeamGradeImage(pUserInfo), null);
+        base.m_CUI.ActiveUI(base.m_CUI.SbString(new object[] { "image_PvP_league", strIndex }), pUserInfo.bNewArena, false);
+        base.m_CUI.EditUISprite(base.m_CUI.SbString(new object[] { "image_PvP_league", strIndex }), pUserInfo.GetLeagueMark(), null);
         cTeamInfo team = pUserInfo.GetTeam(e_TeamType.guild_coop, false);
         // Snapshot of the stored guild_coop team, taken before it is overwritten for the stat
         // recompute below.
@@ -456,15 +456,15 @@ public class CChildGuildCoopFormationUI : CChildUI
         team.Copy(this.m_pTeamInfo);
         pUserInfo.ResetStatsPoint(false, false, e_TeamType.guild_coop, false, false);
         team.Copy(this.m_pTempTeamInfo);
-        string str2 = base.m_CUI.InsertAlphabet(this.m_pTeamInfo.CalcTeamPower(pUserInfo).ToString(), 0, true);
-        base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "txt_team_power_num", str }), str2);
-        base.m_CUI.SetColor(base.m_CUI.SbString(new object[] { "txt_team_power_num", str }), local2.GetMasteryColor(str2), false);
+        string strTeamPower = base.m_CUI.InsertAlphabet(this.m_pTeamInfo.CalcTeamPower(pUserInfo).ToString(), 0, true);
+        base.m_CUI.EditUILabelText(base.m_CUI.SbString(new object[] { "txt_team_power_num", strIndex }), strTeamPower);
+        base.m_CUI.SetColor(base.m_CUI.SbString(new object[] { "txt_team_power_num", strIndex }), pAdvanceControl.GetMasteryColor(strTeamPower), false);
         // Recompute stats with no team type after the power is read, so the stat values do not
         // stay based on the edited team.
         pUserInfo.ResetStatsPoint(true, true, e_TeamType.none, false, false);
         // Save is enabled only when at least one slot is filled and the edited team differs from
         // the stored one, so an empty or unchanged team cannot be saved.
-        base.m_CUI.SetUIButtonEnabled(base.m_CUI.SbString(new object[] { "Btt_ok", str }), (this.m_pTeamInfo.CharacterCount() > 0) && !pUserInfo.GetTeam(e_TeamType.guild_coop, false).Equal(this.m_pTeamInfo), false);
+        base.m_CUI.SetUIButtonEnabled(base.m_CUI.SbString(new object[] { "Btt_ok", strIndex }), (this.m_pTeamInfo.CharacterCount() > 0) && !pUserInfo.GetTeam(e_TeamType.guild_coop, false).Equal(this.m_pTeamInfo), false);
         base.StartCoroutine(this.InitScroll(0f));
     }
 
@@ -476,10 +476,10 @@ public class CChildGuildCoopFormationUI : CChildUI
         {
             return;
         }
-        CVisualManager local1 = CSingleton<CVisualManager>.Instance;
+        CVisualManager pVisualManager = CSingleton<CVisualManager>.Instance;
         // The model is detached and its visual is marked unused, not destroyed.
         this.m_DicUnit[iCharacterIndex].pVisual.pTransform.parent = null;
-        local1.SetUseVisual(this.m_DicUnit[iCharacterIndex].pVisual.sVisualIndex, false);
+        pVisualManager.SetUseVisual(this.m_DicUnit[iCharacterIndex].pVisual.sVisualIndex, false);
         this.m_DicUnit.Remove(iCharacterIndex);
         this.m_pTeamInfo.RemoveTeamCharacter(iCharacterIndex);
         this.PvpCharacterDisp();
@@ -605,23 +605,23 @@ public class CChildGuildCoopFormationUI : CChildUI
         {
             // xBack is a per-frame delta, not an angle. Rotate adds it to the current facing, so
             // the model keeps its heading once the value decays.
-            this.m_DicUnit[this.m_pTeamInfo.GetCharacterIndex(0)].pAnimatorController.gameObject.transform.Rotate((Vector3) (Vector3.up * -this.xBack));
+            this.m_DicUnit[this.m_pTeamInfo.GetCharacterIndex(0)].pAnimatorController.gameObject.transform.Rotate((Vector3.up * -this.xBack));
         }
         if ((1 < this.m_DicUnit.Count) && (this.m_pTeamInfo.CheckTeamSlot(1) && this.m_DicUnit.ContainsKey(this.m_pTeamInfo.GetCharacterIndex(1))))
         {
-            this.m_DicUnit[this.m_pTeamInfo.GetCharacterIndex(1)].pAnimatorController.gameObject.transform.Rotate((Vector3) (Vector3.up * -this.xBack1));
+            this.m_DicUnit[this.m_pTeamInfo.GetCharacterIndex(1)].pAnimatorController.gameObject.transform.Rotate((Vector3.up * -this.xBack1));
         }
         if ((2 < this.m_DicUnit.Count) && (this.m_pTeamInfo.CheckTeamSlot(2) && this.m_DicUnit.ContainsKey(this.m_pTeamInfo.GetCharacterIndex(2))))
         {
-            this.m_DicUnit[this.m_pTeamInfo.GetCharacterIndex(2)].pAnimatorController.gameObject.transform.Rotate((Vector3) (Vector3.up * -this.xBack2));
+            this.m_DicUnit[this.m_pTeamInfo.GetCharacterIndex(2)].pAnimatorController.gameObject.transform.Rotate((Vector3.up * -this.xBack2));
         }
         if ((3 < this.m_DicUnit.Count) && (this.m_pTeamInfo.CheckTeamSlot(3) && this.m_DicUnit.ContainsKey(this.m_pTeamInfo.GetCharacterIndex(3))))
         {
-            this.m_DicUnit[this.m_pTeamInfo.GetCharacterIndex(3)].pAnimatorController.gameObject.transform.Rotate((Vector3) (Vector3.up * -this.xBack3));
+            this.m_DicUnit[this.m_pTeamInfo.GetCharacterIndex(3)].pAnimatorController.gameObject.transform.Rotate((Vector3.up * -this.xBack3));
         }
         if ((4 < this.m_DicUnit.Count) && (this.m_pTeamInfo.CheckTeamSlot(4) && this.m_DicUnit.ContainsKey(this.m_pTeamInfo.GetCharacterIndex(4))))
         {
-            this.m_DicUnit[this.m_pTeamInfo.GetCharacterIndex(4)].pAnimatorController.gameObject.transform.Rotate((Vector3) (Vector3.up * -this.xBack4));
+            this.m_DicUnit[this.m_pTeamInfo.GetCharacterIndex(4)].pAnimatorController.gameObject.transform.Rotate((Vector3.up * -this.xBack4));
         }
     }
 }
