@@ -25,18 +25,18 @@ public class CChildEventValentineUI : CChildUI
 	{
 		// Suffix that is added to every widget name on the shared event panel. It must match the
 		// suffix used in InitScroll and in the RemovePopupUI calls.
-		string text = "_total";
+		string strIndex = "_total";
 		// The panel is shared between event tabs, so an existing instance is reused and only its
 		// child ID is switched.
-		if (this.m_CUI.GetUI("popup_total_event_Panel(Clone)" + text) == null)
+		if (this.m_CUI.GetUI("popup_total_event_Panel(Clone)" + strIndex) == null)
 		{
             GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/popup_total_event_Panel"));
-			this.m_CUI.AddDynamicUI(gameObject.transform, "Anchor", text);
+			this.m_CUI.AddDynamicUI(gameObject.transform, "Anchor", strIndex);
 			this.m_CUI.AddPopupUI(gameObject.name, CChildUI.EChildID.eventValentine);
 		}
 		else
 		{
-			this.m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + text, CChildUI.EChildID.eventValentine);
+			this.m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + strIndex, CChildUI.EChildID.eventValentine);
 		}
 		// The tab is stored and the account saved before the common UI is built, because
 		// CommonEventUI and InitScroll both read eEventTab.
@@ -106,16 +106,16 @@ public class CChildEventValentineUI : CChildUI
             }
             return;
         }
-        string text = "_total";
+        string strIndex = "_total";
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
         int itemCount = pUserInfo.GetItemCount(@event.iItemIndex);
-        this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[] { "txt_event_valentine_ticket_num", text }), this.m_CUI.InsertComma(itemCount.ToString()));
+        this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[] { "txt_event_valentine_ticket_num", strIndex }), this.m_CUI.InsertComma(itemCount.ToString()));
         // lStartTime is a yyyyMMddHHmmss number. Keeping the first 8 digits and inserting dots
         // gives, for example, 20240214093000 becoming "2024.02.14".
-        string text2 = @event.lStartTime.ToString();
-        text2 = text2.Substring(0, 8);
-        text2 = text2.Insert(6, ".");
-        text2 = text2.Insert(4, ".");
+        string strStartDate = @event.lStartTime.ToString();
+        strStartDate = strStartDate.Substring(0, 8);
+        strStartDate = strStartDate.Insert(6, ".");
+        strStartDate = strStartDate.Insert(4, ".");
         // If lEndTime does not parse, server time is used as the fallback, so the label still
         // shows a date.
         DateTime t = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
@@ -129,43 +129,43 @@ public class CChildEventValentineUI : CChildUI
         // One day is subtracted before display, so an end of 20240301000000 is shown as
         // "2024.02.29".
         t = t.AddDays(-1.0);
-        long num = long.Parse(t.ToString("yyyyMMddHHmmss"));
-        string text3 = num.ToString();
-        text3 = text3.Substring(0, 8);
-        text3 = text3.Insert(6, ".");
-        text3 = text3.Insert(4, ".");
-        this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[] { "txt_popup_event_valentine_time_limit", text }), this.m_CUI.SbString(new object[]
+        long lEndDate = long.Parse(t.ToString("yyyyMMddHHmmss"));
+        string strEndDate = lEndDate.ToString();
+        strEndDate = strEndDate.Substring(0, 8);
+        strEndDate = strEndDate.Insert(6, ".");
+        strEndDate = strEndDate.Insert(4, ".");
+        this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[] { "txt_popup_event_valentine_time_limit", strIndex }), this.m_CUI.SbString(new object[]
 		{
-			text2,
+			strStartDate,
 			" ~ ",
-			text3
+			strEndDate
 		}));
 
-        this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", text }), this.m_CUI, UIButtonMessage.Trigger.OnPress);
-        this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", text }), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-        this.m_CUI.SetUIData(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", text }), @event.iItemIndex, UIButtonMessage.Trigger.OnPress);
-        this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", text }), this.m_CUI, UIButtonMessage.Trigger.OnRelease);
-        this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", text }), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
-        this.m_CUI.SetUIData(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", text }), @event.iItemIndex, UIButtonMessage.Trigger.OnRelease);
+        this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", strIndex }), this.m_CUI, UIButtonMessage.Trigger.OnPress);
+        this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", strIndex }), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
+        this.m_CUI.SetUIData(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", strIndex }), @event.iItemIndex, UIButtonMessage.Trigger.OnPress);
+        this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", strIndex }), this.m_CUI, UIButtonMessage.Trigger.OnRelease);
+        this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", strIndex }), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
+        this.m_CUI.SetUIData(this.m_CUI.SbString(new object[] { "Btt_event_valentine_ticket", strIndex }), @event.iItemIndex, UIButtonMessage.Trigger.OnRelease);
         stEtcInfo etcInfo = cItemControl.GetEtcInfo(@event.iItemIndex);
-        this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[] { "sprite_eventt_valentine_ticket", text }), etcInfo.strIcon, null);
+        this.m_CUI.EditUISprite(this.m_CUI.SbString(new object[] { "sprite_eventt_valentine_ticket", strIndex }), etcInfo.strIcon, null);
         cShopSaveInfo shopSafeInfo = pUserInfo.pShopSaveInfo;
-        int num2 = 1;
+        int iPrize = 1;
         // Prize 1 is offered until the player has an entry for it. After that, only prizes from 2
         // up are rolled.
-        cEvent.cEventItem eventItem = @event.GetEventItem(num2);
+        cEvent.cEventItem eventItem = @event.GetEventItem(iPrize);
         bool bOpen = pUserInfo.GetEntryCount(eventItem.iGroup, eventItem.iIndex) == 0 || this.HasOpenPrize(@event, pUserInfo);
         if (bOpen && pUserInfo.GetEntryCount(eventItem.iGroup, eventItem.iIndex) > 0)
         {
-            int num3 = 0;
+            int iDrawCount = 0;
             while (true)
             {
                 // Modulo Count-1 plus 2 gives a prize number from 2 to Count. For example, with
                 // Count = 5 the result is 2 to 5. This needs at least 2 prizes, and the loop is
                 // entered only when some prize 2..Count is below its cap.
-                num2 = CSingleton<CRandomTable>.Instance.GetRandomNumber(shopSafeInfo.GetRandom((int)@event.iIndex)) % (@event.lstEventItem.Count - 1) + 2;
-                num3++;
-                eventItem = @event.GetEventItem(num2);
+                iPrize = CSingleton<CRandomTable>.Instance.GetRandomNumber(shopSafeInfo.GetRandom((int)@event.iIndex)) % (@event.lstEventItem.Count - 1) + 2;
+                iDrawCount++;
+                eventItem = @event.GetEventItem(iPrize);
                 int entryCount = pUserInfo.GetEntryCount(eventItem.iGroup, eventItem.iIndex);
                 // An iMaxCount of 0 means the prize has no limit. Otherwise the prize is kept only
                 // while the entry count is below the cap.
@@ -176,16 +176,16 @@ public class CChildEventValentineUI : CChildUI
             }
             // The random counter is moved back by the number of draws made here. The preview only
             // peeks at the sequence, so EH_btn_TradeItemOK draws the same prize again.
-            shopSafeInfo.AddRandomCount((int)@event.iIndex, -num3);
+            shopSafeInfo.AddRandomCount((int)@event.iIndex, -iDrawCount);
         }
         // The trade button is enabled only when the ticket count covers the previewed prize's
         // price.
-        this.m_CUI.SetUIButtonEnabled(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", text }), bOpen && itemCount >= eventItem.iPrice, false);
-        this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", text }), this, UIButtonMessage.Trigger.OnClick);
-        this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", text }), "EH_btn_TradeItem", UIButtonMessage.Trigger.OnClick);
-        this.m_CUI.SetUIData(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", text }), eventItem, UIButtonMessage.Trigger.OnClick);
+        this.m_CUI.SetUIButtonEnabled(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", strIndex }), bOpen && itemCount >= eventItem.iPrice, false);
+        this.m_CUI.EditButtonLinkScript(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", strIndex }), this, UIButtonMessage.Trigger.OnClick);
+        this.m_CUI.EditButtonLinkFunction(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", strIndex }), "EH_btn_TradeItem", UIButtonMessage.Trigger.OnClick);
+        this.m_CUI.SetUIData(this.m_CUI.SbString(new object[] { "btt_event_valentine_go", strIndex }), eventItem, UIButtonMessage.Trigger.OnClick);
         CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
-        this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[] { "txt_event_valentine_go", text }), cLanguageControl.GetText(32101053).Replace("[value]", this.m_CUI.InsertComma(eventItem.iPrice.ToString())));
+        this.m_CUI.EditUILabelText(this.m_CUI.SbString(new object[] { "txt_event_valentine_go", strIndex }), cLanguageControl.GetText(32101053).Replace("[value]", this.m_CUI.InsertComma(eventItem.iPrice.ToString())));
     }
 
 	/// <summary>
@@ -246,16 +246,16 @@ public class CChildEventValentineUI : CChildUI
         CLanguageControl cLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
         cShopSaveInfo pShopSaveInfo = pUserInfo.pShopSaveInfo;
-        int num = 1;
+        int iPrize = 1;
         // This repeats the draw from InitScroll. It relies on the rewound random counter so that
         // the mailed prize matches the one that was previewed.
-        goldenweekItem = @event.GetEventItem(num);
+        goldenweekItem = @event.GetEventItem(iPrize);
         if (pUserInfo.GetEntryCount(goldenweekItem.iGroup, goldenweekItem.iIndex) > 0)
         {
             while (true)
             {
-                num = CSingleton<CRandomTable>.Instance.GetRandomNumber(pShopSaveInfo.GetRandom((int)@event.iIndex)) % (@event.lstEventItem.Count - 1) + 2;
-                goldenweekItem = @event.GetEventItem(num);
+                iPrize = CSingleton<CRandomTable>.Instance.GetRandomNumber(pShopSaveInfo.GetRandom((int)@event.iIndex)) % (@event.lstEventItem.Count - 1) + 2;
+                goldenweekItem = @event.GetEventItem(iPrize);
                 int entryCount = pUserInfo.GetEntryCount(goldenweekItem.iGroup, goldenweekItem.iIndex);
                 if (goldenweekItem.iMaxCount == 0 || (goldenweekItem.iMaxCount > 0 && entryCount < goldenweekItem.iMaxCount))
                 {
@@ -274,7 +274,7 @@ public class CChildEventValentineUI : CChildUI
         // sent in one mail that carries the full count.
         if (goldenweekItem.iItemIndex == 410001u)
         {
-            for (uint num3 = 0u; num3 < goldenweekItem.iItemCount; num3 += 1u)
+            for (uint i = 0u; i < goldenweekItem.iItemCount; i += 1u)
             {
                 pUserInfo.SendMail(0, string.Empty, goldenweekItem.iItemIndex, 1, now, 32101055, 0, true, 0, 0);
             }
