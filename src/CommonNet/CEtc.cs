@@ -157,8 +157,7 @@ internal class CEtc {
 			break;
 		}
 	
-		string str = now.ToString("yyMMdd");
-		return str;
+		return now.ToString("yyMMdd");
 	}
 	
 	
@@ -167,11 +166,7 @@ internal class CEtc {
 	// 현재 시간 구해오는 함수
 	public static string GetCurQeuryTime()
 	{
-		string str;
-		
-		str = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff");
-		
-		return str;
+		return DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff");
 	}
 
 
