@@ -262,20 +262,20 @@ public partial class CChildCharacterUI : CChildUI
 		this.m_CUI.EditButtonLinkFunction("Btt_Formation", "EH_btn_GoFormation", UIButtonMessage.Trigger.OnClick);
 		// The label reads as owned characters over active hunters. For example, 12 owned of 30
 		// active shows "12/30".
-		int num = 0;
+		int iActiveCount = 0;
 		for (int k = 0; k < this.m_lstCharacterInfo.Count; k++)
 		{
 			stCharacterInfo stCharacterInfo2 = this.m_lstCharacterInfo[k];
 			if (stCharacterInfo2.bActive)
 			{
-				num++;
+				iActiveCount++;
 			}
 		}
 		this.m_CUI.EditUILabelText("txt_hunters_all_num", this.m_CUI.SbString(new object[]
 		{
 			pUserInfo.lstCharacter.Count,
 			"/",
-			num
+			iActiveCount
 		}));
 		CSingleton<CGlobalUI>.Instance.AdTimeUpdate(this.m_CUI, false);
 		// Forced so the marks are drawn right away instead of waiting for the 0.1 s throttle.
@@ -446,7 +446,7 @@ public partial class CChildCharacterUI : CChildUI
 							}
 						}
 					}
-					bool flag = e_ItemPart3 != CItem.e_ItemPart.none;
+					bool bCanImprove = e_ItemPart3 != CItem.e_ItemPart.none;
 					if (this.m_CUI.GetParentActiveUI(this.m_CUI.SbString(new object[]
 					{
 						"new_mark_team_item",
@@ -457,7 +457,7 @@ public partial class CChildCharacterUI : CChildUI
 						{
 							"new_mark_team_item",
 							k
-						}), flag, false);
+						}), bCanImprove, false);
 					}
 				}
 			}
@@ -540,19 +540,19 @@ public partial class CChildCharacterUI : CChildUI
 		// only once Run is seen.
 		if (!this.m_bPetLayerUpdate)
 		{
-			bool flag = false;
+			bool bPetRun = false;
 			if (this.m_DicPet.ContainsKey(this.m_iPet))
 			{
 				if (this.m_DicPet[this.m_iPet].GetAnimState() == CAnimatorController.e_State.Run)
 				{
-					flag = true;
+					bPetRun = true;
 				}
 				else
 				{
 					this.m_DicPet[this.m_iPet].SetAnimState(CAnimatorController.e_State.AttackIdle, true);
 				}
 			}
-			if (flag)
+			if (bPetRun)
 			{
 				this.m_bPetLayerUpdate = true;
 			}
@@ -601,14 +601,14 @@ public partial class CChildCharacterUI : CChildUI
 		}
 		if (!this.m_bLayerUpdate)
 		{
-			bool flag2 = false;
+			bool bSkinSelect = false;
 			// All three lookups are checked because the selected hunter or skin may not have a
 			// model entry yet.
 			if (this.m_DicUnit.ContainsKey(this.m_iCharacter) && this.m_dicSelectSkin.ContainsKey(this.m_iCharacter) && this.m_DicUnit[this.m_iCharacter].ContainsKey(this.m_dicSelectSkin[this.m_iCharacter]))
 			{
 				if (this.m_DicUnit[this.m_iCharacter][this.m_dicSelectSkin[this.m_iCharacter]].GetAnimState() == CAnimatorController.e_State.Select)
 				{
-					flag2 = true;
+					bSkinSelect = true;
 				}
 				else
 				{
@@ -618,7 +618,7 @@ public partial class CChildCharacterUI : CChildUI
 					this.m_DicUnit[this.m_iCharacter][this.m_dicSelectSkin[this.m_iCharacter]].SetAnimSubState(0f);
 				}
 			}
-			if (flag2)
+			if (bSkinSelect)
 			{
 				this.m_bLayerUpdate = true;
 			}

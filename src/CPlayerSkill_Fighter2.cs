@@ -95,12 +95,12 @@ public class CPlayerSkill_Fighter2 : CPlayerSkill
         {
             return;
         }
-        int num = 1;
+        int iAddCount = 1;
         // Fury max jumps straight to a full stack, e.g. btMotionCount 5 adds 5 at once.
         if (this.m_bFuryMax)
         {
             this.m_bFuryMax = false;
-            num = (int)this.m_sSkillLevel.btMotionCount;
+            iAddCount = (int)this.m_sSkillLevel.btMotionCount;
         }
         // Old bonuses are removed before new ones are applied so repeated stacks never add twice.
         if (this.m_fAttackUp > 0f)
@@ -115,7 +115,7 @@ public class CPlayerSkill_Fighter2 : CPlayerSkill
         {
             this.m_pUnit.pCharacter.AddOptionStatsBySkill(CItem.e_OptionType.stateTimeReduce, -this.m_fReduceUp);
         }
-        this.m_iCount += num;
+        this.m_iCount += iAddCount;
         if (this.m_sSkillLevel.btMotionCount <= this.m_iCount)
         {
             this.m_iCount = (int)this.m_sSkillLevel.btMotionCount;
