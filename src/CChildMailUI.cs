@@ -976,10 +976,10 @@ public class CChildMailUI : CChildUI
 
             // Whenever the count was negative, one ART_400011 entry is recorded, even if no packs
             // were pending. It also sits in lstCheckImport for the duplicate checks below.
-            stGachaItem item1 = new stGachaItem();
-            item1.iItemIndex = CDefine.ART_400011_ULTRAPACK;
-            item1.iItemCount = 1;
-            lstCheckImport.Add(item1);
+            stGachaItem sUltraPackItem = new stGachaItem();
+            sUltraPackItem.iItemIndex = CDefine.ART_400011_ULTRAPACK;
+            sUltraPackItem.iItemCount = 1;
+            lstCheckImport.Add(sUltraPackItem);
         }
 
         // Each draw uses gacha level 0 and the artifact pack random stream.
