@@ -456,14 +456,14 @@ public class CEventControl : CControl
         // comment set of this kind exists at a time.
         pUI.RemoveDynamicUI(Path.GetFileName(sCommentInfo.strPrefab) + "(Clone)", true); //Comment set 프리팹이 중복생성되어 안개 물방울이 생성 안되므로 지워준후에 복제생성 하자
 
-        GameObject obj = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load(sCommentInfo.strPrefab));
-        pUI.AddDynamicUI(obj.transform, "Anchor");
+        GameObject pCommentObject = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load(sCommentInfo.strPrefab));
+        pUI.AddDynamicUI(pCommentObject.transform, "Anchor");
 
         // Stopping the coroutine first restarts the removal timer, so only the latest comment's
         // lifetime applies. The argument has the form "time~objectName", for example
         // "3.5~comment_set(Clone)".
         pUI.StopCoroutine("DeleteRemoveDynamicUIToString");
-        pUI.StartCoroutine("DeleteRemoveDynamicUIToString", sCommentInfo.fTime + "~" + obj.transform.name);
+        pUI.StartCoroutine("DeleteRemoveDynamicUIToString", sCommentInfo.fTime + "~" + pCommentObject.transform.name);
 
         CLanguageControl pLanguageControl = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
         string strConvert = pLanguageControl.GetText(sCommentInfo.iCodeComment);
@@ -479,7 +479,7 @@ public class CEventControl : CControl
         m_iLatelyComment = iIndex;
 
         m_pMessageProcessComment.SetFontInterval(sCommentInfo.fWidth, sCommentInfo.fHeight, sCommentInfo.btLine);
-        m_pMessageProcessComment.pUILabel = (UILabel)obj.GetComponentInChildren(typeof(UILabel));
+        m_pMessageProcessComment.pUILabel = (UILabel)pCommentObject.GetComponentInChildren(typeof(UILabel));
         m_pMessageProcessComment.pUILabel.text = string.Empty;
         m_pMessageProcessComment.textParent = m_pMessageProcessComment.pUILabel.transform.parent;
 
@@ -495,7 +495,7 @@ public class CEventControl : CControl
                 // centred.
                 m_pMessageProcessComment.pUILabel.text = strConvert.Substring(2, strConvert.Length - 2);
                 
-                UISprite pUISprite = (UISprite)obj.GetComponentInChildren(typeof(UISprite));
+                UISprite pUISprite = (UISprite)pCommentObject.GetComponentInChildren(typeof(UISprite));
                 float fWidth = m_pMessageProcessComment.pUILabel.width + 41;
                 pUISprite.SetDimensions((int)fWidth, 110);
 
@@ -566,21 +566,21 @@ public class CEventControl : CControl
 
         }
 
-        GameObject obj = null;
+        GameObject pCommentObject = null;
         if (false==bCreate)
         {
             pMessageProcess = new CMessageProcess();
 
             m_lstMessageProcessComment.Add(pMessageProcess);
 
-            obj = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load(sCommentInfo.strPrefab));
+            pCommentObject = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load(sCommentInfo.strPrefab));
             // The unit index is passed as a name suffix, so UI names such as "Bg_main_talk_box"
             // plus that index point to this unit's own bubble.
-            pUI.AddDynamicUI(obj.transform, "Anchor", strName.ToString());
+            pUI.AddDynamicUI(pCommentObject.transform, "Anchor", strName.ToString());
 
             pMessageProcess.pUnit = pUnit;
-            pMessageProcess.strPrefabName = obj.transform.name;
-            pMessageProcess.pUILabel = (UILabel)obj.GetComponentInChildren(typeof(UILabel));
+            pMessageProcess.strPrefabName = pCommentObject.transform.name;
+            pMessageProcess.pUILabel = (UILabel)pCommentObject.GetComponentInChildren(typeof(UILabel));
             pMessageProcess.textParent = pMessageProcess.pUILabel.transform.parent;
             // The talk box is nudged down by 3 units once, when it is created, and is not nudged
             // again when the bubble is reused.
@@ -608,7 +608,7 @@ public class CEventControl : CControl
         UISprite pUISprite = pMessageProcess.uiSprite;
 
         if (null == pUISprite)
-            pUISprite = (UISprite)obj.GetComponentInChildren(typeof(UISprite));
+            pUISprite = (UISprite)pCommentObject.GetComponentInChildren(typeof(UISprite));
 
         // 41 is added to the label width to leave padding on the bubble sprite, and the height is
         // fixed at 110 until the auto scale below changes it.
@@ -705,19 +705,19 @@ public class CEventControl : CControl
             }
         }
 
-        GameObject obj = null;
+        GameObject pCommentObject = null;
         if(false==bCreate)
         {
             pMessageProcess = new CMessageProcess();
 
             m_lstMessageProcessComment.Add(pMessageProcess);
 
-            obj = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load(sCommentInfo.strPrefab));
-            pUI.AddDynamicUI(obj.transform, "Anchor", strName.ToString());
+            pCommentObject = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load(sCommentInfo.strPrefab));
+            pUI.AddDynamicUI(pCommentObject.transform, "Anchor", strName.ToString());
 
             pMessageProcess.pUnit = pUnit;
-            pMessageProcess.strPrefabName = obj.transform.name;
-            pMessageProcess.pUILabel = (UILabel)obj.GetComponentInChildren(typeof(UILabel));
+            pMessageProcess.strPrefabName = pCommentObject.transform.name;
+            pMessageProcess.pUILabel = (UILabel)pCommentObject.GetComponentInChildren(typeof(UILabel));
             pMessageProcess.textParent = pMessageProcess.pUILabel.transform.parent;
             pUI.SetLocalPosition("Bg_main_talk_box" + strName, pUI.GetLocalPosition("Bg_main_talk_box" + strName) + new Vector3(0.0f, -3.0f, 0.0f));
         }
@@ -770,7 +770,7 @@ public class CEventControl : CControl
                 UISprite pUISprite = pMessageProcess.uiSprite;
 
                 if (null == pUISprite)
-                    pUISprite = (UISprite)obj.GetComponentInChildren(typeof(UISprite));
+                    pUISprite = (UISprite)pCommentObject.GetComponentInChildren(typeof(UISprite));
 
                 float fWidth = pMessageProcess.pUILabel.width + 41;
                 pUISprite.SetDimensions((int)fWidth, 110);
