@@ -1936,16 +1936,16 @@ public class CWebManager : MonoBehaviour
         List<cEvent> lstEvent = pItemControl.GetCurrentEvent();
         for (int i = 0; i < lstEvent.Count; ++i)
         {
-            cEvent item = lstEvent[i];
-            if (item != null)
+            cEvent pEvent = lstEvent[i];
+            if (pEvent != null)
             {
-                if(item.eType == cEvent.e_Type.week)
+                if(pEvent.eType == cEvent.e_Type.week)
                 {
                     bEventLiveRefresh = false;
                     lstTab = null;
-                    if (pShopSaveInfo.dicShopTab.ContainsKey(item.iItemIndex))
+                    if (pShopSaveInfo.dicShopTab.ContainsKey(pEvent.iItemIndex))
                     {
-                        lstTab = pShopSaveInfo.dicShopTab[item.iItemIndex];
+                        lstTab = pShopSaveInfo.dicShopTab[pEvent.iItemIndex];
                     }
                     tabSub = null;
                     if (lstTab != null)
@@ -2020,13 +2020,13 @@ public class CWebManager : MonoBehaviour
                         }
                     }
                 }
-                else if (item.eType == cEvent.e_Type.skin)
+                else if (pEvent.eType == cEvent.e_Type.skin)
                 {
                     bEventLiveRefresh = false;
                     lstTab = null;
-                    if (pShopSaveInfo.dicShopTab.ContainsKey(item.iItemIndex))
+                    if (pShopSaveInfo.dicShopTab.ContainsKey(pEvent.iItemIndex))
                     {
-                        lstTab = pShopSaveInfo.dicShopTab[item.iItemIndex];
+                        lstTab = pShopSaveInfo.dicShopTab[pEvent.iItemIndex];
                     }
                     tabSub = null;
                     if (lstTab != null)
@@ -2101,13 +2101,13 @@ public class CWebManager : MonoBehaviour
                         }
                     }
                 }
-                else if (item.eType == cEvent.e_Type.loginseven)
+                else if (pEvent.eType == cEvent.e_Type.loginseven)
                 {
                     bEventLiveRefresh = false;
                     lstTab = null;
-                    if (pShopSaveInfo.dicShopTab.ContainsKey(item.iItemIndex))
+                    if (pShopSaveInfo.dicShopTab.ContainsKey(pEvent.iItemIndex))
                     {
-                        lstTab = pShopSaveInfo.dicShopTab[item.iItemIndex];
+                        lstTab = pShopSaveInfo.dicShopTab[pEvent.iItemIndex];
                     }
                     tabSub = null;
                     if (lstTab != null)
@@ -2180,15 +2180,15 @@ public class CWebManager : MonoBehaviour
                         }
                     }
                 }
-                else if (item.eType == cEvent.e_Type.quest)
+                else if (pEvent.eType == cEvent.e_Type.quest)
                 {
                     // Quest and dice events act only on the call that performed the daily reset.
                     if(bDateChange)
                     {
                         lstTab = null;
-                        if (pShopSaveInfo.dicShopTab.ContainsKey(item.iItemIndex))
+                        if (pShopSaveInfo.dicShopTab.ContainsKey(pEvent.iItemIndex))
                         {
-                            lstTab = pShopSaveInfo.dicShopTab[item.iItemIndex];
+                            lstTab = pShopSaveInfo.dicShopTab[pEvent.iItemIndex];
                         }
 
                         tabSub = null;
@@ -2208,7 +2208,7 @@ public class CWebManager : MonoBehaviour
                                 {
                                     tabSub.iItemIndex = 2; //리셋
                                                            //보상
-                                    cEvent.cEventItem te = item.GetEventItem(tabSub.btSlot);
+                                    cEvent.cEventItem te = pEvent.GetEventItem(tabSub.btSlot);
                                     if (te == null)
                                     {
                                         continue;
@@ -2230,7 +2230,7 @@ public class CWebManager : MonoBehaviour
 
                             }
                         }
-                        pUserInfo.SetQuestEvent(item);
+                        pUserInfo.SetQuestEvent(pEvent);
 
                         {
                             CChildUI pUI = pShopControl.pUI.GetChildUI(CChildUI.EChildID.eventQuest);
@@ -2241,17 +2241,17 @@ public class CWebManager : MonoBehaviour
                         }
                     }                    
                 }
-                else if(item.eType == cEvent.e_Type.dice)
+                else if(pEvent.eType == cEvent.e_Type.dice)
                 {
                     if (bDateChange)
                     {
                         lstTab = null;
-                        if (pShopSaveInfo.dicShopTab.ContainsKey(item.iItemIndex))
+                        if (pShopSaveInfo.dicShopTab.ContainsKey(pEvent.iItemIndex))
                         {
-                            lstTab = pShopSaveInfo.dicShopTab[item.iItemIndex];
+                            lstTab = pShopSaveInfo.dicShopTab[pEvent.iItemIndex];
                         }
 
-                        pUserInfo.SetDiceEvent(item);
+                        pUserInfo.SetDiceEvent(pEvent);
 
                         {
                             CChildUI pUI = pShopControl.pUI.GetChildUI(CChildUI.EChildID.eventDice);
@@ -2262,10 +2262,10 @@ public class CWebManager : MonoBehaviour
                         }
                     }
                 }
-                else if(item.eType == cEvent.e_Type.cashdouble)
+                else if(pEvent.eType == cEvent.e_Type.cashdouble)
                 {
                     // Cash-double events are pushed on every call, not only at the daily reset.
-                    pShopControl.SetCashEvent(item.iIndex, item.lStartTime, item.lEndTime);
+                    pShopControl.SetCashEvent(pEvent.iIndex, pEvent.lStartTime, pEvent.lEndTime);
                 }
             }
         }
@@ -2409,15 +2409,15 @@ public class CWebManager : MonoBehaviour
 
                             Dictionary<int,int> dic = pItemControl.GetStageItem(ds.iIndex);
 
-                            foreach(int item in dic.Keys)
+                            foreach(int iItemIndex in dic.Keys)
                             {
-                                if(dicItem.ContainsKey(item))
+                                if(dicItem.ContainsKey(iItemIndex))
                                 {
-                                    dicItem[item] += dic[item];
+                                    dicItem[iItemIndex] += dic[iItemIndex];
                                 }
                                 else
                                 {
-                                    dicItem.Add(item, dic[item]);
+                                    dicItem.Add(iItemIndex, dic[iItemIndex]);
                                 }
                             }
                         }
@@ -2432,13 +2432,13 @@ public class CWebManager : MonoBehaviour
                 {
                     bRes = true;
                     CLanguageControl pLangControl = CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL) as CLanguageControl;
-                    foreach (int item in dicItem.Keys)
+                    foreach (int iItemIndex in dicItem.Keys)
                     {                
                         stMailInfo info2 = new stMailInfo();
                         info2.strTitle = pLangControl.pUI.SbString(dt.Month, pLangControl.GetText(20001233), " ", dt.Day, pLangControl.GetText(20001234), " - ", pLangControl.GetText(20001074 + i));
                         info2.dtEndDate = dt1.AddDays(3);
-                        info2.iItemIndex = item;
-                        info2.iItemCount = dicItem[item];
+                        info2.iItemIndex = iItemIndex;
+                        info2.iItemCount = dicItem[iItemIndex];
                         info2.bCheck = false;
                         info2.bReceive = false;
                         pUserInfo.AddMail(info2);
@@ -2575,9 +2575,9 @@ public class CWebManager : MonoBehaviour
 
         Dictionary<DateTime, bool> dicRef = new Dictionary<DateTime, bool>();
 
-        foreach (int item in dicEvent.Keys)
+        foreach (int iEventIndex in dicEvent.Keys)
         {
-            cEvent cEvent = dicEvent[item];
+            cEvent cEvent = dicEvent[iEventIndex];
             if (cEvent.eType == cEvent.e_Type.alarm)
             {
                 if(cEvent.bNeedConvertLunar && !cEvent.bConvertedLunar)
