@@ -404,14 +404,14 @@ public class CMapActWaveInvoke : CMapAction
 					}
 
 					CUnitManager pUnitManager = (CUnitManager)pGameMain.Manager( CManager.EManagerID.MI_UNIT_MANAGER );
-					float spin1 = 0.0f;
+					float fSpin = 0.0f;
 					if( info.btSpin == 1 )
 					{
 						// Spin spreads the monsters evenly in a circle, e.g. 4 monsters face 1,
 						// 91, 181 and 271 degrees.
-						spin1 = (360.0f * ( (float)i / (float)info.btMonsterCount )) + 1.0f;
+						fSpin = (360.0f * ( (float)i / (float)info.btMonsterCount )) + 1.0f;
 					}
-					pUnitManager.ReserveCreateMonster( m_iIndex, i, sCardInfo.iIndex, lstMapRegen[0].strIndex, lstMapRegen[0].v3Position, spin1, string.Empty, m_bSpawnMonster );
+					pUnitManager.ReserveCreateMonster( m_iIndex, i, sCardInfo.iIndex, lstMapRegen[0].strIndex, lstMapRegen[0].v3Position, fSpin, string.Empty, m_bSpawnMonster );
 
                     // Dubhe miniwave spawn
                     if( (pMapManager.sMapInfo.eType == stMapInfo.e_Type.day_of_week) && (sCardInfo.eGrade == stCardInfo.e_Grade.boss) ) {
@@ -419,7 +419,7 @@ public class CMapActWaveInvoke : CMapAction
                         bool bDUBHE = pItemControl.GetAppearDubhe();
 
                         if (bDUBHE) {
-                            pUnitManager.ReserveCreateMonster( 0, i, 1001101, lstMapRegen[0].strIndex, new Vector3(16f, 0f, 0f), spin1, string.Empty, m_bSpawnMonster );
+                            pUnitManager.ReserveCreateMonster( 0, i, 1001101, lstMapRegen[0].strIndex, new Vector3(16f, 0f, 0f), fSpin, string.Empty, m_bSpawnMonster );
 
                             // Destroy condition
                             CMapCondition pCondition = pMapManager.IsMapConDestroy();
