@@ -89,26 +89,26 @@ public class CChildSweepUI : CChildUI
                 {
                     System.DateTime api = CWebManager.newInstance.GetRealTime();
 
-                    System.DateTime local = api;
+                    System.DateTime dtLifeDate = api;
 
-                    // If the stored key does not parse, local stays equal to api, so ts is zero
+                    // If the stored key does not parse, dtLifeDate stays equal to api, so ts is zero
                     // and the countdown shows a full "30:00" rather than throwing.
-                    try { local = System.DateTime.ParseExact(pInfo.lLifeDateKey.ToString(), "yyyyMMddHHmmss", null); }
+                    try { dtLifeDate = System.DateTime.ParseExact(pInfo.lLifeDateKey.ToString(), "yyyyMMddHHmmss", null); }
                     catch { }
 
-                    System.TimeSpan ts = api - local;
+                    System.TimeSpan ts = api - dtLifeDate;
 
                     // The refill period is 1800 seconds. Example: 600 s after lLifeDateKey,
                     // minutes are (1800 - 600) / 60 = 20 and seconds are 1200 % 60 = 0, so the
                     // label reads "20:00".
-                    string strTime = CDefine.FloorPoint((float)((1800d - ts.TotalSeconds) / 60d), 0f).ToString();
-                    string strTime2 = CDefine.FloorPoint((float)((1800d - ts.TotalSeconds) % 60d), 0f).ToString();
+                    string strMinutes = CDefine.FloorPoint((float)((1800d - ts.TotalSeconds) / 60d), 0f).ToString();
+                    string strSeconds = CDefine.FloorPoint((float)((1800d - ts.TotalSeconds) % 60d), 0f).ToString();
 
                     // Pads single-digit seconds so 5 seconds reads "05", as in "3:05".
-                    if (strTime2.Length == 1)
-                        strTime2 = "0" + strTime2;
+                    if (strSeconds.Length == 1)
+                        strSeconds = "0" + strSeconds;
 
-                    this.m_CUI.EditUILabelText(m_CUI.SbString("ui_dungeon_point_time", strIndex), m_CUI.SbString(strTime, ":", strTime2));
+                    this.m_CUI.EditUILabelText(m_CUI.SbString("ui_dungeon_point_time", strIndex), m_CUI.SbString(strMinutes, ":", strSeconds));
                 }
                 else
                 {
