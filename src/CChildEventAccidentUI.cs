@@ -81,26 +81,26 @@ public class CChildEventAccidentUI : CChildUI
 
     void Start()
     {
-        string language = "_total";
+        string strIndex = "_total";
         // The popup prefab is created only once. Later openings reuse the existing clone and just
         // point it back to this child.
-        if (m_CUI.GetUI("popup_total_event_Panel(Clone)" + language) == null)
+        if (m_CUI.GetUI("popup_total_event_Panel(Clone)" + strIndex) == null)
         {
             GameObject ui = (GameObject)GameObject.Instantiate(ResourceSwitcher.Load("Prefabs/demong_ui/popup_total_event_Panel"));
-            m_CUI.AddDynamicUI(ui.transform, "Anchor", language);
+            m_CUI.AddDynamicUI(ui.transform, "Anchor", strIndex);
             m_CUI.AddPopupUI(ui.name, EChildID.eventAccident);
         }
         else
-            m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + language, EChildID.eventAccident);
+            m_CUI.SetPopupChildID("popup_total_event_Panel(Clone)" + strIndex, EChildID.eventAccident);
 
         // The event tab is set and the account is saved before the common UI is drawn, so the
         // drawing reads the accident tab.
         CSingleton<CGlobalUI>.Instance.eEventTab = CGlobalUI.e_EventTab.accident;
         CSingleton<CFileControl>.Instance.SaveAccount();
         CommonEventUI(CSingleton<CGlobalUI>.Instance.eEventTab);
-        CGamePlayUI ui2 = CSingletonMono<CGamePlayUI>.Instance;
-        if (ui2 != null)
-            ui2.UpdateEventItem(true);
+        CGamePlayUI pGamePlayUI = CSingletonMono<CGamePlayUI>.Instance;
+        if (pGamePlayUI != null)
+            pGamePlayUI.UpdateEventItem(true);
 
         InitScroll();
     }
@@ -132,7 +132,7 @@ public class CChildEventAccidentUI : CChildUI
 
     private void InitScroll()
     {
-        string language = "_total";
+        string strIndex = "_total";
         CDailyControl pDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
         CItemControl pItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
@@ -144,9 +144,9 @@ public class CChildEventAccidentUI : CChildUI
 
         // Only the panel whose index equals btSlot is shown, so a btSlot outside 0 to 2 leaves all
         // three hidden.
-        m_CUI.ActiveUI(m_CUI.SbString("event_accident0", language), (m_pShopTab.btSlot == 0), false);
-        m_CUI.ActiveUI(m_CUI.SbString("event_accident1", language), (m_pShopTab.btSlot == 1), false);
-        m_CUI.ActiveUI(m_CUI.SbString("event_accident2", language), (m_pShopTab.btSlot == 2), false);
+        m_CUI.ActiveUI(m_CUI.SbString("event_accident0", strIndex), (m_pShopTab.btSlot == 0), false);
+        m_CUI.ActiveUI(m_CUI.SbString("event_accident1", strIndex), (m_pShopTab.btSlot == 1), false);
+        m_CUI.ActiveUI(m_CUI.SbString("event_accident2", strIndex), (m_pShopTab.btSlot == 2), false);
 
         switch (m_pShopTab.btSlot)
         {
@@ -162,43 +162,43 @@ public class CChildEventAccidentUI : CChildUI
                     {
                         if (iCount == iIndex)
                         {
-                            m_CUI.EditUISprite(m_CUI.SbString("sprite_char_accident0", language), pCharacterControl.dicActiveCharacter[key].strIcon);
+                            m_CUI.EditUISprite(m_CUI.SbString("sprite_char_accident0", strIndex), pCharacterControl.dicActiveCharacter[key].strIcon);
                             break;
                         }
                         iCount++;
                     }
 
-                    m_CUI.ActiveUI(m_CUI.SbString("Background_my_rock_accident0", language), false, false);
-                    m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident0", language), true, false);
-                    m_CUI.ActiveUI(m_CUI.SbString("btt_set_accident0", language), false, false);
-                    m_CUI.ActiveUI(m_CUI.SbString("result_set_accident0", language), false, false);
+                    m_CUI.ActiveUI(m_CUI.SbString("Background_my_rock_accident0", strIndex), false, false);
+                    m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident0", strIndex), true, false);
+                    m_CUI.ActiveUI(m_CUI.SbString("btt_set_accident0", strIndex), false, false);
+                    m_CUI.ActiveUI(m_CUI.SbString("result_set_accident0", strIndex), false, false);
 
                     // Every round starts with the opponent showing rock, matching the initial
                     // value set in the constructor.
-                    m_CUI.EditUISprite(m_CUI.SbString("Background_enemy_rock_accident0", language), m_dicRockPaperScissors["rock"]);
+                    m_CUI.EditUISprite(m_CUI.SbString("Background_enemy_rock_accident0", strIndex), m_dicRockPaperScissors["rock"]);
 
-                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_start_accident0", language), this);
-                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_start_accident0", language), "EH_btn_start_rockpaperscissors");
+                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_start_accident0", strIndex), this);
+                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_start_accident0", strIndex), "EH_btn_start_rockpaperscissors");
 
-                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_rock_accident0", language), this);
-                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_rock_accident0", language), "EH_btn_result_rockpaperscissors");
-                    m_CUI.SetUIData(m_CUI.SbString("Btt_rock_accident0", language), "rock");
+                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_rock_accident0", strIndex), this);
+                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_rock_accident0", strIndex), "EH_btn_result_rockpaperscissors");
+                    m_CUI.SetUIData(m_CUI.SbString("Btt_rock_accident0", strIndex), "rock");
 
-                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_paper_accident0", language), this);
-                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_paper_accident0", language), "EH_btn_result_rockpaperscissors");
-                    m_CUI.SetUIData(m_CUI.SbString("Btt_paper_accident0", language), "paper");
+                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_paper_accident0", strIndex), this);
+                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_paper_accident0", strIndex), "EH_btn_result_rockpaperscissors");
+                    m_CUI.SetUIData(m_CUI.SbString("Btt_paper_accident0", strIndex), "paper");
 
-                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_scissors_accident0", language), this);
-                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_scissors_accident0", language), "EH_btn_result_rockpaperscissors");
-                    m_CUI.SetUIData(m_CUI.SbString("Btt_scissors_accident0", language), "scissors");
+                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_scissors_accident0", strIndex), this);
+                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_scissors_accident0", strIndex), "EH_btn_result_rockpaperscissors");
+                    m_CUI.SetUIData(m_CUI.SbString("Btt_scissors_accident0", strIndex), "scissors");
                 }
                 break;
             case 1:
                 {
-                    m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident1", language), true, false);
-                    m_CUI.ActiveUI(m_CUI.SbString("result_set_accident1", language), false, false);
-                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_start_accident1", language), this);
-                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_start_accident1", language), "EH_btn_start_roulette");
+                    m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident1", strIndex), true, false);
+                    m_CUI.ActiveUI(m_CUI.SbString("result_set_accident1", strIndex), false, false);
+                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_start_accident1", strIndex), this);
+                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_start_accident1", strIndex), "EH_btn_start_roulette");
 
                     m_lstRoulette.Clear();
                     m_lstRoulette.AddRange(pDailyControl.lstRoulette);
@@ -218,27 +218,27 @@ public class CChildEventAccidentUI : CChildUI
                     for (byte i = 0; i < m_lstRoulette.Count; i++)
                     {
                         stRoulette var = m_lstRoulette[i];
-                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_back_select", i, language), true, false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_lose", i, language), (var.iItemIndex == 0), false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_image", i, language), (var.iItemIndex != 0), false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_count", i, language), (var.iItemIndex != 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_back_select", i, strIndex), true, false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_lose", i, strIndex), (var.iItemIndex == 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_image", i, strIndex), (var.iItemIndex != 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_count", i, strIndex), (var.iItemIndex != 0), false);
 
                         // Losing slots get empty press and release handlers, so holding them shows
                         // no item detail.
                         if (var.iItemIndex == 0)
                         {
-                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, language), string.Empty, UIButtonMessage.Trigger.OnPress);
-                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, language), string.Empty, UIButtonMessage.Trigger.OnRelease);
+                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnPress);
+                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnRelease);
                         }
                         else
                         {
-                            m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident1_item", i, language), m_CUI, UIButtonMessage.Trigger.OnPress);
-                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, language), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident1_item", i, language), var.iItemIndex, UIButtonMessage.Trigger.OnPress);
+                            m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident1_item", i, strIndex), m_CUI, UIButtonMessage.Trigger.OnPress);
+                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, strIndex), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
+                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident1_item", i, strIndex), var.iItemIndex, UIButtonMessage.Trigger.OnPress);
 
-                            m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident1_item", i, language), m_CUI, UIButtonMessage.Trigger.OnRelease);
-                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, language), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
-                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident1_item", i, language), var.iItemIndex, UIButtonMessage.Trigger.OnRelease);
+                            m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident1_item", i, strIndex), m_CUI, UIButtonMessage.Trigger.OnRelease);
+                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, strIndex), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
+                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident1_item", i, strIndex), var.iItemIndex, UIButtonMessage.Trigger.OnRelease);
                         }
 
                         // Only etc-type items get an icon here. Other types keep whatever sprite
@@ -248,23 +248,23 @@ public class CChildEventAccidentUI : CChildUI
                             case CItem.e_Type.etc:
                                 {
                                     stEtcInfo stInfo = pItemControl.GetEtcInfo(var.iItemIndex);
-                                    m_CUI.EditUISprite(m_CUI.SbString("accident1_item_image", i, language), stInfo.strIcon);
+                                    m_CUI.EditUISprite(m_CUI.SbString("accident1_item_image", i, strIndex), stInfo.strIcon);
                                 }
                                 break;
                             default:
                                 break;
                         }
 
-                        m_CUI.EditUILabelText(m_CUI.SbString("accident1_item_count", i, language), m_CUI.SbString("x", m_CUI.InsertComma(var.iItemCount.ToString())));
+                        m_CUI.EditUILabelText(m_CUI.SbString("accident1_item_count", i, strIndex), m_CUI.SbString("x", m_CUI.InsertComma(var.iItemCount.ToString())));
                     }
                 }
                 break;
             case 2: // select box
                 {
-                    m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident2", language), true, false);
-                    m_CUI.ActiveUI(m_CUI.SbString("result_set_accident2", language), false, false);
-                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_start_accident2", language), this);
-                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_start_accident2", language), "EH_btn_start_selectbox");
+                    m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident2", strIndex), true, false);
+                    m_CUI.ActiveUI(m_CUI.SbString("result_set_accident2", strIndex), false, false);
+                    m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_start_accident2", strIndex), this);
+                    m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_start_accident2", strIndex), "EH_btn_start_selectbox");
 
                     m_lstSelectBox.Clear();
                     m_lstSelectBox.AddRange(pDailyControl.lstSelectBox);
@@ -281,26 +281,26 @@ public class CChildEventAccidentUI : CChildUI
                     for (byte i = 0; i < m_lstSelectBox.Count; i++)
                     {
                         stSelectBox var = m_lstSelectBox[i];
-                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_back_select", i, language), true, false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_box", i, language), false, false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_lose", i, language), (var.iItemIndex == 0), false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_image", i, language), (var.iItemIndex != 0), false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_count", i, language), (var.iItemIndex != 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_back_select", i, strIndex), true, false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_box", i, strIndex), false, false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_lose", i, strIndex), (var.iItemIndex == 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_image", i, strIndex), (var.iItemIndex != 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_count", i, strIndex), (var.iItemIndex != 0), false);
 
                         if (var.iItemIndex == 0)
                         {
-                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), string.Empty, UIButtonMessage.Trigger.OnPress);
-                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), string.Empty, UIButtonMessage.Trigger.OnRelease);
+                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnPress);
+                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnRelease);
                         }
                         else
                         {
-                            m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, language), m_CUI, UIButtonMessage.Trigger.OnPress);
-                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, language), var.iItemIndex, UIButtonMessage.Trigger.OnPress);
+                            m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, strIndex), m_CUI, UIButtonMessage.Trigger.OnPress);
+                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
+                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, strIndex), var.iItemIndex, UIButtonMessage.Trigger.OnPress);
 
-                            m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, language), m_CUI, UIButtonMessage.Trigger.OnRelease);
-                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
-                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, language), var.iItemIndex, UIButtonMessage.Trigger.OnRelease);
+                            m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, strIndex), m_CUI, UIButtonMessage.Trigger.OnRelease);
+                            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
+                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, strIndex), var.iItemIndex, UIButtonMessage.Trigger.OnRelease);
                         }
 
                         switch (pItemControl.GetItemType(var.iItemIndex))
@@ -308,17 +308,17 @@ public class CChildEventAccidentUI : CChildUI
                             case CItem.e_Type.etc:
                                 {
                                     stEtcInfo stInfo = pItemControl.GetEtcInfo(var.iItemIndex);
-                                    m_CUI.EditUISprite(m_CUI.SbString("accident2_item_image", i, language), stInfo.strIcon);
+                                    m_CUI.EditUISprite(m_CUI.SbString("accident2_item_image", i, strIndex), stInfo.strIcon);
                                 }
                                 break;
                             default:
                                 break;
                         }
 
-                        m_CUI.EditUILabelText(m_CUI.SbString("accident2_item_count", i, language), m_CUI.SbString("x", m_CUI.InsertComma(var.iItemCount.ToString())));
+                        m_CUI.EditUILabelText(m_CUI.SbString("accident2_item_count", i, strIndex), m_CUI.SbString("x", m_CUI.InsertComma(var.iItemCount.ToString())));
                         // Moves each box back to its layout position, undoing any earlier shuffle
                         // movement.
-                        m_CUI.SetLocalPosition(m_CUI.SbString("Btt_accident2_item", i, language), m_CUI.GetOriginalUIPosition(m_CUI.SbString("Btt_accident2_item", i, language)));
+                        m_CUI.SetLocalPosition(m_CUI.SbString("Btt_accident2_item", i, strIndex), m_CUI.GetOriginalUIPosition(m_CUI.SbString("Btt_accident2_item", i, strIndex)));
                     }
                 }
                 break;
@@ -331,11 +331,11 @@ public class CChildEventAccidentUI : CChildUI
 
     private void EH_btn_start_rockpaperscissors()
     {
-        string language = "_total";
-        m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident0", language), false, false);
-        m_CUI.ActiveUI(m_CUI.SbString("btt_set_accident0", language), true, false);
-        m_CUI.ActiveUI(m_CUI.SbString("result_set_accident0", language), false, false);
-        m_CUI.ActiveUI(m_CUI.SbString("Background_my_rock_accident0", language), false, false);
+        string strIndex = "_total";
+        m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident0", strIndex), false, false);
+        m_CUI.ActiveUI(m_CUI.SbString("btt_set_accident0", strIndex), true, false);
+        m_CUI.ActiveUI(m_CUI.SbString("result_set_accident0", strIndex), false, false);
+        m_CUI.ActiveUI(m_CUI.SbString("Background_my_rock_accident0", strIndex), false, false);
         // Setting a nonzero time starts the opponent hand cycle. It advances every 0.03 seconds
         // until a hand is picked.
         m_fTimeRockPaperScissors = Time.time + 0.03f;
@@ -351,7 +351,7 @@ public class CChildEventAccidentUI : CChildUI
         {
             m_fTimeRockPaperScissors = Time.time + 0.03f;
 
-            string language = "_total";
+            string strIndex = "_total";
             switch (m_strEnemyRockPaperScissors)
             {
                 case "rock":
@@ -364,7 +364,7 @@ public class CChildEventAccidentUI : CChildUI
                     m_strEnemyRockPaperScissors = "rock";
                     break;
             }
-            m_CUI.EditUISprite(m_CUI.SbString("Background_enemy_rock_accident0", language), m_dicRockPaperScissors[m_strEnemyRockPaperScissors]);
+            m_CUI.EditUISprite(m_CUI.SbString("Background_enemy_rock_accident0", strIndex), m_dicRockPaperScissors[m_strEnemyRockPaperScissors]);
         }
     }
 
@@ -380,12 +380,12 @@ public class CChildEventAccidentUI : CChildUI
         string type = (string)m_CUI.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnClick);
         CDailyControl pDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
 
-        string language = "_total";
+        string strIndex = "_total";
         m_fTimeRockPaperScissors = 0f;
-        m_CUI.ActiveUI(m_CUI.SbString("Background_my_rock_accident0", language), true, false);
-        m_CUI.EditUISprite(m_CUI.SbString("Background_my_rock_accident0", language), m_dicRockPaperScissors[type]);
-        m_CUI.ActiveUI(m_CUI.SbString("btt_set_accident0", language), false, false);     
-        m_CUI.ActiveUI(m_CUI.SbString("result_set_accident0", language), true, false);
+        m_CUI.ActiveUI(m_CUI.SbString("Background_my_rock_accident0", strIndex), true, false);
+        m_CUI.EditUISprite(m_CUI.SbString("Background_my_rock_accident0", strIndex), m_dicRockPaperScissors[type]);
+        m_CUI.ActiveUI(m_CUI.SbString("btt_set_accident0", strIndex), false, false);     
+        m_CUI.ActiveUI(m_CUI.SbString("result_set_accident0", strIndex), true, false);
 
         // Result codes: 0 draw, 1 win, 2 loss. The opponent's hand is set afterward to match the
         // result, not the other way round.
@@ -425,25 +425,25 @@ public class CChildEventAccidentUI : CChildUI
                     m_strEnemyRockPaperScissors = "paper";
             }
         }
-        m_CUI.EditUISprite(m_CUI.SbString("Background_enemy_rock_accident0", language), m_dicRockPaperScissors[m_strEnemyRockPaperScissors]);
+        m_CUI.EditUISprite(m_CUI.SbString("Background_enemy_rock_accident0", strIndex), m_dicRockPaperScissors[m_strEnemyRockPaperScissors]);
 
-        m_CUI.ActiveUI(m_CUI.SbString("txt_result_draw_accident0", language), (result == 0));
-        m_CUI.ActiveUI(m_CUI.SbString("txt_result_win_accident0", language), (result == 1));
-        m_CUI.ActiveUI(m_CUI.SbString("txt_result_lose_accident0", language), (result == 2));
+        m_CUI.ActiveUI(m_CUI.SbString("txt_result_draw_accident0", strIndex), (result == 0));
+        m_CUI.ActiveUI(m_CUI.SbString("txt_result_win_accident0", strIndex), (result == 1));
+        m_CUI.ActiveUI(m_CUI.SbString("txt_result_lose_accident0", strIndex), (result == 2));
 
         switch (result)
         {
             case 0:
                 {
-                    m_CUI.AddImpactUI(m_CUI.SbString("txt_result_draw_accident0", language), 0f, 0.3f, true);
+                    m_CUI.AddImpactUI(m_CUI.SbString("txt_result_draw_accident0", strIndex), 0f, 0.3f, true);
                     // After a draw, the start button comes back after 0.2 seconds, so the player
                     // can play again. A win or a loss does not bring it back.
-                    m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident0", language), true, false, 0.2f);
+                    m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident0", strIndex), true, false, 0.2f);
                 }
                 break;          
             case 1:
                 {
-                    m_CUI.AddImpactUI(m_CUI.SbString("txt_result_win_accident0", language), 0f, 0.3f, true);
+                    m_CUI.AddImpactUI(m_CUI.SbString("txt_result_win_accident0", strIndex), 0f, 0.3f, true);
                     CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
                     System.DateTime pServerTime = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
                     stRockPaperScissors pStInfo = pDailyControl.GetRockPaperScissors((byte)m_pShopTab.iItemCount);
@@ -461,7 +461,7 @@ public class CChildEventAccidentUI : CChildUI
                 break;
             case 2:
                 {
-                    m_CUI.AddImpactUI(m_CUI.SbString("txt_result_lose_accident0", language), 0f, 0.3f, true);
+                    m_CUI.AddImpactUI(m_CUI.SbString("txt_result_lose_accident0", strIndex), 0f, 0.3f, true);
                 }
                 break;
 
@@ -482,11 +482,11 @@ public class CChildEventAccidentUI : CChildUI
         // The highlight starts at slot 0 each spin.
         m_btSelectRoulette = 0;
 
-        string language = "_total";
-        m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident1", language), false, false);
+        string strIndex = "_total";
+        m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident1", strIndex), false, false);
 
         for (byte i = 0; i < m_lstRoulette.Count; i++)
-            m_CUI.ActiveUI(m_CUI.SbString("accident1_item_back_select", i, language), (m_btSelectRoulette == i), false);
+            m_CUI.ActiveUI(m_CUI.SbString("accident1_item_back_select", i, strIndex), (m_btSelectRoulette == i), false);
     }
 
     void UpdateRoulette()
@@ -510,9 +510,9 @@ public class CChildEventAccidentUI : CChildUI
             if (m_btSelectRoulette >= m_lstRoulette.Count)
                 m_btSelectRoulette = 0;
 
-            string language = "_total";
+            string strIndex = "_total";
             for (byte i = 0; i < m_lstRoulette.Count; i++)
-                m_CUI.ActiveUI(m_CUI.SbString("accident1_item_back_select", i, language), (m_btSelectRoulette == i), false);
+                m_CUI.ActiveUI(m_CUI.SbString("accident1_item_back_select", i, strIndex), (m_btSelectRoulette == i), false);
             // After the 2-second spin, the wheel stops only on a step that lands on the entry
             // chosen by iItemCount, matched by btIndex. If no shuffled entry has that btIndex, it
             // never stops.
@@ -541,7 +541,7 @@ public class CChildEventAccidentUI : CChildUI
     {
         CDailyControl pDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
         stRoulette var = pDailyControl.GetRoulette((byte)m_pShopTab.iItemCount);
-        string language = "_total";
+        string strIndex = "_total";
         if (var.iItemIndex != 0)
         {
             m_pShopTab.iItemIndex = 1;
@@ -558,8 +558,8 @@ public class CChildEventAccidentUI : CChildUI
         {
             m_pShopTab.iItemIndex = 2;
 
-            m_CUI.ActiveUI(m_CUI.SbString("result_set_accident1", language), true, false);
-            m_CUI.AddImpactUI(m_CUI.SbString("txt_result_lose_accident1", language), 0f, 0.3f, true);
+            m_CUI.ActiveUI(m_CUI.SbString("result_set_accident1", strIndex), true, false);
+            m_CUI.AddImpactUI(m_CUI.SbString("txt_result_lose_accident1", strIndex), 0f, 0.3f, true);
         }
     }
 
@@ -569,7 +569,7 @@ public class CChildEventAccidentUI : CChildUI
 
     void EH_btn_start_selectbox()
     {
-        string language = "_total";
+        string strIndex = "_total";
         // The boxes gather at box 1 over 0.5 seconds, begin returning at 1 second, and become
         // clickable at 1.2 seconds.
         m_fTimeSelectBox = Time.time + 1f;
@@ -578,25 +578,25 @@ public class CChildEventAccidentUI : CChildUI
         // back to m_lstSelectBoxPos[i].
         m_lstSelectBoxPos.Clear();
 
-        m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident2", language), false, false);
+        m_CUI.ActiveUI(m_CUI.SbString("Btt_start_accident2", strIndex), false, false);
         for (byte i = 0; i < m_lstSelectBox.Count; i++)
         {
-            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_box", i, language), true, false);
-            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_lose", i, language), false, false);
-            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_image", i, language), false, false);
-            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_count", i, language), false, false);
-            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_back_select", i, language), false, false);
+            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_box", i, strIndex), true, false);
+            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_lose", i, strIndex), false, false);
+            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_image", i, strIndex), false, false);
+            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_count", i, strIndex), false, false);
+            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_back_select", i, strIndex), false, false);
 
             // Clears the item-detail press handlers so the hidden contents cannot be checked
             // during the shuffle.
-            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), string.Empty, UIButtonMessage.Trigger.OnPress);
-            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), string.Empty, UIButtonMessage.Trigger.OnRelease);
+            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnPress);
+            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnRelease);
 
-            Vector3 pPosition = m_CUI.GetLocalPosition(m_CUI.SbString("Btt_accident2_item", i, language));
+            Vector3 pPosition = m_CUI.GetLocalPosition(m_CUI.SbString("Btt_accident2_item", i, strIndex));
             m_lstSelectBoxPos.Add(pPosition);
 
-            Vector3 pTargetPosition = m_CUI.GetLocalPosition(m_CUI.SbString("Btt_accident2_item1", language));
-            m_CUI.AddMovingUI(m_CUI.SbString("Btt_accident2_item", i, language), 0f, 0.5f, CUI.E_MOVING_UI_POSITION.E_TARGET, pTargetPosition);
+            Vector3 pTargetPosition = m_CUI.GetLocalPosition(m_CUI.SbString("Btt_accident2_item1", strIndex));
+            m_CUI.AddMovingUI(m_CUI.SbString("Btt_accident2_item", i, strIndex), 0f, 0.5f, CUI.E_MOVING_UI_POSITION.E_TARGET, pTargetPosition);
         }
     }
 
@@ -606,10 +606,10 @@ public class CChildEventAccidentUI : CChildUI
         {
             m_fTimeSelectBox = 0f;
 
-            string language = "_total";
+            string strIndex = "_total";
             for (byte i = 0; i < m_lstSelectBox.Count; i++)
             {
-                m_CUI.AddMovingUI(m_CUI.SbString("Btt_accident2_item", i, language), 0f, 0.2f, CUI.E_MOVING_UI_POSITION.E_TARGET, m_lstSelectBoxPos[i]);
+                m_CUI.AddMovingUI(m_CUI.SbString("Btt_accident2_item", i, strIndex), 0f, 0.2f, CUI.E_MOVING_UI_POSITION.E_TARGET, m_lstSelectBoxPos[i]);
             }
         }
 
@@ -617,15 +617,15 @@ public class CChildEventAccidentUI : CChildUI
         {
             m_fEndTimeSelectBox = 0f;
 
-            string language = "_total";
+            string strIndex = "_total";
             for (byte i = 0; i < m_lstSelectBox.Count; i++)
             {
-                m_CUI.ActiveUI(m_CUI.SbString("accident2_item_back_select", i, language), true, false);
-                m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, language), this);
-                m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), "EH_btn_SelectBox");
+                m_CUI.ActiveUI(m_CUI.SbString("accident2_item_back_select", i, strIndex), true, false);
+                m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, strIndex), this);
+                m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), "EH_btn_SelectBox");
                 // Stores the box's display slot as a byte. EH_btn_SelectBox casts the data back to
                 // byte, so the types must stay the same.
-                m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, language), i);
+                m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, strIndex), i);
             }
         }
     }
@@ -646,7 +646,7 @@ public class CChildEventAccidentUI : CChildUI
         // the rebuilt layout.
         byte btIndex = (byte)m_CUI.GetUIData(((GameObject)data).name, UIButtonMessage.Trigger.OnClick);
 
-        string language = "_total";
+        string strIndex = "_total";
         CDailyControl pDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
         CItemControl pItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
         stSelectBox pTo = pDailyControl.GetSelectBox((byte)m_pShopTab.iItemCount);
@@ -667,8 +667,8 @@ public class CChildEventAccidentUI : CChildUI
         else
         {
             m_pShopTab.iItemIndex = 2;
-            m_CUI.ActiveUI(m_CUI.SbString("result_set_accident2", language), true, false);
-            m_CUI.AddImpactUI(m_CUI.SbString("txt_result_lose_accident2", language), 0f, 0.3f, true);
+            m_CUI.ActiveUI(m_CUI.SbString("result_set_accident2", strIndex), true, false);
+            m_CUI.AddImpactUI(m_CUI.SbString("txt_result_lose_accident2", strIndex), 0f, 0.3f, true);
         }
 
         // Builds the revealed order: the picked slot gets pTo, and the other slots take the
@@ -701,43 +701,43 @@ public class CChildEventAccidentUI : CChildUI
         for (byte i = 0; i < lstSelectBox.Count; i++)
         {
             pTo = lstSelectBox[i];
-            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_back_select", i, language), true, false);
-            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_box", i, language), false, false);
-            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_lose", i, language), (pTo.iItemIndex == 0), false);
-            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_image", i, language), (pTo.iItemIndex != 0), false);
-            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_count", i, language), (pTo.iItemIndex != 0), false);
+            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_back_select", i, strIndex), true, false);
+            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_box", i, strIndex), false, false);
+            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_lose", i, strIndex), (pTo.iItemIndex == 0), false);
+            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_image", i, strIndex), (pTo.iItemIndex != 0), false);
+            m_CUI.ActiveUI(m_CUI.SbString("accident2_item_count", i, strIndex), (pTo.iItemIndex != 0), false);
 
             if (pTo.iItemIndex == 0)
             {
-                m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), string.Empty, UIButtonMessage.Trigger.OnPress);
-                m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), string.Empty, UIButtonMessage.Trigger.OnRelease);
+                m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnPress);
+                m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnRelease);
             }
             else
             {
-                m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, language), m_CUI, UIButtonMessage.Trigger.OnPress);
-                m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-                m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, language), pTo.iItemIndex, UIButtonMessage.Trigger.OnPress);
-                m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, language), m_CUI, UIButtonMessage.Trigger.OnRelease);
-                m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
-                m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, language), pTo.iItemIndex, UIButtonMessage.Trigger.OnRelease);
+                m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, strIndex), m_CUI, UIButtonMessage.Trigger.OnPress);
+                m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
+                m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, strIndex), pTo.iItemIndex, UIButtonMessage.Trigger.OnPress);
+                m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, strIndex), m_CUI, UIButtonMessage.Trigger.OnRelease);
+                m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
+                m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, strIndex), pTo.iItemIndex, UIButtonMessage.Trigger.OnRelease);
             }
 
             // Clears the click handler so a second box cannot be picked after the reveal.
-            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, language), string.Empty, UIButtonMessage.Trigger.OnClick);
+            m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnClick);
 
             switch (pItemControl.GetItemType(pTo.iItemIndex))
             {
                 case CItem.e_Type.etc:
                     {
                         stEtcInfo stInfo = pItemControl.GetEtcInfo(pTo.iItemIndex);
-                        m_CUI.EditUISprite(m_CUI.SbString("accident2_item_image", i, language), stInfo.strIcon);
+                        m_CUI.EditUISprite(m_CUI.SbString("accident2_item_image", i, strIndex), stInfo.strIcon);
                     }
                     break;
                 default:
                     break;
             }
 
-            m_CUI.EditUILabelText(m_CUI.SbString("accident2_item_count", i, language), m_CUI.SbString("x", m_CUI.InsertComma(pTo.iItemCount.ToString())));
+            m_CUI.EditUILabelText(m_CUI.SbString("accident2_item_count", i, strIndex), m_CUI.SbString("x", m_CUI.InsertComma(pTo.iItemCount.ToString())));
         }
     }
 
