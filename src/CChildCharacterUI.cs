@@ -222,11 +222,11 @@ public partial class CChildCharacterUI : CChildUI
 				Dictionary<int, CUnit> dictionary = new Dictionary<int, CUnit>();
 				this.m_DicUnit.Add(stCharacterInfo.iIndex, dictionary);
 				CCharacter cCharacter = null;
-				foreach (CCharacter current2 in pUserInfo.lstCharacter)
+				foreach (CCharacter cUserCharacter in pUserInfo.lstCharacter)
 				{
-					if (current2.iCharacterIndex == stCharacterInfo.iIndex)
+					if (cUserCharacter.iCharacterIndex == stCharacterInfo.iIndex)
 					{
-						cCharacter = current2;
+						cCharacter = cUserCharacter;
 						break;
 					}
 				}
@@ -265,8 +265,8 @@ public partial class CChildCharacterUI : CChildUI
 		int iActiveCount = 0;
 		for (int k = 0; k < this.m_lstCharacterInfo.Count; k++)
 		{
-			stCharacterInfo stCharacterInfo2 = this.m_lstCharacterInfo[k];
-			if (stCharacterInfo2.bActive)
+			stCharacterInfo stCharacterInfo = this.m_lstCharacterInfo[k];
+			if (stCharacterInfo.bActive)
 			{
 				iActiveCount++;
 			}
@@ -308,10 +308,10 @@ public partial class CChildCharacterUI : CChildUI
 			if (this.m_DicPet.ContainsKey(this.m_iPet) && this.m_DicPet[this.m_iPet].pVisual != null)
 			{
 				this.m_DicPet[this.m_iPet].pVisual.pGameObject.SetActive(false);
-				CLockPosition cLockPosition2 = (CLockPosition)this.m_DicPet[this.m_iPet].pVisual.pGameObject.GetComponent(typeof(CLockPosition));
-				if (cLockPosition2 != null)
+				CLockPosition cPetLockPosition = (CLockPosition)this.m_DicPet[this.m_iPet].pVisual.pGameObject.GetComponent(typeof(CLockPosition));
+				if (cPetLockPosition != null)
 				{
-					cLockPosition2.Resume();
+					cPetLockPosition.Resume();
 				}
 			}
 		}
@@ -343,10 +343,10 @@ public partial class CChildCharacterUI : CChildUI
 			if (this.m_DicPet.ContainsKey(this.m_iPet) && this.m_DicPet[this.m_iPet].pVisual != null)
 			{
 				this.m_DicPet[this.m_iPet].pVisual.pGameObject.SetActive(true);
-				CLockPosition cLockPosition2 = (CLockPosition)this.m_DicPet[this.m_iPet].pVisual.pGameObject.GetComponent(typeof(CLockPosition));
-				if (cLockPosition2 != null)
+				CLockPosition cPetLockPosition = (CLockPosition)this.m_DicPet[this.m_iPet].pVisual.pGameObject.GetComponent(typeof(CLockPosition));
+				if (cPetLockPosition != null)
 				{
-					cLockPosition2.Resume();
+					cPetLockPosition.Resume();
 				}
 			}
 		}
@@ -375,8 +375,8 @@ public partial class CChildCharacterUI : CChildUI
 			CCharacterControl cCharacterControl = (CCharacterControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
 			CItemControl cItemControl = (CItemControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ITEM_CONTROL);
 			stCharacterInfo characterInfo = cCharacterControl.GetCharacterInfo(this.m_iCharacter);
-			CItem.e_ItemPart e_ItemPart = CItem.e_ItemPart.none;
-			CItem.e_ItemPart e_ItemPart2 = CItem.e_ItemPart.none;
+			CItem.e_ItemPart eUpgradePart = CItem.e_ItemPart.none;
+			CItem.e_ItemPart eSmeltPart = CItem.e_ItemPart.none;
 			List<stEquipInfo> charEquipList = cItemControl.GetCharEquipList(characterInfo.iIndex);
 			// Each scan stops at the first qualifying part. Only whether any part qualifies
 			// matters, not which one.
@@ -385,16 +385,16 @@ public partial class CChildCharacterUI : CChildUI
 				stEquipInfo stEquipInfo = charEquipList[i];
 				if (cItemControl.PossibleUpgradeItem(characterInfo.iIndex, stEquipInfo.eItemPart))
 				{
-					e_ItemPart = stEquipInfo.eItemPart;
+					eUpgradePart = stEquipInfo.eItemPart;
 					break;
 				}
 			}
 			for (int j = 0; j < charEquipList.Count; j++)
 			{
-				stEquipInfo stEquipInfo2 = charEquipList[j];
-				if (cItemControl.PossibleSmeltItem(characterInfo.iIndex, stEquipInfo2.eItemPart))
+				stEquipInfo stEquipInfo = charEquipList[j];
+				if (cItemControl.PossibleSmeltItem(characterInfo.iIndex, stEquipInfo.eItemPart))
 				{
-					e_ItemPart2 = stEquipInfo2.eItemPart;
+					eSmeltPart = stEquipInfo.eItemPart;
 					break;
 				}
 			}
@@ -402,11 +402,11 @@ public partial class CChildCharacterUI : CChildUI
 			// a hidden menu.
 			if (this.m_CUI.GetParentActiveUI("new_mark_equip_menu_upgrade"))
 			{
-				this.m_CUI.ActiveUI("new_mark_equip_menu_upgrade", e_ItemPart != CItem.e_ItemPart.none, false);
+				this.m_CUI.ActiveUI("new_mark_equip_menu_upgrade", eUpgradePart != CItem.e_ItemPart.none, false);
 			}
 			if (this.m_CUI.GetParentActiveUI("new_mark_equip_menu_smelt"))
 			{
-				this.m_CUI.ActiveUI("new_mark_equip_menu_smelt", e_ItemPart2 != CItem.e_ItemPart.none, false);
+				this.m_CUI.ActiveUI("new_mark_equip_menu_smelt", eSmeltPart != CItem.e_ItemPart.none, false);
 			}
 			// Re-sorted every refresh because sort keys can change while the screen is open. Slot
 			// k must show the hunter at list index k.
@@ -419,34 +419,34 @@ public partial class CChildCharacterUI : CChildUI
 				for (int k = 0; k < this.m_lstCharacterInfo.Count; k++)
 				{
 					stCharacterInfo stCharacterInfo = this.m_lstCharacterInfo[k];
-					CItem.e_ItemPart e_ItemPart3 = CItem.e_ItemPart.none;
-					if (e_ItemPart3 == CItem.e_ItemPart.none)
+					CItem.e_ItemPart eMarkPart = CItem.e_ItemPart.none;
+					if (eMarkPart == CItem.e_ItemPart.none)
 					{
 						charEquipList = cItemControl.GetCharEquipList(stCharacterInfo.iIndex);
 						for (int l = 0; l < charEquipList.Count; l++)
 						{
-							stEquipInfo stEquipInfo3 = charEquipList[l];
-							if (cItemControl.PossibleUpgradeItem(stCharacterInfo.iIndex, stEquipInfo3.eItemPart))
+							stEquipInfo stEquipInfo = charEquipList[l];
+							if (cItemControl.PossibleUpgradeItem(stCharacterInfo.iIndex, stEquipInfo.eItemPart))
 							{
-								e_ItemPart3 = stEquipInfo3.eItemPart;
+								eMarkPart = stEquipInfo.eItemPart;
 								break;
 							}
 						}
 					}
-					if (e_ItemPart3 == CItem.e_ItemPart.none)
+					if (eMarkPart == CItem.e_ItemPart.none)
 					{
 						charEquipList = cItemControl.GetCharEquipList(stCharacterInfo.iIndex);
 						for (int m = 0; m < charEquipList.Count; m++)
 						{
-							stEquipInfo stEquipInfo4 = charEquipList[m];
-							if (cItemControl.PossibleSmeltItem(stCharacterInfo.iIndex, stEquipInfo4.eItemPart))
+							stEquipInfo stEquipInfo = charEquipList[m];
+							if (cItemControl.PossibleSmeltItem(stCharacterInfo.iIndex, stEquipInfo.eItemPart))
 							{
-								e_ItemPart3 = stEquipInfo4.eItemPart;
+								eMarkPart = stEquipInfo.eItemPart;
 								break;
 							}
 						}
 					}
-					bool bCanImprove = e_ItemPart3 != CItem.e_ItemPart.none;
+					bool bCanImprove = eMarkPart != CItem.e_ItemPart.none;
 					if (this.m_CUI.GetParentActiveUI(this.m_CUI.SbString(new object[]
 					{
 						"new_mark_team_item",
@@ -562,18 +562,18 @@ public partial class CChildCharacterUI : CChildUI
 		{
 			if (CSingleton<CInput>.Instance.IsCanScreen())
 			{
-				Vector2 startPosition2 = CSingleton<CInput>.Instance.GetStartPosition();
-				if (this.m_v2DragCharacter != startPosition2)
+				Vector2 startPosition = CSingleton<CInput>.Instance.GetStartPosition();
+				if (this.m_v2DragCharacter != startPosition)
 				{
-					RaycastHit raycastHit2;
-					Physics.Raycast(UICamera.currentCamera.ScreenPointToRay(new Vector3(startPosition2.x, startPosition2.y)), out raycastHit2);
-					this.m_bDragCharacter = (raycastHit2.transform != null && raycastHit2.transform.name.Contains("Btt_comment"));
+					RaycastHit raycastHit;
+					Physics.Raycast(UICamera.currentCamera.ScreenPointToRay(new Vector3(startPosition.x, startPosition.y)), out raycastHit);
+					this.m_bDragCharacter = (raycastHit.transform != null && raycastHit.transform.name.Contains("Btt_comment"));
 				}
 				if (this.m_bDragCharacter)
 				{
 					this.x += Input.GetAxis("Mouse X") * this.speed.x;
 				}
-				this.m_v2DragCharacter = startPosition2;
+				this.m_v2DragCharacter = startPosition;
 			}
 			this.x += Input.GetAxis("3rd axis") * this.speed.x;
 			if (Input.GetKey(KeyCode.RightArrow))
