@@ -399,7 +399,7 @@ public class CChildGuildCoopFormationUI : CChildUI
         CCharacterControl pCharacterControl = (CCharacterControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_CHARACTER_CONTROL);
         CAdvanceControl pAdvanceControl = (CAdvanceControl) CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_ADVANCE_CONTROL);
         CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
-        int a = 0;
+        int iLoadCount = 0;
         for (byte i = 0; i < 5; i++)
         {
             // flag is always true, so this is just CheckTeamSlot(i).
@@ -417,7 +417,7 @@ public class CChildGuildCoopFormationUI : CChildUI
                         // On the first display, models load through a coroutine staggered by 0.15
                         // s per new unit (0, 0.15, 0.30 ...) so they do not all spawn in one
                         // frame. Later displays load at once.
-                        base.StartCoroutine(this.LoadCharacter(((float) a) * 0.15f, base.m_CUI.SbString(new object[] { "character_set", i, strIndex }), characterInfo.iIndex));
+                        base.StartCoroutine(this.LoadCharacter(((float) iLoadCount) * 0.15f, base.m_CUI.SbString(new object[] { "character_set", i, strIndex }), characterInfo.iIndex));
                     }
                     else
                     {
@@ -425,7 +425,7 @@ public class CChildGuildCoopFormationUI : CChildUI
                     }
                     // Counts only units that still need loading, so units already in m_DicUnit do
                     // not widen the stagger.
-                    a++;
+                    iLoadCount++;
                 }
                 CCharacter character = pUserInfo.GetCharacter(characterInfo.iIndex, 0);
                 if (character != null)
