@@ -217,15 +217,15 @@ public class CChildEventAccidentUI : CChildUI
                     // widget names are numbered by list position.
                     for (byte i = 0; i < m_lstRoulette.Count; i++)
                     {
-                        stRoulette var = m_lstRoulette[i];
+                        stRoulette sRoulette = m_lstRoulette[i];
                         m_CUI.ActiveUI(m_CUI.SbString("accident1_item_back_select", i, strIndex), true, false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_lose", i, strIndex), (var.iItemIndex == 0), false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_image", i, strIndex), (var.iItemIndex != 0), false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_count", i, strIndex), (var.iItemIndex != 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_lose", i, strIndex), (sRoulette.iItemIndex == 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_image", i, strIndex), (sRoulette.iItemIndex != 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident1_item_count", i, strIndex), (sRoulette.iItemIndex != 0), false);
 
                         // Losing slots get empty press and release handlers, so holding them shows
                         // no item detail.
-                        if (var.iItemIndex == 0)
+                        if (sRoulette.iItemIndex == 0)
                         {
                             m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnPress);
                             m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnRelease);
@@ -234,20 +234,20 @@ public class CChildEventAccidentUI : CChildUI
                         {
                             m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident1_item", i, strIndex), m_CUI, UIButtonMessage.Trigger.OnPress);
                             m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, strIndex), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident1_item", i, strIndex), var.iItemIndex, UIButtonMessage.Trigger.OnPress);
+                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident1_item", i, strIndex), sRoulette.iItemIndex, UIButtonMessage.Trigger.OnPress);
 
                             m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident1_item", i, strIndex), m_CUI, UIButtonMessage.Trigger.OnRelease);
                             m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident1_item", i, strIndex), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
-                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident1_item", i, strIndex), var.iItemIndex, UIButtonMessage.Trigger.OnRelease);
+                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident1_item", i, strIndex), sRoulette.iItemIndex, UIButtonMessage.Trigger.OnRelease);
                         }
 
                         // Only etc-type items get an icon here. Other types keep whatever sprite
                         // the widget already has.
-                        switch (pItemControl.GetItemType(var.iItemIndex))
+                        switch (pItemControl.GetItemType(sRoulette.iItemIndex))
                         {
                             case CItem.e_Type.etc:
                                 {
-                                    stEtcInfo stInfo = pItemControl.GetEtcInfo(var.iItemIndex);
+                                    stEtcInfo stInfo = pItemControl.GetEtcInfo(sRoulette.iItemIndex);
                                     m_CUI.EditUISprite(m_CUI.SbString("accident1_item_image", i, strIndex), stInfo.strIcon);
                                 }
                                 break;
@@ -255,7 +255,7 @@ public class CChildEventAccidentUI : CChildUI
                                 break;
                         }
 
-                        m_CUI.EditUILabelText(m_CUI.SbString("accident1_item_count", i, strIndex), m_CUI.SbString("x", m_CUI.InsertComma(var.iItemCount.ToString())));
+                        m_CUI.EditUILabelText(m_CUI.SbString("accident1_item_count", i, strIndex), m_CUI.SbString("x", m_CUI.InsertComma(sRoulette.iItemCount.ToString())));
                     }
                 }
                 break;
@@ -280,14 +280,14 @@ public class CChildEventAccidentUI : CChildUI
 
                     for (byte i = 0; i < m_lstSelectBox.Count; i++)
                     {
-                        stSelectBox var = m_lstSelectBox[i];
+                        stSelectBox sSelectBox = m_lstSelectBox[i];
                         m_CUI.ActiveUI(m_CUI.SbString("accident2_item_back_select", i, strIndex), true, false);
                         m_CUI.ActiveUI(m_CUI.SbString("accident2_item_box", i, strIndex), false, false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_lose", i, strIndex), (var.iItemIndex == 0), false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_image", i, strIndex), (var.iItemIndex != 0), false);
-                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_count", i, strIndex), (var.iItemIndex != 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_lose", i, strIndex), (sSelectBox.iItemIndex == 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_image", i, strIndex), (sSelectBox.iItemIndex != 0), false);
+                        m_CUI.ActiveUI(m_CUI.SbString("accident2_item_count", i, strIndex), (sSelectBox.iItemIndex != 0), false);
 
-                        if (var.iItemIndex == 0)
+                        if (sSelectBox.iItemIndex == 0)
                         {
                             m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnPress);
                             m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), string.Empty, UIButtonMessage.Trigger.OnRelease);
@@ -296,18 +296,18 @@ public class CChildEventAccidentUI : CChildUI
                         {
                             m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, strIndex), m_CUI, UIButtonMessage.Trigger.OnPress);
                             m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), "EH_btn_PressItemDetail", UIButtonMessage.Trigger.OnPress);
-                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, strIndex), var.iItemIndex, UIButtonMessage.Trigger.OnPress);
+                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, strIndex), sSelectBox.iItemIndex, UIButtonMessage.Trigger.OnPress);
 
                             m_CUI.EditButtonLinkScript(m_CUI.SbString("Btt_accident2_item", i, strIndex), m_CUI, UIButtonMessage.Trigger.OnRelease);
                             m_CUI.EditButtonLinkFunction(m_CUI.SbString("Btt_accident2_item", i, strIndex), "EH_btn_ReleaseItemDetail", UIButtonMessage.Trigger.OnRelease);
-                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, strIndex), var.iItemIndex, UIButtonMessage.Trigger.OnRelease);
+                            m_CUI.SetUIData(m_CUI.SbString("Btt_accident2_item", i, strIndex), sSelectBox.iItemIndex, UIButtonMessage.Trigger.OnRelease);
                         }
 
-                        switch (pItemControl.GetItemType(var.iItemIndex))
+                        switch (pItemControl.GetItemType(sSelectBox.iItemIndex))
                         {
                             case CItem.e_Type.etc:
                                 {
-                                    stEtcInfo stInfo = pItemControl.GetEtcInfo(var.iItemIndex);
+                                    stEtcInfo stInfo = pItemControl.GetEtcInfo(sSelectBox.iItemIndex);
                                     m_CUI.EditUISprite(m_CUI.SbString("accident2_item_image", i, strIndex), stInfo.strIcon);
                                 }
                                 break;
@@ -315,7 +315,7 @@ public class CChildEventAccidentUI : CChildUI
                                 break;
                         }
 
-                        m_CUI.EditUILabelText(m_CUI.SbString("accident2_item_count", i, strIndex), m_CUI.SbString("x", m_CUI.InsertComma(var.iItemCount.ToString())));
+                        m_CUI.EditUILabelText(m_CUI.SbString("accident2_item_count", i, strIndex), m_CUI.SbString("x", m_CUI.InsertComma(sSelectBox.iItemCount.ToString())));
                         // Moves each box back to its layout position, undoing any earlier shuffle
                         // movement.
                         m_CUI.SetLocalPosition(m_CUI.SbString("Btt_accident2_item", i, strIndex), m_CUI.GetOriginalUIPosition(m_CUI.SbString("Btt_accident2_item", i, strIndex)));
@@ -540,19 +540,19 @@ public class CChildEventAccidentUI : CChildUI
     void ResultRoultte()
     {
         CDailyControl pDailyControl = (CDailyControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_DAILY_CONTROL);
-        stRoulette var = pDailyControl.GetRoulette((byte)m_pShopTab.iItemCount);
+        stRoulette sRoulette = pDailyControl.GetRoulette((byte)m_pShopTab.iItemCount);
         string strIndex = "_total";
-        if (var.iItemIndex != 0)
+        if (sRoulette.iItemIndex != 0)
         {
             m_pShopTab.iItemIndex = 1;
             CUserInfo pUserInfo = CSingleton<CClient>.Instance.pUser.pUserInfo;
             System.DateTime pServerTime = CSingletonMono<CWebManager>.newInstance.GetServerTime2();
-            pUserInfo.SendMail(0, string.Empty, var.iItemIndex, var.iItemCount, pServerTime.AddDays(10), 32100201, 0, true, m_pShopTab.iPrice);
+            pUserInfo.SendMail(0, string.Empty, sRoulette.iItemIndex, sRoulette.iItemCount, pServerTime.AddDays(10), 32100201, 0, true, m_pShopTab.iPrice);
             CLanguageControl pLang = (CLanguageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_LANG_CONTROL);
             CSystemMessageControl pMessage = (CSystemMessageControl)CSingleton<CClient>.Instance.Control(CControl.EControlID.CI_SYSTEM_MESSAGE_CONTROL);
             pMessage.Add(E_SYS_MESSAGE.centerItem, 2f, m_CUI.SbString(pLang.GetText(32100201), "\n", pLang.GetText(20001628), "\n", pLang.GetText(20001629)));
             CSingleton<CFileControl>.Instance.SaveFile();
-            m_CUI.StartCoroutine(m_CUI.DailyGachaInvoke(1f, var.iItemIndex, var.iItemCount, 1));
+            m_CUI.StartCoroutine(m_CUI.DailyGachaInvoke(1f, sRoulette.iItemIndex, sRoulette.iItemCount, 1));
         }
         else
         {
