@@ -432,6 +432,9 @@ public class NetworkTests : IDisposable
 		Assert.True(Until(() => User.GetBoostLiveItem(stLiveItem.e_LiveType.guild_skill_normal, false) != null), GameHost.Screen());
 		Click("Btt_guild_skill_reserve_skill");
 		Click("btt_guild_skill_reserve_add_reserve");
+		Click("btt_guild_skill_type_1_setting");	// the type buttons pick the buff
+		Assert.True(Shows("background_guild_skill_type_select_1_setting"));
+		Click("btt_guild_skill_type_0_setting");
 		Click("btt_guild_skill_reserve_ok_setting");
 		Assert.True(Until(() => Server.GetGuild(pGuild.lGuildSeq).lstReserve.Count == 1), GameHost.Screen());
 		Assert.Equal("1", Server.GetGuild(pGuild.lGuildSeq).lstReserve[0].values[0]);
