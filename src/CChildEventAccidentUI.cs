@@ -405,11 +405,11 @@ public class CChildEventAccidentUI : CChildUI
 
                 // The opponent is given the hand that the player's choice beats.
                 if (type == "rock")
-                    m_strEnemyRockPaperScissors = "paper";
-                else if (type == "paper")
                     m_strEnemyRockPaperScissors = "scissors";
-                else if (type == "scissors")
+                else if (type == "paper")
                     m_strEnemyRockPaperScissors = "rock";
+                else if (type == "scissors")
+                    m_strEnemyRockPaperScissors = "paper";
             }
             else
             {
@@ -418,11 +418,11 @@ public class CChildEventAccidentUI : CChildUI
 
                 // The opponent is given the hand that beats the player's choice.
                 if (type == "rock")
-                    m_strEnemyRockPaperScissors = "scissors";
-                else if (type == "paper")
-                    m_strEnemyRockPaperScissors = "rock";
-                else if (type == "scissors")
                     m_strEnemyRockPaperScissors = "paper";
+                else if (type == "paper")
+                    m_strEnemyRockPaperScissors = "scissors";
+                else if (type == "scissors")
+                    m_strEnemyRockPaperScissors = "rock";
             }
         }
         m_CUI.EditUISprite(m_CUI.SbString("Background_enemy_rock_accident0", strIndex), m_dicRockPaperScissors[m_strEnemyRockPaperScissors]);

@@ -270,6 +270,7 @@ public class EconomyTests : IDisposable
 			Until(() => tab.iItemIndex != 0 || GameHost.FindActive("Btt_start_accident0_total") != null, 30);   // a draw: the start button is back after 0.2 s
 		}
 		Assert.Equal((1, 1), (tab.iItemIndex, Mails(899999, "30")));
+		Assert.Equal("RockPaperScissors02", GameHost.FindActive("Background_enemy_rock_accident0_total")?.GetComponent<UISprite>().spriteName);   // rock won: the opponent shows scissors
 		Assert.False(daily.GetTotalEventList().ContainsKey(CGlobalUI.e_EventTab.accident));   // its tab leaves the lobby
 		Accident(2, 1);   // even re-armed the same day, a second prize is not mailed (the mail's day key)
 		Click("Btt_start_accident2_total");
