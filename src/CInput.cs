@@ -216,14 +216,14 @@ public class CInput
 						}
 						SetTouchMovingStart(pTouch.fingerId, false);
 						SetTouchMoving(pTouch.fingerId, false);
-						// Freeing the finger ID must come after every other write for this finger,
-						// because those writes look the slot up by the same ID.
-						SetTouchFingerID(pTouch.fingerId, -1);
 						SetTouchStartTime(pTouch.fingerId, 0);
 						// The end time survives the release, so GetLastTouchTime still reports the
 						// last screen release after the slot is freed.
 						SetTouchEndTime(pTouch.fingerId, Time.time);
 						SetTouchDeltaPosition(pTouch.fingerId, Vector2.zero);
+						// Freeing the finger ID must come after every other write for this finger,
+						// because those writes look the slot up by the same ID.
+						SetTouchFingerID(pTouch.fingerId, -1);
 					}
 					break;
 				case TouchPhase.Stationary:
