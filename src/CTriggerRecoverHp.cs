@@ -60,7 +60,7 @@ public class CTriggerRecoverHp : CTrigger
         //잔여 hp저장
         if (m_biRecoveryHP > m_biTempHP)
         {
-            if(CUnit.e_UnitType.user == m_eUnitType)
+            if(CUnit.e_UnitType.user == m_eUnitType || CUnit.e_UnitType.Pet == m_eUnitType)
             {
                 UpdateUserHp(m_biRecoveryHP - m_biTempHP);
             }
@@ -85,7 +85,7 @@ public class CTriggerRecoverHp : CTrigger
         }
         m_fWaitTime = 0f;
 
-        if (CUnit.e_UnitType.user == m_eUnitType)
+        if (CUnit.e_UnitType.user == m_eUnitType || CUnit.e_UnitType.Pet == m_eUnitType)
         {
             UpdateUserHp(m_biTimeHP);
         }
@@ -121,8 +121,7 @@ public class CTriggerRecoverHp : CTrigger
         }
         BigInteger biOrgHP = Unit.pUnitInfo.biHP;
         bool bReductionHP = true;
-        // A fighter who has the fighter6 skill gets no heal from this path at all, because the add
-        // is inside the bReductionHP block.
+        // A fighter who has the fighter6 skill is healed in full: buff 107 takes no share.
         if (Unit.sCharacterInfo.eCharacter == stCharacterInfo.e_Character.fighter && null != Unit.pPlayerInfo.GetHavePlayerSkill(stSkillInfo.e_Type.fighter6))
         {
             bReductionHP = false;
@@ -133,8 +132,8 @@ public class CTriggerRecoverHp : CTrigger
             // Removes a share set by buff 107. Its value times 100 is rounded, then divided by
             // 10000. For example, a buff value of 25 gives 2500, so 25% of the heal is removed.
             biHP -= (biHP * ((int)(CDefine.ToHalfAdjust(UIMgr.HaveBuffUnit(Unit, 107) * 100f))) / 10000);
-            Unit.pPlayerInfo.biHP += biHP;
         }
+        Unit.pPlayerInfo.biHP += biHP;
 
         // Clamps the result to max HP.
         if (Unit.pPlayerInfo.biMaxHP < Unit.pPlayerInfo.biHP)
