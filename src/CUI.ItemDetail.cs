@@ -115,9 +115,8 @@ public partial class CUI : MonoBehaviour
         // These three are reset before the switch because the popup can be reused from an earlier
         // press; only the branches that need them turn them back on.
         ActiveUI("Inven_item_info_upgrade" + strGroupName, false);
-        // This compares against ETC, which is a different member from the etc used elsewhere in
-        // the method.
-        ActiveUI("txt_Inven_item_stat" + strGroupName, (eType == CItem.e_Type.etc) || (eType == CItem.e_Type.relic));
+        // Only the rune and relic branches fill the stat label.
+        ActiveUI("txt_Inven_item_stat" + strGroupName, (eType == CItem.e_Type.rune) || (eType == CItem.e_Type.relic));
         ActiveUI("smelt_image_set" + strGroupName, false);
 
         switch (eType)
