@@ -264,7 +264,7 @@ public class IgaworksManager : MonoBehaviour
 		{
 			Info = CSingleton<CClient>.Instance.pUser.pUserInfo.lstAdpopcornInfo[i];
 			
-			if (Info.bReceived == false)
+			if (Info.bReceived == false && Info.strRTID == rewardkey)
 			{
 				isFind = true;
 				break;
